@@ -1,0 +1,11 @@
+/// <summary>
+/// An 8-byte opaque native type, the size of its single long field.
+/// </summary>
+[global::System.Runtime.InteropServices.StructLayout ( (global::System.Runtime.InteropServices.LayoutKind.Sequential), Size = 8 )]
+[global::System.Runtime.CompilerServices.NativeCppClass]
+internal struct ICorRuntimeHost
+{
+#region Fields
+long m_data;
+#endregion
+}

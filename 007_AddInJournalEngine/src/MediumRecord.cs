@@ -1,0 +1,12 @@
+/// <summary>
+/// An opaque native block of 36 bytes; only its size matters here.
+/// </summary>
+[global::System.Runtime.InteropServices.StructLayout ( (global::System.Runtime.InteropServices.LayoutKind.Sequential), Size = 36 )]
+[global::System.Runtime.CompilerServices.UnsafeValueType]
+[global::System.Runtime.CompilerServices.NativeCppClass]
+internal struct MediumRecord
+{
+#region Fields
+long m_data;
+#endregion
+}

@@ -1,0 +1,89 @@
+using System;
+using Autodesk.Revit;
+using Proxy.Common;
+using Proxy.UnmanagedProxy;
+using Proxy.UnmanagedProxy.GenericProxies;
+using Autodesk.Revit.Proxy.DB;
+using Autodesk.Revit.Proxy.DB.Interior;
+using Autodesk.Revit.Proxy.Creation.Document;
+using Autodesk.Revit.Proxy.Creation.Application;
+using Autodesk.Revit.Proxy.Common;
+using Autodesk.Revit.Proxy.Exceptions;
+using Autodesk.Revit.Proxy.DB.ExtensibleStorage.Tasks;
+using Autodesk.Revit.Proxy;
+using Autodesk.Revit.Proxy.DB.Analytical;
+using Autodesk.Revit.Proxy.PDP;
+using System.Runtime.InteropServices;
+using Autodesk.Revit.Proxy.DB.ExtensibleStorage;
+using Autodesk.Revit.Proxy.DB.Architecture;
+using Autodesk.Revit.Proxy.DB.Areas;
+using Autodesk.Revit.Proxy.DB.Electrical;
+using Autodesk.Revit.Proxy.DB.FabricationPart;
+using Autodesk.Revit.Proxy.DB.Fabrication;
+using Autodesk.Revit.Proxy.DB.Filters;
+using Autodesk.Revit.Proxy.DB.Lighting;
+using Autodesk.Revit.Proxy.DB.Mechanical;
+using Autodesk.Revit.Proxy.DB.Plumbing;
+using Autodesk.Revit.Proxy.DB.Structure;
+using Autodesk.Revit.Proxy.UI;
+using Autodesk.Revit.Proxy.UI.Events;
+namespace Autodesk.Revit.Proxy.DB
+{
+    /// <summary>
+    /// Adds no native data; cleanup is delegated to the base filter proxy.
+    /// </summary>
+    internal class ElementIntersectsFilterProxy : ElementSlowFilterProxy
+    {
+        #region Dispose
+
+		private void InternalDispose()
+		{
+			this.ReleaseUnmanagedResources(true);
+		}
+
+		private void InternalFinalize()
+		{
+			this.ReleaseUnmanagedResources(false);
+		}
+
+		/// <summary>
+		/// Empty hook that subclasses may override. It is called from the private helpers of each
+		/// class that declares it.
+		/// </summary>
+		virtual internal void ReleaseUnmanagedResources([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+		}
+
+		/// <summary>
+		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
+		/// </summary>
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+          // The base call sits in finally so the native filter is still released if the local hook
+          // throws.
+          if (A_0)
+          {
+				try
+				{
+					this.InternalDispose();
+				}
+				finally
+				{
+					base.Dispose(A_0);
+				}
+          }
+          else
+          {
+				try
+				{
+					this.InternalFinalize();
+				}
+				finally
+				{
+					base.Dispose(A_0);
+				}
+          }
+		}
+        #endregion
+    }
+}

@@ -1,0 +1,1132 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+using System.Drawing;
+using System.Collections.Generic;
+
+/// <summary>
+/// The layout is fixed at 8 bytes so that this struct matches the native string object it stands
+/// for. The single 64-bit field only reserves that storage and is never read from managed code.
+/// Changing the size or adding fields would break pointer use across the interop boundary.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size = 8)]
+[System.Runtime.CompilerServices.NativeCppClass]
+internal struct AString
+{
+  private long m_value;
+
+  /// <summary>
+  /// Frees the native string behind the pointer through the module's destroy routine. The pointer
+  /// must not be used after this returns.
+  /// </summary>
+  public static unsafe void Release(
+    AString* str)
+  {
+    Module1.DestroyAString(str);
+  }
+}
+
+namespace Autodesk.Revit.DB
+{
+public partial class GenericRepo : System.Collections.Generic.IEnumerator<System.Collections.Generic.KeyValuePair<string, string>>, System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, string>>
+{
+  /// <summary>
+  /// Holds the proxy that all calls are forwarded to.
+  /// </summary>
+  internal Autodesk.Revit.Proxy.DB.GenericRepoProxy m_proxy = null;
+  /// <summary>
+  /// Set through SetReference. It only keeps the given object reachable for as long as this wrapper
+  /// lives.
+  /// </summary>
+  private object m_reference = null;
+
+  internal GenericRepo(
+    object proxy)
+  {
+    // The "as" cast leaves m_proxy null when the argument is not a GenericRepoProxy; no exception
+    // is thrown here.
+    m_proxy = proxy as Autodesk.Revit.Proxy.DB.GenericRepoProxy;
+  }
+
+  public void Dispose()
+  {
+    Dispose(true);
+    // Once Dispose has run, the finalizer is skipped. Only the explicit path, which does dispose
+    // the proxy, ever releases it.
+    GC.SuppressFinalize(this);
+    // Keeps this wrapper reachable until Dispose has fully returned, so the finalizer cannot run
+    // while release is still in progress.
+    GC.KeepAlive(this);
+  }
+
+  protected virtual void Dispose(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing)
+    {
+      ReleaseUnmanagedResources(true);
+    }
+    else
+    {
+      ReleaseUnmanagedResources(false);
+    }
+  }
+
+  private void _dtor()
+  {
+    ReleaseUnmanagedResources(true);
+  }
+
+  /// <summary>
+  /// The finalizer passes false, so the proxy is never disposed from the finalizer thread. The
+  /// proxy is a managed object and may already have been finalized, because finalization order is
+  /// undefined.
+  /// </summary>
+  ~GenericRepo()
+  {
+    ReleaseUnmanagedResources(false);
+  }
+
+  protected virtual void ReleaseUnmanagedResources(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing == true)
+    {
+      Autodesk.Revit.Proxy.DB.GenericRepoProxy proxy = m_proxy;
+      if (proxy != null) { proxy.Dispose(); }
+    }
+    // Keeps the wrapper reachable until the proxy call above has finished.
+    GC.KeepAlive(this);
+  }
+
+  public bool IsValidObject
+  {
+    [return: MarshalAs(UnmanagedType.U1)]
+    get
+    {
+      // The proxy answers whether its native object still exists. The getter throws
+      // NullReferenceException if the constructor's cast left m_proxy null.
+      bool isValidObject = m_proxy.IsValidObject;
+      GC.KeepAlive(this);
+      return isValidObject;
+    }
+  }
+
+  /// <summary>
+  /// The non-generic enumeration path goes through this virtual. A subclass can then override
+  /// either this or GetEnumerator and have both paths follow.
+  /// </summary>
+  internal virtual System.Collections.IEnumerator GetBasicIEnumerator()
+  {
+    return GetEnumerator();
+  }
+
+  System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+  {
+    return this.GetBasicIEnumerator();
+  }
+
+  /// <summary>
+  /// The enumerator comes from GetGenericRepoIterator, so enumeration state is managed there rather
+  /// than by the caller.
+  /// </summary>
+  public virtual System.Collections.Generic.IEnumerator<System.Collections.Generic.KeyValuePair<string, string>> GetEnumerator()
+  {
+    return GetGenericRepoIterator();
+  }
+
+  /// <summary>
+  /// A new pair is built on every access, so callers get a snapshot rather than a live view. The
+  /// value is read before the key. Both reads go to whatever position the repo currently holds.
+  /// </summary>
+  public virtual System.Collections.Generic.KeyValuePair<string, string> Current
+  {
+    get
+    {
+      string value = GetValue();
+      string key = GetKey();
+      System.Collections.Generic.KeyValuePair<string, string> current = new System.Collections.Generic.KeyValuePair<string, string>(key, value);
+      GC.KeepAlive(this);
+      return current;
+    }
+  }
+
+  /// <summary>
+  /// The non-generic Current boxes the same pair that the generic getter produces.
+  /// </summary>
+  object System.Collections.IEnumerator.Current
+  {
+    get { return Current; }
+  }
+
+  /// <summary>
+  /// The stored object is never used here. Storing it only ties its lifetime to this wrapper.
+  /// </summary>
+  internal void SetReference(
+    object reference)
+  {
+    m_reference = reference;
+  }
+
+  internal Autodesk.Revit.Proxy.DB.GenericRepoProxy getProxy()
+  {
+    return m_proxy;
+  }
+
+  /// <summary>
+  /// Returns the same reference as getProxy; the typed name exists for callers that ask by proxy
+  /// type.
+  /// </summary>
+  internal Autodesk.Revit.Proxy.DB.GenericRepoProxy getProxyAsGenericRepoProxy()
+  {
+    return m_proxy;
+  }
+}
+
+/// <summary>
+/// Follows the same dispose and keep-alive pattern as GenericRepo. It wraps a local storage proxy
+/// and has no enumeration.
+/// </summary>
+public class GenericRepoLocalStorage : System.IDisposable
+{
+  internal Autodesk.Revit.Proxy.DB.GenericRepoLocalStorageProxy m_proxy = null;
+
+  internal GenericRepoLocalStorage(
+    object proxy)
+  {
+    m_proxy = proxy as Autodesk.Revit.Proxy.DB.GenericRepoLocalStorageProxy;
+  }
+
+  public void Dispose()
+  {
+    Dispose(true);
+    GC.SuppressFinalize(this);
+    GC.KeepAlive(this);
+  }
+
+  protected virtual void Dispose(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing)
+    {
+      ReleaseUnmanagedResources(true);
+    }
+    else
+    {
+      ReleaseUnmanagedResources(false);
+    }
+  }
+
+  private void _dtor()
+  {
+    ReleaseUnmanagedResources(true);
+  }
+
+  ~GenericRepoLocalStorage()
+  {
+    ReleaseUnmanagedResources(false);
+  }
+
+  protected virtual void ReleaseUnmanagedResources(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing == true)
+    {
+      Autodesk.Revit.Proxy.DB.GenericRepoLocalStorageProxy proxy = m_proxy;
+      if (proxy != null) { proxy.Dispose(); }
+    }
+    GC.KeepAlive(this);
+  }
+
+  public bool IsValidObject
+  {
+    [return: MarshalAs(UnmanagedType.U1)]
+    get
+    {
+      bool isValidObject = m_proxy.IsValidObject;
+      GC.KeepAlive(this);
+      return isValidObject;
+    }
+  }
+
+  internal Autodesk.Revit.Proxy.DB.GenericRepoLocalStorageProxy getProxy()
+  {
+    return m_proxy;
+  }
+
+  internal Autodesk.Revit.Proxy.DB.GenericRepoLocalStorageProxy getProxyAsGenericRepoLocalStorageProxy()
+  {
+    return m_proxy;
+  }
+}
+}
+
+namespace Autodesk.Revit.UI
+{
+/// <summary>
+/// Wraps a native command object. The public constructors create a new native proxy, and the
+/// internal one adopts an existing proxy.
+/// </summary>
+public class ExternalDataManagerCommand : System.IDisposable
+{
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy m_proxy = null;
+
+  internal ExternalDataManagerCommand(
+    object proxy)
+  {
+    m_proxy = proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy;
+  }
+
+  /// <summary>
+  /// The module builds a native command for the given id. The result becomes the only proxy this
+  /// wrapper owns and disposes.
+  /// </summary>
+  public ExternalDataManagerCommand(
+    Autodesk.Revit.UI.ExternalDataManagerCommandId id)
+  {
+    m_proxy = Module1.CreateCommandProxy(id);
+    GC.KeepAlive(this);
+  }
+
+  /// <summary>
+  /// Builds a new native proxy from the other command rather than sharing its proxy. Disposing one
+  /// wrapper therefore does not dispose the other's proxy.
+  /// </summary>
+  public ExternalDataManagerCommand(
+    Autodesk.Revit.UI.ExternalDataManagerCommand other)
+  {
+    m_proxy = Module1.CreateCommandProxy(other);
+    GC.KeepAlive(this);
+  }
+
+  public void Dispose()
+  {
+    Dispose(true);
+    GC.SuppressFinalize(this);
+    GC.KeepAlive(this);
+  }
+
+  protected virtual void Dispose(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing)
+    {
+      ReleaseUnmanagedResources(true);
+    }
+    else
+    {
+      ReleaseUnmanagedResources(false);
+    }
+  }
+
+  private void _dtor()
+  {
+    ReleaseUnmanagedResources(true);
+  }
+
+  ~ExternalDataManagerCommand()
+  {
+    ReleaseUnmanagedResources(false);
+  }
+
+  protected virtual void ReleaseUnmanagedResources(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing == true)
+    {
+      Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy proxy = m_proxy;
+      if (proxy != null) { proxy.Dispose(); }
+    }
+    GC.KeepAlive(this);
+  }
+
+  public bool IsValidObject
+  {
+    [return: MarshalAs(UnmanagedType.U1)]
+    get
+    {
+      bool isValidObject = m_proxy.IsValidObject;
+      GC.KeepAlive(this);
+      return isValidObject;
+    }
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy getProxy()
+  {
+    return m_proxy;
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy getProxyAsExternalDataManagerCommandProxy()
+  {
+    // The cast is on a field already of this type, so it returns the same reference, or null when
+    // m_proxy is null.
+    return m_proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy;
+  }
+}
+
+/// <summary>
+/// Command ids are GUID based, and identity comes from the GUID held by the GuidEnum base.
+/// </summary>
+public class ExternalDataManagerCommandId : Autodesk.Revit.DB.GuidEnum
+{
+  internal ExternalDataManagerCommandId(
+    object proxy)
+    : base(proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy)
+  {
+  }
+
+  /// <summary>
+  /// Accepts the GUID in the comma-separated component string form used by the built-in command ids
+  /// below.
+  /// </summary>
+  internal ExternalDataManagerCommandId(
+    string guidString)
+    : base(new Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy(guidString))
+  {
+  }
+  public  ExternalDataManagerCommandId(
+    System.Guid guid)
+    : base(new Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy(guid))
+  {
+  }
+
+  /// <summary>
+  /// Two null references compare equal, and null never equals a non-null id. Otherwise only the
+  /// GUIDs are compared, so separate instances with the same GUID are equal.
+  /// </summary>
+  [return: MarshalAs(UnmanagedType.U1)]
+  public static bool operator ==(
+    ExternalDataManagerCommandId first,
+    ExternalDataManagerCommandId second)
+  {
+    // ReferenceEquals is used for the null checks because "first == null" would call this operator
+    // again and recurse.
+    if (System.Object.ReferenceEquals(first, null) == true)
+    {
+      return System.Object.ReferenceEquals(second, null) == true;
+    }
+
+    if (System.Object.ReferenceEquals(second, null) == true)
+    {
+      return false;
+    }
+
+    return first.Guid.Equals(second.Guid);
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  public static bool operator !=(
+    ExternalDataManagerCommandId first,
+    ExternalDataManagerCommandId second)
+  {
+    // Defined as the negation of ==, so null handling and GUID comparison stay in one place.
+    return !(first == second);
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy getProxyAsExternalDataManagerCommandIdProxy()
+  {
+    return base.getProxy() as Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy;
+  }
+}
+
+/// <summary>
+/// Holds the ids of the host's built-in external data manager commands.
+/// </summary>
+public static class ExternalDataManagerCommands
+{
+  public static class BuiltInExternalDataManagerCommands
+  {
+    /// <summary>
+    /// Each getter builds a new id object on every call. Compare built-in ids with == rather than
+    /// ReferenceEquals, since two reads never return the same instance.
+    /// </summary>
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId Add
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0xee9720eb, 0x6bd9, 0x4829, 0x82, 0xf1, 0x92, 0x2f, 0x86, 0x32, 0x9d, 0x84"); }
+    }
+
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId Import
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0x7b5b0047, 0xb86a, 0x438c, 0xa2, 0x15, 0x7a, 0x41, 0x4c, 0xf1, 0x9f, 0x30"); }
+    }
+
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId ManageWorksets
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0xa23d1e6f, 0xdc1a, 0x4c4d, 0x84, 0x74, 0xb9, 0x47, 0x49, 0xb9, 0x97, 0x5c"); }
+    }
+
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId PlaceInstance
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0xabca6641, 0xa801, 0x4b39, 0xb8, 0x9f, 0xc0, 0x1d, 0x5e, 0xb9, 0x9f, 0xb6"); }
+    }
+
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId Reload
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0xcf8d8c3d, 0x48f5, 0x41ab, 0x92, 0x52, 0xef, 0x09, 0x20, 0x8f, 0xa9, 0x41"); }
+    }
+
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId ReloadFrom
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0x5848fb11, 0x7961, 0x4edb, 0xa7, 0x49, 0xe5, 0x81, 0xf3, 0x32, 0x10, 0x94"); }
+    }
+
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId Remove
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0x36b297e5, 0xc6de, 0x452d, 0x97, 0xc1, 0x4b, 0x23, 0x4a, 0xa6, 0x2d, 0xbf"); }
+    }
+
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId Show
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0xaee573de, 0x5854, 0x4106, 0xaf, 0x4c, 0x87, 0xa5, 0xdb, 0x48, 0x90, 0x0c"); }
+    }
+
+    public static Autodesk.Revit.UI.ExternalDataManagerCommandId Unload
+    {
+      get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId("0xc1058c3f, 0x9fa3, 0x4537, 0xbc, 0x96, 0x62, 0x19, 0x7f, 0xf9, 0x1a, 0x1e"); }
+    }
+  }
+}
+
+/// <summary>
+/// Wraps a native data item. As with commands, the copy constructor gives the new wrapper its own
+/// proxy built from the other item.
+/// </summary>
+public class ExternalDataManagerDataItem : System.IDisposable
+{
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy m_proxy = null;
+
+  internal ExternalDataManagerDataItem(
+    object proxy)
+  {
+    m_proxy = proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy;
+  }
+
+  /// <summary>
+  /// The module creates the native item for this id.
+  /// </summary>
+  public ExternalDataManagerDataItem(
+    Autodesk.Revit.UI.ExternalDataManagerDataItemId id)
+  {
+    m_proxy = Module1.CreateDataItemProxy(id);
+    GC.KeepAlive(this);
+  }
+
+  public ExternalDataManagerDataItem(
+    Autodesk.Revit.UI.ExternalDataManagerDataItem other)
+  {
+    m_proxy = Module1.CreateDataItemProxy(other);
+    GC.KeepAlive(this);
+  }
+
+  public void Dispose()
+  {
+    Dispose(true);
+    GC.SuppressFinalize(this);
+    GC.KeepAlive(this);
+  }
+
+  protected virtual void Dispose(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing)
+    {
+      ReleaseUnmanagedResources(true);
+    }
+    else
+    {
+      ReleaseUnmanagedResources(false);
+    }
+  }
+
+  private void _dtor()
+  {
+    ReleaseUnmanagedResources(true);
+  }
+
+  ~ExternalDataManagerDataItem()
+  {
+    ReleaseUnmanagedResources(false);
+  }
+
+  protected virtual void ReleaseUnmanagedResources(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing == true)
+    {
+      Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy proxy = m_proxy;
+      if (proxy != null) { proxy.Dispose(); }
+    }
+    GC.KeepAlive(this);
+  }
+
+  public bool IsValidObject
+  {
+    [return: MarshalAs(UnmanagedType.U1)]
+    get
+    {
+      bool isValidObject = m_proxy.IsValidObject;
+      GC.KeepAlive(this);
+      return isValidObject;
+    }
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy getProxy()
+  {
+    return m_proxy;
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy getProxyAsExternalDataManagerDataItemProxy()
+  {
+    return m_proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy;
+  }
+}
+
+/// <summary>
+/// Wraps a native data item id built from a 64-bit number. It has no equality operators, so == on
+/// two ids compares references.
+/// </summary>
+public class ExternalDataManagerDataItemId : System.IDisposable
+{
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy m_proxy = null;
+
+  internal ExternalDataManagerDataItemId(
+    object proxy)
+  {
+    m_proxy = proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy;
+  }
+
+  /// <summary>
+  /// The module turns the number into a native id proxy owned by this wrapper.
+  /// </summary>
+  public ExternalDataManagerDataItemId(
+    long id)
+  {
+    m_proxy = Module1.CreateDataItemIdProxy(id);
+    GC.KeepAlive(this);
+  }
+
+  public ExternalDataManagerDataItemId(
+    Autodesk.Revit.UI.ExternalDataManagerDataItemId other)
+  {
+    m_proxy = Module1.CreateDataItemIdProxy(other);
+    GC.KeepAlive(this);
+  }
+
+  public void Dispose()
+  {
+    Dispose(true);
+    GC.SuppressFinalize(this);
+    GC.KeepAlive(this);
+  }
+
+  protected virtual void Dispose(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing)
+    {
+      ReleaseUnmanagedResources(true);
+    }
+    else
+    {
+      ReleaseUnmanagedResources(false);
+    }
+  }
+
+  private void _dtor()
+  {
+    ReleaseUnmanagedResources(true);
+  }
+
+  ~ExternalDataManagerDataItemId()
+  {
+    ReleaseUnmanagedResources(false);
+  }
+
+  protected virtual void ReleaseUnmanagedResources(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing == true)
+    {
+      Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy proxy = m_proxy;
+      if (proxy != null) { proxy.Dispose(); }
+    }
+    GC.KeepAlive(this);
+  }
+
+  public bool IsValidObject
+  {
+    [return: MarshalAs(UnmanagedType.U1)]
+    get
+    {
+      bool isValidObject = m_proxy.IsValidObject;
+      GC.KeepAlive(this);
+      return isValidObject;
+    }
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy getProxy()
+  {
+    return m_proxy;
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy getProxyAsExternalDataManagerDataItemIdProxy()
+  {
+    return m_proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy;
+  }
+}
+
+/// <summary>
+/// Wraps a native tool created from a command id.
+/// </summary>
+public class ExternalDataManagerTool : System.IDisposable
+{
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy m_proxy = null;
+
+  internal ExternalDataManagerTool(
+    object proxy)
+  {
+    m_proxy = proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy;
+  }
+
+  public ExternalDataManagerTool(
+    Autodesk.Revit.UI.ExternalDataManagerCommandId commandId)
+  {
+    m_proxy = Module1.CreateToolProxy(commandId);
+    GC.KeepAlive(this);
+  }
+
+  public ExternalDataManagerTool(
+    Autodesk.Revit.UI.ExternalDataManagerTool other)
+  {
+    m_proxy = Module1.CreateToolProxy(other);
+    GC.KeepAlive(this);
+  }
+
+  public void Dispose()
+  {
+    Dispose(true);
+    GC.SuppressFinalize(this);
+    GC.KeepAlive(this);
+  }
+
+  protected virtual void Dispose(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing)
+    {
+      ReleaseUnmanagedResources(true);
+    }
+    else
+    {
+      ReleaseUnmanagedResources(false);
+    }
+  }
+
+  private void _dtor()
+  {
+    ReleaseUnmanagedResources(true);
+  }
+
+  ~ExternalDataManagerTool()
+  {
+    ReleaseUnmanagedResources(false);
+  }
+
+  protected virtual void ReleaseUnmanagedResources(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing == true)
+    {
+      Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy proxy = m_proxy;
+      if (proxy != null) { proxy.Dispose(); }
+    }
+    GC.KeepAlive(this);
+  }
+
+  public bool IsValidObject
+  {
+    [return: MarshalAs(UnmanagedType.U1)]
+    get
+    {
+      bool isValidObject = m_proxy.IsValidObject;
+      GC.KeepAlive(this);
+      return isValidObject;
+    }
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy getProxy()
+  {
+    return m_proxy;
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy getProxyAsExternalDataManagerToolProxy()
+  {
+    return m_proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy;
+  }
+}
+
+/// <summary>
+/// Only the internal constructor exists, so instances come from existing proxies and never from
+/// user code.
+/// </summary>
+public class ExternalDataManagerUtils : System.IDisposable
+{
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerUtilsProxy m_proxy = null;
+
+  internal ExternalDataManagerUtils(
+    object proxy)
+  {
+    m_proxy = proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerUtilsProxy;
+  }
+
+  public void Dispose()
+  {
+    Dispose(true);
+    GC.SuppressFinalize(this);
+    GC.KeepAlive(this);
+  }
+
+  protected virtual void Dispose(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing)
+    {
+      ReleaseUnmanagedResources(true);
+    }
+    else
+    {
+      ReleaseUnmanagedResources(false);
+    }
+  }
+
+  private void _dtor()
+  {
+    ReleaseUnmanagedResources(true);
+  }
+
+  ~ExternalDataManagerUtils()
+  {
+    ReleaseUnmanagedResources(false);
+  }
+
+  protected virtual void ReleaseUnmanagedResources(
+    [MarshalAs(UnmanagedType.U1)] bool disposing)
+  {
+    if (disposing == true)
+    {
+      Autodesk.Revit.Proxy.UI.ExternalDataManagerUtilsProxy proxy = m_proxy;
+      if (proxy != null) { proxy.Dispose(); }
+    }
+    GC.KeepAlive(this);
+  }
+
+  public bool IsValidObject
+  {
+    [return: MarshalAs(UnmanagedType.U1)]
+    get
+    {
+      bool isValidObject = m_proxy.IsValidObject;
+      GC.KeepAlive(this);
+      return isValidObject;
+    }
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerUtilsProxy getProxy()
+  {
+    return m_proxy;
+  }
+
+  internal Autodesk.Revit.Proxy.UI.ExternalDataManagerUtilsProxy getProxyAsExternalDataManagerUtilsProxy()
+  {
+    return m_proxy as Autodesk.Revit.Proxy.UI.ExternalDataManagerUtilsProxy;
+  }
+}
+
+/// <summary>
+/// Used when the server object is native. Host calls reach it through the native wrapper held by
+/// the base.
+/// </summary>
+internal class IExternalDataManagerServerProxy : Autodesk.Revit.DB.ExternalService.IExternalServerProxy, Autodesk.Revit.UI.IExternalDataManagerServer
+{
+  internal IExternalDataManagerServerProxy(
+    object pNativeWrapper)
+    : base(pNativeWrapper as Autodesk.Revit.Proxy.UI.IExternalDataManagerServerNativeWrapper)
+  {
+  }
+
+  internal Autodesk.Revit.Proxy.UI.IExternalDataManagerServerNativeWrapper getProxyAsIExternalDataManagerServerBase()
+  {
+    return base.getProxy() as Autodesk.Revit.Proxy.UI.IExternalDataManagerServerNativeWrapper;
+  }
+}
+
+/// <summary>
+/// Used when an add-in implements IExternalDataManagerServer in managed code. Each host callback
+/// converts proxy arguments to public types, calls the add-in, and converts the results back to
+/// proxies.
+/// </summary>
+internal class IExternalDataManagerServerManagedWrapper : Autodesk.Revit.DB.ExternalService.IExternalServerManagedWrapper, Autodesk.Revit.Proxy.UI.IExternalDataManagerServerBase
+{
+  internal IExternalDataManagerServerManagedWrapper(
+    Autodesk.Revit.UI.IExternalDataManagerServer managedInstance)
+    : base(managedInstance)
+  {
+  }
+
+  public virtual string GetTitle()
+  {
+    // The add-in's title string is returned as given; a null title reaches the caller unchanged.
+    string title = getManagedIExternalDataManagerServer().GetTitle();
+    GC.KeepAlive(this);
+    return title;
+  }
+
+  public virtual System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy> GetData(
+    Autodesk.Revit.Proxy.DB.DocumentProxy document)
+  {
+    System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy> dataItems = null;
+    Autodesk.Revit.DB.Document doc = null;
+    // The document must be converted before the add-in call, because the add-in only sees the
+    // public Document type.
+    Module1.ConvertDocumentProxyToPublic(document, ref doc);
+    System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerDataItem> managedDataItems = getManagedIExternalDataManagerServer().GetData(doc);
+    // Reset to null before the conversion, which fills the list through the ref argument.
+    dataItems = null;
+    // The default tag value only selects the IList overload of the conversion; it carries no data.
+    Module1.ConvertDataItemListToProxy(managedDataItems, ref dataItems, default(_api_publictype_tag_ilist));
+    GC.KeepAlive(this);
+    return dataItems;
+  }
+
+  public virtual System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy> GetCommandsForAdd()
+  {
+    System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy> commandIds = null;
+    // The add-in's list is converted after the call, so the host only ever sees proxy ids.
+    System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerCommandId> managedCommandIds = getManagedIExternalDataManagerServer().GetCommandsForAdd();
+    commandIds = null;
+    Module1.ConvertCommandIdToProxy(managedCommandIds, ref commandIds, default(_api_publictype_tag_ilist));
+    GC.KeepAlive(this);
+    return commandIds;
+  }
+
+  public virtual void OnCommand(
+    Autodesk.Revit.Proxy.DB.DocumentProxy document,
+    Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy commandId,
+    System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy> dataIds)
+  {
+    System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerDataItemId> managedDataIds = null;
+    Autodesk.Revit.UI.ExternalDataManagerCommandId managedCommandId = null;
+    Autodesk.Revit.DB.Document doc = null;
+    // All three arguments are converted before the add-in runs, so the add-in receives only public
+    // types.
+    Module1.ConvertDocumentProxyToPublic(document, ref doc);
+    Module1.ConvertCommandIdProxyToPublic(commandId, ref managedCommandId);
+    managedDataIds = null;
+    Module1.ConvertDataItemIdListToPublic(dataIds, ref managedDataIds, default(_api_publictype_tag_ilist));
+    getManagedIExternalDataManagerServer().OnCommand(doc, managedCommandId, managedDataIds);
+    GC.KeepAlive(this);
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  public virtual bool IsCommandEnabled(
+    Autodesk.Revit.Proxy.DB.DocumentProxy document,
+    Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandIdProxy commandId,
+    System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy> dataIds)
+  {
+    System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerDataItemId> managedDataIds = null;
+    Autodesk.Revit.UI.ExternalDataManagerCommandId managedCommandId = null;
+    bool enabled;
+    Autodesk.Revit.DB.Document doc = null;
+    Module1.ConvertDocumentProxyToPublic(document, ref doc);
+    Module1.ConvertCommandIdProxyToPublic(commandId, ref managedCommandId);
+    managedDataIds = null;
+    Module1.ConvertDataItemIdListToPublic(dataIds, ref managedDataIds, default(_api_publictype_tag_ilist));
+    // The add-in's answer is passed back to the host unchanged. The U1 marshalling on the return
+    // gives it a one-byte native bool.
+    enabled = getManagedIExternalDataManagerServer().IsCommandEnabled(doc, managedCommandId, managedDataIds);
+    GC.KeepAlive(this);
+    return enabled;
+  }
+
+  public virtual IntPtr GetPreviewImage(
+    Autodesk.Revit.Proxy.DB.DocumentProxy document,
+    Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy dataId)
+  {
+    IntPtr bitmapHandle = new System.IntPtr();
+    Autodesk.Revit.UI.ExternalDataManagerDataItemId managedDataId = null;
+    Autodesk.Revit.DB.Document doc = null;
+    Module1.ConvertDocumentProxyToPublic(document, ref doc);
+    Module1.ConvertDataItemIdProxyToPublic(dataId, ref managedDataId);
+    // The handle from the add-in is passed through unchanged and is not freed or copied here.
+    // Whatever owns the bitmap must keep it valid for the host.
+    IntPtr _returnValue_1 = getManagedIExternalDataManagerServer().GetPreviewImage(doc, managedDataId);
+    bitmapHandle = default(System.IntPtr);
+    bitmapHandle = _returnValue_1;
+    GC.KeepAlive(this);
+    return bitmapHandle;
+  }
+
+  public virtual string GetPreviewImageFile(
+    Autodesk.Revit.Proxy.DB.DocumentProxy document,
+    Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy dataId)
+  {
+    Autodesk.Revit.UI.ExternalDataManagerDataItemId managedDataId = null;
+    Autodesk.Revit.DB.Document doc = null;
+    Module1.ConvertDocumentProxyToPublic(document, ref doc);
+    managedDataId = null;
+    Module1.ConvertDataItemIdProxyToPublic(dataId, ref managedDataId);
+    // The returned file path is passed through as given, with no check that the file exists.
+    string pngFile = getManagedIExternalDataManagerServer().GetPreviewImageFile(doc, managedDataId);
+    GC.KeepAlive(this);
+    return pngFile;
+  }
+
+  public virtual System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy> GetContentTools(
+    Autodesk.Revit.Proxy.DB.DocumentProxy document)
+  {
+    System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy> tools = null;
+    Autodesk.Revit.DB.Document doc = null;
+    Module1.ConvertDocumentProxyToPublic(document, ref doc);
+    // Tool wrappers from the add-in are converted to tool proxies for the host.
+    System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerTool> managedTools = getManagedIExternalDataManagerServer().GetContentTools(doc);
+    tools = null;
+    Module1.ConvertToolListToProxy(managedTools, ref tools, default(_api_publictype_tag_ilist));
+    GC.KeepAlive(this);
+    return tools;
+  }
+
+  [return: MarshalAs(UnmanagedType.U1)]
+  public virtual bool IsEnabledInFamilyDocuments()
+  {
+    // Passed straight through from the add-in.
+    bool enabled = getManagedIExternalDataManagerServer().IsEnabledInFamilyDocuments();
+    GC.KeepAlive(this);
+    return enabled;
+  }
+
+  internal Autodesk.Revit.UI.IExternalDataManagerServer getManagedIExternalDataManagerServer()
+  {
+    // The "as" cast returns null if the stored instance does not implement this interface. Each
+    // callback above would then throw NullReferenceException.
+    return m_managedInstance as Autodesk.Revit.UI.IExternalDataManagerServer;
+  }
+}
+
+/// <summary>
+/// Registers a factory that wraps managed IExternalDataManagerServer objects. This lets the host
+/// call into add-in servers.
+/// </summary>
+internal class IExternalDataManagerServerInterfaceWrapperCreator : InterfaceManagedWrapperCreator
+{
+  private static IExternalDataManagerServerInterfaceWrapperCreator s_managedWrapperCreator = null;
+
+  /// <summary>
+  /// The static field keeps the registered creator alive. The constructor itself adds it to the
+  /// creator map, so each call to create registers another instance.
+  /// </summary>
+  public static void create()
+  {
+    s_managedWrapperCreator = new IExternalDataManagerServerInterfaceWrapperCreator();
+  }
+
+  public virtual ProxyInterfaceBase createManagedWrapper(
+    object interfaceObject)
+  {
+    Autodesk.Revit.UI.IExternalDataManagerServer managedInstance = interfaceObject as Autodesk.Revit.UI.IExternalDataManagerServer;
+    if (managedInstance != null)
+    {
+      return new IExternalDataManagerServerManagedWrapper(managedInstance);
+    }
+    return null;
+  }
+
+  /// <summary>
+  /// The constructor is private, so create is the only way to build and register an instance.
+  /// </summary>
+  private IExternalDataManagerServerInterfaceWrapperCreator()
+  {
+    MapOfManagedWrapperCreators.add(typeof(Autodesk.Revit.UI.IExternalDataManagerServer), this);
+  }
+
+  static
+  IExternalDataManagerServerInterfaceWrapperCreator()
+  {
+  }
+}
+
+/// <summary>
+/// The link server proxy extends the data manager server proxy, so a native link server also
+/// answers every data manager callback.
+/// </summary>
+internal class IManageLinkServerBaseProxy : Autodesk.Revit.UI.IExternalDataManagerServerProxy, Autodesk.Revit.UI.IManageLinkServerBase
+{
+  internal IManageLinkServerBaseProxy(
+    object pNativeWrapper)
+    : base(pNativeWrapper as Autodesk.Revit.Proxy.UI.IManageLinkServerBaseNativeWrapper)
+  {
+  }
+
+  internal Autodesk.Revit.Proxy.UI.IManageLinkServerBaseNativeWrapper getProxyAsIManageLinkServerBaseBase()
+  {
+    return base.getProxy() as Autodesk.Revit.Proxy.UI.IManageLinkServerBaseNativeWrapper;
+  }
+}
+
+/// <summary>
+/// Extends the data manager managed wrapper with the path type callbacks. The base class keeps
+/// handling all the inherited callbacks.
+/// </summary>
+internal class IManageLinkServerBaseManagedWrapper : Autodesk.Revit.UI.IExternalDataManagerServerManagedWrapper, Autodesk.Revit.Proxy.UI.IManageLinkServerBaseBase
+{
+  internal IManageLinkServerBaseManagedWrapper(
+    Autodesk.Revit.UI.IManageLinkServerBase managedInstance)
+    : base(managedInstance)
+  {
+  }
+
+  /// <summary>
+  /// Handles a path type change for one item. The new path type string is passed through
+  /// unconverted.
+  /// </summary>
+  public virtual void OnPathTypeChanged(
+    Autodesk.Revit.Proxy.DB.DocumentProxy pDocument,
+    Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy dataId,
+    System.String newPathType)
+  {
+    Autodesk.Revit.UI.ExternalDataManagerDataItemId managedDataId = null;
+    Autodesk.Revit.DB.Document doc = null;
+    Module1.ConvertDocumentProxyToPublic(pDocument, ref doc);
+    managedDataId = null;
+    Module1.ConvertDataItemIdProxyToPublic(dataId, ref managedDataId);
+    getManagedIManageLinkServerBase().OnPathTypeChanged(doc, managedDataId, newPathType);
+    GC.KeepAlive(this);
+  }
+
+  /// <summary>
+  /// Handles a path type change for a list of items. All ids are converted in one call before the
+  /// add-in runs.
+  /// </summary>
+  public virtual void OnPathTypesChanged(
+    Autodesk.Revit.Proxy.DB.DocumentProxy pDocument,
+    System.Collections.Generic.IList<Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy> dataIds,
+    System.String newPathType)
+  {
+    System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerDataItemId> managedDataIds = null;
+    Autodesk.Revit.DB.Document doc = null;
+    Module1.ConvertDocumentProxyToPublic(pDocument, ref doc);
+    managedDataIds = null;
+    Module1.ConvertDataItemIdListToPublic(dataIds, ref managedDataIds, default(_api_publictype_tag_ilist));
+    getManagedIManageLinkServerBase().OnPathTypesChanged(doc, managedDataIds, newPathType);
+    GC.KeepAlive(this);
+  }
+
+  /// <summary>
+  /// Returns null if the stored instance is not an IManageLinkServerBase, and the two path
+  /// callbacks would then throw.
+  /// </summary>
+  internal Autodesk.Revit.UI.IManageLinkServerBase getManagedIManageLinkServerBase()
+  {
+    return m_managedInstance as Autodesk.Revit.UI.IManageLinkServerBase;
+  }
+}
+}

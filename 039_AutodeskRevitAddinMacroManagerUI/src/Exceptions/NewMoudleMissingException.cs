@@ -1,0 +1,15 @@
+using System;
+
+namespace Autodesk.Revit.Addin.MacroManagerUI.Exceptions
+{
+    /// <summary>
+    /// Carries only a caller-supplied message and adds no members.
+    /// </summary>
+    internal class NewMoudleMissingException : Exception
+    {
+        public NewMoudleMissingException(string message) : base(message)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Autodesk.CoordinationModelUI.LinksManagement
+   {
+   /// <summary>
+   /// Exception used to signal that the user cancelled the UI.
+   /// </summary>
+   public class CancelUIException : Exception
+      {
+      public CancelUIException()
+         { }
+      }
+   }

@@ -1,0 +1,13 @@
+namespace ModelBrowser
+{
+    /// <summary>
+    /// Cloud back-end environment for collaboration services.
+    /// </summary>
+    public enum C4RStackType
+    {
+        dev,
+        stg,
+        prod,
+        local
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using Autodesk.Revit.UI;
+using EventArgs = System.EventArgs;
+
+namespace ModelBrowser.WorksharingUI.CollaborateInitialDialogs.Commands
+{
+    public class ShowCollaborateCommand : System.Windows.Input.ICommand
+    {
+        private UIApplication _revitUIApplication;
+
+        public ShowCollaborateCommand(UIApplication app)
+        {
+            _revitUIApplication = app;
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        /// <summary>
+        /// Saves first, then offers cloud or network sharing; nothing further happens unless the
+        /// model ends up saved.
+        /// </summary>
+        public void Execute(object parameter)
+        {
+            SaveLocalFileCommand saveFileCommand = new SaveLocalFileCommand(_revitUIApplication);
+            saveFileCommand.Execute(null);
+            // CanExecute still being true means the model is still unsaved or modified, because
+            // the user declined, cancelled or the save failed.
+            if (saveFileCommand.CanExecute(_revitUIApplication))
+            {
+                return;
+            }
+
+            CollaborateWindow collaborateWindow = new CollaborateWindow(_revitUIApplication);
+            collaborateWindow.SetParent(_revitUIApplication.MainWindowHandle);
+            collaborateWindow.ShowDialog();
+
+            // DialogResult is a nullable bool, so both false and null (window closed) stop here.
+            if(collaborateWindow.DialogResult != true )
+            {
+                return;
+            }
+
+            if (collaborateWindow.UseCloudCollaboration == true)
+            {
+                ModelBrowserApplication.SaveAsCloudModel(_revitUIApplication, true);
+            }
+            else
+            {
+                // Any choice other than cloud sharing goes to network (enterprise) collaboration.
+                var enableWSCommand = new EnableEnterpriseCollaborationCommand(_revitUIApplication);
+                enableWSCommand.Execute(null);
+            }
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            if (CanExecuteChanged != null)
+            {
+                CanExecuteChanged(this, EventArgs.Empty);
+            }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using Autodesk.Revit.DB;
+
+using System;
+
+namespace Autodesk.Revit.DocumentExtensions
+{
+  public static class DocumentExtensions
+  {
+    /// <summary>
+    /// Classifies by the worksharing central path: no central path means Local, a cloud path A360,
+    /// a server path SingleUser, and any other central path (such as a file path) falls back to
+    /// Local.
+    /// </summary>
+    public static ModelType GetModelType(this Document document)
+    {
+      var modelPath = document.GetWorksharingCentralModelPath();
+      if (modelPath.Empty)
+      {
+        return ModelType.Local;
+      }
+
+      if (modelPath.CloudPath)
+      {
+        return ModelType.A360;
+      }
+
+      if (modelPath.ServerPath)
+      {
+        return ModelType.SingleUser;
+      }
+
+      return ModelType.Local;
+    }
+
+    public static Guid GetProjectGuid(this Document document)
+    {
+      // Only cloud models carry a project identifier; every other model type yields Guid.Empty.
+      var modelType = document.GetModelType();
+      switch (modelType)
+      {
+        case ModelType.A360:
+          {
+            var modelPath = document.GetCloudModelPath();
+            return modelPath.GetProjectGUID();
+          }
+        default:
+          return Guid.Empty;
+      }
+    }
+
+    public static Guid GetModelGuid(this Document document)
+    {
+      // Local models fall back to the document's CreationGUID, so every document still gets a key
+      // for per-model data.
+      var modelType = document.GetModelType();
+      switch (modelType)
+      {
+        case ModelType.A360:
+          {
+            var modelPath = document.GetCloudModelPath();
+            return modelPath.GetModelGUID();
+          }
+        case ModelType.SingleUser:
+          {
+            var modelPath = document.GetWorksharingCentralModelPath();
+            return modelPath.GetModelGUID();
+          }
+        default:
+          return document.CreationGUID;
+      }
+    }
+  }
+}
