@@ -1,0 +1,153 @@
+// Stand-in for the host CAD program: one run of the host. It loads the add-ins of its manifests, opens a model,
+// runs jobs as the host would, saves the model and shuts the add-ins down. Program and tests both drive it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Newtonsoft.Json.Linq;
+
+namespace Host
+{
+    public class HostSession : IDisposable
+    {
+        private readonly List<(Manifest manifest, object application)> m_applications = new List<(Manifest, object)>();
+        private readonly List<Manifest> m_commands = new List<Manifest>();
+        private JObject m_opened;
+
+        public HostSession(TextWriter output)
+        {
+            Output = output;
+            Application = new Application();
+            UIApplication = new UIApplication(Application);
+            UIControlledApplication = new UIControlledApplication(UIApplication);
+        }
+
+        public TextWriter Output { get; }
+        public Application Application { get; }
+        public UIApplication UIApplication { get; }
+        public UIControlledApplication UIControlledApplication { get; }
+        public UIDocument ActiveUIDocument => UIApplication.ActiveUIDocument;
+
+        /// <summary>The add-ins folder: where the host's own assembly stands (the build output).</summary>
+        public static string AddInsFolder => Path.GetDirectoryName(new Uri(typeof(HostSession).Assembly.CodeBase).LocalPath);
+
+        /// <summary>Loads every add-in the folder's manifests name, and starts each application.</summary>
+        public void LoadAddIns(string folder, Func<Manifest, bool> filter = null)
+        {
+            foreach (var manifest in Manifest.ReadFolder(folder).Where(filter ?? (m => true)))
+            {
+                if (manifest.Type == "Command")
+                {
+                    m_commands.Add(manifest);
+                    Output.WriteLine($"add-in {manifest.Name}: command {manifest.FullClassName}");
+                    continue;
+                }
+                var bindings = UIApplication.AllBindings.Count();
+                try
+                {
+                    var application = Assembly.LoadFrom(manifest.Assembly).GetType(manifest.FullClassName, true).GetConstructor(Type.EmptyTypes).Invoke(null);
+                    var result = application is IExternalDBApplication dbApplication
+                        ? dbApplication.OnStartup(UIControlledApplication.ControlledApplication).ToString()
+                        : ((IExternalApplication)application).OnStartup(UIControlledApplication).ToString();
+                    m_applications.Add((manifest, application));
+                    Output.WriteLine($"add-in {manifest.Name}: {manifest.FullClassName} started, {result}");
+                }
+                catch (Exception e)
+                {
+                    Output.WriteLine($"add-in {manifest.Name}: {manifest.FullClassName} failed to start: {(e.InnerException ?? e).Message}");
+                }
+                foreach (var binding in UIApplication.AllBindings.Skip(bindings))
+                {
+                    Output.WriteLine($"  binds command {binding.RevitCommandId.Name}");
+                }
+            }
+        }
+
+        /// <summary>Opens a model as the host's active document, and raises DocumentOpened.</summary>
+        public UIDocument Open(JObject model)
+        {
+            m_opened = (JObject)model.DeepClone();
+            UIApplication.ActiveUIDocument = ModelFile.Open(model, Application);
+            Application.RaiseDocumentOpened(ActiveUIDocument.Document);
+            var document = ActiveUIDocument.Document;
+            Output.WriteLine($"opened {document.Title}: {document.AllElements.Count()} elements");
+            return ActiveUIDocument;
+        }
+
+        /// <summary>Runs one job: a bound host command (CanExecute, then Executed), or a manifest command's Execute.</summary>
+        public string Run(string job)
+        {
+            var commandId = RevitCommandId.LookupCommandId(job);
+            var binding = commandId == null ? null : UIApplication.GetBinding(commandId);
+            string outcome;
+            if (binding != null)
+            {
+                outcome = binding.RaiseCanExecute(UIApplication)
+                    ? (binding.RaiseExecuted(UIApplication) ? "executed" : "not executed")
+                    : "disabled";
+            }
+            else if (m_commands.FirstOrDefault(m => m.FullClassName == job || m.Name == job) is Manifest manifest)
+            {
+                var command = (IExternalCommand)Assembly.LoadFrom(manifest.Assembly).GetType(manifest.FullClassName, true).GetConstructor(Type.EmptyTypes).Invoke(null);
+                var message = string.Empty;
+                var result = command.Execute(new ExternalCommandData(UIApplication), ref message, new ElementSet());
+                outcome = string.IsNullOrEmpty(message) ? result.ToString() : $"{result}: {message}";
+            }
+            else
+            {
+                outcome = "unknown job";
+            }
+            Output.WriteLine($"job {job}: {outcome}");
+            return outcome;
+        }
+
+        /// <summary>Saves the active model (DocumentSaving, then DocumentSaved) and prints what changed since it was opened.</summary>
+        public JObject Save(string path = null)
+        {
+            var document = ActiveUIDocument.Document;
+            Application.RaiseDocumentSaving(document);
+            var model = ModelFile.Write(ActiveUIDocument);
+            if (path != null)
+            {
+                ModelFile.Save(model, path);
+            }
+            Application.RaiseDocumentSaved(document);
+            var changes = ModelFile.Changes(m_opened, model);
+            Output.WriteLine(changes.Count == 0 ? $"saved {document.Title}: no changes" : $"saved {document.Title}:");
+            foreach (var line in changes)
+            {
+                Output.WriteLine($"  {line}");
+            }
+            return model;
+        }
+
+        /// <summary>Closes the active model and shuts every application down, the last started first.</summary>
+        public void Dispose()
+        {
+            if (ActiveUIDocument != null)
+            {
+                Application.RaiseDocumentClosing(ActiveUIDocument.Document);
+                UIApplication.ActiveUIDocument = null;
+            }
+            foreach (var (manifest, application) in Enumerable.Reverse(m_applications))
+            {
+                try
+                {
+                    var result = application is IExternalDBApplication dbApplication
+                        ? dbApplication.OnShutdown(UIControlledApplication.ControlledApplication).ToString()
+                        : ((IExternalApplication)application).OnShutdown(UIControlledApplication).ToString();
+                    Output.WriteLine($"add-in {manifest.Name}: shut down, {result}");
+                }
+                catch (Exception e)
+                {
+                    Output.WriteLine($"add-in {manifest.Name}: failed to shut down: {(e.InnerException ?? e).Message}");
+                }
+            }
+            m_applications.Clear();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the host's API: the application as add-ins see it while they start; its events are the application's.
+using System;
+using Autodesk.Revit.DB.Events;
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    public class ControlledApplication
+    {
+        private readonly Application m_application;
+
+        public ControlledApplication(Application application)
+        {
+            m_application = application;
+        }
+
+        public string VersionNumber => m_application.VersionNumber;
+        public string VersionName => m_application.VersionName;
+        public string VersionBuild => m_application.VersionBuild;
+        public string SubVersionNumber => m_application.SubVersionNumber;
+        public LanguageType Language => m_application.Language;
+
+        public event EventHandler<DocumentOpenedEventArgs> DocumentOpened { add => m_application.DocumentOpened += value; remove => m_application.DocumentOpened -= value; }
+        public event EventHandler<DocumentClosingEventArgs> DocumentClosing { add => m_application.DocumentClosing += value; remove => m_application.DocumentClosing -= value; }
+        public event EventHandler<DocumentSavingEventArgs> DocumentSaving { add => m_application.DocumentSaving += value; remove => m_application.DocumentSaving -= value; }
+        public event EventHandler<DocumentSavedEventArgs> DocumentSaved { add => m_application.DocumentSaved += value; remove => m_application.DocumentSaved -= value; }
+        public event EventHandler<DocumentChangedEventArgs> DocumentChanged { add => m_application.DocumentChanged += value; remove => m_application.DocumentChanged -= value; }
+    }
+}

@@ -1,0 +1,130 @@
+// Stand-in for the host's API: an in-memory document of elements, categories and transactions.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace Autodesk.Revit.DB
+{
+    public class Document : IDisposable
+    {
+        private readonly SortedDictionary<long, Element> m_elements = new SortedDictionary<long, Element>();
+        private readonly Dictionary<BuiltInCategory, Category> m_categories = new Dictionary<BuiltInCategory, Category>();
+        private Dictionary<long, Element> m_snapshot;
+        private readonly List<string> m_transactionNames = new List<string>();
+        private long m_nextId = 1;
+
+        public Document(Autodesk.Revit.ApplicationServices.Application application)
+        {
+            Application = application;
+        }
+
+        public Autodesk.Revit.ApplicationServices.Application Application { get; }
+        public string Title { get; set; } = "Untitled";
+        public string PathName { get; set; } = string.Empty;
+        public bool IsFamilyDocument { get; set; }
+        public bool IsWorkshared { get; set; }
+        public bool IsReadOnly { get; set; }
+        public bool IsModified { get; internal set; }
+        public bool IsModifiable => m_snapshot != null;
+        public bool IsValidObject => true;
+        public Transform ActiveProjectLocationTransform => Transform.Identity;
+
+        public Element GetElement(ElementId id) => id != null && m_elements.TryGetValue(id.Value, out var element) ? element : null;
+
+        public Element GetElement(string uniqueId) => long.TryParse(uniqueId, out var id) ? GetElement(new ElementId(id)) : null;
+
+        public ICollection<ElementId> Delete(ElementId elementId)
+        {
+            if (!m_elements.Remove(elementId.Value))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element does not exist in the document.");
+            }
+            return new List<ElementId> { elementId };
+        }
+
+        public ICollection<ElementId> Delete(ICollection<ElementId> elementIds) => elementIds.SelectMany(Delete).ToList();
+
+        public void Regenerate() { }
+
+        public bool Equals(Document other) => ReferenceEquals(this, other);
+
+        public void Dispose() { }
+
+        /// <summary>Stand-in plumbing: every element, in id order.</summary>
+        public IEnumerable<Element> AllElements => m_elements.Values;
+
+        /// <summary>Stand-in plumbing: adds an element under the given id, or the next free one.</summary>
+        public ElementId AddElement(Element element, long id = 0)
+        {
+            if (id <= 0)
+            {
+                id = m_nextId;
+            }
+            m_nextId = Math.Max(m_nextId, id + 1);
+            element.Id = new ElementId(id);
+            element.Document = this;
+            m_elements[id] = element;
+            return element.Id;
+        }
+
+        internal Category GetCategory(BuiltInCategory builtInCategory)
+        {
+            if (!m_categories.TryGetValue(builtInCategory, out var category))
+            {
+                var name = Regex.Replace(builtInCategory.ToString().Replace("OST_", string.Empty), "(?<=[a-z])(?=[A-Z])", " ");
+                category = new Category(builtInCategory, name);
+                m_categories[builtInCategory] = category;
+            }
+            return category;
+        }
+
+        internal void BeginTransaction(string name)
+        {
+            if (m_snapshot != null)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("A transaction is already open in this document.");
+            }
+            if (IsReadOnly)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is read-only.");
+            }
+            m_snapshot = m_elements.ToDictionary(pair => pair.Key, pair => pair.Value.CopyState());
+            m_transactionNames.Add(name);
+        }
+
+        internal void EndTransaction(bool commit)
+        {
+            var snapshot = m_snapshot;
+            m_snapshot = null;
+            if (!commit)
+            {
+                var live = new Dictionary<long, Element>(m_elements);
+                m_elements.Clear();
+                foreach (var pair in snapshot)
+                {
+                    // The caller's objects stay the document's: the state goes back into them.
+                    if (live.TryGetValue(pair.Key, out var element))
+                    {
+                        element.RestoreState(pair.Value);
+                    }
+                    m_elements[pair.Key] = element ?? pair.Value;
+                }
+                return;
+            }
+            var added = m_elements.Keys.Where(id => !snapshot.ContainsKey(id)).Select(id => new ElementId(id)).ToList();
+            var deleted = snapshot.Keys.Where(id => !m_elements.ContainsKey(id)).Select(id => new ElementId(id)).ToList();
+            var modified = m_elements.Where(pair => snapshot.TryGetValue(pair.Key, out var before) && StateOf(before) != StateOf(pair.Value))
+                .Select(pair => pair.Value.Id).ToList();
+            if (added.Count + deleted.Count + modified.Count > 0)
+            {
+                IsModified = true;
+            }
+            Application?.RaiseDocumentChanged(new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(this, added, modified, deleted, m_transactionNames.Last()));
+        }
+
+        private static string StateOf(Element element) =>
+            string.Join("|", new[] { element.Name, element.Pinned.ToString(), element.Category?.Name, element.Location?.Describe() }
+                .Concat(element.ParameterValues.OrderBy(pair => pair.Key).Select(pair => $"{pair.Key}={pair.Value}")));
+    }
+}

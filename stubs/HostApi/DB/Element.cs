@@ -1,0 +1,65 @@
+// Stand-in for the host's API: an element of the in-memory document, with its parameters.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class Element
+    {
+        internal Dictionary<string, object> ParameterValues = new Dictionary<string, object>();
+
+        public Element(Document document)
+        {
+            Document = document;
+            Id = ElementId.InvalidElementId;
+        }
+
+        public ElementId Id { get; internal set; }
+        public Document Document { get; internal set; }
+        public Category Category { get; set; }
+        public virtual string Name { get; set; } = string.Empty;
+        public bool Pinned { get; set; }
+        public virtual Location Location { get; set; }
+        public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
+
+        public Parameter LookupParameter(string name) => ParameterValues.ContainsKey(name) ? new Parameter(this, name) : null;
+
+        public Parameter get_Parameter(BuiltInParameter parameterId) =>
+            ParameterValues.ContainsKey(parameterId.ToString()) ? new Parameter(this, parameterId.ToString()) : null;
+
+        public IList<Parameter> GetOrderedParameters()
+        {
+            var parameters = new List<Parameter>();
+            foreach (var name in ParameterValues.Keys)
+            {
+                parameters.Add(new Parameter(this, name));
+            }
+            return parameters;
+        }
+
+        /// <summary>Stand-in plumbing: the stored values of every parameter, by name.</summary>
+        public IDictionary<string, object> ParameterStore => ParameterValues;
+
+        /// <summary>Stand-in plumbing: a copy of this element's state, for a transaction's roll-back.</summary>
+        internal virtual Element CopyState()
+        {
+            var copy = (Element)MemberwiseClone();
+            copy.ParameterValues = new Dictionary<string, object>(ParameterValues);
+            copy.Location = Location?.CopyFor(copy);
+            return copy;
+        }
+
+        /// <summary>Stand-in plumbing: puts back the state that <see cref="CopyState"/> took.</summary>
+        internal void RestoreState(Element copy)
+        {
+            for (var type = GetType(); type != null; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    field.SetValue(this, field.GetValue(copy));
+                }
+            }
+            Location = copy.Location?.CopyFor(this);
+        }
+    }
+}

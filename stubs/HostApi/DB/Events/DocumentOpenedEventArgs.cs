@@ -1,0 +1,10 @@
+// Stand-in for the host's API: raised after a document is opened.
+namespace Autodesk.Revit.DB.Events
+{
+    public class DocumentOpenedEventArgs : RevitAPIEventArgs
+    {
+        public DocumentOpenedEventArgs(Document document) { Document = document; }
+
+        public Document Document { get; }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the host's API: the kinds of view.
+namespace Autodesk.Revit.DB
+{
+    public enum ViewType
+    {
+        Undefined,
+        FloorPlan,
+        CeilingPlan,
+        Elevation,
+        ThreeD,
+        Schedule,
+        DrawingSheet,
+        Section,
+        DraftingView,
+        Legend,
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the host's API: the arguments of a binding's CanExecute.
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI.Events
+{
+    public class CanExecuteEventArgs : Autodesk.Revit.DB.Events.RevitAPIEventArgs
+    {
+        public CanExecuteEventArgs(RevitCommandId commandId, Document document)
+        {
+            CommandId = commandId;
+            ActiveDocument = document;
+        }
+
+        public RevitCommandId CommandId { get; }
+        public Document ActiveDocument { get; }
+        public bool CanExecute { get; set; }
+    }
+}

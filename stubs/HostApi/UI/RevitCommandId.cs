@@ -1,0 +1,40 @@
+// Stand-in for the host's API: the id of one of the host's own commands; the host's commands are the names that begin with ID_.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.UI
+{
+    public class RevitCommandId
+    {
+        private static readonly Dictionary<string, RevitCommandId> s_commands = new Dictionary<string, RevitCommandId>();
+
+        private RevitCommandId(string name, int id)
+        {
+            Name = name;
+            Id = id;
+        }
+
+        public string Name { get; }
+        public int Id { get; }
+        public bool CanHaveBinding => true;
+        public bool HasBinding => false;
+
+        public static RevitCommandId LookupCommandId(string name)
+        {
+            lock (s_commands)
+            {
+                if (string.IsNullOrEmpty(name) || !name.StartsWith("ID_"))
+                {
+                    return null;
+                }
+                if (!s_commands.TryGetValue(name, out var id))
+                {
+                    id = new RevitCommandId(name, s_commands.Count + 1);
+                    s_commands[name] = id;
+                }
+                return id;
+            }
+        }
+
+        public override string ToString() => Name;
+    }
+}

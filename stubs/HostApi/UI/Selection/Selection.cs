@@ -1,0 +1,22 @@
+// Stand-in for the host's API: the elements the user has selected.
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI.Selection
+{
+    public class Selection
+    {
+        private readonly Document m_document;
+        private List<ElementId> m_selected = new List<ElementId>();
+
+        internal Selection(Document document)
+        {
+            m_document = document;
+        }
+
+        public ICollection<ElementId> GetElementIds() => m_selected.Where(id => m_document.GetElement(id) != null).ToList();
+
+        public void SetElementIds(ICollection<ElementId> elementIds) => m_selected = elementIds.ToList();
+    }
+}

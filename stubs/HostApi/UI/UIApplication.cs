@@ -1,0 +1,41 @@
+// Stand-in for the host's API: the running host's user interface, with its active document and its command bindings.
+using System.Collections.Generic;
+using Autodesk.Revit.ApplicationServices;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIApplication
+    {
+        internal readonly Dictionary<RevitCommandId, AddInCommandBinding> Bindings = new Dictionary<RevitCommandId, AddInCommandBinding>();
+
+        public UIApplication(Application application)
+        {
+            Application = application;
+        }
+
+        public Application Application { get; }
+        public UIDocument ActiveUIDocument { get; set; }
+        public bool IsValidObject => true;
+
+        public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
+        {
+            if (Bindings.ContainsKey(revitCommandId))
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException($"The command {revitCommandId.Name} is already bound.");
+            }
+            var binding = new AddInCommandBinding(revitCommandId);
+            Bindings[revitCommandId] = binding;
+            return binding;
+        }
+
+        public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => Bindings.Remove(revitCommandId);
+
+        public static bool CanPostCommand(RevitCommandId commandId) => commandId != null;
+
+        /// <summary>Stand-in plumbing: the binding of a command, or null.</summary>
+        public AddInCommandBinding GetBinding(RevitCommandId commandId) => Bindings.TryGetValue(commandId, out var binding) ? binding : null;
+
+        /// <summary>Stand-in plumbing: every binding, in the order they were made.</summary>
+        public IEnumerable<AddInCommandBinding> AllBindings => Bindings.Values;
+    }
+}

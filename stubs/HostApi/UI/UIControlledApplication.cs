@@ -1,0 +1,22 @@
+// Stand-in for the host's API: the user interface as add-ins see it while they start.
+using Autodesk.Revit.ApplicationServices;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIControlledApplication
+    {
+        private readonly UIApplication m_uiApplication;
+
+        public UIControlledApplication(UIApplication uiApplication)
+        {
+            m_uiApplication = uiApplication;
+            ControlledApplication = new ControlledApplication(uiApplication.Application);
+        }
+
+        public ControlledApplication ControlledApplication { get; }
+
+        public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.CreateAddInCommandBinding(revitCommandId);
+
+        public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.RemoveAddInCommandBinding(revitCommandId);
+    }
+}
