@@ -36,7 +36,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model versioning exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerModelMissingException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -74,7 +74,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model versioning exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -248,7 +248,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model versioning exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelAlreadyExistsException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -283,7 +283,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model name breaks convention exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ModelNameBreaksConventionException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -318,7 +318,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Destination path exists exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected DestinationPathExistsException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -354,7 +354,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model access denied exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelAccessDeniedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -397,7 +397,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model access contention exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelAccessContentionException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -453,7 +453,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model access contention retry dismissed  exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelAccessContentionRetryDismissedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -497,7 +497,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model data access token expired exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelDataAccessTokenExpiredException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -533,7 +533,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model data access token invalid exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelDataAccessTokenInvalidException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -569,7 +569,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model has new version exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     public CentralModelHasNewVersionException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -604,7 +604,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model version archived exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelVersionArchivedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -651,7 +651,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model incompatible relinquish exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelIncompatibleRelinquishException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -696,7 +696,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model incompatible rollback exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelIncompatibleRollbackException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -742,7 +742,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model incompatible STC without save exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelIncompatibleSTCWithoutSaveException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -788,7 +788,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model missing exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CentralModelMissingException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -835,7 +835,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// CheckoutElementsRequestTooLargeException constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CheckoutElementsRequestTooLargeException(SerializationInfo info, StreamingContext context)
           : base(info, context)
     { }
@@ -870,7 +870,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Editing permission not found exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected EditingPermissionNotFoundException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -905,7 +905,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model corrupted exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerModelCorruptedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -940,7 +940,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Server exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerModelException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -975,7 +975,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Server data exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerDataException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -1010,7 +1010,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Server command skipped exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerCommandSkippedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -1046,7 +1046,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Permissions keep ownership failed exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected PermissionsKeepOwnershipFailedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }

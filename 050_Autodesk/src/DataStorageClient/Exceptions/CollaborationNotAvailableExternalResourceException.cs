@@ -32,7 +32,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Collaboration not available exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected CollaborationNotAvailableExternalResourceException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }

@@ -32,7 +32,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// DataSource model lock busy exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerModelLockBusyException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }

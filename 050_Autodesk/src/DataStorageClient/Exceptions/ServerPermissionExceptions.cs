@@ -32,7 +32,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Model permission exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerPermissionException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -67,7 +67,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Data source permission exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerPermissionsIsInFutureFormatException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -102,7 +102,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Data source permission exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerPermissionsIsInOlderFormatException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -137,7 +137,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Data source permission exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerPermissionsIsObsoletedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -172,7 +172,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Data source permission exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerPermissionsIsReconstructedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -207,7 +207,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Data source permission exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerPermissionsIsRenewedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -242,7 +242,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Data source permission exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerPermissionsIsUpgradedException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }

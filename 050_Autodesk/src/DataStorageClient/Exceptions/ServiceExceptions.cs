@@ -58,7 +58,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Service exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServiceException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -238,7 +238,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Server communication exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerCommunicationException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -284,7 +284,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Service exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerUnauthenticatedUserException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -329,7 +329,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Service exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerUnauthorizedResourceException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
@@ -373,7 +373,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Data storage service inside exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected ServerServiceInsideException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }

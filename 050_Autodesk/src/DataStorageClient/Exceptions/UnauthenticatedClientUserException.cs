@@ -33,7 +33,7 @@ namespace DataStorageClient.Exceptions
     /// <summary>
     /// Unauthenticated client user exception constructor. 
     /// </summary>
-    [Obsolete(DiagnosticId = "SYSLIB0051")]
+    [Obsolete]
     protected UnauthenticatedClientUserException(SerializationInfo info, StreamingContext context)
       : base(info, context)
     { }
