@@ -35,8 +35,9 @@ namespace Tests
                 var saved = session.Save();
                 var block = Element(saved, 2);
                 Assert.Equal(new[] { 0.0, 0.0, 0.0 }, block["points"][0].Select(v => (double)v));
-                Assert.Equal(0.0, (double)block["rotation"]);
-                Assert.False((bool)block["mirrored"]);
+                // A saved element leaves out a zero rotation and a placement that is not mirrored.
+                Assert.Null(block["rotation"]);
+                Assert.Null(block["mirrored"]);
                 Assert.True((bool)block["pinned"]);
                 // The other sheet was neither active nor selected.
                 Assert.Equal(5.0, (double)Element(saved, 4)["points"][0][0]);
@@ -55,7 +56,7 @@ namespace Tests
                 Assert.Equal("executed", session.Run(Command));
                 var saved = session.Save();
                 Assert.Equal(0.0, (double)Element(saved, 2)["points"][0][0]);
-                Assert.Equal(0.0, (double)Element(saved, 3)["rotation"]);
+                Assert.Null(Element(saved, 3)["rotation"]);
             }
         }
 

@@ -466,7 +466,7 @@ namespace AlignMultipleAnnotations
             transaction.Start(Properties.Resources.String_DistributeMultipleAnnotations);
             // The first and last notes are never moved. Their distances are zero by construction,
             // because they define the span.
-            foreach(var vector in vectors.Skip(1).SkipLast(1))
+            foreach(var vector in vectors.Skip(1).Take(vectors.Count - 2))
             {
                 // Notes already in place are skipped, so no needless move is made.
                 if (vector.delta.IsZeroLength())

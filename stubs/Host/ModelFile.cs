@@ -143,8 +143,14 @@ namespace Host
             {
                 case LocationPoint point:
                     item["points"] = new JArray { WritePoint(point.Point) };
-                    item["rotation"] = Round(point.Rotation);
-                    item["mirrored"] = point.Placement.HasReflection;
+                    if (Round(point.Rotation) != 0.0)
+                    {
+                        item["rotation"] = Round(point.Rotation);
+                    }
+                    if (point.Placement.HasReflection)
+                    {
+                        item["mirrored"] = true;
+                    }
                     break;
                 case LocationCurve curve:
                     item["points"] = new JArray { WritePoint(curve.Curve.GetEndPoint(0)), WritePoint(curve.Curve.GetEndPoint(1)) };

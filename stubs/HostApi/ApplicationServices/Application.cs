@@ -26,6 +26,9 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSavedEventArgs> DocumentSaved;
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
 
+        /// <summary>The host's in-house debug warning: the stand-in prints it.</summary>
+        public static void PostInHouseDbgWarn(string message, string owner, string date) => Console.WriteLine($"[debug warning] {message}");
+
         /// <summary>Stand-in plumbing: opens a document in the session and raises DocumentOpened.</summary>
         public void RaiseDocumentOpened(Document document)
         {

@@ -8,5 +8,6 @@ namespace Autodesk.Revit.DB
         public ViewType ViewType { get; set; } = ViewType.FloorPlan;
         public bool IsTemplate { get; set; }
         public string Title => Name;
+        public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
     }
 }

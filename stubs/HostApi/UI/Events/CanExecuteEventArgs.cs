@@ -14,5 +14,6 @@ namespace Autodesk.Revit.UI.Events
         public RevitCommandId CommandId { get; }
         public Document ActiveDocument { get; }
         public bool CanExecute { get; set; }
+        public bool IsAllowedInEditMode { get; set; }
     }
 }
