@@ -129,9 +129,9 @@ namespace EntitlementDB
         /// <param name="allowThrow">Allow exception to be thrown</param>
         public bool HasWorksharedCloudModelEntitlement(bool allowThrow)
         {
-            // Shared cloud models need FullAccessCloudModel, while any cloud model needs only
-            // SubscriptionEntitled.
-            return HasEntitlement(Entitlements.FullAccessCloudModel, allowThrow);
+            // Shared cloud models need Skyscraper, while any cloud model needs only one of
+            // Skyscraper and SingleUserCloudModels.
+            return HasEntitlement(Entitlements.Skyscraper, allowThrow);
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace EntitlementDB
         /// <param name="allowThrow">Allow exception to be thrown</param>
         public bool HasCloudModelEntitlement(bool allowThrow)
         {
-            return HasEntitlement(Entitlements.SubscriptionEntitled, allowThrow);
+            return HasEntitlement(Entitlements.Skyscraper | Entitlements.SingleUserCloudModels, allowThrow);
         }
 
         /// <summary>

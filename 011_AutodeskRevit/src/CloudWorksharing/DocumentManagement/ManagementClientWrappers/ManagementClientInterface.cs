@@ -219,7 +219,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement.ManagementClientWra
                                             // Flags are combined, so a user can hold both
                                             // entitlements, either one, or None.
                                             if (t.Result.IsAuthorized)
-                                                entitlements |= Entitlements.CloudRevit;
+                                                entitlements |= Entitlements.Skyscraper;
 
                                             if (t.Result.IsAuthorizedWithSingleUserCloudModels)
                                                 entitlements |= Entitlements.SingleUserCloudModels;
