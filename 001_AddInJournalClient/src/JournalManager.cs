@@ -31,7 +31,7 @@ namespace AddInJournalClient
         {
             try
             {
-                IntPtr hwnd = IntPtr.Parse(hwndString);
+                IntPtr hwnd = new IntPtr(long.Parse(hwndString));
                 // The order sets priority: Windows Forms is tried first, then WPF, and a native
                 // window is the fallback that always runs when the other two decline.
                 if (WinformJournalManager.Record(hwnd))

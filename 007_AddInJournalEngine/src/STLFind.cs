@@ -1,4 +1,3 @@
-using std;
 
 [global::System.Runtime.CompilerServices.NativeCppClass]
 internal struct STLFind

@@ -1,8 +1,12 @@
 namespace AddInJournalEngine {
     /// <summary>
-    /// Declares no members, so it carries no state or behavior of its own.
+    /// What the host shares with the journaling engine.
     /// </summary>
     public class DataSharing
 {
+/// <summary>
+/// The folder of the journal the host plays back; null when the host is recording.
+/// </summary>
+public static string PlaybackPath => Autodesk.Revit.ApplicationServices.Journal.PlaybackFolder;
 }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Security;
-using Autodesk.Revit.Utility;
 
 namespace Autodesk.Revit.DB
 {

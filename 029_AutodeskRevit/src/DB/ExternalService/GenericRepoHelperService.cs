@@ -1,5 +1,4 @@
 using System;
-using Autodesk.Revit.Proxy.DB.DataTypes;
 using Autodesk.Revit.Proxy.DB.ExternalService;
 using Autodesk.Revit.DB;
 
