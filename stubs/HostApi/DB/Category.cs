@@ -16,6 +16,9 @@ namespace Autodesk.Revit.DB
         public string Name { get; }
         public BuiltInCategory BuiltInCategory { get; }
 
+        public static bool IsBuiltInCategoryValid(BuiltInCategory builtInCategory) =>
+            builtInCategory != BuiltInCategory.INVALID && Enum.IsDefined(typeof(BuiltInCategory), builtInCategory);
+
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.GetCategory(categoryId);
 
         public static Category GetCategory(Document document, ElementId categoryId) =>

@@ -13,6 +13,7 @@ namespace Autodesk.Revit.DB
         private Dictionary<long, Element> m_snapshot;
         private readonly List<string> m_transactionNames = new List<string>();
         private long m_nextId = 1;
+        private readonly Units m_units = new Units(UnitSystem.Metric);
 
         public Document(Autodesk.Revit.ApplicationServices.Application application)
         {
@@ -28,6 +29,8 @@ namespace Autodesk.Revit.DB
         public bool IsModified { get; internal set; }
         public bool IsModifiable => m_snapshot != null;
         public bool IsValidObject => true;
+
+        public Units GetUnits() => m_units;
         public Transform ActiveProjectLocationTransform => Transform.Identity;
 
         public Element GetElement(ElementId id) => id != null && m_elements.TryGetValue(id.Value, out var element) ? element : null;

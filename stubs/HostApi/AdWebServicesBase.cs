@@ -1,0 +1,21 @@
+// Stand-in for the host's API: the host's web-services (sign-in) session; only the environment it signs in to.
+namespace Autodesk.Revit
+{
+    public class AdWebServicesBase
+    {
+        private static readonly AdWebServicesBase s_instance = new AdWebServicesBase();
+
+        public static AdWebServicesBase GetInstance() => s_instance;
+
+        /// <summary>Stand-in plumbing: settable, so a run or a test can sign in to another environment.</summary>
+        public AdWebServicesEnvironment Environment { get; set; } = AdWebServicesEnvironment.Production;
+
+        /// <summary>Stand-in plumbing: the user starts signed out; only a test's own call signs in or lets the session expire.</summary>
+        public bool LoggedIn { get; set; }
+        public bool LoginExpired { get; set; }
+
+        public bool IsLoggedIn() => LoggedIn;
+
+        public bool IsLoginExpired() => LoginExpired;
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the host's API: the environments the host's web services sign in to.
+namespace Autodesk.Revit
+{
+    public enum AdWebServicesEnvironment
+    {
+        Production,
+        FedRAMP,
+    }
+}

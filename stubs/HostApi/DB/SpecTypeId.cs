@@ -1,0 +1,9 @@
+// Stand-in for the host's API: the specs (kinds of value) that parts name.
+namespace Autodesk.Revit.DB
+{
+    public static class SpecTypeId
+    {
+        public static ForgeTypeId Length { get; } = new ForgeTypeId("spec:length");
+        public static ForgeTypeId Number { get; } = new ForgeTypeId("spec:number");
+    }
+}

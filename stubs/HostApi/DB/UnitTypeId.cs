@@ -1,0 +1,22 @@
+// Stand-in for the host's API: the units that parts name, each with its size in internal units (feet) and its symbol.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public static class UnitTypeId
+    {
+        public static ForgeTypeId General { get; } = new ForgeTypeId("unit:general");
+        public static ForgeTypeId Feet { get; } = new ForgeTypeId("unit:feet");
+        public static ForgeTypeId Meters { get; } = new ForgeTypeId("unit:meters");
+        public static ForgeTypeId Millimeters { get; } = new ForgeTypeId("unit:millimeters");
+
+        /// <summary>Stand-in plumbing: how many of the unit make one internal unit, and the unit's symbol.</summary>
+        internal static readonly Dictionary<ForgeTypeId, (double PerInternalUnit, string Symbol)> Table = new Dictionary<ForgeTypeId, (double, string)>
+        {
+            [General] = (1.0, string.Empty),
+            [Feet] = (1.0, "ft"),
+            [Meters] = (0.3048, "m"),
+            [Millimeters] = (304.8, "mm"),
+        };
+    }
+}
