@@ -59,6 +59,40 @@ namespace Autodesk.Revit.DB
         return result;
       }
     }
+    public System.Guid Id
+    {
+      get { return m_proxy.Id; }
+    }
+    public System.Guid ServerId
+    {
+      get { return m_proxy.ServerId; }
+    }
+    /// <summary>
+    /// A missing property reads as an empty string.
+    /// </summary>
+    public string GetProperty(string name)
+    {
+      return m_proxy.GetProperty(name);
+    }
+    public void SetProperty(string name, string value)
+    {
+      m_proxy.Properties[name] = value;
+    }
+    /// <summary>
+    /// A copy of every property, by name; changing it leaves this data as it was.
+    /// </summary>
+    public IDictionary<string, string> GetPropertiesInformation()
+    {
+      return new Dictionary<string, string>(m_proxy.Properties);
+    }
+    public Autodesk.Revit.DB.Transform GetInitialTransform()
+    {
+      return new Autodesk.Revit.DB.Transform(m_proxy.InitialTransform);
+    }
+    public void SetInitialTransform(Autodesk.Revit.DB.Transform transform)
+    {
+      m_proxy.InitialTransform = new Autodesk.Revit.DB.Transform(transform);
+    }
     internal Autodesk.Revit.Proxy.DB.ExternalDataTypeProxy getProxy()
     {
       return m_proxy;

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.Attributes;
+using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
@@ -45,6 +46,64 @@ namespace Autodesk.Revit.DB
         GC.KeepAlive(this);
         return result;
       }
+    }
+    /// <summary>
+    /// The link types of the document whose data the given server handles, by element id.
+    /// </summary>
+    public static IDictionary<ElementId, ExternalDataType> GetExternalDataTypes(Document document, Guid serverId)
+    {
+      return ToPublic(Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.GetExternalDataTypes(document, serverId));
+    }
+    /// <summary>
+    /// The placed instances of those link types, each with the data of its link type.
+    /// </summary>
+    public static IDictionary<ElementId, ExternalDataType> GetExternalDataTypeInstances(Document document, Guid serverId)
+    {
+      return ToPublic(Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.GetExternalDataTypeInstances(document, serverId));
+    }
+    public static ISet<ElementId> GetInstancesOfExternalDataType(Document document, ExternalDataType data)
+    {
+      return Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.GetInstancesOfExternalDataType(document, data.getProxy());
+    }
+    /// <summary>
+    /// Null when the element is neither a link type nor an instance of one.
+    /// </summary>
+    public static ExternalDataType GetExternalDataType(Document document, ElementId id)
+    {
+      Autodesk.Revit.Proxy.DB.ExternalDataTypeProxy proxy = Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.GetExternalDataType(document, id);
+      return proxy == null ? null : new ExternalDataType(proxy);
+    }
+    public static ElementId AddLink(Document document, ExternalDataType data)
+    {
+      return Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.AddLink(document, data.getProxy());
+    }
+    public static void UpdateExternalDataTypeForLink(Document document, ElementId linkTypeId, ExternalDataType data)
+    {
+      Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.UpdateExternalDataTypeForLink(document, linkTypeId, data.getProxy());
+    }
+    public static void ReloadLink(Document document, ElementId linkTypeId, [MarshalAs(UnmanagedType.U1)] bool reloadFrom)
+    {
+      Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.ReloadLink(document, linkTypeId);
+    }
+    public static void UnloadLink(Document document, ElementId linkTypeId)
+    {
+      Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.UnloadLink(document, linkTypeId);
+    }
+    /// <summary>
+    /// Deletes the link type together with every instance of it.
+    /// </summary>
+    public static void RemoveLinkType(Document document, ElementId linkTypeId)
+    {
+      Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.RemoveLinkType(document, linkTypeId);
+    }
+    private static IDictionary<ElementId, ExternalDataType> ToPublic(IDictionary<ElementId, Autodesk.Revit.Proxy.DB.ExternalDataTypeProxy> proxies)
+    {
+      var result = new Dictionary<ElementId, ExternalDataType>();
+      foreach (KeyValuePair<ElementId, Autodesk.Revit.Proxy.DB.ExternalDataTypeProxy> pair in proxies)
+      {
+        result[pair.Key] = new ExternalDataType(pair.Value);
+      }
+      return result;
     }
     internal Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy getProxy()
     {

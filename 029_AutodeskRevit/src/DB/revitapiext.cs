@@ -329,6 +329,39 @@ public class ExternalDataManagerCommand : System.IDisposable
     }
   }
 
+  public Autodesk.Revit.UI.ExternalDataManagerCommandId Id
+  {
+    get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId(m_proxy.Id.Guid); }
+    set { m_proxy.Id = value.getProxyAsExternalDataManagerCommandIdProxy(); }
+  }
+
+  public string Name
+  {
+    get { return m_proxy.Name; }
+    set { m_proxy.Name = value; }
+  }
+
+  public bool Executable
+  {
+    get { return m_proxy.Executable; }
+    set { m_proxy.Executable = value; }
+  }
+
+  public bool SupportMultiItems
+  {
+    get { return m_proxy.SupportMultiItems; }
+    set { m_proxy.SupportMultiItems = value; }
+  }
+
+  /// <summary>
+  /// The host keeps a copy of the command as it stands now; later changes to this object are not seen.
+  /// </summary>
+  public static void RegisterCommand(
+    Autodesk.Revit.UI.ExternalDataManagerCommand command)
+  {
+    Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy.RegisterCommand(command.getProxy());
+  }
+
   internal Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy getProxy()
   {
     return m_proxy;
@@ -548,6 +581,23 @@ public class ExternalDataManagerDataItem : System.IDisposable
     }
   }
 
+  public Autodesk.Revit.UI.ExternalDataManagerDataItemId GetId()
+  {
+    return new Autodesk.Revit.UI.ExternalDataManagerDataItemId(m_proxy.Id.Id);
+  }
+
+  public string Name { get { return m_proxy.Name; } set { m_proxy.Name = value; } }
+  public string Path { get { return m_proxy.Path; } set { m_proxy.Path = value; } }
+  public int Size { get { return m_proxy.Size; } set { m_proxy.Size = value; } }
+  public int Count { get { return m_proxy.Count; } set { m_proxy.Count = value; } }
+  public Autodesk.Revit.DB.LinkedFileStatus Status { get { return m_proxy.Status; } set { m_proxy.Status = value; } }
+  public string ReferenceType { get { return m_proxy.ReferenceType; } set { m_proxy.ReferenceType = value; } }
+  public string PathType { get { return m_proxy.PathType; } set { m_proxy.PathType = value; } }
+  public string Resolution { get { return m_proxy.Resolution; } set { m_proxy.Resolution = value; } }
+  public string Version { get { return m_proxy.Version; } set { m_proxy.Version = value; } }
+  public string LocalAlias { get { return m_proxy.LocalAlias; } set { m_proxy.LocalAlias = value; } }
+  public int PositionsNotSaved { get { return m_proxy.PositionsNotSaved; } set { m_proxy.PositionsNotSaved = value; } }
+
   internal Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemProxy getProxy()
   {
     return m_proxy;
@@ -642,6 +692,11 @@ public class ExternalDataManagerDataItemId : System.IDisposable
     }
   }
 
+  public long Id
+  {
+    get { return m_proxy.Id; }
+  }
+
   internal Autodesk.Revit.Proxy.UI.ExternalDataManagerDataItemIdProxy getProxy()
   {
     return m_proxy;
@@ -732,6 +787,32 @@ public class ExternalDataManagerTool : System.IDisposable
     }
   }
 
+  public Autodesk.Revit.UI.ExternalDataManagerCommandId CommandId
+  {
+    get { return new Autodesk.Revit.UI.ExternalDataManagerCommandId(m_proxy.CommandId.Guid); }
+  }
+
+  public System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerCommandId> GetChildCommandIds()
+  {
+    var ids = new System.Collections.Generic.List<Autodesk.Revit.UI.ExternalDataManagerCommandId>();
+    foreach (Autodesk.Revit.Proxy.DB.GuidEnumProxy id in m_proxy.ChildCommandIds)
+    {
+      ids.Add(new Autodesk.Revit.UI.ExternalDataManagerCommandId(id.Guid));
+    }
+    return ids;
+  }
+
+  public void SetChildCommandIds(
+    System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerCommandId> childCommandIds)
+  {
+    var ids = new System.Collections.Generic.List<Autodesk.Revit.Proxy.DB.GuidEnumProxy>();
+    foreach (Autodesk.Revit.UI.ExternalDataManagerCommandId id in childCommandIds)
+    {
+      ids.Add(id.getProxyAsExternalDataManagerCommandIdProxy());
+    }
+    m_proxy.ChildCommandIds = ids;
+  }
+
   internal Autodesk.Revit.Proxy.UI.ExternalDataManagerToolProxy getProxy()
   {
     return m_proxy;
@@ -807,6 +888,19 @@ public class ExternalDataManagerUtils : System.IDisposable
       GC.KeepAlive(this);
       return isValidObject;
     }
+  }
+
+  /// <summary>
+  /// Every command registered with the host, as it stood when registered.
+  /// </summary>
+  public static System.Collections.Generic.IList<Autodesk.Revit.UI.ExternalDataManagerCommand> GetAllCommands()
+  {
+    var commands = new System.Collections.Generic.List<Autodesk.Revit.UI.ExternalDataManagerCommand>();
+    foreach (Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy command in Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy.GetAllCommands())
+    {
+      commands.Add(new Autodesk.Revit.UI.ExternalDataManagerCommand((object)command));
+    }
+    return commands;
   }
 
   internal Autodesk.Revit.Proxy.UI.ExternalDataManagerUtilsProxy getProxy()
