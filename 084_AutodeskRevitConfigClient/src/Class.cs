@@ -174,11 +174,13 @@ namespace Autodesk.Revit.Config.Client
         /// </summary>
         /// <param name="enabled">enabled (required).</param>
         /// <param name="insightendpoints">insight endpoints (required).</param>
+        /// <param name="supporturls">support urls.</param>
         [JsonConstructor]
-        public Insight(bool enabled, InsightEndpoints insightendpoints)
+        public Insight(bool enabled, InsightEndpoints insightendpoints, ICollection<Endpoint> supporturls)
         {
             Enabled = enabled;
             InsightEndpoints = insightendpoints;
+            SupportUrls = supporturls;
         }
 
         /// <summary>
@@ -192,6 +194,11 @@ namespace Autodesk.Revit.Config.Client
         /// </summary>
         [JsonRequired]
         public InsightEndpoints InsightEndpoints { get; }
+
+        /// <summary>
+        /// The addresses Insight loads content from; null when absent from the JSON.
+        /// </summary>
+        public ICollection<Endpoint> SupportUrls { get; }
     }
 
     /// <summary>

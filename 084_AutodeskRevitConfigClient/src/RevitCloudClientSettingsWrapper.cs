@@ -84,6 +84,21 @@ namespace Autodesk.Revit.Config.Client
         }
 
         /// <summary>
+        /// Gets the Endpoints Insight loads content from
+        /// </summary>
+        /// <returns>Insight support Endpoints, empty when the configuration names none</returns>
+        public async Task<IEnumerable<EndpointElement>> GetInsightSupportURLsAsync()
+        {
+            var endpoints = new List<EndpointElement>();
+            var revitConfig = await GetRevitConfigurationAsync().ConfigureAwait(false);
+            if (revitConfig != null && revitConfig.Insight != null && revitConfig.Insight.SupportUrls != null)
+            {
+                endpoints.AddRange(revitConfig.Insight.SupportUrls.Select(ConvertToEndpointElement));
+            }
+            return endpoints;
+        }
+
+        /// <summary>
         /// Gets the Twinmotion products Endpoint
 	    /// </summary>
         /// <returns>Twinmotion products Endpoint</returns>

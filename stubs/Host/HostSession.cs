@@ -8,6 +8,8 @@ using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Host
@@ -17,10 +19,12 @@ namespace Host
         private readonly List<(Manifest manifest, object application)> m_applications = new List<(Manifest, object)>();
         private readonly List<Manifest> m_commands = new List<Manifest>();
         private JObject m_opened;
+        private IList<ServiceDescriptor> m_services = new List<ServiceDescriptor>();
 
         public HostSession(TextWriter output)
         {
             Output = output;
+            Application.Journal = output;
             Application = new Application();
             UIApplication = new UIApplication(Application);
             UIControlledApplication = new UIControlledApplication(UIApplication);
@@ -65,6 +69,11 @@ namespace Host
                     Output.WriteLine($"  binds command {binding.RevitCommandId.Name}");
                 }
             }
+            m_services = Application.RaiseExtendedApiToConfigure(UIControlledApplication.ControlledApplication);
+            foreach (var service in m_services)
+            {
+                Output.WriteLine($"extended API: registers {service.ServiceType.Name} as {service.ImplementationType?.Name ?? service.ServiceType.Name}");
+            }
         }
 
         /// <summary>Opens a model as the host's active document, and raises DocumentOpened.</summary>
@@ -97,12 +106,53 @@ namespace Host
                 var result = command.Execute(new ExternalCommandData(UIApplication), ref message, new ElementSet());
                 outcome = string.IsNullOrEmpty(message) ? result.ToString() : $"{result}: {message}";
             }
+            else if (m_services.FirstOrDefault(d => job.StartsWith(d.ServiceType.Name + ".")) is ServiceDescriptor service)
+            {
+                outcome = CallService(service.ServiceType, job.Substring(service.ServiceType.Name.Length + 1));
+            }
             else
             {
                 outcome = "unknown job";
             }
             Output.WriteLine($"job {job}: {outcome}");
             return outcome;
+        }
+
+        /// <summary>
+        /// Calls a method of an extended API service as the add-ins that resolve it do: "Method" or "Method:arg,arg";
+        /// "Method.Method:arg" calls a method of the first one's result. The arguments (of the last call) are
+        /// converted to the parameters' types; a task is awaited; the result is printed as JSON.
+        /// </summary>
+        private string CallService(Type serviceType, string call)
+        {
+            var parts = call.Split(new[] { ':' }, 2);
+            var arguments = parts.Length > 1 ? parts[1].Split(',') : new string[0];
+            var names = parts[0].Split('.');
+            object result = typeof(Application).GetMethod(nameof(Application.GetExtendedApiService)).MakeGenericMethod(serviceType).Invoke(Application, null);
+            for (var step = 0; step < names.Length && result != null; step++)
+            {
+                var count = step == names.Length - 1 ? arguments.Length : 0;
+                var method = (step == 0 ? serviceType : result.GetType()).GetMethods().FirstOrDefault(m => m.Name == names[step] && m.GetParameters().Length == count);
+                if (method == null)
+                {
+                    return $"no method {names[step]} with {count} arguments";
+                }
+                var values = method.GetParameters().Select((p, i) => Convert.ChangeType(arguments[i], p.ParameterType)).ToArray();
+                result = method.Invoke(result, values);
+                if (result is System.Threading.Tasks.Task task)
+                {
+                    task.Wait();
+                    result = task.GetType().GetProperty("Result")?.GetValue(task);
+                }
+            }
+            return result == null ? "null" : JToken.FromObject(result, JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new OwnPropertiesResolver() })).ToString(Formatting.None);
+        }
+
+        /// <summary>Prints a result's own properties, leaving out those that a framework base class (such as ConfigurationElement) adds.</summary>
+        private class OwnPropertiesResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+        {
+            protected override IList<Newtonsoft.Json.Serialization.JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization) =>
+                base.CreateProperties(type, memberSerialization).Where(p => p.DeclaringType.Namespace?.StartsWith("System") != true || p.DeclaringType == type).ToList();
         }
 
         /// <summary>Saves the active model (DocumentSaving, then DocumentSaved) and prints what changed since it was opened.</summary>

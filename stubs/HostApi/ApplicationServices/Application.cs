@@ -1,8 +1,11 @@
 // Stand-in for the host's API: the host application (its version, its open documents and its document events).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Autodesk.Revit.ApplicationServices
 {
@@ -25,6 +28,32 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving;
         public event EventHandler<DocumentSavedEventArgs> DocumentSaved;
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
+        public event EventHandler<ExtendedApiToConfigureEventArgs> ExtendedApiToConfigure;
+
+        private IServiceProvider m_extendedApiServices;
+
+        /// <summary>Stand-in plumbing: where the journal's comments go.</summary>
+        public TextWriter Journal { get; set; } = TextWriter.Null;
+
+        public void WriteJournalComment(string comment, bool timeStamp) =>
+            Journal.WriteLine(timeStamp ? $"journal {DateTime.Now:HH:mm:ss}: {comment}" : $"journal: {comment}");
+
+        /// <summary>A service that an add-in registered while the extended API was configured; null if none did.</summary>
+        public ServiceType GetExtendedApiService<ServiceType>() =>
+            m_extendedApiServices == null ? default(ServiceType) : m_extendedApiServices.GetService<ServiceType>();
+
+        /// <summary>Stand-in plumbing: raises ExtendedApiToConfigure with the host's own objects registered, then builds the services.</summary>
+        public IList<ServiceDescriptor> RaiseExtendedApiToConfigure(ControlledApplication controlledApplication)
+        {
+            var services = new ServiceCollection();
+            services.AddSingleton(this);
+            services.AddSingleton(controlledApplication);
+            var hostServices = services.Count;
+            ExtendedApiToConfigure?.Invoke(this, new ExtendedApiToConfigureEventArgs(services));
+            m_extendedApiServices = services.BuildServiceProvider();
+            return services.Skip(hostServices).ToList();
+        }
+
 
         /// <summary>The host's in-house debug warning: the stand-in prints it.</summary>
         public static void PostInHouseDbgWarn(string message, string owner, string date) => Console.WriteLine($"[debug warning] {message}");
