@@ -24,8 +24,8 @@ namespace Host
         public HostSession(TextWriter output)
         {
             Output = output;
-            Application.Journal = output;
             Application = new Application();
+            Application.Journal = output;
             UIApplication = new UIApplication(Application);
             UIControlledApplication = new UIControlledApplication(UIApplication);
         }
@@ -42,7 +42,27 @@ namespace Host
         /// <summary>Loads every add-in the folder's manifests name, and starts each application.</summary>
         public void LoadAddIns(string folder, Func<Manifest, bool> filter = null)
         {
-            foreach (var manifest in Manifest.ReadFolder(folder).Where(filter ?? (m => true)))
+            if (string.IsNullOrEmpty(Application.CurrentUserAddinsLocation))
+            {
+                Application.CurrentUserAddinsLocation = folder;
+                Application.AllUsersAddinsLocation = Directory.CreateDirectory(Path.Combine(folder, "AllUsers")).FullName;
+            }
+            // A manifest or bundle that an add-in hands the host while it runs is loaded the same way.
+            UIApplication.AddInLoader = path => Start(Manifest.Read(path));
+            UIApplication.PackageContentsLoader = path => Start(Manifest.ReadPackageContents(path));
+            Start(Manifest.ReadFolder(folder).Where(filter ?? (m => true)));
+            m_services = Application.RaiseExtendedApiToConfigure(UIControlledApplication.ControlledApplication);
+            foreach (var service in m_services)
+            {
+                Output.WriteLine($"extended API: registers {service.ServiceType.Name} as {service.ImplementationType?.Name ?? service.ServiceType.Name}");
+            }
+            Idle();
+        }
+
+        /// <summary>Starts the applications of the manifests, and keeps their commands.</summary>
+        private void Start(IEnumerable<Manifest> manifests)
+        {
+            foreach (var manifest in manifests)
             {
                 if (manifest.Type == "Command")
                 {
@@ -69,10 +89,14 @@ namespace Host
                     Output.WriteLine($"  binds command {binding.RevitCommandId.Name}");
                 }
             }
-            m_services = Application.RaiseExtendedApiToConfigure(UIControlledApplication.ControlledApplication);
-            foreach (var service in m_services)
+        }
+
+        /// <summary>What the host does when idle: runs the external events raised since.</summary>
+        public void Idle()
+        {
+            foreach (var name in ExternalEvent.RaisePending(UIApplication))
             {
-                Output.WriteLine($"extended API: registers {service.ServiceType.Name} as {service.ImplementationType?.Name ?? service.ServiceType.Name}");
+                Output.WriteLine($"idle: ran external event {name}");
             }
         }
 
@@ -115,6 +139,7 @@ namespace Host
                 outcome = "unknown job";
             }
             Output.WriteLine($"job {job}: {outcome}");
+            Idle();
             return outcome;
         }
 

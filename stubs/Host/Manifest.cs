@@ -19,6 +19,12 @@ namespace Host
         public static IList<Manifest> ReadFolder(string folder) =>
             Directory.GetFiles(folder, "*.addin").OrderBy(path => path).SelectMany(Read).ToList();
 
+        /// <summary>Reads the manifests that a bundle's PackageContents.xml names (its components' .addin modules).</summary>
+        public static IEnumerable<Manifest> ReadPackageContents(string path) =>
+            XDocument.Load(path).Descendants("ComponentEntry").Select(entry => (string)entry.Attribute("ModuleName"))
+                .Where(module => module != null && module.EndsWith(".addin", System.StringComparison.OrdinalIgnoreCase))
+                .SelectMany(module => Read(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), module))).ToList();
+
         public static IEnumerable<Manifest> Read(string path) =>
             XDocument.Load(path).Root.Elements("AddIn").Select(addIn => new Manifest
             {

@@ -18,6 +18,9 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionBuild => "25.0.0.0";
         public string SubVersionNumber => "2025.0";
         public string Username { get; set; } = Environment.UserName;
+        /// <summary>The folders whose manifests the host loads: set by the host from its add-ins folder.</summary>
+        public string CurrentUserAddinsLocation { get; set; } = string.Empty;
+        public string AllUsersAddinsLocation { get; set; } = string.Empty;
         public LanguageType Language => LanguageType.English_USA;
         public bool IsValidObject => true;
 
@@ -53,7 +56,6 @@ namespace Autodesk.Revit.ApplicationServices
             m_extendedApiServices = services.BuildServiceProvider();
             return services.Skip(hostServices).ToList();
         }
-
 
         /// <summary>The host's in-house debug warning: the stand-in prints it.</summary>
         public static void PostInHouseDbgWarn(string message, string owner, string date) => Console.WriteLine($"[debug warning] {message}");

@@ -14,6 +14,8 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         public string VersionNumber => m_application.VersionNumber;
+        public string CurrentUserAddinsLocation => m_application.CurrentUserAddinsLocation;
+        public string AllUsersAddinsLocation => m_application.AllUsersAddinsLocation;
         public string VersionName => m_application.VersionName;
         public string VersionBuild => m_application.VersionBuild;
         public string SubVersionNumber => m_application.SubVersionNumber;

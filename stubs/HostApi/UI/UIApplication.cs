@@ -30,6 +30,16 @@ namespace Autodesk.Revit.UI
 
         public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => Bindings.Remove(revitCommandId);
 
+        /// <summary>Loads the add-ins of a manifest while the host runs, as the host's start loads them.</summary>
+        public void LoadAddIn(string manifestPath, bool isUserAction) => AddInLoader(manifestPath);
+
+        /// <summary>Loads the add-ins that a bundle's PackageContents.xml names, as the host's start loads them.</summary>
+        public void LoadPackageContents(string packageContentsPath, bool isUserAction) => PackageContentsLoader(packageContentsPath);
+
+        /// <summary>Stand-in plumbing: the host's own loading of a manifest, and of a bundle.</summary>
+        public System.Action<string> AddInLoader { get; set; } = path => throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host loads no add-ins.");
+        public System.Action<string> PackageContentsLoader { get; set; } = path => throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host loads no bundles.");
+
         public static bool CanPostCommand(RevitCommandId commandId) => commandId != null;
 
         /// <summary>Stand-in plumbing: the binding of a command, or null.</summary>
