@@ -1,5 +1,5 @@
 // Stand-in for the host CAD program: its start.
-//   Host.exe [--addins FOLDER] [--model MODEL.json] [--save OUT.json] [JOB ...]
+//   Host.exe [--addins FOLDER] [--journal JOURNAL.txt] [--playback JOURNAL.txt] [--model MODEL.json] [--save OUT.json] [JOB ...]
 // A job is a host command id that an add-in binds (ID_...), or the name or class of a manifest command.
 using System;
 using System.Collections.Generic;
@@ -13,6 +13,7 @@ namespace Host
             var folder = HostSession.AddInsFolder;
             string model = null;
             string save = null;
+            string playback = null;
             var jobs = new List<string>();
             for (var i = 0; i < args.Length; i++)
             {
@@ -21,12 +22,18 @@ namespace Host
                     case "--addins": folder = args[++i]; break;
                     case "--model": model = args[++i]; break;
                     case "--save": save = args[++i]; break;
+                    case "--journal": Autodesk.Revit.ApplicationServices.Journal.FilePath = args[++i]; break;
+                    case "--playback": playback = args[++i]; break;
                     default: jobs.Add(args[i]); break;
                 }
             }
             using (var session = new HostSession(Console.Out))
             {
                 session.LoadAddIns(folder);
+                if (playback != null)
+                {
+                    JournalPlayback.Play(playback, folder, Console.Out);
+                }
                 if (model == null)
                 {
                     return 0;

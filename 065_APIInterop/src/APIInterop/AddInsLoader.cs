@@ -1,9 +1,6 @@
 using System;
 using System.Threading;
 using AddInLoader;
-using Autodesk.AddInsHostServices;
-using Autodesk.RevitAddIns;
-using Container;
 using Microsoft.Win32;
 
 namespace APIInterop
@@ -18,9 +15,23 @@ namespace APIInterop
     #endregion
 
     #region AddInLoaderLogger
+    /// <summary>
+    /// Hands the loader's messages on to the host's console: comments to the output, errors to the
+    /// error stream.
+    /// </summary>
     internal class AddInLoaderLogger : ILogger
     {
         public AddInLoaderLogger() {}
+
+        public void WriteComment(string message)
+        {
+            Console.WriteLine(message);
+        }
+
+        public void ReportError(string errorMessage)
+        {
+            Console.Error.WriteLine(errorMessage);
+        }
     }
     #endregion
 
