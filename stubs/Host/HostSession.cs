@@ -24,6 +24,8 @@ namespace Host
         public HostSession(TextWriter output)
         {
             Output = output;
+            // A new host starts with its external services empty.
+            Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.Reset();
             Application = new Application();
             Application.Journal = output;
             UIApplication = new UIApplication(Application);
@@ -55,6 +57,10 @@ namespace Host
             foreach (var service in m_services)
             {
                 Output.WriteLine($"extended API: registers {service.ServiceType.Name} as {service.ImplementationType?.Name ?? service.ServiceType.Name}");
+            }
+            foreach (var failure in Application.RaiseApplicationInitialized())
+            {
+                Output.WriteLine($"application initialized: a handler failed: {(failure.InnerException ?? failure).Message}");
             }
             Idle();
         }

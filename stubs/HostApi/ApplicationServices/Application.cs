@@ -32,6 +32,7 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSavedEventArgs> DocumentSaved;
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
         public event EventHandler<ExtendedApiToConfigureEventArgs> ExtendedApiToConfigure;
+        public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
 
         private IServiceProvider m_extendedApiServices;
 
@@ -44,6 +45,36 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>A service that an add-in registered while the extended API was configured; null if none did.</summary>
         public ServiceType GetExtendedApiService<ServiceType>() =>
             m_extendedApiServices == null ? default(ServiceType) : m_extendedApiServices.GetService<ServiceType>();
+
+        /// <summary>
+        /// Creates an object whose constructor takes services of the extended API; the arguments given fill the
+        /// parameters no service answers.
+        /// </summary>
+        public T CreateInstanceWithExtendedApiServices<T>(params object[] arguments) =>
+            ActivatorUtilities.CreateInstance<T>(m_extendedApiServices ?? new ServiceCollection().BuildServiceProvider(), arguments);
+
+        /// <summary>Stand-in plumbing: the host's debug modes that are set (none unless a test sets one).</summary>
+        public static ISet<string> DebugModes { get; } = new HashSet<string>();
+
+        public static bool IsDebugModeSet(string debugMode) => DebugModes.Contains(debugMode);
+
+        /// <summary>Stand-in plumbing: raises ApplicationInitialized, with the application as the sender; returns what each failing handler threw.</summary>
+        public IList<Exception> RaiseApplicationInitialized()
+        {
+            var failures = new List<Exception>();
+            foreach (EventHandler<ApplicationInitializedEventArgs> handler in ApplicationInitialized?.GetInvocationList() ?? new Delegate[0])
+            {
+                try
+                {
+                    handler(this, new ApplicationInitializedEventArgs());
+                }
+                catch (Exception e)
+                {
+                    failures.Add(e);
+                }
+            }
+            return failures;
+        }
 
         /// <summary>Stand-in plumbing: raises ExtendedApiToConfigure with the host's own objects registered, then builds the services.</summary>
         public IList<ServiceDescriptor> RaiseExtendedApiToConfigure(ControlledApplication controlledApplication)

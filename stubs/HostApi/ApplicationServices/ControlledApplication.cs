@@ -26,6 +26,7 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving { add => m_application.DocumentSaving += value; remove => m_application.DocumentSaving -= value; }
         public event EventHandler<DocumentSavedEventArgs> DocumentSaved { add => m_application.DocumentSaved += value; remove => m_application.DocumentSaved -= value; }
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged { add => m_application.DocumentChanged += value; remove => m_application.DocumentChanged -= value; }
+        public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized { add => m_application.ApplicationInitialized += value; remove => m_application.ApplicationInitialized -= value; }
         public event EventHandler<ExtendedApiToConfigureEventArgs> ExtendedApiToConfigure { add => m_application.ExtendedApiToConfigure += value; remove => m_application.ExtendedApiToConfigure -= value; }
 
         public void WriteJournalComment(string comment, bool timeStamp) => m_application.WriteJournalComment(comment, timeStamp);

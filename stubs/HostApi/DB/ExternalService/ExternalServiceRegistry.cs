@@ -1,0 +1,29 @@
+// Stand-in for the host's API: the registry of the host's external services (those of BuiltInExternalServices).
+using System.Collections.Generic;
+using Autodesk.Revit.DB.ExternalService.ExternalServices;
+
+namespace Autodesk.Revit.DB.ExternalService
+{
+    public static class ExternalServiceRegistry
+    {
+        private static readonly Dictionary<ExternalServiceId, ExternalService> s_services = new Dictionary<ExternalServiceId, ExternalService>
+        {
+            [BuiltInExternalServices.CloudExternalService] = new SingleServerService(BuiltInExternalServices.CloudExternalService),
+            [BuiltInExternalServices.EntitlementExternalService] = new SingleServerService(BuiltInExternalServices.EntitlementExternalService),
+            [BuiltInExternalServices.ExternalResourceService] = new ExternalService(BuiltInExternalServices.ExternalResourceService),
+        };
+
+        /// <summary>The service of this id; null when the host has none.</summary>
+        public static ExternalService GetService(ExternalServiceId serviceId) =>
+            s_services.TryGetValue(serviceId, out var service) ? service : null;
+
+        /// <summary>Stand-in plumbing: empties every service, as a new host session starts with none.</summary>
+        public static void Reset()
+        {
+            foreach (var id in new List<ExternalServiceId>(s_services.Keys))
+            {
+                s_services[id] = s_services[id] is SingleServerService ? new SingleServerService(id) : new ExternalService(id);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host's API: the ids of the host's own external services that add-ins serve.
+using System;
+
+namespace Autodesk.Revit.DB.ExternalService.ExternalServices
+{
+    public static class BuiltInExternalServices
+    {
+        public static ExternalServiceId CloudExternalService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0001"));
+        public static ExternalServiceId ExternalResourceService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0002"));
+        public static ExternalServiceId EntitlementExternalService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0003"));
+    }
+}
