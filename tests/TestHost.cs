@@ -2,6 +2,10 @@ using System.IO;
 using Host;
 using Newtonsoft.Json.Linq;
 
+// The host stand-in keeps some state for the whole process, as the host does (raised external events, command ids):
+// tests run one at a time, each with its own session.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>Starts the host stand-in with the add-ins of the named manifests, as the program does.</summary>
