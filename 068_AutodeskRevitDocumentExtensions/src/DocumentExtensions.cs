@@ -7,7 +7,7 @@ namespace Autodesk.Revit.DocumentExtensions
   public static class DocumentExtensions
   {
     /// <summary>
-    /// Classifies by the worksharing central path: no central path means Local, a cloud path A360,
+    /// Classifies by the worksharing central path: no central path means Local, a cloud path Cloud,
     /// a server path SingleUser, and any other central path (such as a file path) falls back to
     /// Local.
     /// </summary>
@@ -21,7 +21,7 @@ namespace Autodesk.Revit.DocumentExtensions
 
       if (modelPath.CloudPath)
       {
-        return ModelType.A360;
+        return ModelType.Cloud;
       }
 
       if (modelPath.ServerPath)
@@ -38,7 +38,7 @@ namespace Autodesk.Revit.DocumentExtensions
       var modelType = document.GetModelType();
       switch (modelType)
       {
-        case ModelType.A360:
+        case ModelType.Cloud:
           {
             var modelPath = document.GetCloudModelPath();
             return modelPath.GetProjectGUID();
@@ -55,7 +55,7 @@ namespace Autodesk.Revit.DocumentExtensions
       var modelType = document.GetModelType();
       switch (modelType)
       {
-        case ModelType.A360:
+        case ModelType.Cloud:
           {
             var modelPath = document.GetCloudModelPath();
             return modelPath.GetModelGUID();

@@ -138,7 +138,16 @@ namespace Host
             }
             else if (m_services.FirstOrDefault(d => job.StartsWith(d.ServiceType.Name + ".")) is ServiceDescriptor service)
             {
-                outcome = CallService(service.ServiceType, job.Substring(service.ServiceType.Name.Length + 1));
+                try
+                {
+                    outcome = CallService(service.ServiceType, job.Substring(service.ServiceType.Name.Length + 1));
+                }
+                catch (Exception e)
+                {
+                    // What the service threw, as the host reports an add-in's failure.
+                    while (e.InnerException != null) e = e.InnerException;
+                    outcome = $"failed: {e.GetType().Name}: {e.Message}";
+                }
             }
             else
             {
@@ -150,7 +159,8 @@ namespace Host
         }
 
         /// <summary>
-        /// Calls a method of an extended API service as the add-ins that resolve it do: "Method" or "Method:arg,arg";
+        /// Calls a method of an extended API service as the add-ins that resolve it do: "Method" or "Method:arg,arg" (a document
+        /// parameter takes the active document);
         /// "Method.Method:arg" calls a method of the first one's result. The arguments (of the last call) are
         /// converted to the parameters' types; a task is awaited; the result is printed as JSON.
         /// </summary>
@@ -163,12 +173,16 @@ namespace Host
             for (var step = 0; step < names.Length && result != null; step++)
             {
                 var count = step == names.Length - 1 ? arguments.Length : 0;
-                var method = (step == 0 ? serviceType : result.GetType()).GetMethods().FirstOrDefault(m => m.Name == names[step] && m.GetParameters().Length == count);
+                var method = (step == 0 ? serviceType : result.GetType()).GetMethods().FirstOrDefault(m => m.Name == names[step] && m.GetParameters().Count(p => p.ParameterType != typeof(Document)) == count);
                 if (method == null)
                 {
                     return $"no method {names[step]} with {count} arguments";
                 }
-                var values = method.GetParameters().Select((p, i) => Convert.ChangeType(arguments[i], p.ParameterType)).ToArray();
+                // A document parameter is the active document, as the add-ins that call the service pass it.
+                var given = arguments.AsEnumerable().GetEnumerator();
+                var values = method.GetParameters().Select(p => p.ParameterType == typeof(Document)
+                    ? ActiveUIDocument?.Document
+                    : given.MoveNext() ? Convert.ChangeType(given.Current, p.ParameterType) : null).ToArray();
                 result = method.Invoke(result, values);
                 if (result is System.Threading.Tasks.Task task)
                 {

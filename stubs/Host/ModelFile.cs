@@ -1,6 +1,6 @@
 // Stand-in for the host CAD program: the model file, a plain JSON list of elements (the stand-in's own format,
 // since the host's can't be had). Each element has id, class, category, name, parameters and points; a point
-// location adds rotation and mirrored. The file also names the active view and the selection.
+// location adds rotation and mirrored. The file also names the active view, the selection and, when workshared, the central model.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +26,19 @@ namespace Host
                 PathName = (string)model["path"] ?? string.Empty,
                 IsFamilyDocument = (bool?)model["familyDocument"] ?? false,
             };
+            if (model["creationGuid"] != null)
+            {
+                document.CreationGUID = (Guid)model["creationGuid"];
+            }
+            // A workshared model names its central model: a path, on a server, or in the cloud with its project and model.
+            if (model["central"] is JObject central)
+            {
+                document.IsWorkshared = true;
+                document.CentralModelPath = new ModelPath((string)central["path"], (bool?)central["server"] ?? false, (bool?)central["cloud"] ?? false,
+                    (Guid?)central["projectGuid"] ?? Guid.Empty, (Guid?)central["modelGuid"] ?? Guid.Empty, (string)central["region"]);
+                document.CloudProjectId = (string)central["projectId"] ?? string.Empty;
+                document.CloudModelUrn = (string)central["modelUrn"] ?? string.Empty;
+            }
             foreach (JObject item in model["elements"] ?? new JArray())
             {
                 document.AddElement(ReadElement(item, document), (long?)item["id"] ?? 0);

@@ -29,6 +29,22 @@ namespace Autodesk.Revit.DB
         public bool IsModified { get; internal set; }
         public bool IsModifiable => m_snapshot != null;
         public bool IsValidObject => true;
+        public Guid CreationGUID { get; set; } = Guid.NewGuid();
+
+        /// <summary>Stand-in plumbing: the central model of a workshared document, and the cloud project and model it names.</summary>
+        public ModelPath CentralModelPath { get; set; } = new ModelPath(string.Empty);
+        public string CloudProjectId { get; set; } = string.Empty;
+        public string CloudModelUrn { get; set; } = string.Empty;
+
+        public ModelPath GetWorksharingCentralModelPath() => CentralModelPath;
+
+        public ModelPath GetCloudModelPath() => CentralModelPath.CloudPath
+            ? CentralModelPath
+            : throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not a cloud model.");
+
+        public string GetProjectId() => GetCloudModelPath() == null ? null : CloudProjectId;
+
+        public string GetCloudModelUrn() => GetCloudModelPath() == null ? null : CloudModelUrn;
 
         public Units GetUnits() => m_units;
         public Transform ActiveProjectLocationTransform => Transform.Identity;
