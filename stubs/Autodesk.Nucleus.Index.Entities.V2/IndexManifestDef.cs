@@ -1,0 +1,7 @@
+// Stand-in for the index service's entity library: the manifest of an index. Part 023's client interface only names it.
+namespace Autodesk.Nucleus.Index.Entities.V2
+{
+    public class IndexManifestDef
+    {
+    }
+}

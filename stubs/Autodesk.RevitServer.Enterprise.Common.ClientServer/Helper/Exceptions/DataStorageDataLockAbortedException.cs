@@ -1,0 +1,14 @@
+// Stand-in for the model server's client-server library: the error that a model's data lock was aborted.
+using System;
+
+namespace Autodesk.RevitServer.Enterprise.Common.ClientServer.Helper.Exceptions
+{
+    [Serializable]
+    public class DataStorageDataLockAbortedException : DataStorageException
+    {
+        public DataStorageDataLockAbortedException(string message)
+            : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the model server's client-server library: the error that a model's permissions lock was aborted.
+using System;
+
+namespace Autodesk.RevitServer.Enterprise.Common.ClientServer.Helper.Exceptions
+{
+    [Serializable]
+    public class DataStoragePermissionLockAbortedException : DataStorageException
+    {
+        public DataStoragePermissionLockAbortedException(string message)
+            : base(message)
+        {
+        }
+    }
+}
