@@ -17,5 +17,17 @@ namespace Autodesk.Revit
         public bool IsLoggedIn() => LoggedIn;
 
         public bool IsLoginExpired() => LoginExpired;
+
+        /// <summary>Stand-in plumbing: who is signed in, with which access token, on the staging servers or not.</summary>
+        public string UserName { get; set; } = string.Empty;
+        public string AccessToken { get; set; } = string.Empty;
+        public bool UsingStagingServer { get; set; }
+
+        /// <summary>The signed-in user's access token; empty when signed out.</summary>
+        public string GetOAuth2AccessToken() => LoggedIn ? AccessToken : string.Empty;
+
+        public string GetLoginUserName() => LoggedIn ? UserName : string.Empty;
+
+        public bool IsUsingStagingServer() => UsingStagingServer;
     }
 }

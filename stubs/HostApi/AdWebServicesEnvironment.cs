@@ -5,5 +5,6 @@ namespace Autodesk.Revit
     {
         Production,
         FedRAMP,
+        Prod_FedRAMP = FedRAMP,
     }
 }

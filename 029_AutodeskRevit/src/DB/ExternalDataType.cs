@@ -79,6 +79,14 @@ namespace Autodesk.Revit.DB
       m_proxy.Properties[name] = value;
     }
     /// <summary>
+    /// Where the data comes from (a file path or a cloud address), kept with its properties.
+    /// </summary>
+    public string DataSource
+    {
+      get { return GetProperty("DataSource"); }
+      set { SetProperty("DataSource", value); }
+    }
+    /// <summary>
     /// A copy of every property, by name; changing it leaves this data as it was.
     /// </summary>
     public IDictionary<string, string> GetPropertiesInformation()

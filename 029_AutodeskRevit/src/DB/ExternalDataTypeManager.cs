@@ -89,6 +89,10 @@ namespace Autodesk.Revit.DB
     {
       Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.UnloadLink(document, linkTypeId);
     }
+    public static bool IsLinkLoaded(Document document, ElementId linkTypeId)
+    {
+      return Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.IsLoaded(document, linkTypeId);
+    }
     /// <summary>
     /// Deletes the link type together with every instance of it.
     /// </summary>

@@ -132,7 +132,10 @@ namespace Autodesk.CoordinationModelDB.Analytics
             {
                 // Uppercase hex of SHA-256, always 64 characters; empty input gives an empty
                 // string, not a hash.
-                attrEncoded = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(attr)));
+                using (var sha256 = SHA256.Create())
+                {
+                    attrEncoded = BitConverter.ToString(sha256.ComputeHash(Encoding.UTF8.GetBytes(attr))).Replace("-", "");
+                }
             }
 
             return attrEncoded;

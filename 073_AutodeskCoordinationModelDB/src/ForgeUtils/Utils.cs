@@ -374,7 +374,7 @@ namespace Autodesk.CoordinationModelDB.ForgeUtils
                                 viewData.VersionUrn = latestVersion.Id;
                                 viewData.CurrentVersion = latestVersion.Attributes?.VersionNumber?.ToString();
                                 //Obtain the Revit Desktop version which created this model
-                                viewData.DisplayVersion = latestVersion.Attributes?.Extension?.Data?.revisionDisplayLabel;
+                                viewData.DisplayVersion = latestVersion.Attributes?.Extension?.Data?.revisionDisplayLabel?.ToString();
                                 //Set the BIM360 Version the same as Current Version, based on the assumption that
                                 //the last version from ACC is being always linked in Revit
                                 viewData.LatestVersion = viewData.DisplayVersion;

@@ -91,6 +91,11 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>The host's in-house debug warning: the stand-in prints it.</summary>
         public static void PostInHouseDbgWarn(string message, string owner, string date) => Console.WriteLine($"[debug warning] {message}");
 
+        public static void PostInHouseDbgWarn(string message) => Console.WriteLine($"[debug warning] {message}");
+
+        /// <summary>The host's in-house debug note: the stand-in prints it.</summary>
+        public static void PostInHouseDbgInfo(string message, string owner, string date, int line, string file) => Console.WriteLine($"[debug info] {message}");
+
         /// <summary>Stand-in plumbing: opens a document in the session and raises DocumentOpened.</summary>
         public void RaiseDocumentOpened(Document document)
         {

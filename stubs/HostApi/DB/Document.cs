@@ -30,6 +30,7 @@ namespace Autodesk.Revit.DB
         public bool IsModifiable => m_snapshot != null;
         public bool IsValidObject => true;
         public Guid CreationGUID { get; set; } = Guid.NewGuid();
+        public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
 
         /// <summary>Stand-in plumbing: the central model of a workshared document, and the cloud project and model it names.</summary>
         public ModelPath CentralModelPath { get; set; } = new ModelPath(string.Empty);

@@ -1,0 +1,12 @@
+// Stand-in for the host's API: a named position of the project (its shared coordinates). The document's active one
+// places the project at its internal origin unless a run or a test moves it.
+namespace Autodesk.Revit.DB
+{
+    public class ProjectLocation
+    {
+        /// <summary>Stand-in plumbing: the transform from the project's internal origin to its shared coordinates.</summary>
+        public Transform TotalTransform { get; set; } = Transform.Identity;
+
+        public Transform GetTotalTransform() => new Transform(TotalTransform);
+    }
+}
