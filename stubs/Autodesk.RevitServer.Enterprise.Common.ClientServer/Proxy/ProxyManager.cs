@@ -10,11 +10,14 @@ namespace Autodesk.RevitServer.Enterprise.Common.ClientServer.Proxy
 {
     public class ProxyManager : IProxyManager
     {
+        /// <summary>Stand-in plumbing: the folder of the other servers, one folder per server node.</summary>
+        public string PeerServerRootDir { get; set; } = ConfigurationManager.AppSettings["PeerServerRootDir"];
+
         public IClientProxy<T> GetProxy<T>(IProxyAction action) where T : class
         {
             if (typeof(T) != typeof(IModelService))
                 throw new NotSupportedException("No replacement serves " + typeof(T).Name + ".");
-            string root = ConfigurationManager.AppSettings["PeerServerRootDir"];
+            string root = PeerServerRootDir;
             if (string.IsNullOrEmpty(root))
                 throw new InvalidOperationException("The setting PeerServerRootDir names no folder of the other servers.");
             return new ClientProxy<T>((T)(object)new FolderModelService(Path.Combine(root, action.TargetNode)));
