@@ -6,7 +6,7 @@ namespace Autodesk.Http
     public class RestClientRequestContext
     {
         /// <summary>The typed request the client was asked to send.</summary>
-        public object Request { get; set; }
+        public IRestRequest Request { get; set; }
         public HttpRequestMessage HttpRequest { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace Autodesk.Http
     {
         public HttpResponseMessage HttpResponse { get; set; }
         /// <summary>The typed response that the marshaller made of the HTTP response.</summary>
-        public object Response { get; set; }
-        public IMarshaller<HttpResponseMessage, object> Marshaller { get; set; } = new StringResponseMarshaller();
+        public IRestResponse Response { get; set; }
+        public IMarshaller<HttpResponseMessage, IRestResponse> Marshaller { get; set; } = new StringResponseMarshaller();
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the cloud configuration service: an HTTP server on this machine that serves the files of a folder,
 // each with the SHA-512 checksum header that the configuration client checks. A missing file answers 404.
+// It serves the coordination-model parts' cloud look-ups (LightboxCore.ServiceEndpoint) the same way.
 using System;
 using System.IO;
 using System.Net;
@@ -51,6 +52,11 @@ namespace CloudConfigService
         private void Answer(HttpListenerContext context)
         {
             var path = Path.GetFullPath(Path.Combine(m_root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
+            if (Directory.Exists(path))
+            {
+                // A resource that has resources under it keeps its own answer in the folder's index.json.
+                path = Path.Combine(path, "index.json");
+            }
             using (var response = context.Response)
             {
                 if (!path.StartsWith(m_root) || !File.Exists(path))

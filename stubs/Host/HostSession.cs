@@ -56,7 +56,7 @@ namespace Host
             m_services = Application.RaiseExtendedApiToConfigure(UIControlledApplication.ControlledApplication);
             foreach (var service in m_services)
             {
-                Output.WriteLine($"extended API: registers {service.ServiceType.Name} as {service.ImplementationType?.Name ?? service.ServiceType.Name}");
+                Output.WriteLine($"extended API: registers {ServiceName(service.ServiceType)} as {service.ImplementationType?.Name ?? service.ServiceType.Name}");
             }
             foreach (var failure in Application.RaiseApplicationInitialized())
             {
@@ -136,11 +136,11 @@ namespace Host
                 var result = command.Execute(new ExternalCommandData(UIApplication), ref message, new ElementSet());
                 outcome = string.IsNullOrEmpty(message) ? result.ToString() : $"{result}: {message}";
             }
-            else if (m_services.FirstOrDefault(d => job.StartsWith(d.ServiceType.Name + ".")) is ServiceDescriptor service)
+            else if (m_services.FirstOrDefault(d => job.StartsWith(ServiceName(d.ServiceType) + ".")) is ServiceDescriptor service)
             {
                 try
                 {
-                    outcome = CallService(service.ServiceType, job.Substring(service.ServiceType.Name.Length + 1));
+                    outcome = CallService(service.ServiceType, job.Substring(ServiceName(service.ServiceType).Length + 1));
                 }
                 catch (Exception e)
                 {
@@ -161,18 +161,22 @@ namespace Host
         /// <summary>
         /// Calls a method of an extended API service as the add-ins that resolve it do: "Method" or "Method:arg,arg" (a document
         /// parameter takes the active document);
-        /// "Method.Method:arg" calls a method of the first one's result. The arguments (of the last call) are
-        /// converted to the parameters' types; a task is awaited; the result is printed as JSON.
+        /// "Method.Method:arg" calls a method of the first one's result, "Method(arg).Method:arg" with arguments of its own.
+        /// The arguments are converted to the parameters' types (a JSON object to an object; an empty one is the default);
+        /// a task is awaited; the result is printed as JSON.
         /// </summary>
         private string CallService(Type serviceType, string call)
         {
             var parts = call.Split(new[] { ':' }, 2);
-            var arguments = parts.Length > 1 ? parts[1].Split(',') : new string[0];
-            var names = parts[0].Split('.');
+            var names = SplitTop(parts[0], '.').ToArray();
             object result = typeof(Application).GetMethod(nameof(Application.GetExtendedApiService)).MakeGenericMethod(serviceType).Invoke(Application, null);
             for (var step = 0; step < names.Length && result != null; step++)
             {
-                var count = step == names.Length - 1 ? arguments.Length : 0;
+                var open = names[step].IndexOf('(');
+                var arguments = open >= 0 ? SplitTop(names[step].Substring(open + 1).TrimEnd(')'), ',').ToArray()
+                    : step == names.Length - 1 && parts.Length > 1 ? SplitTop(parts[1], ',').ToArray() : new string[0];
+                names[step] = open >= 0 ? names[step].Substring(0, open) : names[step];
+                var count = arguments.Length;
                 var method = (step == 0 ? serviceType : result.GetType()).GetMethods().FirstOrDefault(m => m.Name == names[step] && m.GetParameters().Count(p => p.ParameterType != typeof(Document)) == count);
                 if (method == null)
                 {
@@ -182,15 +186,41 @@ namespace Host
                 var given = arguments.AsEnumerable().GetEnumerator();
                 var values = method.GetParameters().Select(p => p.ParameterType == typeof(Document)
                     ? ActiveUIDocument?.Document
-                    : given.MoveNext() ? Convert.ChangeType(given.Current, p.ParameterType) : null).ToArray();
+                    : given.MoveNext() ? Argument(given.Current, p.ParameterType) : null).ToArray();
                 result = method.Invoke(result, values);
                 if (result is System.Threading.Tasks.Task task)
                 {
                     task.Wait();
-                    result = method.ReturnType.IsGenericType ? task.GetType().GetProperty("Result")?.GetValue(task) : null;
+                    result = task.GetType().GetProperty("Result")?.GetValue(task);
                 }
             }
             return result == null ? "null" : JToken.FromObject(result, JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new OwnPropertiesResolver() })).ToString(Formatting.None);
+        }
+
+        /// <summary>A service's name as a job names it: a generic one with its type arguments, e.g. "IProvider&lt;IClient&gt;".</summary>
+        private static string ServiceName(Type type) => !type.IsGenericType ? type.Name
+            : type.Name.Substring(0, type.Name.IndexOf('`')) + "<" + string.Join(",", type.GetGenericArguments().Select(ServiceName)) + ">";
+
+        private static object Argument(string value, Type type) =>
+            value.Length == 0 && type.IsValueType ? Activator.CreateInstance(type)
+            : typeof(IConvertible).IsAssignableFrom(type) ? Convert.ChangeType(value, type)
+            : JsonConvert.DeserializeObject(value, type);
+
+        /// <summary>Splits at the separators that stand outside braces and parentheses.</summary>
+        private static IEnumerable<string> SplitTop(string text, char separator)
+        {
+            var depth = 0;
+            var start = 0;
+            for (var i = 0; i < text.Length; i++)
+            {
+                depth += text[i] == '{' || text[i] == '(' ? 1 : text[i] == '}' || text[i] == ')' ? -1 : 0;
+                if (text[i] == separator && depth == 0)
+                {
+                    yield return text.Substring(start, i - start);
+                    start = i + 1;
+                }
+            }
+            yield return text.Substring(start);
         }
 
         /// <summary>Prints a result's own properties, leaving out those that a framework base class (such as ConfigurationElement) adds.</summary>

@@ -56,7 +56,7 @@ namespace Autodesk.Revit.CloudWorksharing.Clients.Gateway
         {
             // Modifiers already present on the options are kept, and the ones below are appended
             // after them.
-            var pipelineModifiers = restClientOptions.PipelineModifiers ??
+            var pipelineModifiers = restClientOptions.PipelineModifiers ??=
                                     new List<Action<IRestClientPipeline, IServiceProvider>>();
 
             // Runs once for each pipeline built for this client.

@@ -77,7 +77,7 @@ namespace Autodesk.Revit.CloudWorksharing.Clients.Model
         {
             // Modifiers already present on the options are kept, and the ones below are appended
             // after them.
-            var pipelineModifiers = restOptions.PipelineModifiers ?? new List<Action<IRestClientPipeline, IServiceProvider>>();
+            var pipelineModifiers = restOptions.PipelineModifiers ??= new List<Action<IRestClientPipeline, IServiceProvider>>();
 
             // Runs once for each pipeline built for this client.
             pipelineModifiers.Add((pipe, provider) =>

@@ -45,7 +45,7 @@ namespace Autodesk.Revit.CloudWorksharing.Clients.Shared
             [(HttpStatusCode.Conflict, "ModelVersionArchived")] = typeof(CentralModelVersionArchivedException),
             [(HttpStatusCode.Conflict, "ModelNameBreaksConvention")] = typeof(ModelNameBreaksConventionException),
             [(HttpStatusCode.RequestEntityTooLarge, "CheckoutElementsRequestTooLarge")] = typeof(CheckoutElementsRequestTooLargeException),
-            [(HttpStatusCode.TooManyRequests, null)] = typeof(global::DataStorageClient.Exceptions.ServiceException),
+            [((HttpStatusCode)429, null)] = typeof(global::DataStorageClient.Exceptions.ServiceException), // 429 Too Many Requests has no name in .NET Framework
             [(HttpStatusCode.InternalServerError, null)] = typeof(global::DataStorageClient.Exceptions.ServiceException)
         };
 

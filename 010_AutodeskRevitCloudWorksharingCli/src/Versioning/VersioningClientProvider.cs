@@ -61,7 +61,7 @@ namespace Autodesk.Revit.CloudWorksharing.Clients.Versioning
         /// </summary>
         protected override void AddClient(ServiceCollection sc, Autodesk.Http.RestClientOptions restOptions)
         {
-            var modifiers = restOptions.PipelineModifiers ?? new System.Collections.Generic.List<Action<Autodesk.Http.Pipeline.IRestClientPipeline, IServiceProvider>>();
+            var modifiers = restOptions.PipelineModifiers ??= new System.Collections.Generic.List<Action<Autodesk.Http.Pipeline.IRestClientPipeline, IServiceProvider>>();
 
             modifiers.Add((Autodesk.Http.Pipeline.IRestClientPipeline pipe, IServiceProvider provider) => {
                 (pipe as Autodesk.Http.Pipeline.IRestRequestClientPipeline).Options.YieldPerHandler = false;

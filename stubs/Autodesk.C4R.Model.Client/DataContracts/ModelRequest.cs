@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.C4R.Model.Client.DataContracts
 {
-    public class ModelRequest
+    public class ModelRequest : Autodesk.Http.IRestRequest
     {
         public Guid ProjectGuid { get; set; }
         public Guid ModelGuid { get; set; }

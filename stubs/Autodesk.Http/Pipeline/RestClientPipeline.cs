@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace Autodesk.Http.Pipeline
 {
-    public class RestClientPipeline
+    public class RestClientPipeline : IRestRequestClientPipeline
     {
         private readonly List<RestClientPipelineDelegatingHandler> m_handlers = new List<RestClientPipelineDelegatingHandler>();
         private readonly HttpClient m_client;
@@ -18,6 +18,8 @@ namespace Autodesk.Http.Pipeline
             m_client = new HttpClient(transport ?? new HttpClientHandler());
         }
 
+        public RestClientPipelineOptions Options { get; } = new RestClientPipelineOptions();
+
         public void AddHandlerFirst(RestClientPipelineDelegatingHandler handler) => m_handlers.Insert(0, handler);
 
         public void AddHandlerLast(RestClientPipelineDelegatingHandler handler) => m_handlers.Add(handler);
@@ -25,6 +27,10 @@ namespace Autodesk.Http.Pipeline
         /// <summary>Stand-in plumbing: runs one call through the handlers.</summary>
         public async Task<IRestClientContext> SendAsync(IRestClientContext context, CancellationToken cancellationToken = default(CancellationToken))
         {
+            if (Options.YieldPerHandler)
+            {
+                await Task.Yield();
+            }
             RestClientPipelineDelegatingHandler next = new SendHandler(m_client);
             for (var i = m_handlers.Count - 1; i >= 0; i--)
             {
@@ -44,16 +50,21 @@ namespace Autodesk.Http.Pipeline
             public override async Task InvokeAsync(IRestClientContext context, CancellationToken cancellationToken)
             {
                 var response = context.ResponseContext;
-                response.HttpResponse = await m_client.SendAsync(CopyRequest(context.RequestContext.HttpRequest), cancellationToken).ConfigureAwait(false);
+                response.HttpResponse = await m_client.SendAsync(CopyRequest(context.RequestContext.HttpRequest, context.RequestContext.Request), cancellationToken).ConfigureAwait(false);
                 response.Response = response.Marshaller == null ? null
                     : await response.Marshaller.MarshalAsync(context, response.HttpResponse, cancellationToken).ConfigureAwait(false);
             }
 
             // A request message can be sent once only; a handler that retries the call sends it again.
-            private static HttpRequestMessage CopyRequest(HttpRequestMessage request)
+            // The typed request's headers go with it.
+            private static HttpRequestMessage CopyRequest(HttpRequestMessage request, IRestRequest typedRequest)
             {
                 var copy = new HttpRequestMessage(request.Method, request.RequestUri) { Content = request.Content };
                 foreach (var header in request.Headers)
+                {
+                    copy.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
+                foreach (var header in typedRequest?.Headers ?? new Dictionary<string, string>())
                 {
                     copy.Headers.TryAddWithoutValidation(header.Key, header.Value);
                 }

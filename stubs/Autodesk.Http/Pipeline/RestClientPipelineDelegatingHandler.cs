@@ -20,6 +20,9 @@ namespace Autodesk.Http.Pipeline
             await PostInvokeAsync(context, cancellationToken).ConfigureAwait(false);
         }
 
+        /// <summary>Runs this handler and the rest of the pipeline after it.</summary>
+        public Task SendAsync(IRestClientContext context, CancellationToken cancellationToken) => InvokeAsync(context, cancellationToken);
+
         public virtual Task PreInvokeAsync(IRestClientContext context, CancellationToken cancellationToken) => Task.CompletedTask;
 
         public virtual Task PostInvokeAsync(IRestClientContext context, CancellationToken cancellationToken) => Task.CompletedTask;

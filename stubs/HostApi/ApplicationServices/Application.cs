@@ -39,8 +39,8 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in plumbing: where the journal's comments go.</summary>
         public TextWriter Journal { get; set; } = TextWriter.Null;
 
-        public void WriteJournalComment(string comment, bool timeStamp) =>
-            Journal.WriteLine(timeStamp ? $"journal {DateTime.Now:HH:mm:ss}: {comment}" : $"journal: {comment}");
+        public void WriteJournalComment(string comment, bool addTimeStamp) =>
+            Journal.WriteLine(addTimeStamp ? $"journal {DateTime.Now:HH:mm:ss}: {comment}" : $"journal: {comment}");
 
         /// <summary>A service that an add-in registered while the extended API was configured; null if none did.</summary>
         public ServiceType GetExtendedApiService<ServiceType>() =>

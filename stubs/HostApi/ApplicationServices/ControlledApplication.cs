@@ -29,7 +29,7 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized { add => m_application.ApplicationInitialized += value; remove => m_application.ApplicationInitialized -= value; }
         public event EventHandler<ExtendedApiToConfigureEventArgs> ExtendedApiToConfigure { add => m_application.ExtendedApiToConfigure += value; remove => m_application.ExtendedApiToConfigure -= value; }
 
-        public void WriteJournalComment(string comment, bool timeStamp) => m_application.WriteJournalComment(comment, timeStamp);
+        public void WriteJournalComment(string comment, bool addTimeStamp) => m_application.WriteJournalComment(comment, addTimeStamp);
 
         public ServiceType GetExtendedApiService<ServiceType>() => m_application.GetExtendedApiService<ServiceType>();
     }

@@ -1,0 +1,14 @@
+// Stand-in for the cloud model service client: logs each call to the model service.
+using Autodesk.Http;
+using Microsoft.Extensions.Logging;
+
+namespace Autodesk.C4R.Model.Client.Logging
+{
+    public class ModelLoggingHandler : ServiceLoggingHandler
+    {
+        public ModelLoggingHandler(ILogger logger)
+            : base(logger)
+        {
+        }
+    }
+}

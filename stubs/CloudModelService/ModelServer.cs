@@ -1,0 +1,139 @@
+// Stand-in for the cloud model service: an HTTP server on this machine that keeps the cloud models of a JSON file
+// (each with its users, the elements and worksets they own, its editing requests, and how many more calls find it
+// busy) and answers the permissions calls of the model client:
+//   GET  .../projects/P/models/M/permissions/users       the users that hold permissions
+//   POST .../projects/P/models/M/permissions/relinquish  {"users":[id,...]}: those users give up what they own
+//   POST .../projects/P/models/M/permissions             every permission of the model, in pages of PageSize owned elements
+// A call without a bearer token answers 401; an unknown model 404 ModelMissing; a busy model 409 ModelAccessContention.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace CloudModelService
+{
+    public class ModelServer : IDisposable
+    {
+        private static readonly Regex s_route = new Regex(@"projects/([^/]+)/models/([^/]+)/permissions(/users|/relinquish)?/?$");
+        private readonly HttpListener m_listener = new HttpListener();
+
+        /// <summary>Serves the models at the address's scheme, host and port, e.g. http://localhost:48086/.</summary>
+        public ModelServer(JObject models, Uri address)
+        {
+            Models = models;
+            m_listener.Prefixes.Add(new UriBuilder(address.Scheme, address.Host, address.Port).Uri.AbsoluteUri);
+        }
+
+        /// <summary>The models as they stand: {"models":[{"projectGuid","modelGuid","busy","users","ownedElements","ownedWorksets","editingRequests"}]}.</summary>
+        public JObject Models { get; }
+
+        public int PageSize { get; set; } = 100;
+
+        public void Start()
+        {
+            m_listener.Start();
+            Task.Run(Serve);
+        }
+
+        private async Task Serve()
+        {
+            while (m_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await m_listener.GetContextAsync().ConfigureAwait(false);
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                using (var response = context.Response)
+                {
+                    var (status, body) = Answer(context.Request);
+                    response.StatusCode = (int)status;
+                    var bytes = Encoding.UTF8.GetBytes(body.ToString());
+                    response.ContentType = "application/json";
+                    response.ContentLength64 = bytes.Length;
+                    response.OutputStream.Write(bytes, 0, bytes.Length);
+                }
+            }
+        }
+
+        private (HttpStatusCode, JObject) Answer(HttpListenerRequest request)
+        {
+            var authorization = request.Headers["Authorization"] ?? string.Empty;
+            if (!authorization.StartsWith("Bearer ") || authorization.Length == "Bearer ".Length)
+            {
+                return (HttpStatusCode.Unauthorized, new JObject { ["message"] = "No bearer token." });
+            }
+            var route = s_route.Match(request.Url.AbsolutePath);
+            if (!route.Success)
+            {
+                return (HttpStatusCode.NotFound, new JObject { ["message"] = "No such endpoint." });
+            }
+            var body = request.HasEntityBody ? JObject.Parse(new StreamReader(request.InputStream).ReadToEnd()) : new JObject();
+            lock (Models)
+            {
+                var model = Models["models"].Children<JObject>().FirstOrDefault(m =>
+                    string.Equals((string)m["projectGuid"], route.Groups[1].Value, StringComparison.OrdinalIgnoreCase) &&
+                    string.Equals((string)m["modelGuid"], route.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+                if (model == null)
+                {
+                    return (HttpStatusCode.NotFound, new JObject { ["code"] = "ModelMissing", ["message"] = "No such model." });
+                }
+                if ((int?)model["busy"] > 0)
+                {
+                    model["busy"] = (int)model["busy"] - 1;
+                    return (HttpStatusCode.Conflict, new JObject { ["code"] = "ModelAccessContention", ["message"] = "Another user is accessing the model." });
+                }
+                switch (route.Groups[3].Value)
+                {
+                    case "/users":
+                        return (HttpStatusCode.OK, new JObject { ["users"] = model["users"] });
+                    case "/relinquish":
+                        return Relinquish(model, body["users"].Values<int>().ToArray());
+                    default:
+                        return (HttpStatusCode.OK, Permissions(model, (string)body["continuationToken"]));
+                }
+            }
+        }
+
+        private static (HttpStatusCode, JObject) Relinquish(JObject model, int[] users)
+        {
+            foreach (var list in new[] { "users", "ownedElements", "ownedWorksets" })
+            {
+                foreach (var entry in model[list].Children<JObject>().Where(e => users.Contains((int)e["userId"])).ToList())
+                {
+                    entry.Remove();
+                }
+            }
+            return (HttpStatusCode.OK, new JObject());
+        }
+
+        /// <summary>One page of the owned elements; the worksets, editing requests and users come with the first.</summary>
+        private JObject Permissions(JObject model, string continuationToken)
+        {
+            var start = continuationToken == null ? 0 : int.Parse(continuationToken);
+            var elements = model["ownedElements"].Children().ToList();
+            var first = start == 0;
+            return new JObject
+            {
+                ["ownership"] = new JObject
+                {
+                    ["ownedElements"] = new JArray(elements.Skip(start).Take(PageSize)),
+                    ["ownedWorksets"] = first ? model["ownedWorksets"] : new JArray(),
+                },
+                ["editingRequests"] = first ? model["editingRequests"] ?? new JArray() : new JArray(),
+                ["users"] = first ? model["users"] : new JArray(),
+                ["continuationToken"] = start + PageSize < elements.Count ? (start + PageSize).ToString() : null,
+            };
+        }
+
+        public void Dispose() => m_listener.Close();
+    }
+}
