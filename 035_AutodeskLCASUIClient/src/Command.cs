@@ -15,7 +15,9 @@ namespace Autodesk.LCASUIClient
     [Journaling(JournalingMode.NoCommandData)]
     public class Command : IExternalCommand
     {
-        private LCASInputDataPage lcasPage;
+        // Kept as an object: the page is a WPF window, and a runtime without WPF could not load this class otherwise.
+        private object m_lcasPage;
+        private LCASInputDataPage lcasPage { get => (LCASInputDataPage)m_lcasPage; set => m_lcasPage = value; }
         private Autodesk.Revit.DB.Document _revitDoc;
         private UiStateService _uiStateService;
         private Autodesk.Revit.ApplicationServices.Application _application;

@@ -414,7 +414,7 @@ namespace Autodesk.LCASUIClient
                     throw new Exception(string.Format(Resources.Dialogs.LoadCaseDoesntExistMessage, loadCombCase.LoadCaseId.ToString()));
                 }
 
-                loadCaseAndFactorList.Add(new Autodesk.Revit.DB.Structure.LoadComponent(loadCase.Id,loadCombCase.Factor));
+                loadCaseAndFactorList.Add(new Autodesk.Revit.DB.Structure.LoadComponent(loadCase.Id,(double)loadCombCase.Factor));
             }
 
             loadCombination.SetComponents(loadCaseAndFactorList);

@@ -30,7 +30,8 @@ namespace Autodesk.LCASUIClient
         private Document _revitDocument;
         private MessagesHelper _messagesHelper;
         private Action<StorageFields, string> _writeJobIdAction;
-        private LCASInputDataPage _lcasPage;
+        // Kept as an object: the page is a WPF window, and a runtime without WPF could not load this class otherwise.
+        private object _lcasPage;
 
         private Settings1 _settings1 = new Settings1();
 
@@ -80,7 +81,7 @@ namespace Autodesk.LCASUIClient
             SetToken();
         }
 
-        public LCASInputDataPage LcasPage { get => _lcasPage; set => _lcasPage = value; }
+        public LCASInputDataPage LcasPage { get => (LCASInputDataPage)_lcasPage; set => _lcasPage = value; }
 
         public ExternalCommandData CommandData { get; set; }
 
@@ -139,7 +140,7 @@ namespace Autodesk.LCASUIClient
                         {
                             _actionToExecute(e.Result, _revitDocument, this, false);
                         }
-                        else if(_lcasPage.IsActive)
+                        else if(LcasPage.IsActive)
                         {
                             SearchForJob(jobId);
                         }

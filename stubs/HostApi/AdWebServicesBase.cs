@@ -28,6 +28,12 @@ namespace Autodesk.Revit
 
         public string GetLoginUserName() => LoggedIn ? UserName : string.Empty;
 
+        /// <summary>Stand-in plumbing: the signed-in user's id.</summary>
+        public string UserId { get; set; } = string.Empty;
+
+        /// <summary>The signed-in user's id; empty when signed out.</summary>
+        public string GetUserId() => LoggedIn ? UserId : string.Empty;
+
         public bool IsUsingStagingServer() => UsingStagingServer;
     }
 }

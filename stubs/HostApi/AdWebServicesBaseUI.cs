@@ -10,6 +10,8 @@ namespace Autodesk.Revit
 
         public static AdWebServicesBaseUI GetInstance() => s_instance;
 
+        public bool IsLoggedIn() => AdWebServicesBase.GetInstance().IsLoggedIn();
+
         public bool Login()
         {
             Console.WriteLine("[sign-in dialog] cancelled");

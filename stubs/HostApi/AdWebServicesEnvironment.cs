@@ -6,5 +6,7 @@ namespace Autodesk.Revit
         Production,
         FedRAMP,
         Prod_FedRAMP = FedRAMP,
+        /// <summary>The same environment as the web UI library spells it.</summary>
+        Fedramp = FedRAMP,
     }
 }

@@ -1,4 +1,9 @@
 // Stand-in for the maker's embedded web browser control: it renders no page; an element event sent to it comes back as the page's DOM event.
+// Once loaded it counts as initialized: it asks for the host objects, raises IsBrowserInitializedChanged and reports the
+// frame of its address loaded; scripts it is given are kept, not run.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -14,6 +19,54 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
             add => AddHandler(DomElementEventEvent, value);
             remove => RemoveHandler(DomElementEventEvent, value);
         }
+
+        public WebBrowserControl()
+        {
+            Loaded += (s, e) =>
+            {
+                var hostObjects = new RegisterHostObjectsEventArgs();
+                RegisterHostObjects?.Invoke(this, hostObjects);
+                HostObjects = hostObjects.HostObjects;
+                IsBrowserInitializedChanged?.Invoke(this, new IsBrowerInitializedChangedEventArgs(true));
+                FrameLoaded?.Invoke(this, new FrameLoadedEventArgs(Address));
+            };
+        }
+
+        /// <summary>The engine the control is built on: the stand-in plays the WebView2 one.</summary>
+        public static BrowserImplementation Implementation { get; set; } = BrowserImplementation.WebView2;
+
+        public static bool EnableDevTools { get; set; }
+
+        public string Address { get; set; }
+
+        public System.Drawing.Color BackgroundColor { get; set; }
+
+        public event EventHandler<IsBrowerInitializedChangedEventArgs> IsBrowserInitializedChanged;
+        public event EventHandler<RegisterHostObjectsEventArgs> RegisterHostObjects;
+        public event EventHandler<FrameLoadedEventArgs> FrameLoaded;
+
+        /// <summary>Stand-in plumbing: the host objects the page was given, the virtual hosts mapped to folders, the scripts given.</summary>
+        public IDictionary<string, object> HostObjects { get; private set; } = new Dictionary<string, object>();
+        public IDictionary<string, string> VirtualHostFolders { get; } = new Dictionary<string, string>();
+        public IList<string> Scripts { get; } = new List<string>();
+
+        public void SetVirtualHostNameToFolderMapping(string hostName, string folderPath) => VirtualHostFolders[hostName] = folderPath;
+
+        public Task<string> AddScriptToExecuteOnDocumentCreated(string script)
+        {
+            Scripts.Add(script);
+            return Task.FromResult(Scripts.Count.ToString());
+        }
+
+        /// <summary>No page runs here: the script is kept and answers nothing.</summary>
+        public Task<string> ExecuteJavascript(string script)
+        {
+            Scripts.Add(script);
+            return Task.FromResult<string>(null);
+        }
+
+        /// <summary>No page is loaded here, so there is no cache to clear.</summary>
+        public Task ClearBrowsingDataAsync() => Task.CompletedTask;
 
         /// <summary>Dispatches a DOM event of the given type to the element at the XPath; the page reports it back.</summary>
         public void SendElementEvent(string type, string elementXPath, string data)

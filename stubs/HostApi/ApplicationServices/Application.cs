@@ -58,6 +58,12 @@ namespace Autodesk.Revit.ApplicationServices
 
         public static bool IsDebugModeSet(string debugMode) => DebugModes.Contains(debugMode);
 
+        /// <summary>Stand-in plumbing: the integer values of the host's ini file, by section and key (none unless a test sets one).</summary>
+        public static IDictionary<(string section, string key), int> IniIntegers { get; } = new Dictionary<(string, string), int>();
+
+        public static int ReadRevitIniInteger(string section, string key, int defaultValue) =>
+            IniIntegers.TryGetValue((section, key), out var value) ? value : defaultValue;
+
         /// <summary>Stand-in plumbing: raises ApplicationInitialized, with the application as the sender; returns what each failing handler threw.</summary>
         public IList<Exception> RaiseApplicationInitialized()
         {

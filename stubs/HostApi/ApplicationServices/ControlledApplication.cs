@@ -31,6 +31,16 @@ namespace Autodesk.Revit.ApplicationServices
 
         public void WriteJournalComment(string comment, bool addTimeStamp) => m_application.WriteJournalComment(comment, addTimeStamp);
 
+        /// <summary>The current user's data folder for add-ins, beside the host's own user data.</summary>
+        public string CurrentUsersAddinsDataFolderPath =>
+            System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk", "Revit", "Addins", VersionNumber);
+
+        /// <summary>Sends an analytics record: the stand-in keeps it in the journal, and nothing leaves this machine.</summary>
+        public void SendAdpData(Autodesk.ADPDesktopSDK.Facets.Core core) => m_application.Journal.WriteLine("AdpData: " + core);
+
+        public void SendAdpData(Autodesk.Revit.DB.AddInId addInId, Autodesk.ADPDesktopSDK.Facets.Core core) =>
+            m_application.Journal.WriteLine($"AdpData: addin={addInId.GUID};{core}");
+
         public ServiceType GetExtendedApiService<ServiceType>() => m_application.GetExtendedApiService<ServiceType>();
     }
 }

@@ -47,6 +47,10 @@ namespace Autodesk.Revit.DB
 
         public string GetCloudModelUrn() => GetCloudModelPath() == null ? null : CloudModelUrn;
 
+        /// <summary>The model's project information element; a model file without one gets one named after its title.</summary>
+        public ProjectInfo ProjectInformation => AllElements.OfType<ProjectInfo>().FirstOrDefault() ?? (m_projectInfo ??= new ProjectInfo(this) { Name = Title });
+        private ProjectInfo m_projectInfo;
+
         public Units GetUnits() => m_units;
         public Transform ActiveProjectLocationTransform => Transform.Identity;
 

@@ -16,6 +16,7 @@ namespace Autodesk.Revit.UI
         }
 
         public string Title { get; set; }
+        public string Id { get; set; }
         public string TitleAutoPrefix { get; set; }
         public string MainInstruction { get; set; }
         public string MainContent { get; set; }

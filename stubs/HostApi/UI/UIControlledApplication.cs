@@ -15,6 +15,9 @@ namespace Autodesk.Revit.UI
 
         public ControlledApplication ControlledApplication { get; }
 
+        /// <summary>The host's main window: the stand-in has none.</summary>
+        public System.IntPtr MainWindowHandle => System.IntPtr.Zero;
+
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.CreateAddInCommandBinding(revitCommandId);
 
         public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.RemoveAddInCommandBinding(revitCommandId);

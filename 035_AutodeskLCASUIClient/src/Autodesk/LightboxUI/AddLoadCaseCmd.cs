@@ -2,10 +2,8 @@ using System.Windows.Controls;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.ApplicationServices;
-using Autodesk.Revit.Creation;
 using Autodesk.Revit.DB;
 using Autodesk.LCASUIClient;
-using Autodesk.Revit.DB.Mechanical;
 using static System.Windows.Forms.AxHost;
 
 namespace Autodesk.LightboxUI

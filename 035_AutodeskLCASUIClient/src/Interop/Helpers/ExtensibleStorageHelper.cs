@@ -50,7 +50,7 @@ namespace Autodesk.LCASUIClient.Interop.Helpers
             {
                 try
                 {
-                    foreach (StorageFields field in Enum.GetValues<StorageFields>())
+                    foreach (StorageFields field in (StorageFields[])Enum.GetValues(typeof(StorageFields)))
                     {
                         var fieldName = field.ToString();
                         // A field the entity lacks makes Get throw, so every StorageFields member
@@ -105,7 +105,7 @@ namespace Autodesk.LCASUIClient.Interop.Helpers
 
                 // Each StorageFields member needs a schema field and a seeded cache entry, or Set
                 // or the indexer throws.
-                foreach (StorageFields field in Enum.GetValues<StorageFields>())
+                foreach (StorageFields field in (StorageFields[])Enum.GetValues(typeof(StorageFields)))
                 {
                     var fieldName = field.ToString();
                     entity.Set(fieldName, fieldValues[fieldName]);

@@ -192,7 +192,7 @@ namespace Autodesk.LCASUIClient.Interop.Helpers
             returnData.Number = loadCaseFromDoc.Number;
             returnData.NatureId = loadCaseFromDoc.NatureId.Value;
             // Cases with no entry in the map report false.
-            returnData.IsConnectedWithLoad = loadCasesIsConnectedLoadMap.GetValueOrDefault(returnData.Id);
+            returnData.IsConnectedWithLoad = loadCasesIsConnectedLoadMap.TryGetValue(returnData.Id, out var isConnected) && isConnected;
         }
 
         /// <summary>

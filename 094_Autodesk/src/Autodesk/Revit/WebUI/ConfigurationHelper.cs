@@ -88,7 +88,7 @@ namespace Autodesk.Revit.WebUI
                             var dirPath = System.IO.Path.GetDirectoryName(revitFilePath);
                             // For example "web\page.html" with the host in C:\App gives
                             // C:\App\web\page.html.
-                            urlOrFullPath = System.IO.Path.GetFullPath(urlOrFullPath, dirPath);
+                            urlOrFullPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(dirPath, urlOrFullPath));
                         }
                     }
                 }

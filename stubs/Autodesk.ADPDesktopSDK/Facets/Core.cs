@@ -1,0 +1,52 @@
+// Stand-in for the maker's desktop analytics SDK: one analytics record, its scope and type, and its facets.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.ADPDesktopSDK.Facets
+{
+    public class Core
+    {
+        [Flags]
+        public enum ScopeEnum : long
+        {
+            None = 0,
+            RevitActionStop = 1 << 0,
+            DesktopApplications = 1 << 1,
+            VisualizationDesktop = 1 << 2,
+            CollaborationDesktop = 1 << 3,
+            AdvancedDesktopAnalytics = 1 << 4,
+        }
+
+        [Flags]
+        public enum TypeEnum : long
+        {
+            None = 0,
+            AdvancedAnalytics = 1 << 0,
+            RvtLCasUI = 1 << 1,
+        }
+
+        private readonly List<Facet> m_facets = new List<Facet>();
+
+        public Core(object session)
+        {
+        }
+
+        public ScopeEnum Scope { get; set; }
+        public TypeEnum Type { get; set; }
+
+        /// <summary>The record's facet of the type, made on first use.</summary>
+        public T Facet<T>() where T : Facet, new()
+        {
+            var facet = m_facets.OfType<T>().FirstOrDefault();
+            if (facet == null)
+            {
+                facet = new T();
+                m_facets.Add(facet);
+            }
+            return facet;
+        }
+
+        public override string ToString() => $"scope={Scope};type={Type}" + string.Concat(m_facets.Select(facet => ";" + facet));
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for the host's API: collects the document's elements that pass the filters given, in id order.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class FilteredElementCollector : IEnumerable<Element>
+    {
+        private readonly Document m_document;
+        private readonly List<Func<Element, bool>> m_filters = new List<Func<Element, bool>>();
+
+        public FilteredElementCollector(Document document)
+        {
+            m_document = document;
+        }
+
+        public FilteredElementCollector OfClass(Type type)
+        {
+            m_filters.Add(type.IsInstanceOfType);
+            return this;
+        }
+
+        public FilteredElementCollector WherePasses(ElementFilter filter)
+        {
+            m_filters.Add(filter.PassesFilter);
+            return this;
+        }
+
+        public IList<Element> ToElements() => this.ToList();
+
+        public IEnumerator<Element> GetEnumerator() => m_document.AllElements.Where(e => m_filters.All(f => f(e))).ToList().GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
