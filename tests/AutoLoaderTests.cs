@@ -56,6 +56,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ABundleInstalledWhileTheHostRunsIsLoaded()
+        {
+            // The current user's bundle folder is ApplicationPlugins in the user's application-data folder.
+            var config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", m_folder);
+            try
+            {
+                var bundle = Directory.CreateDirectory(Path.Combine(m_folder, "ApplicationPlugins", "Reset.bundle", "Contents")).Parent.FullName;
+                File.WriteAllText(Path.Combine(bundle, "Contents", "Reset.addin"), ResetManifest());
+                using (var session = Start())
+                {
+                    File.WriteAllText(Path.Combine(bundle, "PackageContents.xml"),
+                        "<ApplicationPackage><Components><ComponentEntry ModuleName=\"./Contents/Reset.addin\" /></Components></ApplicationPackage>");
+                    var command = RevitCommandId.LookupCommandId("ID_RESET_SHEET_TITLE_BLOCK_POSITIONS");
+                    Assert.True(IdleUntil(session, () => session.UIApplication.GetBinding(command) != null), m_output.ToString());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            }
+        }
+
+        [Fact]
         public void AManifestThatCannotBeReadGoesToTheJournal()
         {
             using (var session = Start())
