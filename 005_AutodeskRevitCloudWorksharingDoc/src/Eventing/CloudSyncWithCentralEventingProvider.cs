@@ -103,7 +103,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
 
         private void processMessage(NotificationMessage message)
         {
-            if (message.Error == NotificationErrors.None)
+            if (message.Error == NotificationErrors.NoError)
             {
                 processSuccessMessage(message);
             }

@@ -33,6 +33,11 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged;
         public event EventHandler<ExtendedApiToConfigureEventArgs> ExtendedApiToConfigure;
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
+        public event EventHandler<DocumentOpeningEventArgs> DocumentOpening;
+        public event EventHandler<DocumentSavedAsEventArgs> DocumentSavedAs;
+        public event EventHandler<GetHubsRequestedEventArgs> GetHubsRequested;
+        public event EventHandler<GetProjectsRequestedEventArgs> GetProjectsRequested;
+        public event EventHandler<GetFolderContentsRequestedEventArgs> GetFolderContentsRequested;
 
         private IServiceProvider m_extendedApiServices;
 
@@ -101,6 +106,19 @@ namespace Autodesk.Revit.ApplicationServices
 
         /// <summary>The host's in-house debug note: the stand-in prints it.</summary>
         public static void PostInHouseDbgInfo(string message, string owner, string date, int line, string file) => Console.WriteLine($"[debug info] {message}");
+
+        /// <summary>Stand-in plumbing: the host's cloud browser asks for the hubs, a hub's projects, or a folder's contents.</summary>
+        public void RaiseGetHubsRequested(GetHubsRequestedEventArgs args) => GetHubsRequested?.Invoke(this, args);
+
+        public void RaiseGetProjectsRequested(GetProjectsRequestedEventArgs args) => GetProjectsRequested?.Invoke(this, args);
+
+        public void RaiseGetFolderContentsRequested(GetFolderContentsRequestedEventArgs args) => GetFolderContentsRequested?.Invoke(this, args);
+
+        /// <summary>Stand-in plumbing: raises DocumentOpening before the host opens a document.</summary>
+        public void RaiseDocumentOpening(string pathName) => DocumentOpening?.Invoke(this, new DocumentOpeningEventArgs(pathName));
+
+        /// <summary>Stand-in plumbing: raises DocumentSavedAs after the host saved a document under a new name.</summary>
+        public void RaiseDocumentSavedAs(Document document) => DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document));
 
         /// <summary>Stand-in plumbing: opens a document in the session and raises DocumentOpened.</summary>
         public void RaiseDocumentOpened(Document document)

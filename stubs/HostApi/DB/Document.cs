@@ -37,6 +37,8 @@ namespace Autodesk.Revit.DB
         public string CloudProjectId { get; set; } = string.Empty;
         public string CloudModelUrn { get; set; } = string.Empty;
 
+        public bool IsModelInCloud => CentralModelPath.CloudPath;
+
         public ModelPath GetWorksharingCentralModelPath() => CentralModelPath;
 
         public ModelPath GetCloudModelPath() => CentralModelPath.CloudPath

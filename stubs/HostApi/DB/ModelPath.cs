@@ -28,5 +28,8 @@ namespace Autodesk.Revit.DB
         public Guid GetProjectGUID() => m_projectGuid;
 
         public Guid GetModelGUID() => m_modelGuid;
+
+        /// <summary>Stand-in plumbing: the path as the user sees it.</summary>
+        internal string UserVisiblePath => m_path;
     }
 }

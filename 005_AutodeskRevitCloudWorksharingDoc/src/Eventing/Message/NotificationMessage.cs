@@ -170,10 +170,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing.Message
                 }
 
                 // If a uuid appears twice, the first entry is kept.
-                if (!allActivities.ContainsKey(userState.Uuid))
-                {
-                    allActivities.Add(userState.Uuid, isSync);
-                }
+                allActivities.TryAdd(userState.Uuid, isSync);
             }
 
             return new WorksharingActivityMessage

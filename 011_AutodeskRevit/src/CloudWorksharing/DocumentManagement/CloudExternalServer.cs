@@ -46,7 +46,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement
 
         public ExternalServiceId GetServiceId()
         {
-            return ExternalServices.BuiltInExternalServices.CloudExternalService;
+            return Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.CloudExternalService;
         }
 
         public string GetName()
@@ -264,7 +264,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement
                 Task.WhenAll(currentFolderContents, projectPermission).GetAwaiter().GetResult();
                 if (currentFolderContents.Result != null && projectPermission.Result == true)
                 {
-                    var items = m_cloudResourceManager.GetItems(currentFolderContents.Result, isRootFolder: true);
+                    var items = m_cloudResourceManager.GetItems(currentFolderContents.Result, sorted: true);
                     if (!m_cloudResourceManager.IsTeamProject(projectId))
                     {
                         // In the case that multiple cloud models with the same name exist, we'll use

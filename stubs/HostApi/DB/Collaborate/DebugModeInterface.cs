@@ -7,5 +7,15 @@ namespace Autodesk.Revit.DB.Collaborate
         public static bool EndpointConfigFromFile { get; set; }
 
         public static bool readEndpointConfigFromFile() => EndpointConfigFromFile;
+
+        /// <summary>Stand-in plumbing: cloud collaboration is on once an add-in turns it on.</summary>
+        public static bool EnableCloudCollaboration { get; private set; }
+
+        public static void turnOnEnableCloudCollaboration() => EnableCloudCollaboration = true;
+
+        /// <summary>Stand-in plumbing: the debug switch that makes management-client calls fail at random (off unless a test sets it).</summary>
+        public static bool ManagementClientRandomExceptions { get; set; }
+
+        public static bool getManagementClientRandomExceptions() => ManagementClientRandomExceptions;
     }
 }

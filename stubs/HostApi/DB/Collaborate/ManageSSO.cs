@@ -16,6 +16,11 @@ namespace Autodesk.Revit.DB.Collaborate
 
         public static string getLoginUserId() => isLoginValid() ? UserId : string.Empty;
 
+        /// <summary>Stand-in plumbing: the signed-in user's name, set by a test that signs in.</summary>
+        public static string UserName { get; set; } = string.Empty;
+
+        public static string getLoginUserName() => isLoginValid() ? UserName : string.Empty;
+
         /// <summary>"Bearer" and the access token; empty while signed out.</summary>
         public static string getOAuth2Header() => isLoginValid() && !string.IsNullOrEmpty(AccessToken) ? "Bearer " + AccessToken : string.Empty;
 

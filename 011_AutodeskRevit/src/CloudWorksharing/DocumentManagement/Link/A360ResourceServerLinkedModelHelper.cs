@@ -5,7 +5,7 @@ using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Collaborate.Entities;
 using Autodesk.Revit.DB.Collaborate;
-using Autodesk.Revit.DB.Collaborate.Exceptions;
+using DataStorageClient.Exceptions;
 using System.IO;
 using Autodesk.Extensions;
 using Autodesk.Gateway.Client.Entities.Generic;

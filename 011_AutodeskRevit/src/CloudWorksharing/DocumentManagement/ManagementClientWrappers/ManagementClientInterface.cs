@@ -1,8 +1,6 @@
 using Autodesk.Revit.DB.Collaborate;
-using Autodesk.Revit.CloudWorksharing.DocumentManagement.DocumentManagementUtils;
 using Autodesk.Revit.CloudWorksharing.Shared;
 using Autodesk.Management.Client;
-using Autodesk.Management.Client.Configuration;
 using Autodesk.Management.Client.Entities.Projects;
 using Autodesk.Management.Client.Entities.Users;
 using Autodesk.C4R.Model.Client;

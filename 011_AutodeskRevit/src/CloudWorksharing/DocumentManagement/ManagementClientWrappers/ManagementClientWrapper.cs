@@ -1,6 +1,5 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.CloudConfiguration;
-using Autodesk.Revit.CloudWorksharing.DocumentManagement.DocumentManagementUtils;
 using Autodesk.Revit.CloudWorksharing.Shared;
 using Autodesk.Extensions;
 using Autodesk.Http;
@@ -10,7 +9,6 @@ using Autodesk.Management.Client.Entities.Users;
 using Autodesk.C4R.Model.Client;
 using Autodesk.C4R.Model.Client.DataContracts;
 using Autodesk.Gateway.Client;
-using Autodesk.Gateway.Client.Configuration;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Collaborate;
 using Autodesk.Revit.DB.ExceptionHelper;

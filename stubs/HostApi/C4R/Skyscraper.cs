@@ -1,0 +1,23 @@
+// Stand-in for the host's API: the host's cloud collaboration session: the gateway client an add-in registers for it,
+// and the analytics data it gathers for the next analytics request.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.C4R
+{
+    public static class Skyscraper
+    {
+        /// <summary>Stand-in plumbing: the registered client, or null.</summary>
+        public static object Client { get; private set; }
+
+        /// <summary>Stand-in plumbing: the analytics data gathered since it was last cleared.</summary>
+        public static IDictionary<string, string> AnalyticsData { get; } = new Dictionary<string, string>();
+
+        public static void RegisterClient(object client) => Client = client;
+
+        public static void UnregisterClient() => Client = null;
+
+        public static void AddAnalyticsData(string key, string value) => AnalyticsData[key] = value;
+
+        public static void ClearAnalyticsData() => AnalyticsData.Clear();
+    }
+}
