@@ -191,7 +191,7 @@ namespace Host
                 if (result is System.Threading.Tasks.Task task)
                 {
                     task.Wait();
-                    result = task.GetType().GetProperty("Result")?.GetValue(task);
+                    result = method.ReturnType.IsGenericType ? task.GetType().GetProperty("Result")?.GetValue(task) : null;
                 }
             }
             return result == null ? "null" : JToken.FromObject(result, JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new OwnPropertiesResolver() })).ToString(Formatting.None);

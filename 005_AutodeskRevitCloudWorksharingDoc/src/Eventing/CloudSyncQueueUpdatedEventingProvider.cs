@@ -101,7 +101,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
             // status does.
             if (response == null || (response.StatusCode != HttpStatusCode.OK && response.StatusCode != HttpStatusCode.NotModified))
             {
-                _pollingInterval = _pollingInterval * 2 < _pollingIntervals.Item2 ? _pollingInterval * 2 : _pollingIntervals.Item2;
+                _pollingInterval = TimeSpan.FromTicks(_pollingInterval.Ticks * 2) < _pollingIntervals.Item2 ? TimeSpan.FromTicks(_pollingInterval.Ticks * 2) : _pollingIntervals.Item2;
                 _backgroundPolling.Change(_pollingInterval, _pollingInterval);
                 _journalLogger.JournalCollaborationStatus(nameof(CloudSyncQueueUpdatedEventingProvider), $"Fail to get sync queue update {response?.StatusCode}");
                 return;

@@ -103,7 +103,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
 
         private void processMessage(NotificationMessage message)
         {
-            if (message.Error == NotificationErrors.NoError)
+            if (message.Error == NotificationErrors.None)
             {
                 processSuccessMessage(message);
             }

@@ -170,7 +170,10 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing.Message
                 }
 
                 // If a uuid appears twice, the first entry is kept.
-                allActivities.TryAdd(userState.Uuid, isSync);
+                if (!allActivities.ContainsKey(userState.Uuid))
+                {
+                    allActivities.Add(userState.Uuid, isSync);
+                }
             }
 
             return new WorksharingActivityMessage

@@ -52,11 +52,12 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing.PubNub
         {
             // A second subscription to the same channel keeps the first handler and sends no new
             // subscribe request.
-            if (!_channelSpecificMessageHandlers.TryAdd(channelId, handleMessageFunc))
+            if (_channelSpecificMessageHandlers.ContainsKey(channelId))
             {
                 _app.WriteJournalComment($"NP - duplicated subscriptions for channel {channelId}", true);
                 return;
             }
+            _channelSpecificMessageHandlers.Add(channelId, handleMessageFunc);
 
             // mPubNub != null indicates that the PubNub is initialized
             mPubNub?.Subscribe<string>()
