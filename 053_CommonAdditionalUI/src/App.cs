@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
@@ -47,6 +48,9 @@ namespace CommonAdditionalUI
             private set;
         }
 #pragma warning restore CS8618
+
+        /// <summary>The production profile page's host: the setting ProfilePageEndpoint, else the service's own.</summary>
+        internal static string ProfilePageAddress => ConfigurationManager.AppSettings["ProfilePageEndpoint"] ?? "https://mfe.profile.example";
 
         public static string GetCurrentUsersAddinsDataFolderPath()
         {
@@ -286,7 +290,7 @@ namespace CommonAdditionalUI
         /// </summary>
         public static async Task<LastModifiedResult> GetLastModifiedDateStrFromServerAsync()
         {
-            string prdServer = "https://api.userprofile.example/userprofile";
+            string prdServer = ConfigurationManager.AppSettings["UserProfileEndpoint"] ?? "https://api.userprofile.example/userprofile";
             string stgServer = "https://api.userprofile-stg.example/userprofile";
             LastModifiedResult result = new LastModifiedResult();
             AdWebServicesBase webServicesBase = AdWebServicesBase.GetInstance();
@@ -470,7 +474,7 @@ namespace CommonAdditionalUI
                 using (var client = new HttpClient())
                 {
                     // This is the same host the profile page is loaded from.
-                    using (var response = client.GetAsync("https://mfe.profile.example").Result)
+                    using (var response = client.GetAsync(ProfilePageAddress).Result)
                     {
                         return response.IsSuccessStatusCode;
                     }

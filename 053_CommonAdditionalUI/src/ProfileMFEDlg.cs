@@ -18,8 +18,8 @@ namespace CommonAdditionalUI
         /// Both URLs are matched exactly in CustomizeRequest. Any change to the query string must
         /// keep them identical to what the browser requests.
         /// </summary>
-        private readonly string prdUrl = $"https://mfe.profile.example/?appId=YOUR_APP_ID&isCompanyHidden=true&browserView=fullpage&locale={ProfileMFEHelper.ConvertLanguageToMFE(App.Language)}&cancelText={Resources.String_Profile_Skip}";
-        private readonly string stgUrl = $"https://mfe.profile-stg.example/?appId=YOUR_APP_ID&isCompanyHidden=true&browserView=fullpage&locale={ProfileMFEHelper.ConvertLanguageToMFE(App.Language)}&cancelText={Resources.String_Profile_Skip}";
+        private readonly string prdUrl = $"{App.ProfilePageAddress}/?appId=YOUR_APP_ID&isCompanyHidden=true&browserView=fullpage&locale={ProfileMFEHelper.ConvertLanguageToMFE(App.Language)}&cancelText={Properties.Resources.String_Profile_Skip}";
+        private readonly string stgUrl = $"https://mfe.profile-stg.example/?appId=YOUR_APP_ID&isCompanyHidden=true&browserView=fullpage&locale={ProfileMFEHelper.ConvertLanguageToMFE(App.Language)}&cancelText={Properties.Resources.String_Profile_Skip}";
         private bool isProfileModified = false;
         private ProfileMFEDlg()
         {

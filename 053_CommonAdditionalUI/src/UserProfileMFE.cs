@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace CommonAdditionalUI
@@ -22,6 +23,15 @@ namespace CommonAdditionalUI
         /// The default applies to new profiles and to files that lack the element, so the first
         /// dismissal switches it to 60 days.
         /// </summary>
+        [XmlIgnore]
         public TimeSpan DismissDuration { get; set; } = TimeSpan.FromDays(ProfileMFEHelper.dismissDuration365Days);
+
+        /// <summary>The net48 form of the TimeSpan element: its serializer writes none, so the duration is kept as an xs:duration.</summary>
+        [XmlElement(nameof(DismissDuration))]
+        public string DismissDurationXml
+        {
+            get => XmlConvert.ToString(DismissDuration);
+            set => DismissDuration = XmlConvert.ToTimeSpan(value);
+        }
     }
 }

@@ -125,9 +125,18 @@ namespace Host
             string outcome;
             if (binding != null)
             {
-                outcome = binding.RaiseCanExecute(UIApplication)
-                    ? (binding.RaiseExecuted(UIApplication) ? "executed" : "not executed")
-                    : "disabled";
+                try
+                {
+                    outcome = binding.RaiseCanExecute(UIApplication)
+                        ? (binding.RaiseExecuted(UIApplication) ? "executed" : "not executed")
+                        : "disabled";
+                }
+                catch (Exception e)
+                {
+                    // What the command's handler threw, as the host reports a failing add-in command.
+                    while (e.InnerException != null) e = e.InnerException;
+                    outcome = $"failed: {e.GetType().Name}: {e.Message}";
+                }
             }
             else if (m_commands.FirstOrDefault(m => m.FullClassName == job || m.Name == job) is Manifest manifest)
             {

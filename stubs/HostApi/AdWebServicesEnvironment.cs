@@ -8,5 +8,7 @@ namespace Autodesk.Revit
         Prod_FedRAMP = FedRAMP,
         /// <summary>The same environment as the web UI library spells it.</summary>
         Fedramp = FedRAMP,
+        /// <summary>The same environment as the profile prompt (053) spells it.</summary>
+        FederalCloud = FedRAMP,
     }
 }

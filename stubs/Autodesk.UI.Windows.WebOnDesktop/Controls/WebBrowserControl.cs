@@ -44,6 +44,8 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
         public event EventHandler<IsBrowerInitializedChangedEventArgs> IsBrowserInitializedChanged;
         public event EventHandler<RegisterHostObjectsEventArgs> RegisterHostObjects;
         public event EventHandler<FrameLoadedEventArgs> FrameLoaded;
+        public event EventHandler<NewWindowRequestedEventArgs> NewWindowRequested;
+        public event EventHandler<CustomizeRequestEventArgs> CustomizeRequest;
 
         /// <summary>Stand-in plumbing: the host objects the page was given, the virtual hosts mapped to folders, the scripts given.</summary>
         public IDictionary<string, object> HostObjects { get; private set; } = new Dictionary<string, object>();
