@@ -77,8 +77,10 @@ namespace Host
                     continue;
                 }
                 var bindings = UIApplication.AllBindings.Count();
+                var servers = ExternalServers();
                 try
                 {
+                    UIControlledApplication.ActiveAddInId = Guid.TryParse(manifest.AddInId, out var addInId) ? new AddInId(addInId) : null;
                     var application = Assembly.LoadFrom(manifest.Assembly).GetType(manifest.FullClassName, true).GetConstructor(Type.EmptyTypes).Invoke(null);
                     var result = application is IExternalDBApplication dbApplication
                         ? dbApplication.OnStartup(UIControlledApplication.ControlledApplication).ToString()
@@ -94,8 +96,21 @@ namespace Host
                 {
                     Output.WriteLine($"  binds command {binding.RevitCommandId.Name}");
                 }
+                foreach (var server in ExternalServers().Except(servers))
+                {
+                    Output.WriteLine($"  adds server {server}");
+                }
             }
         }
+
+        /// <summary>The servers of the host's external services, as "server to service", the active one of a single-server service marked.</summary>
+        private static List<string> ExternalServers() =>
+            typeof(Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices).GetProperties()
+                .Select(p => (p.Name, service: Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.GetService((Autodesk.Revit.DB.ExternalService.ExternalServiceId)p.GetValue(null))))
+                .Where(s => s.service != null)
+                .SelectMany(s => s.service.GetRegisteredServerIds().Select(id => $"{s.service.GetServer(id).GetName()} to {s.Name}"
+                    + (s.service is Autodesk.Revit.DB.ExternalService.SingleServerService single && single.GetActiveServerId() == id ? " (active)" : string.Empty)))
+                .ToList();
 
         /// <summary>What the host does when idle: runs the external events raised since.</summary>
         public void Idle()

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using System.Windows.Automation;
 using UnifiedParameters.Helpers;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 
 namespace UnifiedParameters.Interop
 {

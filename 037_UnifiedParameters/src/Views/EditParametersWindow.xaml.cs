@@ -287,7 +287,7 @@ namespace UnifiedParameters.Views
             try
             {
                 // Open links in the User's default browser, rather than in Revit.
-                UserInterfaceUtility.Framework.Processes.ProcessUtils.ProcessStart(externalUri.AbsoluteUri, null, waitForExit: true, forceNewWindow: true);
+                UserInterfaceUtility.Framework.Processes.ProcessUtils.ProcessStart(externalUri.AbsoluteUri, null, true, true);
                 e.Cancel = true;
             }
             catch (Exception)

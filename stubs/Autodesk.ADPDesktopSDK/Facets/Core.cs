@@ -16,6 +16,10 @@ namespace Autodesk.ADPDesktopSDK.Facets
             VisualizationDesktop = 1 << 2,
             CollaborationDesktop = 1 << 3,
             AdvancedDesktopAnalytics = 1 << 4,
+            Autodesk = 1 << 5,
+            Product = 1 << 6,
+            InstrumentedComponent = 1 << 7,
+            Overridden = 1 << 8,
         }
 
         [Flags]
@@ -24,6 +28,8 @@ namespace Autodesk.ADPDesktopSDK.Facets
             None = 0,
             AdvancedAnalytics = 1 << 0,
             RvtLCasUI = 1 << 1,
+            Technical = 1 << 2,
+            Product = 1 << 3,
         }
 
         private readonly List<Facet> m_facets = new List<Facet>();

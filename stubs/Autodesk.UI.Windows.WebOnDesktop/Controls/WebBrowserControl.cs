@@ -28,8 +28,13 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
                 RegisterHostObjects?.Invoke(this, hostObjects);
                 HostObjects = hostObjects.HostObjects;
                 IsBrowserInitializedChanged?.Invoke(this, new IsBrowerInitializedChangedEventArgs(true));
+                FrameLoadStart?.Invoke(this, new FrameLoadStartEventArgs(Address));
                 FrameLoaded?.Invoke(this, new FrameLoadedEventArgs(Address));
             };
+        }
+
+        public WebBrowserControl(WebBrowserControlSettings settings) : this()
+        {
         }
 
         /// <summary>The engine the control is built on: the stand-in plays the WebView2 one.</summary>
@@ -39,11 +44,15 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
 
         public string Address { get; set; }
 
+        /// <summary>The page shown when the address fails to load.</summary>
+        public string ErrorPageAddress { get; set; }
+
         public System.Drawing.Color BackgroundColor { get; set; }
 
         public event EventHandler<IsBrowerInitializedChangedEventArgs> IsBrowserInitializedChanged;
         public event EventHandler<RegisterHostObjectsEventArgs> RegisterHostObjects;
         public event EventHandler<FrameLoadedEventArgs> FrameLoaded;
+        public event EventHandler<FrameLoadStartEventArgs> FrameLoadStart;
         public event EventHandler<NewWindowRequestedEventArgs> NewWindowRequested;
         public event EventHandler<CustomizeRequestEventArgs> CustomizeRequest;
 

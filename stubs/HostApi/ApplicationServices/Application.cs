@@ -69,6 +69,13 @@ namespace Autodesk.Revit.ApplicationServices
         public static int ReadRevitIniInteger(string section, string key, int defaultValue) =>
             IniIntegers.TryGetValue((section, key), out var value) ? value : defaultValue;
 
+        /// <summary>Stand-in plumbing: the string values of the host's ini file, by section and key (none unless a test sets one).</summary>
+        public static IDictionary<(string section, string key), string> IniStrings { get; } = new Dictionary<(string, string), string>();
+
+        /// <summary>A string of the host's ini file; empty when it has none.</summary>
+        public static string ReadRevitIniString(string section, string key) =>
+            IniStrings.TryGetValue((section, key), out var value) ? value : string.Empty;
+
         /// <summary>Stand-in plumbing: raises ApplicationInitialized, with the application as the sender; returns what each failing handler threw.</summary>
         public IList<Exception> RaiseApplicationInitialized()
         {

@@ -15,6 +15,9 @@ namespace Autodesk.Revit.UI
 
         public ControlledApplication ControlledApplication { get; }
 
+        /// <summary>The id of the add-in whose OnStartup runs: the host sets it from the add-in's manifest.</summary>
+        public Autodesk.Revit.DB.AddInId ActiveAddInId { get; set; }
+
         /// <summary>The host's main window: the stand-in has none.</summary>
         public System.IntPtr MainWindowHandle => System.IntPtr.Zero;
 
