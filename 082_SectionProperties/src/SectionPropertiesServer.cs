@@ -5,6 +5,7 @@ using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Structure.StructuralSections;
 using Autodesk.Revit.UI;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 
 namespace SectionProperties
 {

@@ -1,6 +1,7 @@
-// Stand-in for the maker's shared WPF windows library: a window owned by another (native) window.
+// Stand-in for the maker's shared WPF windows library: a window owned by another (native) window, with contextual help.
 using System;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Interop;
 
 namespace Autodesk.UI.Windows
@@ -11,6 +12,27 @@ namespace Autodesk.UI.Windows
         public void SetParent(IntPtr parent)
         {
             new WindowInteropHelper(this).Owner = parent;
+        }
+
+        /// <summary>Shows the window's contextual help; true when the window has help. F1 and the dialogs' Help link call it.</summary>
+        protected virtual bool OnContextHelp()
+        {
+            return false;
+        }
+
+        /// <summary>The handler of the Help link that the dialogs' XAML names.</summary>
+        protected void OnHelpClick(object sender, RoutedEventArgs e)
+        {
+            OnContextHelp();
+        }
+
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            if (e.Key == Key.F1 && OnContextHelp())
+            {
+                e.Handled = true;
+            }
+            base.OnPreviewKeyDown(e);
         }
     }
 }

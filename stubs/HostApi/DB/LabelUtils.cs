@@ -14,5 +14,9 @@ namespace Autodesk.Revit.DB
             }
             return Regex.Replace(category.ToString().Replace("OST_", string.Empty), "(?<=[a-z])(?=[A-Z])", " ");
         }
+
+        /// <summary>A section shape's label: its name, words split at capitals.</summary>
+        public static string GetStructuralSectionShapeName(Autodesk.Revit.DB.Structure.StructuralSections.StructuralSectionShape shape) =>
+            Regex.Replace(shape.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
     }
 }

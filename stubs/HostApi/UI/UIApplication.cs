@@ -16,6 +16,8 @@ namespace Autodesk.Revit.UI
         public Application Application { get; }
         public UIDocument ActiveUIDocument { get; set; }
         public bool IsValidObject => true;
+        /// <summary>The host's main window: the stand-in has none.</summary>
+        public System.IntPtr MainWindowHandle => System.IntPtr.Zero;
 
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
         {

@@ -11,6 +11,7 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.CloudExternalService] = new SingleServerService(BuiltInExternalServices.CloudExternalService),
             [BuiltInExternalServices.EntitlementExternalService] = new SingleServerService(BuiltInExternalServices.EntitlementExternalService),
             [BuiltInExternalServices.ExternalResourceService] = new ExternalService(BuiltInExternalServices.ExternalResourceService),
+            [BuiltInExternalServices.StructuralSectionsService] = new SingleServerService(BuiltInExternalServices.StructuralSectionsService),
             [BuiltInExternalServices.ExternalParameterService] = new SingleServerService(BuiltInExternalServices.ExternalParameterService),
         };
 

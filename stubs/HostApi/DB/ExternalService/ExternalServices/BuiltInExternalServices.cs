@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB.ExternalService.ExternalServices
         public static ExternalServiceId CloudExternalService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0001"));
         public static ExternalServiceId ExternalResourceService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0002"));
         public static ExternalServiceId EntitlementExternalService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0003"));
+        public static ExternalServiceId StructuralSectionsService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0004"));
         public static ExternalServiceId ExternalParameterService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0005"));
     }
 }

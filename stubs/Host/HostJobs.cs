@@ -1,0 +1,75 @@
+// Stand-in for the host CAD program: jobs that the host itself starts when the user acts in its own UI, and that it hands to
+// what an add-in registered, e.g. the structural sections server when the user edits the section shape of the selected families.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExternalService;
+using Autodesk.Revit.DB.ExternalService.ExternalServices;
+using Autodesk.Revit.DB.Structure;
+
+namespace Host
+{
+    public static class HostJobs
+    {
+        public static IDictionary<string, Func<HostSession, string>> Jobs { get; } = new Dictionary<string, Func<HostSession, string>>
+        {
+            ["STRUCTURAL_SECTION_SHAPE"] = UpdateStructuralSections,
+            ["PARAMETER_SELECT_WITH_DATA_TYPE"] = session => SelectParameter(session, (server, doc, names) =>
+                server.SelectParameterWithDataType(doc, SpecTypeId.Length, new ProjectParameterAccess(), names, true)),
+            ["PARAMETER_SELECT_PROHIBITING_DATA_TYPES"] = session => SelectParameter(session, (server, doc, names) =>
+                server.SelectParameterProhibitingDataTypes(doc, new[] { SpecTypeId.Length }, new ProjectParameterAccess(), names, false)),
+            ["PARAMETERS_MANAGE"] = ManageParameters,
+        };
+
+        /// <summary>The section shape of the selected families: the host hands them to the active structural sections server.</summary>
+        private static string UpdateStructuralSections(HostSession session)
+        {
+            var service = (SingleServerService)ExternalServiceRegistry.GetService(BuiltInExternalServices.StructuralSectionsService);
+            if (!(service.GetServer(service.GetActiveServerId()) is IStructuralSectionsServer server))
+            {
+                return "no structural sections server";
+            }
+            var data = new StructuralSectionsServiceData(session.ActiveUIDocument.Document, session.ActiveUIDocument.Selection.GetElementIds());
+            session.Output.WriteLine($"host: section shape of {string.Join(", ", data.GetCurrentElements().Select(id => id.Value))} goes to {server.GetName()}");
+            return server.StructuralSectionsUpdate(data) ? "handled" : "not handled";
+        }
+    
+        /// <summary>The active server of the external parameter service; null when no add-in serves it.</summary>
+        private static IExternalParameterServer ParameterServer()
+        {
+            var service = (SingleServerService)ExternalServiceRegistry.GetService(BuiltInExternalServices.ExternalParameterService);
+            return service.GetServer(service.GetActiveServerId()) as IExternalParameterServer;
+        }
+
+        /// <summary>
+        /// The host's parameter dialog asks the parameter server for a parameter (its Select button), naming the parameters the
+        /// model's elements already have; the parameters picked are printed.
+        /// </summary>
+        private static string SelectParameter(HostSession session, Func<IExternalParameterServer, Document, IList<string>, ParameterSelectionResult> select)
+        {
+            var server = ParameterServer();
+            if (server == null)
+            {
+                return "no parameter server";
+            }
+            var document = session.ActiveUIDocument.Document;
+            var names = document.AllElements.SelectMany(e => e.GetOrderedParameters()).Select(p => p.Definition.Name).Distinct().ToList();
+            session.Output.WriteLine($"host: asks {server.GetName()} for a parameter; names taken: {string.Join(", ", names)}");
+            var result = select(server, document, names);
+            return result.Closures.Count == 0 ? "nothing picked" : "picked " + string.Join(", ", result.Closures.Select(c => c.TypeId));
+        }
+
+        /// <summary>The host's Manage Parameters button: the parameter server shows the project's parameters.</summary>
+        private static string ManageParameters(HostSession session)
+        {
+            var server = ParameterServer();
+            if (server == null)
+            {
+                return "no parameter server";
+            }
+            server.ManageParameters(session.ActiveUIDocument.Document, new ProjectParameterAccess());
+            return "managed";
+        }
+    }
+}

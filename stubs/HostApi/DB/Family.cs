@@ -1,0 +1,19 @@
+// Stand-in for the host's API: a loaded family; its structural section shape is kept in its parameter StructuralSectionShape.
+using System;
+using Autodesk.Revit.DB.Structure.StructuralSections;
+
+namespace Autodesk.Revit.DB
+{
+    public class Family : Element
+    {
+        public Family(Document document) : base(document)
+        {
+        }
+
+        public StructuralSectionShape StructuralSectionShape
+        {
+            get => Enum.TryParse(LookupParameter(nameof(StructuralSectionShape))?.AsString(), out StructuralSectionShape shape) ? shape : StructuralSectionShape.Other;
+            set => ParameterValues[nameof(StructuralSectionShape)] = value.ToString();
+        }
+    }
+}
