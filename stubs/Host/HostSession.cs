@@ -173,6 +173,19 @@ namespace Host
                     outcome = $"failed: {e.GetType().Name}: {e.Message}";
                 }
             }
+            else if (HostJobs.Jobs.TryGetValue(job, out var hostJob))
+            {
+                try
+                {
+                    outcome = hostJob(this);
+                }
+                catch (Exception e)
+                {
+                    // What the add-in's server or window threw, as the host reports an add-in's failure.
+                    while (e.InnerException != null) e = e.InnerException;
+                    outcome = $"failed: {e.GetType().Name}: {e.Message}";
+                }
+            }
             else
             {
                 outcome = "unknown job";
