@@ -55,7 +55,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData
         /// </summary>
         public (List<Tuple<ModelDataResourceInfo, ModelDataResourceMetadata>> resources,
                 ModelDataAccessToken dataAccessToken,
-                bool canReadData) BeginReadData(ICentralLockedCallBackWrapper centralLockedCallBackWrapper, ILocalDocumentMetadataAccessor localDocumentMetadataAccessor, ReadDataOption readDataOption)
+                bool noUpdatesToApply) BeginReadData(ICentralLockedCallBackWrapper centralLockedCallBackWrapper, ILocalDocumentMetadataAccessor localDocumentMetadataAccessor, ReadDataOption readDataOption)
         {
             // This overload takes the central-locked callback because beginning a read can meet a
             // locked central; the plain ReadData calls use the overload without it.

@@ -319,10 +319,10 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
             return commitResult;
         }
 
-        public Model.DataFormatVersion ModelDataFormatVersion(ServiceModelSessionToken sessionToken)
+        public DataFormatVersion ModelDataFormatVersion(ServiceModelSessionToken sessionToken)
         {
             // dataFormat2015 is the fallback when the query fails and the handler does not throw.
-            Model.DataFormatVersion version = Model.DataFormatVersion.dataFormat2015;
+            DataFormatVersion version = DataFormatVersion.dataFormat2015;
             try
             {
                 version = Retry.FuncWith1Params(_dataStorageDataClientImplementation.ModelDataFormatVersion, sessionToken);
@@ -334,9 +334,9 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
             return version;
         }
 
-        public Model.DataFormatVersion ModelDataFormatVersion(ServiceModelSessionToken sessionToken, string localServer)
+        public DataFormatVersion ModelDataFormatVersion(ServiceModelSessionToken sessionToken, string localServer)
         {
-            Model.DataFormatVersion version = Model.DataFormatVersion.dataFormat2015;
+            DataFormatVersion version = DataFormatVersion.dataFormat2015;
             // A null or empty localServer uses the single-argument overload, which has the same
             // fallback.
             if (string.IsNullOrEmpty(localServer))

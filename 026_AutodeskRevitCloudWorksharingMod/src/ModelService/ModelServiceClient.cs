@@ -685,7 +685,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
         /// </summary>
         /// <param name="serviceModelSessionToken">ServiceModelSessionToken</param>
         /// <param name="localModelVersion">local model version</param>
-        public C4R.Model.Common.ClientServer.DataContract.ModelAccess.ModelState GetModelState(
+        public Autodesk.C4R.Model.Common.ClientServer.DataContract.ModelAccess.ModelState GetModelState(
             ServiceModelSessionToken serviceModelSessionToken,
             ModelVersion localModelVersion)
         {

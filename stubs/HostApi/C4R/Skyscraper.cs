@@ -19,5 +19,18 @@ namespace Autodesk.Revit.C4R
         public static void AddAnalyticsData(string key, string value) => AnalyticsData[key] = value;
 
         public static void ClearAnalyticsData() => AnalyticsData.Clear();
+
+        public static void AddAnalyticsData(SkyscraperFacetConstants key, string value) => AddAnalyticsData(key.ToString(), value);
+
+        /// <summary>Stand-in plumbing: the analytics requests sent, each the data gathered for it.</summary>
+        public static IList<IDictionary<string, string>> AnalyticsRequests { get; } = new List<IDictionary<string, string>>();
+
+        /// <summary>Sends the data gathered so far as one analytics request; it is cleared unless told to keep it.</summary>
+        public static void LogAnalyticsRequest(bool clearData = true)
+        {
+            AnalyticsRequests.Add(new Dictionary<string, string>(AnalyticsData));
+            if (clearData)
+                ClearAnalyticsData();
+        }
     }
 }

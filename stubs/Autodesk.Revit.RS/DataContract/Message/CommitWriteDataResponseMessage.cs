@@ -1,0 +1,14 @@
+// Stand-in for the cloud model server's client-server library: the answer to a committed write: the model's identity.
+using System;
+using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
+using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
+using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
+
+namespace Autodesk.Revit.RS.Common.ClientServer.DataContract.Message
+{
+    [Serializable]
+    public class CommitWriteDataResponseMessage
+    {
+        public ModelIdentity ModelIdentity { get; set; }
+    }
+}
