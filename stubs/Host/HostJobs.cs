@@ -2,6 +2,8 @@
 // what an add-in registered, e.g. the structural sections server when the user edits the section shape of the selected families.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
@@ -15,6 +17,7 @@ namespace Host
         public static IDictionary<string, Func<HostSession, string>> Jobs { get; } = new Dictionary<string, Func<HostSession, string>>
         {
             ["STRUCTURAL_SECTION_SHAPE"] = UpdateStructuralSections,
+            ["REVISIONS_ON_SHEET"] = ShowRevisionsOnSheet,
             ["PARAMETER_SELECT_WITH_DATA_TYPE"] = session => SelectParameter(session, (server, doc, names) =>
                 server.SelectParameterWithDataType(doc, SpecTypeId.Length, new ProjectParameterAccess(), names, true)),
             ["PARAMETER_SELECT_PROHIBITING_DATA_TYPES"] = session => SelectParameter(session, (server, doc, names) =>
@@ -35,6 +38,30 @@ namespace Host
             return server.StructuralSectionsUpdate(data) ? "handled" : "not handled";
         }
     
+        /// <summary>
+        /// The host's Revisions on Sheet button: its own dialog (part 090's assembly, beside the host) for the selected sheets, else
+        /// the active view when it is a sheet; the dialog saves the revisions the user picks.
+        /// </summary>
+        private static string ShowRevisionsOnSheet(HostSession session)
+        {
+            var uiDocument = session.ActiveUIDocument;
+            var sheets = uiDocument.Selection.GetElementIds().Select(uiDocument.Document.GetElement).OfType<ViewSheet>().ToList();
+            if (sheets.Count == 0 && uiDocument.ActiveView is ViewSheet active)
+            {
+                sheets.Add(active);
+            }
+            if (sheets.Count == 0)
+            {
+                return "no sheet";
+            }
+            session.Output.WriteLine($"host: opens the revisions on sheet dialog for {string.Join(", ", sheets.Select(s => s.SheetNumber))}");
+            var dialog = Assembly.LoadFrom(Path.Combine(HostSession.AddInsFolder, "RevisionsOnSheetUI.dll"))
+                .GetType("RevisionsOnSheetUI.Settings.RevisionsOnSheetSettingsDialog", true)
+                .GetConstructor(new[] { typeof(Document), typeof(List<ViewSheet>) }).Invoke(new object[] { uiDocument.Document, sheets });
+            var shown = dialog.GetType().GetMethod("ShowDialog").Invoke(dialog, null);
+            return $"dialog closed: {shown}";
+        }
+
         /// <summary>The active server of the external parameter service; null when no add-in serves it.</summary>
         private static IExternalParameterServer ParameterServer()
         {

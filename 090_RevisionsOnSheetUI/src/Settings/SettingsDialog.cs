@@ -12,6 +12,7 @@ namespace RevisionsOnSheetUI.Settings
 
         public SettingsDialog(Document doc)
         {
+            RevisionsOnSheetUIAnalytics.Instance.setApplication(doc.Application);
         }
 
         protected override bool OnContextHelp()

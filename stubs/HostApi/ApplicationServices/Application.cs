@@ -44,6 +44,15 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in plumbing: where the journal's comments go.</summary>
         public TextWriter Journal { get; set; } = TextWriter.Null;
 
+        /// <summary>Sends an analytics record: the stand-in keeps it in the journal, and nothing leaves this machine.</summary>
+        public void SendAdpData(Autodesk.ADPDesktopSDK.Facets.Core core) => Journal.WriteLine("AdpData: " + core);
+
+        /// <summary>Whether the host is playing a journal back.</summary>
+        public bool IsJournalPlaying() => ApplicationServices.Journal.PlaybackFolder != null;
+
+        /// <summary>The journal this session records to.</summary>
+        public string RecordingJournalFilename => ApplicationServices.Journal.FilePath;
+
         public void WriteJournalComment(string comment, bool addTimeStamp) =>
             Journal.WriteLine(addTimeStamp ? $"journal {DateTime.Now:HH:mm:ss}: {comment}" : $"journal: {comment}");
 
@@ -75,6 +84,9 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>A string of the host's ini file; empty when it has none.</summary>
         public static string ReadRevitIniString(string section, string key) =>
             IniStrings.TryGetValue((section, key), out var value) ? value : string.Empty;
+
+        /// <summary>Sets a string of the host's ini file (the stand-in keeps it for this process).</summary>
+        public static void WriteRevitIniString(string section, string key, string value) => IniStrings[(section, key)] = value;
 
         /// <summary>Stand-in plumbing: raises ApplicationInitialized, with the application as the sender; returns what each failing handler threw.</summary>
         public IList<Exception> RaiseApplicationInitialized()
@@ -110,6 +122,8 @@ namespace Autodesk.Revit.ApplicationServices
         public static void PostInHouseDbgWarn(string message, string owner, string date) => Console.WriteLine($"[debug warning] {message}");
 
         public static void PostInHouseDbgWarn(string message) => Console.WriteLine($"[debug warning] {message}");
+
+        public static void PostInHouseDbgWarn(string message, string owner, string date, int line, string file) => Console.WriteLine($"[debug warning] {message}");
 
         /// <summary>The host's in-house debug note: the stand-in prints it.</summary>
         public static void PostInHouseDbgInfo(string message, string owner, string date, int line, string file) => Console.WriteLine($"[debug info] {message}");

@@ -1,4 +1,8 @@
 // Stand-in for the host's API: a drawing sheet; its title block is the element that the parameter SheetTitleBlockId names.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public class ViewSheet : View
@@ -14,6 +18,32 @@ namespace Autodesk.Revit.DB
         {
             get => LookupParameter(nameof(SheetNumber))?.AsString() ?? string.Empty;
             set => ParameterValues[nameof(SheetNumber)] = value;
+        }
+
+        /// <summary>The revisions added to the sheet by hand (the parameter AdditionalRevisionIds, ids separated by commas).</summary>
+        public ICollection<ElementId> GetAdditionalRevisionIds() =>
+            (LookupParameter("AdditionalRevisionIds")?.AsString() ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(id => new ElementId(long.Parse(id))).ToList();
+
+        public void SetAdditionalRevisionIds(ICollection<ElementId> revisionIds)
+        {
+            if (!Document.IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            }
+            if (revisionIds.Any(id => !(Document.GetElement(id) is Revision)))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("An id is not of a revision.");
+            }
+            ParameterValues["AdditionalRevisionIds"] = string.Join(",", revisionIds.Select(id => id.Value).Distinct());
+        }
+
+        /// <summary>The revisions that the sheet shows: those of the clouds drawn on it, and those added by hand, in sequence order.</summary>
+        public IList<ElementId> GetAllRevisionIds()
+        {
+            var shown = new FilteredElementCollector(Document).OfClass(typeof(RevisionCloud)).Cast<RevisionCloud>()
+                .Where(cloud => cloud.OwnerViewId == Id).Select(cloud => cloud.RevisionId).Concat(GetAdditionalRevisionIds()).ToList();
+            return Revision.GetAllRevisionIds(Document).Where(shown.Contains).ToList();
         }
     }
 }
