@@ -17,8 +17,9 @@ namespace Tests
 {
     /// <summary>
     /// The user-profile prompt. Mono has no WPF: the startup handler and the dialog command name the dialog's window type,
-    /// so Mono can't compile them, and the host reports them failed. The tests then follow the handler through the code:
-    /// they run the startup check that it runs before the window (RunProfileFetch) on the application the host started.
+    /// so Mono may fail to compile them (the host reports them failed) or fail at the window. The tests follow the handler
+    /// through the code: they run the startup check that it runs before the window (RunProfileFetch) on the application
+    /// the host started, and count only the queries that check makes.
     /// </summary>
     public class CommonAdditionalUITests
     {
@@ -94,8 +95,9 @@ namespace Tests
                 using (var server = SignInAndServe(Date(400), Date(10)))
                 using (var session = TestHost.Start(output, Manifest))
                 {
+                    var asked = server.Queries;
                     Assert.True(StartupCheck(session));
-                    Assert.Equal(1, server.Queries);
+                    Assert.Equal(asked + 1, server.Queries);
                     // The dialog's close saves the profile, not the check.
                     Assert.False(File.Exists(ProfileFile));
                 }
@@ -137,6 +139,7 @@ namespace Tests
                 using (var server = SignInAndServe(Date(400), Date(400)))
                 using (var session = TestHost.Start(new StringWriter(), Manifest))
                 {
+                    var asked = server.Queries;
                     UserProfileMFE Dismissed(int days, int daysAgo, int cachedDaysAgo) => new UserProfileMFE
                     {
                         DismissDuration = TimeSpan.FromDays(days), LastDismissedDate = DateTime.UtcNow.AddDays(-daysAgo),
@@ -151,11 +154,11 @@ namespace Tests
                     // The period is over, but the dates cached last time are recent: no query.
                     NewProfileStore(Dismissed(60, 61, 100));
                     Assert.False(StartupCheck(session));
-                    Assert.Equal(0, server.Queries);
+                    Assert.Equal(asked, server.Queries);
                     // The period is over and the cached dates are a year old: the server's dates decide.
                     NewProfileStore(Dismissed(365, 365, 400));
                     Assert.True(StartupCheck(session));
-                    Assert.Equal(1, server.Queries);
+                    Assert.Equal(asked + 1, server.Queries);
                 }
             }
             finally

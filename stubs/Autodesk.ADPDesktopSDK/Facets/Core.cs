@@ -20,6 +20,9 @@ namespace Autodesk.ADPDesktopSDK.Facets
             Product = 1 << 6,
             InstrumentedComponent = 1 << 7,
             Overridden = 1 << 8,
+            Plugin = 1 << 9,
+            Device = 1 << 10,
+            Time = 1 << 11,
         }
 
         [Flags]
@@ -30,9 +33,15 @@ namespace Autodesk.ADPDesktopSDK.Facets
             RvtLCasUI = 1 << 1,
             Technical = 1 << 2,
             Product = 1 << 3,
+            Waypoint = 1 << 4,
+            Perfomance = 1 << 5,
         }
 
         private readonly List<Facet> m_facets = new List<Facet>();
+
+        public Core()
+        {
+        }
 
         public Core(object session)
         {
