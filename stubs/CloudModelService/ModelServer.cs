@@ -64,7 +64,20 @@ namespace CloudModelService
             }
         }
 
+        /// <summary>A call that the server can't read answers 400, so that its caller is not left waiting.</summary>
         private (HttpStatusCode, JObject) Answer(HttpListenerRequest request)
+        {
+            try
+            {
+                return Route(request);
+            }
+            catch (Exception e)
+            {
+                return (HttpStatusCode.BadRequest, new JObject { ["message"] = e.Message });
+            }
+        }
+
+        private (HttpStatusCode, JObject) Route(HttpListenerRequest request)
         {
             var authorization = request.Headers["Authorization"] ?? string.Empty;
             if (!authorization.StartsWith("Bearer ") || authorization.Length == "Bearer ".Length)
@@ -96,9 +109,9 @@ namespace CloudModelService
                     case "/users":
                         return (HttpStatusCode.OK, new JObject { ["users"] = model["users"] });
                     case "/relinquish":
-                        return Relinquish(model, body["users"].Values<int>().ToArray());
+                        return Relinquish(model, body.GetValue("users", StringComparison.OrdinalIgnoreCase).Values<int>().ToArray());
                     default:
-                        return (HttpStatusCode.OK, Permissions(model, (string)body["continuationToken"]));
+                        return (HttpStatusCode.OK, Permissions(model, (string)body.GetValue("continuationToken", StringComparison.OrdinalIgnoreCase)));
                 }
             }
         }
