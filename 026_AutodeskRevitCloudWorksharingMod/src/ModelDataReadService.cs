@@ -16,6 +16,7 @@ using ModelDataResourceMetadata = Autodesk.Revit.CloudWorksharing.ModelData.Data
 using ModelDataAccessToken = Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataAccessToken;
 using ReadDataOption = Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ReadDataOption;
 using AutoMapper;
+using SignedUriHelper = Autodesk.Revit.CloudWorksharing.ModelData.ModelService.SignedUriHelper;
 
 namespace Autodesk.Revit.CloudWorksharing.ModelData
 {

@@ -1,6 +1,3 @@
-using Autodesk.RevitServer.ModelServices;
-using Autodesk.RevitServer.CloudModelAccess;
-using Autodesk.Revit.CloudWorksharing.DocumentManagement.Abstractions;
 using Autodesk.Revit.CloudWorksharing.ModelData.DataContracts;
 using Autodesk.Revit.CloudWorksharing.ModelData.ModelService;
 using Autodesk.Revit.CloudWorksharing.ModelData.PacCache;

@@ -1,6 +1,5 @@
 using Autodesk.Revit.CloudConfiguration;
 using Autodesk.Revit.CloudWorksharing.ModelData.PacCache;
-using Autodesk.Revit.CloudWorksharing.ModelData.ProjectAccess;
 using Autodesk.Revit.CloudWorksharing.ModelData.Shares;
 using Autodesk.Revit.CloudWorksharing.ModelData.ModelService;
 using Autodesk.Revit.CloudWorksharing.Shared;

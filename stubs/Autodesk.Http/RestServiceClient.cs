@@ -26,7 +26,7 @@ namespace Autodesk.Http
             var authorization = options.RestClientOptions?.Authorization;
             m_signer = signer ?? (authorization?.SignerType == RequestSignerType.Custom ? authorization.CustomSigner : null);
             var host = options.RestClientOptions.Host;
-            var address = new UriBuilder(host.Scheme, host.Host, host.Port, host.Path ?? string.Empty).Uri.AbsoluteUri;
+            var address = new UriBuilder(host.Scheme, host.Host, host.Port ?? -1, host.Path ?? string.Empty).Uri.AbsoluteUri;
             BaseAddress = new Uri(address.EndsWith("/") ? address : address + "/");
         }
 

@@ -5,7 +5,7 @@ namespace Autodesk.Http
     {
         public string Scheme { get; set; }
         public string Host { get; set; }
-        public int Port { get; set; }
+        public int? Port { get; set; }
         public string Path { get; set; }
     }
 }

@@ -6,9 +6,6 @@ using System.Linq;
 using Autodesk.Revit.CloudWorksharing.ModelData.PacCache;
 using Autodesk.Revit.CloudWorksharing.ModelData.ModelService;
 using Autodesk.Revit.RS;
-using Autodesk.Revit.RS.Common.ClientServer.DataRequest;
-using Autodesk.Revit.RS.Common.ClientServer.DataRequest.DataAccess;
-using Autodesk.Revit.RS.Common.ClientServer.DataRequest.ModelData;
 using DataStorageClient.Exceptions;
 using System.ServiceModel;
 using Autodesk.Revit.CloudWorksharing.Shared;
@@ -17,12 +14,11 @@ using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.Protocols;
 using Autodesk.Revit.RS.Common.ClientServer.Helper.ModelStorage;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
-using Autodesk.Revit.RS.Common.ClientServer.DataRequest.UpdatesData;
 using Autodesk.Revit.CloudConfiguration;
-using Autodesk.Revit.CloudWorksharing.Shared.Abstractions;
 using Autodesk.Revit.C4R;
 using Microsoft.Extensions.Logging;
 using Autodesk.C4R.Model.Client;
+using ModelDataClient = Autodesk.Revit.CloudWorksharing.ModelData.ModelService.ModelDataClient;
 
 namespace DataStorageClient
 {

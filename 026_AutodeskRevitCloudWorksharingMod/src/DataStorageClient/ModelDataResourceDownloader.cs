@@ -120,7 +120,7 @@ namespace DataStorageClient
                  else
                  {
                     // not interrupted, check if all downloads have finished
-                    Interlocked.Add(ref downloadedSize, resourceToDownload.Item2.ResourceSize);
+                    Interlocked.Add(ref downloadedSize, (long)resourceToDownload.Item2.ResourceSize);
                     // A failed MaterialAsset download also reaches this branch, so its size counts
                     // as downloaded and it does not fail the whole operation.
                     downloadedEvent.Set();

@@ -80,8 +80,8 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
 
         private SkyscraperFacetConstants GetCountConstant(PacCacheResult result)
         {
-            // Any result other than CacheHit is counted as a miss.
-            return result != PacCacheResult.CacheHit ? SkyscraperFacetConstants.CacheMissCount : SkyscraperFacetConstants.CacheHitCount;
+            // Any result other than Hit is counted as a miss.
+            return result != PacCacheResult.Hit ? SkyscraperFacetConstants.CacheMissCount : SkyscraperFacetConstants.CacheHitCount;
         }
     }
 

@@ -3,11 +3,9 @@ using System.IO;
 using Autodesk.Revit.CloudConfiguration;
 using Autodesk.Revit.CloudWorksharing.ModelData.PacCache;
 using Autodesk.Revit.CloudWorksharing.ModelData.Retries;
-using Autodesk.Revit.CloudWorksharing.ModelData.Utilities;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
-using Autodesk.RS.Upload.CommonUtility;
 using DataStorageClient.Exceptions;
 
 namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
@@ -82,7 +80,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                 // WriteData is requested even for an empty file, so a zero-length resource is
                 // still registered on the server; only a positive length continues to the actual
                 // upload.
-                var creds = Retry.FuncWith6Params(new ModelServiceClientImplementation(_cloudConfigurationProvider).WriteData, sessionToken,dataAccessToken, null, ModelDataResourceWriteAction.Upload, Path.GetFileName(strServerDestFile), length);
+                var creds = Retry.FuncWith6Params(new ModelServiceClientImplementation(_cloudConfigurationProvider).WriteData, sessionToken,dataAccessToken, (ModelDataResourceId)null, ModelDataResourceWriteAction.Upload, Path.GetFileName(strServerDestFile), length);
                 if (length > 0)
                 {
                     // A null credential is only an error when there are bytes to send, because a

@@ -3,38 +3,24 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 
 using Autodesk.C4R.Model.Client;
-using Autodesk.C4R.Model.Client.Exceptions;
 using Autodesk.Revit.Config.Client;
 using Autodesk.RevitServer.Storage;
 
 using Autodesk.Revit.CloudConfiguration;
-using Autodesk.Revit.RS.Common.Error;
 using Autodesk.Revit.RS.Common.ClientServer;
-using Autodesk.Revit.RS.Common.ClientServer.Helper;
 using Autodesk.Revit.RS.Common.ClientServer.Proxy;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract;
-using Autodesk.Revit.RS.Common.ClientServer.DataContract.ClientServerCommon;
-using Autodesk.Revit.RS.Common.ClientServer.DataContract.Common;
-using Autodesk.Revit.RS.Common.ClientServer.DataContract.DataManagement;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.TransactionalSafety;
-using Autodesk.Revit.RS.Common.ClientServer.DataContract.Common.History;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
 using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.ServiceContract;
-using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Model.PropertyQuery;
-using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Model.EpisodeList;
 
-using Autodesk.Revit.CloudModel.Exceptions;
 using Autodesk.Revit.CloudWorksharing.DocumentManagement;
-using Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions;
-using Autodesk.Revit.RS.Common.ClientServer.DataContract.Common.Util;
-using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.CloudWorksharing;
 using Autodesk.RevitServer.Storage.S3;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using DataStorageClient.Messages;
 
 namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
 {

@@ -3,7 +3,6 @@ using System.ServiceModel;
 
 using Amazon.S3;
 
-using Autodesk.Revit.RS.Common.ClientServer.Helper;
 using DataStorageClient.Exceptions;
 
 using Autodesk.Revit.RS.Common.ClientServer.DataContract;
@@ -13,7 +12,6 @@ using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.System;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.Authorization;
 using Autodesk.Revit.RS.Common.ClientServer.Helper.Exceptions;
-using DataStorageClient.Messages;
 
 namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
 {

@@ -3,12 +3,9 @@ using System.ServiceModel;
 
 using Autodesk.Revit.CloudWorksharing.ModelData.ModelService;
 
-using Autodesk.Revit.RS.Common.ClientServer.Helper;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
 
-using Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions;
 using DataStorageClient.Exceptions;
-using DataStorageClient.Messages;
 
 namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
 {

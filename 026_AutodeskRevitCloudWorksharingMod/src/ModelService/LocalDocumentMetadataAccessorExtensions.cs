@@ -3,7 +3,6 @@ using Autodesk.Revit.CloudWorksharing.Shared;
 using Autodesk.Revit.CloudWorksharing.ModelData;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
-using DataStorageClient.Messages;
 
 namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
 {

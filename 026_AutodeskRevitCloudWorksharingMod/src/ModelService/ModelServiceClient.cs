@@ -1,7 +1,6 @@
 using Amazon.Runtime;
 using Amazon.S3;
 using Amazon.Runtime.CredentialManagement;
-using Autodesk.Revit.RS.Common.ClientServer.DataContract.CloudConfig;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
@@ -10,30 +9,23 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using Autodesk.Revit.RS.Common.Util;
 using System.IO.Compression;
 using System.Diagnostics;
 using System.Threading;
-using Autodesk.Revit.RS.CloudConfig;
 using Microsoft.Extensions.Caching.Memory;
 using DataStorageClient.Exceptions;
 using Autodesk.Revit.CloudWorksharing.Shared;
-using Autodesk.Revit.CloudWorksharing.DocumentManagement.Abstractions.Retries;
 using Autodesk.C4R.Model.Common.ClientServer.DataContract.ModelAccess;
-using C4R.Management.Common;
 using Autodesk.C4R.Model.Client;
 using System.ServiceModel;
-using DBManagedServices.Telemetry;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.CloudWorksharing.ModelData.PacCache;
-using Autodesk.Revit.CloudWorksharing.DataStorage;
 using Autodesk.Revit.CloudWorksharing.ModelData.Retries;
 using Autodesk.RevitServer.Storage;
 using Amazon.SecurityToken.Model;
 using Autodesk.Revit.CloudWorksharing.ModelData;
 using Autodesk.Revit.CloudWorksharing.ModelData.ModelService.SignedUriHelper;
 using Autodesk.Revit.CloudConfiguration;
-using Autodesk.Revit.CloudWorksharing.ModelData.ModelService.SignedUriHelper.GeneratePrefix;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -167,9 +159,9 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                 projectId,
                 modelGuid: serviceModelSessionToken.ModelIdentity.IdentityGUID.GUID,
                 clientModelGuid: localModelVersion.HistoryCheckInfo.ClientModelGuid.GUID,
-                latestEpisodeGuid: localModelVersion.HistoryCheckInfo.LatestEpisodeGuid.GUIDValue.GUID,
-                localModelVersion: localModelVersion.Version.Minor,
-                modelVersionUrn: serviceModelSessionToken.ModelVersionUrn,
+                localVersionEpisodeGuid: localModelVersion.HistoryCheckInfo.LatestEpisodeGuid.GUIDValue.GUID,
+                localVersionNumber: localModelVersion.Version.Minor,
+                targetVersionUrn: serviceModelSessionToken.ModelVersionUrn,
                 readDataOption: readDataOption
                 );
 
@@ -177,7 +169,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                 serviceModelSessionToken.ModelLocation.Region,
                 projectId,
                 modelGuid: serviceModelSessionToken.ModelIdentity.IdentityGUID.GUID,
-                modelVersionUrn: serviceModelSessionToken.ModelVersionUrn
+                targetVersionUrn: serviceModelSessionToken.ModelVersionUrn
             );
 
             // The maximum version is always requested, so the service returns everything up to its
@@ -195,7 +187,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                 // gets a fresh contention algorithm instead of reusing the first one's state.
                 using (PatientOperationRetry patientOperation = new PatientOperationRetry(mRetry, new ModelAccessContentionRetryAlgo(serviceModelSessionToken, "BeginReadData", mCentralLockedCallBackWrapper)))
                 {
-                    newResourceMap = mRetry.RetSpecialmapSixDiffParamIIIOOII(
+                    newResourceMap = mRetry.RetSpecialmapSixDiffParamIIIOOII<ModelDataResourceMap, ServiceModelSessionToken, ModelVersion, ModelDataAccessToken, bool, ReadDataOption, bool>(
                         _modelServiceClientImplementation.BeginReadData,
                         serviceModelSessionToken,
                         localModelVersion,
@@ -313,8 +305,8 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                 projectId,
                 modelGuid: serviceModelSessionToken.ModelIdentity.IdentityGUID.GUID,
                 versionEpisodeGuid: versionEpisodeGuid,
-                resourceFileName: resourceFileName,
-                localDataFile: localDataFile);
+                streamFileName: resourceFileName,
+                destinationFilePath: localDataFile);
 
             // On a cache hit the file is already written locally, so no download activity is sent
             // and only the hit duration is recorded.
@@ -332,7 +324,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                         serviceModelSessionToken.ModelLocation.Region,
                          projectId,
                         modelGuid: serviceModelSessionToken.ModelIdentity.IdentityGUID.GUID,
-                        resourceFileName: resourceFileName);
+                        streamFileName: resourceFileName);
 
                     try
                     {
@@ -405,8 +397,8 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                 projectId,
                 modelGuid: serviceModelSessionToken.ModelIdentity.IdentityGUID.GUID,
                 versionEpisodeGuid: versionEpisodeGuid,
-                resourceFileName: resourceInfoToRead.ResourceFileName,
-                localDataFile: strLocalDataFile);
+                streamFileName: resourceInfoToRead.ResourceFileName,
+                destinationFilePath: strLocalDataFile);
 
             if (firstAttemptHit)
             {
@@ -422,7 +414,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                         serviceModelSessionToken.ModelLocation.Region,
                         projectId,
                         modelGuid: serviceModelSessionToken.ModelIdentity.IdentityGUID.GUID,
-                        resourceFileName: resourceInfoToRead.ResourceFileName);
+                        streamFileName: resourceInfoToRead.ResourceFileName);
 
                     var resource = new ResourceToDownload
                     {
@@ -462,7 +454,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
             Guid clientModelId)
         {
             // send analytics
-            _analyticsAccumulator?.LogAnalyticsData(serviceModelSessionToken.ModelLocation.Region, forceClose: true);
+            _analyticsAccumulator?.LogAnalyticsData(serviceModelSessionToken.ModelLocation.Region, successful: true);
             _analyticsAccumulator?.Reset();
 
             // The access token must be the one returned by the matching BeginReadData call;
@@ -674,7 +666,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                 serviceModelSessionToken.ModelLocation.Region,
                 projectId,
                 modelGuid: serviceModelSessionToken.ModelIdentity.IdentityGUID.GUID,
-                modelVersionUrn: serviceModelSessionToken.ModelVersionUrn
+                targetVersionUrn: serviceModelSessionToken.ModelVersionUrn
             );
 
             return mRetry.FuncWith2Params(_modelServiceClientImplementation.IsUpToDate, serviceModelSessionToken, localModelVersion);
@@ -695,7 +687,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                 serviceModelSessionToken.ModelLocation.Region,
                 projectId,
                 modelGuid: serviceModelSessionToken.ModelIdentity.IdentityGUID.GUID,
-                modelVersionUrn: serviceModelSessionToken.ModelVersionUrn
+                targetVersionUrn: serviceModelSessionToken.ModelVersionUrn
             );
 
             return mRetry.FuncWith2Params(_modelServiceClientImplementation.GetModelState, serviceModelSessionToken, localModelVersion);

@@ -12,7 +12,6 @@ using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
 using Autodesk.Revit.RS.Common.ClientServer.Proxy;
-using Autodesk.Revit.RS.Common.ClientServer.Proxy.Actions;
 using Autodesk.Revit.RS.Common.ClientServer.ServiceContract.Model;
 using Microsoft.Extensions.Caching.Memory;
 using ModelDataAccessToken = Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess.ModelDataAccessToken;

@@ -1,15 +1,9 @@
-using Autodesk.Revit.RS.MD.Common;
-using Autodesk.Revit.RS.Common.Security;
 using System;
 using System.Collections.Generic;
-using DataStorageModel = Autodesk.Revit.RS.MD.DataModel;
-using Autodesk.Revit.RS.MD.Proxy;
 using System.ServiceModel;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model;
 using Autodesk.Revit.RS.Common.ClientServer.DataContract.Locks;
-using Autodesk.Revit.RS.Common.ClientServer.DataContract.Model.BIMServer;
-using Autodesk.Revit.RS.Common.ClientServer.DataContract.Generic;
 using DataStorageClient.Exceptions;
 using Autodesk.Revit.CloudWorksharing.Shared;
 

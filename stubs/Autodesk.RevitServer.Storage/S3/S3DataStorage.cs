@@ -33,7 +33,8 @@ namespace Autodesk.RevitServer.Storage.S3
             _logger?.LogDebug("Downloading {0} to {1}", request.Uri, localFile);
             using (var response = await s_http.GetAsync(request.Uri, HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false))
             {
-                response.EnsureSuccessStatusCode();
+                if (!response.IsSuccessStatusCode)
+                    throw new HttpRequestStatusException(response.StatusCode, $"Download of {request.Uri} answered {(int)response.StatusCode} {response.ReasonPhrase}");
                 using (var file = File.Create(localFile))
                     await response.Content.CopyToAsync(file).ConfigureAwait(false);
             }

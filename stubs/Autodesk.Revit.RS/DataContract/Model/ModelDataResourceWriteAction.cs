@@ -7,5 +7,6 @@ namespace Autodesk.Revit.RS.Common.ClientServer.DataContract.Model
         Update,
         Delete,
         Obsolete,
+        Upload,
     }
 }

@@ -10,7 +10,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken
             string productInformation, string sessionGUID, string projectGUID)
         {
             UserName = userName;
-            SSOUserName = ssoUserName;
+            SSO_UserName = ssoUserName;
             SSOAccessToken = ssoAccessToken;
             ClientMachineName = clientMachineName;
             OperationGUID = operationGUID;
@@ -21,7 +21,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken
 
         public string UserName { get; set; }
 
-        public string SSOUserName { get; set; }
+        public string SSO_UserName { get; set; }
 
         public string SSOAccessToken { get; set; }
 

@@ -6,6 +6,8 @@ namespace Autodesk.Revit.DB.Collaborate
 {
     public static class LocalCloudCache
     {
+        public static string getDefaultRootPath() => CloudCentralModels.CacheFolder;
+
         public static void prepareForLinkedModelAddition(Guid projectGuid, Guid modelGuid) =>
             Directory.CreateDirectory(Path.Combine(CloudCentralModels.CacheFolder, projectGuid.ToString()));
 

@@ -1,0 +1,10 @@
+// Stand-in for the cloud model server's client-server library: the fault detail of a server's answer that the model has a newer version than the one written against.
+using System.Runtime.Serialization;
+
+namespace Autodesk.Revit.RS.Common.ClientServer.DataContract.Model
+{
+    [DataContract]
+    public class ModelHasNewVersionFault
+    {
+    }
+}
