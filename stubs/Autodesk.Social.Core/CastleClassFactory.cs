@@ -20,6 +20,19 @@ namespace Autodesk.Social.Core.InversionOfControl
                 mInstances[typeof(T)] = instance;
         }
 
+        /// <summary>A type whose base can't load (a window, where the process has no WPF) implements nothing.</summary>
+        private static bool Implements<T>(Type t)
+        {
+            try
+            {
+                return t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
         public T Resolve<T>()
         {
             lock (mInstances)
@@ -28,7 +41,7 @@ namespace Autodesk.Social.Core.InversionOfControl
                 {
                     Type[] candidates = AppDomain.CurrentDomain.GetAssemblies()
                         .SelectMany(a => { try { return a.GetExportedTypes(); } catch (Exception) { return Type.EmptyTypes; } })
-                        .Where(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                        .Where(t => Implements<T>(t))
                         .ToArray();
                     if (candidates.Length != 1)
                         throw new InvalidOperationException(string.Format("{0} classes implement {1}.", candidates.Length, typeof(T).FullName));
