@@ -14,7 +14,9 @@ namespace Autodesk.Revit.Addin.AddInManager
 {
     public class Application : IExternalApplication
     {
-        AddInManagerWindow addInsManagerWindow;
+        // Kept as an object: the window is a WPF window, and a runtime without WPF could not load this class otherwise.
+        object m_addInsManagerWindow;
+        AddInManagerWindow addInsManagerWindow { get => (AddInManagerWindow)m_addInsManagerWindow; set => m_addInsManagerWindow = value; }
 
         public Result OnShutdown(UIControlledApplication application)
         {

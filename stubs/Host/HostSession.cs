@@ -26,6 +26,7 @@ namespace Host
             Output = output;
             // A new host starts with its external services empty.
             Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.Reset();
+            LoadedAddIns.All.Clear();
             Application = new Application();
             Application.Journal = output;
             UIApplication = new UIApplication(Application);
@@ -37,6 +38,8 @@ namespace Host
         public UIApplication UIApplication { get; }
         public UIControlledApplication UIControlledApplication { get; }
         public UIDocument ActiveUIDocument => UIApplication.ActiveUIDocument;
+        /// <summary>What a host job is given after its name ("REBAR_SPLIT:2,5"); null when nothing.</summary>
+        public string JobArguments { get; private set; }
 
         /// <summary>The add-ins folder: where the host's own assembly stands (the build output).</summary>
         public static string AddInsFolder => Path.GetDirectoryName(new Uri(typeof(HostSession).Assembly.CodeBase).LocalPath);
@@ -70,9 +73,20 @@ namespace Host
         {
             foreach (var manifest in manifests)
             {
+                // The add-in manager's loading options in the ini file: no add-ins at all, or not these ones.
+                if (Application.ReadRevitIniString(LoadedAddIns.IniSection, LoadedAddIns.DoNotLoadAddInsKey) == "1"
+                    || Guid.TryParse(manifest.AddInId, out var id) && LoadedAddIns.DisabledAddInIds.Contains(id))
+                {
+                    Output.WriteLine($"add-in {manifest.Name}: not loaded (disabled in the ini file)");
+                    continue;
+                }
+                var loading = System.Diagnostics.Stopwatch.StartNew();
                 if (manifest.Type == "Command")
                 {
                     m_commands.Add(manifest);
+                    // A command loads when it first runs: its load time is not known yet.
+                    LoadedAddIns.All.Add(new LoadedAddIn(Guid.TryParse(manifest.AddInId, out var command) ? command : Guid.Empty, manifest.Name,
+                        manifest.VendorId ?? string.Empty, manifest.File, -1));
                     Output.WriteLine($"add-in {manifest.Name}: command {manifest.FullClassName}");
                     continue;
                 }
@@ -86,6 +100,8 @@ namespace Host
                         ? dbApplication.OnStartup(UIControlledApplication.ControlledApplication).ToString()
                         : ((IExternalApplication)application).OnStartup(UIControlledApplication).ToString();
                     m_applications.Add((manifest, application));
+                    LoadedAddIns.All.Add(new LoadedAddIn(Guid.TryParse(manifest.AddInId, out var loaded) ? loaded : Guid.Empty, manifest.Name,
+                        manifest.VendorId ?? string.Empty, manifest.File, (int)loading.ElapsedMilliseconds));
                     Output.WriteLine($"add-in {manifest.Name}: {manifest.FullClassName} started, {result}");
                 }
                 catch (Exception e)
@@ -173,10 +189,11 @@ namespace Host
                     outcome = $"failed: {e.GetType().Name}: {e.Message}";
                 }
             }
-            else if (HostJobs.Jobs.TryGetValue(job, out var hostJob))
+            else if (HostJobs.Jobs.TryGetValue(job.Split(':')[0], out var hostJob))
             {
                 try
                 {
+                    JobArguments = job.Contains(":") ? job.Substring(job.IndexOf(':') + 1) : null;
                     outcome = hostJob(this);
                 }
                 catch (Exception e)

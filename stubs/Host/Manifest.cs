@@ -13,6 +13,7 @@ namespace Host
         public string Assembly { get; private set; }
         public string FullClassName { get; private set; }
         public string AddInId { get; private set; }
+        public string VendorId { get; private set; }
         public string File { get; private set; }
 
         /// <summary>Reads every entry of every .addin file in the folder, in file-name order.</summary>
@@ -33,6 +34,7 @@ namespace Host
                 Assembly = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), ((string)addIn.Element("Assembly")).Trim()),
                 FullClassName = ((string)addIn.Element("FullClassName")).Trim(),
                 AddInId = (string)addIn.Element("AddInId"),
+                VendorId = (string)addIn.Element("VendorId"),
                 File = path,
             });
     }

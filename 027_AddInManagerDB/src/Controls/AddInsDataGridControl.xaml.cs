@@ -168,8 +168,8 @@ namespace AddInManagerDB.Controls {
         private static bool ContainsText ( AddInItemViewModel addInItem , string text ) {
             // A parent matches when any descendant matches, so groups stay visible while searching
             // for one of their children.
-            if ( addInItem.AddInName.Contains ( text , StringComparison.OrdinalIgnoreCase ) ||
-                addInItem.VendorName.Contains ( text , StringComparison.OrdinalIgnoreCase ) ) {
+            if ( addInItem.AddInName.IndexOf ( text , StringComparison.OrdinalIgnoreCase ) >= 0 ||
+                addInItem.VendorName.IndexOf ( text , StringComparison.OrdinalIgnoreCase ) >= 0 ) {
                 return true;
             }
             else {
