@@ -258,12 +258,12 @@ namespace ReinforcementUtilities
 
         public static double GetCrankLength(Element reinforcementElement, int end)
         {
-            return ReinforcementUtils.GetCrankStraightLengthAtEnd(reinforcementElement, end);
+            return ReinforcementUtils.GetCrankLengthAtEnd(reinforcementElement, end);
         }
 
         public static double GetCrankStraightLength(Element reinforcementElement, int end)
         {
-            return ReinforcementUtils.GetCrankLengthAtEnd(reinforcementElement, end);
+            return ReinforcementUtils.GetCrankStraightLengthAtEnd(reinforcementElement, end);
         }
 
         /// <summary>

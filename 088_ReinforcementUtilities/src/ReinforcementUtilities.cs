@@ -29,6 +29,7 @@ namespace ReinforcementUtilities
     {
         IncludeFillets,   // Include fillets like RVT UI command
         IncludeDrawnArcs, // Include Revit drawn arc's fillets
-        UntrimmedSegments // Non-trimmed version to override RVT UI command
+        UntrimmedSegments, // Non-trimmed version to override RVT UI command
+        ExplodeDrawnArcs // Drawn arcs exploded into segments
     }
 }

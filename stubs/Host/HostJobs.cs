@@ -23,7 +23,77 @@ namespace Host
             ["PARAMETER_SELECT_PROHIBITING_DATA_TYPES"] = session => SelectParameter(session, (server, doc, names) =>
                 server.SelectParameterProhibitingDataTypes(doc, new[] { SpecTypeId.Length }, new ProjectParameterAccess(), names, false)),
             ["PARAMETERS_MANAGE"] = ManageParameters,
+            ["MACRO_MANAGER"] = MacroManagerJob.Show,
+            ["REBAR_SPLIT"] = SplitRebar,
+            ["BENDING_DETAIL_FIELD_PROPERTIES"] = EditBendingDetailField,
+            ["BAR_TYPE_SPLICE_LENGTHS"] = session => EditBarType(session, RebarSpliceTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_SPLICE_LENGTHS"),
+            ["BAR_TYPE_CRANKS"] = session => EditBarType(session, RebarCrankTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_CRANK"),
         };
+
+        /// <summary>The custom field server of the host's bending detail schedule fields.</summary>
+        private static readonly Guid BendingDetailFieldServerId = new Guid("2E2052D7-FD50-410F-B931-DC249F698BCF");
+
+        /// <summary>
+        /// The host's Split Rebar Set tool ("REBAR_SPLIT:2,5" splits at bars 2 and 5; ":chain" after the indices splits the whole splice chain,
+        /// ":constrain" constrains the parts): the selected set goes to the rebar interface an add-in registered, in one transaction.
+        /// </summary>
+        private static string SplitRebar(HostSession session)
+        {
+            var options = (session.JobArguments ?? string.Empty).Split(':');
+            var document = session.ActiveUIDocument.Document;
+            if (!(session.ActiveUIDocument.Selection.GetElementIds().Select(document.GetElement).OfType<Rebar>().FirstOrDefault() is Rebar rebar))
+            {
+                return "no rebar set selected";
+            }
+            if (ReinforcementUtils.RebarInterface == null)
+            {
+                return "no rebar interface";
+            }
+            var indices = new HashSet<int>(options[0].Split(',').Where(part => part.Length > 0).Select(int.Parse));
+            session.Output.WriteLine($"host: splits rebar set {rebar.Id} at bars {string.Join(", ", indices)}");
+            using (var transaction = new Transaction(document, "Split Rebar Set"))
+            {
+                transaction.Start();
+                var ids = ReinforcementUtils.RebarInterface.SplitRebar(document, rebar.Id, indices, options.Contains("constrain"), options.Contains("chain"));
+                transaction.Commit();
+                return "sets " + string.Join(", ", ids.Select(id => $"{id.Value} ({(document.GetElement(id) as Rebar)?.NumberOfBarPositions} bars)"));
+            }
+        }
+
+        /// <summary>
+        /// A bending detail field of the active schedule, when the user edits its settings: the host hands them to the edit-properties servers of
+        /// its bending detail field server; the settings one returns are printed.
+        /// </summary>
+        private static string EditBendingDetailField(HostSession session)
+        {
+            if (!(session.ActiveUIDocument.ActiveView is ViewSchedule schedule))
+            {
+                return "no schedule";
+            }
+            var service = ExternalServiceRegistry.GetService(BuiltInExternalServices.CustomFieldEditPropertiesService);
+            var server = service.GetRegisteredServerIds().Select(service.GetServer).OfType<ICustomFieldEditPropertiesServer>()
+                .FirstOrDefault(s => s.GetCustomFieldServerId() == BendingDetailFieldServerId);
+            if (server == null)
+            {
+                return "no edit-properties server for bending detail fields";
+            }
+            session.Output.WriteLine($"host: edits the bending detail field of {schedule.Name} with {server.GetName()}");
+            var edited = server.EditProperties(new BendingDetailCustomFieldProperties(schedule.Document), new ScheduleField(schedule), IntPtr.Zero);
+            return edited == null ? "not edited" : "edited: " + Newtonsoft.Json.JsonConvert.SerializeObject(edited);
+        }
+
+        /// <summary>A button of the selected bar type's properties: the host notes the bar type being edited and runs its command.</summary>
+        private static string EditBarType(HostSession session, Action<ElementId> setEditedBarType, string commandId)
+        {
+            var document = session.ActiveUIDocument.Document;
+            if (!(session.ActiveUIDocument.Selection.GetElementIds().Select(document.GetElement).OfType<RebarBarType>().FirstOrDefault() is RebarBarType barType))
+            {
+                return "no bar type selected";
+            }
+            session.Output.WriteLine($"host: edits bar type {barType.Name}");
+            setEditedBarType(barType.Id);
+            return session.Run(commandId);
+        }
 
         /// <summary>The section shape of the selected families: the host hands them to the active structural sections server.</summary>
         private static string UpdateStructuralSections(HostSession session)

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using DrawLines;

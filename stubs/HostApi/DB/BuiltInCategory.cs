@@ -12,5 +12,9 @@ namespace Autodesk.Revit.DB
         OST_Windows,
         OST_GenericModel,
         OST_TextNotes,
+        OST_Lines,
+        OST_Rebar,
+        OST_Splices,
+        OST_Cranks,
     }
 }

@@ -7,5 +7,7 @@ namespace Autodesk.Revit.DB
         ELEM_CATEGORY_PARAM = -1000100,
         ALL_MODEL_MARK,
         ALL_MODEL_INSTANCE_COMMENTS,
+        REBAR_SPLICE_LENGTH_MULT,
+        REBAR_SPLICE_STAGGER_MULT,
     }
 }

@@ -15,6 +15,7 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
         public string Name { get; }
         public BuiltInCategory BuiltInCategory { get; }
+        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
 
         public static bool IsBuiltInCategoryValid(BuiltInCategory builtInCategory) =>
             builtInCategory != BuiltInCategory.INVALID && Enum.IsDefined(typeof(BuiltInCategory), builtInCategory);

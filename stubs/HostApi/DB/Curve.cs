@@ -1,7 +1,7 @@
 // Stand-in for the host's API: a bounded curve between two end points.
 namespace Autodesk.Revit.DB
 {
-    public abstract class Curve
+    public abstract class Curve : GeometryObject
     {
         protected XYZ m_start;
         protected XYZ m_end;

@@ -54,6 +54,9 @@ namespace Autodesk.Revit.DB
         private ProjectInfo m_projectInfo;
 
         public Units GetUnits() => m_units;
+        public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
+        /// <summary>The view the user works in; the user interface sets it.</summary>
+        public View ActiveView { get; internal set; }
         public Transform ActiveProjectLocationTransform => Transform.Identity;
 
         public Element GetElement(ElementId id) => id != null && m_elements.TryGetValue(id.Value, out var element) ? element : null;
@@ -125,17 +128,7 @@ namespace Autodesk.Revit.DB
             m_snapshot = null;
             if (!commit)
             {
-                var live = new Dictionary<long, Element>(m_elements);
-                m_elements.Clear();
-                foreach (var pair in snapshot)
-                {
-                    // The caller's objects stay the document's: the state goes back into them.
-                    if (live.TryGetValue(pair.Key, out var element))
-                    {
-                        element.RestoreState(pair.Value);
-                    }
-                    m_elements[pair.Key] = element ?? pair.Value;
-                }
+                PutBack(snapshot);
                 return;
             }
             var added = m_elements.Keys.Where(id => !snapshot.ContainsKey(id)).Select(id => new ElementId(id)).ToList();
@@ -147,6 +140,24 @@ namespace Autodesk.Revit.DB
                 IsModified = true;
             }
             Application?.RaiseDocumentChanged(new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(this, added, modified, deleted, m_transactionNames.Last()));
+        }
+
+        /// <summary>Stand-in plumbing: a copy of every element's state, which <see cref="PutBack"/> restores (transactions and sub-transactions).</summary>
+        internal Dictionary<long, Element> TakeSnapshot() => m_elements.ToDictionary(pair => pair.Key, pair => pair.Value.CopyState());
+
+        internal void PutBack(Dictionary<long, Element> snapshot)
+        {
+            var live = new Dictionary<long, Element>(m_elements);
+            m_elements.Clear();
+            foreach (var pair in snapshot)
+            {
+                // The caller's objects stay the document's: the state goes back into them.
+                if (live.TryGetValue(pair.Key, out var element))
+                {
+                    element.RestoreState(pair.Value);
+                }
+                m_elements[pair.Key] = element ?? pair.Value;
+            }
         }
 
         private static string StateOf(Element element) =>

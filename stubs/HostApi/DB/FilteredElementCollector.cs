@@ -28,7 +28,15 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
+        public FilteredElementCollector OfCategoryId(ElementId categoryId)
+        {
+            m_filters.Add(e => e.Category != null && e.Category.Id == categoryId);
+            return this;
+        }
+
         public IList<Element> ToElements() => this.ToList();
+
+        public ICollection<ElementId> ToElementIds() => this.Select(e => e.Id).ToList();
 
         public IEnumerator<Element> GetEnumerator() => m_document.AllElements.Where(e => m_filters.All(f => f(e))).ToList().GetEnumerator();
 

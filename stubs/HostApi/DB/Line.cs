@@ -12,6 +12,9 @@ namespace Autodesk.Revit.DB
         public XYZ Origin => m_start;
         public XYZ Direction => (m_end - m_start).Normalize();
 
+        /// <summary>The point at a parameter: 0 to 1 when normalized, else the distance from the start.</summary>
+        public XYZ Evaluate(double parameter, bool normalized) => m_start + (normalized ? (m_end - m_start) * parameter : Direction * parameter);
+
         public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)
         {
             if (endpoint1.IsAlmostEqualTo(endpoint2))

@@ -20,6 +20,14 @@ namespace Autodesk.Revit.DB
 
         public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY) => new Plane(basisX.CrossProduct(basisY), origin);
 
+        /// <summary>The point's coordinates in the plane and its distance from it.</summary>
+        public void Project(XYZ point, out UV uv, out double distance)
+        {
+            var vector = point - Origin;
+            uv = new UV(vector.DotProduct(XVec), vector.DotProduct(YVec));
+            distance = System.Math.Abs(vector.DotProduct(Normal));
+        }
+
         public static Plane CreateByThreePoints(XYZ point1, XYZ point2, XYZ point3) => new Plane((point2 - point1).CrossProduct(point3 - point1), point1);
     }
 }

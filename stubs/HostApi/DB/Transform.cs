@@ -30,6 +30,10 @@ namespace Autodesk.Revit.DB
 
         public double Determinant => BasisX.DotProduct(BasisY.CrossProduct(BasisZ));
         public bool HasReflection => Determinant < 0.0;
+        /// <summary>True when the transform keeps angles: its basis vectors are orthogonal and of one length.</summary>
+        public bool IsConformal => System.Math.Abs(BasisX.DotProduct(BasisY)) < 1e-9 && System.Math.Abs(BasisY.DotProduct(BasisZ)) < 1e-9
+            && System.Math.Abs(BasisZ.DotProduct(BasisX)) < 1e-9 && System.Math.Abs(BasisX.GetLength() - BasisY.GetLength()) < 1e-9
+            && System.Math.Abs(BasisY.GetLength() - BasisZ.GetLength()) < 1e-9;
         public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
 
         public XYZ OfVector(XYZ vector) => BasisX * vector.X + BasisY * vector.Y + BasisZ * vector.Z;

@@ -30,6 +30,14 @@ namespace Autodesk.Revit.DB
             return formatValueOptions != null && formatValueOptions.AppendUnitSymbol && unit.Symbol.Length > 0 ? text + " " + unit.Symbol : text;
         }
 
+        public static string Format(Units units, ForgeTypeId specTypeId, double value, bool forEditing) => Format(units, specTypeId, value, forEditing, null);
+
+        public static bool TryParse(Units units, ForgeTypeId specTypeId, string stringToParse, out double value) =>
+            TryParse(units, specTypeId, stringToParse, null, out value, out _);
+
+        public static bool TryParse(Units units, ForgeTypeId specTypeId, string stringToParse, out double value, out string message) =>
+            TryParse(units, specTypeId, stringToParse, null, out value, out message);
+
         /// <summary>Reads a number, with or without a unit symbol; without one it is in the spec's unit.</summary>
         public static bool TryParse(Units units, ForgeTypeId specTypeId, string stringToParse, ValueParsingOptions valueParsingOptions, out double value, out string message)
         {

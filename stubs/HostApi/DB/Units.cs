@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
         public Units(UnitSystem unitSystem)
         {
             m_formatOptions[SpecTypeId.Length] = new FormatOptions(unitSystem == UnitSystem.Metric ? UnitTypeId.Millimeters : UnitTypeId.Feet);
+            m_formatOptions[SpecTypeId.ReinforcementLength] = new FormatOptions(m_formatOptions[SpecTypeId.Length]);
+            m_formatOptions[SpecTypeId.BarDiameter] = new FormatOptions(m_formatOptions[SpecTypeId.Length]);
         }
 
         public DigitGroupingSymbol DigitGroupingSymbol { get; set; } = DigitGroupingSymbol.Comma;

@@ -9,5 +9,10 @@ namespace Autodesk.Revit.DB
         public bool IsTemplate { get; set; }
         public string Title => Name;
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
+        /// <summary>Towards the viewer: kept in the model as the parameter "ViewDirection" ("x,y,z"); a plan looks down.</summary>
+        public XYZ ViewDirection => ParameterValues.TryGetValue(nameof(ViewDirection), out var value) && value is string text
+            ? new XYZ(double.Parse(text.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(text.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture),
+                double.Parse(text.Split(',')[2], System.Globalization.CultureInfo.InvariantCulture))
+            : XYZ.BasisZ;
     }
 }

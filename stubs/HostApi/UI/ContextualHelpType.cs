@@ -6,5 +6,6 @@ namespace Autodesk.Revit.UI
         None,
         Url,
         ContextId,
+        ChmFile,
     }
 }

@@ -13,7 +13,11 @@ namespace Autodesk.Revit.UI
 
         public Document Document { get; }
         public Autodesk.Revit.UI.Selection.Selection Selection { get; }
-        public View ActiveView { get; set; }
+        public View ActiveView
+        {
+            get => Document.ActiveView;
+            set => Document.ActiveView = value;
+        }
         public View ActiveGraphicalView => ActiveView;
 
         public void RefreshActiveView() { }

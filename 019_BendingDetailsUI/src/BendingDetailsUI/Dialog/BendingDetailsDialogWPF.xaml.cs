@@ -101,10 +101,10 @@ namespace BendingDetailsUI.Dialog
       fillComboWithLineTypes(properties, m_doc);
 
       //Representation mode of parameters
-      this.comboBoxParametersRepresetation.Items.Add(Resources.string_paramters_values);
+      this.comboBoxParametersRepresetation.Items.Add(Properties.Resources.string_paramters_values);
       // Item 0 must stay the "values" entry, because areParamsShownByValue compares the selection
       // with Items[0].
-      this.comboBoxParametersRepresetation.Items.Add(Resources.string_parameters_name);
+      this.comboBoxParametersRepresetation.Items.Add(Properties.Resources.string_parameters_name);
       // This assignment raises comboBoxParametersRepresetation_SelectionChanged while
       // m_isInitializingControls is true.
       this.comboBoxParametersRepresetation.SelectedIndex =
@@ -112,9 +112,9 @@ namespace BendingDetailsUI.Dialog
           BendingDetailDisplayParametersOptions.DisplayValue ? 0 : 1;
 
       //Representation of segments
-      this.comboBoxSegmentRepresentaiton.Items.Add(Resources.StringRepresentationStandard);
-      this.comboBoxSegmentRepresentaiton.Items.Add(Resources.StringRepresentationUnfold);
-      this.comboBoxSegmentRepresentaiton.Items.Add(Resources.StringRepresentationOffset);
+      this.comboBoxSegmentRepresentaiton.Items.Add(Properties.Resources.StringRepresentationStandard);
+      this.comboBoxSegmentRepresentaiton.Items.Add(Properties.Resources.StringRepresentationUnfold);
+      this.comboBoxSegmentRepresentaiton.Items.Add(Properties.Resources.StringRepresentationOffset);
 
       // Any representation other than Standard or Unfolded is shown as item 2, the Offset entry.
       if (properties.SegmentsRepresentation ==
@@ -133,15 +133,15 @@ namespace BendingDetailsUI.Dialog
       }
 
       //Representation for 3D shapes
-      this.comboBox3dShapesRepresentation.Items.Add(Resources.string_3dbars_isometric);
-      this.comboBox3dShapesRepresentation.Items.Add(Resources.string_3dbars_plan);
+      this.comboBox3dShapesRepresentation.Items.Add(Properties.Resources.string_3dbars_isometric);
+      this.comboBox3dShapesRepresentation.Items.Add(Properties.Resources.string_3dbars_plan);
       this.comboBox3dShapesRepresentation.SelectedIndex =
           properties.RepresentaionOf3DShapes ==
           BendingDetailFor3DShapesOptions.Isometric ? 0 : 1;
 
       //Indication for varying dimensions
-      this.comboBoxVaryingRebarDimension.Items.Add(Resources.string_multiple_values_indication);
-      this.comboBoxVaryingRebarDimension.Items.Add(Resources.string_calculate_min_max);
+      this.comboBoxVaryingRebarDimension.Items.Add(Properties.Resources.string_multiple_values_indication);
+      this.comboBoxVaryingRebarDimension.Items.Add(Properties.Resources.string_calculate_min_max);
       this.comboBoxVaryingRebarDimension.SelectedIndex =
           properties.MultipleValuesIndicatorOption ==
           BendingDetailCustomFieldMultipleValuesIndicatorOptions.Indicate ? 0 : 1;
@@ -171,8 +171,8 @@ namespace BendingDetailsUI.Dialog
       this.comboBoxShowLengthsAs.IsEnabled = segDimEnabled;
 
       //Linear
-      this.comboBoxShowLengthsAs.Items.Add(Resources.string_text);
-      this.comboBoxShowLengthsAs.Items.Add(Resources.string_dimension);
+      this.comboBoxShowLengthsAs.Items.Add(Properties.Resources.string_text);
+      this.comboBoxShowLengthsAs.Items.Add(Properties.Resources.string_dimension);
       // Item 1 is Dimension, so any other option maps to Text at index 0.
       this.comboBoxShowLengthsAs.SelectedIndex =
           properties.SegmentLengthsDisplayOption ==
@@ -182,8 +182,8 @@ namespace BendingDetailsUI.Dialog
       this.labelShowArcLengthsAs.IsEnabled = segDimEnabled;
       this.comboBoxShowArcLengthsAs.IsEnabled = segDimEnabled;
 
-      this.comboBoxShowArcLengthsAs.Items.Add(Resources.string_text);
-      this.comboBoxShowArcLengthsAs.Items.Add(Resources.string_dimension);
+      this.comboBoxShowArcLengthsAs.Items.Add(Properties.Resources.string_text);
+      this.comboBoxShowArcLengthsAs.Items.Add(Properties.Resources.string_dimension);
       this.comboBoxShowArcLengthsAs.SelectedIndex =
           properties.SegmentLengthsForArcsDisplayOption ==
           BendingDetailSegmentLengthsDisplayOptions.Dimension ? 1 : 0;
@@ -205,8 +205,8 @@ namespace BendingDetailsUI.Dialog
       this.labelDimensionTextPosition.IsEnabled = segDimEnabled;
       this.comboBoxDimensionTextPosition.IsEnabled = segDimEnabled;
 
-      this.comboBoxDimensionTextPosition.Items.Add(Resources.String_Dim_Text_Pos_Outside);
-      this.comboBoxDimensionTextPosition.Items.Add(Resources.String_Dim_Text_Pos_Default);
+      this.comboBoxDimensionTextPosition.Items.Add(Properties.Resources.String_Dim_Text_Pos_Outside);
+      this.comboBoxDimensionTextPosition.Items.Add(Properties.Resources.String_Dim_Text_Pos_Default);
       this.comboBoxDimensionTextPosition.SelectedIndex =
           properties.SegmentLengthDimensionTextPosition ==
           BendingDetailDimensionTextPosition.BeyondDimension ? 0 : 1;
@@ -246,8 +246,8 @@ namespace BendingDetailsUI.Dialog
       this.comboBoxShowFor.IsEnabled = angleDimEnabled;
 
       //Angular Dim Options
-      this.comboBoxShowFor.Items.Add(Resources.string_angles_dif90degres);
-      this.comboBoxShowFor.Items.Add(Resources.string_all_angles);
+      this.comboBoxShowFor.Items.Add(Properties.Resources.string_angles_dif90degres);
+      this.comboBoxShowFor.Items.Add(Properties.Resources.string_all_angles);
       // Item 0 stands for AnglesOtherDifferent only; every other option selects "all angles".
       this.comboBoxShowFor.SelectedIndex =
           properties.AngularDimensionsDisplayOption ==
@@ -279,10 +279,10 @@ namespace BendingDetailsUI.Dialog
 
       
       this.comboBoxAngleMeasurement.Items.Add(
-                          Resources.StringAngleMeasurementInside);
+                          Properties.Resources.StringAngleMeasurementInside);
 
       this.comboBoxAngleMeasurement.Items.Add(
-                          Resources.StringAngleMeasurementOutside);
+                          Properties.Resources.StringAngleMeasurementOutside);
 
       this.comboBoxAngleMeasurement.SelectedIndex =
                               properties.AngularDimensionsMeasurementOptions ==
@@ -309,8 +309,8 @@ namespace BendingDetailsUI.Dialog
       this.labelAngleTextPosition.IsEnabled = angleDimEnabled;
       this.comboBoxAngleTextPosition.IsEnabled = angleDimEnabled;
 
-      this.comboBoxAngleTextPosition.Items.Add(Resources.String_Dim_Text_Pos_Outside);
-      this.comboBoxAngleTextPosition.Items.Add(Resources.String_Dim_Text_Pos_Default);
+      this.comboBoxAngleTextPosition.Items.Add(Properties.Resources.String_Dim_Text_Pos_Outside);
+      this.comboBoxAngleTextPosition.Items.Add(Properties.Resources.String_Dim_Text_Pos_Default);
       this.comboBoxAngleTextPosition.SelectedIndex =
           properties.AngularDimensionTextPosition ==
           BendingDetailDimensionTextPosition.BeyondDimension ? 0 : 1;
@@ -342,8 +342,8 @@ namespace BendingDetailsUI.Dialog
       this.labelDimType.IsEnabled = diamDimEnabled;
       this.comboBoxDinmensionType.IsEnabled = diamDimEnabled;
 
-      this.comboBoxDinmensionType.Items.Add(Resources.string_radial_dim);
-      this.comboBoxDinmensionType.Items.Add(Resources.string_diameter_dimension);
+      this.comboBoxDinmensionType.Items.Add(Properties.Resources.string_radial_dim);
+      this.comboBoxDinmensionType.Items.Add(Properties.Resources.string_diameter_dimension);
       // Radial is item 0; any other type maps to item 1, the diameter entry.
       this.comboBoxDinmensionType.SelectedIndex =
           properties.BendDiameterDimensionType ==
@@ -502,7 +502,7 @@ namespace BendingDetailsUI.Dialog
       //Params DisplayParametersOption
       m_editedProperties.ParametersDisplayOption =
           this.comboBoxParametersRepresetation.SelectedItem as string ==
-          Resources.string_paramters_values
+          Properties.Resources.string_paramters_values
           ?
           BendingDetailDisplayParametersOptions.DisplayValue
           :
@@ -511,7 +511,7 @@ namespace BendingDetailsUI.Dialog
       //3Dshapes
       m_editedProperties.RepresentaionOf3DShapes =
           this.comboBox3dShapesRepresentation.SelectedItem as string ==
-          Resources.string_3dbars_isometric
+          Properties.Resources.string_3dbars_isometric
           ?
           BendingDetailFor3DShapesOptions.Isometric
           :
@@ -520,7 +520,7 @@ namespace BendingDetailsUI.Dialog
       //Multiple values
       m_editedProperties.MultipleValuesIndicatorOption =
           this.comboBoxVaryingRebarDimension.SelectedItem as string ==
-          Resources.string_multiple_values_indication
+          Properties.Resources.string_multiple_values_indication
           ?
           BendingDetailCustomFieldMultipleValuesIndicatorOptions.Indicate
           :
@@ -528,13 +528,13 @@ namespace BendingDetailsUI.Dialog
 
       //Segments representation
       if (this.comboBoxSegmentRepresentaiton.SelectedItem as string ==
-          Resources.StringRepresentationStandard)
+          Properties.Resources.StringRepresentationStandard)
       {
         m_editedProperties.SegmentsRepresentation =
                           BendingDetailSegmentsRepresentation.Standard;
       }
       else if (this.comboBoxSegmentRepresentaiton.SelectedItem as string ==
-               Resources.StringRepresentationUnfold)
+               Properties.Resources.StringRepresentationUnfold)
       {
         m_editedProperties.SegmentsRepresentation =
                           BendingDetailSegmentsRepresentation.Unfolded;
@@ -593,14 +593,14 @@ namespace BendingDetailsUI.Dialog
 
       m_editedProperties.SegmentLengthsDisplayOption =
           this.comboBoxShowLengthsAs.SelectedItem as string ==
-          Resources.string_dimension
+          Properties.Resources.string_dimension
           ?
           BendingDetailSegmentLengthsDisplayOptions.Dimension
           : BendingDetailSegmentLengthsDisplayOptions.Text;
       
       m_editedProperties.SegmentLengthsForArcsDisplayOption =
           this.comboBoxShowArcLengthsAs.SelectedItem as string ==
-          Resources.string_dimension
+          Properties.Resources.string_dimension
           ?
           BendingDetailSegmentLengthsDisplayOptions.Dimension
           : BendingDetailSegmentLengthsDisplayOptions.Text;
@@ -613,7 +613,7 @@ namespace BendingDetailsUI.Dialog
 
       m_editedProperties.SegmentLengthDimensionTextPosition =
           this.comboBoxDimensionTextPosition.SelectedItem as string ==
-          Resources.String_Dim_Text_Pos_Outside
+          Properties.Resources.String_Dim_Text_Pos_Outside
           ?
           BendingDetailDimensionTextPosition.BeyondDimension
           :
@@ -654,7 +654,7 @@ namespace BendingDetailsUI.Dialog
           this.checkBoxAngles.IsChecked.GetValueOrDefault();
 
       m_editedProperties.AngularDimensionsDisplayOption =
-          this.comboBoxShowFor.SelectedItem as string == Resources.string_angles_dif90degres
+          this.comboBoxShowFor.SelectedItem as string == Properties.Resources.string_angles_dif90degres
           ?
           BendingDetailAngularDimensionsDisplayOptions.AnglesOtherDifferent
           :
@@ -668,7 +668,7 @@ namespace BendingDetailsUI.Dialog
 
       m_editedProperties.AngularDimensionsMeasurementOptions =
           this.comboBoxAngleMeasurement.SelectedItem as string ==
-          Resources.StringAngleMeasurementInside
+          Properties.Resources.StringAngleMeasurementInside
           ?
           BendingDetailAngularDimensionsMeasurementOptions.Inside
           :
@@ -676,7 +676,7 @@ namespace BendingDetailsUI.Dialog
 
       m_editedProperties.AngularDimensionTextPosition =
           this.comboBoxAngleTextPosition.SelectedItem as string ==
-          Resources.String_Dim_Text_Pos_Outside
+          Properties.Resources.String_Dim_Text_Pos_Outside
           ?
           BendingDetailDimensionTextPosition.BeyondDimension
           :
@@ -712,7 +712,7 @@ namespace BendingDetailsUI.Dialog
       }
 
       m_editedProperties.BendDiameterDimensionType =
-          this.comboBoxDinmensionType.SelectedItem as string == Resources.string_radial_dim
+          this.comboBoxDinmensionType.SelectedItem as string == Properties.Resources.string_radial_dim
           ?
           BendingDetailBendDiameterDimensionType.Radial
           : BendingDetailBendDiameterDimensionType.Diameter;

@@ -13,6 +13,7 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.ExternalResourceService] = new ExternalService(BuiltInExternalServices.ExternalResourceService),
             [BuiltInExternalServices.StructuralSectionsService] = new SingleServerService(BuiltInExternalServices.StructuralSectionsService),
             [BuiltInExternalServices.ExternalParameterService] = new SingleServerService(BuiltInExternalServices.ExternalParameterService),
+            [BuiltInExternalServices.CustomFieldEditPropertiesService] = new ExternalService(BuiltInExternalServices.CustomFieldEditPropertiesService),
         };
 
         /// <summary>The service of this id; null when the host has none.</summary>
