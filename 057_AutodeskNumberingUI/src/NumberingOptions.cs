@@ -22,7 +22,7 @@ namespace Autodesk.NumberingUI
     {
       // Hashes the same two fields that Equals compares, which keeps equal parameters in the same
       // bucket.
-      return HashCode.Combine(obj.ParameterId, obj.NumberingParameterType);
+      return (obj.ParameterId, obj.NumberingParameterType).GetHashCode();
     }
   }
 

@@ -1,7 +1,6 @@
 using Autodesk.NumberingUI.RevitCommandHandlers;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
-using Autodesk.Windows;
 
 namespace Autodesk.NumberingUI
 {

@@ -14,6 +14,12 @@ namespace Autodesk.UI.Windows
             new WindowInteropHelper(this).Owner = parent;
         }
 
+        /// <summary>Places the window at the middle of the native window of this handle; with no such window, at the middle of the screen.</summary>
+        public void CenterOnWindow(IntPtr parent)
+        {
+            WindowStartupLocation = parent == IntPtr.Zero ? WindowStartupLocation.CenterScreen : WindowStartupLocation.CenterOwner;
+        }
+
         /// <summary>Shows the window's contextual help; true when the window has help. F1 and the dialogs' Help link call it.</summary>
         protected virtual bool OnContextHelp()
         {

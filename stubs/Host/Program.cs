@@ -1,5 +1,5 @@
 // Stand-in for the host CAD program: its start.
-//   Host.exe [--addins FOLDER] [--journal JOURNAL.txt] [--playback JOURNAL.txt] [--model MODEL.json] [--save OUT.json] [JOB ...]
+//   Host.exe [--addins FOLDER] [--debug MODE] [--journal JOURNAL.txt] [--playback JOURNAL.txt] [--model MODEL.json] [--save OUT.json] [JOB ...]
 // A job is a host command id that an add-in binds (ID_...), or the name or class of a manifest command.
 using System;
 using System.Collections.Generic;
@@ -21,6 +21,8 @@ namespace Host
                 {
                     case "--addins": folder = args[++i]; break;
                     case "--model": model = args[++i]; break;
+                    // A debug mode of the host set for this run, as its debug settings would.
+                    case "--debug": Autodesk.Revit.ApplicationServices.Application.DebugModes.Add(args[++i]); break;
                     case "--save": save = args[++i]; break;
                     case "--journal": Autodesk.Revit.ApplicationServices.Journal.FilePath = args[++i]; break;
                     case "--playback": playback = args[++i]; break;

@@ -163,7 +163,7 @@ namespace Autodesk.NumberingUI.GUI
                     return true;
                 }
 
-                return param.Name.Contains(searchStr, StringComparison.OrdinalIgnoreCase);
+                return param.Name.IndexOf(searchStr, StringComparison.OrdinalIgnoreCase) >= 0;
             }
             else if (string.IsNullOrEmpty(searchStr))
             {

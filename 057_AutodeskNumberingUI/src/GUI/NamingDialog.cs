@@ -47,7 +47,7 @@ namespace Autodesk.NumberingUI.GUI
             PreviousName = oldName;
             WindowTitle = title;
             TakenNames = takenNames;
-            NewName = new string(oldName);
+            NewName = new string(oldName.ToCharArray());
             InitializeComponent();
             DataContext = this;
             okButton.Click += OkButton_Click;

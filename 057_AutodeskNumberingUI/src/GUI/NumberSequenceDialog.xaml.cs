@@ -382,7 +382,7 @@ namespace Autodesk.NumberingUI.GUI
                     return true;
                 }
 
-                return numberingSequence.SequenceNameUI.Contains(filterPartitionTextBoxText, StringComparison.OrdinalIgnoreCase);
+                return numberingSequence.SequenceNameUI.IndexOf(filterPartitionTextBoxText, StringComparison.OrdinalIgnoreCase) >= 0;
             }
 
             if (string.IsNullOrEmpty(filterPartitionTextBoxText))

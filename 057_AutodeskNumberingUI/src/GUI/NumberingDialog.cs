@@ -84,8 +84,8 @@ namespace  Autodesk.NumberingUI.GUI {
         var information = item as NumberingTemplateInfo;
         if (string.IsNullOrEmpty(searchString))
           return true;
-        return information.Name.Contains(searchString, StringComparison.OrdinalIgnoreCase) ||
-                information.Scopes.Contains(searchString, StringComparison.OrdinalIgnoreCase);
+        return information.Name.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0 ||
+                information.Scopes.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0;
       }
       else
       {
@@ -189,7 +189,7 @@ namespace  Autodesk.NumberingUI.GUI {
               // and no matching, partitioning or geometry rules.
               var newInteractionTemplate = new NumberingTemplateInfo(this.Document, null, prt.NewName,
               categories, scopeDialog.NumberingOutputParameter.Parameter, new List<NumberingParameter>() { }, new List<NumberingParameter>() { },
-              needsToBeSaved: true, priority: this.ComputePriority(), matchGeometry: false, useBuiltInMatchingForCategories: Utilities.HasBuiltInDescriptors(categories));
+              enabled: true, priority: this.ComputePriority(), matchGeometry: false, useBuiltInMatchingForCategories: Utilities.HasBuiltInDescriptors(categories));
 
               this.NumberingTemplatesDataSource.Add(newInteractionTemplate);
               MainDiagNumberingTemplates.SelectedIndex = NumberingTemplatesDataSource.Count - 1;
@@ -208,7 +208,7 @@ namespace  Autodesk.NumberingUI.GUI {
       // The buttons pass the selected set's Name through a binding, and sets are found by name, so
       // names must stay unique. With no selection the lookup gives null and the handler returns.
       var info = ((Button)sender).CommandParameter.ToString();
-      var templateToCopy = this.NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString(), null);
+      var templateToCopy = this.NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString());
 
       if (templateToCopy == null)
         return;
@@ -232,7 +232,7 @@ namespace  Autodesk.NumberingUI.GUI {
     private void NavigateNamingButton_Click(object sender, RoutedEventArgs e)
     {
       var info = ((Button)sender).CommandParameter.ToString();
-      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString(), null);
+      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString());
 
       if (template == null)
         return;
@@ -249,7 +249,7 @@ namespace  Autodesk.NumberingUI.GUI {
     private void NavigateScopesButton_Click(object sender, RoutedEventArgs e)
     {
       var info = ((Button)sender).CommandParameter.ToString();
-      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString(), null);
+      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString());
 
       if (template == null)
         return;
@@ -300,7 +300,7 @@ namespace  Autodesk.NumberingUI.GUI {
     private void NavigateMatchingButton_Click(object sender, RoutedEventArgs e)
     {
       var info = ((Button)sender).CommandParameter.ToString();
-      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString(), null);
+      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString());
 
       if (template == null)
         return;
@@ -328,7 +328,7 @@ namespace  Autodesk.NumberingUI.GUI {
     private void NavigateFormattingButton_Click(object sender, RoutedEventArgs e)
     {
       var info = ((Button)sender).CommandParameter.ToString();
-      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString(), null);
+      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString());
 
       if (template == null)
         return;
@@ -363,7 +363,7 @@ namespace  Autodesk.NumberingUI.GUI {
       // This puts back the index read before the parameter was taken, so the same row stays
       // selected.
       this.MainDiagNumberingTemplates.SelectedIndex = previousIndex;
-      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString(), null);
+      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString());
       if (template == null) return;
       // The number sequence dialog edits the document directly. This group folds those edits into
       // one undo step. It is assimilated whatever the dialog returns, so the step is kept even
@@ -388,7 +388,7 @@ tg.Assimilate();
     private void NavigatePartitionsButton_Click(object sender, RoutedEventArgs e)
     {
       var info = ((Button)sender).CommandParameter.ToString();
-      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString(), null);
+      var template = NumberingTemplatesDataSource.FirstOrDefault(n => n.Name == info.ToString());
 
       if (template == null)
         return;

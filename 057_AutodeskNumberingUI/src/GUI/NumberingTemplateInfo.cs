@@ -313,7 +313,7 @@ namespace Autodesk.NumberingUI.GUI
             if (parameters.Any())
             {
                 var stringParams = parameters.Select(param => param.ParameterToString(_document));
-                parmStringList.AddRange(sort ? stringParams.Order() : stringParams);
+                parmStringList.AddRange(sort ? stringParams.OrderBy(name => name) : stringParams);
             }
 
             if (matchGeometry)
@@ -719,7 +719,7 @@ namespace Autodesk.NumberingUI.GUI
 
             foreach (var param in formatSettings.GetParameters())
             {
-                var paramInfo = formatParams.FirstOrDefault(p => p.Parameter.Equal(param.GetParameter()), null);
+                var paramInfo = formatParams.FirstOrDefault(p => p.Parameter.Equal(param.GetParameter()));
                 if (paramInfo != null)
                 {
                     FormattingParameterInfo formattingParameterInfo;

@@ -286,7 +286,7 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 				return true;
 			}
 			// Case-insensitive substring match, e.g. "len" matches "Length".
-			return parameterInfo.Name.Contains(text, StringComparison.OrdinalIgnoreCase);
+			return parameterInfo.Name.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
 		}
 		if (string.IsNullOrEmpty(text))
 		{
@@ -382,7 +382,7 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 		}
 		availableParameterList.SelectedIndex = num;
 		SelectedParameters.Add(parameterInfo);
-		SelectedParameters.Order();
+		SelectedParameters.OrderBy(parameter => parameter);
 		selectedParameterList.SelectedItem = parameterInfo;
 		UpdateAvailableParamsCount();
 		RefreshButtonBindings();

@@ -308,7 +308,7 @@ namespace Autodesk.NumberingUI.GUI
             }
 
             // This is a case-insensitive substring test, so "all" matches "Walls".
-            if (category.Name.Contains(ScopeDiagFilterCategoriesTextBox.Text, StringComparison.OrdinalIgnoreCase))
+            if (category.Name.IndexOf(ScopeDiagFilterCategoriesTextBox.Text, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 return ConcatenateUncheckedFilter(category, true);
             }
@@ -317,7 +317,7 @@ namespace Autodesk.NumberingUI.GUI
             // applied to the first matching child, not to the parent.
             foreach(var subcategory in category.Children)
             {
-                if (subcategory.Name.Contains(ScopeDiagFilterCategoriesTextBox.Text, StringComparison.OrdinalIgnoreCase))
+                if (subcategory.Name.IndexOf(ScopeDiagFilterCategoriesTextBox.Text, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     return ConcatenateUncheckedFilter(subcategory, true);
                 }

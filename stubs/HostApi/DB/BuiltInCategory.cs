@@ -16,5 +16,7 @@ namespace Autodesk.Revit.DB
         OST_Rebar,
         OST_Splices,
         OST_Cranks,
+        OST_Coupler,
+        OST_FabricReinforcement,
     }
 }

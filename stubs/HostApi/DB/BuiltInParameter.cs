@@ -9,5 +9,10 @@ namespace Autodesk.Revit.DB
         ALL_MODEL_INSTANCE_COMMENTS,
         REBAR_SPLICE_LENGTH_MULT,
         REBAR_SPLICE_STAGGER_MULT,
+        // The numbering schemas' own parameters: the number an element has, its number type, and a schema's name and id in a label.
+        STRUCTURAL_NUMBERING_PARAM_ID = -1002060,
+        STRUCTURAL_NUMBERTYPE_PARAM_ID,
+        NumberingTemplateName = -1002050,
+        NumberingTemplateId = -1002051,
     }
 }

@@ -15,6 +15,17 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
         public string Name { get; }
         public BuiltInCategory BuiltInCategory { get; }
+        /// <summary>The category this one is a subcategory of; the host's built-in categories stand on their own.</summary>
+        public Category Parent => null;
+        public bool IsValid => IsBuiltInCategoryValid(BuiltInCategory);
+        public bool IsVisibleInUI => IsValid;
+
+        /// <summary>Analytical categories, annotation categories (views, sheets and what is drawn on them), and model categories.</summary>
+        public CategoryType CategoryType =>
+            BuiltInCategory.ToString().Contains("Analytical") ? CategoryType.AnalyticalModel
+            : Array.IndexOf(new[] { BuiltInCategory.OST_Sheets, BuiltInCategory.OST_TitleBlocks, BuiltInCategory.OST_Views, BuiltInCategory.OST_TextNotes,
+                BuiltInCategory.OST_Lines }, BuiltInCategory) >= 0 ? CategoryType.Annotation
+            : CategoryType.Model;
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
 
         public static bool IsBuiltInCategoryValid(BuiltInCategory builtInCategory) =>

@@ -54,6 +54,9 @@ namespace Autodesk.Revit.DB
         private ProjectInfo m_projectInfo;
 
         public Units GetUnits() => m_units;
+
+        /// <summary>The document's settings: its categories.</summary>
+        public Settings Settings => new Settings(this);
         public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);
         /// <summary>The view the user works in; the user interface sets it.</summary>
         public View ActiveView { get; internal set; }

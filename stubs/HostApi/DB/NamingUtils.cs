@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB
 {
     public static class NamingUtils
     {
+        /// <summary>Whether a name can be given to an element: not empty, and none of the characters the host keeps for itself.</summary>
+        public static bool IsValidName(string name) => !string.IsNullOrEmpty(name) && name.IndexOfAny(@"\:{}[]|;<>?`~".ToCharArray()) < 0;
+
         public static int CompareNames(string nameA, string nameB)
         {
             var a = Regex.Split(nameA ?? string.Empty, "([0-9]+)");

@@ -18,5 +18,8 @@ namespace Autodesk.Revit.UI.Selection
         public ICollection<ElementId> GetElementIds() => m_selected.Where(id => m_document.GetElement(id) != null).ToList();
 
         public void SetElementIds(ICollection<ElementId> elementIds) => m_selected = elementIds.ToList();
+
+        /// <summary>References to the selected elements.</summary>
+        public IList<Reference> GetReferences() => GetElementIds().Select(id => new Reference(m_document.GetElement(id))).ToList();
     }
 }
