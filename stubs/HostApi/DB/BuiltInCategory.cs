@@ -12,6 +12,8 @@ namespace Autodesk.Revit.DB
         OST_Windows,
         OST_GenericModel,
         OST_TextNotes,
+        OST_ElectricalAnalyticalNodes,
+        OST_ElectricalCircuits,
         OST_Lines,
         OST_Rebar,
         OST_Splices,

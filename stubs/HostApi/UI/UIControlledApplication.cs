@@ -21,6 +21,9 @@ namespace Autodesk.Revit.UI
         /// <summary>The host's main window: the stand-in has none.</summary>
         public System.IntPtr MainWindowHandle => System.IntPtr.Zero;
 
+        /// <summary>The host's running user interface, which the host's own add-ins reach from here.</summary>
+        public UIApplication getUIApplication() => m_uiApplication;
+
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.CreateAddInCommandBinding(revitCommandId);
 
         public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.RemoveAddInCommandBinding(revitCommandId);
