@@ -59,7 +59,7 @@ public static class MacroUtility
         {
             case MacroExtenalCommand.SDK:
                 var sdkPath = GetValidPath(Properties.Settings.Default.DotNetSDKBin, MacroUtility.MacroExtenalCommand.SDK);
-                if (!Path.Exists(sdkPath))
+                if (!File.Exists(sdkPath))
                     return;
                 binFile = sdkPath;
                 // Puts the tool's own folder first in PATH, ahead of the machine, user and process
@@ -69,7 +69,7 @@ public static class MacroUtility
             case MacroExtenalCommand.IDE:
                 var dotnetPath = GetValidPath(Properties.Settings.Default.DotNetSDKBin, MacroUtility.MacroExtenalCommand.SDK);
                 var vscodePath = GetValidPath(Properties.Settings.Default.VSCodeBin, MacroUtility.MacroExtenalCommand.IDE);
-                if (!Path.Exists(dotnetPath) || !Path.Exists(vscodePath))
+                if (!File.Exists(dotnetPath) || !File.Exists(vscodePath))
                     return;
                 binFile = vscodePath;
                 // The editor also gets the SDK folder on its PATH, so it can find dotnet.
@@ -239,7 +239,7 @@ public static class MacroUtility
         var list = Directory.GetDirectories(sdkVersionRootPath);
         // The order is descending by string, not by version. For example, "8.0.100" sorts above
         // "8.0.1000", so the first match is not always the newest.
-        foreach (var dir in list.Where(v => !string.IsNullOrEmpty(v)).OrderDescending())
+        foreach (var dir in list.Where(v => !string.IsNullOrEmpty(v)).OrderByDescending(v => v))
         {
             if (Version.TryParse(System.IO.Path.GetFileName(dir), out Version v) && v.Major == 8)
             {

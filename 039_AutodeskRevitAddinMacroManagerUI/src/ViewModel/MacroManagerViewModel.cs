@@ -8,7 +8,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.Macros;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Macros;
-using Autodesk.Windows;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -37,8 +36,9 @@ namespace Autodesk.Revit.Addin.MacroManagerUI.ViewModel
         private MacrosStatus _macrosStatus;
         private MacroItemViewModel _selectedMacroItem;
         private ObservableCollection<MacroModuleTreeItemViewModel> _macroModuleViewModels;
-        private CommandHandler<Window> _runMacroCommand;
-        private CommandHandler<Window> _closeCommand;
+        // Kept as objects: their type names a WPF window, and a runtime without WPF could not load this class otherwise.
+        private object _runMacroCommand;
+        private object _closeCommand;
         private CommandHandler<string> _missingComponentsCommand;
         private CommandHandler _exceptionCommand;
         private CommandHandler _howToCreateMacroLinkCommand;
@@ -198,7 +198,7 @@ namespace Autodesk.Revit.Addin.MacroManagerUI.ViewModel
                         }
                     });
                 }
-                return _runMacroCommand;
+                return (CommandHandler<Window>)_runMacroCommand;
             }
         }
 
@@ -213,7 +213,7 @@ namespace Autodesk.Revit.Addin.MacroManagerUI.ViewModel
                         window?.Close();
                     });
                 }
-                return _closeCommand;
+                return (CommandHandler<Window>)_closeCommand;
             }
         }
 

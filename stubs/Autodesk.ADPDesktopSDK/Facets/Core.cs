@@ -23,6 +23,9 @@ namespace Autodesk.ADPDesktopSDK.Facets
             Plugin = 1 << 9,
             Device = 1 << 10,
             Time = 1 << 11,
+            Component = 1 << 12,
+            Normal = 1 << 14,
+            Session = 1 << 15,
         }
 
         [Flags]
@@ -35,6 +38,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             Product = 1 << 3,
             Waypoint = 1 << 4,
             Perfomance = 1 << 5,
+            Component = 1 << 7,
         }
 
         private readonly List<Facet> m_facets = new List<Facet>();
