@@ -23,6 +23,7 @@ namespace Host
             ["PARAMETER_SELECT_PROHIBITING_DATA_TYPES"] = session => SelectParameter(session, (server, doc, names) =>
                 server.SelectParameterProhibitingDataTypes(doc, new[] { SpecTypeId.Length }, new ProjectParameterAccess(), names, false)),
             ["PARAMETERS_MANAGE"] = ManageParameters,
+            ["MACRO_MANAGER"] = MacroManagerJob.Show,
             ["REBAR_SPLIT"] = SplitRebar,
             ["BENDING_DETAIL_FIELD_PROPERTIES"] = EditBendingDetailField,
             ["BAR_TYPE_SPLICE_LENGTHS"] = session => EditBarType(session, RebarSpliceTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_SPLICE_LENGTHS"),
