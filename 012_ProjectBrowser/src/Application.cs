@@ -12,7 +12,8 @@ namespace ProjectBrowser
     /// </summary>
     public class Application : IExternalApplication
     {
-        private ProjectBrowserFrame browserFrame;
+        // Kept as an object: the pane is a WPF page, and a runtime without WPF could not load this class otherwise.
+        private object browserFrame;
         private DocumentEventObserver docEventObserver;
 
         public static UIControlledApplication UIApp { get; protected set; }
@@ -40,7 +41,7 @@ namespace ProjectBrowser
             // Reuses the built-in view browser's pane id, so this frame takes the place of that
             // pane rather than adding a second one.
             uiApplication.RegisterDockablePane(new DockablePaneId(BuiltInDockablePanes.ViewBrowser.Guid),
-                "Project Browser", browserFrame);
+                "Project Browser", (ProjectBrowserFrame)browserFrame);
             uiApplication.ThemeChanged += ThemeChanged;
             uiApplication.DockableFrameVisibilityChanged += DockableFrameVisibleChanged;
             // Language is set once at startup. getLanguage on the page side reads this cached
@@ -78,7 +79,7 @@ namespace ProjectBrowser
             try
             {
                 UITheme theme = UIThemeManager.CurrentTheme;
-                browserFrame.UpdateBrowserFrameBackground();
+                ((ProjectBrowserFrame)browserFrame).UpdateBrowserFrameBackground();
                 EventDispatcher.Instance?.DispatchEvent(EventConstants.themeChanged, theme);
             }
             catch (Exception e)
@@ -104,7 +105,7 @@ namespace ProjectBrowser
             }
             else
             {
-                browserFrame.Refresh();
+                ((ProjectBrowserFrame)browserFrame).Refresh();
             }
         }
 

@@ -33,8 +33,6 @@ namespace ProjectBrowser
             ControlledApplication application = uiApplication.ControlledApplication;
             if (application != null)
             {
-                // These two document handlers are added here, but only the UI handlers are removed
-                // on unregister.
                 application.DocumentSavedAs += DocumentSavedAs;
                 application.ProjectBrowserDataChanged += ProjectBrowserDataChanged;
             }
@@ -50,6 +48,8 @@ namespace ProjectBrowser
             {
                 uiApplication.ViewActivated -= ViewActivated;
                 uiApplication.DockableFrameFocusChanged -= DockableFrameFocusChanged;
+                uiApplication.ControlledApplication.DocumentSavedAs -= DocumentSavedAs;
+                uiApplication.ControlledApplication.ProjectBrowserDataChanged -= ProjectBrowserDataChanged;
             }
         }
 

@@ -24,6 +24,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             Device = 1 << 10,
             Time = 1 << 11,
             Component = 1 << 12,
+            apsWebBrowser = 1 << 13,
             Normal = 1 << 14,
             Session = 1 << 15,
         }
@@ -38,6 +39,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             Product = 1 << 3,
             Waypoint = 1 << 4,
             Perfomance = 1 << 5,
+            aptInteraction = 1 << 6,
             Component = 1 << 7,
         }
 

@@ -5,5 +5,6 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
     {
         WebView,
         WebView2,
+        Native,
     }
 }

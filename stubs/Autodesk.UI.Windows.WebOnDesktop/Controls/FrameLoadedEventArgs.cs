@@ -11,5 +11,10 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
         }
 
         public string Url { get; }
+
+        /// <summary>Whether the frame is the page's main one, not one of its sub-frames.</summary>
+        public bool IsMainFrame { get; set; } = true;
+
+        public bool Success { get; set; } = true;
     }
 }

@@ -29,7 +29,7 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
                 HostObjects = hostObjects.HostObjects;
                 IsBrowserInitializedChanged?.Invoke(this, new IsBrowerInitializedChangedEventArgs(true));
                 FrameLoadStart?.Invoke(this, new FrameLoadStartEventArgs(Address));
-                FrameLoaded?.Invoke(this, new FrameLoadedEventArgs(Address));
+                FrameLoaded?.Invoke(this, new FrameLoadedEventArgs(Address) { IsMainFrame = true, Success = true });
             };
         }
 
@@ -44,12 +44,16 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
 
         public string Address { get; set; }
 
+        /// <summary>Whether the page's DOM events are reported.</summary>
+        public bool EnableDomElementEvents { get; set; } = true;
+
         /// <summary>The page shown when the address fails to load.</summary>
         public string ErrorPageAddress { get; set; }
 
         public System.Drawing.Color BackgroundColor { get; set; }
 
         public event EventHandler<IsBrowerInitializedChangedEventArgs> IsBrowserInitializedChanged;
+        public event EventHandler<BrowserInitializationFailedArgs> BrowserInitializationFailed;
         public event EventHandler<RegisterHostObjectsEventArgs> RegisterHostObjects;
         public event EventHandler<FrameLoadedEventArgs> FrameLoaded;
         public event EventHandler<FrameLoadStartEventArgs> FrameLoadStart;
@@ -60,6 +64,13 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
         public IDictionary<string, object> HostObjects { get; private set; } = new Dictionary<string, object>();
         public IDictionary<string, string> VirtualHostFolders { get; } = new Dictionary<string, string>();
         public IList<string> Scripts { get; } = new List<string>();
+        public IList<string> WebMessages { get; } = new List<string>();
+
+        /// <summary>Sends the page a message: no page runs here, so it is kept.</summary>
+        public void PostWebMessage(string message) => WebMessages.Add(message);
+
+        /// <summary>Moves the native browser window over the control: the stand-in has no native window.</summary>
+        public void UpdateWindowPos() { }
 
         public void SetVirtualHostNameToFolderMapping(string hostName, string folderPath) => VirtualHostFolders[hostName] = folderPath;
 

@@ -35,6 +35,7 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
         public event EventHandler<DocumentOpeningEventArgs> DocumentOpening;
         public event EventHandler<DocumentSavedAsEventArgs> DocumentSavedAs;
+        public event EventHandler<ProjectBrowserDataChangedEventArgs> ProjectBrowserDataChanged;
         public event EventHandler<GetHubsRequestedEventArgs> GetHubsRequested;
         public event EventHandler<GetProjectsRequestedEventArgs> GetProjectsRequested;
         public event EventHandler<GetFolderContentsRequestedEventArgs> GetFolderContentsRequested;
@@ -160,6 +161,18 @@ namespace Autodesk.Revit.ApplicationServices
 
         public void RaiseDocumentSaved(Document document) => DocumentSaved?.Invoke(this, new DocumentSavedEventArgs(document));
 
-        internal void RaiseDocumentChanged(DocumentChangedEventArgs args) => DocumentChanged?.Invoke(this, args);
+        internal void RaiseDocumentChanged(DocumentChangedEventArgs args)
+        {
+            DocumentChanged?.Invoke(this, args);
+            // The project browser's tree no longer matches the document: the browser tells so.
+            if (!Autodesk.Revit.UI.ProjectBrowserDataProvider.IsBrowserDataClean(args.GetDocument()))
+            {
+                RaiseProjectBrowserDataChanged(args.GetDocument(), false, false);
+            }
+        }
+
+        /// <summary>Stand-in plumbing: the project browser's tree, or only its status, changed.</summary>
+        public void RaiseProjectBrowserDataChanged(Document document, bool isStatusChanged, bool shouldScroll) =>
+            ProjectBrowserDataChanged?.Invoke(this, new ProjectBrowserDataChangedEventArgs(document, isStatusChanged, shouldScroll));
     }
 }

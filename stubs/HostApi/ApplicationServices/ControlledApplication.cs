@@ -27,6 +27,8 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSavedEventArgs> DocumentSaved { add => m_application.DocumentSaved += value; remove => m_application.DocumentSaved -= value; }
         public event EventHandler<DocumentChangedEventArgs> DocumentChanged { add => m_application.DocumentChanged += value; remove => m_application.DocumentChanged -= value; }
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized { add => m_application.ApplicationInitialized += value; remove => m_application.ApplicationInitialized -= value; }
+        public event EventHandler<DocumentSavedAsEventArgs> DocumentSavedAs { add => m_application.DocumentSavedAs += value; remove => m_application.DocumentSavedAs -= value; }
+        public event EventHandler<ProjectBrowserDataChangedEventArgs> ProjectBrowserDataChanged { add => m_application.ProjectBrowserDataChanged += value; remove => m_application.ProjectBrowserDataChanged -= value; }
         public event EventHandler<ExtendedApiToConfigureEventArgs> ExtendedApiToConfigure { add => m_application.ExtendedApiToConfigure += value; remove => m_application.ExtendedApiToConfigure -= value; }
 
         public void WriteJournalComment(string comment, bool addTimeStamp) => m_application.WriteJournalComment(comment, addTimeStamp);

@@ -11,7 +11,63 @@ namespace Autodesk.Revit.UI
         public UIApplication(Application application)
         {
             Application = application;
+            // A new host's project browser shows its own pane until an add-in registers one in its place.
+            ProjectBrowserDataProvider.ActiveUIDocumentProvider = () => ActiveUIDocument;
+            ProjectBrowserDataProvider.AddinPaneRegistered = false;
+            ProjectBrowserDataProvider.PaneShown = false;
         }
+
+        internal readonly Dictionary<System.Guid, DockablePaneProviderData> Panes = new Dictionary<System.Guid, DockablePaneProviderData>();
+
+        public event System.EventHandler<Autodesk.Revit.UI.Events.ThemeChangedEventArgs> ThemeChanged;
+        public event System.EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> ViewActivated;
+        public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
+        public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
+
+        /// <summary>Registers an add-in's pane; the host asks its provider how to set it up at once. The project browser's id puts it in that pane's place.</summary>
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
+        {
+            if (Panes.ContainsKey(id.Guid))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException($"A pane is already registered under {id.Guid}.");
+            }
+            var data = new DockablePaneProviderData();
+            provider.SetupDockablePane(data);
+            Panes[id.Guid] = data;
+            if (id.Guid == Autodesk.Revit.UI.DockablePanes.BuiltInDockablePanes.ViewBrowser.Guid)
+            {
+                ProjectBrowserDataProvider.AddinPaneRegistered = true;
+                ProjectBrowserDataProvider.PaneShown = data.VisibleByDefault;
+            }
+        }
+
+        /// <summary>Stand-in plumbing: how a registered pane was set up; null if none is registered under the id.</summary>
+        public DockablePaneProviderData GetDockablePaneData(DockablePaneId id) => Panes.TryGetValue(id.Guid, out var data) ? data : null;
+
+        /// <summary>Stand-in plumbing: the user switched the theme.</summary>
+        public void RaiseThemeChanged(UITheme theme)
+        {
+            UIThemeManager.CurrentTheme = theme;
+            ThemeChanged?.Invoke(this, new Autodesk.Revit.UI.Events.ThemeChangedEventArgs());
+        }
+
+        /// <summary>Stand-in plumbing: the user showed or hid a pane.</summary>
+        public void ShowDockablePane(DockablePaneId id, bool shown)
+        {
+            if (id.Guid == Autodesk.Revit.UI.DockablePanes.BuiltInDockablePanes.ViewBrowser.Guid)
+            {
+                ProjectBrowserDataProvider.PaneShown = shown;
+            }
+            DockableFrameVisibilityChanged?.Invoke(this, new Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs(id, shown));
+        }
+
+        /// <summary>Stand-in plumbing: a pane gained or lost the keyboard focus.</summary>
+        public void RaiseDockableFrameFocusChanged(DockablePaneId id, bool focusGained) =>
+            DockableFrameFocusChanged?.Invoke(this, new Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs(id, focusGained));
+
+        /// <summary>Stand-in plumbing: a view became the active one (the previous one null when a document opened).</summary>
+        public void RaiseViewActivated(Autodesk.Revit.DB.View previous, Autodesk.Revit.DB.View current) =>
+            ViewActivated?.Invoke(this, new Autodesk.Revit.UI.Events.ViewActivatedEventArgs(previous, current));
 
         public Application Application { get; }
         public UIDocument ActiveUIDocument { get; set; }

@@ -24,6 +24,13 @@ namespace Autodesk.Revit.UI
         /// <summary>The host's running user interface, which the host's own add-ins reach from here.</summary>
         public UIApplication getUIApplication() => m_uiApplication;
 
+        public event System.EventHandler<Autodesk.Revit.UI.Events.ThemeChangedEventArgs> ThemeChanged { add => m_uiApplication.ThemeChanged += value; remove => m_uiApplication.ThemeChanged -= value; }
+        public event System.EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> ViewActivated { add => m_uiApplication.ViewActivated += value; remove => m_uiApplication.ViewActivated -= value; }
+        public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => m_uiApplication.DockableFrameVisibilityChanged += value; remove => m_uiApplication.DockableFrameVisibilityChanged -= value; }
+        public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged { add => m_uiApplication.DockableFrameFocusChanged += value; remove => m_uiApplication.DockableFrameFocusChanged -= value; }
+
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => m_uiApplication.RegisterDockablePane(id, title, provider);
+
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.CreateAddInCommandBinding(revitCommandId);
 
         public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.RemoveAddInCommandBinding(revitCommandId);

@@ -5,5 +5,9 @@ namespace Autodesk.Revit.UI
     {
         /// <summary>Light unless a run or a test sets another.</summary>
         public static UITheme CurrentTheme { get; set; } = UITheme.Light;
+
+        /// <summary>The background of the host's panes in the current theme.</summary>
+        public static Autodesk.Revit.DB.Color GetCurrentFrameBackgroundColor() =>
+            CurrentTheme == UITheme.Dark ? new Autodesk.Revit.DB.Color(59, 68, 83) : new Autodesk.Revit.DB.Color(245, 245, 245);
     }
 }
