@@ -410,5 +410,86 @@ namespace RebarSpliceUI.Properties
                 return ResourceManager.GetString("StringSpliceType_Title", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Help.
+        /// </summary>
+        public static string StringCommonHelpMessage {
+            get {
+                return ResourceManager.GetString("StringCommonHelpMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The crank dimensions of each crank type for this bar type..
+        /// </summary>
+        public static string StringCrankTypesDialogHelpMessageLine01 {
+            get {
+                return ResourceManager.GetString("StringCrankTypesDialogHelpMessageLine01", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Changing the bend ratio, the angled length, the straight length or the offset updates the others..
+        /// </summary>
+        public static string StringCrankTypesDialogHelpMessageLine02 {
+            get {
+                return ResourceManager.GetString("StringCrankTypesDialogHelpMessageLine02", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to With Auto Calculation, the dimensions follow the crank type and the bar diameter..
+        /// </summary>
+        public static string StringCrankTypesDialogHelpMessageLine03 {
+            get {
+                return ResourceManager.GetString("StringCrankTypesDialogHelpMessageLine03", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Isolated Footing.
+        /// </summary>
+        public static string StringFootingIsolatedFooting {
+            get {
+                return ResourceManager.GetString("StringFootingIsolatedFooting", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Isolated Footing to Pile.
+        /// </summary>
+        public static string StringFootingIsolatedFootingToPile {
+            get {
+                return ResourceManager.GetString("StringFootingIsolatedFootingToPile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The lap and stagger lengths of each splice type for this bar type..
+        /// </summary>
+        public static string StringSpliceTypesDialogHelpMessageLine01 {
+            get {
+                return ResourceManager.GetString("StringSpliceTypesDialogHelpMessageLine01", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to With Auto Calculation, the lap length is the length multiplier times the bar diameter, the stagger length the multiplier times the lap length..
+        /// </summary>
+        public static string StringSpliceTypesDialogHelpMessageLine02 {
+            get {
+                return ResourceManager.GetString("StringSpliceTypesDialogHelpMessageLine02", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Without it, type the length..
+        /// </summary>
+        public static string StringSpliceTypesDialogHelpMessageLine03 {
+            get {
+                return ResourceManager.GetString("StringSpliceTypesDialogHelpMessageLine03", resourceCulture);
+            }
+        }
     }
 }
