@@ -100,7 +100,7 @@ namespace Tests
         [Fact]
         public void ModelClientCallsTheServiceThroughItsPipelineAndJournalsIt()
         {
-            Assert.Equal("{\"Users\":[{\"UserId\":1,\"UserName\":\"ana\"},{\"UserId\":2,\"UserName\":\"ben\"}],\"Headers\":{},\"StatusCode\":200,\"IsSuccessStatusCode\":true,\"Code\":null,\"Message\":null}",
+            Assert.Equal("{\"Users\":[{\"UserId\":1,\"UserName\":\"ana\"},{\"UserId\":2,\"UserName\":\"ben\"}],\"Headers\":{},\"Code\":null,\"Message\":null,\"StatusCode\":200,\"IsSuccessStatusCode\":true,\"Content\":null}",
                 m_session.Run(Permissions + "GetUsersWithPermissionsAsync:" + ModelRequest()));
             Assert.Equal("null", m_session.Run(Permissions + "RelinquishUsersAsync:" + ModelRequest().Replace("}", ",\"Users\":[2]}")));
             Assert.Equal(new[] { "ana" }, Stored["users"].Select(u => (string)u["userName"]));

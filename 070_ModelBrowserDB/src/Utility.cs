@@ -5,6 +5,7 @@ using System.Runtime.Serialization.Json;
 using UIFrameworkServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Machine = System.Environment;
 using File = System.IO.File;

@@ -5,10 +5,8 @@ using Autodesk.Http;
 
 namespace Autodesk.C4R.Model.Client
 {
-    public class ModelRestResponse : IRestResponse
+    public class ModelRestResponse : RestResponse
     {
-        public HttpStatusCode StatusCode { get; set; } = HttpStatusCode.OK;
-        public bool IsSuccessStatusCode => (int)StatusCode >= 200 && (int)StatusCode < 300;
         /// <summary>The server's error code and text, when it sent one.</summary>
         public string Code { get; set; }
         public string Message { get; set; }

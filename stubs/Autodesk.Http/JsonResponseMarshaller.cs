@@ -22,6 +22,15 @@ namespace Autodesk.Http
             {
                 json = new JObject();
             }
+            if (typeof(Fluent.IJsonResponse).IsAssignableFrom(typeof(TResponse)))
+            {
+                var headers = new JObject();
+                foreach (var header in input.Headers)
+                {
+                    headers[header.Key] = string.Join(",", header.Value);
+                }
+                json = new JObject { ["Body"] = json, ["Headers"] = headers };
+            }
             json["StatusCode"] = (int)input.StatusCode;
             return json.ToObject<TResponse>();
         }

@@ -4,6 +4,12 @@
 //   GET  .../projects/P/models/M/permissions/users       the users that hold permissions
 //   POST .../projects/P/models/M/permissions/relinquish  {"users":[id,...]}: those users give up what they own
 //   POST .../projects/P/models/M/permissions             every permission of the model, in pages of PageSize owned elements
+//   GET  .../projects/P/models/M                          the model: its name, when it was last synchronized and by whom
+//   POST .../projects/P/models/M/publish                  publishes the latest version ("version"), at once or as a job that
+//                                                         stays in progress for "publishPolls" status calls; the answer tells
+//                                                         how often to poll ("pollFrequency" seconds)
+//   GET  .../projects/P/models/M/publish/jobs/J           how the publish job stands
+//   GET  .../projects/P/models/M/versions/V/publish       the published version (-1: the latest published)
 // A call without a bearer token answers 401; an unknown model 404 ModelMissing; a busy model 409 ModelAccessContention.
 using System;
 using System.IO;
@@ -19,6 +25,8 @@ namespace CloudModelService
     public class ModelServer : IDisposable
     {
         private static readonly Regex s_route = new Regex(@"projects/([^/]+)/models/([^/]+)/permissions(/users|/relinquish)?/?$");
+        private static readonly Regex s_modelRoute = new Regex(@"projects/([^/]+)/models/([^/]+)(/publish/jobs/[^/]+|/publish|/versions/-?\d+/publish)?/?$");
+        private JObject m_headers = new JObject();
         private readonly HttpListener m_listener = new HttpListener();
 
         /// <summary>Serves the models at the address's scheme, host and port, e.g. http://localhost:48086/.</summary>
@@ -54,8 +62,13 @@ namespace CloudModelService
                 }
                 using (var response = context.Response)
                 {
+                    m_headers = new JObject();
                     var (status, body) = Answer(context.Request);
                     response.StatusCode = (int)status;
+                    foreach (var header in m_headers.Properties())
+                    {
+                        response.Headers[header.Name] = (string)header.Value;
+                    }
                     var bytes = Encoding.UTF8.GetBytes(body.ToString());
                     response.ContentType = "application/json";
                     response.ContentLength64 = bytes.Length;
@@ -85,6 +98,13 @@ namespace CloudModelService
                 return (HttpStatusCode.Unauthorized, new JObject { ["message"] = "No bearer token." });
             }
             var route = s_route.Match(request.Url.AbsolutePath);
+            if (!route.Success && s_modelRoute.Match(request.Url.AbsolutePath) is Match modelRoute && modelRoute.Success)
+            {
+                lock (Models)
+                {
+                    return ModelRoute(modelRoute);
+                }
+            }
             if (!route.Success)
             {
                 return (HttpStatusCode.NotFound, new JObject { ["message"] = "No such endpoint." });
@@ -114,6 +134,68 @@ namespace CloudModelService
                         return (HttpStatusCode.OK, Permissions(model, (string)body.GetValue("continuationToken", StringComparison.OrdinalIgnoreCase)));
                 }
             }
+        }
+
+        private (HttpStatusCode, JObject) ModelRoute(Match route)
+        {
+            var model = Models["models"].Children<JObject>().FirstOrDefault(m =>
+                string.Equals((string)m["projectGuid"], route.Groups[1].Value, StringComparison.OrdinalIgnoreCase) &&
+                string.Equals((string)m["modelGuid"], route.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+            if (model == null)
+            {
+                return (HttpStatusCode.NotFound, new JObject { ["code"] = "ModelMissing", ["message"] = "No such model." });
+            }
+            var path = route.Groups[3].Value;
+            if (path.Length == 0)
+            {
+                return (HttpStatusCode.OK, new JObject
+                {
+                    ["model"] = new JObject
+                    {
+                        ["id"] = model["modelGuid"], ["name"] = model["name"],
+                        ["lastTimeModified"] = model["lastTimeModified"], ["lastUserEdited"] = model["lastUserEdited"],
+                    },
+                });
+            }
+            if (path == "/publish")
+            {
+                var job = Guid.NewGuid().ToString();
+                model["publishJob"] = new JObject { ["jobId"] = job, ["polls"] = (int?)model["publishPolls"] ?? 0 };
+                m_headers["x-ads-publishing-poll-frequency"] = ((int?)model["pollFrequency"] ?? 45).ToString();
+                return (HttpStatusCode.OK, PollJob(model, job));
+            }
+            if (path.StartsWith("/publish/jobs/"))
+            {
+                var job = path.Substring("/publish/jobs/".Length);
+                return (string)model["publishJob"]?["jobId"] == job
+                    ? (HttpStatusCode.OK, PollJob(model, job))
+                    : (HttpStatusCode.NotFound, new JObject { ["message"] = "No such publish job." });
+            }
+            var version = int.Parse(path.Split('/')[2]);
+            var published = (int?)model["publishedVersion"] ?? 0;
+            if (published == 0 || version > published)
+            {
+                return (HttpStatusCode.NotFound, new JObject { ["message"] = "The version is not published." });
+            }
+            return (HttpStatusCode.OK, new JObject
+            {
+                ["status"] = "Completed", ["version"] = version < 0 ? published : version, ["publishedDate"] = model["publishedDate"],
+            });
+        }
+
+        /// <summary>A job in progress counts one poll down; once none is left the latest version is published.</summary>
+        private static JObject PollJob(JObject model, string job)
+        {
+            var state = (JObject)model["publishJob"];
+            var polls = (int)state["polls"];
+            state["polls"] = polls - 1;
+            if (polls > 0)
+            {
+                return new JObject { ["jobId"] = job, ["status"] = "Processing" };
+            }
+            model["publishedVersion"] = model["version"];
+            model["publishedDate"] = DateTime.UtcNow;
+            return new JObject { ["jobId"] = job, ["status"] = "Completed", ["version"] = model["version"], ["publishedDate"] = model["publishedDate"] };
         }
 
         private static (HttpStatusCode, JObject) Relinquish(JObject model, int[] users)

@@ -13,5 +13,8 @@ namespace Autodesk.C4R.Model.Client.DataContracts
         /// <summary>The URN of the folder the model is published in.</summary>
         public string ParentURN { get; set; }
         public string[] Users { get; set; } = new string[0];
+        /// <summary>When the model was last synchronized, and by whom.</summary>
+        public DateTime LastTimeModified { get; set; }
+        public string LastUserEdited { get; set; }
     }
 }

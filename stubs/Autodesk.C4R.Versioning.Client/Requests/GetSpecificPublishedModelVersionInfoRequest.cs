@@ -1,0 +1,15 @@
+// Stand-in for the cloud model versioning service's REST client library: asks about a published version of a model (-1: the latest).
+using System;
+
+namespace Autodesk.C4R.Versioning.Client.Requests
+{
+    public class GetSpecificPublishedModelVersionInfoRequest : Autodesk.Http.IRestRequest
+    {
+        public System.Collections.Generic.IDictionary<string, string> Headers { get; } = new System.Collections.Generic.Dictionary<string, string>();
+        public System.Collections.Generic.IDictionary<string, object> Properties { get; } = new System.Collections.Generic.Dictionary<string, object>();
+        public Guid ProjectId { get; set; }
+        public Guid ModelId { get; set; }
+        public int Version { get; set; }
+        public string RequestId { get; set; }
+    }
+}
