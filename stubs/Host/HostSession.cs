@@ -31,6 +31,8 @@ namespace Host
             Application.Journal = output;
             UIApplication = new UIApplication(Application);
             UIControlledApplication = new UIControlledApplication(UIApplication);
+            // A document saved under another name is written in the model format.
+            Document.ModelWriter = (document, path) => ModelFile.Save(ModelFile.Write(new UIDocument(document)), path);
         }
 
         public TextWriter Output { get; }

@@ -1,4 +1,4 @@
-using EnergyAnalysis.Dialogs.RevitTransferObjects;
+using static EnergyAnalysis.Dialogs.RevitTransferObjects;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

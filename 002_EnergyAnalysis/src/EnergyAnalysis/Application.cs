@@ -146,9 +146,14 @@ namespace EnergyAnalysis
         trans.Commit();
       }
 
+      ShowSystemAnalysisDialog(doc);
+    }
+
+    // The dialog is shown from a method of its own: a runtime without WPF then fails at the dialog, after the model is made.
+    private static void ShowSystemAnalysisDialog(Document doc)
+    {
       var dialog = new SystemAnalysisDialog(doc);
       dialog.ShowDialog();
-
     }
     
     private void canExecuteOperatingSchedules(object sender, CanExecuteEventArgs e)

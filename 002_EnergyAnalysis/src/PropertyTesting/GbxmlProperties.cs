@@ -14,7 +14,7 @@ public class GbxmlProps {
             TODO_ATF = "REVIT-224101",
             Check = GbxmlProps.Validate(
                 "http://www.gbxml.org/schema",
-                Path.Join(Path.GetDirectoryName(Environment.ProcessPath), "GreenBuildingXML.xsd")
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GreenBuildingXML.xsd")
             ),
         },
         new GbxmlProperty() {
@@ -22,7 +22,7 @@ public class GbxmlProps {
             TODO_ATF = "REVIT-226334",
             Check = GbxmlProps.Validate(
                 targetNamespace: "http://www.gbxml.org/schema",
-                path: Path.Join(Path.GetDirectoryName(Environment.ProcessPath), "GreenBuildingXML_strict.xsd")
+                path: Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GreenBuildingXML_strict.xsd")
             ),
         },
         new GbxmlProperty() {
@@ -276,7 +276,7 @@ public class GbxmlProps {
             foreach (var vert in vectors) {
                 // Every loop is tested against the first loop's plane, so the first loop is
                 // compared with itself too, which is harmless.
-                if (float.Abs(Vector3.Dot(normalVec, vert - vertices[0])) > 0.01) {
+                if (Math.Abs(Vector3.Dot(normalVec, vert - vertices[0])) > 0.01) {
                     return false;
                 }
             }
@@ -315,7 +315,7 @@ public class GbxmlProps {
         foreach (XmlNode xmlPolyLoop in polyLoops) {
             var vectors = ExtractVector3s(xmlPolyLoop, nsmgr);
             foreach (var vert in vectors) {
-                if (float.Abs(Vector3.Dot(normalVec, vert - vertices[0])) > 0.01) {
+                if (Math.Abs(Vector3.Dot(normalVec, vert - vertices[0])) > 0.01) {
                     return false;
                 }
             }
@@ -331,7 +331,7 @@ public class GbxmlProps {
         }
         var normalVec = Vector3.Cross(vertices[1] - vertices[0], vertices[2] - vertices[0]);
         foreach (var vert in vertices) {
-            if (float.Abs(Vector3.Dot(normalVec, vert - vertices[0])) > 0.01) {
+            if (Math.Abs(Vector3.Dot(normalVec, vert - vertices[0])) > 0.01) {
                 return false;
             }
         }
@@ -472,7 +472,7 @@ public class GbxmlProperty : IProperty {
         EnergyAnalysisDetailModelOptions options = new EnergyAnalysisDetailModelOptions();
         options.EnergyModelType = EnergyModelType.BuildingElement;
         EnergyAnalysisDetailModel.Create(RevitDoc, options);
-        RevitDoc.Export(Directory.GetCurrentDirectory(), fileName, new GBXMLExportOptions() { ForceGbXMLExport = ForceGbxmlExportMode.ATF });
+        RevitDoc.Export(Directory.GetCurrentDirectory(), fileName, new GBXMLExportOptions() { ForceGbXMLExport = ForceGbxmlExportMode.Atf });
         T.Commit();
     }
 

@@ -26,6 +26,16 @@ namespace Autodesk.Revit.ApplicationServices
 
         public DocumentSet Documents => new DocumentSet(OpenDocuments);
 
+        /// <summary>The folder of the systems analysis workflows; a run or a test may point it elsewhere.</summary>
+        public string SystemsAnalysisWorkfilesRootPath { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SystemsAnalysis");
+
+        /// <summary>The systems analysis workflows of the workflows folder: each "&lt;name&gt;.osw" file by its name.</summary>
+        public IDictionary<string, string> GetSystemsAnalysisWorkflows() => !Directory.Exists(SystemsAnalysisWorkfilesRootPath)
+            ? new Dictionary<string, string>()
+            : Directory.GetFiles(SystemsAnalysisWorkfilesRootPath, "*.osw").OrderBy(f => f).ToDictionary(Path.GetFileNameWithoutExtension, f => f);
+
+        public IList<string> GetSystemsAnalysisWorkflowNames() => GetSystemsAnalysisWorkflows().Keys.ToList();
+
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
         public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving;

@@ -55,6 +55,34 @@ namespace Autodesk.Revit.DB
 
         public Units GetUnits() => m_units;
 
+        /// <summary>The project's site; a model file without one gets one with no weather station.</summary>
+        public SiteLocation SiteLocation => AllElements.OfType<SiteLocation>().FirstOrDefault() ?? (m_siteLocation ??= new SiteLocation(this));
+        private SiteLocation m_siteLocation;
+
+        /// <summary>Exports the energy analysis model as gbXML into the folder.</summary>
+        public bool Export(string folder, string name, GBXMLExportOptions options) =>
+            Autodesk.Revit.DB.Analysis.GbXmlWriter.Write(this, System.IO.Path.Combine(folder, name), options);
+
+        /// <summary>Saves the document under another name, which it takes; the host's writer writes the file.</summary>
+        public void SaveAs(string filepath, SaveAsOptions options)
+        {
+            if (System.IO.File.Exists(filepath) && !options.OverwriteExistingFile)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The file exists and may not be overwritten.");
+            }
+            if (IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document can't be saved while a transaction is open.");
+            }
+            ModelWriter(this, filepath);
+            PathName = System.IO.Path.GetFullPath(filepath);
+            Title = System.IO.Path.GetFileNameWithoutExtension(filepath);
+        }
+
+        /// <summary>Stand-in plumbing: writes a document to a file; the host start sets it to its model format.</summary>
+        public static Action<Document, string> ModelWriter { get; set; } = (document, path) =>
+            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host writes no model files.");
+
         /// <summary>The document's settings: its categories.</summary>
         public Settings Settings => new Settings(this);
         public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);

@@ -21,6 +21,23 @@ namespace Autodesk.Revit.DB
         public virtual Location Location { get; set; }
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
 
+        /// <summary>How the element stands in a phase: its parameters "PhaseCreated" and "PhaseDemolished" name phases; none, no phase.</summary>
+        public ElementOnPhaseStatus GetPhaseStatus(ElementId phaseId)
+        {
+            int Sequence(ElementId id) => (Document.GetElement(id) as Phase)?.SequenceNumber ?? int.MaxValue;
+            var created = LookupParameter("PhaseCreated")?.AsElementId();
+            if (created == null)
+            {
+                return ElementOnPhaseStatus.None;
+            }
+            var phase = Sequence(phaseId);
+            var demolished = Sequence(LookupParameter("PhaseDemolished")?.AsElementId());
+            return Sequence(created) > phase ? ElementOnPhaseStatus.Future
+                : demolished < phase ? ElementOnPhaseStatus.Past
+                : demolished == phase ? (Sequence(created) == phase ? ElementOnPhaseStatus.Temporary : ElementOnPhaseStatus.Demolished)
+                : Sequence(created) == phase ? ElementOnPhaseStatus.New : ElementOnPhaseStatus.Existing;
+        }
+
         public Parameter LookupParameter(string name) => ParameterValues.ContainsKey(name) ? new Parameter(this, name) : null;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) =>

@@ -8,5 +8,7 @@ namespace Autodesk.Revit.DB
         public Transform TotalTransform { get; set; } = Transform.Identity;
 
         public Transform GetTotalTransform() => new Transform(TotalTransform);
+
+        public Transform GetTransform() => GetTotalTransform();
     }
 }

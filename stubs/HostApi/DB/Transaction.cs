@@ -26,6 +26,13 @@ namespace Autodesk.Revit.DB
 
         public void SetName(string name) => m_name = name;
 
+        /// <summary>How the transaction handles failures; the stand-in posts none, so its preprocessor is not called.</summary>
+        public FailureHandlingOptions GetFailureHandlingOptions() => m_failureHandlingOptions;
+
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => m_failureHandlingOptions = options;
+
+        private FailureHandlingOptions m_failureHandlingOptions = new FailureHandlingOptions();
+
         public bool HasStarted() => Status == TransactionStatus.Started;
 
         public bool HasEnded() => Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack;

@@ -30,6 +30,9 @@ namespace Autodesk.Revit.UI
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
         public bool WasVerificationChecked() => false;
 
+        /// <summary>Offers the user not to see the dialog again; nobody is there to tick it, so the dialog shows each time.</summary>
+        public void EnableDoNotShowAgain(string id, bool enable, string text) => VerificationText = enable ? text : null;
+
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => m_commandLinks[id] = mainContent;
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent, string supportingContent) => m_commandLinks[id] = mainContent;

@@ -1,6 +1,6 @@
 using EnergyAnalysis;
 using EnergyAnalysis.Dialogs;
-using RevitTransferObjects;
+using static EnergyAnalysis.Dialogs.RevitTransferObjects;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media;

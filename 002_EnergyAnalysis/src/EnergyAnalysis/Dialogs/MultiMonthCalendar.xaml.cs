@@ -31,7 +31,7 @@ namespace EnergyAnalysis.Dialogs
             }
             catch (Exception ex)
             {
-                Application.PostInHouseDbgWarn("Unexpected error :" + ex.Source + "\n" + ex.StackTrace, "Jane Doe", "2023/11/13");
+                Autodesk.Revit.ApplicationServices.Application.PostInHouseDbgWarn("Unexpected error :" + ex.Source + "\n" + ex.StackTrace, "Jane Doe", "2023/11/13");
             }
         }
 
@@ -46,7 +46,7 @@ namespace EnergyAnalysis.Dialogs
             }
             catch (Exception ex)
             {
-                Application.PostInHouseDbgWarn("Unexpected error :" + ex.Source + "\n" + ex.StackTrace, "Jane Doe", "2023/11/13");
+                Autodesk.Revit.ApplicationServices.Application.PostInHouseDbgWarn("Unexpected error :" + ex.Source + "\n" + ex.StackTrace, "Jane Doe", "2023/11/13");
             }
         }
     }

@@ -30,8 +30,8 @@ namespace EnergyAnalysis.Dialogs
 			public const int Length = 24;
 			public DaySchedule(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.Analysis.BuildingOperatingDaySchedule revitDaySchedule)
 			{
-				ArgumentNullException.ThrowIfNull(doc, nameof(doc));
-				ArgumentNullException.ThrowIfNull(revitDaySchedule, nameof(revitDaySchedule));
+				if (doc == null) throw new ArgumentNullException(nameof(doc));
+				if (revitDaySchedule == null) throw new ArgumentNullException(nameof(revitDaySchedule));
 				this.revitDaySchedule = revitDaySchedule;
 				this.doc = doc;
 			}
@@ -69,14 +69,14 @@ namespace EnergyAnalysis.Dialogs
 			/// </summary>
 			static double HourDist(double center, double actual)
 			{
-				return double.Min(Math.Abs(center - actual), Math.Abs(center - actual + 24));
+				return Math.Min(Math.Abs(center - actual), Math.Abs(center - actual + 24));
 			}
 			/// <summary>
 			/// Triangular weight that is 1 at the center hour and falls to 0 at 8 hours away.
 			/// </summary>
 			static double IntensityPick(double center, double actual)
 			{
-				return double.Max(1 - HourDist(center, actual) / 8, 0);
+				return Math.Max(1 - HourDist(center, actual) / 8, 0);
 			}
 
 
@@ -134,8 +134,8 @@ namespace EnergyAnalysis.Dialogs
 			public readonly Autodesk.Revit.DB.Analysis.BuildingOperatingYearSchedule revitYearSchedule;
 			public YearSchedule(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.Analysis.BuildingOperatingYearSchedule revitYearSchedule)
 			{
-				ArgumentNullException.ThrowIfNull(doc, nameof(doc));
-				ArgumentNullException.ThrowIfNull(revitYearSchedule, nameof(revitYearSchedule));
+				if (doc == null) throw new ArgumentNullException(nameof(doc));
+				if (revitYearSchedule == null) throw new ArgumentNullException(nameof(revitYearSchedule));
 				this.revitYearSchedule = revitYearSchedule;
 				this.doc = doc;
 			}
@@ -146,8 +146,8 @@ namespace EnergyAnalysis.Dialogs
 			}
 			public void SetDay(DateTime dt, Autodesk.Revit.DB.Analysis.BuildingOperatingDaySchedule ds)
 			{
-				ArgumentNullException.ThrowIfNull(dt, nameof(dt));
-				ArgumentNullException.ThrowIfNull(ds, nameof(ds));
+				if (dt == null) throw new ArgumentNullException(nameof(dt));
+				if (ds == null) throw new ArgumentNullException(nameof(ds));
 				revitYearSchedule.SetScheduleForDay(DateTime.SpecifyKind(dt, DateTimeKind.Utc), ds);
 			}
 			/// <summary>

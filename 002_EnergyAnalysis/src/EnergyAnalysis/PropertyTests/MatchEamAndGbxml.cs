@@ -428,7 +428,7 @@ namespace EnergyAnalysis.PropertyTests
                     messages.Add($" GetMaterialIds().Count={revitMaterialIdsFromLayers.Count}!={gbxmlLayerMaterialIds.Count} the number of gbxml Layers : {PropertyTestLibrary.ConstructionInfo(construction)}");
                 }
 
-                foreach ((var revitMaterialIdFromLayer, var gbxmlLayerMaterialId) in revitMaterialIdsFromLayers.Zip(gbxmlLayerMaterialIds)) {
+                foreach ((var revitMaterialIdFromLayer, var gbxmlLayerMaterialId) in revitMaterialIdsFromLayers.Zip(gbxmlLayerMaterialIds, (a, b) => (a, b))) {
                     var material = revitDoc.GetElement(revitMaterialIdFromLayer) as EnergyAnalysisMaterial;
                     if (material != null) {
                         var gbxmlMeterial = root.SelectSingleNode("//gb:Material[@id ='" + gbxmlLayerMaterialId + "']", nsmgr);

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using Newtonsoft.Json.Linq;
 
 namespace EnergyAnalysis.PropertyTests
@@ -94,9 +93,9 @@ namespace EnergyAnalysis.PropertyTests
 
             // Folder is named after the document title under the current directory, so same-titled
             // models reuse and overwrite each other's output.
-            var d = Path.Join(Directory.GetCurrentDirectory(), revitDoc.Title);
-            var d_legacy = Path.Join(d, "legacy");
-            var d_atf = Path.Join(d, "atf");
+            var d = Path.Combine(Directory.GetCurrentDirectory(), revitDoc.Title);
+            var d_legacy = Path.Combine(d, "legacy");
+            var d_atf = Path.Combine(d, "atf");
 
             Directory.CreateDirectory(d_legacy);
             Directory.CreateDirectory(d_atf);
@@ -139,8 +138,8 @@ namespace EnergyAnalysis.PropertyTests
 
             // Expects each run to leave run/results.json in its output folder; a missing file
             // throws here.
-            var rl = JObject.Parse(System.IO.File.ReadAllText(Path.Join(Path.Join(d_legacy, "run"), "results.json")));
-            var rr = JObject.Parse(System.IO.File.ReadAllText(Path.Join(Path.Join(d_atf, "run"), "results.json")));
+            var rl = JObject.Parse(System.IO.File.ReadAllText(Path.Combine(Path.Combine(d_legacy, "run"), "results.json")));
+            var rr = JObject.Parse(System.IO.File.ReadAllText(Path.Combine(Path.Combine(d_atf, "run"), "results.json")));
 
             return RecusiveCheck(rl, rr);
 
@@ -163,7 +162,7 @@ namespace EnergyAnalysis.PropertyTests
             // With no output folder given, results go to a folder named after the document title,
             // shared by all such runs.
             if (theOptions.OutputFolder == null || theOptions.OutputFolder == "") { 
-                var d = Path.Join(Directory.GetCurrentDirectory(), revitDoc.Title);
+                var d = Path.Combine(Directory.GetCurrentDirectory(), revitDoc.Title);
                 Directory.CreateDirectory(d);
                 theOptions.OutputFolder = d;
             }
@@ -176,7 +175,7 @@ namespace EnergyAnalysis.PropertyTests
             // not exist.
             if (!newView.IsAnalysisCompleted())
                 aimErrs.Add($"  IsAnalysisCompleted() = {newView.IsAnalysisCompleted()}");
-            if (!System.IO.Path.Exists(newView.GetReportContent()))
+            if (!(File.Exists(newView.GetReportContent()) || Directory.Exists(newView.GetReportContent())))
                 aimErrs.Add($"  GetReportContent() = {newView.GetReportContent()}");
             t.Commit();
 
