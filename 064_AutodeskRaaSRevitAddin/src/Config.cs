@@ -180,7 +180,7 @@ namespace Autodesk.RaaS.RevitAddin
 		public AuthenticationException() : base() { }
 		public AuthenticationException(string errMsg) : base(errMsg) { }
 		public AuthenticationException(string errMsg, Exception innerException) : base(errMsg, innerException) { }
-		[Obsolete(DiagnosticId = "SYSLIB0051")]
+		[Obsolete("SYSLIB0051")]
 		protected AuthenticationException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
@@ -190,7 +190,7 @@ namespace Autodesk.RaaS.RevitAddin
 		public UploadException() : base() { }
 		public UploadException(string errMsg) : base(errMsg) { }
 		public UploadException(string errMsg, Exception innerException) : base(errMsg, innerException) { }
-		[Obsolete(DiagnosticId = "SYSLIB0051")]
+		[Obsolete("SYSLIB0051")]
 		protected UploadException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
@@ -200,7 +200,7 @@ namespace Autodesk.RaaS.RevitAddin
 		public QuotaUnavailableException() : base() { }
 		public QuotaUnavailableException(string errMsg) : base(errMsg) { }
 		public QuotaUnavailableException(string errMsg, Exception innerException) : base(errMsg, innerException) { }
-		[Obsolete(DiagnosticId = "SYSLIB0051")]
+		[Obsolete("SYSLIB0051")]
 		protected QuotaUnavailableException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 	
@@ -210,7 +210,7 @@ namespace Autodesk.RaaS.RevitAddin
 		public NitrogenException() : base() { }
 		public NitrogenException(string errMsg) : base(errMsg) { }
 		public NitrogenException(string errMsg, Exception innerException) : base(errMsg, innerException) { }
-		[Obsolete(DiagnosticId = "SYSLIB0051")]
+		[Obsolete("SYSLIB0051")]
 		protected NitrogenException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
@@ -220,7 +220,7 @@ namespace Autodesk.RaaS.RevitAddin
 		public NetWorkException() : base() { }
 		public NetWorkException(string errMsg) : base(errMsg) { }
 		public NetWorkException(string errMsg, Exception innerException) : base(errMsg, innerException) { }
-		[Obsolete(DiagnosticId = "SYSLIB0051")]
+		[Obsolete("SYSLIB0051")]
 		protected NetWorkException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 }

@@ -10,7 +10,7 @@ namespace Autodesk.RaaS.RevitAddin
 			CustomizeTaskDialog.LaunchTaskDialog(Properties.Resources.STR_ERROR_TITLE, Properties.Resources.STR_WT_SAVE, null );
 		}
 
-		public static void ShowErrorMessage(string instruction, string expandtext)
+		public static void ShowErrorMessage(string instruction, string expandtext = null)
 		{
 			CustomizeTaskDialog.LaunchTaskDialog(Properties.Resources.STR_ERROR_TITLE, instruction, expandtext);
 		}
@@ -54,7 +54,7 @@ namespace Autodesk.RaaS.RevitAddin
 	/// </summary>
 	public class NativeMSG
 	{
-		public static void ShowErrorMsg(string msg)
+		public static void ShowErrorMsg(string msg = null)
 		{
 			string body = Properties.Resources.STR_ERROR_BODY;
 

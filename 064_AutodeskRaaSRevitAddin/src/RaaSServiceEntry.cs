@@ -51,7 +51,7 @@ namespace Autodesk.RaaS.RevitAddin
                     // a success and the two lookups below see whatever JSON the service returned.
                     var response = client.SendAsync(request, cancellationToken).Result;
                     cancellationToken.ThrowIfCancellationRequested();
-                    using (Stream receiveStream = response.Content.ReadAsStreamAsync(cancellationToken).Result)
+                    using (Stream receiveStream = response.Content.ReadAsStreamAsync().Result)
                     {
                         using (StreamReader readStream = new StreamReader(receiveStream, Encoding.UTF8))
                         {
@@ -126,7 +126,7 @@ namespace Autodesk.RaaS.RevitAddin
                 var response = client.SendAsync(request, cancellationToken).Result;
                 cancellationToken.ThrowIfCancellationRequested();
                 {
-                    using (Stream receiveStream = response.Content.ReadAsStreamAsync(cancellationToken).Result)
+                    using (Stream receiveStream = response.Content.ReadAsStreamAsync().Result)
                     {
                         using (StreamReader readStream = new StreamReader(receiveStream))
                         {

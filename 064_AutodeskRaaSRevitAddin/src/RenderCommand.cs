@@ -231,17 +231,10 @@ namespace Autodesk.RaaS.RevitAddin
             string[] selectedViews;
             bool notifyUserByMail;
 
-            OnlineRenderDialogFly dlg = new OnlineRenderDialogFly(
-                                            application,
-                                            ref renderSetting,
-                                            helper.ActiveRevit3DView,
-                                            username,
-                                            theProjectName,
-                                            versionName);
-
             application.Application.WriteJournalComment("Raas: Finish preparing views, and start to display render dialog.", true);
 
-            bool? result = dlg.ShowDialog();
+            bool? result = ShowRenderDialog(application, ref renderSetting, helper.ActiveRevit3DView, username, theProjectName, versionName,
+                out string dialogJobJson, out bool dialogNotifyUserByMail);
 
             // A null result (dialog closed without a result) is not equal to false, so it takes
             // the render path just as true does.
@@ -252,8 +245,8 @@ namespace Autodesk.RaaS.RevitAddin
             else
             {
                 application.Application.WriteJournalComment("Raas: Finish displaying render dialog, and start to do view exporting.", true);
-                jobJson = dlg.JobJson;
-                notifyUserByMail = dlg.NotifyUserByMail;
+                jobJson = dialogJobJson;
+                notifyUserByMail = dialogNotifyUserByMail;
                 selectedViews = RetrievedJsonModifier.GetSelectedViewNamesFromJsonString(jobJson);
             }
 
@@ -380,6 +373,19 @@ namespace Autodesk.RaaS.RevitAddin
             }
 
             return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// The render settings dialog, in a method of its own so that the command runs up to it where its window can't load.
+        /// </summary>
+        private static bool? ShowRenderDialog(UIApplication application, ref RenderSetting renderSetting, string active3DView, string username,
+            string projectName, string versionName, out string jobJson, out bool notifyUserByMail)
+        {
+            OnlineRenderDialogFly dlg = new OnlineRenderDialogFly(application, ref renderSetting, active3DView, username, projectName, versionName);
+            bool? result = dlg.ShowDialog();
+            jobJson = dlg.JobJson;
+            notifyUserByMail = dlg.NotifyUserByMail;
+            return result;
         }
 
         /// <summary>

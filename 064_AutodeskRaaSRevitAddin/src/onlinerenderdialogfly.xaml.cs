@@ -73,7 +73,7 @@ namespace Autodesk.RaaS.RevitAddin
             base.SetParent(handle);
 
             InitializeComponent();
-            this.Title = Resources.STR_BUTTON_RENDERONLINE;
+            this.Title = Properties.Resources.STR_BUTTON_RENDERONLINE;
 
             m_renderSetting = setting;
             var instance = Autodesk.Revit.AdWebServicesBaseUI.GetInstance();

@@ -8,6 +8,9 @@ namespace Autodesk.UI.Windows
 {
     public class ChildWindow : Window
     {
+        /// <summary>Whether the window's place and size are kept for its next opening: the stand-in keeps none.</summary>
+        public bool SaveWindowSettings { get; set; } = true;
+
         /// <summary>Makes the native window of this handle the window's owner.</summary>
         public void SetParent(IntPtr parent)
         {

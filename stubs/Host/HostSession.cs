@@ -314,6 +314,7 @@ namespace Host
                 Application.RaiseDocumentClosing(ActiveUIDocument.Document);
                 UIApplication.ActiveUIDocument = null;
             }
+            UIApplication.RaiseApplicationClosing();
             foreach (var (manifest, application) in Enumerable.Reverse(m_applications))
             {
                 try

@@ -6,5 +6,6 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
         WebView,
         WebView2,
         Native,
+        Cef,
     }
 }

@@ -15,6 +15,10 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
 
         public WebHeaderCollection Headers { get; } = new WebHeaderCollection();
 
+        /// <summary>The request's method and body, when the handler sends it as another kind of request (e.g. a POST).</summary>
+        public string Method { get; set; } = "GET";
+        public byte[] PostData { get; set; }
+
         /// <summary>Set when the handler changed the request.</summary>
         public bool Handled { get; set; }
     }

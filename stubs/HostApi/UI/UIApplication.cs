@@ -23,6 +23,13 @@ namespace Autodesk.Revit.UI
         public event System.EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> ViewActivated;
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
+        public event System.EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs> ApplicationClosing;
+
+        /// <summary>Stand-in plumbing: the host raises it as it closes, before its add-ins shut down.</summary>
+        public void RaiseApplicationClosing() => ApplicationClosing?.Invoke(this, new Autodesk.Revit.UI.Events.ApplicationClosingEventArgs());
+
+        /// <summary>Stand-in plumbing: whether the host runs as a viewer, where models can't be changed.</summary>
+        public bool IsViewerModeActive { get; set; }
 
         /// <summary>Registers an add-in's pane; the host asks its provider how to set it up at once. The project browser's id puts it in that pane's place.</summary>
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)

@@ -28,6 +28,7 @@ namespace Autodesk.Revit.UI
         public event System.EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> ViewActivated { add => m_uiApplication.ViewActivated += value; remove => m_uiApplication.ViewActivated -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => m_uiApplication.DockableFrameVisibilityChanged += value; remove => m_uiApplication.DockableFrameVisibilityChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged { add => m_uiApplication.DockableFrameFocusChanged += value; remove => m_uiApplication.DockableFrameFocusChanged -= value; }
+        public event System.EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs> ApplicationClosing { add => m_uiApplication.ApplicationClosing += value; remove => m_uiApplication.ApplicationClosing -= value; }
 
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => m_uiApplication.RegisterDockablePane(id, title, provider);
 
