@@ -340,7 +340,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
         string newSetName = "";
         while (true)
         {
-            newSetName = Resources.STR_DefaultSetName + " " +
+            newSetName = Properties.Resources.STR_DefaultSetName + " " +
                 seed.ToString(CultureInfo.InvariantCulture);
             if (!existingSetNames.Contains(newSetName))
             {
@@ -358,7 +358,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
         // Only sets that are not in-session are passed as names the new name must not clash with.
         NewNameDlg dlg = new NewNameDlg(newSetName,
             _viewSheetSetViewModel.ViewSheetSets.Where(vs => !vs.InSession).Select(vs => vs.Name).ToList(),
-            isRenameDialog: false, null);
+            isRename: false, null);
 
         if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
         {
@@ -390,8 +390,8 @@ public partial class SelectViewsSheetsDlg : RevitWindow
             return;
         }
 
-        TaskDialog td = new TaskDialog(Resources.STR_Deleting_Title);
-        td.MainInstruction = Resources.STR_Deleting;
+        TaskDialog td = new TaskDialog(Properties.Resources.STR_Deleting_Title);
+        td.MainInstruction = Properties.Resources.STR_Deleting;
         td.CommonButtons = TaskDialogCommonButtons.Yes | TaskDialogCommonButtons.Cancel;
         td.TitleAutoPrefix = false;
         if (td.Show() != TaskDialogResult.Yes)
@@ -439,7 +439,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
         string newSetName = GetUniqueNewSetName();
         NewNameDlg dlg = new NewNameDlg(newSetName,
             _viewSheetSetViewModel.ViewSheetSets.Where(vs => !vs.InSession).Select(vs => vs.Name).ToList(),
-            isRenameDialog: false, CurrentViewSheetSetEntity);
+            isRename: false, CurrentViewSheetSetEntity);
 
         if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
         {
@@ -468,7 +468,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
         NewNameDlg dlg = new NewNameDlg(
             CurrentViewSheetSetEntity.Name,
             _viewSheetSetViewModel.ViewSheetSets.Where(vs => !vs.InSession).Select(vs => vs.Name).ToList(),
-            isRenameDialog: true, null);
+            isRename: true, null);
 
         if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
         {
@@ -491,7 +491,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
         if (PreviewPanel.Visibility == Visibility.Visible)
         {
             TurnOffPreview();
-            ButtonPreview.Content = Resources.STR_PreviewOff;
+            ButtonPreview.Content = Properties.Resources.STR_PreviewOff;
         }
         else
         {
@@ -503,7 +503,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
             {
                 TurnOnPreview(null);
             }
-            ButtonPreview.Content = Resources.STR_PreviewOn;
+            ButtonPreview.Content = Properties.Resources.STR_PreviewOn;
         }
     }
 
@@ -516,7 +516,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
     /// </summary>
     private void TurnOffPreview()
     {
-        SetPreviewHintText(Resources.STR_Label_NoPreview);
+        SetPreviewHintText(Properties.Resources.STR_Label_NoPreview);
 
         mLabelNoPreviewHint.Visibility = Visibility.Visible;
         mImageNoPreview.Visibility = Visibility.Visible;
@@ -562,7 +562,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
             mImageNoPreview.Visibility = Visibility.Hidden;
             mRectangleNoPreview.Visibility = Visibility.Hidden;
 
-            SetPreviewHintText(string.Format(Resources.STR_Label_PreviewTemplate, viewEntity.ViewTitle));
+            SetPreviewHintText(string.Format(Properties.Resources.STR_Label_PreviewTemplate, viewEntity.ViewTitle));
             //Handle lags in the way user click preview button - wait until mPreviewContent is finished visibility
             Dispatcher.BeginInvoke(
                 DispatcherPriority.ApplicationIdle,
@@ -583,7 +583,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
             mImageNoPreview.Visibility = Visibility.Hidden;
             mRectangleNoPreview.Visibility = Visibility.Hidden;
 
-            SetPreviewHintText(string.Format(Resources.STR_Label_PreviewTemplate, viewEntity.ViewTitle));
+            SetPreviewHintText(string.Format(Properties.Resources.STR_Label_PreviewTemplate, viewEntity.ViewTitle));
             //Handle lags in the way user click preview button - wait until mPreviewContent is finished visibility
             Dispatcher.BeginInvoke(
                 DispatcherPriority.ApplicationIdle,
@@ -639,7 +639,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
     private void ResetPreview()
     {
         DisposePreviewControl();
-        SetPreviewHintText(Resources.STR_Label_NoPreview);
+        SetPreviewHintText(Properties.Resources.STR_Label_NoPreview);
         mWindowsFormsHost.Visibility = Visibility.Hidden;
         mLabelNoPreviewHint.Visibility = Visibility.Visible;
         mImageNoPreview.Visibility = Visibility.Visible;
@@ -673,9 +673,9 @@ public partial class SelectViewsSheetsDlg : RevitWindow
         // keeps the dialog open.
         if (!this.CurrentViewSheetSetEntity.InSession && this.IsModified)
         {
-            TaskDialog dlg = new TaskDialog(Resources.STR_Saving_Dialog_Title)
+            TaskDialog dlg = new TaskDialog(Properties.Resources.STR_Saving_Dialog_Title)
             {
-                MainInstruction = Resources.STR_Saving_Dialog_Instruction,
+                MainInstruction = Properties.Resources.STR_Saving_Dialog_Instruction,
                 CommonButtons = TaskDialogCommonButtons.Yes | TaskDialogCommonButtons.No | TaskDialogCommonButtons.Cancel,
                 AllowCancellation = true,
                 DefaultButton = TaskDialogResult.Yes
@@ -713,6 +713,23 @@ public partial class SelectViewsSheetsDlg : RevitWindow
         _viewSheetSetViewModel.SearchString = string.Empty;
     }
     #endregion
+
+    /// <summary>
+    /// When the list itself takes the keyboard focus, the focus goes on to the selected row, else the first visible one,
+    /// so that the arrow keys move from there.
+    /// </summary>
+    private void ListViewOption_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+    {
+        if (e.NewFocus != ListViewOption)
+        {
+            return;
+        }
+        object item = ListViewOption.SelectedItem ?? ListViewOption.Items.OfType<ViewEntity>().FirstOrDefault(v => v.Visible);
+        if (item != null && ListViewOption.ItemContainerGenerator.ContainerFromItem(item) is ListViewItem row)
+        {
+            row.Focus();
+        }
+    }
 
     /// <summary>
     /// Hidden rows that stayed selected, for example after filtering, are removed from the
@@ -874,8 +891,8 @@ public partial class SelectViewsSheetsDlg : RevitWindow
 
             // SortBy may hold several property names joined by '+', and all of them use the same
             // direction.
-            string sortBy = column.GetSortBy();
-            ListSortDirection sortByOrder = column.GetSortByOrder();
+            string sortBy = ListViewColumn.GetSortBy(column);
+            ListSortDirection sortByOrder = ListViewColumn.GetSortByOrder(column);
 
             if (!string.IsNullOrEmpty(sortBy))
             {
@@ -901,7 +918,7 @@ public partial class SelectViewsSheetsDlg : RevitWindow
             dataView.Refresh();
 
             //toggle the order for the next click
-            column.SetSortByOrder(sortByOrder == ListSortDirection.Ascending ? ListSortDirection.Descending : ListSortDirection.Ascending);
+            ListViewColumn.SetSortByOrder(column, sortByOrder == ListSortDirection.Ascending ? ListSortDirection.Descending : ListSortDirection.Ascending);
         }
     }
 }

@@ -18,6 +18,7 @@ namespace Host
         {
             ["STRUCTURAL_SECTION_SHAPE"] = UpdateStructuralSections,
             ["REVISIONS_ON_SHEET"] = ShowRevisionsOnSheet,
+            ["VIEW_SHEET_SET"] = ViewSheetSetJob.Show,
             ["PARAMETER_SELECT_WITH_DATA_TYPE"] = session => SelectParameter(session, (server, doc, names) =>
                 server.SelectParameterWithDataType(doc, SpecTypeId.Length, new ProjectParameterAccess(), names, true)),
             ["PARAMETER_SELECT_PROHIBITING_DATA_TYPES"] = session => SelectParameter(session, (server, doc, names) =>

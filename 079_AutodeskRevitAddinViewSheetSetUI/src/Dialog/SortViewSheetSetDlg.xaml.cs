@@ -120,9 +120,9 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI.Dialog
 
       public static Dictionary<OrderByMode, string> OrderByModeInstructionTextMap = new Dictionary<OrderByMode, string>
       {
-        { OrderByMode.Manual, Resources.STR_SortVSSDlg_Instruction_Manual },
-        { OrderByMode.Schema, Resources.STR_SortVSSDlg_Instruction_Schema },
-        { OrderByMode.SheetNumber, Resources.STR_SortVSSDlg_Instruction_SheetNumber },
+        { OrderByMode.Manual, Properties.Resources.STR_SortVSSDlg_Instruction_Manual },
+        { OrderByMode.Schema, Properties.Resources.STR_SortVSSDlg_Instruction_Schema },
+        { OrderByMode.SheetNumber, Properties.Resources.STR_SortVSSDlg_Instruction_SheetNumber },
       };
 
       #endregion
@@ -155,7 +155,7 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI.Dialog
         _dragDropManager.Enabled = InitialOrderByMode == OrderByMode.Manual;
 
         // Sets the title to include the view sheet set name
-        Title = string.Format(Resources.STR_SortVSSDlg_Title_Template, _viewSheetSetEntity.Name);
+        Title = string.Format(Properties.Resources.STR_SortVSSDlg_Title_Template, _viewSheetSetEntity.Name);
 
         // Outside Schema mode the stored schema ids are invalid, so the combo boxes fall back to
         // the supplied defaults.

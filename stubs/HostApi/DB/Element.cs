@@ -78,5 +78,7 @@ namespace Autodesk.Revit.DB
             }
             Location = copy.Location?.CopyFor(this);
         }
+        /// <summary>The element's type, kept in its parameters so that it survives save and load.</summary>
+        public ElementId GetTypeId() => ParameterValues.TryGetValue("TypeId", out var value) && value != null ? new ElementId(System.Convert.ToInt64(value)) : ElementId.InvalidElementId;
     }
 }

@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
         public override bool Equals(object obj) => Equals(obj as ElementId);
         public override int GetHashCode() => Value.GetHashCode();
         public int CompareTo(ElementId other) => Value.CompareTo(other?.Value ?? long.MinValue);
+        public int Compare(ElementId other) => CompareTo(other);
         public override string ToString() => Value.ToString();
 
         public static bool operator ==(ElementId a, ElementId b) => a is null ? b is null : a.Equals(b);

@@ -14,5 +14,9 @@ namespace Autodesk.Revit.DB
             ? new XYZ(double.Parse(text.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(text.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture),
                 double.Parse(text.Split(',')[2], System.Globalization.CultureInfo.InvariantCulture))
             : XYZ.BasisZ;
+        public bool CanBePrinted => !IsTemplate;
+        /// <summary>The assembly a view of an assembly shows (its parameter AssociatedAssemblyInstanceId); invalid for other views.</summary>
+        public ElementId AssociatedAssemblyInstanceId => LookupParameter(nameof(AssociatedAssemblyInstanceId))?.AsElementId() ?? ElementId.InvalidElementId;
+        public bool IsAssemblyView => AssociatedAssemblyInstanceId != ElementId.InvalidElementId;
     }
 }

@@ -12,6 +12,19 @@ namespace Autodesk.Revit.DB
             ViewType = ViewType.DrawingSheet;
         }
 
+        /// <summary>The sheet collection the sheet belongs to (its parameter SheetCollectionId); invalid when none.</summary>
+        public ElementId SheetCollectionId => LookupParameter(nameof(SheetCollectionId))?.AsElementId() ?? ElementId.InvalidElementId;
+
+        /// <summary>The latest revision the sheet shows; invalid when it shows none.</summary>
+        public ElementId GetCurrentRevision() => GetAllRevisionIds().LastOrDefault() ?? ElementId.InvalidElementId;
+
+        /// <summary>The number a revision has on the sheet: its place among the revisions the sheet shows, from 1; empty when the sheet doesn't show it.</summary>
+        public string GetRevisionNumberOnSheet(ElementId revisionId)
+        {
+            var index = GetAllRevisionIds().IndexOf(revisionId);
+            return index < 0 ? string.Empty : (index + 1).ToString();
+        }
+
         public ElementId SheetTitleBlockId => LookupParameter(nameof(SheetTitleBlockId))?.AsElementId() ?? ElementId.InvalidElementId;
 
         public string SheetNumber

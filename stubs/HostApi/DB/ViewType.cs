@@ -13,5 +13,11 @@ namespace Autodesk.Revit.DB
         Section,
         DraftingView,
         Legend,
+        EngineeringPlan,
+        AreaPlan,
+        Detail,
+        Rendering,
+        ColumnSchedule,
+        Walkthrough,
     }
 }

@@ -14,6 +14,7 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.StructuralSectionsService] = new SingleServerService(BuiltInExternalServices.StructuralSectionsService),
             [BuiltInExternalServices.ExternalParameterService] = new SingleServerService(BuiltInExternalServices.ExternalParameterService),
             [BuiltInExternalServices.CustomFieldEditPropertiesService] = new ExternalService(BuiltInExternalServices.CustomFieldEditPropertiesService),
+            [BuiltInExternalServices.ViewSheetSetUIService] = new SingleServerService(BuiltInExternalServices.ViewSheetSetUIService),
         };
 
         /// <summary>The service of this id; null when the host has none.</summary>

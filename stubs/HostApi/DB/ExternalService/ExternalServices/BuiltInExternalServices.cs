@@ -11,5 +11,6 @@ namespace Autodesk.Revit.DB.ExternalService.ExternalServices
         public static ExternalServiceId StructuralSectionsService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0004"));
         public static ExternalServiceId ExternalParameterService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0005"));
         public static ExternalServiceId CustomFieldEditPropertiesService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0006"));
+        public static ExternalServiceId ViewSheetSetUIService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0007"));
     }
 }

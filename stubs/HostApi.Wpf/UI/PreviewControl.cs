@@ -1,0 +1,28 @@
+// Stand-in for the host's API: the control that previews a view of a document. The host's renderer is not rebuilt: the control shows the view's title.
+using System;
+using System.Windows.Controls;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public class PreviewControl : UserControl, IDisposable
+    {
+        public PreviewControl(Document document, ElementId viewId)
+        {
+            if (!(document.GetElement(viewId) is View view))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not of a view.");
+            }
+            UIView = view;
+            Content = new TextBlock { Text = view.Title };
+        }
+
+        /// <summary>The view it previews.</summary>
+        public View UIView { get; }
+
+        public void Dispose()
+        {
+            Content = null;
+        }
+    }
+}

@@ -1,0 +1,151 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using Autodesk.C4R.Model.Client;
+using Autodesk.C4R.Model.Client.DataContracts;
+using Autodesk.Revit;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.CloudWorksharing.ModelData;
+using Autodesk.Revit.CloudWorksharing.ModelData.Retries;
+using Autodesk.Revit.CloudWorksharing.Shared;
+using Autodesk.Revit.DB.Collaborate;
+using Autodesk.Revit.RS.Common.ClientServer.DataContract.ModelAccess;
+using Autodesk.Revit.RS.Common.ClientServer.DataContract.SessionToken;
+using CloudConfigService;
+using CloudModelService;
+using DataStorageClient.Exceptions;
+using DataStorageServices;
+using Host;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Part 026 through the start: its access retrier and contention retry under part 010's model clients, and the retry rules.</summary>
+    [Collection("CloudConfiguration")]
+    public class CloudWorksharingModelDataTests : IDisposable
+    {
+        private const string Project = "6f1c2a10-0000-4000-8000-000000000001";
+        private const string Model = "9b7d3e20-0000-4000-8000-000000000002";
+        private static readonly Uri ModelService = new Uri("http://localhost:48089/");
+
+        private readonly StringWriter m_output = new StringWriter();
+        private readonly ConfigServer m_config;
+        private readonly ModelServer m_models;
+        private readonly HostSession m_session;
+
+        public CloudWorksharingModelDataTests()
+        {
+            var config = CloudConfigurationTests.Config();
+            config["rcm"]["regions"][0]["endpoints"]["modelPermissions"] = new JObject { ["scheme"] = ModelService.Scheme, ["host"] = ModelService.Host, ["port"] = ModelService.Port };
+            m_config = CloudConfigurationTests.Serve(config);
+            m_models = new ModelServer(JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "cloudmodels.json"))), ModelService);
+            m_models.Start();
+            m_session = TestHost.Start(m_output, CloudConfigurationTests.Manifest, "Autodesk.Revit.CloudWorksharing.Clients", "Autodesk.Revit.CloudWorksharing.ModelData");
+            AdWebServicesBase.GetInstance().LoggedIn = true;
+            ManageSSO.UserId = "user-1";
+            ManageSSO.AccessToken = "token-1";
+            PatientModelAccessService.RetryInterval = TimeSpan.FromMilliseconds(10);
+            PatientModelAccessService.MaxAttempts = 4;
+            PatientModelAccessService.Waits.Clear();
+        }
+
+        public void Dispose()
+        {
+            AdWebServicesBase.GetInstance().LoggedIn = false;
+            PatientModelAccessService.RetryInterval = TimeSpan.FromSeconds(1);
+            PatientModelAccessService.MaxAttempts = 10;
+            m_session.Dispose();
+            m_models.Dispose();
+            m_config.Dispose();
+        }
+
+        private T Service<T>() => m_session.Application.GetExtendedApiService<T>();
+
+        private JObject Stored => (JObject)m_models.Models["models"][0];
+
+        private GetUsersWithPermissionsResponse UsersWithContentionRetry()
+        {
+            var request = new GetUsersWithPermissionsRequest { ProjectGuid = new Guid(Project), ModelGuid = new Guid(Model) };
+            request.Properties["ModelAccessContentionRetryAlgo"] =
+                Service<IModelAccessRetryAlgorithmFactory>().CreateModelAccessContentionRetryAlgo(new Metadata(), null, "Read users");
+            return Service<ICloudWorksharingClientProvider<IModelPermissionClient>>().GetClient("US").GetUsersWithPermissionsAsync(request, CancellationToken.None).GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void BusyModelIsWaitedForThroughTheStartedRetrier()
+        {
+            Assert.Contains("extended API: registers IModelAccessRetrier as ModelAccessRetrier", m_output.ToString());
+            Stored["busy"] = 2;
+            var response = UsersWithContentionRetry();
+            Assert.Equal(new[] { "ana", "ben" }, response.Users.Select(u => u.UserName));
+            Assert.Equal(new[] { "Read users", "Read users" }, PatientModelAccessService.Waits);
+        }
+
+        [Fact]
+        public void WaitDismissedAfterTheLastAttemptEndsInContention()
+        {
+            Stored["busy"] = 10;
+            Assert.Throws<CentralModelAccessContentionException>(() => UsersWithContentionRetry());
+            Assert.Equal(3, PatientModelAccessService.Waits.Count);
+            Assert.Equal(6, (int)Stored["busy"]);
+        }
+
+        /// <summary>A call that fails the given times with the fault, then answers.</summary>
+        private class FailingCall<TFault> where TFault : new()
+        {
+            private int m_failures;
+            public int Calls;
+
+            public FailingCall(int failures) => m_failures = failures;
+
+            public string Read(ServiceModelSessionToken token)
+            {
+                Calls++;
+                if (m_failures-- > 0)
+                    throw new FaultException<TFault>(new TFault(), new FaultReason(typeof(TFault).Name));
+                return "read " + token.UserName;
+            }
+        }
+
+        private static ServiceModelSessionToken Token() => new ServiceModelSessionToken(null, "ana", "ana", "", "machine", "", "", "", Project);
+
+        [Fact]
+        public void ContentionFaultIsRetriedThenDismissedAsItsMappedException()
+        {
+            var retry = new Retry(new GeneralRetryAlgo(5), true);
+            var call = new FailingCall<ModelAccessContentionFault>(2);
+            using (new PatientOperationRetry(retry, new ModelAccessContentionRetryAlgo(Token(), "Begin read", null)))
+                Assert.Equal("read ana", retry.FuncWith1Params<string, ServiceModelSessionToken>(call.Read, Token()));
+            Assert.Equal(3, call.Calls);
+
+            var busy = new FailingCall<ModelAccessContentionFault>(int.MaxValue);
+            using (new PatientOperationRetry(retry, new ModelAccessContentionRetryAlgo(Token(), "Begin read", null)))
+                Assert.Throws<CentralModelAccessContentionRetryDismissedException>(() => retry.FuncWith1Params<string, ServiceModelSessionToken>(busy.Read, Token()));
+            Assert.Equal(4, busy.Calls);
+        }
+
+        [Fact]
+        public void ModelMissingFaultIsNotRetried()
+        {
+            var retry = new Retry(new GeneralRetryAlgo(5), true);
+            var call = new FailingCall<Autodesk.Revit.RS.Common.ClientServer.DataContract.Model.ModelMissingFault>(1);
+            Assert.Throws<CentralModelMissingException>(() => retry.FuncWith1Params<string, ServiceModelSessionToken>(call.Read, Token()));
+            Assert.Equal(1, call.Calls);
+        }
+
+        /// <summary>What the host hands in about the open local copy of the cloud model.</summary>
+        private class Metadata : ILocalDocumentMetadataAccessor
+        {
+            public Guid LatestEpisodeGuid => Guid.Empty;
+            public int LatestVersionNumber => 3;
+            public string LatestVersionUrn => null;
+            public string Region => "US";
+            public Guid ProjectGuid => new Guid(Project);
+            public Guid CentralModelGuid => new Guid(Model);
+            public Guid LocalModelGuid => Guid.Empty;
+        }
+    }
+}
