@@ -18,6 +18,8 @@ namespace Host
         {
             ["STRUCTURAL_SECTION_SHAPE"] = UpdateStructuralSections,
             ["REVISIONS_ON_SHEET"] = ShowRevisionsOnSheet,
+            ["DUCT_PRESSURE_LOSS_REPORT"] = session => PressureLossReportJob.Show(session, false),
+            ["PIPE_PRESSURE_LOSS_REPORT"] = session => PressureLossReportJob.Show(session, true),
             ["VIEW_SHEET_SET"] = ViewSheetSetJob.Show,
             ["PARAMETER_SELECT_WITH_DATA_TYPE"] = session => SelectParameter(session, (server, doc, names) =>
                 server.SelectParameterWithDataType(doc, SpecTypeId.Length, new ProjectParameterAccess(), names, true)),

@@ -64,5 +64,13 @@ namespace Autodesk.Revit.DB
         OST_SketchLines,
         OST_VisFaceSets,
         OST_VisualizationModelGroups,
+        OST_DuctCurves,
+        OST_PipeCurves,
+        OST_DuctFitting,
+        OST_PipeFitting,
+        OST_DuctAccessory,
+        OST_PipeAccessory,
+        OST_DuctSystem,
+        OST_PipingSystem,
     }
 }
