@@ -43,6 +43,9 @@ namespace Autodesk.Revit.DB
         public Parameter get_Parameter(BuiltInParameter parameterId) =>
             ParameterValues.ContainsKey(parameterId.ToString()) ? new Parameter(this, parameterId.ToString()) : null;
 
+        /// <summary>The element's parameters.</summary>
+        public ParameterSet Parameters => new ParameterSet(GetOrderedParameters());
+
         public IList<Parameter> GetOrderedParameters()
         {
             var parameters = new List<Parameter>();

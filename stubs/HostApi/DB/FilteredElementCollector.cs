@@ -43,5 +43,26 @@ namespace Autodesk.Revit.DB
         public IEnumerator<Element> GetEnumerator() => m_document.AllElements.Where(e => m_filters.All(f => f(e))).ToList().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public FilteredElementCollector WhereElementIsElementType()
+        {
+            m_filters.Add(e => e is ElementType);
+            return this;
+        }
+
+        public FilteredElementCollector WhereElementIsNotElementType()
+        {
+            m_filters.Add(e => !(e is ElementType));
+            return this;
+        }
+
+        /// <summary>Keeps the elements that pass this collector's filters or the other's.</summary>
+        public FilteredElementCollector UnionWith(FilteredElementCollector other)
+        {
+            var mine = m_filters.ToList();
+            m_filters.Clear();
+            m_filters.Add(e => mine.All(f => f(e)) || other.m_filters.All(f => f(e)));
+            return this;
+        }
     }
 }
