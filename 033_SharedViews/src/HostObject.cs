@@ -6,7 +6,7 @@ using Autodesk.UI.Windows.WebOnDesktop.Controls;
 using System.IO;
 using Newtonsoft.Json;
 using System.Web;
-using SSONET;
+using Autodesk.Revit.SSONET;
 using UserInterfaceUtility.Framework.Processes;
 
 namespace SharedViews

@@ -17,7 +17,14 @@ namespace SharedViews
     {
         public UIApplication UIApp { get; internal set; }
 
-        public SharedViewsFrame MainFrame { get; set; }
+        // Kept as an object: the panel is a WPF page, and a runtime without WPF could not load this class otherwise.
+        private object m_mainFrame;
+
+        public SharedViewsFrame MainFrame
+        {
+            get => (SharedViewsFrame)m_mainFrame;
+            set => m_mainFrame = value;
+        }
 
         public NotificationHelper NotificationHelper { get; private set; }
 

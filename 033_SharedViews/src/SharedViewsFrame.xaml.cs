@@ -82,7 +82,7 @@ namespace SharedViews
             m_LanguageType = language;
             ShowCreate = showCreate;
             m_observer = new AdWebServieceObserver();
-            WebBrowserControl.EnableDevTools = Application.IsDebugModeSet("EnableDebugToolsInWebBrowserControl");
+            WebBrowserControl.EnableDevTools = Autodesk.Revit.ApplicationServices.Application.IsDebugModeSet("EnableDebugToolsInWebBrowserControl");
             
             m_browser = new WebBrowserControl(new WebBrowserControlSettings
             {

@@ -1,9 +1,7 @@
 using System;
 using Autodesk.Revit.ApplicationServices;
 using System.IO;
-using Autodesk.RevitAddIns;
 using Autodesk.UI.Windows.WebOnDesktop.Controls;
-using Autodesk.JalranixAuthenticationService;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using System.Net.Http;

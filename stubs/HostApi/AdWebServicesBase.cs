@@ -35,5 +35,24 @@ namespace Autodesk.Revit
         public string GetUserId() => LoggedIn ? UserId : string.Empty;
 
         public bool IsUsingStagingServer() => UsingStagingServer;
+
+        private readonly System.Collections.Generic.List<Autodesk.Revit.SSONET.AdWebServieceObserver> m_observers = new System.Collections.Generic.List<Autodesk.Revit.SSONET.AdWebServieceObserver>();
+
+        public void AddObserver(Autodesk.Revit.SSONET.AdWebServieceObserver observer) => m_observers.Add(observer);
+
+        public void RemoveObserver(int observerId) => m_observers.RemoveAll(o => o.GetId() == observerId);
+
+        /// <summary>Stand-in plumbing: the user signs in or out, or the session moves to the staging servers or back; the observers are told.</summary>
+        public void SignIn(bool loggedIn)
+        {
+            LoggedIn = loggedIn;
+            m_observers.ForEach(o => { if (loggedIn) o.NotifyLoggedIn(); else o.NotifyLoggedOut(); });
+        }
+
+        public void ChangeServer(bool staging)
+        {
+            UsingStagingServer = staging;
+            m_observers.ForEach(o => o.NotifyServerChanged());
+        }
     }
 }

@@ -27,6 +27,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             apsWebBrowser = 1 << 13,
             Normal = 1 << 14,
             Session = 1 << 15,
+            AdpScopeAspects = 1 << 16,
         }
 
         [Flags]
@@ -41,6 +42,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             Perfomance = 1 << 5,
             aptInteraction = 1 << 6,
             Component = 1 << 7,
+            AdpTypeUsage = 1 << 8,
         }
 
         private readonly List<Facet> m_facets = new List<Facet>();

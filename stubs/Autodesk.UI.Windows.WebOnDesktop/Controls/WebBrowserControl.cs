@@ -59,6 +59,10 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
         public event EventHandler<FrameLoadStartEventArgs> FrameLoadStart;
         public event EventHandler<NewWindowRequestedEventArgs> NewWindowRequested;
         public event EventHandler<CustomizeRequestEventArgs> CustomizeRequest;
+        public event EventHandler<ResourceHandlerRequestedEventArgs> ResourceHandlerRequested;
+
+        /// <summary>Wraps a function the page handed in, to be called back later.</summary>
+        public IJavaScriptCallback CreateJavaScriptCallback(object function) => new JavaScriptCallback(function);
 
         /// <summary>Stand-in plumbing: the host objects the page was given, the virtual hosts mapped to folders, the scripts given.</summary>
         public IDictionary<string, object> HostObjects { get; private set; } = new Dictionary<string, object>();

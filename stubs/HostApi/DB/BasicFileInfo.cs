@@ -12,6 +12,9 @@ namespace Autodesk.Revit.DB
         public int LatestCentralVersion { get; private set; }
         public Guid LatestCentralEpisodeGUID { get; private set; }
 
+        /// <summary>The model and the central version the file holds.</summary>
+        public DocumentVersion GetDocumentVersion() => new DocumentVersion(ModelIdentity, LatestCentralVersion);
+
         public static BasicFileInfo Extract(string file)
         {
             if (!File.Exists(file))

@@ -30,6 +30,9 @@ namespace Autodesk.Revit.DB
         public bool IsModifiable => m_snapshot != null;
         public bool IsValidObject => true;
         public Guid CreationGUID { get; set; } = Guid.NewGuid();
+
+        /// <summary>The open model's version: the stand-in's documents keep no count of their saves, so it is the model at its first save.</summary>
+        public static DocumentVersion GetDocumentVersion(Document document) => new DocumentVersion(document.CreationGUID, 0);
         public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
 
         /// <summary>Stand-in plumbing: the central model of a workshared document, and the cloud project and model it names.</summary>
@@ -62,10 +65,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Exports the energy analysis model as gbXML into the folder.</summary>
         public bool Export(string folder, string name, GBXMLExportOptions options) =>
             Autodesk.Revit.DB.Analysis.GbXmlWriter.Write(this, System.IO.Path.Combine(folder, name), options);
-
-        /// <summary>Exports the model as IFC into the folder; false when the folder doesn't exist.</summary>
-        public bool Export(string folder, string name, Autodesk.Revit.DB.IFC.IFCExportOptions options) =>
-            System.IO.Directory.Exists(folder) && Autodesk.Revit.DB.IFC.IfcWriter.Write(this, System.IO.Path.Combine(folder, name), options);
 
         /// <summary>Saves the document under another name, which it takes; the host's writer writes the file.</summary>
         public void SaveAs(string filepath, SaveAsOptions options)

@@ -41,6 +41,10 @@ namespace Autodesk.Revit.UI
             var data = new DockablePaneProviderData();
             provider.SetupDockablePane(data);
             Panes[id.Guid] = data;
+            if (data.VisibleByDefault)
+            {
+                ShownPanes.Add(id.Guid);
+            }
             if (id.Guid == Autodesk.Revit.UI.DockablePanes.BuiltInDockablePanes.ViewBrowser.Guid)
             {
                 ProjectBrowserDataProvider.AddinPaneRegistered = true;
@@ -58,9 +62,17 @@ namespace Autodesk.Revit.UI
             ThemeChanged?.Invoke(this, new Autodesk.Revit.UI.Events.ThemeChangedEventArgs());
         }
 
+        /// <summary>A registered pane; the host refuses an id no add-in registered.</summary>
+        public DockablePane GetDockablePane(DockablePaneId id) => Panes.ContainsKey(id.Guid)
+            ? new DockablePane(this, id) : throw new Autodesk.Revit.Exceptions.InvalidOperationException($"No pane is registered under {id.Guid}.");
+
+        /// <summary>Stand-in plumbing: the panes shown now.</summary>
+        internal readonly HashSet<System.Guid> ShownPanes = new HashSet<System.Guid>();
+
         /// <summary>Stand-in plumbing: the user showed or hid a pane.</summary>
         public void ShowDockablePane(DockablePaneId id, bool shown)
         {
+            if (shown) ShownPanes.Add(id.Guid); else ShownPanes.Remove(id.Guid);
             if (id.Guid == Autodesk.Revit.UI.DockablePanes.BuiltInDockablePanes.ViewBrowser.Guid)
             {
                 ProjectBrowserDataProvider.PaneShown = shown;
@@ -75,18 +87,6 @@ namespace Autodesk.Revit.UI
         /// <summary>Stand-in plumbing: a view became the active one (the previous one null when a document opened).</summary>
         public void RaiseViewActivated(Autodesk.Revit.DB.View previous, Autodesk.Revit.DB.View current) =>
             ViewActivated?.Invoke(this, new Autodesk.Revit.UI.Events.ViewActivatedEventArgs(previous, current));
-
-        public event System.EventHandler<Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs> DialogBoxShowing;
-
-        /// <summary>Stand-in plumbing: the add-ins' ribbon panels, in the order they were created.</summary>
-        public List<RibbonPanel> RibbonPanels { get; } = new List<RibbonPanel>();
-
-        public RibbonPanel CreateRibbonPanel(string panelName)
-        {
-            var panel = new RibbonPanel(panelName);
-            RibbonPanels.Add(panel);
-            return panel;
-        }
 
         public Application Application { get; }
         public UIDocument ActiveUIDocument { get; set; }

@@ -3,9 +3,9 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI.Events
 {
-    public class ViewActivatedEventArgs : Autodesk.Revit.DB.Events.RevitAPIEventArgs
+    public class ViewActivatedEventArgs : Autodesk.Revit.DB.Events.RevitAPIPostDocEventArgs
     {
-        public ViewActivatedEventArgs(View previousActiveView, View currentActiveView)
+        public ViewActivatedEventArgs(View previousActiveView, View currentActiveView) : base(currentActiveView?.Document)
         {
             PreviousActiveView = previousActiveView;
             CurrentActiveView = currentActiveView;
@@ -13,6 +13,5 @@ namespace Autodesk.Revit.UI.Events
 
         public View PreviousActiveView { get; }
         public View CurrentActiveView { get; }
-        public Document Document => CurrentActiveView?.Document;
     }
 }
