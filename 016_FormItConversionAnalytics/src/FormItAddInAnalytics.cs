@@ -18,7 +18,10 @@ namespace FormItConversionAnalytics
             ConvertFileFailed,
             ConvertFileSuccessful,
             ConvertFileException,
-            UITracking
+            UITracking,
+            Abort,
+            Warning,
+            Appointment
         }
 
         public enum EventActionTypes
@@ -31,7 +34,9 @@ namespace FormItConversionAnalytics
             RFAToAXM,
             NoSiteLocation,
             Exception,
-            AXMToATFXML
+            AXMToATFXML,
+            click,
+            Accept
         }
 
         static Lazy<FormItAddInAnalytics> _instance;
