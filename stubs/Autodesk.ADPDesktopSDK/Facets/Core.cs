@@ -28,6 +28,8 @@ namespace Autodesk.ADPDesktopSDK.Facets
             Normal = 1 << 14,
             Session = 1 << 15,
             AdpScopeAspects = 1 << 16,
+            Generic = 1 << 17,
+            User = 1 << 18,
         }
 
         [Flags]
@@ -43,6 +45,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             aptInteraction = 1 << 6,
             Component = 1 << 7,
             AdpTypeUsage = 1 << 8,
+            Telemetry = 1 << 9,
         }
 
         private readonly List<Facet> m_facets = new List<Facet>();
