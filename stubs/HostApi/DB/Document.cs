@@ -66,6 +66,10 @@ namespace Autodesk.Revit.DB
         public bool Export(string folder, string name, GBXMLExportOptions options) =>
             Autodesk.Revit.DB.Analysis.GbXmlWriter.Write(this, System.IO.Path.Combine(folder, name), options);
 
+        /// <summary>Exports the model as IFC into the folder; false when the folder doesn't exist.</summary>
+        public bool Export(string folder, string name, Autodesk.Revit.DB.IFC.IFCExportOptions options) =>
+            System.IO.Directory.Exists(folder) && Autodesk.Revit.DB.IFC.IfcWriter.Write(this, System.IO.Path.Combine(folder, name), options);
+
         /// <summary>Saves the document under another name, which it takes; the host's writer writes the file.</summary>
         public void SaveAs(string filepath, SaveAsOptions options)
         {

@@ -88,6 +88,18 @@ namespace Autodesk.Revit.UI
         public void RaiseViewActivated(Autodesk.Revit.DB.View previous, Autodesk.Revit.DB.View current) =>
             ViewActivated?.Invoke(this, new Autodesk.Revit.UI.Events.ViewActivatedEventArgs(previous, current));
 
+        public event System.EventHandler<Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs> DialogBoxShowing;
+
+        /// <summary>Stand-in plumbing: the add-ins' ribbon panels, in the order they were created.</summary>
+        public List<RibbonPanel> RibbonPanels { get; } = new List<RibbonPanel>();
+
+        public RibbonPanel CreateRibbonPanel(string panelName)
+        {
+            var panel = new RibbonPanel(panelName);
+            RibbonPanels.Add(panel);
+            return panel;
+        }
+
         public Application Application { get; }
         public UIDocument ActiveUIDocument { get; set; }
         public bool IsValidObject => true;
