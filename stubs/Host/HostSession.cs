@@ -26,6 +26,7 @@ namespace Host
             Output = output;
             // A new host starts with its external services empty.
             Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.Reset();
+            HostRibbon.Reset();
             LoadedAddIns.All.Clear();
             Application = new Application();
             Application.Journal = output;

@@ -151,30 +151,44 @@ namespace ContentDelivery
                 info.HelpText = ResourceMain.ContentBrowserHelp;
                 info.HelpLink = "HID_REVIT_CONTENT_DOWNLOAD";
                 info.IsContextualHelp = true;
-                var note = new NotASubscriberWindow(uiapp.MainWindowHandle, info);
-                note.ShowDialog();
+                ShowNotASubscriber(uiapp, info);
             }
             else
             {
                 var uiapp = sender as UIApplication;
-                var dialog = new ContentDeliveryUI.ContentDeliveryDialog(uiapp);
-                HostApp.Instance.MainWindow = dialog;
-                HostApp.Instance.StartupTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                dialog.ShowDialog();
+                ShowContentDialog(uiapp, out bool executeLoad, out string downloadFolder, out string contentData);
                 // A ready download folder is preferred. ContentData is used only when nothing was
                 // downloaded through the browser.
-                if (dialog.ExecuteLoad)
+                if (executeLoad)
                 {
-                    if (string.IsNullOrEmpty(dialog.DownloadFolder) == false)
+                    if (string.IsNullOrEmpty(downloadFolder) == false)
                     {
-                        loadAllFamilies(m_uiApp.ControlledApplication, e.ActiveDocument, dialog.DownloadFolder);
+                        loadAllFamilies(m_uiApp.ControlledApplication, e.ActiveDocument, downloadFolder);
                     }
-                    else if (string.IsNullOrEmpty(dialog.ContentData) == false)
+                    else if (string.IsNullOrEmpty(contentData) == false)
                     {
-                        downAndLoad(m_uiApp.ControlledApplication, e.ActiveDocument, dialog.ContentData);
+                        downAndLoad(m_uiApp.ControlledApplication, e.ActiveDocument, contentData);
                     }
                 }
             }
+        }
+
+        // The windows are made in methods of their own, so that the command runs up to them where WPF can't load.
+        private static void ShowNotASubscriber(UIApplication uiapp, NotASubscriberInfo info)
+        {
+            var note = new NotASubscriberWindow(uiapp.MainWindowHandle, info);
+            note.ShowDialog();
+        }
+
+        private static void ShowContentDialog(UIApplication uiapp, out bool executeLoad, out string downloadFolder, out string contentData)
+        {
+            var dialog = new ContentDeliveryUI.ContentDeliveryDialog(uiapp);
+            HostApp.Instance.MainWindow = dialog;
+            HostApp.Instance.StartupTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            dialog.ShowDialog();
+            executeLoad = dialog.ExecuteLoad;
+            downloadFolder = dialog.DownloadFolder;
+            contentData = dialog.ContentData;
         }
 
         /// <summary>

@@ -11,7 +11,6 @@ using AddInJournalClient;
 
 using Newtonsoft.Json;
 using UIFrameworkServices;
-using Autodesk.LoadAutodeskFamily.Utility;
 using UserInterfaceUtility.Framework.APIHandlers;
 using UserInterfaceUtility.Framework.Auth;
 
@@ -30,7 +29,9 @@ namespace ContentDelivery
         /// Fields
         //////////////////////////////////////////////////////////////////////////////
         private ExternalEventsManager m_extEventsMgr;
-        private ContentDeliveryUI.ContentDeliveryDialog m_mainWindow;
+        // Kept as an object, so that HostApp loads where the window's WPF base can't.
+        private object m_mainWindowObject;
+        private ContentDeliveryUI.ContentDeliveryDialog m_mainWindow => (ContentDeliveryUI.ContentDeliveryDialog)m_mainWindowObject;
 
         private static HostApp _instance;
 
@@ -363,7 +364,7 @@ namespace ContentDelivery
         }
 
         //declaration of the setter method for the reference of the main window.
-        public ContentDeliveryUI.ContentDeliveryDialog MainWindow { set { this.m_mainWindow = value; } }
+        public ContentDeliveryUI.ContentDeliveryDialog MainWindow { set { this.m_mainWindowObject = value; } }
 
         //implements the singleton design pattern for the HostApp class.
         public static HostApp Instance

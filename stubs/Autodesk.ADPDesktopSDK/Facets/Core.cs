@@ -27,6 +27,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             apsWebBrowser = 1 << 13,
             Normal = 1 << 14,
             Session = 1 << 15,
+            scope_rac = 1 << 20,
             AdpScopeAspects = 1 << 16,
             Generic = 1 << 17,
             User = 1 << 18,
@@ -44,6 +45,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             Perfomance = 1 << 5,
             aptInteraction = 1 << 6,
             Component = 1 << 7,
+            type_event = 1 << 20,
             AdpTypeUsage = 1 << 8,
             Telemetry = 1 << 9,
         }

@@ -59,6 +59,8 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
         public event EventHandler<FrameLoadStartEventArgs> FrameLoadStart;
         public event EventHandler<NewWindowRequestedEventArgs> NewWindowRequested;
         public event EventHandler<CustomizeRequestEventArgs> CustomizeRequest;
+        public event EventHandler<DownloadStartingEventArgs> DownloadStarting;
+        public event EventHandler<DownloadFinishedEventArgs> DownloadFinished;
         public event EventHandler<ResourceHandlerRequestedEventArgs> ResourceHandlerRequested;
 
         /// <summary>Wraps a function the page handed in, to be called back later.</summary>

@@ -83,6 +83,16 @@ namespace Autodesk.Revit.ApplicationServices
 
         public static bool IsDebugModeSet(string debugMode) => DebugModes.Contains(debugMode);
 
+        /// <summary>Stand-in plumbing: whether the user's subscription is in force; unpaid unless a test's own call sets it.</summary>
+        public static bool OnSubscription { get; set; }
+
+        public static bool IsOnSubscription() => OnSubscription;
+
+        /// <summary>A value of the host's ini file (the strings kept below); empty when it has none.</summary>
+        public static string GetIniVarString(string section, string key) => ReadRevitIniString(section, key);
+
+        public ProductType Product => ProductType.Revit;
+
         /// <summary>Stand-in plumbing: the integer values of the host's ini file, by section and key (none unless a test sets one).</summary>
         public static IDictionary<(string section, string key), int> IniIntegers { get; } = new Dictionary<(string, string), int>();
 

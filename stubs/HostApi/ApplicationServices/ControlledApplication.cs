@@ -18,6 +18,7 @@ namespace Autodesk.Revit.ApplicationServices
         public string AllUsersAddinsLocation => m_application.AllUsersAddinsLocation;
         public string VersionName => m_application.VersionName;
         public string VersionBuild => m_application.VersionBuild;
+        public ProductType Product => m_application.Product;
         public string SubVersionNumber => m_application.SubVersionNumber;
         public LanguageType Language => m_application.Language;
 

@@ -121,6 +121,27 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in plumbing: every element, in id order.</summary>
         public IEnumerable<Element> AllElements => m_elements.Values;
 
+        /// <summary>
+        /// Loads a family file inside a transaction: the stand-in reads no family format, so a family named after the file joins the
+        /// document. False when the file is missing or a family of that name is loaded already.
+        /// </summary>
+        public bool LoadFamily(string filename, out Family family)
+        {
+            family = null;
+            if (!IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not modifiable: no transaction is open.");
+            }
+            var name = System.IO.Path.GetFileNameWithoutExtension(filename);
+            if (!System.IO.File.Exists(filename) || m_elements.Values.OfType<Family>().Any(f => f.Name == name))
+            {
+                return false;
+            }
+            family = new Family(this) { Name = name };
+            AddElement(family);
+            return true;
+        }
+
         /// <summary>Stand-in plumbing: adds an element under the given id, or the next free one.</summary>
         public ElementId AddElement(Element element, long id = 0)
         {

@@ -7,5 +7,6 @@ namespace Autodesk.Revit.UI
         Url,
         ContextId,
         ChmFile,
+        Topic,
     }
 }
