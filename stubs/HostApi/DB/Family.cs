@@ -13,9 +13,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Whether families can be loaded into the document: not into a read-only one.</summary>
         public static bool CanLoadFamilies(Document document) => !document.IsReadOnly;
 
-        /// <summary>Whether families can be loaded into the document: not into a read-only one.</summary>
-        public static bool CanLoadFamilies(Document document) => !document.IsReadOnly;
-
         public StructuralSectionShape StructuralSectionShape
         {
             get => Enum.TryParse(LookupParameter(nameof(StructuralSectionShape))?.AsString(), out StructuralSectionShape shape) ? shape : StructuralSectionShape.Other;
