@@ -14,6 +14,9 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         public string VersionNumber => m_application.VersionNumber;
+
+        /// <summary>The id of the add-in whose code runs: the host sets it from the add-in's manifest.</summary>
+        public Autodesk.Revit.DB.AddInId ActiveAddInId { get; set; }
         public string CurrentUserAddinsLocation => m_application.CurrentUserAddinsLocation;
         public string AllUsersAddinsLocation => m_application.AllUsersAddinsLocation;
         public string VersionName => m_application.VersionName;

@@ -1,9 +1,9 @@
 // Stand-in for the host's API: raised after a document is opened.
 namespace Autodesk.Revit.DB.Events
 {
-    public class DocumentOpenedEventArgs : RevitAPIEventArgs
+    public class DocumentOpenedEventArgs : RevitAPIPostDocEventArgs
     {
-        public DocumentOpenedEventArgs(Document document) { Document = document; }
+        public DocumentOpenedEventArgs(Document document) : base(document) { Document = document; }
 
         public Document Document { get; }
     }

@@ -1,9 +1,9 @@
 // Stand-in for the host's API: raised after a document is saved under a new name.
 namespace Autodesk.Revit.DB.Events
 {
-    public class DocumentSavedAsEventArgs : RevitAPIEventArgs
+    public class DocumentSavedAsEventArgs : RevitAPIPostDocEventArgs
     {
-        public DocumentSavedAsEventArgs(Document document) { Document = document; }
+        public DocumentSavedAsEventArgs(Document document) : base(document) { Document = document; }
 
         public Document Document { get; }
     }
