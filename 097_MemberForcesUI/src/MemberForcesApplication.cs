@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 
 namespace MemberForcesUI
 {

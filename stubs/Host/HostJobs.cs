@@ -31,6 +31,9 @@ namespace Host
             ["BENDING_DETAIL_FIELD_PROPERTIES"] = EditBendingDetailField,
             ["BAR_TYPE_SPLICE_LENGTHS"] = session => EditBarType(session, RebarSpliceTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_SPLICE_LENGTHS"),
             ["BAR_TYPE_CRANKS"] = session => EditBarType(session, RebarCrankTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_CRANK"),
+            ["STRUCTURAL_MEMBER_FORCES"] = UpdateMemberForces,
+            ["TYPE_PROPERTIES_EXTERNAL_BUTTONS"] = session => ExternalButtons(session, false),
+            ["EXTERNAL_BUTTON_CLICK"] = session => ExternalButtons(session, true),
         };
 
         /// <summary>The custom field server of the host's bending detail schedule fields.</summary>
@@ -96,6 +99,60 @@ namespace Host
             session.Output.WriteLine($"host: edits bar type {barType.Name}");
             setEditedBarType(barType.Id);
             return session.Run(commandId);
+        }
+
+        /// <summary>
+        /// The properties of the selected type: each external-button parameter bound to its category shows the text its value provider
+        /// gives, when the provider lists it; with click, the host calls the button's UI provider as the user clicks it.
+        /// </summary>
+        private static string ExternalButtons(HostSession session, bool click)
+        {
+            var document = session.ActiveUIDocument.Document;
+            if (!(session.ActiveUIDocument.Selection.GetElementIds().Select(document.GetElement).FirstOrDefault() is Element element))
+            {
+                return "nothing selected";
+            }
+            var shown = new List<string>();
+            foreach (var binding in document.ParameterBindings.Bindings)
+            {
+                if (!(binding.Key is ExternalDefinition definition) || !SpecTypeIdInternal.ExternalButton.Equals(definition.DataType)
+                    || !(binding.Value is ElementBinding bound) || element.Category == null || !bound.Categories.Contains(element.Category))
+                {
+                    continue;
+                }
+                var provider = ParamDefExternalButtonValueProviderRegistry.GetProvider(definition.GUID);
+                if (provider == null || !provider.ShouldBeListed(document))
+                {
+                    continue;
+                }
+                if (click)
+                {
+                    var clicked = Autodesk.Revit.UI.ParamDefExternalButtonUIProviderRegistry.GetProvider(definition.GUID)?.OnClickedButton(document, element.Id, ElementId.InvalidElementId);
+                    session.Output.WriteLine($"host: clicked {provider.GetParameterName(document, ElementId.InvalidElementId)} of {element.Name}: {clicked}");
+                }
+                shown.Add($"{provider.GetParameterName(document, ElementId.InvalidElementId)} = {provider.GetStringRepresentation(document, element.Id, ElementId.InvalidElementId)}");
+            }
+            return shown.Count == 0 ? "no external buttons" : string.Join("; ", shown);
+        }
+
+        /// <summary>The member forces of the selected analytical members: the host hands them to the active member forces server, in one transaction.</summary>
+        private static string UpdateMemberForces(HostSession session)
+        {
+            var service = (SingleServerService)ExternalServiceRegistry.GetService(BuiltInExternalServices.MemberForcesService);
+            if (!(service.GetServer(service.GetActiveServerId()) is IMemberForcesServer server))
+            {
+                return "no member forces server";
+            }
+            var document = session.ActiveUIDocument.Document;
+            var data = new MemberForcesServiceData(document, session.ActiveUIDocument.Selection.GetElementIds());
+            session.Output.WriteLine($"host: member forces of {string.Join(", ", data.GetCurrentElements().Select(id => id.Value))} go to {server.GetName()}");
+            using (var transaction = new Transaction(document, "Member Forces"))
+            {
+                transaction.Start();
+                var handled = server.MemberForcesUpdate(data);
+                transaction.Commit();
+                return handled ? "handled" : "not handled";
+            }
         }
 
         /// <summary>The section shape of the selected families: the host hands them to the active structural sections server.</summary>

@@ -131,9 +131,10 @@ namespace Host
                     + (s.service is Autodesk.Revit.DB.ExternalService.SingleServerService single && single.GetActiveServerId() == id ? " (active)" : string.Empty)))
                 .ToList();
 
-        /// <summary>What the host does when idle: runs the external events raised since.</summary>
+        /// <summary>What the host does when idle: raises Idling, and runs the external events raised since.</summary>
         public void Idle()
         {
+            UIApplication.RaiseIdling();
             foreach (var name in ExternalEvent.RaisePending(UIApplication))
             {
                 Output.WriteLine($"idle: ran external event {name}");

@@ -43,6 +43,17 @@ namespace Host
             {
                 document.AddElement(ReadElement(item, document), (long?)item["id"] ?? 0);
             }
+            // Project parameters: shared parameters bound to the types (or the elements) of some categories.
+            foreach (JObject item in model["parameterBindings"] ?? new JArray())
+            {
+                var categories = application.Create.NewCategorySet();
+                foreach (var name in item["categories"] ?? new JArray())
+                {
+                    categories.Insert(Category.GetCategory(document, (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), (string)name)));
+                }
+                var definition = ExternalDefinition.Create(new ExternalDefinitionCreationOptions((string)item["name"], new ForgeTypeId((string)item["dataType"])) { GUID = (Guid)item["guid"] });
+                document.ParameterBindings.Insert(definition, (bool?)item["type"] ?? false ? (Binding)application.Create.NewTypeBinding(categories) : application.Create.NewInstanceBinding(categories), null);
+            }
             var uiDocument = new Autodesk.Revit.UI.UIDocument(document);
             if (model["activeView"] != null)
             {
@@ -68,6 +79,18 @@ namespace Host
             }
             model["selection"] = new JArray(uiDocument.Selection.GetElementIds().Select(id => id.Value));
             model["elements"] = new JArray(document.AllElements.Select(WriteElement));
+            var bindings = document.ParameterBindings.Bindings.Where(b => b.Key is ExternalDefinition && b.Value is ElementBinding).ToList();
+            if (bindings.Count > 0)
+            {
+                model["parameterBindings"] = new JArray(bindings.Select(b => new JObject
+                {
+                    ["name"] = b.Key.Name,
+                    ["guid"] = ((ExternalDefinition)b.Key).GUID,
+                    ["dataType"] = ((ExternalDefinition)b.Key).DataType.TypeId,
+                    ["type"] = b.Value is TypeBinding,
+                    ["categories"] = new JArray(((ElementBinding)b.Value).Categories.Select(c => c.BuiltInCategory.ToString())),
+                }));
+            }
             return model;
         }
 

@@ -83,6 +83,19 @@ namespace Autodesk.Revit.ApplicationServices
 
         public static bool IsDebugModeSet(string debugMode) => DebugModes.Contains(debugMode);
 
+        private readonly Dictionary<string, string> m_libraryPaths = new Dictionary<string, string>();
+
+        public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+
+        /// <summary>The user's library folders by name (Options, File Locations, Places); a copy, set back with SetLibraryPaths.</summary>
+        public IDictionary<string, string> GetLibraryPaths() => new Dictionary<string, string>(m_libraryPaths);
+
+        public void SetLibraryPaths(IDictionary<string, string> paths)
+        {
+            m_libraryPaths.Clear();
+            foreach (var path in paths) m_libraryPaths[path.Key] = path.Value;
+        }
+
         /// <summary>Stand-in plumbing: whether the user's subscription is in force; unpaid unless a test's own call sets it.</summary>
         public static bool OnSubscription { get; set; }
 

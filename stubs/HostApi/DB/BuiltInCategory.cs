@@ -72,5 +72,14 @@ namespace Autodesk.Revit.DB
         OST_PipeAccessory,
         OST_DuctSystem,
         OST_PipingSystem,
+        OST_Casework,
+        OST_Entourage,
+        OST_FurnitureSystems,
+        OST_Parking,
+        OST_Planting,
+        OST_Roads,
+        OST_Site,
+        OST_ColumnAnalytical,
+        OST_BeamAnalytical,
     }
 }

@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
         public Category Parent => null;
         public bool IsValid => IsBuiltInCategoryValid(BuiltInCategory);
         public bool IsVisibleInUI => IsValid;
+        public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
 
         /// <summary>Analytical categories, annotation categories (views, sheets and what is drawn on them), and model categories.</summary>
         public CategoryType CategoryType =>

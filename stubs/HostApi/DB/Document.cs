@@ -55,6 +55,10 @@ namespace Autodesk.Revit.DB
         /// <summary>The model's project information element; a model file without one gets one named after its title.</summary>
         public ProjectInfo ProjectInformation => AllElements.OfType<ProjectInfo>().FirstOrDefault() ?? (m_projectInfo ??= new ProjectInfo(this) { Name = Title });
         private ProjectInfo m_projectInfo;
+        private BindingMap m_parameterBindings;
+
+        /// <summary>The project parameters: which categories each parameter definition is bound to.</summary>
+        public BindingMap ParameterBindings => m_parameterBindings ??= new BindingMap(this);
 
         public Units GetUnits() => m_units;
 

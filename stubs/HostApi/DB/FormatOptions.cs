@@ -24,6 +24,10 @@ namespace Autodesk.Revit.DB
 
         public ForgeTypeId GetUnitTypeId() => m_unitTypeId;
 
+        /// <summary>The symbol shown after values (an empty id for a unit without one).</summary>
+        public ForgeTypeId GetSymbolTypeId() =>
+            new ForgeTypeId(UnitTypeId.Table.TryGetValue(m_unitTypeId, out var unit) && unit.Symbol.Length > 0 ? "symbol:" + unit.Symbol : string.Empty);
+
         /// <summary>Every unit of the stand-in is shown as a decimal, so trailing zeros can always go.</summary>
         public bool CanSuppressTrailingZeros() => UnitTypeId.Table.ContainsKey(m_unitTypeId);
     }

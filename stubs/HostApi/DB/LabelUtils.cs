@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB
     public static class LabelUtils
     {
         /// <summary>A category's label: its name without the prefix, words split at capitals.</summary>
+        /// <summary>A unit symbol's text, as the host shows it.</summary>
+        public static string GetLabelForSymbol(ForgeTypeId symbolTypeId) => symbolTypeId.TypeId.StartsWith("symbol:") ? symbolTypeId.TypeId.Substring(7) : symbolTypeId.TypeId;
+
         public static string GetLabelFor(BuiltInCategory category)
         {
             if (!Category.IsBuiltInCategoryValid(category))

@@ -5,7 +5,10 @@ namespace Autodesk.Revit.DB
     {
         public static ForgeTypeId Length { get; } = new ForgeTypeId("spec:length");
         public static ForgeTypeId Number { get; } = new ForgeTypeId("spec:number");
+        public static ForgeTypeId Stationing { get; } = new ForgeTypeId("spec:stationing");
         public static ForgeTypeId ReinforcementLength { get; } = new ForgeTypeId("spec:reinforcementLength");
         public static ForgeTypeId BarDiameter { get; } = new ForgeTypeId("spec:barDiameter");
+        public static ForgeTypeId Force { get; } = new ForgeTypeId("spec:force");
+        public static ForgeTypeId Moment { get; } = new ForgeTypeId("spec:moment");
     }
 }

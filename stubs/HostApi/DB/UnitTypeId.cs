@@ -9,6 +9,8 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Feet { get; } = new ForgeTypeId("unit:feet");
         public static ForgeTypeId Meters { get; } = new ForgeTypeId("unit:meters");
         public static ForgeTypeId Millimeters { get; } = new ForgeTypeId("unit:millimeters");
+        public static ForgeTypeId Kilonewtons { get; } = new ForgeTypeId("unit:kilonewtons");
+        public static ForgeTypeId KilonewtonMeters { get; } = new ForgeTypeId("unit:kilonewtonMeters");
 
         /// <summary>Stand-in plumbing: how many of the unit make one internal unit, and the unit's symbol.</summary>
         internal static readonly Dictionary<ForgeTypeId, (double PerInternalUnit, string Symbol)> Table = new Dictionary<ForgeTypeId, (double, string)>
@@ -17,6 +19,9 @@ namespace Autodesk.Revit.DB
             [Feet] = (1.0, "ft"),
             [Meters] = (0.3048, "m"),
             [Millimeters] = (304.8, "mm"),
+            // Force and moment are kept in kg·ft/s² and kg·ft²/s².
+            [Kilonewtons] = (0.0003048, "kN"),
+            [KilonewtonMeters] = (0.09290304 / 1000, "kN-m"),
         };
     }
 }

@@ -12,6 +12,9 @@ namespace Autodesk.Revit.DB
             m_formatOptions[SpecTypeId.Length] = new FormatOptions(unitSystem == UnitSystem.Metric ? UnitTypeId.Millimeters : UnitTypeId.Feet);
             m_formatOptions[SpecTypeId.ReinforcementLength] = new FormatOptions(m_formatOptions[SpecTypeId.Length]);
             m_formatOptions[SpecTypeId.BarDiameter] = new FormatOptions(m_formatOptions[SpecTypeId.Length]);
+            m_formatOptions[SpecTypeId.Stationing] = new FormatOptions(unitSystem == UnitSystem.Metric ? UnitTypeId.Meters : UnitTypeId.Feet);
+            m_formatOptions[SpecTypeId.Force] = new FormatOptions(UnitTypeId.Kilonewtons);
+            m_formatOptions[SpecTypeId.Moment] = new FormatOptions(UnitTypeId.KilonewtonMeters);
         }
 
         public DigitGroupingSymbol DigitGroupingSymbol { get; set; } = DigitGroupingSymbol.Comma;

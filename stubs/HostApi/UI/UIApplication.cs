@@ -88,6 +88,11 @@ namespace Autodesk.Revit.UI
         public void RaiseViewActivated(Autodesk.Revit.DB.View previous, Autodesk.Revit.DB.View current) =>
             ViewActivated?.Invoke(this, new Autodesk.Revit.UI.Events.ViewActivatedEventArgs(previous, current));
 
+        public event System.EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs> Idling;
+
+        /// <summary>Stand-in plumbing: the host is idle between the user's actions.</summary>
+        public void RaiseIdling() => Idling?.Invoke(this, new Autodesk.Revit.UI.Events.IdlingEventArgs());
+
         public event System.EventHandler<Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs> DialogBoxShowing;
 
         /// <summary>Stand-in plumbing: the add-ins' ribbon panels, in the order they were created.</summary>

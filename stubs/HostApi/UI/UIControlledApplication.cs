@@ -16,7 +16,7 @@ namespace Autodesk.Revit.UI
         public ControlledApplication ControlledApplication { get; }
 
         /// <summary>The id of the add-in whose OnStartup runs: the host sets it from the add-in's manifest.</summary>
-        public Autodesk.Revit.DB.AddInId ActiveAddInId { get; set; }
+        public Autodesk.Revit.DB.AddInId ActiveAddInId { get => ControlledApplication.ActiveAddInId; set => ControlledApplication.ActiveAddInId = value; }
 
         /// <summary>The host's main window: the stand-in has none.</summary>
         public System.IntPtr MainWindowHandle => System.IntPtr.Zero;
@@ -26,6 +26,7 @@ namespace Autodesk.Revit.UI
 
         public event System.EventHandler<Autodesk.Revit.UI.Events.ThemeChangedEventArgs> ThemeChanged { add => m_uiApplication.ThemeChanged += value; remove => m_uiApplication.ThemeChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> ViewActivated { add => m_uiApplication.ViewActivated += value; remove => m_uiApplication.ViewActivated -= value; }
+        public event System.EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs> Idling { add => m_uiApplication.Idling += value; remove => m_uiApplication.Idling -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => m_uiApplication.DockableFrameVisibilityChanged += value; remove => m_uiApplication.DockableFrameVisibilityChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged { add => m_uiApplication.DockableFrameFocusChanged += value; remove => m_uiApplication.DockableFrameFocusChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs> ApplicationClosing { add => m_uiApplication.ApplicationClosing += value; remove => m_uiApplication.ApplicationClosing -= value; }

@@ -20,6 +20,9 @@ namespace Autodesk.Revit.UI
         }
         public View ActiveGraphicalView => ActiveView;
 
+        /// <summary>The running user interface of the document's application.</summary>
+        public UIApplication Application => new UIApplication(Document.Application);
+
         /// <summary>The views open in the host's window: the stand-in's only one is the active view.</summary>
         public System.Collections.Generic.IList<UIView> GetOpenUIViews() =>
             ActiveView == null ? new UIView[0] : new[] { new UIView(ActiveView.Id) };

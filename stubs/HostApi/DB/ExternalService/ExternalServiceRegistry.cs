@@ -15,6 +15,8 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.ExternalParameterService] = new SingleServerService(BuiltInExternalServices.ExternalParameterService),
             [BuiltInExternalServices.CustomFieldEditPropertiesService] = new ExternalService(BuiltInExternalServices.CustomFieldEditPropertiesService),
             [BuiltInExternalServices.ViewSheetSetUIService] = new SingleServerService(BuiltInExternalServices.ViewSheetSetUIService),
+            [BuiltInExternalServices.MemberForcesService] = new SingleServerService(BuiltInExternalServices.MemberForcesService),
+            [BuiltInExternalServices.RebarUpdateService] = new ExternalService(BuiltInExternalServices.RebarUpdateService),
         };
 
         /// <summary>The service of this id; null when the host has none.</summary>

@@ -13,7 +13,8 @@ namespace Autodesk.Revit.UI.Events
 
         public RevitCommandId CommandId { get; }
         public Document ActiveDocument { get; }
-        public bool CanExecute { get; set; }
+        /// <summary>Enabled unless a handler says otherwise: handlers may narrow it with &=.</summary>
+        public bool CanExecute { get; set; } = true;
         public bool IsAllowedInEditMode { get; set; }
     }
 }

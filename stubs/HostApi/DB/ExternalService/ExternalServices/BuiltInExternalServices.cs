@@ -12,5 +12,7 @@ namespace Autodesk.Revit.DB.ExternalService.ExternalServices
         public static ExternalServiceId ExternalParameterService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0005"));
         public static ExternalServiceId CustomFieldEditPropertiesService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0006"));
         public static ExternalServiceId ViewSheetSetUIService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0007"));
+        public static ExternalServiceId MemberForcesService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0008"));
+        public static ExternalServiceId RebarUpdateService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0009"));
     }
 }
