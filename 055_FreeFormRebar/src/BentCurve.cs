@@ -1,4 +1,3 @@
-using Autodesk.RebarConstraints.Common.Utils;
 using Autodesk.Revit.DB;
 using System;
 

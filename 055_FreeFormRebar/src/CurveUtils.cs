@@ -18,7 +18,7 @@ namespace FreeFormRebar
         /// <param name="includeCurveEnds">return points at the end of the curve as well. when is a straight line defaults it a curve end points</param>
         /// <param name="numberOfPoints"> number of points to be computed</param>
         /// <returns></returns>
-        public static List<XYZ> getExtraPointsOnCurve(Curve curve, int numberOfPoints, bool includeCurveEnds = false)
+        public static List<XYZ> getExtraPointsOnCurve(this Curve curve, int numberOfPoints, bool includeCurveEnds = false)
         {
             var points = new List<XYZ>();
             // With zero extra points the curve ends are returned whatever includeCurveEnds says.
@@ -181,7 +181,7 @@ namespace FreeFormRebar
         /// <param name="param"></param>
         /// <param name="normalized"></param>
         /// <returns></returns>
-        public static double getDistanceAlongCurveAtParameter(Curve curve, double param, bool normalized)
+        public static double getDistanceAlongCurveAtParameter(this Curve curve, double param, bool normalized)
         {
             // A normalized parameter of 0.25 on a 10-unit curve gives 2.5. Raw parameters are
             // normalized first, which assumes the distance is proportional to the normalized
@@ -229,7 +229,7 @@ namespace FreeFormRebar
         /// <param name="initialBar"></param>
         /// <param name="bendingRadius"></param>
         /// <returns></returns>
-        public static IList<Curve> ProcessBarForValidFillets(IList<Curve> initialBar, double bendingRadius)
+        public static IList<Curve> ProcessBarForValidFillets(this IList<Curve> initialBar, double bendingRadius)
         {  
             //if bar is null, has no curves or the bending radius is 0 return initial bar
             if (initialBar == null || initialBar.Count == 0 || DoubleUtils.IsZero(bendingRadius) ||

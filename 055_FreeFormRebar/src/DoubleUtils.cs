@@ -1,7 +1,7 @@
 namespace FreeFormRebar
 {
     using System;
-    public class DoubleUtils
+    public static class DoubleUtils
     {
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace FreeFormRebar
         /// </summary>
         /// <param name="d"></param>
         /// <returns></returns>
-        public static bool IsZero(double? d, double tolerance = _tolerance)
+        public static bool IsZero(this double? d, double tolerance = _tolerance)
         {
             if (d == null)
             {
@@ -175,6 +175,8 @@ namespace FreeFormRebar
             // Null is never zero.
             return tolerance > Math.Abs((double) d);
         }
+
+        public static bool IsZero(this double d, double tolerance = _tolerance) => IsZero((double?)d, tolerance);
 
         public static double PositiveCosine()
         {
@@ -234,7 +236,7 @@ namespace FreeFormRebar
             return IsLessThan(firstValue, secondValue, tolerance) || AreEqual(firstValue, secondValue, tolerance);
         }
 
-        public static double Min(double firstValue, double secondValue, double tolerance = _tolerance)
+        public static double Min(this double firstValue, double secondValue, double tolerance = _tolerance)
         {
             // The tolerance argument is ignored and the default is used.
             if (IsLessOrAlmostEqual(firstValue, secondValue, _tolerance))
@@ -244,7 +246,7 @@ namespace FreeFormRebar
             return secondValue;
         }
 
-        public static double Max(double firstValue, double secondValue, double tolerance = _tolerance)
+        public static double Max(this double firstValue, double secondValue, double tolerance = _tolerance)
         {
             // The tolerance argument is ignored here as well.
             if (IsLessOrAlmostEqual(secondValue, firstValue, _tolerance))

@@ -435,7 +435,7 @@ namespace FreeFormRebar {
         /// <param name="createdFace"></param>
         /// <param name="createdFaceOrigin"></param>
         /// <returns></returns>
-        private List<IntersectionInfo> IntersectRevitFaceWithCreatedFaceBySolids(Document doc, FreeFormFace createdFace, XYZ createdFaceOrigin) {
+        public List<IntersectionInfo> IntersectRevitFaceWithCreatedFace(Document doc, FreeFormFace createdFace, XYZ createdFaceOrigin) {
             try {
                 if (!DebugModes.isSolidIntersectionEnabled()) {
                     return null;

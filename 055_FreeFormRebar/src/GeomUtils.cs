@@ -1,4 +1,3 @@
-using Autodesk.RebarConstraints.Common.Utils;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -76,7 +75,7 @@ namespace FreeFormRebar
             return true;
         }
 
-        public static bool IsPointOnCurve(XYZ point, Curve curve)
+        public static bool IsPointOnCurve(this XYZ point, Curve curve)
         {
             // A null projection leaves dist null, and the result then depends on how IsZero treats
             // a null value.

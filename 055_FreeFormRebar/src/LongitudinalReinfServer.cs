@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using Autodesk.Revit.DB.Structure;
 
 using FreeFormRebar.Properties;
@@ -84,7 +85,7 @@ namespace FreeFormRebar
 
                 switch (layoutRule)
                 {
-                    case RebarLayoutRule.SingleRebar:
+                    case RebarLayoutRule.Single:
                         // If we have a single rebar, we don't need the end face, if any
                         return ProcessSingleRebar(data, HostFace, StartFace);
                     case RebarLayoutRule.FixedNumber:

@@ -34,11 +34,11 @@ namespace FreeFormRebar
             switch (axis)
             {
                 case Axis.X:
-                    return (triangle.get_Vertex(0).X.DoubleMin(triangle.get_Vertex(1).X)).DoubleMin(triangle.get_Vertex(2).X);
+                    return (triangle.get_Vertex(0).X.Min(triangle.get_Vertex(1).X)).Min(triangle.get_Vertex(2).X);
                 case Axis.Y:
-                    return (triangle.get_Vertex(0).Y.DoubleMin(triangle.get_Vertex(1).Y)).DoubleMin(triangle.get_Vertex(2).Y);
+                    return (triangle.get_Vertex(0).Y.Min(triangle.get_Vertex(1).Y)).Min(triangle.get_Vertex(2).Y);
                 case Axis.Z:
-                    return (triangle.get_Vertex(0).Z.DoubleMin(triangle.get_Vertex(1).Z)).DoubleMin(triangle.get_Vertex(2).Z);
+                    return (triangle.get_Vertex(0).Z.Min(triangle.get_Vertex(1).Z)).Min(triangle.get_Vertex(2).Z);
                 default:
                     return 0.0;
             }
@@ -49,11 +49,11 @@ namespace FreeFormRebar
             switch (axis)
             {
                 case Axis.X:
-                    return (triangle.get_Vertex(0).X.DoubleMax(triangle.get_Vertex(1).X)).DoubleMax(triangle.get_Vertex(2).X);
+                    return (triangle.get_Vertex(0).X.Max(triangle.get_Vertex(1).X)).Max(triangle.get_Vertex(2).X);
                 case Axis.Y:
-                    return (triangle.get_Vertex(0).Y.DoubleMax(triangle.get_Vertex(1).Y)).DoubleMax(triangle.get_Vertex(2).Y);
+                    return (triangle.get_Vertex(0).Y.Max(triangle.get_Vertex(1).Y)).Max(triangle.get_Vertex(2).Y);
                 case Axis.Z:
-                    return (triangle.get_Vertex(0).Z.DoubleMax(triangle.get_Vertex(1).Z)).DoubleMax(triangle.get_Vertex(2).Z);
+                    return (triangle.get_Vertex(0).Z.Max(triangle.get_Vertex(1).Z)).Max(triangle.get_Vertex(2).Z);
                 default:
                     return double.MaxValue;
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using Autodesk.Revit.DB.Structure;
 using System.Linq;
 

@@ -29,6 +29,7 @@ namespace Host
             ["MACRO_MANAGER"] = MacroManagerJob.Show,
             ["REBAR_SPLIT"] = SplitRebar,
             ["BENDING_DETAIL_FIELD_PROPERTIES"] = EditBendingDetailField,
+            ["REBAR_FREE_FORM"] = FreeFormRebarJob.Regenerate,
             ["BAR_TYPE_SPLICE_LENGTHS"] = session => EditBarType(session, RebarSpliceTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_SPLICE_LENGTHS"),
             ["BAR_TYPE_CRANKS"] = session => EditBarType(session, RebarCrankTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_CRANK"),
             ["STRUCTURAL_MEMBER_FORCES"] = UpdateMemberForces,

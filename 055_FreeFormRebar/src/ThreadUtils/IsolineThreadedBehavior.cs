@@ -22,7 +22,7 @@ namespace FreeFormRebar.ThreadUtils
             return instance.GetDirectionTowardsTheFace(edgeTrf, pointTrf, face);
         }
 
-        protected FreeFormCurve CreateIsoline(RebarSetsUtils instance,PointOnBar startPointOnBar, PointOnBar endPointOnBar, List<FreeFormFace> facesOrig, double offset, XYZ faceDirection, Curve originatingBarSegmentTrf = null)
+        protected FreeFormCurve CreateIsoline(RebarSetsUtils instance,PointOnBar startPointOnBar, PointOnBar endPointOnBar, List<FreeFormFace> facesOrig, double offset, XYZ faceDirection = null, Curve originatingBarSegmentTrf = null)
         {
             return instance.CreateIsoline(startPointOnBar, endPointOnBar, facesOrig, offset, faceDirection, originatingBarSegmentTrf);
         }

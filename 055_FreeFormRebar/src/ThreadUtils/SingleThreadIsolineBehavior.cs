@@ -1,4 +1,3 @@
-using FreeFormRebar.BumpUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

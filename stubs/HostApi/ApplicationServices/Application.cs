@@ -23,6 +23,8 @@ namespace Autodesk.Revit.ApplicationServices
         public string AllUsersAddinsLocation { get; set; } = string.Empty;
         public LanguageType Language => LanguageType.English_USA;
         public bool IsValidObject => true;
+        /// <summary>The shortest curve the host keeps (in feet).</summary>
+        public double ShortCurveTolerance => 0.00256;
 
         public DocumentSet Documents => new DocumentSet(OpenDocuments);
 

@@ -103,6 +103,8 @@ namespace Autodesk.Revit.DB
 
         public Element GetElement(ElementId id) => id != null && m_elements.TryGetValue(id.Value, out var element) ? element : null;
 
+        public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
+
         public Element GetElement(string uniqueId) => long.TryParse(uniqueId, out var id) ? GetElement(new ElementId(id)) : null;
 
         public ICollection<ElementId> Delete(ElementId elementId)

@@ -38,6 +38,25 @@ namespace Autodesk.Revit.DB
                 : Sequence(created) == phase ? ElementOnPhaseStatus.New : ElementOnPhaseStatus.Existing;
         }
 
+        /// <summary>The element's solid: the box between its parameters "BoxMin" and "BoxMax" ("x;y;z"), its faces referenced by index; empty when it has none.</summary>
+        public GeometryElement get_Geometry(Options options)
+        {
+            var geometry = new GeometryElement();
+            if (ParameterValues.TryGetValue("BoxMin", out var min) && ParameterValues.TryGetValue("BoxMax", out var max))
+            {
+                XYZ Read(object text) { var v = System.Array.ConvertAll(((string)text).Split(';'), t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)); return new XYZ(v[0], v[1], v[2]); }
+                XYZ a = Read(min), b = Read(max);
+                var profile = new CurveLoop();
+                var corners = new[] { a, new XYZ(b.X, a.Y, a.Z), new XYZ(b.X, b.Y, a.Z), new XYZ(a.X, b.Y, a.Z) };
+                for (int i = 0; i < 4; i++) profile.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
+                var solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { profile }, XYZ.BasisZ, b.Z - a.Z);
+                int index = 0;
+                foreach (var face in solid.Faces) face.Reference = new Reference(this, index++);
+                geometry.Add(solid);
+            }
+            return geometry;
+        }
+
         public Parameter LookupParameter(string name) => ParameterValues.ContainsKey(name) ? new Parameter(this, name) : null;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) =>

@@ -1,19 +1,28 @@
-// Stand-in for the host's API: a straight bounded line.
+// Stand-in for the host's API: a straight line, bound between two points or unbound; its parameter is the distance from its origin.
 namespace Autodesk.Revit.DB
 {
     public class Line : Curve
     {
-        private Line(XYZ start, XYZ end)
+        private readonly XYZ m_origin;
+        private readonly XYZ m_direction;
+
+        private Line(XYZ origin, XYZ direction, double param0, double param1, bool bound)
         {
-            m_start = start;
-            m_end = end;
+            m_origin = origin;
+            m_direction = direction.Normalize();
+            m_param0 = param0;
+            m_param1 = param1;
+            m_bound = bound;
+            m_start = EvaluateRaw(param0);
+            m_end = EvaluateRaw(param1);
         }
 
-        public XYZ Origin => m_start;
-        public XYZ Direction => (m_end - m_start).Normalize();
+        public XYZ Origin => m_origin;
+        public XYZ Direction => m_direction;
+        public override double Length => m_bound ? m_param1 - m_param0 : double.PositiveInfinity;
 
-        /// <summary>The point at a parameter: 0 to 1 when normalized, else the distance from the start.</summary>
-        public XYZ Evaluate(double parameter, bool normalized) => m_start + (normalized ? (m_end - m_start) * parameter : Direction * parameter);
+        protected override XYZ EvaluateRaw(double parameter) => m_origin + m_direction * parameter;
+        protected override int Pieces => 1;
 
         public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)
         {
@@ -21,9 +30,23 @@ namespace Autodesk.Revit.DB
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The points are too close together.");
             }
-            return new Line(endpoint1, endpoint2);
+            return new Line(endpoint1, endpoint2 - endpoint1, 0.0, endpoint1.DistanceTo(endpoint2), true);
         }
 
-        public override Curve CreateTransformed(Transform transform) => new Line(transform.OfPoint(m_start), transform.OfPoint(m_end));
+        /// <summary>An unbound line; its tessellation and searches use a long stretch either side of the origin.</summary>
+        public static Line CreateUnbound(XYZ origin, XYZ direction) => new Line(origin, direction, -1e4, 1e4, false);
+
+        public override IntersectionResult Project(XYZ point)
+        {
+            double t = (point - m_origin).DotProduct(m_direction);
+            if (m_bound) t = System.Math.Max(m_param0, System.Math.Min(m_param1, t));
+            var closest = EvaluateRaw(t);
+            return new IntersectionResult { XYZPoint = closest, Parameter = t, Distance = closest.DistanceTo(point) };
+        }
+
+        public override Curve CreateTransformed(Transform transform) =>
+            new Line(transform.OfPoint(m_origin), transform.OfVector(m_direction), m_param0, m_param1, m_bound);
+
+        public override Curve CreateReversed() => new Line(m_origin, -m_direction, -m_param1, -m_param0, m_bound);
     }
 }

@@ -8,6 +8,17 @@ namespace Autodesk.Revit.DB
             ElementId = element.Id;
         }
 
+        /// <summary>Stand-in plumbing: a reference to one face of the element's geometry.</summary>
+        public Reference(Element element, int faceIndex) : this(element)
+        {
+            FaceIndex = faceIndex;
+        }
+
+        /// <summary>Stand-in plumbing: the face's index in the element's geometry; -1 for the element itself.</summary>
+        public int FaceIndex { get; } = -1;
+
+        public bool EqualTo(Reference other) => other != null && ElementId == other.ElementId && FaceIndex == other.FaceIndex;
+
         public ElementId ElementId { get; }
         public ElementId LinkedElementId { get; } = ElementId.InvalidElementId;
         public ElementReferenceType ElementReferenceType { get; } = ElementReferenceType.REFERENCE_TYPE_NONE;

@@ -48,6 +48,18 @@ namespace Autodesk.Revit.DB
             return lengths <= Tolerance ? 0.0 : Math.Acos(Math.Max(-1.0, Math.Min(1.0, DotProduct(source) / lengths)));
         }
 
+        /// <summary>The angle from this vector to another, counterclockwise about the normal, from 0 to 2 pi (both projected on the normal's plane).</summary>
+        public double AngleOnPlaneTo(XYZ right, XYZ normal)
+        {
+            var n = normal.Normalize();
+            var a = this - n * DotProduct(n);
+            var b = right - n * right.DotProduct(n);
+            var angle = Math.Atan2(n.DotProduct(a.CrossProduct(b)), a.DotProduct(b));
+            return angle < 0 ? angle + 2 * Math.PI : angle;
+        }
+
+        public double TripleProduct(XYZ middle, XYZ right) => DotProduct(middle.CrossProduct(right));
+
         public static XYZ operator +(XYZ a, XYZ b) => new XYZ(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static XYZ operator -(XYZ a) => new XYZ(-a.X, -a.Y, -a.Z);

@@ -24,13 +24,51 @@ namespace Autodesk.Revit.DB.Structure
             m_targetRebarType = targetRebarType;
         }
 
+        /// <summary>Stand-in plumbing: a constraint of a free-form set's custom handle to host faces.</summary>
+        public RebarConstraint(Document document, int customHandleTag, System.Collections.Generic.IList<Reference> targets, RebarConstraintType type, double distance)
+        {
+            m_document = document;
+            m_customHandleTag = customHandleTag;
+            m_targets = new System.Collections.Generic.List<Reference>(targets);
+            m_type = type;
+            m_targetId = targets.Count > 0 ? targets[0].ElementId : ElementId.InvalidElementId;
+            m_distance = distance;
+        }
+
+        private readonly Document m_document;
+        private readonly int m_customHandleTag = -1;
+        private readonly System.Collections.Generic.List<Reference> m_targets;
+
         internal RebarHandleType HandleType { get; }
 
-        public int NumberOfTargets => 1;
+        public int NumberOfTargets => m_targets?.Count ?? 1;
+
+        public int GetCustomHandleTag() => m_customHandleTag;
+
+        /// <summary>The face of the target; the faces of the stand-in's elements stand in the model's coordinates, so the transform stays as given.</summary>
+        public Face GetTargetHostFaceAndTransform(int targetIndex, Transform transform)
+        {
+            var reference = GetTargetHostFaceReference(targetIndex);
+            var element = (m_document ?? m_rebar.Document).GetElement(reference.ElementId);
+            int index = 0;
+            foreach (var geometryObject in element.get_Geometry(new Options()))
+            {
+                if (!(geometryObject is Solid solid)) continue;
+                foreach (var face in solid.Faces)
+                {
+                    if (index++ == reference.FaceIndex) return face;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>A face of an element of the model can hold the handle.</summary>
+        public bool IsReferenceValidForConstraint(Reference reference) =>
+            reference != null && reference.FaceIndex >= 0 && (m_document ?? m_rebar.Document).GetElement(reference.ElementId) != null;
 
         public RebarConstraintType GetConstraintType() => m_type;
 
-        public Element GetTargetElement() => m_rebar.Document.GetElement(m_targetId);
+        public Element GetTargetElement() => (m_document ?? m_rebar.Document).GetElement(m_targetId);
 
         public bool IsToOtherRebar() => m_type == RebarConstraintType.ToOtherRebar;
 
@@ -58,11 +96,11 @@ namespace Autodesk.Revit.DB.Structure
 
         /// <summary>The cover of the host face that a cover constraint holds to: the host's parameter "CoverTypeId".</summary>
         public RebarCoverType GetTargetCoverType(int targetIndex) =>
-            IsToCover() && GetTargetElement().ParameterStore.TryGetValue("CoverTypeId", out var id) ? m_rebar.Document.GetElement(id as ElementId) as RebarCoverType : null;
+            IsToCover() && GetTargetElement().ParameterStore.TryGetValue("CoverTypeId", out var id) ? GetTargetElement().Document.GetElement(id as ElementId) as RebarCoverType : null;
 
         public RebarConstraintTargetHostFaceType GetRebarConstraintTargetHostFaceType(int targetIndex) => RebarConstraintTargetHostFaceType.FaceWithTagId;
 
-        public Reference GetTargetHostFaceReference(int targetIndex) => new Reference(GetTargetElement());
+        public Reference GetTargetHostFaceReference(int targetIndex) => m_targets != null ? m_targets[targetIndex] : new Reference(GetTargetElement());
 
         public void SetToBindHandleWithTarget(bool bind) => m_bound = bind;
 

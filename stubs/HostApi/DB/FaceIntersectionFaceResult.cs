@@ -1,0 +1,9 @@
+// Stand-in for the host's API: whether two faces meet.
+namespace Autodesk.Revit.DB
+{
+    public enum FaceIntersectionFaceResult
+    {
+        NonIntersecting,
+        Intersecting,
+    }
+}
