@@ -207,9 +207,8 @@ namespace Autodesk.Revit.DB.Infrastructure
                         typeToDuplicate = ele;
                     }
 
-                    // The arrowhead's own parameter id is passed, not the type id, so as written
-                    // this check looks up the parameter's id.
-                    if (IsValidHeavyEndTickMarkArrowType(doc, param.Id))
+                    // The arrowhead type itself is checked.
+                    if (IsValidHeavyEndTickMarkArrowType(doc, ele.Id))
                         return ele.Id;
                 }
             }

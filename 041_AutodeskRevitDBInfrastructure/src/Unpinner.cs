@@ -1,3 +1,5 @@
+using System;
+
 namespace Autodesk.Revit.DB.Infrastructure;
 
 /// <summary>

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Gardenia.AlignmentCLR;
 
 namespace Autodesk.Revit.DB.Infrastructure;

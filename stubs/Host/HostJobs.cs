@@ -35,6 +35,8 @@ namespace Host
             ["STRUCTURAL_MEMBER_FORCES"] = UpdateMemberForces,
             ["TYPE_PROPERTIES_EXTERNAL_BUTTONS"] = session => ExternalButtons(session, false),
             ["EXTERNAL_BUTTON_CLICK"] = session => ExternalButtons(session, true),
+            ["ALIGNMENTS"] = AlignmentJobs.Properties,
+            ["ALIGNMENT_STATION_LABELS"] = AlignmentJobs.StationLabelSet,
         };
 
         /// <summary>The custom field server of the host's bending detail schedule fields.</summary>

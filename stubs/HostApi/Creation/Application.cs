@@ -8,5 +8,6 @@ namespace Autodesk.Revit.Creation
         public CategorySet NewCategorySet() => new CategorySet();
         public TypeBinding NewTypeBinding(CategorySet categorySet) => new TypeBinding(categorySet);
         public InstanceBinding NewInstanceBinding(CategorySet categorySet) => new InstanceBinding(categorySet);
+        public ProjectPosition NewProjectPosition(double eastWest, double northSouth, double elevation, double angle) => new ProjectPosition(eastWest, northSouth, elevation, angle);
     }
 }

@@ -81,5 +81,8 @@ namespace Autodesk.Revit.DB
         OST_Site,
         OST_ColumnAnalytical,
         OST_BeamAnalytical,
+        OST_SpotElevSymbols,
+        OST_SpotElevCurveLabels,
+        OST_Alignments = -2001012,
     }
 }

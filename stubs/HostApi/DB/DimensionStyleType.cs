@@ -12,5 +12,6 @@ namespace Autodesk.Revit.DB
         SpotSlope,
         Diameter,
         Aligned,
+        AlignmentStationing,
     }
 }

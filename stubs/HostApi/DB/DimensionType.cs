@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class DimensionType : Element
+    public class DimensionType : ElementType
     {
         public DimensionType(Document document) : base(document) { }
 

@@ -102,5 +102,31 @@ namespace Autodesk.Revit.DB
         }
         /// <summary>The element's type, kept in its parameters so that it survives save and load.</summary>
         public ElementId GetTypeId() => ParameterValues.TryGetValue("TypeId", out var value) && value != null ? new ElementId(System.Convert.ToInt64(value)) : ElementId.InvalidElementId;
+
+        /// <summary>The entity of the schema; one that is not valid when the element holds none.</summary>
+        public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema)
+        {
+            var key = DataStorage.EntityKey(schema.GUID);
+            if (!ParameterStore.ContainsKey(key))
+            {
+                return new ExtensibleStorage.Entity();
+            }
+            var entity = new ExtensibleStorage.Entity(schema);
+            foreach (var pair in System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(ParameterStore, (pair => pair.Key.StartsWith(key + ":")))))
+            {
+                entity.Values[pair.Key.Substring(key.Length + 1)] = pair.Value;
+            }
+            return entity;
+        }
+
+        public void SetEntity(ExtensibleStorage.Entity entity)
+        {
+            var key = DataStorage.EntityKey(entity.Schema.GUID);
+            ParameterStore[key] = entity.Schema.SchemaName;
+            foreach (var pair in entity.Values)
+            {
+                ParameterStore[key + ":" + pair.Key] = pair.Value;
+            }
+        }
     }
 }

@@ -16,6 +16,12 @@ namespace Autodesk.Revit.DB
             m_document = document;
         }
 
+        /// <summary>The elements visible in the view: those that no other view owns (the parameter OwnerViewId).</summary>
+        public FilteredElementCollector(Document document, ElementId viewId) : this(document)
+        {
+            m_filters.Add(e => !e.ParameterStore.TryGetValue("OwnerViewId", out var owner) || owner == null || System.Convert.ToInt64(owner) == viewId.Value);
+        }
+
         public FilteredElementCollector OfClass(Type type)
         {
             m_filters.Add(type.IsInstanceOfType);
@@ -43,6 +49,8 @@ namespace Autodesk.Revit.DB
         public IEnumerator<Element> GetEnumerator() => m_document.AllElements.Where(e => m_filters.All(f => f(e))).ToList().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        public FilteredElementCollector OfCategory(BuiltInCategory category) => OfCategoryId(new ElementId(category));
+        public int GetElementCount() => this.Count();
 
         public FilteredElementCollector WhereElementIsElementType()
         {

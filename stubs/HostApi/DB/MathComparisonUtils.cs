@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
 
         public static bool IsLessThanOrAlmostEqual(double value1, double value2) => value1 < value2 || IsAlmostEqual(value1, value2);
 
+        public static bool IsGreaterThanOrAlmostEqual(double value1, double value2) => value1 > value2 || IsAlmostEqual(value1, value2);
+
         public static bool IsGreaterThan(double value1, double value2) => value1 > value2 && !IsAlmostEqual(value1, value2);
     }
 }

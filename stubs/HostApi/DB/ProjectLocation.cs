@@ -10,5 +10,13 @@ namespace Autodesk.Revit.DB
         public Transform GetTotalTransform() => new Transform(TotalTransform);
 
         public Transform GetTransform() => GetTotalTransform();
+
+        /// <summary>Places the project's point at the position in shared coordinates: a rotation by the angle about Z, then the move.</summary>
+        public void SetProjectPosition(XYZ point, ProjectPosition position)
+        {
+            var rotation = Transform.CreateRotation(XYZ.BasisZ, position.Angle);
+            rotation.Origin = new XYZ(position.EastWest, position.NorthSouth, position.Elevation) - rotation.OfVector(point);
+            TotalTransform = rotation;
+        }
     }
 }

@@ -8,5 +8,12 @@ namespace Autodesk.Revit.Exceptions
         public ArgumentException(string message) : base(message) { }
 
         public ArgumentException(string message, System.Exception innerException) : base(message, innerException) { }
+
+        public ArgumentException(string message, string paramName) : base(message)
+        {
+            ParamName = paramName;
+        }
+
+        public string ParamName { get; }
     }
 }

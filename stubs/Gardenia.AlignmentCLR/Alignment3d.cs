@@ -1,0 +1,82 @@
+// Stand-in for the native alignment engine's wrapper (part 024 wraps a native engine that can't be had): a 3d alignment,
+// horizontal curves in plan, an optional vertical profile, and stationing that starts at a given station.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Gardenia.AlignmentCLR
+{
+    public class Alignment3d : IDisposable
+    {
+        public Alignment3d(double startStation, IEnumerable<HCurve> horizontal, VAlignment vertical)
+        {
+            StartStation = startStation;
+            Horizontal = horizontal.ToList();
+            Vertical = vertical;
+        }
+
+        public double StartStation { get; }
+        public IList<HCurve> Horizontal { get; }
+        public VAlignment Vertical { get; }
+        public double Length => Horizontal.Sum(c => c.Length);
+
+        public static bool succeeded(StatusCode code) => (int)code < 100;
+
+        public static bool warning(StatusCode code) => code != StatusCode.kSuccess && succeeded(code);
+
+        public double GetDistanceAtStation(double station) => station - StartStation;
+
+        public double GetStationAtDistance(double distance) => StartStation + distance;
+
+        public StatusCode GetPointAtDistance(double distance, Vec3d point) => GetPointAtDistance(distance, point, new Vec3d());
+
+        /// <summary>The 3d point at a distance along the plan, with the plan tangent; the elevation comes from the profile, 0 without one.</summary>
+        public StatusCode GetPointAtDistance(double distance, Vec3d point, Vec3d tangent)
+        {
+            if (distance < -1e-9 || distance > Length + 1e-9 || Horizontal.Count == 0)
+            {
+                return StatusCode.kOutOfRange;
+            }
+            var remaining = distance;
+            var curve = Horizontal.FirstOrDefault(c => (remaining -= c.Length) <= 1e-9) ?? Horizontal.Last();
+            var plan = curve.PointAt(curve.Length + Math.Min(remaining, 0), out var direction);
+            var elevation = 0.0;
+            if (Vertical != null && !Vertical.GetElevationAtDistance(distance, out elevation))
+            {
+                return StatusCode.kOutOfRange;
+            }
+            point.X = plan.X; point.Y = plan.Y; point.Z = elevation;
+            tangent.X = direction.X; tangent.Y = direction.Y; tangent.Z = 0;
+            return StatusCode.kSuccess;
+        }
+
+        /// <summary>The distance along the plan of the point closest to (x, y).</summary>
+        public double GetDistanceAtPoint(double x, double y)
+        {
+            double best = 0, bestSquared = double.MaxValue, start = 0;
+            foreach (var curve in Horizontal)
+            {
+                const int Steps = 200;
+                for (var i = 0; i <= Steps; i++)
+                {
+                    var p = curve.PointAt(curve.Length * i / Steps, out _);
+                    var squared = Math.Pow(p.X - x, 2) + Math.Pow(p.Y - y, 2);
+                    if (squared < bestSquared)
+                    {
+                        bestSquared = squared;
+                        best = start + curve.Length * i / Steps;
+                    }
+                }
+                start += curve.Length;
+            }
+            return best;
+        }
+
+        /// <summary>The tangent turned a quarter to the right in plan.</summary>
+        public static Vec3d GetPerpendicular(Vec3d tangent) => new Vec3d { X = tangent.Y, Y = -tangent.X, Z = 0 };
+
+        public void Dispose()
+        {
+        }
+    }
+}

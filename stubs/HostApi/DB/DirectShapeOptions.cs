@@ -1,0 +1,13 @@
+// Stand-in for the host's API: what the user may do with a direct shape.
+namespace Autodesk.Revit.DB
+{
+    public class DirectShapeOptions
+    {
+        public bool AllowsChangeTypeId { get; set; } = true;
+        public bool AllowsCopy { get; set; } = true;
+        public bool AllowsLock { get; set; } = true;
+        public bool AllowsMove { get; set; } = true;
+        public bool AllowsTagAlongCurve { get; set; }
+        public PresentationTypeInternal PresentationType { get; set; }
+    }
+}
