@@ -74,6 +74,6 @@ namespace TwinmotionForRevit
         /// <summary>
         /// Checks the disk on every read, so the result can change without any property change.
         /// </summary>
-        public bool HasValidLibPath => !string.IsNullOrEmpty(TMLibPath) && Path.Exists(TMLibPath);
+        public bool HasValidLibPath => !string.IsNullOrEmpty(TMLibPath) && (System.IO.Directory.Exists(TMLibPath) || System.IO.File.Exists(TMLibPath));
     }
 }

@@ -152,7 +152,7 @@ namespace TwinmotionForRevit
             // A null search text skips name filtering; an empty string matches every name.
             if (this.SearchText != null)
             {
-                substitutionList = substitutionList.Where(d => d.Name.Contains(this.SearchText, StringComparison.CurrentCultureIgnoreCase)).ToList();
+                substitutionList = substitutionList.Where(d => d.Name.IndexOf(this.SearchText, StringComparison.CurrentCultureIgnoreCase) >= 0).ToList();
             }
 
             this.FilteredSubstitutions = new ObservableCollection<RenderingSubstitutionObject>(substitutionList);
@@ -174,7 +174,7 @@ namespace TwinmotionForRevit
             var selectedPath = list.Find(x => x.Guid == selectedGuid)?.Path;
             PathMenuItem rootItemToSelect = null;
 
-            var categoryDefaultPath = CatSubPathMap.GetValueOrDefault(catId.Value, null);
+            var categoryDefaultPath = CatSubPathMap.TryGetValue(catId.Value, out var catPath) ? catPath : null;
             PathMenuItem defaultPathForCat = null;
 
             Dictionary<string, PathMenuItem> pathMenuMap = new Dictionary<string, PathMenuItem>();
@@ -187,7 +187,7 @@ namespace TwinmotionForRevit
 
                 // Builds one menu item per path prefix. For "/TXT_Objects/TXT_Home" the prefixes
                 // are "/TXT_Objects" and "/TXT_Objects/TXT_Home", shown as "Objects" and "Home".
-                var itemPathArray = item.Path.Split('/', System.StringSplitOptions.RemoveEmptyEntries);
+                var itemPathArray = item.Path.Split(new[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries);
                 foreach (var subPath in itemPathArray)
                 {
                     itemPath += $"/{subPath}";

@@ -95,7 +95,7 @@ namespace TwinmotionForRevit
 				if (String.IsNullOrEmpty(requiredVersion)) return true; // Use current version
 				else if (v.Version.Equals(requiredVersion, StringComparison.CurrentCultureIgnoreCase)) return true;
 				else if (v.ExePath.Equals(requiredVersion, StringComparison.CurrentCultureIgnoreCase)) return true;
-				else if (v.ExePath.StartsWith(requiredVersion, StringComparison.CurrentCultureIgnoreCase) && requiredVersion.Contains("Twinmotion", StringComparison.CurrentCultureIgnoreCase))
+				else if (v.ExePath.StartsWith(requiredVersion, StringComparison.CurrentCultureIgnoreCase) && requiredVersion.IndexOf("Twinmotion", StringComparison.CurrentCultureIgnoreCase) >= 0)
 					return true;
 				return false;
 			});
@@ -206,13 +206,13 @@ namespace TwinmotionForRevit
 				AddInCommandBinding bind = application.CreateAddInCommandBinding(commandId);
 				bind.CanExecute += commandData.CanExecuteFunc;
 				bind.Executed += ExecuteCommand;
-				CommandMap[commandId.Id] = commandData;
+				CommandMap[(uint)commandId.Id] = commandData;
 			}
 		}
 
 		static CommandData GetCommandData(RevitCommandId commandId)
 		{
-			_ = CommandMap.TryGetValue(commandId.Id, out CommandData v);
+			_ = CommandMap.TryGetValue((uint)commandId.Id, out CommandData v);
 			return v;
 		}
 

@@ -24,6 +24,8 @@ namespace Autodesk.Revit.DB
         public string Title { get; set; } = "Untitled";
         public string PathName { get; set; } = string.Empty;
         public bool IsFamilyDocument { get; set; }
+        /// <summary>True for a document loaded as a link of another document.</summary>
+        public bool IsLinked { get; set; }
         public bool IsWorkshared { get; set; }
         public bool IsReadOnly { get; set; }
         public bool IsModified { get; internal set; }
