@@ -27,7 +27,7 @@ namespace EnvironmentSwitcher
             // Culture is set before the window and view model are created, because both read
             // localized strings while they are being built.
             var cultureInfo = GetCultureInfo(GetLanguageCode(e));
-            Properties.Resources.Culture = cultureInfo;
+            EnvironmentSwitcher.Properties.Resources.Culture = cultureInfo;
 
             var mainWindow = new MainWindow
             {
