@@ -24,6 +24,7 @@ namespace Host
         public HostSession(TextWriter output)
         {
             Output = output;
+            FormsDialogs.Install(output);
             // A new host starts with its external services empty.
             Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.Reset();
             HostRibbon.Reset();
