@@ -1,7 +1,7 @@
 // Stand-in for the host CAD program: it regenerates a free-form rebar set through the server of the rebar update service that the set
 // names, as the host does when the set or its host changes ("REBAR_FREE_FORM" on the selected element; ":trim" trims and extends
-// its bars instead of generating them). The set is an element of the model file with the parameters ServerId, HostSurface,
-// StartSurface, EndSurface (faces as "elementId:faceIndex,…"), LayoutRule, BarsNumber, Spacing, BarDiameter and BendingRadius;
+// its bars instead of generating them). The set is an element of the model file with the parameters ServerId,
+// its handles' constraints "Constraint.<handle tag>" (faces as "elementId:faceIndex,…"), LayoutRule, BarsNumber, Spacing, BarDiameter and BendingRadius;
 // the bars the server hands back are saved in its parameter Bars.
 using System;
 using System.Collections.Generic;
@@ -38,11 +38,11 @@ namespace Host
                 BarModelDiameter = Number("BarDiameter"),
                 BendingRadius = Number("BendingRadius"),
             };
-            foreach (var handle in new[] { SurfaceDistributionRebarHandles.HostSurface, SurfaceDistributionRebarHandles.StartSurface, SurfaceDistributionRebarHandles.EndSurface })
+            foreach (var handle in set.GetOrderedParameters().Select(parameter => parameter.Definition.Name).Where(name => name.StartsWith("Constraint.")))
             {
-                var faces = Text(handle.ToString()).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(face => face.Split(':'))
+                var faces = Text(handle).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(face => face.Split(':'))
                     .Select(parts => new Reference(document.GetElement(new ElementId(long.Parse(parts[0]))), int.Parse(parts[1]))).ToList();
-                updateData.CustomConstraints.Add(new RebarConstraint(document, (int)handle, faces, RebarConstraintType.FixedDistanceToHostFace, 0.0));
+                updateData.CustomConstraints.Add(new RebarConstraint(document, int.Parse(handle.Substring("Constraint.".Length)), faces, RebarConstraintType.FixedDistanceToHostFace, 0.0));
             }
             session.Output.WriteLine($"host: regenerates free-form rebar set {set.Id.Value} with {server.GetName()}");
             bool done;

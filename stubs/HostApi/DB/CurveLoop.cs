@@ -48,18 +48,22 @@ namespace Autodesk.Revit.DB
             for (int i = 0; i < original.m_curves.Count; i++)
             {
                 var curve = original.m_curves[i];
-                if (!(curve is Line line))
+                var chord = curve.GetEndPoint(0).IsAlmostEqualTo(curve.GetEndPoint(1)) ? null : Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
+                if (!(curve is Line line) && (chord == null || curve.Tessellate().Any(p => chord.Distance(p) > XYZ.Tolerance)))
                     throw new Autodesk.Revit.Exceptions.InvalidOperationException("The stand-in offsets straight curves only.");
+                line = curve as Line ?? chord;
                 var shift = Transform.Identity;
                 shift.Origin = line.Direction.CrossProduct(normal).Normalize() * offsetDistances[i];
                 moved.Add(line.CreateTransformed(shift));
             }
             var result = new CurveLoop();
-            for (int i = 0; i < moved.Count; i++)
+            bool closed = original.m_curves.Count > 2 && original.m_curves[0].GetEndPoint(0).IsAlmostEqualTo(original.m_curves[original.m_curves.Count - 1].GetEndPoint(1));
+            int n = moved.Count;
+            for (int i = 0; i < n; i++)
             {
                 XYZ start = moved[i].GetEndPoint(0), end = moved[i].GetEndPoint(1);
-                if (i > 0) start = Corner((Line)moved[i - 1], (Line)moved[i]) ?? start;
-                if (i + 1 < moved.Count) end = Corner((Line)moved[i], (Line)moved[i + 1]) ?? end;
+                if (i > 0 || closed) start = Corner((Line)moved[(i + n - 1) % n], (Line)moved[i]) ?? start;
+                if (i + 1 < n || closed) end = Corner((Line)moved[i], (Line)moved[(i + 1) % n]) ?? end;
                 result.m_curves.Add(Line.CreateBound(start, end));
             }
             return result;
