@@ -120,8 +120,8 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI.Dialog
        
         private void OffsetControlY(Control control, int offsetY)
         {
-            control.Location = new Point(control.Location.X,
-                                         control.Location.Y + offsetY);
+            control.Location = new System.Drawing.Point(control.Location.X,
+                                                        control.Location.Y + offsetY);
         }
 
         private void InitializePreviousNameControls()
