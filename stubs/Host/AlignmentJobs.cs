@@ -58,8 +58,8 @@ namespace Host
         }
 
         /// <summary>
-        /// The station label set tool on the selected alignment in the active view, in one transaction: the recommended label set type
-        /// (made when the model has none) and the default interval and offset.
+        /// The station label set tool on the selected alignment in the active view, in one transaction: the model's first label set type
+        /// that is recommended for sets (made when it has none) and the default interval and offset.
         /// </summary>
         public static string StationLabelSet(HostSession session)
         {
@@ -79,7 +79,9 @@ namespace Host
                 transaction.Start();
                 try
                 {
-                    var typeId = (ElementId)labelType.GetMethod("CreateRecommendedTypeForSet").Invoke(null, new object[] { document });
+                    var recommended = new FilteredElementCollector(document).OfClass(typeof(SpotDimensionType))
+                        .FirstOrDefault(t => (bool)labelType.GetMethod("IsRecommendedTypeForSet").Invoke(null, new object[] { t }));
+                    var typeId = recommended?.Id ?? (ElementId)labelType.GetMethod("CreateRecommendedTypeForSet").Invoke(null, new object[] { document });
                     var options = Activator.CreateInstance(ApiType("AlignmentStationLabelSetOptions"));
                     options.GetType().GetProperty("TypeId").SetValue(options, typeId);
                     var labels = ((IEnumerable)labelType.GetMethod("CreateSet").Invoke(null, new[] { alignment, uiDocument.ActiveView, options })).Cast<object>().ToList();
@@ -89,7 +91,7 @@ namespace Host
                 catch (TargetInvocationException e)
                 {
                     transaction.RollBack();
-                    return "failed: " + e.InnerException;
+                    return $"failed: {e.InnerException.GetType().Name}: {e.InnerException.Message}";
                 }
             }
         }
