@@ -13,7 +13,7 @@ namespace Tests
         // The beam's box solid: faces 0 bottom, 1 top, 2 back (y = 1), 3 end (x = 10), 4 front (y = 0), 5 start (x = 0).
         private static JObject Beam() => JObject.FromObject(new
         {
-            id = 2, @class = "Element", category = "OST_StructuralFraming", name = "Beam", parameters = new { BoxMin = "0;0;0", BoxMax = "10;1;2" },
+            id = 2, @class = "Element", category = "OST_GenericModel", name = "Beam", parameters = new { BoxMin = "0;0;0", BoxMax = "10;1;2" },
         });
 
         private static JObject Set(string server, string layoutRule, int bars, double spacing, params string[] constraints)
