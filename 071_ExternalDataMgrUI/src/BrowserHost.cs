@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Autodesk.UI.Windows;
-using UserInterfaceUtility.Framework.Utilities;
 using UserInterfaceUtility.Framework.Locale;
 using UserInterfaceUtility.Framework.APIHandlers;
 

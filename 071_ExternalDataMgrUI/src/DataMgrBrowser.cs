@@ -7,12 +7,10 @@ using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using Autodesk.UI.Windows;
 using AddInJournalClient;
-using AdpSDKCSharpWrapper.WebBrowserWrapper;
 using Newtonsoft.Json;
 using System.Web;
 using UserInterfaceUtility.Framework.Locale;
 using UserInterfaceUtility.Framework.APIHandlers;
-using UserInterfaceUtility.Framework.Utilities;
 
 namespace ExternalDataMgrUI
 {

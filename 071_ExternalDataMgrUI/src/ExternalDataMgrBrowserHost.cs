@@ -14,7 +14,6 @@ using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json;
 
-using Autodesk.ADPDesktopSDK.Enums;
 using Autodesk.UI.Windows.WebOnDesktop.Controls;
 
 using Newtonsoft.Json.Linq;
@@ -22,7 +21,6 @@ using AddInJournalClient;
 using AdpProduct = Autodesk.ADPDesktopSDK.Facets;
 using UserInterfaceUtility.Framework.APIHandlers;
 
-using static ExternalDataMgrUI.ExternalDataMgrUtils;
 
 namespace ExternalDataMgrUI
 {
@@ -625,7 +623,7 @@ namespace ExternalDataMgrUI
             var document = App.UIApp.ActiveUIDocument.Document;
             // In family documents, content tools only consider providers enabled there, matching
             // the rows UpdateData produced.
-            Dictionary<Guid, IExternalDataManagerServer> servers = document.IsFamilyDocument ? m_extServers.Where(s => s.Value.IsEnabledInFamilyDocuments()).ToDictionary() : m_extServers;
+            Dictionary<Guid, IExternalDataManagerServer> servers = document.IsFamilyDocument ? m_extServers.Where(s => s.Value.IsEnabledInFamilyDocuments()).ToDictionary(s => s.Key, s => s.Value) : m_extServers;
             var worker = new ContentToolsUpdateWorker(document, rowsJson, servers, m_allCommands);
             m_hostDlg.Dispatcher.Invoke(() =>
             {
@@ -903,7 +901,7 @@ namespace ExternalDataMgrUI
                     string str = JsonConvert.SerializeObject(parameters);
                     m_browserControl.PostWebMessage(str);
                 }
-                catch (InvalidOperationException e)
+                catch (System.InvalidOperationException e)
                 {
                     Autodesk.Revit.ApplicationServices.Application.PostInHouseDbgWarn("Error when executing js callback: " + e.Message, regionName, version);
                 }
@@ -1098,7 +1096,7 @@ namespace ExternalDataMgrUI
             IList<ExternalDataManagerCommandId> disabledCommandIds, 
             bool isMultiSelected)
         {
-            var internalTool = new InternalContentTool("default", "", this.GetIconForTool(tool.CommandId.Guid));
+            var internalTool = new InternalContentTool("default", "", this.GetIconForTool(tool.CommandId.Guid), "");
             if (m_allCommands.TryGetValue(tool.CommandId.Guid, out var cmd))
             {
                 internalTool.text = cmd.name;

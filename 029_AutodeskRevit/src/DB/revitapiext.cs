@@ -903,6 +903,68 @@ public class ExternalDataManagerUtils : System.IDisposable
     return commands;
   }
 
+  /// <summary>
+  /// The servers of the host's outside data manager service that manage links.
+  /// </summary>
+  public static System.Collections.Generic.IList<Autodesk.Revit.UI.IManageLinkServerBase> GetServers()
+  {
+    var servers = new System.Collections.Generic.List<Autodesk.Revit.UI.IManageLinkServerBase>();
+    var service = Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.GetService(Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.ExternalDataManagerService);
+    foreach (Guid serverId in service.GetRegisteredServerIds())
+    {
+      if (service.GetServer(serverId) is Autodesk.Revit.UI.IManageLinkServerBase server) { servers.Add(server); }
+    }
+    return servers;
+  }
+
+  public static bool IsOldManageLinksDlgEnabled()
+  {
+    return Autodesk.Revit.Proxy.UI.ExternalDataManagerSettingsProxy.OldManageLinksDlgEnabled;
+  }
+
+  public static bool IsLinkCommandDisabledInDocument(Autodesk.Revit.DB.Document document)
+  {
+    return Autodesk.Revit.Proxy.UI.ExternalDataManagerSettingsProxy.LinkCommandDisabledDocuments.Contains(document);
+  }
+
+  /// <summary>
+  /// Ends any edit mode in the document; the stand-in document has none open between jobs.
+  /// </summary>
+  public static void CompleteDocEditing(Autodesk.Revit.DB.Document document)
+  {
+  }
+
+  /// <summary>
+  /// Redraws the document's views; the stand-in draws none.
+  /// </summary>
+  public static void UpdateAllViews(Autodesk.Revit.DB.Document document)
+  {
+  }
+
+  /// <summary>
+  /// The manage-links window closed.
+  /// </summary>
+  public static void OnClose()
+  {
+  }
+
+  /// <summary>
+  /// Sets the reference type (attachment or overlay) of the links of these ids, in a transaction of its own.
+  /// </summary>
+  public static void OnReferenceTypesChanged(Autodesk.Revit.DB.Document document, System.Collections.Generic.IList<long> dataIds, string referenceType)
+  {
+    using (var transaction = new Autodesk.Revit.DB.Transaction(document, "Reference Type"))
+    {
+      transaction.Start();
+      foreach (long id in dataIds)
+      {
+        var element = document.GetElement(new Autodesk.Revit.DB.ElementId(id));
+        if (element != null) { element.ParameterStore["ReferenceType"] = referenceType; }
+      }
+      transaction.Commit();
+    }
+  }
+
   internal Autodesk.Revit.Proxy.UI.ExternalDataManagerUtilsProxy getProxy()
   {
     return m_proxy;

@@ -31,6 +31,9 @@ namespace Autodesk.ADPDesktopSDK.Facets
             AdpScopeAspects = 1 << 16,
             Generic = 1 << 17,
             User = 1 << 18,
+            ScopeDocument = 1 << 21,
+            ScopeFeatureTool = 1 << 22,
+            ScopeFramework = 1 << 23,
         }
 
         [Flags]
@@ -48,6 +51,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             type_event = 1 << 20,
             AdpTypeUsage = 1 << 8,
             Telemetry = 1 << 9,
+            TypeFramework = 1 << 10,
         }
 
         private readonly List<Facet> m_facets = new List<Facet>();

@@ -36,6 +36,7 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<ExtendedApiToConfigureEventArgs> ExtendedApiToConfigure { add => m_application.ExtendedApiToConfigure += value; remove => m_application.ExtendedApiToConfigure -= value; }
 
         public void WriteJournalComment(string comment, bool addTimeStamp) => m_application.WriteJournalComment(comment, addTimeStamp);
+        public string RecordingJournalFilename => m_application.RecordingJournalFilename;
         public System.Collections.Generic.IDictionary<string, string> GetLibraryPaths() => m_application.GetLibraryPaths();
 
         /// <summary>The current user's data folder for add-ins, beside the host's own user data.</summary>

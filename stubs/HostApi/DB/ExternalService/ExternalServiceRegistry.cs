@@ -17,6 +17,7 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.ViewSheetSetUIService] = new SingleServerService(BuiltInExternalServices.ViewSheetSetUIService),
             [BuiltInExternalServices.MemberForcesService] = new SingleServerService(BuiltInExternalServices.MemberForcesService),
             [BuiltInExternalServices.RebarUpdateService] = new ExternalService(BuiltInExternalServices.RebarUpdateService),
+            [BuiltInExternalServices.ExternalDataManagerService] = new ExternalService(BuiltInExternalServices.ExternalDataManagerService),
         };
 
         /// <summary>The service of this id; null when the host has none.</summary>
