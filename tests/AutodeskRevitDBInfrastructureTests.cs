@@ -114,5 +114,41 @@ namespace Tests
                 Assert.Equal("failed: ArgumentNullException: alignment", session.Run("ALIGNMENT_STATION_LABELS"));
             }
         }
+
+        /// <summary>The internal creation and update that the alignments application's callers use (nothing in the repo calls them).</summary>
+        [Fact]
+        public void CreatedAlignmentIsFoundAndAnUpdateMovesItsDisplayedRange()
+        {
+            using (var session = TestHost.Start(new StringWriter(), Manifest))
+            {
+                session.Open(Model());
+                var document = session.ActiveUIDocument.Document;
+                var assembly = System.Reflection.Assembly.LoadFrom(Path.Combine(Host.HostSession.AddInsFolder, Manifest + ".dll"));
+                var alignment = assembly.GetType("Autodesk.Revit.DB.Infrastructure.Alignment");
+                var dataType = assembly.GetType("Autodesk.Revit.DB.Infrastructure.AlignmentData");
+                object Data(double start, double end)
+                {
+                    var data = Activator.CreateInstance(dataType);
+                    dataType.GetProperty("JSON").SetValue(data, (string)Road(2)["parameters"][Entity + ":JSON"]);
+                    dataType.GetProperty("DisplayedStartDistance").SetValue(data, start);
+                    dataType.GetProperty("DisplayedEndDistance").SetValue(data, end);
+                    return data;
+                }
+                const System.Reflection.BindingFlags Internal = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+                using (var transaction = new Autodesk.Revit.DB.Transaction(document, "Alignment"))
+                {
+                    transaction.Start();
+                    alignment.GetMethod("CreateAlignment", Internal).Invoke(null, new[] { document, Data(0, 100) });
+                    alignment.GetMethod("UpdateAlignment", Internal).Invoke(null, new[] { document, Data(50, 200) });
+                    transaction.Commit();
+                }
+                var shape = document.AllElements.OfType<Autodesk.Revit.DB.DirectShape>().Single();
+                Assert.Equal("Main Road", shape.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.INFRASTRUCTURE_ALIGNMENT_NAME).AsString());
+                Assert.Equal(1000 * FeetPerMetre + 50, shape.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.INFRASTRUCTURE_ALIGNMENT_DISPLAYED_START_STATION).AsDouble(), 6);
+                Assert.Equal(1000 * FeetPerMetre + 200, shape.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.INFRASTRUCTURE_ALIGNMENT_DISPLAYED_END_STATION).AsDouble(), 6);
+                Assert.False(shape.GetOptions().AllowsMove);
+                Assert.Equal("1 alignments", session.Run("ALIGNMENTS"));
+            }
+        }
     }
 }
