@@ -1,0 +1,135 @@
+// Stand-in for the cloud management service: an HTTP server on this machine that keeps the users and projects of a
+// JSON file, {"users":[{"id","isAuthorized","isAuthorizedWithSingleUserCloudModels"}],"projects":[{"id","name","version"}]},
+// and answers the management client's calls:
+//   GET  .../v1/users/U            the user's entitlements (an unknown user holds none)
+//   POST .../v1/projects/search    the projects whose version is in {"versionFilter":[...]} (all when it is empty)
+//   GET  .../v1/projects/P         the project
+//   POST .../v1/projects           creates the project of the body (a new id when it has none)
+// A call without a bearer token answers 401; an unknown project 404.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace CloudManagementService
+{
+    public class ManagementServer : IDisposable
+    {
+        private static readonly Regex s_route = new Regex(@"v1/(users|projects)(?:/([^/]+))?/?$");
+        private readonly HttpListener m_listener = new HttpListener();
+
+        /// <summary>Serves the data at the address's scheme, host and port, e.g. http://localhost:48087/.</summary>
+        public ManagementServer(JObject data, Uri address)
+        {
+            Data = data;
+            m_listener.Prefixes.Add(new UriBuilder(address.Scheme, address.Host, address.Port).Uri.AbsoluteUri);
+        }
+
+        /// <summary>The users and projects as they stand.</summary>
+        public JObject Data { get; }
+
+        public void Start()
+        {
+            m_listener.Start();
+            Task.Run(Serve);
+        }
+
+        private async Task Serve()
+        {
+            while (m_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await m_listener.GetContextAsync().ConfigureAwait(false);
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                using (var response = context.Response)
+                {
+                    HttpStatusCode status;
+                    JToken body;
+                    try
+                    {
+                        lock (Data)
+                        {
+                            (status, body) = Route(context.Request);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        (status, body) = (HttpStatusCode.BadRequest, new JObject { ["message"] = e.Message });
+                    }
+                    response.StatusCode = (int)status;
+                    var bytes = Encoding.UTF8.GetBytes(body.ToString());
+                    response.ContentType = "application/json";
+                    response.ContentLength64 = bytes.Length;
+                    response.OutputStream.Write(bytes, 0, bytes.Length);
+                }
+            }
+        }
+
+        private (HttpStatusCode, JToken) Route(HttpListenerRequest request)
+        {
+            var authorization = request.Headers["Authorization"] ?? string.Empty;
+            if (!authorization.StartsWith("Bearer ") || authorization.Length == "Bearer ".Length)
+            {
+                return (HttpStatusCode.Unauthorized, new JObject { ["message"] = "No bearer token." });
+            }
+            var route = s_route.Match(request.Url.AbsolutePath);
+            if (!route.Success)
+            {
+                return (HttpStatusCode.NotFound, new JObject { ["message"] = "No such endpoint." });
+            }
+            var body = request.HasEntityBody ? JObject.Parse(new StreamReader(request.InputStream).ReadToEnd()) : new JObject();
+            var id = route.Groups[2].Value;
+            if (route.Groups[1].Value == "users")
+            {
+                var user = Find("users", id);
+                return (HttpStatusCode.OK, new JObject
+                {
+                    ["isAuthorized"] = (bool?)user?["isAuthorized"] ?? false,
+                    ["isAuthorizedWithSingleUserCloudModels"] = (bool?)user?["isAuthorizedWithSingleUserCloudModels"] ?? false,
+                });
+            }
+            var projects = (JArray)(Data["projects"] ?? (Data["projects"] = new JArray()));
+            if (id == "search")
+            {
+                var versions = (body.GetValue("versionFilter", StringComparison.OrdinalIgnoreCase) as JArray)?.Values<string>().ToList();
+                return (HttpStatusCode.OK, new JObject
+                {
+                    ["projects"] = new JArray(projects.Where(p => versions == null || versions.Count == 0 || versions.Contains(((JObject)p).GetValue("version", StringComparison.OrdinalIgnoreCase)?.ToString()))),
+                });
+            }
+            if (id.Length > 0)
+            {
+                var project = Find("projects", id);
+                return project == null
+                    ? (HttpStatusCode.NotFound, new JObject { ["message"] = "No such project." })
+                    : (HttpStatusCode.OK, new JObject { ["project"] = project });
+            }
+            var newId = body.GetValue("id", StringComparison.OrdinalIgnoreCase);
+            if (newId == null || Guid.Parse((string)newId) == Guid.Empty)
+            {
+                body.Remove(newId?.Parent is JProperty property ? property.Name : "id");
+                body["id"] = Guid.NewGuid().ToString();
+            }
+            projects.Add(body);
+            return (HttpStatusCode.Created, new JObject { ["project"] = body });
+        }
+
+        private JObject Find(string list, string id) =>
+            Data[list]?.Children<JObject>().FirstOrDefault(item => string.Equals((string)item.GetValue("id", StringComparison.OrdinalIgnoreCase), id, StringComparison.OrdinalIgnoreCase));
+
+        public void Dispose()
+        {
+            m_listener.Close();
+        }
+    }
+}
