@@ -65,6 +65,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TrimExtendKeepsLongitudinalBarsThatReachTheStartAndEndFaces()
+        {
+            // The bars are generated, saved, and the saved set is trimmed and extended in a later session.
+            var generated = Regenerate(new StringWriter(), Set(Longitudinal, "FixedNumber", 3, 0.5, "2:1", "2:5", "2:3"), out var bars);
+            var set = Set(Longitudinal, "FixedNumber", 3, 0.5, "2:1", "2:5", "2:3");
+            set["parameters"]["Bars"] = string.Join(" | ", bars);
+            using (var session = TestHost.Start(new StringWriter(), "FreeFormRebar"))
+            {
+                var model = TestHost.Model(Beam(), set);
+                model["selection"] = new JArray(3);
+                session.Open(model);
+                var trimmed = session.Run("REBAR_FREE_FORM:trim");
+                Assert.StartsWith("3 bars", trimmed);
+                Assert.Equal(generated, trimmed);
+            }
+        }
+
+        [Fact]
         public void LongitudinalSetWithoutHostFacesFails()
         {
             var result = Regenerate(new StringWriter(), Set(Longitudinal, "Single", 1, 0.5, null, "2:5", "2:3"), out var bars);

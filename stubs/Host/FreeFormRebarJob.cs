@@ -2,7 +2,7 @@
 // names, as the host does when the set or its host changes ("REBAR_FREE_FORM" on the selected element; ":trim" trims and extends
 // its bars instead of generating them). The set is an element of the model file with the parameters ServerId,
 // its handles' constraints "Constraint.<handle tag>" (faces as "elementId:faceIndex,…"), LayoutRule, BarsNumber, Spacing, BarDiameter and BendingRadius;
-// the bars the server hands back are saved in its parameter Bars.
+// the bars the server hands back are saved in its parameter Bars, which a trim starts from.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -43,6 +43,13 @@ namespace Host
                 var faces = Text(handle).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(face => face.Split(':'))
                     .Select(parts => new Reference(document.GetElement(new ElementId(long.Parse(parts[0]))), int.Parse(parts[1]))).ToList();
                 updateData.CustomConstraints.Add(new RebarConstraint(document, int.Parse(handle.Substring("Constraint.".Length)), faces, RebarConstraintType.FixedDistanceToHostFace, 0.0));
+            }
+            // The bars as they stood: the lines saved in Bars ("(x, y, z)-(x, y, z) …", bars apart by " | ").
+            XYZ Point(string text) { var v = text.Trim('(', ')', ' ').Split(',').Select(t => double.Parse(t, CultureInfo.InvariantCulture)).ToArray(); return new XYZ(v[0], v[1], v[2]); }
+            foreach (var bar in (set.LookupParameter("Bars")?.AsString() ?? "").Split(new[] { " | " }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                updateData.BarGeometry.Add(bar.Split(new[] { ") (" }, StringSplitOptions.None).Select(line => line.Split(new[] { ")-(" }, StringSplitOptions.None))
+                    .Select(ends => (Curve)Line.CreateBound(Point(ends[0]), Point(ends[1]))).ToList());
             }
             session.Output.WriteLine($"host: regenerates free-form rebar set {set.Id.Value} with {server.GetName()}");
             bool done;
