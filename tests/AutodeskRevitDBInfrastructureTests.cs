@@ -66,6 +66,8 @@ namespace Tests
             Assert.Contains("curve ends 3280.84 Unknown|Line, 3608.924 Line|Arc, 3866.6 Arc|Line, 4101.05 Line|Unknown", text);
             // 119.16 ft (36.32 m) along the first line, on the 10 % grade: 13.632 m up.
             Assert.Contains("at station 3400: point (119.16, 0, 44.724), plan tangent (1, 0, 0), normal (0, -1, 0), profile tangent (0.995, 0.1, 0)", text);
+            // A point 3 ft on and 4 ft aside: the closest station is 3 ft on, at the grade's elevation there.
+            Assert.Contains("closest to (122.16, 4, 44.724): station 3403, point (122.16, 0, 45.024)", text);
         }
 
         [Fact]

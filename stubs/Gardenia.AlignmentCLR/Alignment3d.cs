@@ -56,20 +56,39 @@ namespace Gardenia.AlignmentCLR
             double best = 0, bestSquared = double.MaxValue, start = 0;
             foreach (var curve in Horizontal)
             {
-                const int Steps = 200;
-                for (var i = 0; i <= Steps; i++)
+                var along = curve.Type == HCurveType.kArc ? ArcDistance(curve, x, y) : LineDistance(curve, x, y);
+                var p = curve.PointAt(along, out _);
+                var squared = Math.Pow(p.X - x, 2) + Math.Pow(p.Y - y, 2);
+                if (squared < bestSquared)
                 {
-                    var p = curve.PointAt(curve.Length * i / Steps, out _);
-                    var squared = Math.Pow(p.X - x, 2) + Math.Pow(p.Y - y, 2);
-                    if (squared < bestSquared)
-                    {
-                        bestSquared = squared;
-                        best = start + curve.Length * i / Steps;
-                    }
+                    bestSquared = squared;
+                    best = start + along;
                 }
                 start += curve.Length;
             }
             return best;
+        }
+
+        /// <summary>The distance from a line's start to the foot of the perpendicular from (x, y), kept on the line.</summary>
+        private static double LineDistance(HCurve line, double x, double y)
+        {
+            var dx = line.End.X - line.Start.X;
+            var dy = line.End.Y - line.Start.Y;
+            return line.Length == 0 ? 0 : Math.Max(0, Math.Min(line.Length, ((x - line.Start.X) * dx + (y - line.Start.Y) * dy) / line.Length));
+        }
+
+        /// <summary>The distance from an arc's start to where the ray from its center through (x, y) meets it, else to the nearer end.</summary>
+        private static double ArcDistance(HCurve arc, double x, double y)
+        {
+            var startAngle = Math.Atan2(arc.Start.Y - arc.Center.Y, arc.Start.X - arc.Center.X);
+            var turned = Math.Sign(arc.Sweep) * (Math.Atan2(y - arc.Center.Y, x - arc.Center.X) - startAngle);
+            turned = (turned % (2 * Math.PI) + 2 * Math.PI) % (2 * Math.PI);
+            if (turned <= Math.Abs(arc.Sweep))
+            {
+                return arc.Radius * turned;
+            }
+            // Past the end: the nearer end, by the angle left to either.
+            return turned - Math.Abs(arc.Sweep) < 2 * Math.PI - turned ? arc.Length : 0;
         }
 
         /// <summary>The tangent turned a quarter to the right in plan.</summary>

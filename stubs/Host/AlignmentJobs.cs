@@ -33,7 +33,8 @@ namespace Host
 
         private static string Format(XYZ point) => string.Format(CultureInfo.InvariantCulture, "({0:0.###}, {1:0.###}, {2:0.###})", point.X, point.Y, point.Z);
 
-        /// <summary>"ALIGNMENTS" lists each alignment of the model; "ALIGNMENTS:120" adds its point, plan tangent and normal and profile tangent at station 120.</summary>
+        /// <summary>"ALIGNMENTS" lists each alignment of the model; "ALIGNMENTS:120" adds its point, plan tangent and normal and profile tangent at station 120,
+        /// and the station and point of the alignment closest to a point beside it.</summary>
         public static string Properties(HostSession session)
         {
             var document = session.ActiveUIDocument.Document;
@@ -49,9 +50,12 @@ namespace Host
                 if (session.JobArguments != null)
                 {
                     var station = double.Parse(session.JobArguments, CultureInfo.InvariantCulture);
-                    session.Output.WriteLine($"host:   at station {session.JobArguments}: point {Format((XYZ)Call(alignment, "GetPointAtStation", station))}, "
+                    var point = (XYZ)Call(alignment, "GetPointAtStation", station);
+                    var aside = point + new XYZ(3, 4, 0);
+                    session.Output.WriteLine($"host:   at station {session.JobArguments}: point {Format(point)}, "
                         + $"plan tangent {Format((XYZ)Call(alignment, "GetHCurveTangentAtStation", station))}, normal {Format((XYZ)Call(alignment, "GetHCurveNormalAtStation", station))}, "
-                        + $"profile tangent {Format((XYZ)Call(alignment, "GetVCurveTangentAtStation", station))}");
+                        + $"profile tangent {Format((XYZ)Call(alignment, "GetVCurveTangentAtStation", station))}; "
+                        + string.Format(CultureInfo.InvariantCulture, "closest to {0}: station {1:0.###}, point {2}", Format(aside), Call(alignment, "GetClosestStation", aside), Format((XYZ)Call(alignment, "GetClosestPoint", aside))));
                 }
             }
             return $"{alignments.Count} alignments";
