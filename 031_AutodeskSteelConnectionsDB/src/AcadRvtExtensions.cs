@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Revit.DB;
-using Autodesk.SteelConnectionsDB.BIM;
 
 namespace Autodesk.SteelConnectionsDB
 {

@@ -3,7 +3,6 @@ using Autodesk.AdvanceSteel.ASSettings;
 using Autodesk.AdvanceSteel.DotNetRoots.DatabaseAccess;
 using Autodesk.AdvanceSteel.Modelling;
 using Autodesk.Revit.DB;
-using Autodesk.SteelConnectionsDB.Collaboration.Collaborators;
 using Autodesk.SteelConnectionsDB.Utils;
 using Autodesk.SteelConnectionsDB.Worksharing;
 using System;

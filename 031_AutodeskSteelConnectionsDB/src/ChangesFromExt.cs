@@ -1,9 +1,5 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
-using Autodesk.SteelConnectionsDB.BIM;
-using Autodesk.SteelConnectionsDB.BIM.Database.FamilyContainers;
-using Autodesk.SteelConnectionsDB.BIM.Profiles;
-using Autodesk.SteelConnectionsDB.BIM.Profiles.AutoConnections;
 using Autodesk.SteelConnectionsDB.Utils;
 using Autodesk.SteelConnectionsDB.Warnings;
 using DotNetRoots.Engineering;
@@ -17,9 +13,6 @@ using System.IO.Compression;
 using Autodesk.AdvanceSteel.Header;
 using Autodesk.AdvanceSteel.CADLink.Database;
 using Autodesk.AdvanceSteel.ConstructionTypes;
-using Autodesk.SteelConnectionsDB.Utils.Details;
-using Autodesk.SteelConnectionsDB.Parameters;
-using Autodesk.SteelConnectionsDB.Repository;
 
 namespace Autodesk.SteelConnectionsDB
 {

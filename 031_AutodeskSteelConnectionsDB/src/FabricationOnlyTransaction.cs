@@ -2,7 +2,6 @@ using Autodesk.AdvanceSteel.DocumentManagement;
 using Autodesk.Revit.DB.Steel;
 using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.SteelConnectionsDB.Tasks;
-using Autodesk.SteelConnectionsDB.Transactions;
 using Autodesk.SteelConnectionsDB.Utils;
 using System;
 using System.Collections.Generic;

@@ -2,6 +2,7 @@ using Autodesk.AdvanceSteel.Arrangement;
 using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.AdvanceSteel.CADLink.Database;
 using Autodesk.AdvanceSteel.DocumentManagement;
+using Document = Autodesk.Revit.DB.Document;
 using Autodesk.AdvanceSteel.Geometry;
 using Autodesk.AdvanceSteel.Modelling;
 using Autodesk.AdvanceSteel.Profiles;
@@ -318,7 +319,7 @@ namespace Autodesk.SteelConnectionsDB
             cs.GetCoordSystem(out origin, out xAxis, out yAxis, out zAxis);
             // The new origin is projected onto the old pattern plane, so the plane and normal stay
             // unchanged and only the in-plane position moves.
-            Plane plane = new Plane(origin, zAxis);
+            Autodesk.AdvanceSteel.Geometry.Plane plane = new Autodesk.AdvanceSteel.Geometry.Plane(origin, zAxis);
             Point3d newCorrectOrigin = newOrigin.OrthoProject(plane);
             Matrix3d outputCS = new Matrix3d();
             // When a new x axis is given, y is rebuilt as z × x so the system stays right-handed

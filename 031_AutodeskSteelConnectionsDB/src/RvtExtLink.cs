@@ -4,6 +4,26 @@ using System.Collections.Generic;
 namespace Autodesk.SteelConnectionsDB
 {
     /// <summary>
+    /// The link between a document's elements and the objects of its attached steel model: element
+    /// ids, steel unique ids and steel handles, each found from the others.
+    /// </summary>
+    internal interface RvtExtLink
+    {
+        AdvanceSteel.ExternalDb.UidDictionary ExtUidDictionary { get; }
+        void RemoveLink(Autodesk.Revit.DB.ElementId rvtId);
+        void RemoveLink(System.Guid uid);
+        void RemoveLinks(IEnumerable<Autodesk.Revit.DB.ElementId> ids);
+        void RemoveLinks(IEnumerable<System.Guid> uids);
+        string GetExtHandle(Autodesk.Revit.DB.ElementId rvtId);
+        string GetExtHandle(System.Guid extUid);
+        Autodesk.Revit.DB.ElementId GetRevitId(string strHandle);
+        Autodesk.Revit.DB.ElementId GetRevitId(System.Guid uid);
+        System.Guid GetExtUniqueId(string strHandle);
+        System.Guid GetExtUniqueId(Autodesk.Revit.DB.ElementId rvtId);
+        IEnumerable<System.Guid> GetAllExternalIds();
+    }
+
+    /// <summary>
     /// Standard implementation, based on UID sent via element parameter
     /// </summary>
     internal class RvtExtLink_Std : RvtExtLink

@@ -277,3 +277,136 @@ namespace Autodesk.SteelConnectionsDB
         }
     }
 }
+
+namespace Autodesk.SteelConnectionsDB
+{
+    /// <summary>
+    /// The warnings the steel model raises on document elements: their failure definitions, the
+    /// warnings waiting per element until they are flushed to the document, and the list kept in
+    /// memory while a model change is replayed.
+    /// </summary>
+    internal static class RvtExtWarnings
+    {
+        internal static FailureDefinitionId ConnectionFailedWarning { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b01"));
+        internal static FailureDefinitionId InvalidNoInputObjects { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b02"));
+        internal static FailureDefinitionId InvalidConnectionInputWarning { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b03"));
+        internal static FailureDefinitionId CouldNotAddFabricationDataToInputElements { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b04"));
+        internal static FailureDefinitionId ModifiersOutsideWereDeletedWarning { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b05"));
+        internal static FailureDefinitionId InvalidContourCut_Error { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b06"));
+        internal static FailureDefinitionId WrongModifier { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b07"));
+
+        /// <summary>The warnings collected while a change of the steel model is replayed; null outside it.</summary>
+        internal static MemoryWarningsList MemoryWarnings { get; set; }
+
+        /// <summary>Warnings posted per document and element, waiting to be flushed.</summary>
+        private static readonly Dictionary<Document, Dictionary<ElementId, List<FailureDefinitionId>>> s_pending = new Dictionary<Document, Dictionary<ElementId, List<FailureDefinitionId>>>();
+        private static readonly HashSet<FailureDefinitionId> s_registered = new HashSet<FailureDefinitionId>();
+
+        /// <summary>Registers the failure definitions of the steel warnings, once per session.</summary>
+        internal static void Register()
+        {
+            s_registered.UnionWith(new[] { ConnectionFailedWarning, InvalidNoInputObjects, InvalidConnectionInputWarning, CouldNotAddFabricationDataToInputElements, ModifiersOutsideWereDeletedWarning, InvalidContourCut_Error, WrongModifier });
+        }
+
+        private static Dictionary<ElementId, List<FailureDefinitionId>> Pending(Document doc)
+        {
+            if (!s_pending.TryGetValue(doc, out var pending))
+            {
+                pending = new Dictionary<ElementId, List<FailureDefinitionId>>();
+                s_pending[doc] = pending;
+            }
+            return pending;
+        }
+
+        internal static void PostWarning(Document doc, ElementId id, FailureDefinitionId failId)
+        {
+            if (MemoryWarnings != null)
+            {
+                MemoryWarnings.AddWarning(id, failId);
+                return;
+            }
+            var pending = Pending(doc);
+            if (!pending.TryGetValue(id, out var list))
+            {
+                list = new List<FailureDefinitionId>();
+                pending[id] = list;
+            }
+            if (!list.Contains(failId))
+                list.Add(failId);
+        }
+
+        internal static void PostWarning(Document doc, Guid asUid, FailureDefinitionId failId)
+        {
+            if (MemoryWarnings != null)
+            {
+                MemoryWarnings.AddWarning(asUid, failId);
+                return;
+            }
+            ElementId id = SteelModelManager.Instance.GetAttachments(doc)?.RevitLink.GetRevitId(asUid) ?? ElementId.InvalidElementId;
+            if (ElementId.InvalidElementId != id)
+                PostWarning(doc, id, failId);
+        }
+
+        internal static void ClearWarnings(Document doc, ElementId id)
+        {
+            if (MemoryWarnings != null)
+                MemoryWarnings.ClearWarnings(id);
+            Pending(doc).Remove(id);
+        }
+
+        internal static void ClearWarnings(Document doc, Guid asUid)
+        {
+            if (MemoryWarnings != null)
+                MemoryWarnings.ClearWarnings(asUid);
+            ElementId id = SteelModelManager.Instance.GetAttachments(doc)?.RevitLink.GetRevitId(asUid) ?? ElementId.InvalidElementId;
+            if (ElementId.InvalidElementId != id)
+                Pending(doc).Remove(id);
+        }
+
+        /// <summary>Hands the warnings waiting on one element to the document as failures.</summary>
+        internal static void FlushWarnings(Document doc, ElementId id)
+        {
+            var pending = Pending(doc);
+            if (!pending.TryGetValue(id, out var list))
+                return;
+            pending.Remove(id);
+            foreach (var failId in list)
+            {
+                var message = new FailureMessage(failId);
+                message.SetFailingElement(id);
+                doc.PostFailure(message);
+            }
+        }
+
+        /// <summary>Hands every waiting warning of the document to it; returns the elements warned about.</summary>
+        internal static HashSet<ElementId> FlushWarnings(this Document doc)
+        {
+            var ids = new HashSet<ElementId>(Pending(doc).Keys);
+            foreach (var id in ids)
+                FlushWarnings(doc, id);
+            return ids;
+        }
+
+        /// <summary>The warnings of an element (or of its steel object) in the list kept in memory.</summary>
+        internal static int CountOfAsyncWarnings(Document doc, ElementId id, Guid asUid) => MemoryWarnings?.CountWarningsFor(id, asUid) ?? 0;
+
+        internal static int CountOfAsyncWarnings(Document doc, ElementId id) => CountOfAsyncWarnings(doc, id, Guid.Empty);
+
+        /// <summary>Holds the document's warnings back while a change runs, and flushes them when it ends.</summary>
+        internal sealed class LazyFailureGatekeeper : IDisposable
+        {
+            private readonly Document m_doc;
+
+            internal LazyFailureGatekeeper(Document doc)
+            {
+                m_doc = doc;
+            }
+
+            public void Dispose()
+            {
+                if (m_doc != null)
+                    m_doc.FlushWarnings();
+            }
+        }
+    }
+}

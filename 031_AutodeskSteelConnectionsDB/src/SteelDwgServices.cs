@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
+using System.IO.Compression;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;

@@ -2606,7 +2606,7 @@ namespace Autodesk.SteelConnectionsDB
             CurveLoop profile = GetCurveLoop();
             if (null != profile)
             {
-                Plane plane = profile.GetPlane();
+                Autodesk.Revit.DB.Plane plane = profile.GetPlane();
                 // A non-planar outline returns false with a zero normal and does not use the
                 // fallback.
                 if (null != plane)

@@ -38,7 +38,7 @@ namespace Autodesk.SteelConnectionsDB
             InternalLifeSignFactor = 1000;       // number of missed beats allowed before the heart stops
             MachinePerformanceFactor = 1;        // for slow machines increase this factor 
             
-            SteelModelManager smm = SteelModelManager.GetInstance();
+            Autodesk.Revit.DB.Steel.SteelModelManager smm = Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance();
             if (!smm.IsPrimaryProcess())
             {
                 // Only a secondary process subscribes, so in the primary process modeler activity
@@ -78,7 +78,7 @@ namespace Autodesk.SteelConnectionsDB
        /// </summary>
         public void StartBeating()
         {
-            SteelModelManager smm = SteelModelManager.GetInstance();
+            Autodesk.Revit.DB.Steel.SteelModelManager smm = Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance();
             if (!smm.IsPrimaryProcess())
             {
                 // Progress is marked here once, straight away, because the worker thread's first

@@ -9,7 +9,7 @@ using Autodesk.Revit.DB.Steel;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.SteelConnections.ASRvtGeomConversions;
 using Autodesk.SteelConnectionsDB.Utils;
-using RvtExtWarnings;
+using static Autodesk.SteelConnectionsDB.RvtExtWarnings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,7 +50,7 @@ namespace Autodesk.SteelConnectionsDB
         // The created and driven objects have to be collected before the joint is deleted, because
         // afterwards they can no longer be reached through it.
         PrepareDataForJointExplode(doc, rel, connectionId, additionalNewItems, typesToDelete);
-        using (var transaction = new FabricationOnlyTransaction(doc, warningsAsAFailure: false, modifyingElement: true))
+        using (var transaction = new FabricationOnlyTransaction(doc, isReadOnly: false, bAskRevit2UpdateGraphics: true))
         {
           var item = FilerObject.GetFilerObjectByHandle(rel.GetExtHandle(connectionId));
           if (null != item)
@@ -134,7 +134,7 @@ namespace Autodesk.SteelConnectionsDB
 
         var ids = doc.FlushWarnings();
         // The extra set is empty, so only the ids returned by the warning flush are refreshed.
-        if (ids.Count > 0) SteelModelManager.GetInstance().RequestGraphicalUpdateForSteelElements(doc, ids, new HashSet<Autodesk.Revit.DB.ElementId>());
+        if (ids.Count > 0) Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().RequestGraphicalUpdateForSteelElements(doc, ids, new HashSet<Autodesk.Revit.DB.ElementId>());
       }
 
       return true;
@@ -541,7 +541,7 @@ namespace Autodesk.SteelConnectionsDB
       // reset cached elements
       var list = new List<Guid>();
       // The list passed here is empty.
-      SteelModelManager.GetInstance().ClearSubElementsCacheForExternalEntities(doc, list);
+      Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().ClearSubElementsCacheForExternalEntities(doc, list);
     }
 
     private void CreateWeld(Document doc, Autodesk.Revit.DB.Element element, IList<Guid> membersToConnect, XYZ pickPoint)

@@ -11,7 +11,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Steel;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.SteelConnections.ASRvtGeomConverters;
-using Autodesk.SteelConnectionsDB.BackupManager;
 using Autodesk.SteelConnectionsDB.Materials;
 using Autodesk.SteelConnectionsDB.Utils;
 
@@ -518,7 +517,7 @@ namespace Autodesk.SteelConnectionsDB
                                 // built, because the new one may replace it on the type. The old
                                 // one is cleaned up only after a successful build.
                                 connType.GetCustomConnectionTemplateUniqueId(ref uid);
-                                using (FabricationOnlyTransaction trans = new FabricationOnlyTransaction(doc))
+                                using (FabricationOnlyTransaction trans = new FabricationOnlyTransaction(doc, false, true))
                                 {
                                     CustomTemplateInfo templateInfo = null;
                                     success = CustomConnectionUtils.CreateASUserConnTemplateFromRvtSCH(doc, connection,

@@ -16,7 +16,6 @@ using Autodesk.AdvanceSteel.CADLink.Database;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Revit.Exceptions;
 using Autodesk.SteelConnectionsDB.Tasks;
-using Autodesk.SteelConnectionsDB.Transactions;
 using Autodesk.SteelConnectionsDB.Utils;
 using SteelElementProperties = Autodesk.Revit.DB.Steel.SteelElementProperties;
 using Document = Autodesk.Revit.DB.Document;
@@ -63,7 +62,7 @@ namespace Autodesk.SteelConnectionsDB
             SteelModelManager.Instance.ExecuteAllTasks(document, true);
             using (FabricationTransaction t = new(document, false, "get connection object", true))
             {
-                Database dbAcad = HostApplicationServices.WorkingDatabase;
+                Autodesk.AutoCAD.DatabaseServices.Database dbAcad = HostApplicationServices.WorkingDatabase;
                 if (null != dbAcad)
                 {
                     Guid iCoreId =

@@ -144,13 +144,13 @@ namespace Autodesk.SteelConnectionsDB
             FilteredElementCollector collectorRvtBeams = new FilteredElementCollector(doc);
             collectorRvtBeams.OfClass(typeof(FamilyInstance)).
                 OfCategory(BuiltInCategory.OST_StructuralFraming);
-            HashSet<ElementId> rvtBeamsIds = collectorRvtBeams.ToElementIds().ToHashSet();
+            HashSet<ElementId> rvtBeamsIds = new HashSet<ElementId>(collectorRvtBeams.ToElementIds());
 
             //Column
             FilteredElementCollector collectorRvtColumns = new FilteredElementCollector(doc);
             collectorRvtColumns.OfClass(typeof(FamilyInstance)).
                 OfCategory(BuiltInCategory.OST_StructuralColumns);
-            HashSet<ElementId> rvtColumnsIds = collectorRvtColumns.ToElementIds().ToHashSet();
+            HashSet<ElementId> rvtColumnsIds = new HashSet<ElementId>(collectorRvtColumns.ToElementIds());
 
             //== Get main ASObjects as linked and process their data
             ClassTypeFilter filter = SteelDwgServices.GetFilterForRvtUserRelevantObjects();

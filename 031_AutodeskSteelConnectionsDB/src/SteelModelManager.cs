@@ -25,7 +25,6 @@ using AdSqlLocalDbMgr;
 using Autodesk.SteelConnectionsDB.Materials;
 using Autodesk.SteelConnectionsDB.Utils;
 using Autodesk.SteelConnectionsDB.UI;
-using Autodesk.SteelConnectionsDB.Transactions;
 using Autodesk.SteelConnectionsDB.Tasks;
 using Autodesk.SteelConnectionsDB.FamilyProfile;
 using Autodesk.SteelConnections.ASRvtGeomConversions;
@@ -1441,7 +1440,7 @@ namespace Autodesk.SteelConnectionsDB
             return attDoc;
         }
 
-        internal void LoadAttachedModel(Document doc, SteelModelFlavour flavour, int nNumLastSTCChanges, SteelModelChangesIncrement extraChangesToApply)
+        internal void LoadAttachedModel(Document doc, SteelModelFlavour flavour, int nNumLastSTCChanges, SteelModelChangesIncrement extraChangesToApply = null)
         {
             if (GetAttachmentFileInfo(doc, out string strExtModelId, out string strDestinationPath))
             {

@@ -145,7 +145,7 @@ namespace Autodesk.SteelConnectionsDB
         return;
       }
 
-      if (SteelModelManager.GetInstance().IsPrimaryProcess() == true && doc.IsLinked == true)
+      if (Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().IsPrimaryProcess() == true && doc.IsLinked == true)
       {
         if (HasStateFor(doc) == true)
         {

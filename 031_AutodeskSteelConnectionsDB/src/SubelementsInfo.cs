@@ -7,7 +7,7 @@ using Autodesk.AdvanceSteel.CADLink.Database;
 using Autodesk.AdvanceSteel.ConstructionTypes;
 using Autodesk.AdvanceSteel.Revit.Fabrication;
 using Autodesk.SteelConnectionsDB.Utils;
-using FabricationReadOnlyTransaction = Autodesk.SteelConnectionsDB.Utils.FabricationReadOnlyTransaction;
+using FabricationReadOnlyTransaction = Autodesk.SteelConnectionsDB.FabricationReadOnlyTransaction;
 
 using DatabaseManager = Autodesk.AdvanceSteel.CADAccess.DatabaseManager;
 

@@ -19,7 +19,7 @@ namespace Autodesk.SteelConnectionsDB.Utils
     /// <summary>
     /// Does nothing while App is unset, so callers need no null check.
     /// </summary>
-    internal static void WriteJournalComment(string strText, bool bIncludeTimeStamp)
+    internal static void WriteJournalComment(string strText, bool bIncludeTimeStamp = true)
     {
       if (null != App)
       {

@@ -1,5 +1,6 @@
 using Autodesk.AdvanceSteel.ConstructionTypes;
 using Autodesk.AdvanceSteel.DocumentManagement;
+using Document = Autodesk.Revit.DB.Document;
 using Autodesk.AdvanceSteel.CADAccess;
 using System;
 using System.Collections.Generic;

@@ -15,6 +15,7 @@ using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.AdvanceSteel.Core;
 using Autodesk.AdvanceSteel.Connection;
 using Autodesk.AdvanceSteel.DocumentManagement;
+using Document = Autodesk.Revit.DB.Document;
 using Autodesk.AdvanceSteel.Modelling;
 using Autodesk.AdvanceSteel.Geometry;
 using Autodesk.AdvanceSteel.StructuralAnalysis;
@@ -30,10 +31,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using ASOPEN = Autodesk.AdvanceSteel.CADAccess.SolidManager;
 using ASConstructionTypes = Autodesk.AdvanceSteel.ConstructionTypes;
+using Autodesk.AdvanceSteel.ConstructionTypes;
 
 using Autodesk.Revit.DB.Steel;
 using Autodesk.SteelConnectionsDB.Tasks;
-using Autodesk.SteelConnectionsDB.MarshalsManagement;
 
 namespace Autodesk.SteelConnectionsDB.Utils
 {
@@ -603,7 +604,7 @@ namespace Autodesk.SteelConnectionsDB.Utils
                         using (var sha256 = SHA256.Create())
                         {
                             var hash = sha256.ComputeHash(buff);
-                            dataHash = Convert.ToHexString(hash).ToLowerInvariant();
+                            dataHash = BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
                             SCAssert.Assert(!string.IsNullOrEmpty(dataHash), string.Format("Invalid hash for file content {0}.", strFullFilePath));
                             bRetVal = true;
                         }
@@ -645,7 +646,7 @@ namespace Autodesk.SteelConnectionsDB.Utils
                         using (FileStream fsExtData = File.OpenRead(strFileFullPath))
                         {
                             buff = sha256.ComputeHash(fsExtData);
-                            strRetVal = Convert.ToHexString(buff).ToLowerInvariant();
+                            strRetVal = BitConverter.ToString(buff).Replace("-", "").ToLowerInvariant();
                         }
                     }
                 }

@@ -209,5 +209,20 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in plumbing: the project browser's tree, or only its status, changed.</summary>
         public void RaiseProjectBrowserDataChanged(Document document, bool isStatusChanged, bool shouldScroll) =>
             ProjectBrowserDataChanged?.Invoke(this, new ProjectBrowserDataChangedEventArgs(document, isStatusChanged, shouldScroll));
+        public event EventHandler<DocumentCreatingEventArgs> DocumentCreating;
+        public event EventHandler<DocumentCreatedEventArgs> DocumentCreated;
+        public event EventHandler<DocumentSavingAsEventArgs> DocumentSavingAs;
+        public event EventHandler<DocumentClosedEventArgs> DocumentClosed;
+        public event EventHandler<LinkedResourceOpenedEventArgs> LinkedResourceOpened;
+        public event EventHandler<LinkedResourceOpeningEventArgs> LinkedResourceOpening;
+        public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
+        public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
+        /// <summary>The current user's data folder of the host.</summary>
+        public string CurrentUsersDataFolderPath => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "HostUserData");
+        /// <summary>Stand-in plumbing: raises DocumentClosed after a document has closed.</summary>
+        public void RaiseDocumentClosed(int documentId) => DocumentClosed?.Invoke(this, new DocumentClosedEventArgs { DocumentId = documentId });
+        /// <summary>Stand-in plumbing: raises the synchronize-with-central pair around a synchronization.</summary>
+        public void RaiseDocumentSynchronizingWithCentral(Document document) => DocumentSynchronizingWithCentral?.Invoke(this, new DocumentSynchronizingWithCentralEventArgs { Document = document });
+        public void RaiseDocumentSynchronizedWithCentral(Document document) => DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs { Document = document });
     }
 }

@@ -50,5 +50,16 @@ namespace Autodesk.Revit.ApplicationServices
             m_application.Journal.WriteLine($"AdpData: addin={addInId.GUID};{core}");
 
         public ServiceType GetExtendedApiService<ServiceType>() => m_application.GetExtendedApiService<ServiceType>();
+        public bool IsJournalPlaying() => m_application.IsJournalPlaying();
+        public string CurrentUsersDataFolderPath => m_application.CurrentUsersDataFolderPath;
+        public event EventHandler<DocumentCreatingEventArgs> DocumentCreating { add => m_application.DocumentCreating += value; remove => m_application.DocumentCreating -= value; }
+        public event EventHandler<DocumentCreatedEventArgs> DocumentCreated { add => m_application.DocumentCreated += value; remove => m_application.DocumentCreated -= value; }
+        public event EventHandler<DocumentSavingAsEventArgs> DocumentSavingAs { add => m_application.DocumentSavingAs += value; remove => m_application.DocumentSavingAs -= value; }
+        public event EventHandler<DocumentClosedEventArgs> DocumentClosed { add => m_application.DocumentClosed += value; remove => m_application.DocumentClosed -= value; }
+        public event EventHandler<LinkedResourceOpenedEventArgs> LinkedResourceOpened { add => m_application.LinkedResourceOpened += value; remove => m_application.LinkedResourceOpened -= value; }
+        public event EventHandler<LinkedResourceOpeningEventArgs> LinkedResourceOpening { add => m_application.LinkedResourceOpening += value; remove => m_application.LinkedResourceOpening -= value; }
+        public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral { add => m_application.DocumentSynchronizingWithCentral += value; remove => m_application.DocumentSynchronizingWithCentral -= value; }
+        public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral { add => m_application.DocumentSynchronizedWithCentral += value; remove => m_application.DocumentSynchronizedWithCentral -= value; }
+        public event EventHandler<DocumentOpeningEventArgs> DocumentOpening { add => m_application.DocumentOpening += value; remove => m_application.DocumentOpening -= value; }
     }
 }

@@ -84,5 +84,8 @@ namespace Autodesk.Revit.DB
         OST_SpotElevSymbols,
         OST_SpotElevCurveLabels,
         OST_Alignments = -2001012,
+        OST_StructuralColumns,
+        OST_StructuralFraming,
+        OST_StructConnections,
     }
 }

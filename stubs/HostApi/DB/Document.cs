@@ -206,6 +206,7 @@ namespace Autodesk.Revit.DB
             {
                 IsModified = true;
             }
+            UpdaterRegistry.RunUpdaters(this, added, modified, deleted);
             Application?.RaiseDocumentChanged(new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(this, added, modified, deleted, m_transactionNames.Last()));
         }
 
@@ -230,5 +231,10 @@ namespace Autodesk.Revit.DB
         private static string StateOf(Element element) =>
             string.Join("|", new[] { element.Name, element.Pinned.ToString(), element.Category?.Name, element.Location?.Describe() }
                 .Concat(element.ParameterValues.OrderBy(pair => pair.Key).Select(pair => $"{pair.Key}={pair.Value}")));
+        /// <summary>Failures posted in the open transaction; the host hands them to failure processing on commit.</summary>
+        public System.Collections.Generic.List<FailureMessage> PostedFailures { get; } = new System.Collections.Generic.List<FailureMessage>();
+        public void PostFailure(FailureMessage message) => PostedFailures.Add(message);
+        /// <summary>The sub-element of an element by its id; the stand-in's elements have none.</summary>
+        public Subelement GetSubelement(ElementId elementId, int subelementId) => null;
     }
 }

@@ -103,6 +103,7 @@ namespace Autodesk.Revit.DB
         public static ChangeType GetChangeTypeAny() => ChangeType.Any;
         public static ChangeType GetChangeTypeElementDeletion() => ChangeType.ElementDeletion;
         public static ChangeType GetChangeTypeElementAddition() => ChangeType.ElementAddition;
+        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
         /// <summary>The element's type, kept in its parameters so that it survives save and load.</summary>
         public ElementId GetTypeId() => ParameterValues.TryGetValue("TypeId", out var value) && value != null ? new ElementId(System.Convert.ToInt64(value)) : ElementId.InvalidElementId;
 

@@ -44,5 +44,7 @@ namespace Autodesk.Revit.DB
         public bool Set(int value) { m_element.ParameterValues[Definition.Name] = value; return true; }
         public bool Set(string value) { m_element.ParameterValues[Definition.Name] = value; return true; }
         public bool Set(ElementId value) { m_element.ParameterValues[Definition.Name] = value; return true; }
+        /// <summary>The parameter's id: its built-in parameter when it has one, else a number derived from its name.</summary>
+        public ElementId Id => System.Enum.TryParse(Definition.Name, out BuiltInParameter builtIn) ? new ElementId(builtIn) : new ElementId((long)Definition.Name.GetHashCode());
     }
 }

@@ -1,13 +1,15 @@
 // Stand-in for the host's API: the value of a parameter, apart from any element.
 namespace Autodesk.Revit.DB
 {
-    public class ParameterValue
+    public class ParameterValue : System.IDisposable
     {
         public ParameterValue(object value)
         {
             Value = value;
         }
 
-        public object Value { get; }
+        public object Value { get; protected set; }
+        public ParameterValue Copy() => (ParameterValue)MemberwiseClone();
+        public void Dispose() { }
     }
 }

@@ -3,8 +3,11 @@ using System;
 
 namespace Autodesk.Revit.DB
 {
-    public class Transform
+    public class Transform : IDisposable
     {
+        /// <summary>The identity transform.</summary>
+        public Transform() : this(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ) { }
+
         public Transform(Transform source)
         {
             Origin = source.Origin;
@@ -93,5 +96,6 @@ namespace Autodesk.Revit.DB
 
         public bool AlmostEqual(Transform other) =>
             Origin.IsAlmostEqualTo(other.Origin) && BasisX.IsAlmostEqualTo(other.BasisX) && BasisY.IsAlmostEqualTo(other.BasisY) && BasisZ.IsAlmostEqualTo(other.BasisZ);
+        public void Dispose() { }
     }
 }

@@ -23,5 +23,9 @@ namespace Autodesk.Revit.DB
             [Kilonewtons] = (0.0003048, "kN"),
             [KilonewtonMeters] = (0.09290304 / 1000, "kN-m"),
         };
+        public static ForgeTypeId Newtons { get; } = new ForgeTypeId("unit:newtons");
+        public static ForgeTypeId NewtonMeters { get; } = new ForgeTypeId("unit:newtonMeters");
+        public static ForgeTypeId NewtonsPerSquareMillimeter { get; } = new ForgeTypeId("unit:newtonsPerSquareMillimeter");
+        public static ForgeTypeId KilogramsPerCubicMeter { get; } = new ForgeTypeId("unit:kilogramsPerCubicMeter");
     }
 }

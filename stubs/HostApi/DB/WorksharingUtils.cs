@@ -14,5 +14,7 @@ namespace Autodesk.Revit.DB
             }
             return modelIdentity == centralPath.GetModelGUID() && version == latest.Version && episode == latest.Episode;
         }
+        /// <summary>Who owns an element in a workshared document; the stand-in's documents are not workshared.</summary>
+        public static CheckoutStatus GetCheckoutStatus(Document document, ElementId elementId) => CheckoutStatus.OwnedByCurrentUser;
     }
 }

@@ -68,5 +68,7 @@ namespace Autodesk.Revit.DB
         public static XYZ operator /(XYZ a, double value) => new XYZ(a.X / value, a.Y / value, a.Z / value);
 
         public override string ToString() => FormattableString.Invariant($"({X:0.000000000}, {Y:0.000000000}, {Z:0.000000000})");
+        /// <summary>True when every coordinate lies within the host's model extent (a 20-mile cube).</summary>
+        public static bool IsWithinLengthLimits(XYZ point) => System.Math.Abs(point.X) < 52800.0 && System.Math.Abs(point.Y) < 52800.0 && System.Math.Abs(point.Z) < 52800.0;
     }
 }

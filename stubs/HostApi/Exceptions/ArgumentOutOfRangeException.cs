@@ -8,5 +8,6 @@ namespace Autodesk.Revit.Exceptions
         public ArgumentOutOfRangeException(string message) : base(message) { }
 
         public ArgumentOutOfRangeException(string message, System.Exception innerException) : base(message, innerException) { }
+        public ArgumentOutOfRangeException(string parameterName, string message) : base(message) { }
     }
 }

@@ -25,5 +25,6 @@ namespace Autodesk.Revit.DB.Events
         public ICollection<ElementId> GetModifiedElementIds() => m_modified;
         public ICollection<ElementId> GetDeletedElementIds() => m_deleted;
         public IList<string> GetTransactionNames() => new List<string> { m_transactionName };
+        public UndoOperation Operation { get; set; } = UndoOperation.TransactionCommitted;
     }
 }

@@ -6,5 +6,7 @@ namespace Autodesk.Revit.DB.Events
         public DocumentClosingEventArgs(Document document) : base(document) { Document = document; }
 
         public Document Document { get; }
+        /// <summary>The closing document's id, which DocumentClosed reports again.</summary>
+        public int DocumentId => Document?.GetHashCode() ?? 0;
     }
 }

@@ -6,5 +6,6 @@ namespace Autodesk.Revit.DB.Events
         public DocumentOpenedEventArgs(Document document) : base(document) { Document = document; }
 
         public Document Document { get; }
+        public RevitAPIEventStatus Status { get; set; } = RevitAPIEventStatus.Succeeded;
     }
 }

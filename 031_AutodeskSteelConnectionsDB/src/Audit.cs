@@ -1,0 +1,7 @@
+namespace Autodesk.SteelConnectionsDB
+{
+    internal class Audit
+    {
+        public static dynamic Timers { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Autodesk.SteelConnectionsDB.FamilyProfile
+{
+    internal class FootingIsolatedData : ObjectData
+    {
+    }
+}

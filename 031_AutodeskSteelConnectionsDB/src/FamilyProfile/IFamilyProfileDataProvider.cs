@@ -1,0 +1,7 @@
+namespace Autodesk.SteelConnectionsDB.FamilyProfile
+{
+    internal interface IFamilyProfileDataProvider
+    {
+        ObjectData GetObjectData();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Autodesk.SteelConnectionsDB
+{
+    internal class RequestId
+    {
+        public static dynamic UpdateCodeCheckParameters { get; set; }
+    }
+}

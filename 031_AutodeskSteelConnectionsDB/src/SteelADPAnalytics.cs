@@ -1,0 +1,7 @@
+namespace Autodesk.SteelConnectionsDB
+{
+    internal class SteelADPAnalytics
+    {
+        public static dynamic Instance { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Autodesk.SteelConnectionsDB
+{
+    internal enum SteelElementChangeType
+    {
+        kDelete,
+        kUpdateBeam,
+        kPropChanged,
+        kTransformBy,
+        kSetUserPointPosition,
+        kCreateJoint,
+        kJointChanged,
+        kJointDesignChanged,
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.PlateFeatWeldPreparation, with the members its callers use.
+namespace Autodesk.AdvanceSteel.Modelling
+{
+    public partial class PlateFeatWeldPreparation
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host's API: raised around a synchronization of a workshared document with its central model.
+namespace Autodesk.Revit.DB.Events
+{
+    public class DocumentSynchronizingWithCentralEventArgs : System.EventArgs
+    {
+        public Document Document { get; set; }
+    }
+}
