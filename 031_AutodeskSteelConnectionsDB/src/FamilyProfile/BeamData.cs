@@ -1,21 +1,24 @@
+using Autodesk.AdvanceSteel.Geometry;
+using Autodesk.AdvanceSteel.Modelling;
+
 namespace Autodesk.SteelConnectionsDB.FamilyProfile
 {
+    /// <summary>The data of a beam, column or continuous footing: its section, axis, offsets and cut-backs.</summary>
     internal class BeamData : ObjectData
     {
-        public dynamic ProfTypeInternalName { get; set; }
-        public global::Autodesk.AdvanceSteel.Modelling.ProfileType ProfType { get; set; }
-        public dynamic IsMirrored { get; set; }
-        public global::Autodesk.AdvanceSteel.Geometry.Vector3d Normal { get; set; }
+        public string ProfTypeInternalName { get; set; }
+        public ProfileType ProfType { get; set; }
+        public bool IsMirrored { get; set; }
+        public Vector3d Normal { get; set; }
         public int RefAxis { get; set; }
-        public dynamic StartPoint { get; set; }
-        public dynamic EndPoint { get; set; }
-        public dynamic OffsetOnY { get; set; }
-        public dynamic OffsetOnZ { get; set; }
-        public dynamic IsColumn { get; set; }
+        public Point3d StartPoint { get; set; }
+        public Point3d EndPoint { get; set; }
+        public double OffsetOnY { get; set; }
+        public double OffsetOnZ { get; set; }
+        public bool IsColumn { get; set; }
         public string SectionClass { get; set; }
-        public dynamic SectionSize { get; set; }
+        public string SectionSize { get; set; }
         public string FullSectionName { get; set; }
-        public dynamic Material { get; set; }
         public double StartCutBack { get; set; }
         public double EndCutBack { get; set; }
     }

@@ -1,10 +1,19 @@
-// Stand-in for the host's API: FailureDefinitionId, with the members the steel add-ins use.
+// Stand-in for the host's API: the id of a registered failure definition (a warning or error the host can post).
+using System;
+
 namespace Autodesk.Revit.DB
 {
-    public class FailureDefinitionId
+    public class FailureDefinitionId : IEquatable<FailureDefinitionId>
     {
-        public FailureDefinitionId() { }
-        public FailureDefinitionId(global::System.Guid p0) { }
-        public dynamic Guid { get; set; }
+        public FailureDefinitionId(Guid guid)
+        {
+            Guid = guid;
+        }
+
+        public Guid Guid { get; }
+
+        public bool Equals(FailureDefinitionId other) => other != null && other.Guid == Guid;
+        public override bool Equals(object obj) => Equals(obj as FailureDefinitionId);
+        public override int GetHashCode() => Guid.GetHashCode();
     }
 }

@@ -1,10 +1,25 @@
-// Stand-in for the host's API: FailureMessage, with the members the steel add-ins use.
+// Stand-in for the host's API: a failure (warning or error) to post on the document, with its failing elements.
+using System.Collections.Generic;
+
 namespace Autodesk.Revit.DB
 {
     public class FailureMessage
     {
-        public FailureMessage() { }
-        public FailureMessage(global::Autodesk.Revit.DB.FailureDefinitionId p0) { }
-        public void SetFailingElement(global::Autodesk.Revit.DB.ElementId p0) { }
+        private readonly FailureDefinitionId m_id;
+        private readonly List<ElementId> m_failingElements = new List<ElementId>();
+
+        public FailureMessage(FailureDefinitionId id)
+        {
+            m_id = id;
+        }
+
+        public FailureDefinitionId GetFailureDefinitionId() => m_id;
+        public ICollection<ElementId> GetFailingElements() => new List<ElementId>(m_failingElements);
+        public FailureMessage SetFailingElement(ElementId id)
+        {
+            m_failingElements.Clear();
+            m_failingElements.Add(id);
+            return this;
+        }
     }
 }

@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Steel;
+using Autodesk.SteelConnectionsDB;
+using Autodesk.SteelConnectionsDB.FamilyProfile;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    public class SteelConnectionsDBTests
+    {
+        private const string Manifest = "Autodesk.SteelConnectionsDB";
+        private static readonly Guid SteelBeamUid = new Guid("0b8d7c61-31aa-4d1e-9c55-5d3f0f6b7a01");
+
+        private static JObject Beam(long id, string material, Guid? steelUid = null)
+        {
+            var beam = JObject.FromObject(new
+            {
+                id, @class = "FamilyInstance", category = "OST_StructuralFraming", name = "Beam" + id,
+                points = new[] { new[] { 0.0, 0.0, 10.0 }, new[] { 20.0, 0.0, 10.0 } },
+                parameters = new { Material = material },
+            });
+            if (steelUid != null)
+                beam["parameters"]["SteelExternalId"] = steelUid.ToString();
+            return beam;
+        }
+
+        private static void Edit(Document doc, string name, Action action)
+        {
+            using (var t = new Transaction(doc, name))
+            {
+                t.Start();
+                action();
+                t.Commit();
+            }
+        }
+
+        [Fact]
+        public void StartRegistersTheSteelModelCallbackUpdaterAndProviders()
+        {
+            var output = new StringWriter();
+            using (TestHost.Start(output, Manifest))
+            {
+                Assert.Contains("Autodesk.SteelConnectionsDB.Main started, Succeeded", output.ToString());
+                Assert.IsType<SteelModelCallback>(Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback);
+                Assert.Same(SteelModelLibrary.Instance, Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Library);
+                Assert.True(UpdaterRegistry.IsUpdaterRegistered(SteelModelDynamicUpdater.UpdaterId));
+                Assert.IsType<StructuralConnectionsProvider>(StructuralConnectionsProviderRegistry.Provider);
+                Assert.Contains(ForceProviderAddInManager.GetInstance().AddIns, a => a is RevitForceProviderAddIn);
+            }
+        }
+
+        [Fact]
+        public void UserEditsOfALinkedBeamAreCollectedForCheckoutButTheAddInsOwnAreNot()
+        {
+            using (var session = TestHost.Start(new StringWriter(), Manifest))
+            {
+                var other = Guid.NewGuid();
+                session.Open(TestHost.Model(Beam(1, "Steel S235", SteelBeamUid), Beam(2, "Steel S235", other), Beam(3, "Steel S235")));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                // The add-in announces its own change of beam 2; the user changes 1, 2 and the unlinked 3.
+                SteelModelDynamicUpdater.FabricationElementWillBeCreatedOrModified(doc, GeomObjectType.Joint, new[] { other });
+                Edit(doc, "Move beams", () =>
+                {
+                    foreach (var id in new[] { 1L, 2L, 3L })
+                        doc.GetElement(new ElementId(id)).ParameterStore["Comments"] = "moved";
+                });
+                Assert.Equal(new[] { new ElementId(1L) }, SteelModelDynamicUpdater.GetElements2Checkout(doc).ToArray());
+                SteelModelDynamicUpdater.Clear(doc);
+                Assert.Empty(SteelModelDynamicUpdater.GetElements2Checkout(doc));
+            }
+        }
+
+        [Fact]
+        public void WarningsWaitUntilTheGatekeeperFlushesThemOnTheirElements()
+        {
+            using (var session = TestHost.Start(new StringWriter(), Manifest))
+            {
+                session.Open(TestHost.Model(Beam(1, "Steel S235", SteelBeamUid), Beam(2, "Steel S235")));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                using (new RvtExtWarnings.LazyFailureGatekeeper(doc))
+                {
+                    RvtExtWarnings.PostWarning(doc, new ElementId(1L), RvtExtWarnings.ConnectionFailedWarning);
+                    RvtExtWarnings.PostWarning(doc, new ElementId(1L), RvtExtWarnings.ConnectionFailedWarning);
+                    RvtExtWarnings.PostWarning(doc, new ElementId(2L), RvtExtWarnings.InvalidNoInputObjects);
+                    RvtExtWarnings.ClearWarnings(doc, new ElementId(2L));
+                    Assert.Empty(doc.PostedFailures);
+                }
+                // One failure for beam 1 (the same warning twice is posted once); beam 2's was cleared.
+                var failure = Assert.Single(doc.PostedFailures);
+                Assert.Equal(RvtExtWarnings.ConnectionFailedWarning, failure.GetFailureDefinitionId());
+                Assert.Equal(new ElementId(1L), failure.GetFailingElements().Single());
+            }
+        }
+
+        [Fact]
+        public void WarningsPostedWhileAChangeIsReplayedGoToTheMemoryListAndSurviveItsBinaryForm()
+        {
+            RvtExtWarnings.MemoryWarnings = new MemoryWarningsList();
+            try
+            {
+                var uid = Guid.NewGuid();
+                RvtExtWarnings.PostWarning(null, new ElementId(7L), RvtExtWarnings.WrongModifier);
+                RvtExtWarnings.PostWarning(null, uid, RvtExtWarnings.InvalidContourCut_Error);
+                Assert.Equal(2, RvtExtWarnings.CountOfAsyncWarnings(null, new ElementId(7L), uid));
+
+                var copy = new MemoryWarningsList(RvtExtWarnings.MemoryWarnings.GetBinaryData());
+                Assert.Equal(1, copy.CountWarningsFor(new ElementId(7L), Guid.Empty));
+                Assert.Equal(1, copy.CountWarningsFor(ElementId.InvalidElementId, uid));
+                Assert.Equal(RvtExtWarnings.InvalidContourCut_Error.Guid, copy.Warnings[1]._failId.Guid);
+            }
+            finally
+            {
+                RvtExtWarnings.MemoryWarnings = null;
+            }
+        }
+
+        [Fact]
+        public void AChangeRecordReadsBackWhatItSaved()
+        {
+            var targets = new System.Collections.Generic.HashSet<Guid> { Guid.NewGuid(), Guid.NewGuid() };
+            var change = new ChangeInfo_BasicChange(SteelElementChangeType.kDelete, targets);
+            var ms = new MemoryStream();
+            ms.WriteByte(0xFF);
+            change.SaveTo(ms);
+            int index = 1;
+            var read = new ChangeInfo_BasicChange(SteelElementChangeType.kUpdateBeam);
+            read.SetFrom(ms.ToArray(), ref index);
+            Assert.Equal(SteelElementChangeType.kDelete, read.ChangeType);
+            Assert.Equal(targets, read.TargetSteelElementIds);
+            Assert.Equal(ms.Length, index);
+        }
+
+        [Fact]
+        public void ABeamsStructuralDataComesFromItsCategoryAndMaterial()
+        {
+            using (var session = TestHost.Start(new StringWriter(), Manifest))
+            {
+                session.Open(TestHost.Model(Beam(1, "Steel S235"), Beam(2, "Concrete C30/37"),
+                    JObject.FromObject(new { id = 3, @class = "Element", category = "OST_Walls", name = "Wall" })));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+
+                var steel = Assert.IsType<BeamData>(doc.GetElement(new ElementId(1L)).GetObjectData(doc));
+                Assert.Equal(ObjectData.StructuralObjectType.Beam, steel.ObjectType);
+                Assert.Equal("Steel S235", steel.Material);
+                Assert.False(steel.IsConcreteObject);
+                Assert.Equal(ObjectData.StructuralObjectType.ConcreteBeam, doc.GetElement(new ElementId(2L)).GetObjectData(doc).ObjectType);
+                Assert.Null(doc.GetElement(new ElementId(3L)).GetObjectData(doc));
+
+                // The object data round-trips through its binary form, as a change record keeps it.
+                byte[] data = null;
+                steel.SaveTo(ref data);
+                var read = new ObjectData();
+                int index = 0;
+                read.SetFrom(data, ref index);
+                Assert.Equal("Steel S235", read.Material);
+                Assert.Equal(data.Length, index);
+            }
+        }
+
+        [Fact]
+        public void TheLinkBetweenElementsAndSteelObjectsIsFoundBothWays()
+        {
+            using (var session = TestHost.Start(new StringWriter(), Manifest))
+            {
+                session.Open(TestHost.Model(Beam(1, "Steel S235", SteelBeamUid), Beam(2, "Steel S235")));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                var link = new RvtExtLink_Std(doc);
+                Assert.Equal(SteelBeamUid, link.GetExtUniqueId(new ElementId(1L)));
+                Assert.Equal(new ElementId(1L), link.GetRevitId(SteelBeamUid));
+                Assert.Equal(Guid.Empty, link.GetExtUniqueId(new ElementId(2L)));
+                Assert.Equal(SteelBeamUid, doc.GetElement(new ElementId(1L)).GetExtObjectId(doc).ExtId);
+            }
+        }
+    }
+}
