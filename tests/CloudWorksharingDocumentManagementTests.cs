@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit;
 using Autodesk.Revit.CloudWorksharing.DocumentManagement;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Collaborate;
+using Autodesk.Revit.DB.ExternalService;
+using Autodesk.Revit.DB.ExternalService.ExternalServices;
 using CloudConfigService;
 using CloudManagementService;
 using Host;
@@ -32,7 +35,42 @@ namespace Tests
         }
 
         [Fact]
+        public void CloudServerRegistersTheHubProjectWithTheManagementService()
+        {
+            WithManagementService((session, management) =>
+            {
+                var service = (SingleServerService)ExternalServiceRegistry.GetService(BuiltInExternalServices.CloudExternalService);
+                var server = (ICloudExternalServer)service.GetServer(service.GetActiveServerId());
+                Assert.True(server != null, session.Output.ToString());
+                AdWebServicesBase.GetInstance().LoggedIn = true;
+                var data = new CloudProjectInfo { HubId = "b.hub-1", ProjectId = "b.project-2", ProjectName = "Annex", Region = "US" };
+                server.Execute(data);
+                var stored = (JObject)management.Data["projects"].Last;
+                Assert.Equal(data.ProjectGuid, new Guid((string)stored["id"]));
+                Assert.Equal("Annex", (string)stored["Name"]);
+                Assert.Equal("b.hub-1", (string)stored["ExternalServices"][0]["Data"]["hubId"]);
+            });
+        }
+
+        [Fact]
         public void ProjectLookupsAskTheManagementServiceForTheSignedInUser()
+        {
+            WithManagementService((session, management) =>
+            {
+                var lookups = session.Application.GetExtendedApiService<ISynchronousManagementClientAccess>();
+                // Signed out, no request is sent.
+                Assert.ThrowsAny<Exception>(() => lookups.GetProjectName("US", new Guid(Project)));
+                AdWebServicesBase.GetInstance().LoggedIn = true;
+                Assert.Equal("Tower", lookups.GetProjectName("US", new Guid(Project)));
+                Assert.Equal(24, lookups.GetProjectVersion("US", new Guid(Project)));
+                lookups.GetHubIdAndProjectId("US", new Guid(Project), out var hubId, out var projectId);
+                Assert.Equal(("b.hub-1", "b.project-1"), (hubId, projectId));
+                Assert.Equal(new[] { "Tower" }, lookups.GetProjects("US").Select(p => p.Name).ToArray());
+            });
+        }
+
+        /// <summary>Starts the cloud parts with the management service on this machine, signed out until the test signs in.</summary>
+        private static void WithManagementService(Action<HostSession, ManagementServer> test)
         {
             var config = CloudConfigurationTests.Config();
             config["rcm"]["regions"][0]["endpoints"]["mgmt"] = new JObject { ["scheme"] = ManagementService.Scheme, ["host"] = ManagementService.Host, ["port"] = ManagementService.Port };
@@ -42,21 +80,13 @@ namespace Tests
             {
                 management.Start();
                 using (var session = TestHost.Start(new StringWriter(), CloudConfigurationTests.Manifest, "Autodesk.Revit.CloudWorksharing.Clients",
-                    "Autodesk.Revit.CloudWorksharing.ModelData", "Autodesk.Revit.CloudWorksharing.DocumentManagement"))
+                    "Autodesk.Revit.CloudWorksharing.ModelData", "Autodesk.Revit.CloudWorksharing.ModelEditingPermissions", "Autodesk.Revit.CloudWorksharing.DocumentManagement"))
                 {
-                    var lookups = session.Application.GetExtendedApiService<ISynchronousManagementClientAccess>();
                     ManageSSO.UserId = "user-1";
                     ManageSSO.AccessToken = "token-1";
-                    // Signed out, no request is sent.
-                    Assert.ThrowsAny<Exception>(() => lookups.GetProjectName("US", new Guid(Project)));
-                    AdWebServicesBase.GetInstance().LoggedIn = true;
                     try
                     {
-                        Assert.Equal("Tower", lookups.GetProjectName("US", new Guid(Project)));
-                        Assert.Equal(24, lookups.GetProjectVersion("US", new Guid(Project)));
-                        lookups.GetHubIdAndProjectId("US", new Guid(Project), out var hubId, out var projectId);
-                        Assert.Equal(("b.hub-1", "b.project-1"), (hubId, projectId));
-                        Assert.Equal(new[] { "Tower" }, lookups.GetProjects("US").Select(p => p.Name).ToArray());
+                        test(session, management);
                     }
                     finally
                     {
