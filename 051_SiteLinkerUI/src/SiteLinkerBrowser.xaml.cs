@@ -14,6 +14,7 @@ using Autodesk.UI.Windows;
 using Autodesk.UI.Windows.WebOnDesktop.Controls;
 using Newtonsoft.Json;
 using SiteLinker;
+using ADP = SiteLinker.ADP;
 using Grid = System.Windows.Controls.Grid;
 
 namespace SiteLinkerUI
@@ -503,7 +504,7 @@ namespace SiteLinkerUI
         IsContainer = h.IsFolder,
         UpdatedDate = (h.LastModifiedDate.ToUniversalTime().Ticks - 621355968000000000L) / 10000,
         CreatedBy = _drive.GetSafeProperty<string>(h.WorkspacePath, AutodeskDriveWrapper.PropertyString.CreatedBy, ""),
-        Version = _drive.GetSafeProperty<long>(h.WorkspacePath, AutodeskDriveWrapper.PropertyString.FileVersion, 0)
+        Version = _drive.GetSafeProperty<long>(h.WorkspacePath, AutodeskDriveWrapper.PropertyString.VersionLabel, 0)
       }).OrderBy(l => !l.IsContainer).ThenBy(l => l.Name).ToList();
 
       // The predicate runs after sorting, so the order uses the untrimmed names.

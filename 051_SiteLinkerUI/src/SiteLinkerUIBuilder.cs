@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.DB;
 using SiteLinker;
-using Autodesk.DesktopConnector.API;
+using ADP = SiteLinker.ADP;
 using Autodesk.UI.Windows.WebOnDesktop.Controls;
 using Autodesk.Revit.Attributes;
 

@@ -3,6 +3,7 @@ using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using Autodesk.Revit.Exceptions;
 
 namespace SiteLinker

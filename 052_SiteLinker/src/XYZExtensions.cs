@@ -60,7 +60,7 @@ namespace SiteLinker
     /// <summary>
     /// Parse space separated values (x1..step...xn)  to XYZ
     /// </summary>
-    public static bool TryParseSSV(string text, int step, out IList<XYZ> list)
+    public static bool TryParseSSV(this string text, int step, out IList<XYZ> list)
     {
       NumberFormatInfo provider = GetFormatProvider();
       string[] arr = CleanAndSplitSpace(text);
@@ -105,7 +105,7 @@ namespace SiteLinker
         /// <param name="text"></param>
         /// <param name="point"></param>
         /// <returns></returns>
-        public static bool TryParseSSV(string text, out XYZ point)
+        public static bool TryParseSSV(this string text, out XYZ point)
         {
             NumberFormatInfo provider = GetFormatProvider();
             string[] arr = CleanAndSplitSpace(text);

@@ -21,6 +21,9 @@ namespace Host
             ["DUCT_PRESSURE_LOSS_REPORT"] = session => PressureLossReportJob.Show(session, false),
             ["PIPE_PRESSURE_LOSS_REPORT"] = session => PressureLossReportJob.Show(session, true),
             ["VIEW_SHEET_SET"] = ViewSheetSetJob.Show,
+            ["LINK_TOPOGRAPHY"] = LinkTopographyJob.Link,
+            ["RELOAD_TOPOGRAPHY"] = LinkTopographyJob.Reload,
+            ["TOPOGRAPHY_ACCURACY_UPGRADE"] = LinkTopographyJob.UpgradeAccuracy,
             ["PARAMETER_SELECT_WITH_DATA_TYPE"] = session => SelectParameter(session, (server, doc, names) =>
                 server.SelectParameterWithDataType(doc, SpecTypeId.Length, new ProjectParameterAccess(), names, true)),
             ["PARAMETER_SELECT_PROHIBITING_DATA_TYPES"] = session => SelectParameter(session, (server, doc, names) =>

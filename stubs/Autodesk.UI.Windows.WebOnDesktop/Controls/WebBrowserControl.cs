@@ -93,6 +93,13 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
             return Task.FromResult<string>(null);
         }
 
+        /// <summary>Closes the browser: its host objects and pending messages go.</summary>
+        public void CloseBrowser(bool forceClose)
+        {
+            HostObjects.Clear();
+            WebMessages.Clear();
+        }
+
         /// <summary>No page is loaded here, so there is no cache to clear.</summary>
         public Task ClearBrowsingDataAsync() => Task.CompletedTask;
 

@@ -15,6 +15,26 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in plumbing: the folder of this machine that serves the weather files, "&lt;station&gt;.epw".</summary>
         public static string WeatherFilesSource { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Weather");
 
+        public string GeoCoordinateSystemDefinition => LookupParameter(nameof(GeoCoordinateSystemDefinition))?.AsString() ?? string.Empty;
+
+        /// <summary>
+        /// The site of a topography link type (made on first call), with the coordinate system's name and definition the link gives.
+        /// </summary>
+        public static SiteLocation SaveToLinkType(Document document, ElementId linkTypeId, string coordinateSystemName, string coordinateSystemDefinition)
+        {
+            var site = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<SiteLocation>(document.AllElements),
+                s => linkTypeId.Equals(s.LookupParameter("LinkTypeId")?.AsElementId()));
+            if (site == null)
+            {
+                site = new SiteLocation(document) { Name = "Site of link " + linkTypeId };
+                site.ParameterStore["LinkTypeId"] = linkTypeId;
+                document.AddElement(site);
+            }
+            site.ParameterStore["GeoCoordinateSystemName"] = coordinateSystemName;
+            site.ParameterStore[nameof(GeoCoordinateSystemDefinition)] = coordinateSystemDefinition;
+            return site;
+        }
+
         public string WeatherStationName => LookupParameter(nameof(WeatherStationName))?.AsString() ?? string.Empty;
 
         public void DownloadWeatherFile(string folder)

@@ -17,6 +17,8 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.ViewSheetSetUIService] = new SingleServerService(BuiltInExternalServices.ViewSheetSetUIService),
             [BuiltInExternalServices.MemberForcesService] = new SingleServerService(BuiltInExternalServices.MemberForcesService),
             [BuiltInExternalServices.RebarUpdateService] = new ExternalService(BuiltInExternalServices.RebarUpdateService),
+            [BuiltInExternalServices.SiteInsertService] = new SingleServerService(BuiltInExternalServices.SiteInsertService),
+            [BuiltInExternalServices.SiteLinkerUIService] = new ExternalService(BuiltInExternalServices.SiteLinkerUIService),
             [BuiltInExternalServices.ExternalDataManagerService] = new ExternalService(BuiltInExternalServices.ExternalDataManagerService),
         };
 

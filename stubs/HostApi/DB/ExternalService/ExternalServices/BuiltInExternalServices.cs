@@ -14,6 +14,8 @@ namespace Autodesk.Revit.DB.ExternalService.ExternalServices
         public static ExternalServiceId ViewSheetSetUIService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0007"));
         public static ExternalServiceId MemberForcesService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0008"));
         public static ExternalServiceId RebarUpdateService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0009"));
+        public static ExternalServiceId SiteInsertService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0010"));
+        public static ExternalServiceId SiteLinkerUIService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0011"));
         public static ExternalServiceId ExternalDataManagerService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0012"));
     }
 }
