@@ -53,6 +53,19 @@ namespace Tests
         }
 
         [Fact]
+        public void BrowsingForHubsListsTheSignedInUsersHubsByName()
+        {
+            WithManagementService((session, management) =>
+            {
+                AdWebServicesBase.GetInstance().LoggedIn = true;
+                management.Data["hubs"] = JArray.Parse("[{'id':'b.hub-2','name':'west','region':'US'},{'id':'b.hub-1','name':'East','region':'US'}]");
+                var args = new Autodesk.Revit.DB.Events.GetHubsRequestedEventArgs();
+                session.Application.RaiseGetHubsRequested(args);
+                Assert.Equal(new[] { "East", "west" }, args.Hubs.Select(h => h.Name).ToArray());
+            });
+        }
+
+        [Fact]
         public void ProjectLookupsAskTheManagementServiceForTheSignedInUser()
         {
             WithManagementService((session, management) =>
@@ -74,6 +87,7 @@ namespace Tests
         {
             var config = CloudConfigurationTests.Config();
             config["rcm"]["regions"][0]["endpoints"]["mgmt"] = new JObject { ["scheme"] = ManagementService.Scheme, ["host"] = ManagementService.Host, ["port"] = ManagementService.Port };
+            config["rcm"]["regions"][0]["endpoints"]["gateway"] = config["rcm"]["regions"][0]["endpoints"]["mgmt"].DeepClone();
             var data = JObject.Parse("{'projects':[{'id':'" + Project + "','name':'Tower','version':24,'externalServices':[{'id':'b.project-1','name':'docs','data':{'hubId':'b.hub-1'}}]}]}");
             using (var configServer = CloudConfigurationTests.Serve(config))
             using (var management = new ManagementServer(data, ManagementService))

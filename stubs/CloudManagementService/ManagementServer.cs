@@ -5,7 +5,10 @@
 //   POST .../v1/projects/search    the projects whose version is in {"versionFilter":[...]} (all when it is empty)
 //   GET  .../v1/projects/P         the project
 //   POST .../v1/projects           creates the project of the body (a new id when it has none)
-// A call without a bearer token answers 401; an unknown project 404.
+// It also answers the gateway's data-management calls on the hubs of the file ({"hubs":[{"id","name","region","projects":[{"id","name"}]}]}):
+//   GET  .../dm/hubs               the hubs
+//   GET  .../dm/hubs/H/projects    the hub's projects
+// A call without a bearer token answers 401; an unknown project or hub 404.
 using System;
 using System.IO;
 using System.Linq;
@@ -19,6 +22,7 @@ namespace CloudManagementService
 {
     public class ManagementServer : IDisposable
     {
+        private static readonly Regex s_hubRoute = new Regex(@"dm/hubs(?:/([^/]+)/projects)?/?$");
         private static readonly Regex s_route = new Regex(@"v1/(users|projects)(?:/([^/]+))?/?$");
         private readonly HttpListener m_listener = new HttpListener();
 
@@ -81,6 +85,18 @@ namespace CloudManagementService
             if (!authorization.StartsWith("Bearer ") || authorization.Length == "Bearer ".Length)
             {
                 return (HttpStatusCode.Unauthorized, new JObject { ["message"] = "No bearer token." });
+            }
+            var hubRoute = s_hubRoute.Match(request.Url.AbsolutePath);
+            if (hubRoute.Success)
+            {
+                if (!hubRoute.Groups[1].Success)
+                {
+                    return (HttpStatusCode.OK, new JObject { ["hubs"] = new JObject { ["data"] = Data["hubs"] ?? new JArray() } });
+                }
+                var hub = Find("hubs", hubRoute.Groups[1].Value);
+                return hub == null
+                    ? (HttpStatusCode.NotFound, new JObject { ["message"] = "No such hub." })
+                    : (HttpStatusCode.OK, new JObject { ["projects"] = hub["projects"] ?? new JArray() });
             }
             var route = s_route.Match(request.Url.AbsolutePath);
             if (!route.Success)
