@@ -206,8 +206,23 @@ namespace Autodesk.Revit.DB
             {
                 IsModified = true;
             }
-            UpdaterRegistry.RunUpdaters(this, added, modified, deleted);
-            Application?.RaiseDocumentChanged(new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(this, added, modified, deleted, m_transactionNames.Last()));
+            // An updater or a handler that throws is reported, as the host does, and the transaction stays committed.
+            try
+            {
+                UpdaterRegistry.RunUpdaters(this, added, modified, deleted);
+            }
+            catch (Exception e)
+            {
+                Application?.WriteJournalComment($"an updater failed: {(e.InnerException ?? e).Message}", false);
+            }
+            try
+            {
+                Application?.RaiseDocumentChanged(new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(this, added, modified, deleted, m_transactionNames.Last()));
+            }
+            catch (Exception e)
+            {
+                Application?.WriteJournalComment($"a DocumentChanged handler failed: {(e.InnerException ?? e).Message}", false);
+            }
         }
 
         /// <summary>Stand-in plumbing: a copy of every element's state, which <see cref="PutBack"/> restores (transactions and sub-transactions).</summary>
