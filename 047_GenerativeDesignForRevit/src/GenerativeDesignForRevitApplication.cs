@@ -8,7 +8,7 @@ using Autodesk.Revit.DB;
 using UIFrameworkServices;
 using DynamoPlayerForRevit;
 using DynamoPlayer;
-using DynamoPlayer.PlayerServer;
+using static DynamoPlayer.PlayerServer;
 
 namespace GenerativeDesignForRevit
 {

@@ -5,7 +5,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Dynamo.Applications;
-using Dynamo.Logging;
 using DynamoPlayer;
 using DynamoPlayerForRevit.Resources;
 using UIFrameworkServices;

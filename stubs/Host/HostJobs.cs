@@ -40,6 +40,7 @@ namespace Host
             ["EXTERNAL_BUTTON_CLICK"] = session => ExternalButtons(session, true),
             ["ALIGNMENTS"] = AlignmentJobs.Properties,
             ["ALIGNMENT_STATION_LABELS"] = AlignmentJobs.StationLabelSet,
+            ["IDLE"] = IdleJob.Wait,
         };
 
         /// <summary>The custom field server of the host's bending detail schedule fields.</summary>

@@ -20,6 +20,7 @@ namespace Host
         private readonly List<Manifest> m_commands = new List<Manifest>();
         private JObject m_opened;
         private IList<ServiceDescriptor> m_services = new List<ServiceDescriptor>();
+        private readonly HashSet<string> m_idleFailures = new HashSet<string>();
 
         public HostSession(TextWriter output)
         {
@@ -135,7 +136,12 @@ namespace Host
         /// <summary>What the host does when idle: raises Idling, and runs the external events raised since.</summary>
         public void Idle()
         {
-            UIApplication.RaiseIdling();
+            // A failing Idling handler is reported once; the host goes on idling.
+            foreach (var failure in UIApplication.RaiseIdling())
+            {
+                var message = $"idle: an Idling handler failed: {(failure.InnerException ?? failure).Message}";
+                if (m_idleFailures.Add(message)) Output.WriteLine(message);
+            }
             foreach (var name in ExternalEvent.RaisePending(UIApplication))
             {
                 Output.WriteLine($"idle: ran external event {name}");

@@ -1,5 +1,5 @@
 // Stand-in for the host CAD program: its start.
-//   Host.exe [--addins FOLDER] [--debug MODE] [--journal JOURNAL.txt] [--playback JOURNAL.txt] [--model MODEL.json] [--save OUT.json] [JOB ...]
+//   Host.exe [--addins FOLDER] [--debug MODE] [--ini SECTION.KEY=VALUE] [--journal JOURNAL.txt] [--playback JOURNAL.txt] [--model MODEL.json] [--save OUT.json] [JOB ...]
 // A job is a host command id that an add-in binds (ID_...), or the name or class of a manifest command.
 using System;
 using System.Collections.Generic;
@@ -23,6 +23,12 @@ namespace Host
                     case "--model": model = args[++i]; break;
                     // A debug mode of the host set for this run, as its debug settings would.
                     case "--debug": Autodesk.Revit.ApplicationServices.Application.DebugModes.Add(args[++i]); break;
+                    // A string of the host's ini file for the run ("--ini Section.Key=value"), as its ini file would hold it.
+                    case "--ini":
+                        var ini = args[++i].Split(new[] { '=' }, 2);
+                        var key = ini[0].Split(new[] { '.' }, 2);
+                        Autodesk.Revit.ApplicationServices.Application.WriteRevitIniString(key[0], key[1], ini.Length > 1 ? ini[1] : string.Empty);
+                        break;
                     case "--save": save = args[++i]; break;
                     case "--journal": Autodesk.Revit.ApplicationServices.Journal.FilePath = args[++i]; break;
                     case "--playback": playback = args[++i]; break;

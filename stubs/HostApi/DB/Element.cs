@@ -20,6 +20,8 @@ namespace Autodesk.Revit.DB
         public bool Pinned { get; set; }
         public virtual Location Location { get; set; }
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
+        /// <summary>The element's id across sessions: the stand-in keeps ids in the model file, so it is the id's text (Document.GetElement reads it back).</summary>
+        public string UniqueId => Id.ToString();
 
         /// <summary>How the element stands in a phase: its parameters "PhaseCreated" and "PhaseDemolished" name phases; none, no phase.</summary>
         public ElementOnPhaseStatus GetPhaseStatus(ElementId phaseId)

@@ -90,8 +90,23 @@ namespace Autodesk.Revit.UI
 
         public event System.EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs> Idling;
 
-        /// <summary>Stand-in plumbing: the host is idle between the user's actions.</summary>
-        public void RaiseIdling() => Idling?.Invoke(this, new Autodesk.Revit.UI.Events.IdlingEventArgs());
+        /// <summary>Stand-in plumbing: the host is idle between the user's actions; each handler runs on its own, and what a failing one threw is returned (the host goes on).</summary>
+        public IList<System.Exception> RaiseIdling()
+        {
+            var failures = new List<System.Exception>();
+            foreach (System.EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs> handler in Idling?.GetInvocationList() ?? new System.Delegate[0])
+            {
+                try
+                {
+                    handler(this, new Autodesk.Revit.UI.Events.IdlingEventArgs());
+                }
+                catch (System.Exception e)
+                {
+                    failures.Add(e);
+                }
+            }
+            return failures;
+        }
 
         public event System.EventHandler<Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs> DialogBoxShowing;
 
