@@ -67,6 +67,8 @@ namespace Autodesk.ExtractorUtility
         ExtensionError = RevitExtractor_SpecificCodes + 17, // -1073742507
         IPCError = RevitExtractor_SpecificCodes + 18, // -1073742506
         ProcessCrashError = RevitExtractor_SpecificCodes + 19, // -1073742505
+        E_IMPLICIT_GEOM_SKIP = RevitExtractor_SpecificCodes + 20, // -1073742504
+        E_IMPLICIT_SHAPE_SKIP = RevitExtractor_SpecificCodes + 21, // -1073742503
         /// <summary>
         /// Set directly, not from the base. Every member keeps a distinct value, so looking up a
         /// member's name stays unambiguous.
@@ -76,5 +78,14 @@ namespace Autodesk.ExtractorUtility
         // Web Worker Specific - ex: wsdWorker
         ModelNumberOutOfRange = -268435466,
         DownloadCloudModelNonXRefLinksError = -268435465,
+
+        // Exit codes of an extractor client process
+        EXIT_ERROR_NO_ARGUMENT = 1,
+        EXIT_ERROR_CE_NOT_AVAILABLE = 2,
+        EXIT_ERROR_SEED_FILE_NOT_AVAILABLE = 3,
+        EXIT_ERROR_DB_SERVICE_NOT_AVAILABLE = 4,
+        EXIT_ERROR_INVALID_PARAMETERS = 5,
+        EXIT_FAILURE_COM_ERR_0xC0000005 = -1073741819, // 0xC0000005
+        EXIT_FAILURE_STOP_ALL_PROCESSS_BY_USR_0xC000013A = -1073741510, // 0xC000013A
     }
 }

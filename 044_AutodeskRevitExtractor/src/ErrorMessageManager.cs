@@ -43,7 +43,7 @@ namespace Autodesk.RevitExtractor
         {
             // The internal-error code always has this fixed text and is never looked up in the
             // file.
-            if(code == ErrorCodes.E_REVIT_INTERNAL_ERROR.ToString())  {
+            if(code == ErrorCodes.RevitInternalError.ToString())  {
                 return "Revit internal error thrown with message - {0}";
             } else if (this.Revit.ContainsKey(code)) {
                 return this.Revit[code];

@@ -701,7 +701,7 @@ namespace Autodesk.RevitExtractor
             var result = statusReportMsg == null ? string.Empty : statusReportMsg.Message;
             switch (exitCode)
             {
-                case (int)ErrorCodes.EXIT_SUCCESS:
+                case (int)ErrorCodes.OK:
                     return null;
                 case (int)ErrorCodes.EXIT_ERROR_NO_ARGUMENT:
                     return new InvalidArgumentException("No arguments.");
@@ -724,14 +724,14 @@ namespace Autodesk.RevitExtractor
                 if  (!string.IsNullOrEmpty(errorCodeStr) && !Enum.TryParse(errorCodeStr, out errorCode))
                 {
                     // Send C# exception.
-                    errorCode = ErrorCodes.EXIT_FAILURE_CURRENT_PROCESS_ABORT_0xC0000409;
+                    errorCode = ErrorCodes.StatusStackBufferOverRun;
                 }
                 
                 return new ConversionException(statusReportMsg.Message, errorCode);
             }
             // send fatal exception
             return new ConversionException(message: $"Exit Code: {exitCode}",
-                errorCode: ErrorCodes.EXIT_FAILURE_CURRENT_PROCESS_ABORT_0xC0000409);
+                errorCode: ErrorCodes.StatusStackBufferOverRun);
         }
     }
 }

@@ -128,7 +128,7 @@ namespace Autodesk.RevitExtractor
             string metricsKey = $"{metricsPrefix}{{\"rvt-ElapsedTime\":\"{(Int64)elapsedTime.TotalMilliseconds}\"}}";
             TranslationWorkerLogger.WriteLog(metricsKey);
 
-            if (exitCode != ErrorCodes.Successed)
+            if (exitCode != ErrorCodes.OK)
             { 
                  log.InfoFormat("RevitExtractor exit with error code {0}({1}).", exitCode, (int)exitCode);
             }
@@ -200,7 +200,7 @@ namespace Autodesk.RevitExtractor
             if (!rvtFile.Exists)
             {
                 log.Error(@"Seed RVT file cannot be found: " + rvtFile.FullName);
-                return ErrorCodes.FailedInputFileNotExist;
+                return ErrorCodes.MissingSeedRVTFileError;
             }
             // Replaces a relative path with the absolute one, because later steps derive folders
             // from it.
@@ -215,7 +215,7 @@ namespace Autodesk.RevitExtractor
                 log.InfoFormat(" Specified RCE path: {0}", arguments.RCEPath);
             }
 
-            return ErrorCodes.Successed;
+            return ErrorCodes.OK;
         }
 
         private static ErrorCodes CleanUpRuntimeEnv()
@@ -228,7 +228,7 @@ namespace Autodesk.RevitExtractor
                 // Show current instance, if hidden. If we wanted something more user friendly here we could do some IPC or reinvoke the command.
                 Win32.ShowWindowAsync(currentProcess.MainWindowHandle, Win32.SW_SHOWNORMAL);
                 log.InfoFormat(@"RevitExtractor instance is already running");
-                return ErrorCodes.Successed;
+                return ErrorCodes.OK;
             }
 
             // kill client processes which may reuse memory filling memory map
@@ -243,12 +243,12 @@ namespace Autodesk.RevitExtractor
             // native code still holds it.
             Win32.SetConsoleCtrlHandler(_handler, true);
 
-            return ErrorCodes.Successed;
+            return ErrorCodes.OK;
         }
 
         private static ErrorCodes RunExtraction(string rvtFilePath, IndexJson indexJson, string RCEPath, string logPath, string journalPath, ErrorMessageManager emm)
         {
-            var ret = ErrorCodes.Successed;
+            var ret = ErrorCodes.OK;
             var documentStructure = new DocumentStructureTask(rvtFilePath, outputRoot, emm);
             string tempRoot = ResetTempRoot();
             log.InfoFormat("          Temp Root: {0}", Path.GetTempPath());
@@ -264,8 +264,8 @@ namespace Autodesk.RevitExtractor
                 RevitFileInfo rvtFileInfo = null;
                 // Files saved with the Old property-db storage type are checked against a
                 // different earliest/latest version window than all other files.
-                var revitEarliestVersion = indexJson.PropertyDbStorageType == PropertyDbStorageType.Old ? Config.EarliestAECDMRevitFileVersion : Config.EarliestRevitFileVersion;
-                var revitLatestVersion = indexJson.PropertyDbStorageType == PropertyDbStorageType.Old ? Config.LatestAECDMRevitFileVersion : Config.LatestRevitFileVersion;
+                var revitEarliestVersion = indexJson.PropertyDbStorageType == PropertyDbStorageType.AIM ? Config.EarliestAECDMRevitFileVersion : Config.EarliestRevitFileVersion;
+                var revitLatestVersion = indexJson.PropertyDbStorageType == PropertyDbStorageType.AIM ? Config.LatestAECDMRevitFileVersion : Config.LatestRevitFileVersion;
                 try
                 {
                     // A null result is rethrown as NotSupportedException so it shares the
@@ -281,15 +281,15 @@ namespace Autodesk.RevitExtractor
                 {
                     documentStructure
                         .AddMessage(new GeometryNodeMessage(GeometryNodeMessageType.FatalError,
-                            ErrorCodes.FailedUnsupportedRevitFileVersion));
-                    ret = ErrorCodes.FailedUnsupportedRevitFileVersion;
+                            ErrorCodes.InvalidVersion));
+                    ret = ErrorCodes.InvalidVersion;
                 }
                 catch (InvalidOperationException)
                 {
                     documentStructure.AddMessage(
                         new GeometryNodeMessage(GeometryNodeMessageType.FatalError,
-                            ErrorCodes.FailedEarlyRevitFileVersion, revitEarliestVersion.ToString()));
-                    ret = ErrorCodes.FailedEarlyRevitFileVersion;
+                            ErrorCodes.UnsupportedVersionOlder, revitEarliestVersion.ToString()));
+                    ret = ErrorCodes.UnsupportedVersionOlder;
                 }
                 var inputLanguage = Language.English_USA;
                 // When the file info could not be read, ret already holds a failure code, and no
@@ -317,23 +317,23 @@ namespace Autodesk.RevitExtractor
                         // RTE file is not supported
                         documentStructure
                             .AddMessage(new GeometryNodeMessage(GeometryNodeMessageType.FatalError,
-                                ErrorCodes.FailedInputRTEfile));
-                        ret = ErrorCodes.FailedInputRTEfile;
+                                ErrorCodes.UnsupportedFileType_rte));
+                        ret = ErrorCodes.UnsupportedFileType_rte;
                     }
                     else if (rvtFileExtension.Equals(".rft"))
                     {
                         // RFT file is not supported
                         documentStructure
                             .AddMessage(new GeometryNodeMessage(GeometryNodeMessageType.FatalError,
-                                ErrorCodes.FailedInputRFTfile));
-                        ret = ErrorCodes.FailedInputRFTfile;
+                                ErrorCodes.UnsupportedFileType_rft));
+                        ret = ErrorCodes.UnsupportedFileType_rft;
                     }
                     else if (rvtFileExtension.Equals(".rfa"))
                     {
                         documentStructure
                             .AddMessage(new GeometryNodeMessage(GeometryNodeMessageType.FatalError,
-                                ErrorCodes.FailedInputRFAFile));
-                        ret = ErrorCodes.FailedInputRFAFile;
+                                ErrorCodes.UnsupportedFileType_rfa));
+                        ret = ErrorCodes.UnsupportedFileType_rfa;
                     }
                     else if (rvtFileExtension.Equals(".rvt"))
                     {
@@ -349,8 +349,8 @@ namespace Autodesk.RevitExtractor
                                 rvtFileInfo.Format, revitEarliestVersion);
                             documentStructure
                                 .AddMessage(new GeometryNodeMessage(GeometryNodeMessageType.FatalError,
-                                    ErrorCodes.FailedEarlyRevitFileVersion, revitEarliestVersion.ToString()));
-                            ret = ErrorCodes.FailedEarlyRevitFileVersion;
+                                    ErrorCodes.UnsupportedVersionOlder, revitEarliestVersion.ToString()));
+                            ret = ErrorCodes.UnsupportedVersionOlder;
                         }
                         else if (fileversion > revitLatestVersion)
                         {
@@ -359,8 +359,8 @@ namespace Autodesk.RevitExtractor
                                 rvtFileInfo.Format, revitLatestVersion);
                             documentStructure
                                 .AddMessage(new GeometryNodeMessage(GeometryNodeMessageType.FatalError,
-                                    ErrorCodes.FailedLaterRevitFileVersion));
-                            ret = ErrorCodes.FailedLaterRevitFileVersion;
+                                    ErrorCodes.UnsupportedVersionLater));
+                            ret = ErrorCodes.UnsupportedVersionLater;
                         }
                         else
                         {
@@ -467,7 +467,7 @@ namespace Autodesk.RevitExtractor
                             // lines above. Run never passes null, so this holds only while that
                             // guarantee stays.
                             if (!indexJson.Has2DViewing ||
-                                indexJson.PropertyDbStorageType == PropertyDbStorageType.Old)
+                                indexJson.PropertyDbStorageType == PropertyDbStorageType.AIM)
                             {
                                 // Cloud models that have F2D flag false and all AECDM Models
                                 processNum = 1; //support one thread for cloud model that doesn't have F2D
@@ -500,7 +500,7 @@ namespace Autodesk.RevitExtractor
             catch (Exception exception)
             {
                 log.Fatal("Failed to run Revit Extractor.", exception);
-                ret = ErrorCodes.RevitExtractorFatalError;
+                ret = ErrorCodes.InternalError;
             }
             finally
             {
@@ -509,9 +509,9 @@ namespace Autodesk.RevitExtractor
                 // caught above.
                 if (!File.Exists(documentStructure.SkeletonBubblePath))
                 {
-                    if (indexJson?.PropertyDbStorageType != PropertyDbStorageType.Old)
+                    if (indexJson?.PropertyDbStorageType != PropertyDbStorageType.AIM)
                     {
-                        documentStructure.SaveBubble(ret == ErrorCodes.Successed);
+                        documentStructure.SaveBubble(ret == ErrorCodes.OK);
                     }
                 }
                 // Copies registered in CopySourceRvtFiles are removed even when the job failed. A
@@ -564,7 +564,7 @@ namespace Autodesk.RevitExtractor
             catch (InvalidArgumentException exception)
             {
                 TranslationWorkerLogger.WriteLog("Wrong arguments: " + exception.Message);
-                return ErrorCodes.RevitExtractorFailedInvalidArgument;
+                return ErrorCodes.InvalidArgument;
             }
             
             // set up log path according to given argument first thing, so that all message can be written to the file
@@ -579,7 +579,7 @@ namespace Autodesk.RevitExtractor
             {
                 var msg = ExceptionMessageBuilder.CreateMessage("Failed to load ErrorMessageManager.", ex);
                 log.Error(msg, ex);
-                return ErrorCodes.ErrorMessageManagerLoadingFailed;
+                return ErrorCodes.ErrorMessageManagerLoadingError;
             }
             
             // bool value indicating whether client side keep alive after current conversion finished(debug mode)
@@ -590,13 +590,13 @@ namespace Autodesk.RevitExtractor
 
             ErrorCodes ret;
             ret = ValidateInputArguments(arguments);
-            if (ret != ErrorCodes.Successed)
+            if (ret != ErrorCodes.OK)
             {
                 return ret;
             }
 
             ret = CleanUpRuntimeEnv();
-            if (ret != ErrorCodes.Successed)
+            if (ret != ErrorCodes.OK)
             {
                 return ret;
             }
@@ -607,7 +607,7 @@ namespace Autodesk.RevitExtractor
             var indexJson = LoadIndexJson(arguments.IndexjsonPath);
             if (indexJson == null)
             {
-                return ErrorCodes.RevitExtractorFailedInvalidArgument;
+                return ErrorCodes.InvalidArgument;
             }
             HandleNonXrefLinksDownload(arguments, indexJson);
             return RunExtraction(arguments.RVTFilePath, indexJson, arguments.RCEPath, arguments.LogPath, arguments.JournalPath, emm);
@@ -646,7 +646,7 @@ namespace Autodesk.RevitExtractor
             // download silently.
             if (!File.Exists(downloadNonXrefLinksHelperDllPath))
             {
-                return ErrorCodes.Successed;
+                return ErrorCodes.OK;
             }
             // First throws InvalidOperationException when the helper assembly has no type named
             // CloudModelNonXRefLinks. That exception is raised outside the try, so it reaches the
@@ -671,7 +671,7 @@ namespace Autodesk.RevitExtractor
             catch (MissingMethodException)
             {
                 log.Error("Method DownloadCloudModelNonXRefLinks not found");
-                return ErrorCodes.ErrorDownloadNonXrefLinks;
+                return ErrorCodes.DownloadCloudModelNonXRefLinksError;
             }
         }
 
@@ -692,7 +692,7 @@ namespace Autodesk.RevitExtractor
                     () => WorkerEnvironment.CredentialKey,
                     () => WorkerEnvironment.CredentialSecret,
                     () => WorkerEnvironment.CredentialSecretFallback);
-                log.InfoFormat((downloadResult != ErrorCodes.Successed)? "RevitExtractor->DownloadCloudModelNonXRefLinks exit with error code {0}({1})." : "RevitExtractor->DownloadCloudModelNonXRefLinks exit with code {0}({1}).", downloadResult, (int)downloadResult);
+                log.InfoFormat((downloadResult != ErrorCodes.OK)? "RevitExtractor->DownloadCloudModelNonXRefLinks exit with error code {0}({1})." : "RevitExtractor->DownloadCloudModelNonXRefLinks exit with code {0}({1}).", downloadResult, (int)downloadResult);
             }
             else
             {
