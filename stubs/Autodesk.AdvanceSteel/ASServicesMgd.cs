@@ -1,8 +1,11 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ASServicesMgd, with the members its callers use.
+// Stand-in for the steel modelling library: starts the engine's managed services; the engine is not rebuilt, so only that they started is kept.
 namespace Autodesk.AdvanceSteel
 {
-    public partial class ASServicesMgd
+    public static class ASServicesMgd
     {
-        public static void InitializeManagedComponents() { }
+        /// <summary>Stand-in plumbing: whether the managed services were started.</summary>
+        public static bool IsInitialized { get; private set; }
+
+        public static void InitializeManagedComponents() => IsInitialized = true;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: ASRepository.Criteria.ISingleSelectCriteria, with the members its callers use.
+// Stand-in for the steel repository library: a criterion that selects one entity of a repository.
 namespace ASRepository.Criteria
 {
     public interface ISingleSelectCriteria<T>

@@ -1,9 +1,9 @@
-// Stand-in for the steel modelling library: ASRepository.Criteria.SelByPropValue, with the members its callers use.
+// Stand-in for the steel repository library: selects the entities whose property has the value.
 namespace ASRepository.Criteria
 {
-    public partial class SelByPropValue<T0, T1>
+    public class SelByPropValue<T, TValue> : ICriteria<T>
     {
         public string PropName { get; set; }
-        public dynamic Value { get; set; }
+        public TValue Value { get; set; }
     }
 }

@@ -1,7 +1,7 @@
-// Stand-in for the steel modelling library: ASRepository.Criteria.SelectAll, with the members its callers use.
+// Stand-in for the steel repository library: selects every entity of a repository.
 namespace ASRepository.Criteria
 {
-    public partial class SelectAll<T>
+    public class SelectAll<T> : ICriteria<T>
     {
     }
 }

@@ -1,9 +1,9 @@
-// Stand-in for the steel modelling library: ASRepository.Criteria.SingleSelByPropValue, with the members its callers use.
+// Stand-in for the steel repository library: selects the one entity whose property has the value.
 namespace ASRepository.Criteria
 {
-    public partial class SingleSelByPropValue<T0, T1>
+    public class SingleSelByPropValue<T, TValue> : ISingleSelectCriteria<T>
     {
-        public object PropName { get; set; }
-        public string Value { get; set; }
+        public string PropName { get; set; }
+        public TValue Value { get; set; }
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for the steel modelling library: ASRepository.DbFile, with the members its callers use.
+// Stand-in for the steel repository library: a database file.
 namespace ASRepository
 {
-    public partial class DbFile
+    public class DbFile
     {
-        public DbFile() { }
-        public DbFile(string p0) { }
+        public DbFile(string path) { Path = path; }
+
+        public string Path { get; }
     }
 }

@@ -1,10 +1,10 @@
-// Stand-in for the steel modelling library: ASRepository.IDatabase, with the members its callers use.
+// Stand-in for the steel repository library: the server that holds the steel engine's databases.
 namespace ASRepository
 {
     public interface IDatabase
     {
-        int DetachDatabase(global::ASRepository.DbFile p0, bool p1);
-        int TestConnection(global::ASRepository.eDatabase p0, ref string p1);
-        dynamic GetDatabasePath(global::ASRepository.eDatabase p0);
+        int DetachDatabase(DbFile file, bool skipChecks);
+        int TestConnection(eDatabase database, ref string message);
+        string GetDatabasePath(eDatabase database);
     }
 }

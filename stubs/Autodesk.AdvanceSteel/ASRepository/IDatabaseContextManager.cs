@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: ASRepository.IDatabaseContextManager, with the members its callers use.
+// Stand-in for the steel repository library: hands out repositories and their contexts.
 namespace ASRepository
 {
     public interface IDatabaseContextManager

@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: ASRepository.IRepository, with the members its callers use.
+// Stand-in for the steel repository library: a repository of entities of one kind.
 namespace ASRepository
 {
     public interface IRepository<T>

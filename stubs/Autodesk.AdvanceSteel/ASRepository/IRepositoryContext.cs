@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: ASRepository.IRepositoryContext, with the members its callers use.
+// Stand-in for the steel repository library: the context a repository works in.
 namespace ASRepository
 {
     public interface IRepositoryContext

@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: ASRepository.eDatabase, with the members its callers use.
+// Stand-in for the steel repository library: the steel engine's databases.
 namespace ASRepository
 {
     public enum eDatabase

@@ -1,9 +1,9 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ASSettings.ASSettingsUtils, with the members its callers use.
+// Stand-in for the steel settings library: the names of the settings paths and defaults.
 namespace Autodesk.AdvanceSteel.ASSettings
 {
-    public partial class ASSettingsUtils
+    public static class ASSettingsUtils
     {
-        public static dynamic ASSettingsPath_MachineEnvironment { get; set; }
-        public static string DefaultSQLServerLocalDbInstanceName { get; set; }
+        public const string ASSettingsPath_MachineEnvironment = "Machine/Environment";
+        public const string DefaultSQLServerLocalDbInstanceName = "ADVANCESTEEL";
     }
 }

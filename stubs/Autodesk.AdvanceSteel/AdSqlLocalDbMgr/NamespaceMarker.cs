@@ -1,6 +1,5 @@
-// Stand-in for the steel modelling library: AdSqlLocalDbMgr.NamespaceMarker, with the members its callers use.
+// Stand-in for the steel modelling libraries: the namespace AdSqlLocalDbMgr, which its callers import for nothing they use.
 namespace AdSqlLocalDbMgr
 {
-    /// <summary>Marks the namespace, which the callers import for types they do not use here.</summary>
     internal static class NamespaceMarker { }
 }

@@ -1,9 +1,16 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Arrangement.BoundedRectArranger, with the members its callers use.
+// Stand-in for the steel modelling library: rows and columns bounded by a rectangle of a length and a width.
+using System;
+
 namespace Autodesk.AdvanceSteel.Arrangement
 {
-    public partial class BoundedRectArranger : global::Autodesk.AdvanceSteel.Arrangement.Arranger
+    [Serializable]
+    public class BoundedRectArranger : Arranger
     {
-        public BoundedRectArranger() { }
-        public BoundedRectArranger(double p0, double p1) { }
+        public BoundedRectArranger(double length, double width)
+        {
+            Type = eArrangerType.kFinitRectangularArranger;
+            Length = length;
+            Width = width;
+        }
     }
 }

@@ -1,9 +1,17 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Arrangement.CircleArranger, with the members its callers use.
+// Stand-in for the steel modelling library: elements on a circle of a radius, in the plane of a coordinate system.
+using System;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Arrangement
 {
-    public partial class CircleArranger : global::Autodesk.AdvanceSteel.Arrangement.Arranger
+    [Serializable]
+    public class CircleArranger : Arranger
     {
-        public CircleArranger() { }
-        public CircleArranger(global::Autodesk.AdvanceSteel.Geometry.Matrix2d p0, object p1, int p2) { }
+        public CircleArranger(Matrix2d coordinateSystem, double radius, int numberOfElements)
+        {
+            Type = eArrangerType.kCircleArranger;
+            Radius = radius;
+            NumberOfElements = numberOfElements;
+        }
     }
 }

@@ -1,8 +1,12 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.BlockTable, with the members its callers use.
+// Stand-in for the drawing database library: the block table of a drawing database, which names its model space block.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class BlockTable
+    public class BlockTable
     {
-        public object this[int p0] { get => default; set { } }
+        private readonly Database m_database;
+
+        internal BlockTable(Database database) { m_database = database; }
+
+        public ObjectId this[string name] => name == BlockTableRecord.ModelSpace ? SymbolUtilityServices.GetBlockModelSpaceId(m_database) : new ObjectId();
     }
 }

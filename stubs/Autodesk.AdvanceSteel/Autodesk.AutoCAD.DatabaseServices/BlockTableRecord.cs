@@ -1,9 +1,12 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.BlockTableRecord, with the members its callers use.
+// Stand-in for the drawing database library: a block of a drawing database.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class BlockTableRecord
+    public class BlockTableRecord
     {
-        public static int ModelSpace { get; set; }
-        public dynamic ObjectId { get; set; }
+        public const string ModelSpace = "*Model_Space";
+
+        internal BlockTableRecord(ObjectId id) { ObjectId = id; }
+
+        public ObjectId ObjectId { get; }
     }
 }

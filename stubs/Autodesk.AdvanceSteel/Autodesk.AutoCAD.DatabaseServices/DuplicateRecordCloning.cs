@@ -1,8 +1,8 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.DuplicateRecordCloning, with the members its callers use.
+// Stand-in for the drawing database library: what a copy does with a record the target already holds.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class DuplicateRecordCloning
+    public enum DuplicateRecordCloning
     {
-        public static dynamic Replace { get; set; }
+        Replace,
     }
 }

@@ -1,8 +1,8 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.DwgVersion, with the members its callers use.
+// Stand-in for the drawing database library: the file format version a drawing is saved in.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class DwgVersion
+    public enum DwgVersion
     {
-        public static dynamic AC1032 { get; set; }
+        AC1032,
     }
 }

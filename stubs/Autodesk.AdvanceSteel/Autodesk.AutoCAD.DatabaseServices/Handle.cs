@@ -1,9 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.Handle, with the members its callers use.
+// Stand-in for the drawing database library: the handle of an object of a drawing database.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class Handle
+    public struct Handle
     {
-        public Handle() { }
-        public Handle(long p0) { }
+        public Handle(long value) { Value = value; }
+
+        public long Value { get; }
     }
 }

@@ -1,8 +1,14 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.HostApplicationServices, with the members its callers use.
+// Stand-in for the drawing database library: the working database, the one of the current document.
+using Autodesk.AdvanceSteel.DocumentManagement;
+
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class HostApplicationServices
+    public static class HostApplicationServices
     {
-        public static global::Autodesk.AutoCAD.DatabaseServices.Database WorkingDatabase { get; set; }
+        public static Database WorkingDatabase
+        {
+            get => DocumentManager.GetCurrentDocument()?.CurrentCADDatabase;
+            set => DocumentManager.MakeCurrent(value);
+        }
     }
 }

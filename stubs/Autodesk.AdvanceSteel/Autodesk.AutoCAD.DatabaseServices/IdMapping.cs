@@ -1,10 +1,22 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.IdMapping, with the members its callers use.
+// Stand-in for the drawing database library: the ids of copied objects, each with the id of its copy.
+using System.Collections;
+using System.Collections.Generic;
+
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class IdMapping
+    public class IdMapping : IEnumerable<IdPair>
     {
-        private readonly global::System.Collections.Generic.Dictionary<global::Autodesk.AutoCAD.DatabaseServices.ObjectId, global::Autodesk.AutoCAD.DatabaseServices.IdPair> m_pairs = new global::System.Collections.Generic.Dictionary<global::Autodesk.AutoCAD.DatabaseServices.ObjectId, global::Autodesk.AutoCAD.DatabaseServices.IdPair>();
-        public bool Contains(global::Autodesk.AutoCAD.DatabaseServices.ObjectId id) => m_pairs.ContainsKey(id);
-        public global::Autodesk.AutoCAD.DatabaseServices.IdPair this[global::Autodesk.AutoCAD.DatabaseServices.ObjectId p0] { get => m_pairs.TryGetValue(p0, out var pair) ? pair : null; set => m_pairs[p0] = value; }
+        private readonly Dictionary<ObjectId, IdPair> m_pairs = new Dictionary<ObjectId, IdPair>();
+
+        public bool Contains(ObjectId id) => m_pairs.ContainsKey(id);
+
+        public IdPair this[ObjectId id]
+        {
+            get => m_pairs[id];
+            set => m_pairs[id] = value;
+        }
+
+        public IEnumerator<IdPair> GetEnumerator() => m_pairs.Values.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -1,8 +1,15 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.IdPair, with the members its callers use.
+// Stand-in for the drawing database library: an object id of a copy's source and the id of the copy.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class IdPair
+    public class IdPair
     {
-        public dynamic Value { get; set; }
+        public IdPair(ObjectId key, ObjectId value)
+        {
+            Key = key;
+            Value = value;
+        }
+
+        public ObjectId Key { get; }
+        public ObjectId Value { get; }
     }
 }

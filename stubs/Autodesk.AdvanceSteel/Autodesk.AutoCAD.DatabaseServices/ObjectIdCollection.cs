@@ -1,11 +1,18 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection, with the members its callers use.
+// Stand-in for the drawing database library: a list of object ids.
+using System.Collections;
+using System.Collections.Generic;
+
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class ObjectIdCollection : global::System.Collections.Generic.IEnumerable<global::Autodesk.AutoCAD.DatabaseServices.ObjectId>
+    public class ObjectIdCollection : IEnumerable<ObjectId>
     {
-        public void Add(global::Autodesk.AutoCAD.DatabaseServices.ObjectId p0) { }
-        public int Count { get; set; }
-        public global::System.Collections.Generic.IEnumerator<global::Autodesk.AutoCAD.DatabaseServices.ObjectId> GetEnumerator() { yield break; }
-        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        private readonly List<ObjectId> m_ids = new List<ObjectId>();
+
+        public int Count => m_ids.Count;
+
+        public void Add(ObjectId id) => m_ids.Add(id);
+
+        public IEnumerator<ObjectId> GetEnumerator() => m_ids.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -1,8 +1,8 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.OpenMode, with the members its callers use.
+// Stand-in for the drawing database library: how an object is opened in a transaction.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class OpenMode
+    public enum OpenMode
     {
-        public static dynamic ForRead { get; set; }
+        ForRead,
     }
 }

@@ -1,8 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.SymbolUtilityServices, with the members its callers use.
+// Stand-in for the drawing database library: finds the standard records of a drawing database.
+using System;
+
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class SymbolUtilityServices
+    public static class SymbolUtilityServices
     {
-        public static global::Autodesk.AutoCAD.DatabaseServices.ObjectId GetBlockModelSpaceId(global::Autodesk.AutoCAD.DatabaseServices.Database p0) { return default; }
+        public static ObjectId GetBlockModelSpaceId(Database database) => new ObjectId(new IntPtr(2), database);
     }
 }

@@ -1,10 +1,26 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.DatabaseServices.Transaction, with the members its callers use.
+// Stand-in for the drawing database library: a transaction on a drawing database; opens its block table and the model space block.
+using System;
+
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public partial class Transaction : global::System.IDisposable
+    public class Transaction : IDisposable
     {
-        public object GetObject(object p0, object p1) { return default; }
+        private readonly Database m_database;
+
+        internal Transaction(Database database) { m_database = database; }
+
+        /// <summary>The block table for the database's block table id, the model space block for its model space id, else nothing.</summary>
+        public object GetObject(ObjectId id, OpenMode mode)
+        {
+            if (id.Equals(m_database.BlockTableId))
+                return new BlockTable(m_database);
+            if (id.Equals(SymbolUtilityServices.GetBlockModelSpaceId(m_database)))
+                return new BlockTableRecord(id);
+            return null;
+        }
+
         public void Commit() { }
+
         public void Dispose() { }
     }
 }

@@ -1,11 +1,19 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.Geometry.Point3d, with the members its callers use.
+// Stand-in for the drawing geometry library: a point.
 namespace Autodesk.AutoCAD.Geometry
 {
-    public partial class Point3d
+    public struct Point3d
     {
-        public static dynamic Origin { get; set; }
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
+        public Point3d(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+
+        public static Point3d Origin => new Point3d(0, 0, 0);
+
+        public double X { get; }
+        public double Y { get; }
+        public double Z { get; }
     }
 }

@@ -1,10 +1,17 @@
-// Stand-in for the steel modelling library: Autodesk.AutoCAD.Geometry.Vector3d, with the members its callers use.
+// Stand-in for the drawing geometry library: a vector.
 namespace Autodesk.AutoCAD.Geometry
 {
-    public partial class Vector3d
+    public struct Vector3d
     {
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
+        public Vector3d(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+
+        public double X { get; }
+        public double Y { get; }
+        public double Z { get; }
     }
 }

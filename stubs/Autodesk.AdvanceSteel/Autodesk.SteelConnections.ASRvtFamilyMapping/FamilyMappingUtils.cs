@@ -1,7 +1,7 @@
-// Stand-in for the steel modelling library: Autodesk.SteelConnections.ASRvtFamilyMapping.FamilyMappingUtils, with the members its callers use.
+// Stand-in for the steel link library: the mapping between steel sections and host families, kept for a model while it syncs; its callers only make it.
 namespace Autodesk.SteelConnections.ASRvtFamilyMapping
 {
-    public partial class FamilyMappingUtils
+    public class FamilyMappingUtils
     {
     }
 }

@@ -30,14 +30,14 @@ namespace Autodesk.SteelConnections.ASRvtGeomConversions
         public static Polyline3d ToPolyline(this CurveArray curves, bool scaleToMM)
         {
             var vertices = curves.Select(c => ToPoint(c.GetEndPoint(0))).Select(p => scaleToMM ? p.ScaleToMM() : p).ToArray();
-            return new Polyline3d { Vertices = vertices, VertexCount = vertices.Length };
+            return new Polyline3d(vertices, null, true, true);
         }
 
         /// <summary>The closed loop of lines through the polyline's vertices, scaled to feet.</summary>
         public static CurveLoop ToCurveLoop(Polyline3d polyline)
         {
             var loop = new CurveLoop();
-            var points = (polyline.Vertices ?? new Point3d[0]).Select(p => ScaleToFeet(ToXYZ(p))).ToList();
+            var points = polyline.Vertices.Select(p => ScaleToFeet(ToXYZ(p))).ToList();
             for (int i = 0; i < points.Count; i++)
                 loop.Append(Line.CreateBound(points[i], points[(i + 1) % points.Count]));
             return loop;

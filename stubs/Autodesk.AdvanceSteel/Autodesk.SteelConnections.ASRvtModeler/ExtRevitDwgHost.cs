@@ -1,9 +1,12 @@
-// Stand-in for the steel modelling library: Autodesk.SteelConnections.ASRvtModeler.ExtRevitDwgHost, with the members its callers use.
+// Stand-in for the steel link library: starts and stops the drawing host the steel engine runs in; the drawing host is not rebuilt, so only its running state is kept.
 namespace Autodesk.SteelConnections.ASRvtModeler
 {
-    public partial class ExtRevitDwgHost
+    public static class ExtRevitDwgHost
     {
-        public static void StartExtRealDwg() { }
-        public static void StopExtRealDWG() { }
+        /// <summary>Stand-in plumbing: whether the drawing host runs.</summary>
+        public static bool IsRunning { get; private set; }
+
+        public static void StartExtRealDwg() => IsRunning = true;
+        public static void StopExtRealDWG() => IsRunning = false;
     }
 }

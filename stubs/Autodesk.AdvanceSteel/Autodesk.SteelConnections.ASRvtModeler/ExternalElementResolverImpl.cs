@@ -1,7 +1,7 @@
-// Stand-in for the steel modelling library: Autodesk.SteelConnections.ASRvtModeler.ExternalElementResolverImpl, with the members its callers use.
+// Stand-in for the steel link library: finds the host elements that steel objects stand for.
 namespace Autodesk.SteelConnections.ASRvtModeler
 {
-    public partial class ExternalElementResolverImpl
+    public class ExternalElementResolverImpl
     {
     }
 }

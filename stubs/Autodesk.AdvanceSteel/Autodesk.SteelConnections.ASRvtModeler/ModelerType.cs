@@ -1,8 +1,9 @@
-// Stand-in for the steel modelling library: Autodesk.SteelConnections.ASRvtModeler.ModelerType, with the members its callers use.
+// Stand-in for the steel link library: the solid modelers the steel engine can use.
 namespace Autodesk.SteelConnections.ASRvtModeler
 {
-    public partial class ModelerType
+    public enum ModelerType
     {
-        public static object RevitExt { get; set; }
+        Native,
+        RevitExt,
     }
 }

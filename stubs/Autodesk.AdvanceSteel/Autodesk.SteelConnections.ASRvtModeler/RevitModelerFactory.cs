@@ -1,7 +1,7 @@
-// Stand-in for the steel modelling library: Autodesk.SteelConnections.ASRvtModeler.RevitModelerFactory, with the members its callers use.
+// Stand-in for the steel link library: makes the host modelers the steel engine computes its solids with.
 namespace Autodesk.SteelConnections.ASRvtModeler
 {
-    public partial class RevitModelerFactory
+    public class RevitModelerFactory
     {
     }
 }

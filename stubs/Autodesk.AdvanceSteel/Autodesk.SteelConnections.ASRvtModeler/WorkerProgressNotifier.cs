@@ -1,8 +1,8 @@
-// Stand-in for the steel modelling library: Autodesk.SteelConnections.ASRvtModeler.WorkerProgressNotifier, with the members its callers use.
+// Stand-in for the steel link library: tells that the modeler is working, so that watchers know the engine is alive.
 namespace Autodesk.SteelConnections.ASRvtModeler
 {
-    public partial class WorkerProgressNotifier
+    public static class WorkerProgressNotifier
     {
-        public static void MarkProgress() { }
+        public static void MarkProgress() => RevitModeler.RaiseProcessing();
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.CADAccess.IStressModuleJoint, with the members its callers use.
+// Stand-in for the steel modelling library: a joint as the joint design modules read it.
 namespace Autodesk.AdvanceSteel.CADAccess
 {
     public interface IStressModuleJoint

@@ -1,7 +1,7 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.CADAccess.SolidManager, with the members its callers use.
+// Stand-in for the steel modelling library: the solids of steel objects; its callers only name it.
 namespace Autodesk.AdvanceSteel.CADAccess
 {
-    public partial class SolidManager
+    public static class SolidManager
     {
     }
 }

@@ -1,8 +1,8 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.CADAccess.WorkerProgressNotifier, with the members its callers use.
+// Stand-in for the steel modelling library: tells whether a running calculation was cancelled; the stand-in runs none in the background, so none is.
 namespace Autodesk.AdvanceSteel.CADAccess
 {
-    public partial class WorkerProgressNotifier
+    public static class WorkerProgressNotifier
     {
-        public static bool IsCalculationCancelled() { return default; }
+        public static bool IsCalculationCancelled() => false;
     }
 }

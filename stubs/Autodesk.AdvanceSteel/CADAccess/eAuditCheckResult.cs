@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.CADAccess.eAuditCheckResult, with the members its callers use.
+// Stand-in for the steel modelling library: the outcome of an audit of the steel model.
 namespace Autodesk.AdvanceSteel.CADAccess
 {
     public enum eAuditCheckResult

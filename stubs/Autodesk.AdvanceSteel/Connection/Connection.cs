@@ -1,12 +1,25 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Connection.Connection, with the members its callers use.
+// Stand-in for the steel modelling library: a connection of parts through its means (a bolt pattern or a weld); drives the joints made on it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AdvanceSteel.CADLink.Database;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+
 namespace Autodesk.AdvanceSteel.Connection
 {
-    public partial class Connection : global::Autodesk.AdvanceSteel.ConstructionTypes.PassiveConstructionObject
+    [Serializable]
+    public class Connection : PassiveConstructionObject
     {
-        public int getNumberOfMeans() { return default; }
-        public global::Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement getMeans(int p0) { return default; }
-        public int NumberOfDrivenConObj { get; set; }
-        public global::Autodesk.AdvanceSteel.ConstructionTypes.PassiveConstructionObject GetDrivenConObj(int p0) { return default; }
-        public global::System.Guid GetUniqueId() { return default; }
+        private readonly List<ObjectId> m_means = new List<ObjectId>();
+
+        internal Connection(AtomicElement means) { m_means.Add(means.GetObjectId()); }
+
+        public int getNumberOfMeans() => m_means.Count;
+
+        public AtomicElement getMeans(int index) => Resolve(new[] { m_means[index] }).FirstOrDefault() as AtomicElement;
+
+        public int NumberOfDrivenConObj => ActiveConstructionElement.JointsDrivenBy(this).Count;
+
+        public PassiveConstructionObject GetDrivenConObj(int index) => ActiveConstructionElement.JointsDrivenBy(this)[index];
     }
 }

@@ -1,18 +1,29 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Connection.ConnectionHoleFeature, with the members its callers use.
+// Stand-in for the steel modelling library: holes made in a part, arranged by an arranger in a coordinate system.
+using System;
+using Autodesk.AdvanceSteel.Arrangement;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+using Autodesk.AdvanceSteel.Modelling;
+
 namespace Autodesk.AdvanceSteel.Connection
 {
-    public partial class ConnectionHoleFeature : global::Autodesk.AdvanceSteel.ConstructionTypes.FeatureObject
+    [Serializable]
+    public class ConnectionHoleFeature : FeatureObject
     {
-        public dynamic GetOwner() { return default; }
-        public global::Autodesk.AdvanceSteel.Arrangement.Arranger Arranger { get; set; }
-        public global::Autodesk.AdvanceSteel.Modelling.Hole Hole { get; set; }
+        public Arranger Arranger { get; set; }
+        public Hole Hole { get; set; } = new Hole();
         public double Depth { get; set; }
-        public void updateYourself() { }
-        public bool HasDrivingPassiveConstructionObject { get; set; }
-        public void SetHoleType(object p0) { }
-        public global::Autodesk.AdvanceSteel.CADAccess.Matrix3d CSExact { get; set; }
-        public global::Autodesk.AdvanceSteel.CADAccess.Matrix3d CS { get; set; }
-        public object DrivingPassiveConstructionObject { get; set; }
-        public dynamic GetObjectId() { return default; }
+        public Matrix3d CS { get; set; } = new Matrix3d();
+        /// <summary>The coordinate system as the holes stand, the same as CS here.</summary>
+        public Matrix3d CSExact => CS;
+
+        public void SetHoleType(Hole.eHoleType type) => Hole = Hole.Create(type, Hole);
+
+        /// <summary>The engine would recut the holes; the stand-in tells the database that the feature changed.</summary>
+        public void updateYourself() => MarkModified();
+
+        public override eObjectType Type() => eObjectType.kConnectionHoleFeature;
+
+        public override void Accept(VisitorBase visitor) => visitor.visit_ConnectionHoleFeature(this);
     }
 }

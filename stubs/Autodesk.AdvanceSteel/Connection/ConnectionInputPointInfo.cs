@@ -1,9 +1,17 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Connection.ConnectionInputPointInfo, with the members its callers use.
+// Stand-in for the steel modelling library: an input point a connection asks for: its prompt, the input member it belongs to, and its restriction.
 namespace Autodesk.AdvanceSteel.Connection
 {
-    public partial class ConnectionInputPointInfo
+    public class ConnectionInputPointInfo
     {
-        public ConnectionInputPointInfo() { }
-        public ConnectionInputPointInfo(object p0, object p1, object p2) { }
+        public ConnectionInputPointInfo(string selectionText, int inputMemberIndex, int restriction)
+        {
+            SelectionText = selectionText;
+            InputMemberIndex = inputMemberIndex;
+            Restriction = restriction;
+        }
+
+        public string SelectionText { get; }
+        public int InputMemberIndex { get; }
+        public int Restriction { get; }
     }
 }

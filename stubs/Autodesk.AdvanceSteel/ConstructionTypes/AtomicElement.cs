@@ -1,21 +1,64 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement, with the members its callers use.
+// Stand-in for the steel modelling library: a part of the steel model (beam, plate, bolt pattern); keeps its features and finds what it is connected to.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.CADLink.Database;
+
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public partial class AtomicElement : global::Autodesk.AdvanceSteel.ConstructionTypes.ActiveConstructionElement
+    [Serializable]
+    public class AtomicElement : ActiveConstructionElement
     {
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> GetFeatures(bool p0) { return new global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId>(); }
-        public void GetConnectedElements(out global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> p0) { p0 = default; }
-        public global::System.Guid GetUniqueId() { return default; }
-        public global::Autodesk.AdvanceSteel.Connection.Connection GetConnection() { return default; }
-        public void AddFeature(global::Autodesk.AdvanceSteel.Connection.ConnectionHoleFeature p0) { }
-        public void UpdateYourselfAsConnectionMeans() { }
-        public string Material { get; set; }
-        public object Coating { get; set; }
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> GetFeatures() { return new global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId>(); }
-        public void DelFeature(global::Autodesk.AdvanceSteel.Connection.ConnectionHoleFeature p0) { }
+        private readonly List<ObjectId> m_features = new List<ObjectId>();
+
         public enum eAssemblyLocation
         {
             kMainMember,
         }
+
+        public string Material { get; set; }
+        public string Coating { get; set; }
+
+        /// <summary>Adds the feature (a cut, a notch, a hole) to the part, writing it to the database when it is new.</summary>
+        public void AddFeature(FeatureObject feature)
+        {
+            feature.Owner = this;
+            if (feature.HandleValue == 0)
+                feature.WriteToDb();
+            if (!m_features.Contains(feature.GetObjectId()))
+                m_features.Add(feature.GetObjectId());
+            MarkModified();
+        }
+
+        /// <summary>Takes the feature off the part and erases it.</summary>
+        public void DelFeature(FeatureObject feature)
+        {
+            m_features.Remove(feature.GetObjectId());
+            feature.DelFromDb();
+            MarkModified();
+        }
+
+        public IEnumerable<ObjectId> GetFeatures() => GetFeatures(true);
+
+        /// <summary>The part's features; without the joints' features when asked so.</summary>
+        public IEnumerable<ObjectId> GetFeatures(bool includeDrivenByJoints) =>
+            Resolve(m_features).OfType<FeatureObject>().Where(f => includeDrivenByJoints || !f.HasDrivingPassiveConstructionObject).Select(f => f.GetObjectId()).ToList();
+
+        /// <summary>The parts that the part is joined to by a bolt pattern or a weld.</summary>
+        public void GetConnectedElements(out IEnumerable<ObjectId> connectedElements)
+        {
+            var id = GetObjectId();
+            connectedElements = DrivenJoints().OfType<ConnectionConstructionObject>()
+                .SelectMany(c => c.Drivers).Where(d => !d.Equals(id)).Distinct().ToList();
+        }
+
+        /// <summary>The connection whose means this part is (a bolt pattern, a weld), none for a part that joins nothing.</summary>
+        public Connection.Connection GetConnection() => (DrivingPassiveConstructionObject as ConnectionConstructionObject)?.GetConnection();
+
+        /// <summary>The engine would rebuild the connection means; the stand-in tells its database that it changed.</summary>
+        public void UpdateYourselfAsConnectionMeans() => MarkModified();
+
+        internal override IEnumerable<FilerObject> HeldObjects() => Resolve(m_features);
     }
 }

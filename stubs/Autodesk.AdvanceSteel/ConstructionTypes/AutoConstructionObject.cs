@@ -1,12 +1,13 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.AutoConstructionObject, with the members its callers use.
+// Stand-in for the steel modelling library: a joint that builds its objects from a rule.
+using System;
+
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public partial class AutoConstructionObject : global::Autodesk.AdvanceSteel.ConstructionTypes.PassiveConstructionObject
+    [Serializable]
+    public class AutoConstructionObject : PassiveConstructionObject
     {
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> Drivens { get; set; }
-        public global::System.Guid GetUniqueId() { return default; }
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> Drivers { get; set; }
-        public string Handle { get; set; }
-        public void SetUniqueId(global::System.Guid p0) { }
+        public override eObjectType Type() => eObjectType.kUserAutoConstructionObject;
+
+        public override void Accept(Modelling.VisitorBase visitor) => visitor.visit_AutoConstructionObject(this);
     }
 }

@@ -1,12 +1,26 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.ConstructionElement, with the members its callers use.
+// Stand-in for the steel modelling library: an object of the steel construction; may be driven by a joint.
+using System;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.CADLink.Database;
+using System.Linq;
+
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public partial class ConstructionElement : global::Autodesk.AdvanceSteel.CADAccess.FilerObject
+    [Serializable]
+    public class ConstructionElement : FilerObject
     {
-        public bool HasDrivingPassiveConstructionObject { get; set; }
-        public global::Autodesk.AdvanceSteel.ConstructionTypes.PassiveConstructionObject DrivingPassiveConstructionObject { get; set; }
-        public global::System.Guid GetUniqueId() { return default; }
-        public void TransformBy(global::Autodesk.AdvanceSteel.CADAccess.Matrix3d p0) { }
-        public void SetUniqueId(global::System.Guid p0) { }
+        private ObjectId m_drivingId = ObjectId.kNull;
+
+        /// <summary>The joint that made this object, none for an object the user made.</summary>
+        public PassiveConstructionObject DrivingPassiveConstructionObject
+        {
+            get => Resolve(new[] { m_drivingId }).FirstOrDefault() as PassiveConstructionObject;
+            set => m_drivingId = value?.GetObjectId() ?? ObjectId.kNull;
+        }
+
+        public bool HasDrivingPassiveConstructionObject => DrivingPassiveConstructionObject != null;
+
+        /// <summary>Moves the object by the transformation; the base object has no geometry of its own.</summary>
+        public virtual void TransformBy(Matrix3d transformation) => MarkModified();
     }
 }

@@ -1,7 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.ConstructionFeatureRule, with the members its callers use.
+// Stand-in for the steel modelling library: a joint that makes features on the parts it is made on.
+using System;
+
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public partial class ConstructionFeatureRule
+    [Serializable]
+    public class ConstructionFeatureRule : PassiveConstructionObject
     {
     }
 }

@@ -1,8 +1,16 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.ExternalConElement, with the members its callers use.
+// Stand-in for the steel modelling library: a part that lives in the host model; the resolver finds it there.
+using System;
+using Autodesk.SteelConnections.ASRvtModeler;
+
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public partial class ExternalConElement : global::Autodesk.AdvanceSteel.ConstructionTypes.ActiveConstructionElement
+    [Serializable]
+    public class ExternalConElement : ActiveConstructionElement
     {
-        public static void RegisterExternalResolver(global::Autodesk.SteelConnections.ASRvtModeler.ExternalElementResolverImpl p0) { }
+        internal static ExternalElementResolverImpl Resolver { get; private set; }
+
+        public static void RegisterExternalResolver(ExternalElementResolverImpl resolver) => Resolver = resolver;
+
+        public override void Accept(Modelling.VisitorBase visitor) => visitor.visit_ExternalConElement(this);
     }
 }

@@ -1,12 +1,26 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.FeatureObject, with the members its callers use.
+// Stand-in for the steel modelling library: a feature of a part (a cut, a notch, a hole); knows the part that owns it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.CADLink.Database;
+
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public partial class FeatureObject : global::Autodesk.AdvanceSteel.ConstructionTypes.ActiveConstructionElement
+    [Serializable]
+    public class FeatureObject : ActiveConstructionElement
     {
-        public global::Autodesk.AdvanceSteel.CADAccess.FilerObject GetOwner() { return default; }
-        public global::Autodesk.AdvanceSteel.ConstructionTypes.PassiveConstructionObject DrivingPassiveConstructionObject { get; set; }
-        public global::System.Guid GetUniqueId() { return default; }
-        public bool HasDrivingPassiveConstructionObject { get; set; }
-        public bool IsKindOf(object p0) { return default; }
+        private ObjectId m_ownerId = ObjectId.kNull;
+
+        internal FilerObject Owner
+        {
+            set => m_ownerId = value?.GetObjectId() ?? ObjectId.kNull;
+        }
+
+        public FilerObject GetOwner() => Resolve(new[] { m_ownerId }).FirstOrDefault();
+
+        public override eObjectType Type() => eObjectType.kFeatureObject;
+
+        public override void Accept(Modelling.VisitorBase visitor) => visitor.visit_FeatureObject(this);
     }
 }

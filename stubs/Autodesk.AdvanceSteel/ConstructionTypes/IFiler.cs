@@ -1,9 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.IFiler, named values that a steel object reads and writes.
+// Stand-in for the steel modelling library: named values with a version, the way joints save their parameters.
+using System;
 using System.Collections.Generic;
 
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public interface IFiler : System.IDisposable
+    public interface IFiler : IDisposable
     {
         object ReadItem(string itemName);
         void WriteItem(object value, string itemName);

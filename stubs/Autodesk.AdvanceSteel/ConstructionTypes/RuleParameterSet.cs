@@ -1,8 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.RuleParameterSet, with the members its callers use.
+// Stand-in for the steel modelling library: the saved parameters of a joint's rule.
+using System;
+
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public partial class RuleParameterSet : global::Autodesk.AdvanceSteel.CADAccess.FilerObject
+    [Serializable]
+    public class RuleParameterSet : CADAccess.FilerObject
     {
-        public global::System.Guid GetUniqueId() { return default; }
     }
 }

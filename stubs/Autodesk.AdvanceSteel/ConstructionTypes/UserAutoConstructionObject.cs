@@ -1,56 +1,141 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.ConstructionTypes.UserAutoConstructionObject, with the members its callers use.
+// Stand-in for the steel modelling library: a steel connection (joint) made by a rule on its input objects, with its parameters and its design data. The steel engine is not rebuilt: the joint keeps its inputs and parameters but builds no plates or bolts, and no joint design module runs.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.CADLink.Database;
+using Autodesk.AdvanceSteel.DocumentManagement;
+using Autodesk.AdvanceSteel.Geometry;
+using Autodesk.AdvanceSteel.StructuralAnalysis;
+
 namespace Autodesk.AdvanceSteel.ConstructionTypes
 {
-    public partial class UserAutoConstructionObject : global::Autodesk.AdvanceSteel.ConstructionTypes.AutoConstructionObject
+    [Serializable]
+    public class UserAutoConstructionObject : AutoConstructionObject, IDisposable
     {
+        private readonly Dictionary<string, IFiler> m_moduleData = new Dictionary<string, IFiler>();
+        private readonly Dictionary<string, List<Effort>> m_efforts = new Dictionary<string, List<Effort>>();
+        private readonly List<Point3d> m_inputPoints = new List<Point3d>();
+        private IFiler m_parameters = new Filer();
+        private string m_reportPath = Path.GetTempPath();
+        private string m_lastReport = string.Empty;
+
         /// <summary>A handler of an event about one object of a database.</summary>
-        public delegate void ObjectEventHandler(global::Autodesk.AdvanceSteel.DocumentManagement.OpenDatabase db, global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId id);
-        public dynamic CheckStatus { get; set; }
-        public UserAutoConstructionObject() { }
-        /// <summary>A new joint of the given rule type on the drivers, with its parameters.</summary>
-        public UserAutoConstructionObject(string runName, global::System.Collections.Generic.List<global::System.Tuple<global::Autodesk.AdvanceSteel.CADAccess.FilerObject, global::Autodesk.AdvanceSteel.Geometry.Point3d>> drivers, global::Autodesk.AdvanceSteel.ConstructionTypes.IFiler parameters, object creationOptions) { }
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADAccess.FilerObject> InputObjects { get; set; }
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADAccess.FilerObject> CreatedObjects { get; set; }
-        public string GetLastReportFilename(bool p0) { return default; }
-        public string NewRuleTypeRunName { get; set; }
-        public bool UseDetailedTorsors { get; set; }
-        public string NSAModuleName { get; set; }
-        public string NSAModuleStandard { get; set; }
-        public global::Autodesk.AdvanceSteel.ConstructionTypes.IFiler SaveNSAModuleFiler(object p0) { return default; }
-        public global::Autodesk.AdvanceSteel.ConstructionTypes.IFiler Save() { return default; }
-        public void Load(global::Autodesk.AdvanceSteel.ConstructionTypes.IFiler p0) { }
-        public void markChanged() { }
-        public global::Autodesk.AdvanceSteel.StructuralAnalysis.Effort[] GetNSAModuleEfforts(string p0, string p1) { return new global::Autodesk.AdvanceSteel.StructuralAnalysis.Effort[0]; }
-        public void LoadNSAModuleFiler(string p0, global::Autodesk.AdvanceSteel.ConstructionTypes.IFiler p1) { }
-        public void Dispose() { }
-        public void WriteToDb() { }
-        public global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId Id { get; set; }
-        public bool UpdateWhenDriverFeatChanged { get; set; }
-        public static event global::Autodesk.AdvanceSteel.ConstructionTypes.UserAutoConstructionObject.ObjectEventHandler UpdateFailed;
-        public static event global::Autodesk.AdvanceSteel.ConstructionTypes.UserAutoConstructionObject.ObjectEventHandler QueryFailed;
-        public static event global::Autodesk.AdvanceSteel.ConstructionTypes.UserAutoConstructionObject.ObjectEventHandler BeginUpdate;
-        public UserAutoConstructionObject(string p0, global::System.Collections.Generic.List<global::System.Tuple<global::Autodesk.AdvanceSteel.CADAccess.FilerObject, global::Autodesk.AdvanceSteel.Geometry.Point3d>> p1, global::Autodesk.AdvanceSteel.ConstructionTypes.IFiler p2, global::System.Guid p3) { }
-        public void GetAvailableDesignModules(out global::System.Collections.Generic.Dictionary<string, string> p0, out string p1) { p0 = default; p1 = default; }
-        public string NSAModuleInternalName { get; set; }
-        public void AddNSAModuleEffort(string p0, string p1, global::Autodesk.AdvanceSteel.StructuralAnalysis.Effort p2) { }
-        public void DelFromDb() { }
-        public void UpdateDrivenConstruction() { }
-        public void RemoveNSAModuleEfforts(string p0, string p1) { }
-        public void markChanged(bool p0) { }
-        public void SetOutputReportPath(string p0) { }
-        public dynamic CheckJoint(object p0, out string p1, out string p2) { p1 = default; p2 = default; return default; }
-        public dynamic PresizeJoint(object p0, out string p1, out string p2) { p1 = default; p2 = default; return default; }
-        public UserAutoConstructionObject(string p0, global::System.Collections.Generic.List<global::System.Tuple<global::Autodesk.AdvanceSteel.CADAccess.FilerObject, global::Autodesk.AdvanceSteel.Geometry.Point3d>> p1, global::Autodesk.AdvanceSteel.ConstructionTypes.IFiler p2, global::System.Guid p3, global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.Geometry.Point3d> p4) { }
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> Drivens { get; set; }
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> Drivers { get; set; }
+        public delegate void ObjectEventHandler(OpenDatabase db, ObjectId id);
+
+        public static event ObjectEventHandler UpdateFailed;
+        public static event ObjectEventHandler QueryFailed;
+        public static event ObjectEventHandler BeginUpdate;
+
         public enum NodeStatus
         {
             None,
             UnitError,
+            SuccessCheck,
+            FailedCheck,
             CalculationWarning,
             CalculationError,
-            FailedCheck,
-            SuccessCheck,
+        }
+
+        public UserAutoConstructionObject() { }
+
+        /// <summary>A new joint of the rule on its input objects (each with the point it was picked at), written to the current database; without a unique id it gets a new one.</summary>
+        public UserAutoConstructionObject(string runName, List<Tuple<FilerObject, Point3d>> inputs, IFiler parameters, Guid? uniqueId)
+            : this(runName, inputs, parameters, uniqueId, null) { }
+
+        public UserAutoConstructionObject(string runName, List<Tuple<FilerObject, Point3d>> inputs, IFiler parameters, Guid? uniqueId, List<Point3d> additionalInputPoints)
+        {
+            NewRuleTypeRunName = runName;
+            Drivers = inputs.Select(i => i.Item1.GetObjectId()).ToList();
+            if (parameters != null)
+                m_parameters = parameters.GetCopy();
+            if (additionalInputPoints != null)
+                m_inputPoints.AddRange(additionalInputPoints.Select(p => new Point3d(p)));
+            if (uniqueId.HasValue)
+                SetUniqueId(uniqueId.Value);
+            WriteToDb();
+            UpdateDrivenConstruction();
+        }
+
+        public ObjectId Id => GetObjectId();
+        public string NewRuleTypeRunName { get; set; }
+        public bool UseDetailedTorsors { get; set; }
+        public string NSAModuleName { get; set; } = string.Empty;
+        public string NSAModuleStandard { get; set; } = string.Empty;
+        public string NSAModuleInternalName { get; set; } = string.Empty;
+        public bool UpdateWhenDriverFeatChanged { get; set; }
+        public NodeStatus CheckStatus { get; set; }
+
+        public IEnumerable<FilerObject> InputObjects => Resolve(Drivers).ToList();
+        public IEnumerable<FilerObject> CreatedObjects => Resolve(Drivens).ToList();
+
+        /// <summary>The joint's parameters.</summary>
+        public IFiler Save() => m_parameters.GetCopy();
+
+        public void Load(IFiler parameters) => m_parameters = parameters.GetCopy();
+
+        public void markChanged() => MarkModified();
+        public void markChanged(bool changed)
+        {
+            if (changed)
+                MarkModified();
+        }
+
+        /// <summary>Rebuilds the joint on its inputs: tells that the update begins, and that it failed when an input is gone.</summary>
+        public void UpdateDrivenConstruction()
+        {
+            var db = Database?.OpenDatabase;
+            BeginUpdate?.Invoke(db, GetObjectId());
+            if (InputObjects.Count() < Drivers.Count())
+                UpdateFailed?.Invoke(db, GetObjectId());
+            else
+                Update();
+        }
+
+        public IFiler SaveNSAModuleFiler(string moduleKey) => m_moduleData.TryGetValue(moduleKey, out var data) ? data.GetCopy() : new Filer();
+
+        public void LoadNSAModuleFiler(string moduleKey, IFiler data) => m_moduleData[moduleKey] = data.GetCopy();
+
+        public void AddNSAModuleEffort(string standard, string module, Effort effort)
+        {
+            if (!m_efforts.TryGetValue(module + "@" + standard, out var efforts))
+                m_efforts[module + "@" + standard] = efforts = new List<Effort>();
+            efforts.Add(effort.GetCopy());
+        }
+
+        public void RemoveNSAModuleEfforts(string standard, string module) => m_efforts.Remove(module + "@" + standard);
+
+        public Effort[] GetNSAModuleEfforts(string module, string standard) =>
+            m_efforts.TryGetValue(module + "@" + standard, out var efforts) ? efforts.Select(e => e.GetCopy()).ToArray() : new Effort[0];
+
+        /// <summary>The design modules the engine offers for the joint's rule; no module is installed with the stand-in.</summary>
+        public void GetAvailableDesignModules(out Dictionary<string, string> modules, out string defaultModule)
+        {
+            modules = new Dictionary<string, string>();
+            defaultModule = string.Empty;
+        }
+
+        public void SetOutputReportPath(string path) => m_reportPath = path;
+
+        public string GetLastReportFilename(bool preview) => m_lastReport;
+
+        public NodeStatus CheckJoint(IStressModuleJoint joint, out string report, out string resume) => RunDesign("check", out report, out resume);
+
+        public NodeStatus PresizeJoint(IStressModuleJoint joint, out string report, out string resume) => RunDesign("presize", out report, out resume);
+
+        public void Dispose() { }
+
+        /// <summary>No design module runs here: the report says so and lists the efforts the joint holds for its module; the status is a calculation error.</summary>
+        private NodeStatus RunDesign(string what, out string report, out string resume)
+        {
+            var efforts = GetNSAModuleEfforts(NSAModuleName, NSAModuleStandard);
+            resume = $"No joint design module is available to {what} {NewRuleTypeRunName} ({NSAModuleName} {NSAModuleStandard}).";
+            report = Path.Combine(m_reportPath, GetUniqueId() + "." + what + ".txt");
+            File.WriteAllLines(report, new[] { resume }.Concat(efforts.Select(e => $"{e.LoadCaseName}: F=({e.Fx}, {e.Fy}, {e.Fz}) M=({e.Mx}, {e.My}, {e.Mz})")));
+            m_lastReport = report;
+            CheckStatus = NodeStatus.CalculationError;
+            return CheckStatus;
         }
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.DevUtilities.IAssertHnd, with the members its callers use.
+// Stand-in for the steel modelling library: a handler the steel core reports its failed assertions to.
 namespace Autodesk.AdvanceSteel.DevUtilities
 {
     public interface IAssertHnd
     {
+        void Assert(string message, string file, uint line);
     }
 }

@@ -1,13 +1,34 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.DocumentManagement.DocumentAccess, with the members its callers use.
+// Stand-in for the steel modelling library: access to a steel document for the length of a change; its document is current meanwhile, and its changes can be thrown away.
+using System;
+
 namespace Autodesk.AdvanceSteel.DocumentManagement
 {
-    public partial class DocumentAccess : global::System.IDisposable
+    public class DocumentAccess : IDisposable
     {
-        public DocumentAccess() { }
-        public DocumentAccess(global::Autodesk.AdvanceSteel.DocumentManagement.Document p0, bool p1, bool p2) { }
-        public void Dispose() { }
-        public DocumentAccess(global::Autodesk.AdvanceSteel.DocumentManagement.Document p0, bool p1) { }
+        private readonly Document m_previous;
+        private readonly Document m_document;
+        private readonly byte[] m_before;
+
+        public DocumentAccess(Document document, bool readOnly) : this(document, readOnly, false) { }
+
+        public DocumentAccess(Document document, bool readOnly, bool noUndo)
+        {
+            m_previous = DocumentManager.GetCurrentDocument();
+            m_document = document;
+            DocumentManager.SetCurrentDocument(document);
+            if (!readOnly && document?.CurrentCADDatabase != null)
+                m_before = document.CurrentCADDatabase.Snapshot();
+        }
+
         public void Commit() { }
-        public void DiscardAllChanges() { }
+
+        /// <summary>Puts the document's database back as it stood when the access began.</summary>
+        public void DiscardAllChanges()
+        {
+            if (m_before != null)
+                m_document.CurrentCADDatabase.Restore(m_before);
+        }
+
+        public void Dispose() => DocumentManager.SetCurrentDocument(m_previous);
     }
 }

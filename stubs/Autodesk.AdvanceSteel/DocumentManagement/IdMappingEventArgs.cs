@@ -1,7 +1,13 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.DocumentManagement.IdMappingEventArgs, with the members its callers use.
+// Stand-in for the steel modelling library: objects were inserted into a database from another; the ids of the sources with the ids of their copies.
+using System;
+using Autodesk.AutoCAD.DatabaseServices;
+
 namespace Autodesk.AdvanceSteel.DocumentManagement
 {
-    public partial class IdMappingEventArgs
+    public class IdMappingEventArgs : EventArgs
     {
+        public IdMappingEventArgs(IdMapping idMap) { IdMap = idMap; }
+
+        public IdMapping IdMap { get; }
     }
 }

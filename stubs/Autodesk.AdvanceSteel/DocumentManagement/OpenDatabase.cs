@@ -1,20 +1,48 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.DocumentManagement.OpenDatabase, with the members its callers use.
+// Stand-in for the steel modelling library: the steel view of a drawing database; finds its objects and tells when they are added, changed or erased.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.CADLink.Database;
+using Autodesk.AdvanceSteel.ExternalDb;
+
 namespace Autodesk.AdvanceSteel.DocumentManagement
 {
-    public partial class OpenDatabase : global::System.IDisposable
+    public class OpenDatabase : IDisposable
     {
-        private readonly global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> m_objectIds = new global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId>();
-        /// <summary>The ids of the database's objects (the filter is not applied: the stand-in keeps no object classes).</summary>
-        public global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> GetObjectIds(global::Autodesk.AdvanceSteel.CADAccess.ClassTypeFilter filter) => new global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId>(m_objectIds);
-        public dynamic CADDatabase { get; set; }
-        public event global::System.EventHandler<global::Autodesk.AdvanceSteel.DocumentManagement.IdMappingEventArgs> ObjectsInserted;
-        public dynamic getFilerObjectIdFromHandle(object p0) { return default; }
-        public dynamic getUidDictionary() { return default; }
-        public global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId getObjectIdFromHandle(string p0) { return default; }
-        public event global::System.EventHandler<global::Autodesk.AdvanceSteel.CADLink.Database.DatabaseEventArgs> ObjectAppended;
-        public event global::System.EventHandler<global::Autodesk.AdvanceSteel.CADLink.Database.DatabaseEventArgs> ObjectModified;
-        public event global::System.EventHandler<global::Autodesk.AdvanceSteel.CADLink.Database.DatabaseEventArgs> ObjectErased;
-        public event global::System.EventHandler<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectsTransferredEventArgs> ObjectsTransferred;
+        internal OpenDatabase(AutoCAD.DatabaseServices.Database database) { CADDatabase = (CADLink.Database.Database)database; }
+
+        public CADLink.Database.Database CADDatabase { get; }
+
+        public event EventHandler<DatabaseEventArgs> ObjectAppended;
+        public event EventHandler<DatabaseEventArgs> ObjectModified;
+        public event EventHandler<DatabaseEventArgs> ObjectErased;
+        public event EventHandler<ObjectsTransferredEventArgs> ObjectsTransferred;
+        public event EventHandler<IdMappingEventArgs> ObjectsInserted;
+
+        /// <summary>The ids of the database's objects that the filter accepts.</summary>
+        public List<ObjectId> GetObjectIds(ClassTypeFilter filter) =>
+            CADDatabase.Objects.Where(o => filter == null || filter.Filter(o.Type()) != 0).Select(o => o.GetObjectId()).ToList();
+
+        /// <summary>The id of the object of that handle; the null id when the database holds none.</summary>
+        public ObjectId getObjectIdFromHandle(string handle)
+        {
+            var id = ObjectId.FromHandle(handle);
+            return CADDatabase.Find(id.Value) != null ? id : ObjectId.kNull;
+        }
+
+        public ObjectId getFilerObjectIdFromHandle(string handle) => getObjectIdFromHandle(handle);
+
+        /// <summary>The unique ids of the database's objects with their handles.</summary>
+        public UidDictionary getUidDictionary() => new UidDictionary(CADDatabase);
+
+        internal void RaiseAppended(FilerObject obj) => ObjectAppended?.Invoke(this, new DatabaseEventArgs(CADDatabase, obj));
+        internal void RaiseModified(FilerObject obj) => ObjectModified?.Invoke(this, new DatabaseEventArgs(CADDatabase, obj));
+        internal void RaiseErased(FilerObject obj) => ObjectErased?.Invoke(this, new DatabaseEventArgs(CADDatabase, obj));
+        internal void RaiseTransferred(FilerObject objOld, FilerObject objNew) => ObjectsTransferred?.Invoke(this, new ObjectsTransferredEventArgs(CADDatabase, objOld, objNew));
+        internal void RaiseInserted(AutoCAD.DatabaseServices.IdMapping idMap) => ObjectsInserted?.Invoke(this, new IdMappingEventArgs(idMap));
+
+        /// <summary>Lets go of this view; the database stays open.</summary>
         public void Dispose() { }
     }
 }

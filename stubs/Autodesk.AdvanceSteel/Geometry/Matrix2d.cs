@@ -1,7 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Geometry.Matrix2d, with the members its callers use.
+// Stand-in for the steel modelling library: a coordinate system in a plane; its callers only make the identity.
+using System;
+
 namespace Autodesk.AdvanceSteel.Geometry
 {
-    public partial class Matrix2d
+    [Serializable]
+    public class Matrix2d
     {
     }
 }

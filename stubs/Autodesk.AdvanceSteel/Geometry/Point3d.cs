@@ -1,8 +1,9 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Geometry.Point3d, a 3D point with its arithmetic (model units: mm).
+// Stand-in for the steel modelling library: a point, with its arithmetic.
 using System;
 
 namespace Autodesk.AdvanceSteel.Geometry
 {
+    [Serializable]
     public class Point3d : IDisposable
     {
         public Point3d() { }
@@ -29,7 +30,8 @@ namespace Autodesk.AdvanceSteel.Geometry
         }
         /// <summary>The point with its coordinates read as feet and given in millimetres.</summary>
         public Point3d ScaleToMM() => new Point3d(x * 304.8, y * 304.8, z * 304.8);
-        public bool IsEqualTo(Point3d p, double tolerance = 1e-6) => DistanceTo(p) <= tolerance;
+        public bool IsEqualTo(Point3d p) => IsEqualTo(p, new Tol());
+        public bool IsEqualTo(Point3d p, Tol tolerance) => DistanceTo(p) <= tolerance.EqualPoint;
         public void Dispose() { }
 
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.x + v.x, p.y + v.y, p.z + v.z);

@@ -1,8 +1,9 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Geometry.Vector3d, a 3D vector with its arithmetic (model units: mm).
+// Stand-in for the steel modelling library: a vector, with its arithmetic.
 using System;
 
 namespace Autodesk.AdvanceSteel.Geometry
 {
+    [Serializable]
     public class Vector3d
     {
         private const double Tolerance = 1e-9;
@@ -29,6 +30,7 @@ namespace Autodesk.AdvanceSteel.Geometry
         /// <summary>A unit vector perpendicular to this one.</summary>
         public Vector3d GetPerpVector() => (Math.Abs(z) < 0.9 * GetLength() ? CrossProduct(kZAxis) : CrossProduct(kXAxis)).Normalize();
         public Vector3d Negate() { x = -x; y = -y; z = -z; return this; }
+        public bool IsEqualTo(Vector3d v, Tol tolerance) => (this - v).GetLength() <= tolerance.EqualVector;
 
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);

@@ -1,20 +1,34 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Geometry.VertexInfo, with the members its callers use.
+// Stand-in for the steel modelling library: what a polyline's segment from a vertex is: straight, or an arc (its radius, center and normal).
+using System;
+
 namespace Autodesk.AdvanceSteel.Geometry
 {
-    public partial class VertexInfo
+    [Serializable]
+    public class VertexInfo
     {
-        public VertexInfo() { }
-        public dynamic Type { get; set; }
-        public double Radius { get; set; }
-        public dynamic Center { get; set; }
-        public dynamic Normal { get; set; }
         public enum VertexInfoType
         {
             Invalid,
             Arc,
             BordesBulgeCenter,
         }
-        public static global::Autodesk.AdvanceSteel.Geometry.VertexInfo kNone { get; set; }
-        public VertexInfo(double p0, global::Autodesk.AdvanceSteel.Geometry.Point3d p1, global::Autodesk.AdvanceSteel.Geometry.Vector3d p2) { }
+
+        public VertexInfo() { }
+
+        public VertexInfo(double radius, Point3d center, Vector3d normal)
+        {
+            Type = VertexInfoType.BordesBulgeCenter;
+            Radius = radius;
+            Center = new Point3d(center);
+            Normal = new Vector3d(normal);
+        }
+
+        /// <summary>A straight segment.</summary>
+        public static VertexInfo kNone => new VertexInfo();
+
+        public VertexInfoType Type { get; set; } = VertexInfoType.Invalid;
+        public double Radius { get; set; }
+        public Point3d Center { get; set; }
+        public Vector3d Normal { get; set; }
     }
 }

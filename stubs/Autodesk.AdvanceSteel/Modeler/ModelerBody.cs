@@ -1,7 +1,9 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modeler.ModelerBody, with the members its callers use.
+// Stand-in for the steel modelling library: a solid body of the modeler; no modeler runs here, so a body holds no solid.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modeler
 {
-    public partial class ModelerBody
+    public class ModelerBody : IDisposable
     {
         public void Dispose() { }
     }

@@ -1,8 +1,17 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ASAssemblyLocator, with the members its callers use.
+// Stand-in for the steel modelling library: the folders the joint assemblies are looked for in.
+using System.Collections.Generic;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ASAssemblyLocator
+    public static class ASAssemblyLocator
     {
-        public static void AddSearchPaths(string p0) { }
+        /// <summary>Stand-in plumbing: the folders added, in order.</summary>
+        public static List<string> SearchPaths { get; } = new List<string>();
+
+        public static void AddSearchPaths(string path)
+        {
+            if (!SearchPaths.Contains(path))
+                SearchPaths.Add(path);
+        }
     }
 }

@@ -1,46 +1,61 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.AnchorPattern, with the members its callers use.
+// Stand-in for the steel modelling library: an anchor bolt pattern, on a circle or in a rectangle, with its arrangement.
+using System;
+using Autodesk.AdvanceSteel.Arrangement;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class AnchorPattern : global::Autodesk.AdvanceSteel.Modelling.ScrewBoltPattern
+    [Serializable]
+    public class AnchorPattern : ScrewBoltPattern
     {
-        public AnchorPattern() { }
-        public dynamic ArrangerType { get; set; }
-        public dynamic BoundedSide { get; set; }
-        public int NumberOfScrews { get; set; }
-        public double Radius { get; set; }
-        public int Nx { get; set; }
-        public int Ny { get; set; }
-        public global::Autodesk.AdvanceSteel.CADAccess.Matrix3d CS { get; set; }
-        public void SetArrangerLength(double p0) { }
-        public void SetArrangerHeight(double p0) { }
-        public double Dx { get; set; }
-        public double Wx { get; set; }
-        public double Dy { get; set; }
-        public double Wy { get; set; }
-        public void SetCS(global::Autodesk.AdvanceSteel.CADAccess.Matrix3d p0) { }
-        public AnchorPattern(object p0, global::Autodesk.AdvanceSteel.Geometry.Vector3d p1, object p2) { }
-        public void SetNumberOfScrews(int p0) { }
-        public AnchorPattern(global::Autodesk.AdvanceSteel.Geometry.Point3d p0, global::Autodesk.AdvanceSteel.Geometry.Point3d p1, global::Autodesk.AdvanceSteel.Geometry.Vector3d p2, object p3) { }
-        public void WriteToDb() { }
-        public void Connect(global::Autodesk.AdvanceSteel.CADAccess.FilerObject[] p0) { }
-        public dynamic OrientationType { get; set; }
-        public string Standard { get; set; }
-        public string Grade { get; set; }
-        public string Assembly { get; set; }
-        public double ScrewDiameter { get; set; }
-        public double ScrewLength { get; set; }
-        public dynamic GetUniqueId() { return default; }
-        public global::Autodesk.AdvanceSteel.Geometry.Point3d Center { get; set; }
-        public global::Autodesk.AdvanceSteel.Geometry.Vector3d XDirection { get; set; }
-        public global::Autodesk.AdvanceSteel.Geometry.Vector3d YDirection { get; set; }
-        public global::Autodesk.AdvanceSteel.Geometry.Vector3d Normal { get; set; }
         public enum eOrientationType
         {
             kVertical,
         }
-        public enum eBoundedSide
+
+        /// <summary>The sides an anchor pattern's arrangement can be bounded on, as the arranger names them.</summary>
+        public static class eBoundedSide
         {
-            kUpSide,
+            public const Arranger.eBoundedSide kUpSide = Arranger.eBoundedSide.kUpSide;
         }
+
+        public AnchorPattern() { }
+
+        /// <summary>Anchors on a circle around the center.</summary>
+        public AnchorPattern(Point3d center, Vector3d xDirection, Vector3d yDirection) : base(center, xDirection, yDirection)
+        {
+            ArrangerType = Arranger.eArrangerType.kCircleArranger;
+        }
+
+        /// <summary>Anchors in the rectangle of the two opposite corners.</summary>
+        public AnchorPattern(Point3d corner, Point3d oppositeCorner, Vector3d xDirection, Vector3d yDirection)
+            : base(corner + (oppositeCorner - corner) * 0.5, xDirection, yDirection)
+        {
+            ArrangerType = Arranger.eArrangerType.kFinitRectangularArranger;
+            var diagonal = oppositeCorner - corner;
+            ArrangerLength = Math.Abs(diagonal.DotProduct(new Vector3d(xDirection).Normalize()));
+            ArrangerHeight = Math.Abs(diagonal.DotProduct(new Vector3d(yDirection).Normalize()));
+        }
+
+        public new Arranger.eArrangerType ArrangerType { get; set; }
+        public Arranger.eBoundedSide BoundedSide { get; set; }
+        public eOrientationType OrientationType { get; set; }
+        public string Assembly { get; set; }
+        public int NumberOfScrews { get; set; } = 4;
+        public double Radius { get; set; } = 100.0;
+        public int Nx { get; set; } = 2;
+        public int Ny { get; set; } = 2;
+        public double Dx { get; set; } = 100.0;
+        public double Dy { get; set; } = 100.0;
+        public double Wx { get; set; }
+        public double Wy { get; set; }
+        public double ArrangerLength { get; private set; }
+        public double ArrangerHeight { get; private set; }
+
+        public override eObjectType Type() => eObjectType.kAnchorPattern;
+
+        public void SetNumberOfScrews(int count) => NumberOfScrews = count;
+        public void SetArrangerLength(double length) => ArrangerLength = length;
+        public void SetArrangerHeight(double height) => ArrangerHeight = height;
     }
 }

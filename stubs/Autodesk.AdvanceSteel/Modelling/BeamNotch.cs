@@ -1,17 +1,27 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.BeamNotch, with the members its callers use.
+// Stand-in for the steel modelling library: a notch (cope) of a beam end: its reference length and depth and its corner.
+using System;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class BeamNotch : global::Autodesk.AdvanceSteel.ConstructionTypes.FeatureObject
+    [Serializable]
+    public class BeamNotch : FeatureObject
     {
-        public dynamic CornerType { get; set; }
-        public void SetCorner(object p0, object p1) { }
-        public dynamic ReferenceLength { get; set; }
-        public dynamic ReferenceDepth { get; set; }
-        public dynamic CornerRadius { get; set; }
         public enum eBeamNotchCornerType
         {
             Round,
             Back,
+        }
+
+        public double ReferenceLength { get; set; }
+        public double ReferenceDepth { get; set; }
+        public eBeamNotchCornerType CornerType { get; private set; } = eBeamNotchCornerType.Back;
+        public double CornerRadius { get; private set; }
+
+        public void SetCorner(eBeamNotchCornerType cornerType, double radius)
+        {
+            CornerType = cornerType;
+            CornerRadius = radius;
         }
     }
 }

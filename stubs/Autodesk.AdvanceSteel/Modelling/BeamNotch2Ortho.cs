@@ -1,7 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.BeamNotch2Ortho, with the members its callers use.
+// Stand-in for the steel modelling library: an orthogonal cope of a beam end.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class BeamNotch2Ortho
+    [Serializable]
+    public class BeamNotch2Ortho : BeamNotch
     {
     }
 }

@@ -1,18 +1,32 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.BeamNotchEx, with the members its callers use.
+// Stand-in for the steel modelling library: a cope of a beam end on one side, with its rotations.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class BeamNotchEx : global::Autodesk.AdvanceSteel.Modelling.BeamNotch
+    [Serializable]
+    public class BeamNotchEx : BeamNotch
     {
-        public BeamNotchEx() { }
-        public BeamNotchEx(object p0, object p1, double p2, double p3) { }
-        public object XAngle { get; set; }
-        public dynamic XRotation { get; set; }
-        public object ZAngle { get; set; }
-        public object AxisAngle { get; set; }
         public enum eXRotation
         {
             X,
             Y,
         }
+
+        public BeamNotchEx() { }
+
+        public BeamNotchEx(Beam.eEnd end, Beam.eSide side, double length, double depth)
+        {
+            End = end;
+            Side = side;
+            ReferenceLength = length;
+            ReferenceDepth = depth;
+        }
+
+        public Beam.eEnd End { get; }
+        public Beam.eSide Side { get; }
+        public double XAngle { get; set; }
+        public eXRotation XRotation { get; set; }
+        public double ZAngle { get; set; }
+        public double AxisAngle { get; set; }
     }
 }

@@ -1,14 +1,17 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.CircleScrewBoltPattern, with the members its callers use.
+// Stand-in for the steel modelling library: bolts on a circle around a center.
+using System;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class CircleScrewBoltPattern : global::Autodesk.AdvanceSteel.Modelling.ScrewBoltPattern
+    [Serializable]
+    public class CircleScrewBoltPattern : ScrewBoltPattern
     {
         public CircleScrewBoltPattern() { }
-        public double Radius { get; set; }
-        public global::Autodesk.AdvanceSteel.CADAccess.Matrix3d CS { get; set; }
-        public void SetCS(global::Autodesk.AdvanceSteel.CADAccess.Matrix3d p0) { }
-        public object DrivingPassiveConstructionObject { get; set; }
-        public CircleScrewBoltPattern(object p0, global::Autodesk.AdvanceSteel.Geometry.Vector3d p1, object p2) { }
-        public int NumberOfScrews { get; set; }
+
+        public CircleScrewBoltPattern(Point3d center, Vector3d xDirection, Vector3d yDirection) : base(center, xDirection, yDirection) { }
+
+        public double Radius { get; set; } = 100.0;
+        public int NumberOfScrews { get; set; } = 4;
     }
 }

@@ -1,7 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ConcreteBeam, with the members its callers use.
+// Stand-in for the steel modelling library: a concrete beam.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ConcreteBeam : global::Autodesk.AdvanceSteel.Modelling.Beam
+    [Serializable]
+    public class ConcreteBeam : Beam
     {
     }
 }

@@ -1,9 +1,21 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ConnectionHoleBeam, with the members its callers use.
+// Stand-in for the steel modelling library: holes in a beam, placed from one of its ends.
+using System;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.Connection;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ConnectionHoleBeam : global::Autodesk.AdvanceSteel.Connection.ConnectionHoleFeature
+    [Serializable]
+    public class ConnectionHoleBeam : ConnectionHoleFeature
     {
         public ConnectionHoleBeam() { }
-        public ConnectionHoleBeam(global::Autodesk.AdvanceSteel.Modelling.Beam p0, global::Autodesk.AdvanceSteel.CADAccess.Matrix3d p1, object p2) { }
+
+        public ConnectionHoleBeam(Beam beam, Matrix3d coordinateSystem, Beam.eEnd referenceEnd)
+        {
+            CS = coordinateSystem;
+            ReferenceEnd = referenceEnd;
+        }
+
+        public Beam.eEnd ReferenceEnd { get; }
     }
 }

@@ -1,9 +1,19 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ConnectionHolePlate, with the members its callers use.
+// Stand-in for the steel modelling library: holes in a plate.
+using System;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.Connection;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ConnectionHolePlate : global::Autodesk.AdvanceSteel.Connection.ConnectionHoleFeature
+    [Serializable]
+    public class ConnectionHolePlate : ConnectionHoleFeature
     {
         public ConnectionHolePlate() { }
-        public ConnectionHolePlate(global::Autodesk.AdvanceSteel.Modelling.Plate p0, global::Autodesk.AdvanceSteel.CADAccess.Matrix3d p1) { }
+
+        public ConnectionHolePlate(Plate plate, Matrix3d coordinateSystem)
+        {
+            CS = coordinateSystem;
+            Depth = plate.Thickness;
+        }
     }
 }

@@ -1,8 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ConstructionRule, with the members its callers use.
+// Stand-in for the steel modelling library: the rule a joint is built by.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ConstructionRule : global::Autodesk.AdvanceSteel.CADAccess.FilerObject
+    [Serializable]
+    public class ConstructionRule : CADAccess.FilerObject
     {
-        public global::System.Guid GetUniqueId() { return default; }
     }
 }

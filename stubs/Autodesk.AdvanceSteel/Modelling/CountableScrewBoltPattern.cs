@@ -1,14 +1,19 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.CountableScrewBoltPattern, with the members its callers use.
+// Stand-in for the steel modelling library: a bolt pattern of rows and columns, counted and spaced.
+using System;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class CountableScrewBoltPattern : global::Autodesk.AdvanceSteel.Modelling.ScrewBoltPattern
+    [Serializable]
+    public class CountableScrewBoltPattern : ScrewBoltPattern
     {
-        public object DrivingPassiveConstructionObject { get; set; }
-        public int Nx { get; set; }
-        public int Ny { get; set; }
-        public global::Autodesk.AdvanceSteel.CADAccess.Matrix3d CS { get; set; }
-        public void SetCS(global::Autodesk.AdvanceSteel.CADAccess.Matrix3d p0) { }
-        public double Dx { get; set; }
-        public double Dy { get; set; }
+        protected CountableScrewBoltPattern() { }
+
+        protected CountableScrewBoltPattern(Point3d center, Vector3d xDirection, Vector3d yDirection) : base(center, xDirection, yDirection) { }
+
+        public int Nx { get; set; } = 2;
+        public int Ny { get; set; } = 2;
+        public double Dx { get; set; } = 70.0;
+        public double Dy { get; set; } = 70.0;
     }
 }

@@ -1,8 +1,14 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ExtendedHole, with the members its callers use.
+// Stand-in for the steel modelling library: a countersunk or tapped hole.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ExtendedHole : global::Autodesk.AdvanceSteel.Modelling.Hole
+    [Serializable]
+    public class ExtendedHole : Hole
     {
+        public ExtendedHole(double diameter) : base(diameter) { }
+
+        public override eHoleType Type => eHoleType.kLongExtended;
         public double Alpha_e { get; set; }
         public double SunkDepth { get; set; }
         public bool IsTappingRight { get; set; }

@@ -1,8 +1,16 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.FoldedPlate, with the members its callers use.
+// Stand-in for the steel modelling library: a folded plate, plates joined by fold relations.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class FoldedPlate : global::Autodesk.AdvanceSteel.Modelling.Plate
+    [Serializable]
+    public class FoldedPlate : Plate
     {
-        public global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.Modelling.PlateFoldRelation> GetAllFoldRelations() { return new global::System.Collections.Generic.List<global::Autodesk.AdvanceSteel.Modelling.PlateFoldRelation>(); }
+        public List<PlateFoldRelation> GetAllFoldRelations() =>
+            (Database?.Objects ?? Enumerable.Empty<CADAccess.FilerObject>()).OfType<PlateFoldRelation>().Where(r => r.FoldedPlateParent == this).ToList();
+
+        public override void Accept(VisitorBase visitor) => visitor.visit_FoldedPlate(this);
     }
 }

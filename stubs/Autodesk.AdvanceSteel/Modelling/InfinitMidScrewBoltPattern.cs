@@ -1,7 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.InfinitMidScrewBoltPattern, with the members its callers use.
+// Stand-in for the steel modelling library: a bolt pattern of rows and columns around a middle point.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class InfinitMidScrewBoltPattern : global::Autodesk.AdvanceSteel.Modelling.ScrewBoltPattern
+    [Serializable]
+    public class InfinitMidScrewBoltPattern : CountableScrewBoltPattern
     {
     }
 }

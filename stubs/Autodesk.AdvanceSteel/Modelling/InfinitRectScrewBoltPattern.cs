@@ -1,7 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.InfinitRectScrewBoltPattern, with the members its callers use.
+// Stand-in for the steel modelling library: a bolt pattern of rows and columns from a corner, with edge distances.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class InfinitRectScrewBoltPattern : global::Autodesk.AdvanceSteel.Modelling.CountableScrewBoltPattern
+    [Serializable]
+    public class InfinitRectScrewBoltPattern : CountableScrewBoltPattern
     {
         public double Wx { get; set; }
         public double Wy { get; set; }

@@ -1,9 +1,22 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.MainAlias, with the members its callers use.
+// Stand-in for the steel modelling library: a member of the host model as the steel model sees it; finds the parts joined to it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AdvanceSteel.CADLink.Database;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class MainAlias : global::Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement
+    [Serializable]
+    public class MainAlias : AtomicElement
     {
-        public void GetConnectedObjects(out global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> p0, object p1) { p0 = default; }
         public double Volume { get; set; }
+
+        /// <summary>The parts joined to the member, by the joints it drives (main member location only).</summary>
+        public void GetConnectedObjects(out IEnumerable<ObjectId> connectedObjects, eAssemblyLocation location)
+        {
+            GetConnectedElements(out var connected);
+            connectedObjects = connected.ToList();
+        }
     }
 }

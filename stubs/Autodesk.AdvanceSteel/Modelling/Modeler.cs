@@ -1,8 +1,14 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.Modeler, with the members its callers use.
+// Stand-in for the steel modelling library: the solid modeler's settings, the body context a contour is taken in.
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class Modeler
+    public static class Modeler
     {
-        public static dynamic BodyContext { get; set; }
+        public static class BodyContext
+        {
+            public enum eBodyContext
+            {
+                kModelBC,
+            }
+        }
     }
 }

@@ -1,10 +1,12 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.PaletteCategory, with the members its callers use.
+// Stand-in for the steel modelling library: a category of the connection palette, its name, image and connection types.
+using System.Collections.Generic;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class PaletteCategory
+    public class PaletteCategory
     {
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.Revit.DB.PaletteItem> Items { get; set; }
-        public dynamic Name { get; set; }
-        public dynamic Image { get; set; }
+        public string Name { get; set; }
+        public string Image { get; set; }
+        public List<PaletteItem> Items { get; set; } = new List<PaletteItem>();
     }
 }

@@ -1,11 +1,13 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.PaletteData, with the members its callers use.
+// Stand-in for the steel modelling library: the connection palette file (its XML form): resource libraries, categories and the joints' folder.
+using System.Collections.Generic;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class PaletteData
+    public class PaletteData
     {
-        public string ResourceDll { get; set; }
-        public string PreviewResourceDll { get; set; }
-        public global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.Modelling.PaletteCategory> Categories { get; set; }
-        public string SteelConnectionsPath { get; set; }
+        public string ResourceDll { get; set; } = string.Empty;
+        public string PreviewResourceDll { get; set; } = string.Empty;
+        public string SteelConnectionsPath { get; set; } = string.Empty;
+        public List<PaletteCategory> Categories { get; set; } = new List<PaletteCategory>();
     }
 }

@@ -1,24 +1,82 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.Plate, with the members its callers use.
+// Stand-in for the steel modelling library: a plate in its definition plane, its outer contour and thickness, and the contour geometry its callers need.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
+using Autodesk.AdvanceSteel.CADLink.Database;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class Plate : global::Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement
+    [Serializable]
+    public class Plate : AtomicElement
     {
-        public Plate() { }
-        public double Thickness { get; set; }
-        public void GetEdgeAndVertex(object p0, out int p1, out int p2) { p1 = default; p2 = default; }
-        public void AddFeature(object p0) { }
-        public dynamic GetOuterContour(global::Autodesk.AdvanceSteel.CADAccess.Matrix3d p0, bool p1, bool p2, object p3) { return default; }
-        public dynamic DefinitionPlane { get; set; }
-        public global::Autodesk.AdvanceSteel.Geometry.Vector3d PlateNormal { get; set; }
-        public void TransformBy(object p0) { }
-        public object DrivingPassiveConstructionObject { get; set; }
-        public bool SetOuterContour(global::Autodesk.AdvanceSteel.Geometry.Polyline3d p0, out global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> p1, out global::System.Collections.Generic.IEnumerable<global::Autodesk.AdvanceSteel.CADLink.Database.ObjectId> p2) { p1 = default; p2 = default; return true; }
-        public Plate(global::Autodesk.AdvanceSteel.Geometry.Plane p0, object p1) { }
-        public string Material { get; set; }
-        public dynamic GetUniqueId() { return default; }
-        public void GetBaseContourPolygon(double p0, out global::Autodesk.AdvanceSteel.Geometry.Polyline3d p1) { p1 = default; }
+        private Polyline3d m_contour = new Polyline3d();
+
+        public Plate() : this(new Plane(), Point3d.kOrigin) { }
+
+        /// <summary>A plate in the plane, its origin at the point; its contour is set after.</summary>
+        public Plate(Plane plane, Point3d origin)
+        {
+            DefinitionPlane = new Plane(origin, plane.Normal);
+        }
+
+        public Plane DefinitionPlane { get; private set; }
+        public Vector3d PlateNormal => new Vector3d(DefinitionPlane.Normal);
+        public double Thickness { get; set; } = 10.0;
+        /// <summary>Where the plate lies about its plane: 0 on the positive side, -1 on the other, -0.5 centred.</summary>
         public double Portioning { get; set; }
-        public global::Autodesk.AdvanceSteel.Geometry.Polyline3d GetOuterContour(global::Autodesk.AdvanceSteel.CADAccess.Matrix3d p0) { return default; }
-        public void DelFeature(global::Autodesk.AdvanceSteel.Modelling.PlateContourNotch p0) { }
+
+        public override eObjectType Type() => eObjectType.kPlate;
+        protected internal override IEnumerable<eObjectType> Kinds() => new[] { eObjectType.kPlateObj, eObjectType.kAnyPlate };
+
+        /// <summary>Sets the outer contour (projected on the plate's plane); the features whose points fall outside it are erased and told.</summary>
+        public bool SetOuterContour(Polyline3d contour, out IEnumerable<ObjectId> deletedFeatures, out IEnumerable<ObjectId> addedFeatures)
+        {
+            addedFeatures = new List<ObjectId>();
+            if (contour == null || contour.VertexCount < 3)
+            {
+                deletedFeatures = new List<ObjectId>();
+                return false;
+            }
+            var projected = new Polyline3d(contour.Vertices.Select(p => p.OrthoProject(DefinitionPlane)).ToArray(), contour.VertexInformation, true, true);
+            var outside = Resolve(GetFeatures()).OfType<PlateContourNotch>().Where(n => !projected.IsDisjointInside(n.GetPolygon())).ToList();
+            deletedFeatures = outside.Select(n => n.GetObjectId()).ToList();
+            foreach (var notch in outside)
+                DelFeature(notch);
+            m_contour = projected;
+            MarkModified();
+            return true;
+        }
+
+        public Polyline3d GetOuterContour(Matrix3d transformation) =>
+            new Polyline3d(m_contour.Vertices.Select(transformation.OfPoint).ToArray(), m_contour.VertexInformation, true, true);
+
+        public Polyline3d GetOuterContour(Matrix3d transformation, bool withFeatures, bool withOpenings, Modeler.BodyContext.eBodyContext bodyContext) => GetOuterContour(transformation);
+
+        /// <summary>The contour on the plate's face, the given part of the thickness along its normal.</summary>
+        public void GetBaseContourPolygon(double thicknessFactor, out Polyline3d polygon)
+        {
+            var offset = PlateNormal * (Thickness * (thicknessFactor + Portioning));
+            polygon = new Polyline3d(m_contour.Vertices.Select(p => p + offset).ToArray(), m_contour.VertexInformation, true, true);
+        }
+
+        /// <summary>The contour's vertex nearest the point, and the edge that starts there.</summary>
+        public void GetEdgeAndVertex(Point3d point, out int edge, out int vertex)
+        {
+            var vertices = m_contour.Vertices;
+            vertex = vertices.Length == 0 ? -1 : Enumerable.Range(0, vertices.Length).OrderBy(i => vertices[i].DistanceTo(point)).First();
+            edge = vertex;
+        }
+
+        public override void TransformBy(Matrix3d transformation)
+        {
+            DefinitionPlane = new Plane(transformation.OfPoint(DefinitionPlane.Origin), transformation.OfVector(DefinitionPlane.Normal));
+            m_contour = GetOuterContour(transformation);
+            MarkModified();
+        }
+
+        public override void Accept(VisitorBase visitor) => visitor.visit_Plate(this);
     }
 }

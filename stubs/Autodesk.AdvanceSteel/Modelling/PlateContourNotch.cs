@@ -1,25 +1,23 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.PlateContourNotch, with the members its callers use.
+// Stand-in for the steel modelling library: a contour cut of a plate.
+using System;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class PlateContourNotch : global::Autodesk.AdvanceSteel.ConstructionTypes.FeatureObject
+    [Serializable]
+    public class PlateContourNotch : ContourNotch
     {
         public PlateContourNotch() { }
-        public PlateContourNotch(global::Autodesk.AdvanceSteel.Modelling.Plate p0, int p1, global::Autodesk.AdvanceSteel.Geometry.Polyline3d p2, object p3, object p4) { }
-        public double Gap { get; set; }
-        public void AddUpperClip(double p0) { }
-        public void AddLowerClip(double p0) { }
-        public double Radius { get; set; }
-        public int BoringOut { get; set; }
-        public void DelUpperClip() { }
-        public void DelLowerClip() { }
-        public double GetUpperClip() { return default; }
-        public double GetLowerClip() { return default; }
-        public global::Autodesk.AdvanceSteel.Geometry.Polyline3d GetPolygon() { return default; }
-        public void getContourPolygon(out global::Autodesk.AdvanceSteel.Geometry.Point3d[] p0) { p0 = default; }
-        public dynamic Normal { get; set; }
-        public dynamic GetOwner() { return default; }
-        public global::Autodesk.AdvanceSteel.Modelling.eZClip ClipType { get; set; }
-        public object DrivingPassiveConstructionObject { get; set; }
-        public dynamic GetObjectId() { return default; }
+
+        /// <summary>A cut of the plate by the polygon, on the plate's face of the given index.</summary>
+        public PlateContourNotch(Plate plate, int face, Polyline3d polygon, Vector3d normal, Vector3d referenceDirection)
+            : base(polygon, normal, referenceDirection)
+        {
+            Face = face;
+        }
+
+        public int Face { get; }
+
+        public override eObjectType Type() => eObjectType.kPlateContourNotch;
     }
 }

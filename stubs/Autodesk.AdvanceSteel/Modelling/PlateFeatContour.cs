@@ -1,10 +1,14 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.PlateFeatContour, with the members its callers use.
+// Stand-in for the steel modelling library: a contour feature of a plate, its gap, radius and boring.
+using System;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class PlateFeatContour : global::Autodesk.AdvanceSteel.ConstructionTypes.FeatureObject
+    [Serializable]
+    public class PlateFeatContour : FeatureObject
     {
-        public dynamic Gap { get; set; }
-        public dynamic Radius { get; set; }
-        public object BoringOut { get; set; }
+        public double Gap { get; set; }
+        public double Radius { get; set; }
+        public int BoringOut { get; set; }
     }
 }

@@ -1,11 +1,15 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.PlateFeatShortening, with the members its callers use.
+// Stand-in for the steel modelling library: a plate shortened at an edge by a distance and an angle.
+using System;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class PlateFeatShortening : global::Autodesk.AdvanceSteel.ConstructionTypes.FeatureObject
+    [Serializable]
+    public class PlateFeatShortening : FeatureObject
     {
-        public dynamic Distance { get; set; }
-        public object Angle { get; set; }
-        public dynamic SuctionDistance { get; set; }
+        public double Distance { get; set; }
+        public double Angle { get; set; }
+        public double SuctionDistance { get; set; }
         public bool IsCutStraight { get; set; }
     }
 }

@@ -1,7 +1,11 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.PlateFeatWeldPreparation, with the members its callers use.
+// Stand-in for the steel modelling library: a weld feature of a plate; its callers only tell it apart.
+using System;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class PlateFeatWeldPreparation
+    [Serializable]
+    public class PlateFeatWeldPreparation : FeatureObject
     {
     }
 }

@@ -1,7 +1,10 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.PlateFold, with the members its callers use.
+// Stand-in for the steel modelling library: a fold of a folded plate; its callers only name it.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class PlateFold
+    [Serializable]
+    public class PlateFold : ConstructionTypes.FeatureObject
     {
     }
 }

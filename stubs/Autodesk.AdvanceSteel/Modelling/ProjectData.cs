@@ -1,9 +1,12 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ProjectData, with the members its callers use.
+// Stand-in for the steel modelling library: the data of the steel project, its id.
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ProjectData
+    public class ProjectData
     {
-        public string GetProjectId() { return default; }
-        public void SetProjectId(string p0) { }
+        private string m_projectId = string.Empty;
+
+        public string GetProjectId() => m_projectId;
+
+        public void SetProjectId(string projectId) => m_projectId = projectId ?? string.Empty;
     }
 }

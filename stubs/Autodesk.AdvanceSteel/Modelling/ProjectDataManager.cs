@@ -1,8 +1,18 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ProjectDataManager, with the members its callers use.
+// Stand-in for the steel modelling library: the project data of the current database, kept with the database.
+using System.Runtime.CompilerServices;
+using Autodesk.AdvanceSteel.DocumentManagement;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ProjectDataManager
+    public static class ProjectDataManager
     {
-        public static global::Autodesk.AdvanceSteel.Modelling.ProjectData GetProjectData() { return default; }
+        private static readonly ConditionalWeakTable<AutoCAD.DatabaseServices.Database, ProjectData> s_data = new ConditionalWeakTable<AutoCAD.DatabaseServices.Database, ProjectData>();
+
+        /// <summary>The current database's project data, none when no database is current.</summary>
+        public static ProjectData GetProjectData()
+        {
+            var database = DocumentManager.GetCurrentDatabase();
+            return database == null ? null : s_data.GetValue(database, _ => new ProjectData());
+        }
     }
 }

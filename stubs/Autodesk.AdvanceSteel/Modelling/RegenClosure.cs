@@ -1,8 +1,18 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.RegenClosure, with the members its callers use.
+// Stand-in for the steel modelling library: the objects a set of changes makes regenerate, each with its reasons.
+using System;
+using System.Collections.Generic;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class RegenClosure
+    public class RegenClosure
     {
-        public void AddChangedItems(global::System.Collections.Generic.IEnumerable<global::System.Guid> items, global::Autodesk.AdvanceSteel.Modelling.RegenInfo.eRegenReason reason) { }
+        /// <summary>Stand-in plumbing: the changed objects with their reasons.</summary>
+        public Dictionary<Guid, RegenInfo.eRegenReason> ChangedItems { get; } = new Dictionary<Guid, RegenInfo.eRegenReason>();
+
+        public void AddChangedItems(IEnumerable<Guid> items, RegenInfo.eRegenReason reason)
+        {
+            foreach (var uid in items)
+                ChangedItems[uid] = ChangedItems.TryGetValue(uid, out var had) ? had | reason : reason;
+        }
     }
 }

@@ -1,13 +1,15 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.RegenInfo, with the members its callers use.
+// Stand-in for the steel modelling library: what a regeneration of one object is for (its reasons) and the objects it carries on to.
+using System;
+using System.Collections.Generic;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class RegenInfo
+    public class RegenInfo
     {
-        public eRegenReason _reason { get; set; }
-        public void AddChild(global::System.Guid p0, object p1) { }
-        [global::System.Flags]
+        [Flags]
         public enum eRegenReason
         {
+            kUnset = 0,
             kErased = 1,
             kHardFeatureChanged = 2,
             kAll = 4,
@@ -15,7 +17,13 @@ namespace Autodesk.AdvanceSteel.Modelling
             kNotify = 16,
             kSupport = 32,
             kWeakFeatureChanged = 64,
-            kUnset = 0,
         }
+
+        public eRegenReason _reason;
+
+        /// <summary>Stand-in plumbing: the objects the regeneration carries on to, with their reasons.</summary>
+        public Dictionary<Guid, eRegenReason> Children { get; } = new Dictionary<Guid, eRegenReason>();
+
+        public void AddChild(Guid uid, eRegenReason reason) => Children[uid] = Children.TryGetValue(uid, out var had) ? had | reason : reason;
     }
 }

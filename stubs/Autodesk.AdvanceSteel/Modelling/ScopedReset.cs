@@ -1,10 +1,20 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ScopedReset, with the members its callers use.
+// Stand-in for the steel modelling library: sets a value for the length of a scope and puts the old one back after.
+using System;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ScopedReset<T> : global::System.IDisposable
+    public class ScopedReset<T> : IDisposable
     {
-        public ScopedReset() { }
-        public ScopedReset(global::System.Func<object> p0, global::System.Action<object> p1, bool p2) { }
-        public void Dispose() { }
+        private readonly Action<T> m_setter;
+        private readonly T m_old;
+
+        public ScopedReset(Func<T> getter, Action<T> setter, T value)
+        {
+            m_setter = setter;
+            m_old = getter();
+            setter(value);
+        }
+
+        public void Dispose() => m_setter(m_old);
     }
 }

@@ -1,25 +1,28 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.ScrewBoltPattern, with the members its callers use.
+// Stand-in for the steel modelling library: a pattern of screw bolts, their standard, grade, assembly and lengths.
+using System;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class ScrewBoltPattern : global::Autodesk.AdvanceSteel.Modelling.BoltPattern
+    [Serializable]
+    public class ScrewBoltPattern : BoltPattern
     {
-        public dynamic GetObjectId() { return default; }
-        public global::Autodesk.AdvanceSteel.Connection.Connection GetConnection() { return default; }
-        public string Standard { get; set; }
-        public string Grade { get; set; }
+        protected ScrewBoltPattern() { }
+
+        protected ScrewBoltPattern(Point3d center, Vector3d xDirection, Vector3d yDirection) : base(center, xDirection, yDirection) { }
+
         public string BoltAssembly { get; set; }
-        public double ScrewDiameter { get; set; }
-        public dynamic BindingLength { get; set; }
-        public dynamic BindingLengthAddition { get; set; }
-        public bool IsInverted { get; set; }
-        public dynamic AssemblyLocation { get; set; }
-        public dynamic Coating { get; set; }
-        public dynamic Material { get; set; }
+        public double ScrewDiameter { get; set; } = 20.0;
+        public double ScrewLength { get; set; }
+        public double BindingLength { get; set; }
+        public double BindingLengthAddition { get; set; }
+        public double HoleTolerance { get; set; } = 2.0;
         public bool IgnoreMaxGap { get; set; }
-        public dynamic HoleTolerance { get; set; }
-        public void WriteToDb() { }
-        public void Connect(global::Autodesk.AdvanceSteel.CADAccess.FilerObject[] p0) { }
-        public dynamic GetUniqueId() { return default; }
-        public dynamic ScrewLength { get; set; }
+        public eAssemblyLocation AssemblyLocation { get; set; }
+
+        public override eObjectType Type() => eObjectType.kScrewBoltPattern;
+        protected internal override System.Collections.Generic.IEnumerable<eObjectType> Kinds() => new[] { eObjectType.kBoltPattern };
+
+        public override void Accept(VisitorBase visitor) => visitor.visit_ScrewBoltPattern(this);
     }
 }

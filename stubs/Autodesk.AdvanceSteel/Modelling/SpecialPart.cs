@@ -1,7 +1,11 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.SpecialPart, with the members its callers use.
+// Stand-in for the steel modelling library: a special part (a block used as a part).
+using System;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class SpecialPart : global::Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement
+    [Serializable]
+    public class SpecialPart : AtomicElement
     {
     }
 }

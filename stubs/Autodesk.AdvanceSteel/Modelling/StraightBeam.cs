@@ -1,7 +1,14 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.StraightBeam, with the members its callers use.
+// Stand-in for the steel modelling library: a straight beam.
+using System;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class StraightBeam
+    [Serializable]
+    public class StraightBeam : Beam
     {
+        public StraightBeam() { }
+
+        public StraightBeam(ProfileType profile, Point3d start, Point3d end) : base(profile, start, end) { }
     }
 }

@@ -1,11 +1,15 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.UserDefinedPoint, with the members its callers use.
+// Stand-in for the steel modelling library: a point the user gave a connection as input.
+using System;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class UserDefinedPoint : global::Autodesk.AdvanceSteel.ConstructionTypes.ActiveConstructionElement
+    [Serializable]
+    public class UserDefinedPoint : ActiveConstructionElement
     {
-        public global::Autodesk.AdvanceSteel.Geometry.Point3d Point { get; set; }
-        public dynamic GetUniqueId() { return default; }
-        public void SetUniqueId(global::System.Guid p0) { }
-        public string Handle { get; set; }
+        public Point3d Point { get; set; } = Point3d.kOrigin;
+
+        public override void Accept(VisitorBase visitor) => visitor.visit_UserDefinedPoint(this);
     }
 }

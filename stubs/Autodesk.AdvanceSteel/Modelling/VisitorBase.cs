@@ -1,19 +1,22 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.VisitorBase, with the members its callers use.
+// Stand-in for the steel modelling library: a visitor of steel objects; each visit falls back to the visit of the more general kind.
+using Autodesk.AdvanceSteel.Connection;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class VisitorBase
+    public class VisitorBase
     {
-        public virtual void visit_AutoConstructionObject(global::Autodesk.AdvanceSteel.ConstructionTypes.AutoConstructionObject obj) { }
-        public virtual void visit_ExternalConElement(global::Autodesk.AdvanceSteel.ConstructionTypes.ExternalConElement obj) { }
-        public virtual void visit_AtomicElement(global::Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement obj) { }
-        public virtual void visit_UserDefinedPoint(global::Autodesk.AdvanceSteel.Modelling.UserDefinedPoint obj) { }
-        public virtual void visit_FoldedPlate(global::Autodesk.AdvanceSteel.Modelling.FoldedPlate obj) { }
-        public virtual void visit_PlateFoldRelation(global::Autodesk.AdvanceSteel.Modelling.PlateFoldRelation obj) { }
-        public virtual void visit_ScrewBoltPattern(global::Autodesk.AdvanceSteel.Modelling.ScrewBoltPattern obj) { }
-        public virtual void visit_WeldPattern(global::Autodesk.AdvanceSteel.Modelling.WeldPattern obj) { }
-        public virtual void visit_Connector(global::Autodesk.AdvanceSteel.Modelling.Connector obj) { }
-        public virtual void visit_ConnectionHoleFeature(global::Autodesk.AdvanceSteel.Connection.ConnectionHoleFeature obj) { }
-        public virtual void visit_FeatureObject(global::Autodesk.AdvanceSteel.ConstructionTypes.FeatureObject obj) { }
-        public void visit_Plate(global::Autodesk.AdvanceSteel.Modelling.FoldedPlate p0) { }
+        public virtual void visit_AutoConstructionObject(AutoConstructionObject obj) { }
+        public virtual void visit_ExternalConElement(ExternalConElement obj) { }
+        public virtual void visit_AtomicElement(AtomicElement obj) { }
+        public virtual void visit_UserDefinedPoint(UserDefinedPoint obj) { }
+        public virtual void visit_Plate(Plate obj) => visit_AtomicElement(obj);
+        public virtual void visit_FoldedPlate(FoldedPlate obj) => visit_Plate(obj);
+        public virtual void visit_PlateFoldRelation(PlateFoldRelation obj) { }
+        public virtual void visit_Connector(Connector obj) => visit_AtomicElement(obj);
+        public virtual void visit_ScrewBoltPattern(ScrewBoltPattern obj) => visit_Connector(obj);
+        public virtual void visit_WeldPattern(WeldPattern obj) => visit_Connector(obj);
+        public virtual void visit_FeatureObject(FeatureObject obj) { }
+        public virtual void visit_ConnectionHoleFeature(ConnectionHoleFeature obj) => visit_FeatureObject(obj);
     }
 }

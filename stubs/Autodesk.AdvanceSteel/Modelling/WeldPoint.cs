@@ -1,12 +1,19 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.WeldPoint, with the members its callers use.
+// Stand-in for the steel modelling library: a weld at a point, between the parts it connects.
+using System;
+using Autodesk.AdvanceSteel.Geometry;
+
 namespace Autodesk.AdvanceSteel.Modelling
 {
-    public partial class WeldPoint
+    [Serializable]
+    public class WeldPoint : WeldPattern
     {
         public WeldPoint() { }
-        public WeldPoint(object position, object weld_x_axis, object weld_y_axis) { }
-        public void WriteToDb() { }
-        public void Connect(global::Autodesk.AdvanceSteel.CADAccess.FilerObject[] objects) { }
-        public dynamic GetUniqueId() { return default; }
+
+        public WeldPoint(Point3d position, Vector3d weld_x_axis, Vector3d weld_y_axis)
+        {
+            var x = new Vector3d(weld_x_axis).Normalize();
+            var y = new Vector3d(weld_y_axis).Normalize();
+            SetCS(new CADAccess.Matrix3d().SetCoordSystem(position, x, y, x.CrossProduct(y)));
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Modelling.eObjectsAttribute, with the members its callers use.
+// Stand-in for the steel modelling library: the attributes of a steel object whose status can be asked.
 namespace Autodesk.AdvanceSteel.Modelling
 {
     public enum eObjectsAttribute

@@ -1,7 +1,7 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Nodes.ToolingCommand, with the members its callers use.
+// Stand-in for the steel modelling library: a tooling command of the joint nodes; its callers only name it.
 namespace Autodesk.AdvanceSteel.Nodes
 {
-    public partial class ToolingCommand
+    public class ToolingCommand
     {
     }
 }

@@ -1,11 +1,24 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.SqlLocalDB.LocalDbInstanceManagerMgd, with the members its callers use.
+// Stand-in for the local database server's manager: checks and repairs the server instance the steel engine's databases run in. No database server runs here: an instance is healthy once its folder exists, and repairing makes it.
+using System;
+using System.IO;
+
 namespace Autodesk.AdvanceSteel.SqlLocalDB
 {
-    public partial class LocalDbInstanceManagerMgd
+    public class LocalDbInstanceManagerMgd
     {
-        public LocalDbInstanceManagerMgd() { }
-        public LocalDbInstanceManagerMgd(string p0) { }
-        public bool verifyInstanceHealth() { return default; }
-        public bool repairInstance() { return default; }
+        private readonly string m_folder;
+
+        public LocalDbInstanceManagerMgd(string instanceName)
+        {
+            m_folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SteelConnections", "LocalDb", instanceName);
+        }
+
+        public bool verifyInstanceHealth() => Directory.Exists(m_folder);
+
+        public bool repairInstance()
+        {
+            Directory.CreateDirectory(m_folder);
+            return true;
+        }
     }
 }

@@ -1,8 +1,37 @@
-// Stand-in for the steel modelling library: SteelConnectionsInterfaces.SteelConnectionExtensibleStorage, with the members its callers use.
+// Stand-in for the steel connections' storage in the host model: a connection's parameter sets (connection, code check, settings) kept on the connection element, one parameter per set whose lines read name=value.
+using System.Globalization;
+using System.Linq;
+using Autodesk.AdvanceSteel.ConstructionTypes;
+using Autodesk.Revit.DB;
+
 namespace SteelConnectionsInterfaces
 {
-    public partial class SteelConnectionExtensibleStorage
+    public static class SteelConnectionExtensibleStorage
     {
-        public static dynamic ReadParameters(global::Autodesk.Revit.DB.Document p0, global::Autodesk.Revit.DB.StructuralConnectionHandler p1, object p2) { return default; }
+        private const string VersionItem = "#version";
+
+        /// <summary>The parameter set of that kind stored on the connection; none when the connection holds none.</summary>
+        public static SteelConnectionParameters ReadParameters(Document document, Element connection, SteelConnectionParametersType type)
+        {
+            if (connection == null || !connection.ParameterStore.TryGetValue(ParameterName(type), out var stored) || !(stored is string text))
+                return null;
+            var filer = new Filer();
+            foreach (var line in text.Split('\n').Select(l => l.Trim()).Where(l => l.Contains("=")))
+            {
+                string name = line.Substring(0, line.IndexOf('='));
+                string value = line.Substring(line.IndexOf('=') + 1);
+                if (name == VersionItem)
+                    filer.WriteVersion(int.Parse(value, CultureInfo.InvariantCulture));
+                else if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i))
+                    filer.WriteItem(i, name);
+                else if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var d))
+                    filer.WriteItem(d, name);
+                else
+                    filer.WriteItem(value, name);
+            }
+            return new SteelConnectionParameters { Type = type, Filer = filer };
+        }
+
+        private static string ParameterName(SteelConnectionParametersType type) => "SteelConnectionParameters." + type;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: SteelConnectionsInterfaces.SteelConnectionParametersType, with the members its callers use.
+// Stand-in for the steel connections' storage in the host model: the kinds of parameter sets a connection keeps.
 namespace SteelConnectionsInterfaces
 {
     public enum SteelConnectionParametersType

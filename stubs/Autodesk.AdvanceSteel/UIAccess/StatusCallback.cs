@@ -1,7 +1,7 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.UIAccess.StatusCallback, with the members its callers use.
+// Stand-in for the steel modelling library: reports a running command's status; its callers only name it.
 namespace Autodesk.AdvanceSteel.UIAccess
 {
-    public partial class StatusCallback
+    public class StatusCallback
     {
     }
 }

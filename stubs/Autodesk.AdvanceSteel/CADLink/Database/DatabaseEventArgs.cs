@@ -1,9 +1,18 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.CADLink.Database.DatabaseEventArgs, with the members its callers use.
+// Stand-in for the steel modelling library: an object of a database was added, changed or erased.
+using System;
+using Autodesk.AdvanceSteel.CADAccess;
+
 namespace Autodesk.AdvanceSteel.CADLink.Database
 {
-    public partial class DatabaseEventArgs
+    public class DatabaseEventArgs : EventArgs
     {
-        public global::Autodesk.AdvanceSteel.CADLink.Database.Database Db { get; set; }
-        public global::Autodesk.AdvanceSteel.CADAccess.FilerObject Obj { get; set; }
+        public DatabaseEventArgs(Database db, FilerObject obj)
+        {
+            Db = db;
+            Obj = obj;
+        }
+
+        public Database Db { get; }
+        public FilerObject Obj { get; }
     }
 }

@@ -1,10 +1,20 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.CADLink.Database.ObjectsTransferredEventArgs, with the members its callers use.
+// Stand-in for the steel modelling library: an object of a database was replaced by a new one.
+using System;
+using Autodesk.AdvanceSteel.CADAccess;
+
 namespace Autodesk.AdvanceSteel.CADLink.Database
 {
-    public partial class ObjectsTransferredEventArgs
+    public class ObjectsTransferredEventArgs : EventArgs
     {
-        public global::Autodesk.AdvanceSteel.CADLink.Database.Database Db { get; set; }
-        public global::Autodesk.AdvanceSteel.CADAccess.FilerObject ObjOld { get; set; }
-        public global::Autodesk.AdvanceSteel.CADAccess.FilerObject ObjNew { get; set; }
+        public ObjectsTransferredEventArgs(Database db, FilerObject objOld, FilerObject objNew)
+        {
+            Db = db;
+            ObjOld = objOld;
+            ObjNew = objNew;
+        }
+
+        public Database Db { get; }
+        public FilerObject ObjOld { get; }
+        public FilerObject ObjNew { get; }
     }
 }

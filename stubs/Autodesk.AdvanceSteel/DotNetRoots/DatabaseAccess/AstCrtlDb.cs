@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.DotNetRoots.DatabaseAccess.AstCrtlDb, the library's control database of user texts and settings.
+// Stand-in for the steel modelling library: the texts of the steel engine that the add-ins read by number (the names of the steel commands), from the engine's text table; an unknown number reads as the number.
 using System.Collections.Generic;
 
 namespace Autodesk.AdvanceSteel.DotNetRoots.DatabaseAccess

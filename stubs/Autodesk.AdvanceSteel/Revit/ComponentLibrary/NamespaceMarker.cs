@@ -1,6 +1,5 @@
-// Stand-in for the steel modelling library: Autodesk.AdvanceSteel.Revit.ComponentLibrary.NamespaceMarker, with the members its callers use.
+// Stand-in for the steel modelling libraries: the namespace Autodesk.AdvanceSteel.Revit.ComponentLibrary, which its callers import for nothing they use.
 namespace Autodesk.AdvanceSteel.Revit.ComponentLibrary
 {
-    /// <summary>Marks the namespace, which the callers import for types they do not use here.</summary>
     internal static class NamespaceMarker { }
 }
