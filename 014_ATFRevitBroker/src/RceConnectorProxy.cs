@@ -45,7 +45,9 @@ namespace ATFRevitBroker
       {
         // "." means the local machine. Anonymous impersonation means the host does not get the
         // broker's identity.
-        var clientStream = new NamedPipeClientStream(".", _pipeName,
+        // Outside Windows a pipe is a Unix socket file, whose name can't hold the pipe name's '/'.
+        var pipeName = OperatingSystem.IsWindows() ? _pipeName : _pipeName.Replace('/', '_');
+        var clientStream = new NamedPipeClientStream(".", pipeName,
           PipeDirection.InOut, PipeOptions.WriteThrough | PipeOptions.Asynchronous,
           TokenImpersonationLevel.Anonymous);
         try
@@ -162,7 +164,8 @@ namespace ATFRevitBroker
       {
         Value1 = revitFileName,
         Value2 = outputFileName,
-        Value3 = viewId,
+        // A message's string is never null: no view is an empty id.
+        Value3 = viewId ?? string.Empty,
         Value4 = atfMajorVersion
       }).Value;
     }
@@ -172,7 +175,7 @@ namespace ATFRevitBroker
       {
         Value1 = revitFileName,
         Value2 = outputFileName,
-        Value3 = viewId,
+        Value3 = viewId ?? string.Empty,
         Value4 = snapshotStreamFileName,
         Value5 = serializedServiceSettingsFileName,
         Value6 = atfMajorVersion

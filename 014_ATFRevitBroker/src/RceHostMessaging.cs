@@ -30,11 +30,11 @@ namespace ATFRevitBroker
 
     private static void Report(string message, ProgressStyle progressStyle, System.IO.TextWriter writer)
     {
-      // None sends nothing. Base64 encodes the UTF-8 bytes, so "é" becomes "w6k=". Any other value
+      // Quiet sends nothing. Base64 encodes the UTF-8 bytes, so "é" becomes "w6k=". Any other value
       // prints plain text.
       switch (progressStyle)
       {
-        case ProgressStyle.None:
+        case ProgressStyle.Quiet:
           return;
         case ProgressStyle.Base64:
           var bytes = Encoding.UTF8.GetBytes(message);

@@ -2,6 +2,7 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.DB.Events;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 
 namespace ATFTranslationServer
 {

@@ -36,6 +36,8 @@ namespace Host
             ["BAR_TYPE_SPLICE_LENGTHS"] = session => EditBarType(session, RebarSpliceTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_SPLICE_LENGTHS"),
             ["BAR_TYPE_CRANKS"] = session => EditBarType(session, RebarCrankTypeUtils.SetEditedBarTypeId, "ID_REBAR_EDIT_CRANK"),
             ["STRUCTURAL_MEMBER_FORCES"] = UpdateMemberForces,
+            ["ATF_TRANSLATE"] = AtfTranslationJob.Translate,
+            ["ATF_TRANSLATE_GEOMETRY"] = AtfTranslationJob.TranslateGeometry,
             ["TYPE_PROPERTIES_EXTERNAL_BUTTONS"] = session => ExternalButtons(session, false),
             ["EXTERNAL_BUTTON_CLICK"] = session => ExternalButtons(session, true),
             ["ALIGNMENTS"] = AlignmentJobs.Properties,

@@ -71,14 +71,14 @@ namespace ATFRevitBroker.Commands
             {
                 // Matching is exact, so only "0" and "1" are accepted; "2" is rejected as not
                 // implemented and anything else as out of range. Without the switch the field
-                // keeps its GpStructure default.
+                // keeps its TopLevelComponents default.
                 switch (shapeCreationMode)
                 {
                     case "0":
-                        m_DirectShapeCreationMode = ATFRevitGrpcInterface.DirectShapeCreationMode.Automatic;
+                        m_DirectShapeCreationMode = ATFRevitGrpcInterface.DirectShapeCreationMode.OneElement;
                         break;
                     case "1":
-                        m_DirectShapeCreationMode = ATFRevitGrpcInterface.DirectShapeCreationMode.GpStructure;
+                        m_DirectShapeCreationMode = ATFRevitGrpcInterface.DirectShapeCreationMode.TopLevelComponents;
                         break;
                     case "2":
                         throw new NotImplementedException("DirectShapeCreationMode = " + shapeCreationMode);
@@ -107,6 +107,6 @@ namespace ATFRevitBroker.Commands
         private readonly bool m_UseMetricUnits;
         private readonly Guid m_DirectShapesMarker;
         private readonly ATFRevitGrpcInterface.DirectShapeCreationMode m_DirectShapeCreationMode 
-            = ATFRevitGrpcInterface.DirectShapeCreationMode.GpStructure;
+            = ATFRevitGrpcInterface.DirectShapeCreationMode.TopLevelComponents;
     }
 }

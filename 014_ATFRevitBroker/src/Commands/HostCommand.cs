@@ -27,7 +27,7 @@ namespace ATFRevitBroker.Commands
         protected Process CurrentProcess { get; } = Process.GetCurrentProcess();
 
         // option arguments with default values
-        protected ProgressStyle m_progressStyle { get; private set; } = ProgressStyle.PLAIN_TEXT;
+        protected ProgressStyle m_progressStyle { get; private set; } = ProgressStyle.UTF8;
 
         /// <summary>
         /// The list is kept by reference; derived constructors read it through Args.
@@ -89,22 +89,22 @@ namespace ATFRevitBroker.Commands
                 {
                     case "0":
                     case "false":
-                        m_progressStyle = ProgressStyle.NONE;
+                        m_progressStyle = ProgressStyle.Quiet;
                         break;
                     case "base64":
-                        m_progressStyle = ProgressStyle.BASE64;
+                        m_progressStyle = ProgressStyle.Base64;
                         break;
                     // Any other value, including "true", "1" or an empty value from a bare
                     // "-Progress", selects plain text.
                     default: // including true and 1
-                        m_progressStyle = ProgressStyle.PLAIN_TEXT;
+                        m_progressStyle = ProgressStyle.UTF8;
                         break;
                 }
             }
             else // there is no overridden value for Progress
             {
-                // Without the switch progress is off, not the property's PLAIN_TEXT default.
-                m_progressStyle = ProgressStyle.NONE;
+                // Without the switch progress is off, not the property's UTF8 default.
+                m_progressStyle = ProgressStyle.Quiet;
             }
         }
         public void CheckServerIsAlive()
@@ -220,16 +220,16 @@ namespace ATFRevitBroker.Commands
         #region private methods & properties
 
         /// <summary>
-        /// With NONE nothing is written; with BASE64 the UTF-8 bytes are encoded so the reader can
+        /// With Quiet nothing is written; with Base64 the UTF-8 bytes are encoded so the reader can
         /// decode any characters.
         /// </summary>
         protected void ConsoleWriteLine(string message)
         {
             switch (m_progressStyle)
             {
-                case ProgressStyle.NONE:
+                case ProgressStyle.Quiet:
                     return;
-                case ProgressStyle.BASE64:
+                case ProgressStyle.Base64:
                     var utf8 = Encoding.UTF8.GetBytes(message);
                     message = Convert.ToBase64String(utf8);
                     break;

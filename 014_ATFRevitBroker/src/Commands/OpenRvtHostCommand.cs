@@ -35,7 +35,7 @@ namespace ATFRevitBroker.Commands
 
             // The background ping only runs when progress is shown; a null in a using statement is
             // allowed and nothing is disposed.
-            using (m_progressStyle == ProgressStyle.NONE ? null : new BackgroundPing(RceProxy, m_progressStyle))
+            using (m_progressStyle == ProgressStyle.Quiet ? null : new BackgroundPing(RceProxy, m_progressStyle))
             {
                 // If background 'Ping' is in progress we need to turn it off
                 // and turn them back on at the end.   This is true for all

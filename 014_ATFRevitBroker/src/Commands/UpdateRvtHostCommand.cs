@@ -51,15 +51,15 @@ namespace ATFRevitBroker.Commands
             string shapeCreationMode;
             if (optionals.TryGetValue("DirectShapeCreationMode", out shapeCreationMode))
             {
-                // Same mapping as CreateRvt: "0" is Automatic, "1" is GpStructure, "2" is not
-                // implemented and anything else throws. The default is GpStructure.
+                // Same mapping as CreateRvt: "0" is OneElement, "1" is TopLevelComponents, "2" is not
+                // implemented and anything else throws. The default is TopLevelComponents.
                 switch (shapeCreationMode)
                 {
                     case "0":
-                        m_DirectShapeCreationMode = ATFRevitGrpcInterface.DirectShapeCreationMode.Automatic;
+                        m_DirectShapeCreationMode = ATFRevitGrpcInterface.DirectShapeCreationMode.OneElement;
                         break;
                     case "1":
-                        m_DirectShapeCreationMode = ATFRevitGrpcInterface.DirectShapeCreationMode.GpStructure;
+                        m_DirectShapeCreationMode = ATFRevitGrpcInterface.DirectShapeCreationMode.TopLevelComponents;
                         break;
                     case "2":
                         throw new NotImplementedException("DirectShapeCreationMode = " + shapeCreationMode);
@@ -79,7 +79,7 @@ namespace ATFRevitBroker.Commands
         private readonly string m_AtfzFileName;
         private readonly Guid m_DirectShapesMarker;
         private readonly ATFRevitGrpcInterface.DirectShapeCreationMode m_DirectShapeCreationMode
-            = ATFRevitGrpcInterface.DirectShapeCreationMode.GpStructure;
+            = ATFRevitGrpcInterface.DirectShapeCreationMode.TopLevelComponents;
         #endregion
     }
 }

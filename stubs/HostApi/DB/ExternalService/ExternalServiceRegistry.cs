@@ -20,6 +20,7 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.SiteInsertService] = new SingleServerService(BuiltInExternalServices.SiteInsertService),
             [BuiltInExternalServices.SiteLinkerUIService] = new ExternalService(BuiltInExternalServices.SiteLinkerUIService),
             [BuiltInExternalServices.ExternalDataManagerService] = new ExternalService(BuiltInExternalServices.ExternalDataManagerService),
+            [BuiltInExternalServices.ATFTranslationService] = new SingleServerService(BuiltInExternalServices.ATFTranslationService),
         };
 
         /// <summary>The service of this id; null when the host has none.</summary>
