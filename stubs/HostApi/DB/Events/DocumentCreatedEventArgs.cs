@@ -1,9 +1,10 @@
-// Stand-in for the host's API: DocumentCreatedEventArgs, with the members the steel add-ins use.
+// Stand-in for the host's API: raised after a new document is created.
 namespace Autodesk.Revit.DB.Events
 {
-    public class DocumentCreatedEventArgs
+    public class DocumentCreatedEventArgs : RevitAPIPostDocEventArgs
     {
-        public global::Autodesk.Revit.DB.Document Document { get; set; }
-        public dynamic Status { get; set; }
+        public DocumentCreatedEventArgs(Document document) : base(document) { }
+
+        public RevitAPIEventStatus Status { get; set; } = RevitAPIEventStatus.Succeeded;
     }
 }

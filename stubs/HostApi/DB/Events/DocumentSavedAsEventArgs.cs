@@ -6,5 +6,7 @@ namespace Autodesk.Revit.DB.Events
         public DocumentSavedAsEventArgs(Document document) : base(document) { Document = document; }
 
         public Document Document { get; }
+
+        public RevitAPIEventStatus Status { get; set; } = RevitAPIEventStatus.Succeeded;
     }
 }
