@@ -21,5 +21,15 @@ namespace Autodesk.UI.Windows
             }
             return true;
         }
+
+        /// <summary>The window's parent: this machine has no windows, so none (zero).</summary>
+        public static IntPtr GetParent(IntPtr hWnd) => IntPtr.Zero;
+
+        /// <summary>Sends a message and waits for its answer: queued as a posted one, answered with zero.</summary>
+        public static IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam)
+        {
+            PostMessage(hWnd, (int)msg, wParam, lParam);
+            return IntPtr.Zero;
+        }
     }
 }

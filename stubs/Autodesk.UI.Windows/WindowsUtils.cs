@@ -6,6 +6,9 @@ namespace Autodesk.UI.Windows
 {
     public static class WindowsUtils
     {
+        /// <summary>A native window's rectangle in WPF's logical units: this machine has no native windows, so an empty one.</summary>
+        public static Rect GetWindowRectAsLogicalUnits(System.IntPtr hWnd) => Rect.Empty;
+
         /// <summary>The first descendant of the given type in the visual tree, depth first, or null.</summary>
         public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
         {

@@ -43,6 +43,10 @@ namespace Host
             ["ALIGNMENTS"] = AlignmentJobs.Properties,
             ["ALIGNMENT_STATION_LABELS"] = AlignmentJobs.StationLabelSet,
             ["IDLE"] = IdleJob.Wait,
+            ["MANAGE_LINKS"] = ExternalDataJobs.ManageLinks,
+            ["PICK_FILE"] = ExternalDataJobs.PickFile,
+            ["SELECT"] = ExternalDataJobs.Select,
+            ["SNAP"] = ExternalDataJobs.Snap,
         };
 
         /// <summary>The custom field server of the host's bending detail schedule fields.</summary>

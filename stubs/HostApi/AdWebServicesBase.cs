@@ -1,4 +1,6 @@
 // Stand-in for the host's API: the host's web-services (sign-in) session; only the environment it signs in to.
+using System.Linq;
+
 namespace Autodesk.Revit
 {
     public class AdWebServicesBase
@@ -42,17 +44,25 @@ namespace Autodesk.Revit
 
         public void RemoveObserver(int observerId) => m_observers.RemoveAll(o => o.GetId() == observerId);
 
+        private readonly System.Collections.Generic.List<Autodesk.Revit.SSONET.IAdWebServicesObserver> m_addInObservers = new System.Collections.Generic.List<Autodesk.Revit.SSONET.IAdWebServicesObserver>();
+
+        public void AddObserver(Autodesk.Revit.SSONET.IAdWebServicesObserver observer) => m_addInObservers.Add(observer);
+
+        public void RemoveObserver(System.Guid observerId) => m_addInObservers.RemoveAll(o => o.GetId() == observerId);
+
         /// <summary>Stand-in plumbing: the user signs in or out, or the session moves to the staging servers or back; the observers are told.</summary>
         public void SignIn(bool loggedIn)
         {
             LoggedIn = loggedIn;
             m_observers.ForEach(o => { if (loggedIn) o.NotifyLoggedIn(); else o.NotifyLoggedOut(); });
+            m_addInObservers.ToList().ForEach(o => { if (loggedIn) o.LoggedIn(); else o.LoggedOut(); });
         }
 
         public void ChangeServer(bool staging)
         {
             UsingStagingServer = staging;
             m_observers.ForEach(o => o.NotifyServerChanged());
+            m_addInObservers.ToList().ForEach(o => o.ServerChanged());
         }
     }
 }

@@ -19,6 +19,27 @@ namespace Autodesk.Revit.DB
       m_proxy = Module1.hk();
       GC.KeepAlive(this);
     }
+    /// <summary>
+    /// A property by its name in the data, and the name shown for it.
+    /// </summary>
+    public ExternalDataPropertyInfo(string keyName, string displayName) : this()
+    {
+      m_proxy.KeyName = keyName;
+      m_proxy.DisplayName = displayName;
+    }
+    public string KeyName
+    {
+      get { return m_proxy.KeyName; }
+    }
+    public string DisplayName
+    {
+      get { return m_proxy.DisplayName; }
+    }
+    public string CategoryName
+    {
+      get { return m_proxy.CategoryName; }
+      set { m_proxy.CategoryName = value; }
+    }
     ~ExternalDataPropertyInfo()
     {
       Dispose(false);

@@ -7,5 +7,6 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
         WebView2,
         Native,
         Cef,
+        CefSharp,
     }
 }

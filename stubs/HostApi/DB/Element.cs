@@ -59,6 +59,17 @@ namespace Autodesk.Revit.DB
             return geometry;
         }
 
+        /// <summary>The box between the element's parameters "BoxMin" and "BoxMax", as its geometry has it; null when it has none.</summary>
+        public BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            if (!ParameterValues.TryGetValue("BoxMin", out var min) || !ParameterValues.TryGetValue("BoxMax", out var max))
+            {
+                return null;
+            }
+            XYZ Read(object text) { var v = System.Array.ConvertAll(((string)text).Split(';'), t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture)); return new XYZ(v[0], v[1], v[2]); }
+            return new BoundingBoxXYZ { Min = Read(min), Max = Read(max) };
+        }
+
         public Parameter LookupParameter(string name) => ParameterValues.ContainsKey(name) ? new Parameter(this, name) : null;
 
         public Parameter get_Parameter(BuiltInParameter parameterId) =>

@@ -44,7 +44,7 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementIterator GetElementIterator() => new FilteredElementIterator(GetEnumerator());
 
-        public ICollection<ElementId> ToElementIds() => this.Select(e => e.Id).ToList();
+        public IList<ElementId> ToElementIds() => this.Select(e => e.Id).ToList();
 
         public IEnumerator<Element> GetEnumerator() => m_document.AllElements.Where(e => m_filters.All(f => f(e))).ToList().GetEnumerator();
 

@@ -110,6 +110,15 @@ namespace Autodesk.Revit.UI
 
         public event System.EventHandler<Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs> DialogBoxShowing;
 
+        public event System.EventHandler<Autodesk.Revit.UI.Events.SelectionChangedEventArgs> SelectionChanged;
+
+        /// <summary>Stand-in plumbing: the user selected these elements of the active document.</summary>
+        public void RaiseSelectionChanged(ICollection<Autodesk.Revit.DB.ElementId> elementIds)
+        {
+            ActiveUIDocument.Selection.SetElementIds(elementIds);
+            SelectionChanged?.Invoke(this, new Autodesk.Revit.UI.Events.SelectionChangedEventArgs(ActiveUIDocument.Document, ActiveUIDocument.Selection.GetReferences()));
+        }
+
         /// <summary>Stand-in plumbing: the add-ins' ribbon panels, in the order they were created.</summary>
         public List<RibbonPanel> RibbonPanels { get; } = new List<RibbonPanel>();
 

@@ -24,12 +24,17 @@ namespace Autodesk.Revit.UI
         /// <summary>The host's running user interface, which the host's own add-ins reach from here.</summary>
         public UIApplication getUIApplication() => m_uiApplication;
 
+        /// <summary>The same running user interface, as the host's own add-ins read it from its field.</summary>
+        public UIApplication m_uiapplication => m_uiApplication;
+
         public event System.EventHandler<Autodesk.Revit.UI.Events.ThemeChangedEventArgs> ThemeChanged { add => m_uiApplication.ThemeChanged += value; remove => m_uiApplication.ThemeChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs> ViewActivated { add => m_uiApplication.ViewActivated += value; remove => m_uiApplication.ViewActivated -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.IdlingEventArgs> Idling { add => m_uiApplication.Idling += value; remove => m_uiApplication.Idling -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => m_uiApplication.DockableFrameVisibilityChanged += value; remove => m_uiApplication.DockableFrameVisibilityChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged { add => m_uiApplication.DockableFrameFocusChanged += value; remove => m_uiApplication.DockableFrameFocusChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs> ApplicationClosing { add => m_uiApplication.ApplicationClosing += value; remove => m_uiApplication.ApplicationClosing -= value; }
+
+        public event System.EventHandler<Autodesk.Revit.UI.Events.SelectionChangedEventArgs> SelectionChanged { add => m_uiApplication.SelectionChanged += value; remove => m_uiApplication.SelectionChanged -= value; }
 
         public event System.EventHandler<Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs> DialogBoxShowing { add => m_uiApplication.DialogBoxShowing += value; remove => m_uiApplication.DialogBoxShowing -= value; }
 

@@ -28,5 +28,12 @@ namespace Autodesk.Revit.UI
             ActiveView == null ? new UIView[0] : new[] { new UIView(ActiveView.Id) };
 
         public void RefreshActiveView() { }
+
+        /// <summary>Redraws every open view: the stand-in draws nothing, so the redraw is journaled.</summary>
+        public void UpdateAllOpenViews() => Document.Application?.Journal?.WriteLine($"redraw: all open views of {Document.Title}");
+
+        /// <summary>Zooms the active view to the elements: the stand-in draws nothing, so the zoom is journaled.</summary>
+        public void ShowElements(System.Collections.Generic.ICollection<ElementId> elementIds) =>
+            Document.Application?.Journal?.WriteLine("show: " + string.Join(" ", elementIds));
     }
 }

@@ -19,7 +19,9 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.RebarUpdateService] = new ExternalService(BuiltInExternalServices.RebarUpdateService),
             [BuiltInExternalServices.SiteInsertService] = new SingleServerService(BuiltInExternalServices.SiteInsertService),
             [BuiltInExternalServices.SiteLinkerUIService] = new ExternalService(BuiltInExternalServices.SiteLinkerUIService),
-            [BuiltInExternalServices.ExternalDataManagerService] = new ExternalService(BuiltInExternalServices.ExternalDataManagerService),
+            [BuiltInExternalServices.ExternalDataManagerService] = new MultiServerService(BuiltInExternalServices.ExternalDataManagerService),
+            [BuiltInExternalServices.ExternalUIService] = new SingleServerService(BuiltInExternalServices.ExternalUIService),
+            [BuiltInExternalServices.SnappingService] = new MultiServerService(BuiltInExternalServices.SnappingService),
             [BuiltInExternalServices.ATFTranslationService] = new SingleServerService(BuiltInExternalServices.ATFTranslationService),
         };
 
@@ -32,7 +34,8 @@ namespace Autodesk.Revit.DB.ExternalService
         {
             foreach (var id in new List<ExternalServiceId>(s_services.Keys))
             {
-                s_services[id] = s_services[id] is SingleServerService ? new SingleServerService(id) : new ExternalService(id);
+                s_services[id] = s_services[id] is SingleServerService ? new SingleServerService(id)
+                    : s_services[id] is MultiServerService ? new MultiServerService(id) : new ExternalService(id);
             }
         }
     }

@@ -9,6 +9,11 @@ namespace Autodesk.Revit.Proxy.DB
 
         public bool IsValidObject => !m_disposed;
 
+        /// <summary>The property's name in the data, the name shown for it, and the category it is shown under.</summary>
+        public string KeyName { get; set; } = string.Empty;
+        public string DisplayName { get; set; } = string.Empty;
+        public string CategoryName { get; set; } = string.Empty;
+
         public void Dispose() => m_disposed = true;
     }
 }
