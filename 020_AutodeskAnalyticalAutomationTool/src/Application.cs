@@ -26,7 +26,8 @@ namespace Autodesk.AnalyticalAutomationTools
         /// constructor hooks its binding up on creation.
         /// </summary>
         private IList<CommandBindingBase> Commands;
-        private UI.AnalyticalQualityChecks DockPane;
+        // Kept as an object, so that the class loads where WPF can't (its pane is a WPF page).
+        private object DockPane;
 
         private AnalyticalAutomationCallback analyticalAutomationCallback = new AnalyticalAutomationCallback();
 
@@ -36,9 +37,18 @@ namespace Autodesk.AnalyticalAutomationTools
             // that flag is set.
             if (Autodesk.Revit.ApplicationServices.Application.IsDebugModeSet("EnableAnalyticalAutomationQualityTool"))
             {
-                DockPane?.Unregister();
+                UnregisterDockPane();
             }
             return Result.Succeeded;
+        }
+
+        private void UnregisterDockPane() => (DockPane as UI.AnalyticalQualityChecks)?.Unregister();
+
+        private void RegisterDockPane(UIControlledApplication application)
+        {
+            var dockPane = new UI.AnalyticalQualityChecks(application);
+            DockPane = dockPane;
+            dockPane.Register();
         }
 
         public Result OnStartup(UIControlledApplication application)
@@ -51,8 +61,7 @@ namespace Autodesk.AnalyticalAutomationTools
             // command finds no pane otherwise and does nothing.
             if (Autodesk.Revit.ApplicationServices.Application.IsDebugModeSet("EnableAnalyticalAutomationQualityTool"))
             {
-                DockPane = new UI.AnalyticalQualityChecks(application);
-                DockPane.Register();
+                RegisterDockPane(application);
             }
             // Registered after the commands and pane exist, and never unregistered in OnShutdown.
             Revit.DB.Structure.AnalyticalAutomationClientManager.GetInstance().RegisterExtModelCallback(analyticalAutomationCallback);

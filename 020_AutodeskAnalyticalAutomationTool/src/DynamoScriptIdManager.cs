@@ -15,21 +15,21 @@ namespace Autodesk.AnalyticalAutomationTools
             switch (nodeType)
             {
                 case DynamoNodeType.PhyToAnSelectionNode:
-                    return Guid.Parse("4a03a11ac8fd4046b0e0f660c1c992a7", CultureInfo.InvariantCulture);
+                    return Guid.Parse("4a03a11ac8fd4046b0e0f660c1c992a7");
                 case DynamoNodeType.PhyToAnColumnWallToleranceNode:
-                    return Guid.Parse("27b12df6e11a4ab69a272b32ce0eea6a", CultureInfo.InvariantCulture);
+                    return Guid.Parse("27b12df6e11a4ab69a272b32ce0eea6a");
                 case DynamoNodeType.PhyToAnBeamToleranceNode:
-                    return Guid.Parse("28272c1fa6f74b6280d484d6c1cc76ca", CultureInfo.InvariantCulture);
+                    return Guid.Parse("28272c1fa6f74b6280d484d6c1cc76ca");
                 case DynamoNodeType.PhyToAnFloorToleranceNode:
-                    return Guid.Parse("7cb81fb7f0a147089c898ffeea7db7cc", CultureInfo.InvariantCulture);
+                    return Guid.Parse("7cb81fb7f0a147089c898ffeea7db7cc");
                 case DynamoNodeType.PhyToAnInPlanToleranceNode:
-                    return Guid.Parse("e5e665727d634e5dae09dfe95b17a587", CultureInfo.InvariantCulture);
+                    return Guid.Parse("e5e665727d634e5dae09dfe95b17a587");
                 case DynamoNodeType.GeneratePlanesSelectioNode:
-                    return Guid.Parse("c830ab15f2e94ec4944ec97f94c96b3f", CultureInfo.InvariantCulture);
+                    return Guid.Parse("c830ab15f2e94ec4944ec97f94c96b3f");
                 case DynamoNodeType.GeneratePlanesToleranceNode:
-                    return Guid.Parse("496820ec7ff248fab728f7c0cd821a3b", CultureInfo.InvariantCulture);
+                    return Guid.Parse("496820ec7ff248fab728f7c0cd821a3b");
                 case DynamoNodeType.AnToPhySelectionNode:
-                    return Guid.Parse("5362c0a92cd548f49ede3b4a4c9b8857", CultureInfo.InvariantCulture);
+                    return Guid.Parse("5362c0a92cd548f49ede3b4a4c9b8857");
                 default:
                     return Guid.Empty;
             }
@@ -44,11 +44,11 @@ namespace Autodesk.AnalyticalAutomationTools
             switch (scriptType)
             {
                 case DynamoScriptType.AnToPhyScript:
-                    return Guid.Parse("90bc6ec1-e5af-445f-82ae-b8ade9459b82", CultureInfo.InvariantCulture);
+                    return Guid.Parse("90bc6ec1-e5af-445f-82ae-b8ade9459b82");
                 case DynamoScriptType.PhyToAnScript:
-                    return Guid.Parse("c1119b23-a788-4a4b-adc9-5507adca943d", CultureInfo.InvariantCulture);
+                    return Guid.Parse("c1119b23-a788-4a4b-adc9-5507adca943d");
                 case DynamoScriptType.GeneratePlanes:
-                    return Guid.Parse("6769244a-281b-40de-9d39-eeebc60ebb37", CultureInfo.InvariantCulture);
+                    return Guid.Parse("6769244a-281b-40de-9d39-eeebc60ebb37");
                 default:
                     return Guid.Empty;
             }

@@ -9,7 +9,6 @@ using Autodesk.Revit.UI;
 using CoreNodeModels.Input;
 using Dynamo.Applications;
 using Dynamo.Applications.Models;
-using Dynamo.Applications.Properties;
 using Dynamo.Core;
 using Dynamo.Graph.Nodes;
 using Dynamo.Graph.Workspaces;

@@ -80,7 +80,15 @@ namespace Autodesk.AnalyticalAutomationTools
                                 // Overwrites existing files. The zip is deleted after extraction
                                 // so later runs skip this step; if extraction fails, the player's
                                 // samples directory is used instead.
-                                ZipFile.ExtractToDirectory(zipSamplesPath, installSampleDir, Encoding.UTF8, true);
+                                using (var archive = ZipFile.Open(zipSamplesPath, ZipArchiveMode.Read, Encoding.UTF8))
+                                {
+                                    foreach (var entry in archive.Entries.Where(e => e.Name.Length > 0))
+                                    {
+                                        var target = Path.Combine(installSampleDir, entry.FullName);
+                                        Directory.CreateDirectory(Path.GetDirectoryName(target));
+                                        entry.ExtractToFile(target, true);
+                                    }
+                                }
                                 File.Delete(zipSamplesPath);
                             }
                             catch

@@ -36,6 +36,11 @@ namespace Host
             UIControlledApplication = new UIControlledApplication(UIApplication);
             // A document saved under another name is written in the model format.
             Document.ModelWriter = (document, path) => ModelFile.Save(ModelFile.Write(new UIDocument(document)), path);
+            // The host's UI thread schedules the continuations that add-ins put on its synchronization context (here on the thread pool).
+            if (System.Threading.SynchronizationContext.Current == null)
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext());
+            }
         }
 
         public TextWriter Output { get; }

@@ -148,7 +148,7 @@ namespace Autodesk.AnalyticalAutomationTools.Logic
             {
                 // Split always yields at least one piece, so a non-empty input never reaches an
                 // empty container here.
-                List<string> container = input.Split(",").ToList();
+                List<string> container = input.Split(',').ToList();
 
                 if (container.Count > 0)
                 {

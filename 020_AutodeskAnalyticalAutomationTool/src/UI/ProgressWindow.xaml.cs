@@ -1,4 +1,3 @@
-using Autodesk.AnalyticalAutomationTools.DynamoIntegration;
 using System;
 using System.Collections.Generic;
 using System.Windows;

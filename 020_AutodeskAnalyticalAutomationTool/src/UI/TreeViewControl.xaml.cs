@@ -1,5 +1,4 @@
 using Autodesk.AnalyticalAutomationTools.ViewModel;
-using Autodesk.Revit.Utility;
 using System;
 using System.Collections.Generic;
 using System.Windows;

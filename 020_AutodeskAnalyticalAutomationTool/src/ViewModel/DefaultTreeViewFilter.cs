@@ -72,7 +72,7 @@ namespace Autodesk.AnalyticalAutomationTools.ViewModel
         return true;
       }
       // This is a case-insensitive substring match. For example, "beam" matches "Steel Beam 12".
-      return textContent.Contains(SearchText, StringComparison.InvariantCultureIgnoreCase);
+      return textContent.IndexOf(SearchText, StringComparison.InvariantCultureIgnoreCase) >= 0;
     }
   }
 }

@@ -3,7 +3,6 @@ using Autodesk.AnalyticalAutomationTools.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Weave.Wpf.Commands;
-using DynamoPlayer.Models;
 
 namespace Autodesk.AnalyticalAutomationTools.ViewModel
 {

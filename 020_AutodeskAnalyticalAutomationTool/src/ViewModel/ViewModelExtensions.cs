@@ -5,7 +5,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using DynamoPlayer;
-using DynamoPlayer.Models;
 
 namespace Autodesk.AnalyticalAutomationTools.ViewModel
 {
@@ -172,7 +171,7 @@ namespace Autodesk.AnalyticalAutomationTools.ViewModel
     /// <param name="id">The element id to associate with that item.</param>
     /// <param name="itemCategory">The category of the tree view item.</param>
     /// <returns>A tree view item instance.</returns>
-    public static BaseItem CreateItem(string header, ElementId id, ItemCategory itemCategory)
+    public static BaseItem CreateItem(this string header, ElementId id, ItemCategory itemCategory)
     {
       BaseItem item = new BaseItem(header, id, itemCategory);
       item.IconFill = itemCategory.GetBrushForCategory();

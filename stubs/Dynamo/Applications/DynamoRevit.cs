@@ -29,7 +29,9 @@ namespace Dynamo.Applications
                 return Result.Succeeded;
             }
             RevitDynamoModel?.ShutDown();
-            RevitDynamoModel = new RevitDynamoModel(commandData.Application, Flag("dynShowUI"), Flag("dynAutomation"));
+            // The engine works in the host's running user interface, the one its application started in.
+            var application = DynamoRevitApp.UIControlledApplication?.getUIApplication() ?? commandData.Application;
+            RevitDynamoModel = new RevitDynamoModel(application, Flag("dynShowUI"), Flag("dynAutomation"));
             RevitDynamoViewModel = new DynamoViewModel(RevitDynamoModel);
             return Result.Succeeded;
         }

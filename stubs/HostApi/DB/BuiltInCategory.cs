@@ -87,5 +87,7 @@ namespace Autodesk.Revit.DB
         OST_StructuralColumns,
         OST_StructuralFraming,
         OST_StructConnections,
+        OST_AnalyticalMember,
+        OST_AnalyticalPanel,
     }
 }

@@ -14,6 +14,9 @@ namespace Autodesk.Revit.UI
 
         public DockablePaneId Id => m_id;
 
+        /// <summary>Whether an add-in registered a pane under the id with the running host.</summary>
+        public static bool PaneIsRegistered(DockablePaneId id) => UIApplication.Running?.Panes.ContainsKey(id.Guid) == true;
+
         public bool IsShown() => m_application.ShownPanes.Contains(m_id.Guid);
 
         public void Show() => m_application.ShowDockablePane(m_id, true);

@@ -11,11 +11,15 @@ namespace Autodesk.Revit.UI
         public UIApplication(Application application)
         {
             Application = application;
+            Running = Running?.Application == application ? Running : this;
             // A new host's project browser shows its own pane until an add-in registers one in its place.
             ProjectBrowserDataProvider.ActiveUIDocumentProvider = () => ActiveUIDocument;
             ProjectBrowserDataProvider.AddinPaneRegistered = false;
             ProjectBrowserDataProvider.PaneShown = false;
         }
+
+        /// <summary>Stand-in plumbing: the user interface of the running host, the first made over its application.</summary>
+        internal static UIApplication Running { get; private set; }
 
         internal readonly Dictionary<System.Guid, DockablePaneProviderData> Panes = new Dictionary<System.Guid, DockablePaneProviderData>();
 
@@ -130,7 +134,14 @@ namespace Autodesk.Revit.UI
         }
 
         public Application Application { get; }
-        public UIDocument ActiveUIDocument { get; set; }
+        /// <summary>The active document; a user interface made over the running host's application (an add-in's new UIApplication) shows the host's.</summary>
+        public UIDocument ActiveUIDocument
+        {
+            get => m_activeUIDocument ?? (Running != this && Running?.Application == Application ? Running.ActiveUIDocument : null);
+            set => m_activeUIDocument = value;
+        }
+
+        private UIDocument m_activeUIDocument;
         public bool IsValidObject => true;
         /// <summary>The host's main window: the stand-in has none.</summary>
         public System.IntPtr MainWindowHandle => System.IntPtr.Zero;
