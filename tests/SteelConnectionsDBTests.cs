@@ -175,5 +175,59 @@ namespace Tests
                 Assert.Equal(SteelBeamUid, doc.GetElement(new ElementId(1L)).GetExtObjectId(doc).ExtId);
             }
         }
+
+        private static CurveLoop Rectangle(double width, double height)
+        {
+            var corners = new[] { new XYZ(0, 0, 0), new XYZ(width, 0, 0), new XYZ(width, height, 0), new XYZ(0, height, 0) };
+            var loop = new CurveLoop();
+            for (int i = 0; i < 4; i++)
+                loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
+            return loop;
+        }
+
+        private static JObject Proxy(long id) => JObject.FromObject(new { id, @class = "SteelProxyElement", category = "OST_StructConnections", name = "Plate" });
+
+        /// <summary>A session as a new host process: the add-in's steel services, stopped when an earlier session shut down, are made anew as a new process would make them.</summary>
+        private static Host.HostSession StartProcess(StringWriter output)
+        {
+            typeof(SteelDwgServices).GetField("_has", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, Activator.CreateInstance(typeof(SteelDwgServices), true));
+            Console.SetOut(output);
+            return TestHost.Start(output, Manifest);
+        }
+
+        [Fact]
+        public void APlateDrawnInTheHostIsSavedWithTheDocumentAndLoadedAgainWhenItOpens()
+        {
+            var output = new StringWriter();
+            using (var session = StartProcess(output))
+            {
+                session.Open(TestHost.Model(Proxy(10)));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                var callback = Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback;
+                // The attached steel model is made as a first connection makes it; the plate is drawn on the host element.
+                Assert.True(Autodesk.SteelConnectionsDB.SteelModelManager.Instance.CreateAttachedModel(doc), output.ToString());
+                Assert.True(callback.CreateExternalElement(doc, new ElementId(10L), GeomObjectType.Plate, new[] { Rectangle(2, 1) }, new Reference[0], XYZ.BasisZ, out _), output.ToString());
+                var att = Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetAttachments(doc);
+                var plate = Assert.IsType<Autodesk.AdvanceSteel.Modelling.Plate>(Assert.Single(att.Db.GetObjectIds(null).Select(Autodesk.AdvanceSteel.CADAccess.FilerObject.GetFilerObject)));
+                Assert.Equal(plate.GetUniqueId(), SteelElementProperties.GetExternalId(doc, new ElementId(10L)));
+
+                // Saving keeps the steel model in the document; the model file opened again loads it.
+                Assert.True(callback.SaveModelData(doc), output.ToString());
+                var reopened = session.Open(session.Save()).Document;
+                var loaded = Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetAttachments(reopened);
+                Assert.True(loaded != null && loaded != att, output.ToString());
+                Autodesk.AdvanceSteel.Modelling.Plate plateAgain;
+                using (new Autodesk.AdvanceSteel.DocumentManagement.DocumentAccess(loaded.ASDoc, true))
+                    plateAgain = Assert.IsType<Autodesk.AdvanceSteel.Modelling.Plate>(Assert.Single(loaded.Db.GetObjectIds(null).Select(Autodesk.AdvanceSteel.CADAccess.FilerObject.GetFilerObject)));
+                Assert.Equal(plate.GetUniqueId(), plateAgain.GetUniqueId());
+                Assert.Equal(new ElementId(10L), loaded.RevitLink.GetRevitId(plateAgain.GetUniqueId()));
+                // The contour came in feet and is kept in millimetres.
+                var contour = plateAgain.GetOuterContour(new Autodesk.AdvanceSteel.CADAccess.Matrix3d());
+                Assert.Equal(4, contour.VertexCount);
+                Assert.Equal(609.6, contour.Vertices[2].x, 6);
+                Assert.Equal(304.8, contour.Vertices[2].y, 6);
+            }
+        }
     }
 }

@@ -1,11 +1,22 @@
-// Stand-in for the host's API: TemporaryFile, with the members the steel add-ins use.
+// Stand-in for the host's API: a temporary file, deleted when it is disposed.
+using System;
+using System.IO;
+
 namespace Autodesk.Revit.DB
 {
-    public class TemporaryFile : global::System.IDisposable
+    public class TemporaryFile : IDisposable
     {
-        public TemporaryFile() { }
-        public TemporaryFile(string p0) { }
-        public string FilePath { get; set; }
-        public void Dispose() { }
+        public TemporaryFile(string filePath)
+        {
+            FilePath = filePath;
+        }
+
+        public string FilePath { get; }
+
+        public void Dispose()
+        {
+            if (!string.IsNullOrEmpty(FilePath) && File.Exists(FilePath))
+                File.Delete(FilePath);
+        }
     }
 }

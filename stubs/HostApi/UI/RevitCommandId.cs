@@ -18,6 +18,9 @@ namespace Autodesk.Revit.UI
         public bool CanHaveBinding => true;
         public bool HasBinding => false;
 
+        /// <summary>The id of a command an add-in may post: the id named after it ("ID_" and its name in capitals).</summary>
+        public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) => LookupCommandId("ID_" + postableCommand.ToString().ToUpperInvariant());
+
         public static RevitCommandId LookupCommandId(string name)
         {
             lock (s_commands)

@@ -1,11 +1,11 @@
-// Stand-in for the host's API: SteelModelFlavour, with the members the steel add-ins use.
+// Stand-in for the host's API: the kinds of steel model data a document keeps (the central model, a workset's, and the forms the steel add-in loads).
 namespace Autodesk.Revit.DB.Steel
 {
-    public class SteelModelFlavour
+    public enum SteelModelFlavour
     {
-        public static global::Autodesk.Revit.DB.Steel.SteelModelFlavour Ast2Ext { get; set; }
-        public static global::Autodesk.Revit.DB.Steel.SteelModelFlavour kLocalDbFile { get; set; }
-        public static global::Autodesk.Revit.DB.Steel.SteelModelFlavour Master { get; set; }
-        public static global::Autodesk.Revit.DB.Steel.SteelModelFlavour Workset { get; set; }
+        Master,
+        Workset,
+        Ast2Ext,
+        kLocalDbFile,
     }
 }

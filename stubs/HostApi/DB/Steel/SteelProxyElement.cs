@@ -1,9 +1,26 @@
-// Stand-in for the host's API: SteelProxyElement, with the members the steel add-ins use.
+// Stand-in for the host's API: an element that stands in the host model for a steel object (a plate, a bolt pattern, a cut), in the structural connections category; its kind is kept in its parameters.
 namespace Autodesk.Revit.DB.Steel
 {
-    public class SteelProxyElement : global::Autodesk.Revit.DB.Element
+    public class SteelProxyElement : Element
     {
-        public SteelProxyElement(global::Autodesk.Revit.DB.Document document) : base(document) { }
-        public static global::Autodesk.Revit.DB.Steel.SteelProxyElement Create(global::Autodesk.Revit.DB.Document p0, global::Autodesk.Revit.DB.Steel.GeomObjectType p1) { return default; }
+        private const string TypeKey = "SteelGeomObjectType";
+
+        public SteelProxyElement(Document document) : base(document)
+        {
+            Category = Category.GetCategory(document, BuiltInCategory.OST_StructConnections);
+        }
+
+        /// <summary>Stand-in plumbing: the kind of steel object the element stands for.</summary>
+        public GeomObjectType GeomObjectType =>
+            ParameterStore.TryGetValue(TypeKey, out var type) && System.Enum.TryParse(type as string, out GeomObjectType kind) ? kind : GeomObjectType.Unknown;
+
+        /// <summary>A new element of the kind, added to the document.</summary>
+        public static SteelProxyElement Create(Document document, GeomObjectType type)
+        {
+            var proxy = new SteelProxyElement(document) { Name = type.ToString() };
+            proxy.ParameterStore[TypeKey] = type.ToString();
+            document.AddElement(proxy);
+            return proxy;
+        }
     }
 }
