@@ -35,7 +35,7 @@ namespace ModelBrowser
         private bool GetChildWindowProc(int hWndChild, ref int lParam)
         {
             StringBuilder className = new StringBuilder(128);
-            DragDorpInterOp.GetClassName(hWndChild, className, className.Capacity);
+            DragDorpInterOp.GetClassName(new IntPtr(hWndChild), className, className.Capacity);
             if (className.ToString() == TargetWindowClassName)
             {
                 // found the window -  save handle

@@ -13,8 +13,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB;
 
-using AdpSDKCSharpWrapper;
-using Autodesk.Revit.DB.Health;
 
 using Autodesk.Revit.DB.Collaborate; 
 using Autodesk.Revit.DB.Events;
@@ -23,32 +21,24 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
 using AddInJournalClient;
-using Autodesk.RevitApplicationHome.Utilities.ADLM;
-using Autodesk.RevitApplicationHome.Utilities.UserInterface;
-using Autodesk.RevitApplicationHome.Utilities;
 
 using ModelBrowser.ExternalEvents;
 using ModelBrowser.Journal;
 
 using ModelBrowserDB;
 using ModelBrowserDB.C4R;
-using ModelBrowserDB.Health;
 using UserInterfaceUtility.Framework.APIHandlers;
 
 using SysDebug = System.Diagnostics.Debug;
 using IOPath = System.IO.Path;
 
-using SSONET;
 using Autodesk.Revit.SSONET;
 using static UIFramework.JournalRibbonEvent;
 using System.Net.NetworkInformation;
 
-using Autodesk.RevitApplicationHome.Utilities.Exceptions;
 using Autodesk.UI.Windows;
 
-using ModelBrowser.WorksharingUI.CollaborateInitialDialogs.SnoopDialog;
 using ModelBrowser.WorksharingUI.CollaborateInitialDialogs.Commands;
-using ModelBrowser.WorksharingUI.CollaborateInitialDialogs.CollaboratePreconditionsHandlers;
 
 using Newtonsoft.Json;
 
@@ -75,7 +65,8 @@ namespace ModelBrowser
 
         DocumentEventObserver docEventObserver;
 
-        Autodesk.UI.Windows.WebOnDesktop.Controls.WebBrowserControl browser;
+        // The home page's browser control, kept as an object so that this class loads where WPF can't.
+        object browser;
         #region IExternalApplication
         /// <summary>
         /// Called once by Revit at load. Every handler attached here is detached in OnShutdown,
@@ -234,12 +225,20 @@ namespace ModelBrowser
             // run.
             if (UIApp != null)
             {
-                WebViewer webContent = new WebViewer();
-                UIApp.SetModelBrowserContent(webContent);
-                this.browser = webContent.browser;
+                this.browser = ShowHomePage();
                 RegisterAdWebServiceObserver();
                 RegisterOpenDocumentHandler(send, evtArgs);
             }
+        }
+
+        /// <summary>
+        /// The home page (WPF) in the host's model browser, in a method of its own so that the start runs up to it where WPF can't load.
+        /// </summary>
+        private static object ShowHomePage()
+        {
+            WebViewer webContent = new WebViewer();
+            UIApp.SetModelBrowserContent(webContent);
+            return webContent.browser;
         }
         #endregion
 
@@ -471,6 +470,7 @@ namespace ModelBrowser
         /// </summary>
         private void BindingOpenCloudModelCmd_Executed(object sender, ExecutedEventArgs e)
         {
+            var browser = (Autodesk.UI.Windows.WebOnDesktop.Controls.WebBrowserControl)this.browser;
             if (!(browser.Address.Contains("BIM360")))
             {
                 browser.Address = AddressHelper.GetHomePageUrl()+"#/BIM360";
@@ -568,6 +568,15 @@ namespace ModelBrowser
                 modelName = modelName.Substring(0, modelName.LastIndexOf('.'));
             }
 
+            SaveAsCloudModelToChosenPlace(app, modelName, isCollobrateWorkflow);
+        }
+
+        /// <summary>
+        /// The save-as window and the upload's progress dialog (WPF), in a method of their own so that the checks before them
+        /// run where WPF can't load.
+        /// </summary>
+        private static void SaveAsCloudModelToChosenPlace(UIApplication app, string modelName, bool isCollobrateWorkflow)
+        {
             SaveAsCloudModelWindow win = new SaveAsCloudModelWindow(app.MainWindowHandle, modelName);
             win.SetValue(System.Windows.Automation.AutomationProperties.AutomationIdProperty, "SaveAsCloudModelWindow");
             if (win.ShowDialog() == true)

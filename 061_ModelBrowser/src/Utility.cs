@@ -15,6 +15,7 @@ using Autodesk.Revit.CloudConfiguration;
 using Autodesk.Revit.CloudWorksharing.DocumentManagement;
 using Autodesk.Revit.CloudWorksharing.UI;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using ModelBrowser.Properties;
 using Newtonsoft.Json;

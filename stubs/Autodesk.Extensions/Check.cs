@@ -13,6 +13,8 @@ namespace Autodesk.Extensions
             }
         }
 
+        public static void IsNotNull<T>(T argument, string name) => IsNotNull((object)argument, name);
+
         public static void IsNotNullOrWhitespace(string argument, string name)
         {
             IsNotNull(argument, name);

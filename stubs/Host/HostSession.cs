@@ -41,6 +41,13 @@ namespace Host
             {
                 System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext());
             }
+            // A model file opened from the host's own pages (the home page's recent files) opens the same way.
+            UIApplication.DocumentFileOpener = path => Open(JObject.Parse(File.ReadAllText(path))).Document.PathName = Path.GetFullPath(path);
+            UIFrameworkServices.DragDropService.FileOpener = UIApplication.DocumentFileOpener;
+            // A command that an add-in invokes by its id runs as the job of that id.
+            UIFrameworkServices.CommandHandlerService.Invoker = id => Output.WriteLine($"command {id}: {Run(id)}");
+            UIFrameworkServices.CommandHandlerService.CanExecuteHandler = id =>
+                UIApplication.GetBinding(RevitCommandId.LookupCommandId(id)) is AddInCommandBinding binding && binding.RaiseCanExecute(UIApplication);
         }
 
         public TextWriter Output { get; }

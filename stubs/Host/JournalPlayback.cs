@@ -10,6 +10,7 @@ namespace Host
     public static class JournalPlayback
     {
         private const string AddInEvent = "AddInEvent: ";
+        private const string RibbonEvent = "RibbonEvent: ";
 
         /// <summary>Starts add-in journaling, as the host does when it loads its journaling engine.</summary>
         public static Type Start(string addInsFolder, TextWriter output)
@@ -39,6 +40,11 @@ namespace Host
                     if (line.StartsWith(AddInEvent))
                     {
                         manager.GetMethod("PlaybackAddInEvent").Invoke(null, new object[] { line.Substring(AddInEvent.Length) });
+                        count++;
+                    }
+                    // An add-in's ribbon event goes back to the handler it registered with the UI framework.
+                    else if (line.StartsWith(RibbonEvent) && UIFramework.JournalRibbonEvent.PlayBack(line.Substring(RibbonEvent.Length)))
+                    {
                         count++;
                     }
                 }

@@ -10,5 +10,7 @@ namespace Autodesk.Revit
         Fedramp = FedRAMP,
         /// <summary>The same environment as the profile prompt (053) spells it.</summary>
         FederalCloud = FedRAMP,
+        /// <summary>The federal cloud's staging environment.</summary>
+        FedStaging,
     }
 }

@@ -67,6 +67,9 @@ namespace Autodesk.ADPDesktopSDK.Facets
         public ScopeEnum Scope { get; set; }
         public TypeEnum Type { get; set; }
 
+        /// <summary>How long the recorded action took, in milliseconds (0: not timed).</summary>
+        public long Duration { get; set; }
+
         /// <summary>The record's facet of the type, made on first use.</summary>
         public T Facet<T>() where T : Facet, new()
         {
@@ -79,6 +82,6 @@ namespace Autodesk.ADPDesktopSDK.Facets
             return facet;
         }
 
-        public override string ToString() => $"scope={Scope};type={Type}" + string.Concat(m_facets.Select(facet => ";" + facet));
+        public override string ToString() => $"scope={Scope};type={Type}" + (Duration != 0 ? $";duration={Duration}" : string.Empty) + string.Concat(m_facets.Select(facet => ";" + facet));
     }
 }

@@ -103,6 +103,22 @@ namespace Autodesk.Revit.ApplicationServices
 
         public static bool IsOnSubscription() => OnSubscription;
 
+        /// <summary>The stand-in host is a release build.</summary>
+        public static bool IsPreviewRelease() => false;
+
+        /// <summary>The cloud collaboration add-on is loaded once a server answers the host's cloud service.</summary>
+        public static bool IsCloudCollaborationAddonLoaded() => CloudExternalServer != null;
+
+        /// <summary>The project and model GUIDs of a cloud model named in its folder, as the active cloud server finds them; empty without one.</summary>
+        public static IDictionary<string, string> GetCloudGUIDsByCloudModelInfo(string region, string projectId, string folderId, string modelName) =>
+            CloudExternalServer?.GetCloudGUIDsByCloudModelInfo(region, projectId, folderId, modelName) ?? new Dictionary<string, string>();
+
+        private static Autodesk.Revit.DB.ExternalService.ICloudExternalServer CloudExternalServer =>
+            Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.GetService(Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.CloudExternalService)
+                is Autodesk.Revit.DB.ExternalService.SingleServerService service && service.GetActiveServerId() != Guid.Empty
+                ? service.GetServer(service.GetActiveServerId()) as Autodesk.Revit.DB.ExternalService.ICloudExternalServer
+                : null;
+
         /// <summary>A value of the host's ini file (the strings kept below); empty when it has none.</summary>
         public static string GetIniVarString(string section, string key) => ReadRevitIniString(section, key);
 
@@ -176,6 +192,13 @@ namespace Autodesk.Revit.ApplicationServices
 
         /// <summary>Stand-in plumbing: raises DocumentSavedAs after the host saved a document under a new name.</summary>
         public void RaiseDocumentSavedAs(Document document) => DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document));
+
+        /// <summary>Stand-in plumbing: raises DocumentSavingAs, then DocumentSavedAs around a save under a new name or as a central model.</summary>
+        public void RaiseDocumentSavingAs(Document document, string pathName, bool isSavingAsCentralFile) =>
+            DocumentSavingAs?.Invoke(this, new DocumentSavingAsEventArgs { Document = document, PathName = pathName, IsSavingAsCentralFile = isSavingAsCentralFile });
+
+        public void RaiseDocumentSavedAs(Document document, bool isSavingAsCentralFile) =>
+            DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document) { IsSavingAsCentralFile = isSavingAsCentralFile });
 
         /// <summary>Stand-in plumbing: opens a document in the session and raises DocumentOpened.</summary>
         public void RaiseDocumentOpened(Document document)

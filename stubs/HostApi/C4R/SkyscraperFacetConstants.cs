@@ -14,5 +14,10 @@ namespace Autodesk.Revit.C4R
         CloudWorksharingRegion,
         CloudWorksharingExitStatus,
         CloudWorksharingTotalPACPreparationTimeMilliSec,
+        ModelSizeInBytes,
+        Operation,
+        HubId,
+        CorrelationId,
+        OperationResult,
     }
 }

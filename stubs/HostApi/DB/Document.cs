@@ -96,6 +96,89 @@ namespace Autodesk.Revit.DB
         public static Action<Document, string> ModelWriter { get; set; } = (document, path) =>
             throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host writes no model files.");
 
+        /// <summary>Stand-in plumbing: a workshared document opened from its central model's own file.</summary>
+        public bool IsCentralModel { get; set; }
+
+        /// <summary>True when the document's file is marked read-only.</summary>
+        public bool IsReadOnlyFile => System.IO.File.Exists(PathName) && new System.IO.FileInfo(PathName).IsReadOnly;
+
+        /// <summary>Worksharing can be enabled on a project document that may be changed.</summary>
+        public bool CanEnableWorksharing() => !IsFamilyDocument && !IsReadOnly && !IsLinked;
+
+        /// <summary>The stand-in host runs no background calculations.</summary>
+        public bool IsBackgroundCalculationInProgress() => false;
+
+        /// <summary>Saves the document to its file; the host's writer writes it.</summary>
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(PathName))
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document was never saved.");
+            }
+            if (IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document can't be saved while a transaction is open.");
+            }
+            Application.RaiseDocumentSaving(this);
+            ModelWriter(this, PathName);
+            IsModified = false;
+            Application.RaiseDocumentSaved(this);
+        }
+
+        /// <summary>Enables worksharing: the document becomes workshared, with its worksets for levels and grids and for the rest.</summary>
+        public void EnableWorksharing(string worksetNameGridLevel, string worksetName)
+        {
+            if (IsWorkshared || !CanEnableWorksharing())
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("Worksharing can't be enabled on the document.");
+            }
+            IsWorkshared = true;
+            Worksets = new List<string> { worksetNameGridLevel, worksetName };
+            IsModified = true;
+        }
+
+        /// <summary>Synchronizes a workshared document with its central model: the stand-in's central model is the document's own file.</summary>
+        public void SynchronizeWithCentral(TransactWithCentralOptions transactOptions, SynchronizeWithCentralOptions syncOptions)
+        {
+            if (!IsWorkshared)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not workshared.");
+            }
+            Application.RaiseDocumentSynchronizingWithCentral(this);
+            Save();
+            Application.RaiseDocumentSynchronizedWithCentral(this);
+        }
+
+        /// <summary>Makes the document a workshared model ready for the cloud, before it is saved there.</summary>
+        public void WorkshareCloudModel(string modelName)
+        {
+            if (IsWorkshared || !CanEnableWorksharing())
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("Worksharing can't be enabled on the document.");
+            }
+            IsWorkshared = true;
+            IsModified = true;
+        }
+
+        /// <summary>
+        /// Saves the document as a cloud model of the project's folder: the central model (the cloud path of the default region), then
+        /// the local copy; each save raises SavingAs and SavedAs. The stand-in's cloud keeps no model data: only the path changes.
+        /// </summary>
+        public void SaveAsCloudModel(Guid accountId, Guid projectGuid, string folderId, string modelName)
+        {
+            var cloudPath = new ModelPath(modelName, cloudPath: true, projectGuid: projectGuid, modelGuid: Guid.NewGuid(), region: "US");
+            Application.RaiseDocumentSavingAs(this, cloudPath.UserVisiblePath, true);
+            CentralModelPath = cloudPath;
+            Title = modelName;
+            Application.RaiseDocumentSavedAs(this, true);
+            Application.RaiseDocumentSavingAs(this, PathName, false);
+            IsModified = false;
+            Application.RaiseDocumentSavedAs(this, false);
+        }
+
+        /// <summary>Stand-in plumbing: the names of the user worksets of a workshared document.</summary>
+        public IList<string> Worksets { get; private set; } = new List<string>();
+
         /// <summary>The document's settings: its categories.</summary>
         public Settings Settings => new Settings(this);
         public Autodesk.Revit.Creation.Document Create => new Autodesk.Revit.Creation.Document(this);

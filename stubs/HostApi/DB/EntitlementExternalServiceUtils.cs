@@ -19,6 +19,11 @@ namespace Autodesk.Revit.DB
         public static IEntitlementExternalServer GetEntitlementExternalServer() =>
             Service.GetServer(Service.GetActiveServerId()) as IEntitlementExternalServer;
 
+        /// <summary>Stand-in plumbing: the cloud model UI server an add-in registered.</summary>
+        public static ICloudModelUIServer CloudModelUIServer { get; private set; }
+
+        public static void RegisterCloudModelUIServer(ICloudModelUIServer server) => CloudModelUIServer = server;
+
         /// <summary>True while a user is signed in and the sign-in has not expired.</summary>
         public static bool ValidateUser() =>
             AdWebServicesBase.GetInstance().IsLoggedIn() && !AdWebServicesBase.GetInstance().IsLoginExpired();

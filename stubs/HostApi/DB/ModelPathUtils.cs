@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB
     {
         public static string ConvertModelPathToUserVisiblePath(ModelPath path) => path.UserVisiblePath;
 
+        public static ModelPath ConvertUserVisiblePathToModelPath(string path) => new ModelPath(path);
+
         /// <summary>A hash of the document's path (SHA-256, hex), so the path itself is not reported; empty for an unsaved document.</summary>
         public static string HashDocumentPathName(Document document)
         {

@@ -59,6 +59,29 @@ namespace Autodesk.Revit.UI
         /// <summary>Stand-in plumbing: how a registered pane was set up; null if none is registered under the id.</summary>
         public DockablePaneProviderData GetDockablePaneData(DockablePaneId id) => Panes.TryGetValue(id.Guid, out var data) ? data : null;
 
+        public event System.EventHandler<Autodesk.Revit.UI.Events.UserInterfaceOptionsChangedEventArgs> UserInterfaceOptionsChanged;
+        public event System.EventHandler<Autodesk.Revit.UI.Events.RecentPinStatusChangedEventArgs> RecentPinStatusChanged;
+        public event System.EventHandler<Autodesk.Revit.UI.Events.ProjectVisibilityOptionsChangedEventArgs> ProjectVisibilityOptionsChanged;
+
+        /// <summary>Stand-in plumbing: the user changed the interface options, pinned or unpinned a recent file, or changed which projects show.</summary>
+        public void RaiseUserInterfaceOptionsChanged() => UserInterfaceOptionsChanged?.Invoke(this, new Autodesk.Revit.UI.Events.UserInterfaceOptionsChangedEventArgs());
+        public void RaiseRecentPinStatusChanged() => RecentPinStatusChanged?.Invoke(this, new Autodesk.Revit.UI.Events.RecentPinStatusChangedEventArgs());
+        public void RaiseProjectVisibilityOptionsChanged() => ProjectVisibilityOptionsChanged?.Invoke(this, new Autodesk.Revit.UI.Events.ProjectVisibilityOptionsChangedEventArgs());
+
+        /// <summary>Opens a model of the home page's recent files as the active document.</summary>
+        public void OpenRecentFileOnRevitHome(Autodesk.Revit.DB.ModelPath path)
+        {
+            var userVisiblePath = Autodesk.Revit.DB.ModelPathUtils.ConvertModelPathToUserVisiblePath(path);
+            if (!System.IO.File.Exists(userVisiblePath))
+            {
+                throw new Autodesk.Revit.Exceptions.FileNotFoundException("The model file does not exist: " + userVisiblePath);
+            }
+            DocumentFileOpener(userVisiblePath);
+        }
+
+        /// <summary>Stand-in plumbing: opens a model file as the active document; the host start sets it to its model format.</summary>
+        public System.Action<string> DocumentFileOpener { get; set; } = path => throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host opens no model files.");
+
         /// <summary>Stand-in plumbing: the user switched the theme.</summary>
         public void RaiseThemeChanged(UITheme theme)
         {

@@ -24,6 +24,12 @@ namespace Autodesk.Revit.UI
         /// <summary>The host's running user interface, which the host's own add-ins reach from here.</summary>
         public UIApplication getUIApplication() => m_uiApplication;
 
+        /// <summary>Shows the content (a WPF element) in the host's model browser; the stand-in keeps it.</summary>
+        public void SetModelBrowserContent(object content) => ModelBrowserContent = content;
+
+        /// <summary>Stand-in plumbing: what the model browser shows.</summary>
+        public object ModelBrowserContent { get; private set; }
+
         /// <summary>The same running user interface, as the host's own add-ins read it from its field.</summary>
         public UIApplication m_uiapplication => m_uiApplication;
 

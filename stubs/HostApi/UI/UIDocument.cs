@@ -29,6 +29,17 @@ namespace Autodesk.Revit.UI
 
         public void RefreshActiveView() { }
 
+        /// <summary>
+        /// Saves the document under a name the user picks in the host's Save As dialog; the stand-in's dialog answers its default,
+        /// the document's title in the host's default saving folder. Without the overwrite warning's answer an existing file is kept.
+        /// </summary>
+        public void SaveAs(UISaveAsOptions options)
+        {
+            var path = System.IO.Path.Combine(RecentFileProvider.GetDefaultLocalSavingFolder(), Document.Title + ".rvt");
+            System.Console.WriteLine($"[SaveAs] {path}");
+            Document.SaveAs(path, new SaveAsOptions { OverwriteExistingFile = !options.ShowOverwriteWarning });
+        }
+
         /// <summary>Redraws every open view: the stand-in draws nothing, so the redraw is journaled.</summary>
         public void UpdateAllOpenViews() => Document.Application?.Journal?.WriteLine($"redraw: all open views of {Document.Title}");
 

@@ -17,5 +17,10 @@ namespace Autodesk.Revit.DB.Collaborate
         public static bool ManagementClientRandomExceptions { get; set; }
 
         public static bool getManagementClientRandomExceptions() => ManagementClientRandomExceptions;
+
+        /// <summary>Stand-in plumbing: the debug switch that shows the collaborate commands on the ribbon (on unless a test turns it off).</summary>
+        public static bool EnableCollaborationInRibbon { get; set; } = true;
+
+        public static bool getEnableCollaborationInRibbon() => EnableCollaborationInRibbon;
     }
 }

@@ -7,6 +7,8 @@ namespace Autodesk.Revit.DB.Events
 
         public Document Document { get; }
 
+        public bool IsSavingAsCentralFile { get; set; }
+
         public RevitAPIEventStatus Status { get; set; } = RevitAPIEventStatus.Succeeded;
     }
 }

@@ -3,5 +3,8 @@ namespace Autodesk.Revit.DB.Events
 {
     public class DocumentSavingAsEventArgs
     {
+        public Document Document { get; set; }
+        public string PathName { get; set; }
+        public bool IsSavingAsCentralFile { get; set; }
     }
 }

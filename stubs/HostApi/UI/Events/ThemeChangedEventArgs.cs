@@ -3,5 +3,6 @@ namespace Autodesk.Revit.UI.Events
 {
     public class ThemeChangedEventArgs : Autodesk.Revit.DB.Events.RevitAPIEventArgs
     {
+        public Autodesk.Revit.UI.ThemeType ThemeChangedType { get; set; } = Autodesk.Revit.UI.ThemeType.CurrentTheme;
     }
 }

@@ -380,7 +380,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement.Link
                 CollaborateUtils.JournalCollaborationStatus("IsUpToDate in NeedToUpdateLocalCopy", rollbackEx.ToString());
                 versionsMatch = false;
             }
-            catch (CentralModelException coreEx)
+            catch (DataStorageClient.Exceptions.CentralModelException coreEx)
             {
                 CollaborateUtils.JournalCollaborationStatus("IsUpToDate in NeedToUpdateLocalCopy", coreEx.ToString());
                 throw;

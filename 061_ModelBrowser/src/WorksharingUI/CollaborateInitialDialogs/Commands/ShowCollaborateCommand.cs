@@ -35,17 +35,13 @@ namespace ModelBrowser.WorksharingUI.CollaborateInitialDialogs.Commands
                 return;
             }
 
-            CollaborateWindow collaborateWindow = new CollaborateWindow(_revitUIApplication);
-            collaborateWindow.SetParent(_revitUIApplication.MainWindowHandle);
-            collaborateWindow.ShowDialog();
-
-            // DialogResult is a nullable bool, so both false and null (window closed) stop here.
-            if(collaborateWindow.DialogResult != true )
+            bool? useCloudCollaboration = ShowCollaborateWindow();
+            if (useCloudCollaboration == null)
             {
                 return;
             }
 
-            if (collaborateWindow.UseCloudCollaboration == true)
+            if (useCloudCollaboration == true)
             {
                 ModelBrowserApplication.SaveAsCloudModel(_revitUIApplication, true);
             }
@@ -55,6 +51,25 @@ namespace ModelBrowser.WorksharingUI.CollaborateInitialDialogs.Commands
                 var enableWSCommand = new EnableEnterpriseCollaborationCommand(_revitUIApplication);
                 enableWSCommand.Execute(null);
             }
+        }
+
+        /// <summary>
+        /// The collaborate window (WPF), in a method of its own so that the save before it runs where WPF can't load:
+        /// whether the user chose the cloud, or null when the window was not confirmed.
+        /// </summary>
+        private bool? ShowCollaborateWindow()
+        {
+            CollaborateWindow collaborateWindow = new CollaborateWindow(_revitUIApplication);
+            collaborateWindow.SetParent(_revitUIApplication.MainWindowHandle);
+            collaborateWindow.ShowDialog();
+
+            // DialogResult is a nullable bool, so both false and null (window closed) stop here.
+            if(collaborateWindow.DialogResult != true )
+            {
+                return null;
+            }
+
+            return collaborateWindow.UseCloudCollaboration == true;
         }
 
         public void RaiseCanExecuteChanged()

@@ -1,0 +1,8 @@
+// Stand-in for the host's API: the options of a synchronization with the central model.
+namespace Autodesk.Revit.DB
+{
+    public class SynchronizeWithCentralOptions
+    {
+        public string Comment { get; set; } = string.Empty;
+    }
+}
