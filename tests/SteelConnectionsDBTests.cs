@@ -229,5 +229,53 @@ namespace Tests
                 Assert.Equal(304.8, contour.Vertices[2].y, 6);
             }
         }
+
+        private static Autodesk.AdvanceSteel.Modelling.Plate DrawPlate(Host.HostSession session, StringWriter output, double width)
+        {
+            var doc = session.UIApplication.ActiveUIDocument.Document;
+            Assert.True(Autodesk.SteelConnectionsDB.SteelModelManager.Instance.CreateAttachedModel(doc), output.ToString());
+            Assert.True(Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback.CreateExternalElement(doc, new ElementId(10L), GeomObjectType.Plate, new[] { Rectangle(width, 1) }, new Reference[0], XYZ.BasisZ, out _), output.ToString());
+            return (Autodesk.AdvanceSteel.Modelling.Plate)Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetASObject(doc, SteelElementProperties.GetExternalId(doc, new ElementId(10L)));
+        }
+
+        private static double Width(Document doc, Guid uid) =>
+            ((Autodesk.AdvanceSteel.Modelling.Plate)Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetASObject(doc, uid)).GetOuterContour(new Autodesk.AdvanceSteel.CADAccess.Matrix3d()).Vertices[2].x;
+
+        [Fact]
+        public void APlatesNewContourFromTheHostIsUndoneAndRedoneWithTheHostsUndoItems()
+        {
+            var output = new StringWriter();
+            using (var session = StartProcess(output))
+            {
+                session.Open(TestHost.Model(Proxy(10)));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                var uid = DrawPlate(session, output, 2).GetUniqueId();
+                var host = Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance();
+                Assert.True(host.Callback.ModifyExternalObject(doc, uid, new Reference[0], GeomObjectType.PLATE, new[] { Rectangle(3, 1) }, XYZ.BasisZ), output.ToString());
+                Assert.Equal(914.4, Width(doc, uid), 6);
+
+                // The edit's changes went into the undo item the add-in asked the host for.
+                var editItem = host.UndoItems.Last();
+                host.Callback.OnUndo(doc, editItem);
+                Assert.Equal(609.6, Width(doc, uid), 6);
+                host.Callback.OnRedo(doc, editItem);
+                Assert.Equal(914.4, Width(doc, uid), 6);
+            }
+        }
+
+        [Fact]
+        public void TheHostReadsASteelElementsDataThroughItsProxy()
+        {
+            var output = new StringWriter();
+            using (var session = StartProcess(output))
+            {
+                session.Open(TestHost.Model(Proxy(10)));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                var uid = DrawPlate(session, output, 2).GetUniqueId();
+                var element = Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback.GetObject(doc, uid);
+                Assert.True(element != null && element.IsValid(), output.ToString());
+                Assert.Null(Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback.GetObject(doc, Guid.NewGuid()));
+            }
+        }
     }
 }
