@@ -1,4 +1,5 @@
 // Stand-in for the maker's REST client library: reads a JSON body into the typed response, with the answer's status.
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -30,6 +31,13 @@ namespace Autodesk.Http
                     headers[header.Key] = string.Join(",", header.Value);
                 }
                 json = new JObject { ["Body"] = json, ["Headers"] = headers };
+            }
+            else if (typeof(TResponse).GetProperty("Headers")?.PropertyType == typeof(System.Collections.Generic.IDictionary<string, string>))
+            {
+                // A response that keeps its headers gets those the service set (not the web server's name, date and connection).
+                var transport = new[] { "Server", "Date", "Connection", "Keep-Alive", "Transfer-Encoding" };
+                json["Headers"] = new JObject(input.Headers.Where(header => !transport.Contains(header.Key))
+                    .Select(header => new JProperty(header.Key, string.Join(",", header.Value))));
             }
             json["StatusCode"] = (int)input.StatusCode;
             return json.ToObject<TResponse>();

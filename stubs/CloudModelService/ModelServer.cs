@@ -3,7 +3,11 @@
 // busy) and answers the permissions calls of the model client:
 //   GET  .../projects/P/models/M/permissions/users       the users that hold permissions
 //   POST .../projects/P/models/M/permissions/relinquish  {"users":[id,...]}: those users give up what they own
-//   POST .../projects/P/models/M/permissions             every permission of the model, in pages of PageSize owned elements
+//   POST .../projects/P/models/M/permissions             every permission of the model, in pages of PageSize owned elements;
+//                                                         the first page also names the model's active-element snapshots
+//                                                         ("aeSnapshots") to download, and the answer carries the model's
+//                                                         "etag": asked again with it (If-None-Match), the answer is 304
+//   GET  .../snapshots/P/M/FILE                           a snapshot's file, at the signed address the permissions gave
 //   GET  .../projects/P/models/M                          the model: its name, when it was last synchronized and by whom
 //   POST .../projects/P/models/M/publish                  publishes the latest version ("version"), at once or as a job that
 //                                                         stays in progress for "publishPolls" status calls; the answer tells
@@ -25,6 +29,7 @@ namespace CloudModelService
     public class ModelServer : IDisposable
     {
         private static readonly Regex s_route = new Regex(@"projects/([^/]+)/models/([^/]+)/permissions(/users|/relinquish)?/?$");
+        private static readonly Regex s_snapshotRoute = new Regex(@"snapshots/([^/]+)/([^/]+)/([^/]+)$");
         private static readonly Regex s_modelRoute = new Regex(@"projects/([^/]+)/models/([^/]+)(/publish/jobs/[^/]+|/publish|/versions/-?\d+/publish)?/?$");
         private JObject m_headers = new JObject();
         private readonly HttpListener m_listener = new HttpListener();
@@ -69,7 +74,7 @@ namespace CloudModelService
                     {
                         response.Headers[header.Name] = (string)header.Value;
                     }
-                    var bytes = Encoding.UTF8.GetBytes(body.ToString());
+                    var bytes = status == HttpStatusCode.NotModified ? new byte[0] : Encoding.UTF8.GetBytes(body.ToString());
                     response.ContentType = "application/json";
                     response.ContentLength64 = bytes.Length;
                     response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -92,6 +97,16 @@ namespace CloudModelService
 
         private (HttpStatusCode, JObject) Route(HttpListenerRequest request)
         {
+            // A snapshot's address is signed: it needs no bearer token.
+            if (s_snapshotRoute.Match(request.Url.AbsolutePath) is Match snapshotRoute && snapshotRoute.Success)
+            {
+                lock (Models)
+                {
+                    var snapshot = Find(snapshotRoute.Groups[1].Value, snapshotRoute.Groups[2].Value)?["aeSnapshots"]?.Children<JObject>()
+                        .FirstOrDefault(s => (string)s["fileName"] == Uri.UnescapeDataString(snapshotRoute.Groups[3].Value));
+                    return snapshot?["snapshot"] is JObject content ? (HttpStatusCode.OK, content) : (HttpStatusCode.NotFound, new JObject { ["message"] = "No such snapshot." });
+                }
+            }
             var authorization = request.Headers["Authorization"] ?? string.Empty;
             if (!authorization.StartsWith("Bearer ") || authorization.Length == "Bearer ".Length)
             {
@@ -131,10 +146,33 @@ namespace CloudModelService
                     case "/relinquish":
                         return Relinquish(model, body.GetValue("users", StringComparison.OrdinalIgnoreCase).Values<int>().ToArray());
                     default:
-                        return (HttpStatusCode.OK, Permissions(model, (string)body.GetValue("continuationToken", StringComparison.OrdinalIgnoreCase)));
+                        if (model["etag"] != null)
+                        {
+                            m_headers["ETag"] = (string)model["etag"];
+                            if (request.Headers["If-None-Match"] == (string)model["etag"])
+                            {
+                                return (HttpStatusCode.NotModified, new JObject());
+                            }
+                        }
+                        var token = (string)body.GetValue("continuationToken", StringComparison.OrdinalIgnoreCase);
+                        var page = Permissions(model, token);
+                        if (token == null)
+                        {
+                            page["latestVersionForAeSnapshots"] = model["version"] ?? 0;
+                            page["activeElementSnapshotInfos"] = new JArray((model["aeSnapshots"] ?? new JArray()).Select(s => new JObject
+                            {
+                                ["resourceInfo"] = new JObject { ["resourceFileName"] = s["fileName"], ["latestEpisodeGuid"] = s["episodeGuid"] },
+                                ["signedUri"] = new Uri(request.Url, $"/snapshots/{model["projectGuid"]}/{model["modelGuid"]}/{Uri.EscapeDataString((string)s["fileName"])}").AbsoluteUri,
+                            }));
+                        }
+                        return (HttpStatusCode.OK, page);
                 }
             }
         }
+
+        private JObject Find(string project, string model) => Models["models"].Children<JObject>().FirstOrDefault(m =>
+            string.Equals((string)m["projectGuid"], project, StringComparison.OrdinalIgnoreCase) &&
+            string.Equals((string)m["modelGuid"], model, StringComparison.OrdinalIgnoreCase));
 
         private (HttpStatusCode, JObject) ModelRoute(Match route)
         {
