@@ -103,5 +103,96 @@ namespace Tests
             Assert.Equal(new Guid("5848fb11-7961-4edb-a749-e581f3321094"), tool.GetChildCommandIds().Single().Guid);
             Assert.Equal(42L, new ExternalDataManagerDataItem(new ExternalDataManagerDataItemId(42)).GetId().Id);
         }
+
+        /// <summary>A server of outside data whose objects are ids by key, as the host hands them to it.</summary>
+        private class ObjectServer : IExternalDataTypeServer
+        {
+            public readonly List<string> Objects = new List<string> { "wall-1", "door-7" };
+            public ExternalDataType Picked;
+            public ElementId UpdateRequested;
+            public Guid GetServerId() => Server;
+            public Autodesk.Revit.DB.ExternalService.ExternalServiceId GetServiceId() => Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.ExternalDataTypeService;
+            public string GetName() => "objects";
+            public string GetVendorId() => "test";
+            public string GetDescription() => "objects";
+            public ExternalDataType GetNewExternalDataType(Document doc, bool isLocal, ExternalDataType curData) => Picked;
+            public void RequestUpdateToLatestExternalData(Document doc, ElementId handleTypeId, ExternalDataType data) => UpdateRequested = handleTypeId;
+            public int GetObjectKey(ExternalDataType data, string externalObjectId) => Objects.IndexOf(externalObjectId);
+            public string GetExternalObjectOriginalId(ExternalDataType data, int objectKey) => "original:" + Objects[objectKey];
+            public IList<ExternalDataPropertyInfo> GetTypePropertiesNames() => throw new NotSupportedException();
+            public ExternalDataType GetNewExternalDataType(Document doc, string filePath, Autodesk.Revit.DB.ExternalData.CoordinationModelLinkOptions linkOptions, Transform initialTrf) => throw new NotSupportedException();
+            public ExternalDataType GetNewExternalDataType(Document doc, string accountId, string projectId, string fileId, string viewName, Autodesk.Revit.DB.ExternalData.CoordinationModelLinkOptions linkOptions, Transform initialTrf, out string exceptionMessage) => throw new NotSupportedException();
+            public void DataRemoved(Document doc, ExternalDataType data) => throw new NotSupportedException();
+            public void Draw(Document doc, View view, DisplayStyle displayStyle, ExternalDataType data, ElementId handleInstanceId) => throw new NotSupportedException();
+            public Outline GetOutline(Document doc, View view, ExternalDataType data) => throw new NotSupportedException();
+            public ExternalDataTypeStatus GetStatus(Document doc, ElementId handleTypeId, ExternalDataType data) => throw new NotSupportedException();
+            public ExternalDataType GetLatestExternalData(ElementId handleTypeId, ExternalDataType data) => throw new NotSupportedException();
+            public bool UpdateToLatestExternalData(Document doc, ElementId handleTypeId, ExternalDataType data) => throw new NotSupportedException();
+            public void DataUnloaded(Document doc, ElementId handleTypeId, ExternalDataType data) => throw new NotSupportedException();
+            public void DataReloaded(Document doc, ElementId handleTypeId, ExternalDataType curData, ExternalDataType newData) => throw new NotSupportedException();
+            public IList<int> PickPoint(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, int xCoord, int yCoord, double pickEps) => throw new NotSupportedException();
+            public IList<int> PickBox(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, int xCoordMin, int yCoordMin, int xCoordMax, int yCoordMax) => throw new NotSupportedException();
+            public bool OverrideGraphicsColor(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, IList<int> objectIds, Color color) => throw new NotSupportedException();
+            public IList<ExternalDataPropertyInfo> GetAllParameters(ExternalDataType data) => throw new NotSupportedException();
+            public bool ResetGraphicsColorOverride(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, IList<int> objectIds) => throw new NotSupportedException();
+            public bool Selected(bool selected, Document doc, ExternalDataType data, ElementId handleInstanceId, IList<int> objectIds) => throw new NotSupportedException();
+            public bool Preselected(bool preselected, Document doc, View view, ExternalDataType data, ElementId handleInstanceId, int objectId) => throw new NotSupportedException();
+            public IList<ExternalDataPropertyInfo> GetObjectParameters(ExternalDataType data, int objectKey) => throw new NotSupportedException();
+            public string GetParameterValue(ExternalDataType data, int objectKey, string paramCategory, string paramInternalName) => throw new NotSupportedException();
+            public string GetExternalObjectId(ExternalDataType data, int objectKey) => throw new NotSupportedException();
+            public void UpdateOnDocumentOpened(Document doc) => throw new NotSupportedException();
+            public ExternalDataType CreateExternalDataTypeFromSourceId(Document doc, string sourceId) => throw new NotSupportedException();
+            public string GetObjectCategory(ExternalDataType data, int objectKey) => throw new NotSupportedException();
+            public string GetTopicId() => throw new NotSupportedException();
+            public bool AdjustLocalPointForMirroring(Document doc, View view, ElementId handleInstanceId, XYZ inPoint, out XYZ adjustedPoint) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void AddedLinksAndTheirOutsideObjectsGoThroughTheRegisteredServer()
+        {
+            using (var session = TestHost.Start(new StringWriter()))
+            {
+                var document = session.Open(TestHost.Model()).Document;
+                var server = new ObjectServer();
+                // No server registered yet, then nothing picked: nothing is linked.
+                Assert.Equal(ElementId.InvalidElementId, ExternalDataTypeManager.OnAddLink_Click(document, Server, true));
+                Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.GetService(server.GetServiceId()).AddServer(server);
+                Assert.Equal(ElementId.InvalidElementId, ExternalDataTypeManager.OnAddLink_Click(document, Server, true));
+
+                server.Picked = new ExternalDataType(Guid.NewGuid(), Server, new Dictionary<string, string> { ["Name"] = "Site", ["ItemId"] = "lineage-1" });
+                var instanceId = ExternalDataTypeManager.OnAddLink_Click(document, Server, true);
+                var typeId = document.GetElement(instanceId).GetTypeId();
+                Assert.Equal(new[] { typeId }, ExternalDataTypeManager.GetExternalDataTypes(document, Server).Keys);
+                Assert.True(ExternalDataTypeManager.IsLinkLoaded(document, typeId));
+
+                var reference = ExternalDataTypeManager.GetReferenceOfExternalObject(document, "door-7", "lineage-1");
+                Assert.Equal(instanceId, reference.ElementId);
+                Assert.Equal("original:door-7", ExternalDataTypeManager.GetOriginalExternalId(document, reference));
+                Assert.Null(ExternalDataTypeManager.GetReferenceOfExternalObject(document, "door-7", "lineage-2"));
+                Assert.Null(ExternalDataTypeManager.GetReferenceOfExternalObject(document, "roof-1", "lineage-1"));
+                Assert.Equal(string.Empty, ExternalDataTypeManager.GetOriginalExternalId(document, new Reference(document.GetElement(instanceId))));
+
+                ExternalDataTypeManager.BeginUpdateLinkToLatestExternalData(document, typeId);
+                Assert.Equal(typeId, server.UpdateRequested);
+                Assert.Throws<Autodesk.Revit.Exceptions.ArgumentException>(() => ExternalDataTypeManager.BeginUpdateLinkToLatestExternalData(document, null));
+            }
+        }
+
+        [Fact]
+        public void TemporaryOverridesAreKeptPerDocument()
+        {
+            using (var session = TestHost.Start(new StringWriter()))
+            {
+                var first = session.Open(TestHost.Model()).Document;
+                var second = session.Open(TestHost.Model()).Document;
+                var manager = LightboxClientManager.GetInstance();
+                manager.AddTemporaryGraphicsOverrides(first, new HashSet<ElementId> { new ElementId(5), new ElementId(6) });
+                Assert.False(manager.HasAnyTemporaryGraphicsOverrides(second));
+                // What is handed out is a copy: changing it leaves the overrides as they are.
+                manager.GetTemporaryGraphicsOverrides(first).Clear();
+                manager.RemoveTemporaryGraphicsOverrides(first, new HashSet<ElementId> { new ElementId(5) });
+                Assert.Equal(new[] { new ElementId(6) }, manager.GetTemporaryGraphicsOverrides(first));
+            }
+        }
     }
 }

@@ -100,6 +100,72 @@ namespace Autodesk.Revit.DB
     {
       Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.RemoveLinkType(document, linkTypeId);
     }
+    /// <summary>
+    /// The server of outside data of this id, as registered with the host's external data type service; null when none is.
+    /// </summary>
+    public static IExternalDataTypeServer GetExternalDataTypeServer(Guid serverId)
+    {
+      var service = Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.GetService(Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.ExternalDataTypeService);
+      return service?.GetServer(serverId) as IExternalDataTypeServer;
+    }
+    /// <summary>
+    /// The host's add-link button: the server makes the new data from the model the user picks (a local file, or a cloud
+    /// model), and the host links it and places one instance; the instance's id, or the invalid id when nothing was picked.
+    /// </summary>
+    public static ElementId OnAddLink_Click(Document document, Guid serverId, [MarshalAs(UnmanagedType.U1)] bool local)
+    {
+      IExternalDataTypeServer server = GetExternalDataTypeServer(serverId);
+      ExternalDataType data = server?.GetNewExternalDataType(document, local, null);
+      if (data == null)
+      {
+        return ElementId.InvalidElementId;
+      }
+      return Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.PlaceInstance(document, AddLink(document, data));
+    }
+    /// <summary>
+    /// Asks the server of the link type's data to update the link to its latest data; the server does the update.
+    /// </summary>
+    public static void BeginUpdateLinkToLatestExternalData(Document document, ElementId linkTypeId)
+    {
+      ExternalDataType data = linkTypeId == null ? null : GetExternalDataType(document, linkTypeId);
+      if (data == null)
+      {
+        throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not a link type of outside data.");
+      }
+      GetExternalDataTypeServer(data.ServerId)?.RequestUpdateToLatestExternalData(document, linkTypeId, data);
+    }
+    /// <summary>
+    /// The original id of the outside object a reference points at (an instance of outside data and the object's key in it);
+    /// empty for a reference to anything else.
+    /// </summary>
+    public static string GetOriginalExternalId(Document document, Reference reference)
+    {
+      ExternalDataType data = reference == null ? null : GetExternalDataType(document, reference.ElementId);
+      IExternalDataTypeServer server = data == null || reference.FaceIndex < 0 ? null : GetExternalDataTypeServer(data.ServerId);
+      return server?.GetExternalObjectOriginalId(data, reference.FaceIndex) ?? string.Empty;
+    }
+    /// <summary>
+    /// A reference to the outside object of this id in the first placed instance of the data whose properties name the lineage;
+    /// null when no instance holds it.
+    /// </summary>
+    public static Reference GetReferenceOfExternalObject(Document document, string externalObjectId, string lineageId)
+    {
+      foreach (KeyValuePair<ElementId, Autodesk.Revit.Proxy.DB.ExternalDataTypeProxy> pair in Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.GetAllInstances(document))
+      {
+        if (!pair.Value.Properties.Values.Contains(lineageId))
+        {
+          continue;
+        }
+        var data = new ExternalDataType(pair.Value);
+        IExternalDataTypeServer server = GetExternalDataTypeServer(data.ServerId);
+        int key = server == null ? -1 : server.GetObjectKey(data, externalObjectId);
+        if (key > -1)
+        {
+          return new Reference(document.GetElement(pair.Key), key);
+        }
+      }
+      return null;
+    }
     private static IDictionary<ElementId, ExternalDataType> ToPublic(IDictionary<ElementId, Autodesk.Revit.Proxy.DB.ExternalDataTypeProxy> proxies)
     {
       var result = new Dictionary<ElementId, ExternalDataType>();

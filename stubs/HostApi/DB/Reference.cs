@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
             ElementId = element.Id;
         }
 
-        /// <summary>Stand-in plumbing: a reference to one face of the element's geometry.</summary>
+        /// <summary>Stand-in plumbing: a reference to one face of the element's geometry, or to one object (by its key) of an outside data instance.</summary>
         public Reference(Element element, int faceIndex) : this(element)
         {
             FaceIndex = faceIndex;

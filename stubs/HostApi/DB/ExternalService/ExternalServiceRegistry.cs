@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.ExternalDataManagerService] = new MultiServerService(BuiltInExternalServices.ExternalDataManagerService),
             [BuiltInExternalServices.ExternalUIService] = new SingleServerService(BuiltInExternalServices.ExternalUIService),
             [BuiltInExternalServices.SnappingService] = new MultiServerService(BuiltInExternalServices.SnappingService),
+            [BuiltInExternalServices.ExternalDataTypeService] = new ExternalService(BuiltInExternalServices.ExternalDataTypeService),
             [BuiltInExternalServices.ATFTranslationService] = new SingleServerService(BuiltInExternalServices.ATFTranslationService),
         };
 

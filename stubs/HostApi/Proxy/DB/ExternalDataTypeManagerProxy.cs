@@ -47,6 +47,13 @@ namespace Autodesk.Revit.Proxy.DB
             return ExternalDataTypeProxy.Read(element);
         }
 
+        /// <summary>The placed instances of every link type, each with the data of its link type.</summary>
+        public static IDictionary<ElementId, ExternalDataTypeProxy> GetAllInstances(Document document)
+        {
+            var types = LinkTypes(document).ToDictionary(pair => pair.Key, pair => pair.Value);
+            return Instances(document).Where(pair => types.ContainsKey(pair.Value)).ToDictionary(pair => pair.Key, pair => types[pair.Value]);
+        }
+
         /// <summary>Makes a new, loaded link type of the data.</summary>
         public static ElementId AddLink(Document document, ExternalDataTypeProxy data)
         {
@@ -54,6 +61,15 @@ namespace Autodesk.Revit.Proxy.DB
             var element = new Element(document) { Name = name.Length > 0 ? name : data.Id.ToString() };
             data.Write(element);
             element.ParameterStore[LoadedParameter] = 1;
+            return document.AddElement(element);
+        }
+
+        /// <summary>Places an instance of the link type: an element of its type that names it.</summary>
+        public static ElementId PlaceInstance(Document document, ElementId linkTypeId)
+        {
+            var element = new Element(document) { Name = LinkType(document, linkTypeId).Name };
+            element.ParameterStore[LinkTypeParameter] = linkTypeId;
+            element.ParameterStore["TypeId"] = linkTypeId.Value;
             return document.AddElement(element);
         }
 

@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB.ExternalService.ExternalServices
         public static ExternalServiceId ExternalDataManagerService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0012"));
         public static ExternalServiceId ExternalUIService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0013"));
         public static ExternalServiceId SnappingService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0014"));
+        public static ExternalServiceId ExternalDataTypeService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0015"));
         public static ExternalServiceId ATFTranslationService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0058"));
     }
 }
