@@ -385,9 +385,9 @@ namespace Autodesk.LightboxUI
 											string currentCloudModelViewName;
 											string currentCloudModelVersionStr;
 											IDictionary<string, string> propertiesInfo = extDataType.GetPropertiesInformation();
-											propertiesInfo.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.kRootModelName.ToString(), out currentCloudModelName);
-											propertiesInfo.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.kInitialModelViewName.ToString(), out currentCloudModelViewName);
-											propertiesInfo.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.kVersion.ToString(), out currentCloudModelVersionStr);
+											propertiesInfo.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ModelName.ToString(), out currentCloudModelName);
+											propertiesInfo.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ViewName.ToString(), out currentCloudModelViewName);
+											propertiesInfo.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.Version.ToString(), out currentCloudModelVersionStr);
 											CurrentDocData.CurrentCloudModelName = currentCloudModelName;
 											CurrentDocData.CurrentCloudModelViewName = currentCloudModelViewName;
 											// A version that does not parse leaves the previous
@@ -809,9 +809,9 @@ namespace Autodesk.LightboxUI
 			{
 				IDictionary<string, string> extDataInstanceProps = edi.GetPropertiesInformation();
 				string projectId;
-				extDataInstanceProps.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.kProjectId.ToString(), out projectId);
+				extDataInstanceProps.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ProjectId.ToString(), out projectId);
 				string itemId;
-				extDataInstanceProps.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.kItemId.ToString(), out itemId);
+				extDataInstanceProps.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ItemId.ToString(), out itemId);
 				int refId = refRepo.FindReferenceId(projectId, itemId);
 				// A missing project or item property passes null to FindReferenceId; any negative
 				// result counts as no associations.
@@ -896,9 +896,9 @@ namespace Autodesk.LightboxUI
 							if (null != extDataInstanceProps)
 							{
 								string projectId;
-								extDataInstanceProps.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.kProjectId.ToString(), out projectId);
+								extDataInstanceProps.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ProjectId.ToString(), out projectId);
 								string itemId;
-								extDataInstanceProps.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.kItemId.ToString(), out itemId);
+								extDataInstanceProps.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ItemId.ToString(), out itemId);
 								int refId = refRepo.FindReferenceId(projectId, itemId);
 								if (refId > -1)
 								{

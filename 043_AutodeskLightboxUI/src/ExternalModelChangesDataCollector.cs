@@ -1,5 +1,5 @@
 using Autodesk.CoordinationModelDB;
-using Autodesk.CoordinationModelDB.BIM360ExternalDataTypeServer;
+using static Autodesk.CoordinationModelDB.BIM360ExternalDataTypeServer;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.UI.Windows.WebOnDesktop.Controls;

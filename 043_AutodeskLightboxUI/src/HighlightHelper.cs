@@ -7,6 +7,7 @@ using Autodesk.CoordinationModelDB;
 using Autodesk.Revit.UI.Enums;
 using Newtonsoft.Json;
 using Autodesk.LightboxDB;
+using LightboxClientManager = Autodesk.Revit.DB.LightboxClientManager;
 using Autodesk.LightboxUI.ChangesReview;
 
 namespace Autodesk.LightboxUI

@@ -11,6 +11,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Autodesk.LightboxDB;
+using LightboxClientManager = Autodesk.Revit.DB.LightboxClientManager;
 using System.Threading.Tasks;
 using System.Net.NetworkInformation;
 using Newtonsoft.Json;
@@ -546,7 +547,7 @@ namespace Autodesk.LightboxUI.ChangesReview
                                     string loadType;
                                     // Entries without a load type property are skipped completely,
                                     // whether cloud or not.
-                                    bool hasLoadType = properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_LoadType.ToString(), out loadType);
+                                    bool hasLoadType = properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.PathType.ToString(), out loadType);
                                     if (hasLoadType)
                                     {
 
@@ -567,12 +568,12 @@ namespace Autodesk.LightboxUI.ChangesReview
                                                     if (loadType == "Cloud")
                                                     {
                                                         string itemId;
-                                                        bool hasItemId = properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_ItemId.ToString(), out itemId);
+                                                        bool hasItemId = properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ItemId.ToString(), out itemId);
 
                                                         string projectId;
-                                                        properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_ProjectId.ToString(), out projectId);
+                                                        properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ProjectId.ToString(), out projectId);
                                                         string projectRegion;
-                                                        properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_ProjectRegion.ToString(), out projectRegion);
+                                                        properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ProjectRegion.ToString(), out projectRegion);
 
                                                         // Without an item id the model cannot be queried.
                                                         // The type is then not cached, and it is looked up
@@ -580,21 +581,21 @@ namespace Autodesk.LightboxUI.ChangesReview
                                                         if (hasItemId)
                                                         {
                                                             string modelName;
-                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_ModelName.ToString(), out modelName);
+                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ModelName.ToString(), out modelName);
                                                             string modelViewUrl;
-                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_ModelViewUrl.ToString(), out modelViewUrl);
+                                                            properties.TryGetValue("DataSource", out modelViewUrl);
 
                                                             string cmSize;
-                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_CmSize.ToString(), out cmSize);
+                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.FileSize.ToString(), out cmSize);
 
                                                             string modelPath;
-                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_ModelPath.ToString(), out modelPath);
+                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.Path.ToString(), out modelPath);
 
                                                             string modelviewName;
-                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_ModelViewName.ToString(), out modelviewName);
+                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.ViewName.ToString(), out modelviewName);
 
                                                             string cmRevision;
-                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.CoordinationModel_Revision.ToString(), out cmRevision);
+                                                            properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.Version.ToString(), out cmRevision);
 
                                                             int cmFileSize;
                                                             int.TryParse(cmSize, out cmFileSize);
