@@ -13,7 +13,11 @@ namespace ExternalDataMgrUI
         Choice,
         Boolean,
         Icon,
-        Thumbnail
+        Thumbnail,
+        Option,
+        Integer,
+        TEXTSINGLE,
+        TEXTMULTI
     }
 
     /// <summary>
@@ -25,6 +29,7 @@ namespace ExternalDataMgrUI
         /// Selects whether details are shown as a list or as a table.
         /// </summary>
         List,
-        Table
+        Table,
+        CheckBox
     }
 }

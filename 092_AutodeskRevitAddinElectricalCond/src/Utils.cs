@@ -128,7 +128,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
         {
             // Node ids are joined with "|" and the raw id is the last segment, so
             // "parent|child|42" gives "42". A string with no separator comes back unchanged.
-            var splits = rowId.Split(Constants.SeparatorStr);
+            var splits = rowId.Split(new[] { Constants.SeparatorStr }, StringSplitOptions.None);
             return splits.Length > 0 ? splits.Last() : "";
         }
 

@@ -61,5 +61,6 @@ namespace Autodesk.Revit.DB
         MEMBER_MOMENT_AT_END_Y,
         MEMBER_MOMENT_AT_START_Z,
         MEMBER_MOMENT_AT_END_Z,
+        ALL_MODEL_TYPE_COMMENTS,
     }
 }

@@ -10,5 +10,6 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId BarDiameter { get; } = new ForgeTypeId("spec:barDiameter");
         public static ForgeTypeId Force { get; } = new ForgeTypeId("spec:force");
         public static ForgeTypeId Moment { get; } = new ForgeTypeId("spec:moment");
+        public static ForgeTypeId WireDiameter { get; } = new ForgeTypeId("spec:wireDiameter");
     }
 }

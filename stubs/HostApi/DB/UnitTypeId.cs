@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Feet { get; } = new ForgeTypeId("unit:feet");
         public static ForgeTypeId Meters { get; } = new ForgeTypeId("unit:meters");
         public static ForgeTypeId Millimeters { get; } = new ForgeTypeId("unit:millimeters");
+        public static ForgeTypeId Inches { get; } = new ForgeTypeId("unit:inches");
         public static ForgeTypeId Kilonewtons { get; } = new ForgeTypeId("unit:kilonewtons");
         public static ForgeTypeId KilonewtonMeters { get; } = new ForgeTypeId("unit:kilonewtonMeters");
 
@@ -19,6 +20,7 @@ namespace Autodesk.Revit.DB
             [Feet] = (1.0, "ft"),
             [Meters] = (0.3048, "m"),
             [Millimeters] = (304.8, "mm"),
+            [Inches] = (12.0, "\""),
             // Force and moment are kept in kg·ft/s² and kg·ft²/s².
             [Kilonewtons] = (0.0003048, "kN"),
             [KilonewtonMeters] = (0.09290304 / 1000, "kN-m"),

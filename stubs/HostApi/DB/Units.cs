@@ -15,6 +15,7 @@ namespace Autodesk.Revit.DB
             m_formatOptions[SpecTypeId.Stationing] = new FormatOptions(unitSystem == UnitSystem.Metric ? UnitTypeId.Meters : UnitTypeId.Feet);
             m_formatOptions[SpecTypeId.Force] = new FormatOptions(UnitTypeId.Kilonewtons);
             m_formatOptions[SpecTypeId.Moment] = new FormatOptions(UnitTypeId.KilonewtonMeters);
+            m_formatOptions[SpecTypeId.WireDiameter] = new FormatOptions(unitSystem == UnitSystem.Metric ? UnitTypeId.Millimeters : UnitTypeId.Inches);
         }
 
         public DigitGroupingSymbol DigitGroupingSymbol { get; set; } = DigitGroupingSymbol.Comma;

@@ -25,7 +25,8 @@ namespace Autodesk.Revit.UI
         {
             lock (s_commands)
             {
-                if (string.IsNullOrEmpty(name) || !name.StartsWith("ID_"))
+                // The host names its commands ID_… (a few of its dialogs IDS_…).
+                if (string.IsNullOrEmpty(name) || !name.StartsWith("ID_") && !name.StartsWith("IDS_"))
                 {
                     return null;
                 }
