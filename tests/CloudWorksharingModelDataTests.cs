@@ -40,10 +40,12 @@ namespace Tests
         {
             var config = CloudConfigurationTests.Config();
             config["rcm"]["regions"][0]["endpoints"]["modelPermissions"] = new JObject { ["scheme"] = ModelService.Scheme, ["host"] = ModelService.Host, ["port"] = ModelService.Port };
+            config["rcm"]["regions"][0]["endpoints"]["model"] = new JObject { ["scheme"] = ModelService.Scheme, ["host"] = ModelService.Host, ["port"] = ModelService.Port, ["path"] = "model" };
             m_config = CloudConfigurationTests.Serve(config);
             m_models = new ModelServer(JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "cloudmodels.json"))), ModelService);
             m_models.Start();
-            m_session = TestHost.Start(m_output, CloudConfigurationTests.Manifest, "Autodesk.Revit.CloudWorksharing.Clients", "Autodesk.Revit.CloudWorksharing.ModelData");
+            m_session = TestHost.Start(m_output, CloudConfigurationTests.Manifest, "Autodesk.Revit.CloudWorksharing.Clients",
+                "Autodesk.Revit.CloudWorksharing.DocumentManagement", "Autodesk.Revit.CloudWorksharing.ModelData");
             AdWebServicesBase.GetInstance().LoggedIn = true;
             ManageSSO.UserId = "user-1";
             ManageSSO.AccessToken = "token-1";
@@ -136,6 +138,30 @@ namespace Tests
             Assert.Equal(1, call.Calls);
         }
 
+        [Fact]
+        public void ASingleUserSessionIsHeldByTheLocalCopyThatBeganItUntilItEndsOrIsInvalidated()
+        {
+            var sessions = Service<ISingleUserCloudModelService>();
+            var mine = new Metadata();
+            var other = new Metadata { LocalModelGuid = Guid.NewGuid() };
+            Assert.Equal(string.Empty, sessions.CheckSingleUserModelSessionOwner(mine));
+            sessions.BeginSingleUserModelSession(mine);
+            var owner = sessions.CheckSingleUserModelSessionOwner(mine);
+            Assert.NotEmpty(owner);
+            // Another local copy can't begin one, nor end this one.
+            Assert.ThrowsAny<Exception>(() => sessions.BeginSingleUserModelSession(other));
+            sessions.EndSingleUserModelSession(other);
+            Assert.Equal(owner, sessions.CheckSingleUserModelSessionOwner(mine));
+            sessions.EndSingleUserModelSession(mine);
+            Assert.Equal(string.Empty, sessions.CheckSingleUserModelSessionOwner(mine));
+
+            sessions.BeginSingleUserModelSession(other);
+            Assert.Equal(owner, sessions.InvalidateSingleUserModelSession(mine));
+            Assert.Null(Stored["singleUserSession"]);
+            // A model the service does not know is missing.
+            Assert.Throws<CentralModelMissingException>(() => sessions.CheckSingleUserModelSessionOwner(new Metadata { CentralModelGuid = Guid.NewGuid() }));
+        }
+
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>
         private class Metadata : ILocalDocumentMetadataAccessor
         {
@@ -144,8 +170,8 @@ namespace Tests
             public string LatestVersionUrn => null;
             public string Region => "US";
             public Guid ProjectGuid => new Guid(Project);
-            public Guid CentralModelGuid => new Guid(Model);
-            public Guid LocalModelGuid => Guid.Empty;
+            public Guid CentralModelGuid { get; set; } = new Guid(Model);
+            public Guid LocalModelGuid { get; set; } = Guid.Empty;
         }
     }
 }

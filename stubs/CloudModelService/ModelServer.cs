@@ -7,6 +7,10 @@
 //                                                         the first page also names the model's active-element snapshots
 //                                                         ("aeSnapshots") to download, and the answer carries the model's
 //                                                         "etag": asked again with it (If-None-Match), the answer is 304
+//   POST {"operation","arguments"}                       a call of the model service's contract (the first argument the
+//                                                         session token naming the project and model): single-user sessions
+//                                                         (who holds one, begin, end, invalidate), whether the model exists;
+//                                                         a fault answers {"fault": contract name, "message"}
 //   GET  .../snapshots/P/M/FILE                           a snapshot's file, at the signed address the permissions gave
 //   GET  .../projects/P/models/M                          the model: its name, when it was last synchronized and by whom
 //   POST .../projects/P/models/M/publish                  publishes the latest version ("version"), at once or as a job that
@@ -112,6 +116,14 @@ namespace CloudModelService
             {
                 return (HttpStatusCode.Unauthorized, new JObject { ["message"] = "No bearer token." });
             }
+            var body = request.HasEntityBody ? JObject.Parse(new StreamReader(request.InputStream).ReadToEnd()) : new JObject();
+            if (body["operation"] != null)
+            {
+                lock (Models)
+                {
+                    return ModelServiceCall((string)body["operation"], (JArray)body["arguments"]);
+                }
+            }
             var route = s_route.Match(request.Url.AbsolutePath);
             if (!route.Success && s_modelRoute.Match(request.Url.AbsolutePath) is Match modelRoute && modelRoute.Success)
             {
@@ -124,7 +136,6 @@ namespace CloudModelService
             {
                 return (HttpStatusCode.NotFound, new JObject { ["message"] = "No such endpoint." });
             }
-            var body = request.HasEntityBody ? JObject.Parse(new StreamReader(request.InputStream).ReadToEnd()) : new JObject();
             lock (Models)
             {
                 var model = Models["models"].Children<JObject>().FirstOrDefault(m =>
@@ -265,6 +276,55 @@ namespace CloudModelService
                 ["users"] = first ? model["users"] : new JArray(),
                 ["continuationToken"] = start + PageSize < elements.Count ? (start + PageSize).ToString() : null,
             };
+        }
+
+        /// <summary>
+        /// One call of the model service: the model is the one the session token names. A model held in a single-user session by
+        /// another client can't be begun again (access denied); ending it takes the client that began it.
+        /// </summary>
+        private (HttpStatusCode, JObject) ModelServiceCall(string operation, JArray arguments)
+        {
+            var token = (JObject)arguments[0];
+            var model = Find((string)token["ProjectGUID"], (string)token["ModelIdentity"]?["IdentityGUID"]?["GUID"]);
+            JObject Fault(string fault, string message) => new JObject { ["fault"] = fault, ["message"] = message };
+            if (operation == "ModelExistsAsync")
+            {
+                return (HttpStatusCode.OK, new JObject { ["result"] = model != null });
+            }
+            if (model == null)
+            {
+                return (HttpStatusCode.InternalServerError, Fault("ModelMissingFault", "No such model."));
+            }
+            if ((int?)model["busy"] > 0)
+            {
+                model["busy"] = (int)model["busy"] - 1;
+                return (HttpStatusCode.InternalServerError, Fault("ModelAccessContentionFault", "Another user is accessing the model."));
+            }
+            var session = model["singleUserSession"] as JObject;
+            var owner = (string)session?["owner"];
+            switch (operation)
+            {
+                case "CheckSingleUserModelSessionOwnerAsync":
+                    return (HttpStatusCode.OK, new JObject { ["result"] = owner ?? "NoOne" });
+                case "BeginSingleUserModelSessionAsync":
+                    if (session != null && (string)session["client"] != (string)arguments[1])
+                    {
+                        return (HttpStatusCode.InternalServerError, Fault("ModelAccessDeniedFault", $"The model is open in a single-user session of {owner}."));
+                    }
+                    model["singleUserSession"] = new JObject { ["owner"] = token["UserName"], ["client"] = arguments[1] };
+                    return (HttpStatusCode.OK, new JObject());
+                case "EndSingleUserModelSessionAsync":
+                    if (session != null && (string)session["client"] == (string)arguments[1])
+                    {
+                        model.Remove("singleUserSession");
+                    }
+                    return (HttpStatusCode.OK, new JObject());
+                case "InvalidateSingleUserModelSessionAsync":
+                    model.Remove("singleUserSession");
+                    return (HttpStatusCode.OK, new JObject { ["result"] = owner ?? string.Empty });
+                default:
+                    return (HttpStatusCode.NotImplemented, new JObject { ["message"] = $"The model service stand-in does not serve {operation}." });
+            }
         }
 
         public void Dispose() => m_listener.Close();

@@ -1,9 +1,20 @@
-// Stand-in for the cloud model server's client-server library: hands out proxies to a service at an endpoint: a channel over HTTP, buffered or streamed, kept
-// for reuse until the cache is cleared (as it is after each failed call).
+// Stand-in for the cloud model server's client-server library: hands out proxies to a service at an endpoint, kept for reuse until the
+// cache is cleared (as it is after each failed call). A call goes to the service as JSON over HTTP ({"operation", "arguments"}), with the
+// signed-in user's authorization; the answer's "result" comes back as the operation's task, its "fault" as the FaultException of that
+// fault contract. (This machine's WCF client can't carry the contracts' task-based operations.)
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
+using System.Text;
+using System.Threading.Tasks;
 using Autodesk.C4R.Model.Common.ClientServer.Proxy.Configurations;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.RS.Common.ClientServer.Proxy
 {
@@ -11,37 +22,74 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy
     {
         public static ProxyProvider Instance { get; } = new ProxyProvider();
 
-        private readonly ConcurrentDictionary<string, object> _factories = new ConcurrentDictionary<string, object>();
+        private static readonly HttpClient s_http = new HttpClient();
+        private readonly ConcurrentDictionary<string, object> _proxies = new ConcurrentDictionary<string, object>();
 
-        public IClientProxy<T> GetStreamedProxy<T>(EndpointElement endpoint, bool useCache) where T : class => GetProxy<T>(endpoint, TransferMode.Streamed, useCache);
+        public IClientProxy<T> GetStreamedProxy<T>(EndpointElement endpoint, bool useCache) where T : class => GetProxy<T>(endpoint, useCache);
 
-        public IClientProxy<T> GetBufferedProxy<T>(EndpointElement endpoint, bool useCache) where T : class => GetProxy<T>(endpoint, TransferMode.Buffered, useCache);
+        public IClientProxy<T> GetBufferedProxy<T>(EndpointElement endpoint, bool useCache) where T : class => GetProxy<T>(endpoint, useCache);
 
-        public void ClearProxyCache()
-        {
-            foreach (var factory in _factories.Values)
-                ((ICommunicationObject)factory).Abort();
-            _factories.Clear();
-        }
+        public void ClearProxyCache() => _proxies.Clear();
 
-        private IClientProxy<T> GetProxy<T>(EndpointElement endpoint, TransferMode mode, bool useCache) where T : class
+        private IClientProxy<T> GetProxy<T>(EndpointElement endpoint, bool useCache) where T : class
         {
             var uri = new UriBuilder(endpoint.Scheme, endpoint.Host, endpoint.Port == 0 ? -1 : endpoint.Port, endpoint.Path).Uri;
-            string key = typeof(T).FullName + "|" + mode + "|" + uri;
-            ChannelFactory<T> factory = useCache ? (ChannelFactory<T>)_factories.GetOrAdd(key, _ => CreateFactory<T>(uri, mode)) : CreateFactory<T>(uri, mode);
-            return new ClientProxy<T>(factory.CreateChannel());
+            T Create() => (T)new JsonServiceProxy(typeof(T), uri).GetTransparentProxy();
+            var proxy = useCache ? (T)_proxies.GetOrAdd(typeof(T).FullName + "|" + uri, _ => Create()) : Create();
+            return new ClientProxy<T>(proxy);
         }
 
-        private static ChannelFactory<T> CreateFactory<T>(Uri uri, TransferMode mode)
+        private class JsonServiceProxy : RealProxy
         {
-            var binding = new BasicHttpBinding(uri.Scheme == Uri.UriSchemeHttps ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None)
+            private readonly Uri _uri;
+
+            public JsonServiceProxy(Type contract, Uri uri) : base(contract)
             {
-                TransferMode = mode,
-                MaxReceivedMessageSize = mode == TransferMode.Streamed ? long.MaxValue : 0x000A0000 * 16,
-            };
-            var factory = new ChannelFactory<T>(binding, new EndpointAddress(uri));
-            factory.Endpoint.EndpointBehaviors.Add(new AuthHeaderInserter());
-            return factory;
+                _uri = uri;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var method = (MethodInfo)call.MethodBase;
+                var operation = method.GetCustomAttribute<OperationContractAttribute>()?.Name ?? method.Name;
+                var answer = SendAsync(operation, call.Args);
+                object result = method.ReturnType == typeof(Task) ? answer
+                    : typeof(JsonServiceProxy).GetMethod(nameof(As), BindingFlags.NonPublic | BindingFlags.Static)
+                        .MakeGenericMethod(method.ReturnType.GetGenericArguments()[0]).Invoke(null, new object[] { answer });
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+
+            private static async Task<T> As<T>(Task<JToken> answer) => (await answer.ConfigureAwait(false)).ToObject<T>();
+
+            private async Task<JToken> SendAsync(string operation, object[] arguments)
+            {
+                var request = new HttpRequestMessage(HttpMethod.Post, _uri)
+                {
+                    Content = new StringContent(JsonConvert.SerializeObject(new { operation, arguments }), Encoding.UTF8, "application/json"),
+                };
+                if (!string.IsNullOrEmpty(AuthHeaderInserter.OAuthHeader))
+                    request.Headers.TryAddWithoutValidation("Authorization", AuthHeaderInserter.OAuthHeader);
+                if (!string.IsNullOrEmpty(AuthHeaderInserter.IdToken))
+                    request.Headers.TryAddWithoutValidation("x-id-token", AuthHeaderInserter.IdToken);
+                using (var response = await s_http.SendAsync(request).ConfigureAwait(false))
+                {
+                    var text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    var body = text.TrimStart().StartsWith("{") ? JObject.Parse(text) : new JObject { ["message"] = text };
+                    if (body["fault"] is JToken fault)
+                    {
+                        var faultType = typeof(ProxyProvider).Assembly.GetTypes().FirstOrDefault(t => t.Name == (string)fault)
+                            ?? throw new CommunicationException($"{(int)response.StatusCode}: {(string)body["message"]}");
+                        var exception = typeof(FaultException<>).MakeGenericType(faultType)
+                            .GetConstructor(new[] { faultType, typeof(FaultReason) })
+                            .Invoke(new[] { Activator.CreateInstance(faultType), new FaultReason((string)body["message"] ?? (string)fault) });
+                        throw (Exception)exception;
+                    }
+                    if (!response.IsSuccessStatusCode)
+                        throw new CommunicationException($"{(int)response.StatusCode}: {(string)body["message"]}");
+                    return body["result"] ?? JValue.CreateNull();
+                }
+            }
         }
 
         private class ClientProxy<T> : IClientProxy<T>
@@ -55,11 +103,6 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy
 
             public void Dispose()
             {
-                var channel = (ICommunicationObject)Proxy;
-                if (channel.State == CommunicationState.Faulted)
-                    channel.Abort();
-                else
-                    channel.Close();
             }
         }
     }
