@@ -1,5 +1,4 @@
 using System;
-using RevitAccelerator.UI.Log;
 
 namespace RevitAccelerator.UI.SystemTray
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using RevitAccelerator.UI.Helpers;
-using RevitAccelerator.UI.Log;
 using RevitAccelerator.UI.Properties;
 using RevitAccelerator.UI.ThemeObserver;
 
