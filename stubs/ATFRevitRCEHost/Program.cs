@@ -29,7 +29,7 @@ namespace ATFRevitRCEHost
             builder.Services.AddSingleton(new RceConnector(engine, lcid));
             var app = builder.Build();
             app.MapGrpcService<RceConnector>();
-            app.Services.GetRequiredService<RceConnector>().Stop = () => app.StopAsync();
+            app.Services.GetRequiredService<RceConnector>().Stop = app.Lifetime.StopApplication;
             app.Start();
             Console.WriteLine($"engine {engine}, pipe {Common.Pipe} at {socket}");
             Console.WriteLine("READY.");

@@ -25,16 +25,19 @@ namespace ATFRevitRCEHost
         private readonly List<string> m_err = new List<string>();
         private readonly string m_engine;
         private readonly int m_lcid;
+        /// <summary>The host's categories (their ids), from the host API beside the engine.</summary>
+        private readonly Type m_categories;
         private ProgressStyle m_progress = ProgressStyle.Quiet;
 
         public RceConnector(string engine, int lcid)
         {
             m_engine = engine;
             m_lcid = lcid;
+            m_categories = System.Reflection.Assembly.LoadFrom(Path.Combine(engine, "HostApi.dll")).GetType("Autodesk.Revit.DB.BuiltInCategory", true);
         }
 
         /// <summary>Stops the host once it has answered.</summary>
-        public Func<Task> Stop { get; set; }
+        public Action Stop { get; set; }
 
         private static readonly Task<VoidArg> Done = Task.FromResult(new VoidArg());
 
@@ -119,8 +122,8 @@ namespace ATFRevitRCEHost
             var document = Document(request.Value1);
             var view = View(document, request.Value3);
             var excluded = XmlStringSerializer.FromXmlString<IdWithName[]>(File.ReadAllText(request.Value2));
-            var names = excluded.Select(c => c.Name).Where(n => Enum.IsDefined(typeof(Autodesk.Revit.DB.BuiltInCategory), n ?? string.Empty))
-                .Concat(excluded.Where(c => Enum.IsDefined(typeof(Autodesk.Revit.DB.BuiltInCategory), (int)c.Id)).Select(c => ((Autodesk.Revit.DB.BuiltInCategory)(int)c.Id).ToString()))
+            var names = excluded.Select(c => c.Name).Where(n => Enum.IsDefined(m_categories, n ?? string.Empty))
+                .Concat(excluded.Where(c => Enum.IsDefined(m_categories, (int)c.Id)).Select(c => Enum.GetName(m_categories, (int)c.Id)))
                 .Distinct().ToList();
             var copy = Add(document, "View3D", "OST_Views", $"{Name(view)} - excluded categories");
             copy["parameters"] = new JsonObject { ["HiddenCategories"] = string.Join(";", names) };
@@ -262,7 +265,11 @@ namespace ATFRevitRCEHost
         public override Task<VoidArg> Shutdown(VoidArg request, ServerCallContext context)
         {
             Console.WriteLine("shutting down");
-            context.GetHttpContext().Response.OnCompleted(() => Stop?.Invoke() ?? Task.CompletedTask);
+            context.GetHttpContext().Response.OnCompleted(() =>
+            {
+                Stop?.Invoke();
+                return Task.CompletedTask;
+            });
             return Done;
         }
 
@@ -378,8 +385,8 @@ namespace ATFRevitRCEHost
         private static string Name(JsonObject element) => (string)element["name"] ?? string.Empty;
         private static string Category(JsonObject element) => (string)element["category"];
 
-        private static IdWithName CategoryIdWithName(string category) =>
-            new IdWithName { Id = Enum.TryParse(category, out Autodesk.Revit.DB.BuiltInCategory id) ? (long)id : -1, Name = category };
+        private IdWithName CategoryIdWithName(string category) =>
+            new IdWithName { Id = Enum.TryParse(m_categories, category, out var id) ? Convert.ToInt64(id) : -1, Name = category };
 
         /// <summary>Progress for the broker (its next ping), when it asked for it, and this host's console.</summary>
         private void Report(string line)
