@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using Autodesk.Revit.UI;
 using Autodesk.CoordinationModelDB;
 

@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using Autodesk.Revit.UI;
 using Autodesk.CoordinationModelDB;
 using Autodesk.Revit.ApplicationServices;
-using Autodesk.Revit.Utility;
 using System.Reflection;
 
 namespace Autodesk.CoordinationModelUI

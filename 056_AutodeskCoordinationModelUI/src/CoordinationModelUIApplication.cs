@@ -10,6 +10,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using Autodesk.Revit.SSONET;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;

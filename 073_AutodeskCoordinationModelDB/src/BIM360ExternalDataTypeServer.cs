@@ -3,14 +3,19 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExternalData;
+using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 
 namespace Autodesk.CoordinationModelDB
 {
     /// <summary>
     /// The server of coordination model links: the link types whose data (a local model file or a
     /// cloud model view) it describes, their state, and the properties they keep.
+    /// The link's own geometry (its objects, their parameters, picking and drawing) comes from the viewer engine, which
+    /// this program does not hold: a link here has no objects, and asks for them find none.
     /// </summary>
-    public class BIM360ExternalDataTypeServer
+    public class BIM360ExternalDataTypeServer : IExternalDataTypeServer
     {
         public static readonly Guid Id = new Guid("4ba88162-e72e-4901-b446-1e25081ad74a");
 
@@ -198,5 +203,298 @@ namespace Autodesk.CoordinationModelDB
             }
             return data;
         }
+
+        /// <summary>
+        /// The nearest corner of the element's box and, for the box's edges in the view's plane, their ends; each edge's ends
+        /// go in as one pair of segment points.
+        /// </summary>
+        public void AddObjectSnaps(Document doc, View view, ElementId handleInstanceId, XYZ point, ref List<XYZ> segmentPoints, ref List<XYZ> snapPoints)
+        {
+            BoundingBoxXYZ box = doc.GetElement(handleInstanceId)?.get_BoundingBox(view);
+            if (box == null)
+            {
+                return;
+            }
+            var corners = new[] { new XYZ(box.Min.X, box.Min.Y, 0), new XYZ(box.Max.X, box.Min.Y, 0), new XYZ(box.Max.X, box.Max.Y, 0), new XYZ(box.Min.X, box.Max.Y, 0) };
+            for (int i = 0; i < corners.Length; i++)
+            {
+                segmentPoints.Add(corners[i]);
+                segmentPoints.Add(corners[(i + 1) % corners.Length]);
+            }
+            var flat = new XYZ(point.X, point.Y, 0);
+            snapPoints.Add(corners.OrderBy(c => c.DistanceTo(flat)).First());
+        }
+
+        /// <summary>
+        /// A point of a mirrored instance taken back into the link's own, unmirrored coordinates; false for an instance that is
+        /// not mirrored.
+        /// </summary>
+        public bool AdjustLocalPointForMirroring(Document doc, View view, ElementId handleInstanceId, XYZ inPoint, ref XYZ adjustedPoint)
+        {
+            ExternalDataType data = ExternalDataTypeManager.GetExternalDataType(doc, handleInstanceId);
+            Transform transform = data?.GetInitialTransform();
+            if (transform == null || !transform.HasReflection)
+            {
+                return false;
+            }
+            adjustedPoint = transform.Inverse.OfPoint(inPoint);
+            return true;
+        }
+
+        bool IExternalDataTypeServer.AdjustLocalPointForMirroring(Document doc, View view, ElementId handleInstanceId, XYZ inPoint, out XYZ adjustedPoint)
+        {
+            adjustedPoint = inPoint;
+            return AdjustLocalPointForMirroring(doc, view, handleInstanceId, inPoint, ref adjustedPoint);
+        }
+
+        #region IExternalServer
+        public Guid GetServerId() { return Id; }
+        public ExternalServiceId GetServiceId() { return ExternalServices.BuiltInExternalServices.ExternalDataTypeService; }
+        public string GetName() { return Properties.Resources.String_ExternalDataTypeServerName; }
+        public string GetVendorId() { return "Autodesk"; }
+        public string GetDescription() { return "Coordination model links: local model files and cloud model views"; }
+        #endregion
+
+        #region IExternalDataTypeServer
+        /// <summary>
+        /// The columns of the links table, in order: each a property of the link types, with its header.
+        /// </summary>
+        public IList<ExternalDataPropertyInfo> GetTypePropertiesNames()
+        {
+            return new List<ExternalDataPropertyInfo>
+            {
+                new ExternalDataPropertyInfo(LinkProperties.FileName.ToString(), Properties.Resources.String_ExternalDataModelNameColumnHeader),
+                new ExternalDataPropertyInfo(LinkProperties.ViewName.ToString(), Properties.Resources.String_ExternalDataViewNameColumnHeader),
+                new ExternalDataPropertyInfo(LinkProperties.Status.ToString(), Properties.Resources.String_ExternalDataStatusColumnHeader),
+                new ExternalDataPropertyInfo(LinkProperties.Version.ToString(), Properties.Resources.String_ExternalDataVersionColumnHeader),
+                new ExternalDataPropertyInfo(LinkProperties.FileSize.ToString(), Properties.Resources.String_ExternalDataSizeColumnHeader),
+                new ExternalDataPropertyInfo(LinkProperties.InstancesCount.ToString(), Properties.Resources.String_ExternalDataCountColumnHeader),
+                new ExternalDataPropertyInfo(LinkProperties.PathType.ToString(), Properties.Resources.String_ExternalDataPathTypeColumnHeader),
+                new ExternalDataPropertyInfo(LinkProperties.Path.ToString(), Properties.Resources.String_ExternalDataPathColumnHeader),
+            };
+        }
+
+        public ExternalDataType GetNewExternalDataType(Document doc, string filePath, CoordinationModelLinkOptions linkOptions, Transform initialTrf)
+        {
+            ExternalDataType data = CreateExternalDataInstanceFromDataSource(doc, Id, CreateViewData(doc, filePath));
+            if (data != null && initialTrf != null)
+            {
+                data.SetInitialTransform(initialTrf);
+            }
+            return data;
+        }
+
+        public ExternalDataType GetNewExternalDataType(Document doc, string accountId, string projectId, string fileId, string viewName, CoordinationModelLinkOptions linkOptions, Transform initialTrf, out string exceptionMessage)
+        {
+            exceptionMessage = string.Empty;
+            try
+            {
+                ViewData viewData = ForgeUtils.Utils.ExtractViewData(accountId, projectId, fileId, viewName);
+                if (viewData != null)
+                {
+                    viewData.PathType = "Cloud";
+                }
+                ExternalDataType data = CreateExternalDataInstanceFromDataSource(doc, Id, viewData);
+                if (data != null && initialTrf != null)
+                {
+                    data.SetInitialTransform(initialTrf);
+                }
+                return data;
+            }
+            catch (Exception e)
+            {
+                exceptionMessage = e.Message;
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The user chooses the model through the UI proxy; null without one, or when nothing is chosen.
+        /// </summary>
+        public ExternalDataType GetNewExternalDataType(Document doc, bool isLocal, ExternalDataType curData)
+        {
+            return UIProxy?.GetNewExternalDataType(doc, Id, isLocal, curData);
+        }
+
+        public void DataRemoved(Document doc, ExternalDataType data)
+        {
+            m_missingCloudLinks.Remove(data.DataSource);
+        }
+
+        public void Draw(Document doc, View view, DisplayStyle displayStyle, ExternalDataType data, ElementId handleInstanceId)
+        {
+            CoordinationModelDBApplication.WriteJournalComment($"Coordination model: draw {data.GetProperty(LinkProperties.Name.ToString())} instance {handleInstanceId}");
+        }
+
+        /// <summary>
+        /// The box around the link's placed instances; null when none has a box.
+        /// </summary>
+        public Outline GetOutline(Document doc, View view, ExternalDataType data)
+        {
+            Outline outline = null;
+            foreach (ElementId id in ExternalDataTypeManager.GetInstancesOfExternalDataType(doc, data))
+            {
+                BoundingBoxXYZ box = doc.GetElement(id)?.get_BoundingBox(view);
+                if (box == null)
+                {
+                    continue;
+                }
+                if (outline == null)
+                {
+                    outline = new Outline(box.Min, box.Max);
+                }
+                else
+                {
+                    outline.AddPoint(box.Min);
+                    outline.AddPoint(box.Max);
+                }
+            }
+            return outline;
+        }
+
+        /// <summary>
+        /// A local link's data again when its file's size changed since it was linked; null when it is unchanged, or for a
+        /// cloud link (its versions are chosen in the model browser).
+        /// </summary>
+        public ExternalDataType GetLatestExternalData(ElementId handleTypeId, ExternalDataType data)
+        {
+            if (data.GetProperty(LinkProperties.PathType.ToString()) == "Cloud")
+            {
+                return null;
+            }
+            var doc = ExternalDataTypeManagerDocument;
+            var size = Utilities.GetFormattedFileSize(PathUtilities.MakeAbsolutePathFromDocument(doc, data.DataSource));
+            if (size == data.GetProperty(LinkProperties.FileSize.ToString()))
+            {
+                return null;
+            }
+            var latest = new ExternalDataType(data.Id, data.ServerId, data.GetPropertiesInformation());
+            latest.SetProperty(LinkProperties.FileSize.ToString(), size);
+            latest.SetInitialTransform(data.GetInitialTransform());
+            return latest;
+        }
+
+        public void RequestUpdateToLatestExternalData(Document doc, ElementId handleTypeId, ExternalDataType data)
+        {
+            UpdateToLatestExternalData(doc, handleTypeId, data);
+        }
+
+        public bool UpdateToLatestExternalData(Document doc, ElementId handleTypeId, ExternalDataType data)
+        {
+            ExternalDataTypeManagerDocument = doc;
+            ExternalDataType latest = GetLatestExternalData(handleTypeId, data);
+            if (latest == null)
+            {
+                return false;
+            }
+            ExternalDataTypeManager.UpdateExternalDataTypeForLink(doc, handleTypeId, latest);
+            return true;
+        }
+
+        /// <summary>
+        /// The document whose links the server answers for, when the host's call names none.
+        /// </summary>
+        private Document ExternalDataTypeManagerDocument { get; set; }
+
+        public void DataUnloaded(Document doc, ElementId handleTypeId, ExternalDataType data)
+        {
+            CoordinationModelDBApplication.WriteJournalComment($"Coordination model: unloaded {data.DataSource}");
+        }
+
+        public void DataReloaded(Document doc, ElementId handleTypeId, ExternalDataType curData, ExternalDataType newData)
+        {
+            m_missingCloudLinks.Remove(curData.DataSource);
+        }
+
+        public IList<int> PickPoint(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, int xCoord, int yCoord, double pickEps)
+        {
+            return new List<int>();
+        }
+
+        public IList<int> PickBox(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, int xCoordMin, int yCoordMin, int xCoordMax, int yCoordMax)
+        {
+            return new List<int>();
+        }
+
+        public bool OverrideGraphicsColor(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, IList<int> objectIds, Color color)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The link type's own properties, each by its name.
+        /// </summary>
+        public IList<ExternalDataPropertyInfo> GetAllParameters(ExternalDataType data)
+        {
+            return data.GetPropertiesInformation().Keys.Select(key => new ExternalDataPropertyInfo(key, key)).ToList();
+        }
+
+        public bool ResetGraphicsColorOverride(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, IList<int> objectIds)
+        {
+            return false;
+        }
+
+        public bool Selected(bool selected, Document doc, ExternalDataType data, ElementId handleInstanceId, IList<int> objectIds)
+        {
+            return false;
+        }
+
+        public bool Preselected(bool preselected, Document doc, View view, ExternalDataType data, ElementId handleInstanceId, int objectId)
+        {
+            return false;
+        }
+
+        public IList<ExternalDataPropertyInfo> GetObjectParameters(ExternalDataType data, int objectKey)
+        {
+            return new List<ExternalDataPropertyInfo>();
+        }
+
+        public string GetParameterValue(ExternalDataType data, int objectKey, string paramCategory, string paramInternalName)
+        {
+            return string.Empty;
+        }
+
+        public string GetExternalObjectId(ExternalDataType data, int objectKey)
+        {
+            return string.Empty;
+        }
+
+        public string GetExternalObjectOriginalId(ExternalDataType data, int objectKey)
+        {
+            return string.Empty;
+        }
+
+        public int GetObjectKey(ExternalDataType data, string externalObjectId)
+        {
+            return -1;
+        }
+
+        /// <summary>
+        /// Takes the state of the opened document's links, so the cloud links missing while signed out are known.
+        /// </summary>
+        public void UpdateOnDocumentOpened(Document doc)
+        {
+            ExternalDataTypeManagerDocument = doc;
+            foreach (var pair in ExternalDataTypeManager.GetExternalDataTypes(doc, Id))
+            {
+                GetStatus(doc, pair.Key, pair.Value);
+            }
+        }
+
+        public ExternalDataType CreateExternalDataTypeFromSourceId(Document doc, string sourceId)
+        {
+            return GetNewExternalDataType(doc, sourceId, null, null);
+        }
+
+        public string GetObjectCategory(ExternalDataType data, int objectKey)
+        {
+            return string.Empty;
+        }
+
+        public string GetTopicId()
+        {
+            return string.Empty;
+        }
+        #endregion
     }
 }

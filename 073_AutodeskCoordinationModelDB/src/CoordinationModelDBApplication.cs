@@ -17,7 +17,8 @@ namespace Autodesk.CoordinationModelDB
         public ExternalDBApplicationResult OnStartup(ControlledApplication application)
         {
             s_application = application;
-            BIM360ExternalDataTypeServer.GetBIM360ExternalDataTypeServer();
+            var service = Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.GetService(Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.ExternalDataTypeService);
+            service?.AddServer(BIM360ExternalDataTypeServer.GetBIM360ExternalDataTypeServer());
             s_startUpSucceeded = true;
             return ExternalDBApplicationResult.Succeeded;
         }

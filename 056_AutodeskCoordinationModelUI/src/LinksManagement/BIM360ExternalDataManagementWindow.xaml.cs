@@ -46,7 +46,7 @@ namespace Autodesk.CoordinationModelUI.LinksManagement
 
             _doc = doc;
             _serverId = serverId;
-            ExternalDataTypeServer serverInstance = ExternalDataTypeManager.GetExternalDataTypeServer(_serverId);
+            IExternalDataTypeServer serverInstance = ExternalDataTypeManager.GetExternalDataTypeServer(_serverId);
             _propertiesInfo = serverInstance?.GetTypePropertiesNames();
 
             // Add columns to the table

@@ -1,6 +1,7 @@
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalService;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using System.Windows.Interop;
 using Autodesk.UI.Windows;
 using AddInJournalEngine;
@@ -18,7 +19,9 @@ namespace Autodesk.CoordinationModelUI.LinksManagement
       const string HwndSourceName = "BIM360ExternalDataManagementInterop";
       Guid m_id = new Guid("0D9DB45A-8683-4EBC-93B3-7556F29B8BF3");
       IntPtr m_parentHwnd = IntPtr.Zero;
-      BIM360ExternalDataManagementWindow m_uiEdmWin;
+      // Kept as an object, so the provider loads where WPF is absent (the window is made only when shown).
+      object m_uiEdmWinObject;
+      BIM360ExternalDataManagementWindow m_uiEdmWin { get => (BIM360ExternalDataManagementWindow)m_uiEdmWinObject; set => m_uiEdmWinObject = value; }
       #endregion
 
       #region Windows Messages
@@ -83,7 +86,7 @@ namespace Autodesk.CoordinationModelUI.LinksManagement
             case 0x0102: // WM_CHAR
                // Space characters are swallowed here so they are not passed on to the native
                // parent.
-               if (wParam.ToInt32() == 0x20) // VK_SPACE
+               if (((IntPtr)wParam).ToInt32() == 0x20) // VK_SPACE
                   {
                   handled = true;
                   }

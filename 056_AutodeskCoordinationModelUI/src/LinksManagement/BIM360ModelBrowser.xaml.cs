@@ -1,3 +1,4 @@
+using ForgeUtils = Autodesk.CoordinationModelDB.ForgeUtils;
 using Autodesk.CoordinationModelDB;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
@@ -460,7 +461,7 @@ namespace Autodesk.CoordinationModelUI.LinksManagement
          {LanguageType.Polish, "pl"},
          {LanguageType.Italian, "it"},
          {LanguageType.Spanish, "es"},
-         {LanguageType.Portuguese_Brazilian, "pt-br"},
+         {LanguageType.Brazilian_Portuguese, "pt-br"},
          {LanguageType.Russian, "ru"},
          {LanguageType.Czech, "cs"},
          {LanguageType.Japanese, "ja"},

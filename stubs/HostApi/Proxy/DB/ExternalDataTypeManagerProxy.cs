@@ -54,9 +54,17 @@ namespace Autodesk.Revit.Proxy.DB
             return Instances(document).Where(pair => types.ContainsKey(pair.Value)).ToDictionary(pair => pair.Key, pair => types[pair.Value]);
         }
 
-        /// <summary>Makes a new, loaded link type of the data.</summary>
+        /// <summary>Makes a new, loaded link type of the data; data already linked gets one more instance of its link type.</summary>
         public static ElementId AddLink(Document document, ExternalDataTypeProxy data)
         {
+            // Data the document already links gets one more instance of its link type, placed as the data now says.
+            var linked = LinkTypes(document).FirstOrDefault(pair => pair.Value.Id == data.Id);
+            if (linked.Value != null)
+            {
+                data.Write(document.GetElement(linked.Key));
+                PlaceInstance(document, linked.Key);
+                return linked.Key;
+            }
             var name = data.GetProperty("Name");
             var element = new Element(document) { Name = name.Length > 0 ? name : data.Id.ToString() };
             data.Write(element);
