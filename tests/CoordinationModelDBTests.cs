@@ -153,5 +153,55 @@ namespace Tests
             Assert.False(Utilities.IsValidAutodeskDocsLink(Link(Guid.NewGuid(), "b.p", ItemId)));
             Assert.False(Utilities.IsValidAutodeskDocsLink(null));
         }
+
+        /// <summary>A row of the links dialog, as its data side fills it.</summary>
+        private class Row : INavisworksLinkStatus
+        {
+            public string LinkName { get; set; }
+            public string SavedPath { get; set; }
+            public NavisworksLinkPathType SavedPathType { get; set; }
+            public string AbsolutePath { get; set; }
+            public NavisworksLinkPositionType Positioning { get; set; }
+            public NavisworksLinkStatusType Status { get; set; }
+            public long FileSizeBytes { get; set; }
+            public int InstancesCount { get; set; }
+        }
+
+        [Fact]
+        public void TheLinksDialogLinksUnloadsReloadsFromAnotherFileAndRemovesWhatItNoLongerLists()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dialog073-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "a.nwd"), "a");
+            File.WriteAllText(Path.Combine(folder, "b.nwc"), "bb");
+            using (var session = TestHost.Start(new StringWriter(), "Autodesk.CoordinationModelDB"))
+            {
+                var document = session.Open(TestHost.Model()).Document;
+                document.PathName = Path.Combine(folder, "host.rvt");
+                var row = new Row { SavedPath = Path.Combine(folder, "a.nwd"), Positioning = NavisworksLinkPositionType.OriginToOrigin };
+                Assert.True(CoordinationModelDBManagement.CreateServer(document, row, out var server));
+                server.UpdateLinkStatus();
+                Assert.Equal(NavisworksLinkStatusType.Loaded, row.Status);
+                Assert.Equal(NavisworksLinkPathType.Absolute, row.SavedPathType);
+                Assert.Equal(1, row.FileSizeBytes);
+                Assert.True(server.Data.GetInitialTransform().IsIdentity);
+
+                Assert.True(CoordinationModelDBManagement.UnloadServer(document, row.SavedPath));
+                Assert.False(CoordinationModelDBManagement.UnloadServer(document, row.SavedPath));
+                Assert.True(CoordinationModelDBManagement.ReloadServer(document, row.SavedPath, out server, "b.nwc", Path.Combine(folder, "b.nwc")));
+                server.UpdateLinkStatus();
+                Assert.Equal("b.nwc", row.SavedPath);
+                Assert.Equal(NavisworksLinkPathType.Relative, row.SavedPathType);
+                Assert.Equal(2, row.FileSizeBytes);
+                Assert.True(CoordinationModelDBManagement.CreateInstanceForServer(document, "b.nwc", NavisworksLinkPositionType.OriginToOrigin));
+                server.UpdateLinkStatus();
+                Assert.Equal(2, row.InstancesCount);
+
+                // A row no longer listed loses its link and instances; a path never linked can't be reloaded.
+                CoordinationModelDBManagement.ApplyDialogChanges(document, new INavisworksLinkStatus[0]);
+                Assert.Empty(NavisworksServerManagement.GetListOfServers(document));
+                Assert.Empty(document.AllElements);
+                Assert.False(CoordinationModelDBManagement.ReloadServer(document, "b.nwc", out server));
+            }
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace Autodesk.CoordinationModelDB
     public static class CoordinationModelDBManagement
     {
         /// <summary>
-        /// Links the row's file; false (and no server) when it is not a file that can be linked.
+        /// Links the row's file and places its first instance; false (and no server) when it is not a file that can be linked.
         /// </summary>
         public static bool CreateServer(Document document, INavisworksLinkStatus link, out NavisworksServer server)
         {
@@ -24,8 +24,15 @@ namespace Autodesk.CoordinationModelDB
             {
                 data.SetInitialTransform(Transform.Identity);
             }
-            ElementId id = Run(document, "Create coordination model link", () => ExternalDataTypeManager.AddLink(document, data));
-            server = new NavisworksServer(document, id) { Link = link };
+            // The new link type, then its first instance (data already linked gets one more instance).
+            ElementId id = Run(document, "Create coordination model link", () =>
+            {
+                ElementId linkTypeId = ExternalDataTypeManager.AddLink(document, data);
+                ExternalDataTypeManager.AddLink(document, data);
+                return linkTypeId;
+            });
+            server = NavisworksServerManagement.GetServer(document, id);
+            server.Link = link;
             return !server.IsUnloaded;
         }
 
