@@ -162,6 +162,18 @@ namespace Tests
             Assert.Throws<CentralModelMissingException>(() => sessions.CheckSingleUserModelSessionOwner(new Metadata { CentralModelGuid = Guid.NewGuid() }));
         }
 
+        [Fact]
+        public void TheModelIsUpToDateWhileNoLaterVersionWasSynchronized()
+        {
+            var read = Service<IModelDataReadService>();
+            Stored["version"] = 3;
+            Assert.True(read.ModelExists(new Metadata()));
+            Assert.True(read.IsUpToDate(new Metadata()));
+            Stored["version"] = 4;
+            Assert.False(read.IsUpToDate(new Metadata()));
+            Assert.False(read.ModelExists(new Metadata { CentralModelGuid = Guid.NewGuid() }));
+        }
+
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>
         private class Metadata : ILocalDocumentMetadataAccessor
         {

@@ -9,7 +9,8 @@
 //                                                         "etag": asked again with it (If-None-Match), the answer is 304
 //   POST {"operation","arguments"}                       a call of the model service's contract (the first argument the
 //                                                         session token naming the project and model): single-user sessions
-//                                                         (who holds one, begin, end, invalidate), whether the model exists;
+//                                                         (who holds one, begin, end, invalidate), whether the model exists
+//                                                         and whether a local version is the latest ("version");
 //                                                         a fault answers {"fault": contract name, "message"}
 //   GET  .../snapshots/P/M/FILE                           a snapshot's file, at the signed address the permissions gave
 //   GET  .../projects/P/models/M                          the model: its name, when it was last synchronized and by whom
@@ -319,6 +320,8 @@ namespace CloudModelService
                         model.Remove("singleUserSession");
                     }
                     return (HttpStatusCode.OK, new JObject());
+                case "IsUpToDateAsync":
+                    return (HttpStatusCode.OK, new JObject { ["result"] = ((int?)arguments[1]?["Version"]?["Minor"] ?? 0) >= ((int?)model["version"] ?? 0) });
                 case "InvalidateSingleUserModelSessionAsync":
                     model.Remove("singleUserSession");
                     return (HttpStatusCode.OK, new JObject { ["result"] = owner ?? string.Empty });
