@@ -277,5 +277,94 @@ namespace Tests
                 Assert.Null(Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback.GetObject(doc, Guid.NewGuid()));
             }
         }
+
+        [Fact]
+        public void DeletingASteelElementInTheHostErasesItsObjectWhenThePendingChangesRun()
+        {
+            var output = new StringWriter();
+            using (var session = StartProcess(output))
+            {
+                session.Open(TestHost.Model(Proxy(10)));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                var uid = DrawPlate(session, output, 2).GetUniqueId();
+                var callback = Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback;
+
+                callback.ElementsDeleted(doc, new[] { new ElementId(10L) }, new[] { uid });
+                Assert.True(callback.AreChangesRegistered(doc));
+                Assert.NotNull(Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetASObject(doc, uid));
+
+                // The host asks for the fabrication data with the delayed work done: the deletion runs.
+                callback.AddFabricationData(doc, new ElementId[0], true);
+                Assert.False(callback.AreChangesRegistered(doc));
+                Assert.Null(Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetASObject(doc, uid));
+            }
+        }
+
+        [Fact]
+        public void StartingTheSteelEngineUnpacksItsContentOfANewBuildIntoTheDataFolder()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "steel-content-" + Guid.NewGuid());
+            var data = Directory.CreateDirectory(Path.Combine(root, "AS")).FullName;
+            var content = Directory.CreateDirectory(Path.Combine(root, "SC", "V7")).FullName;
+            File.WriteAllText(Path.Combine(root, "SC", "AS_ContentBuildNumber.txt"), "26.0.7");
+            using (var zip = System.IO.Compression.ZipFile.Open(Path.Combine(content, "SteelConnections_V7.zip"), System.IO.Compression.ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("AS_MaterialsPath.mdf").Open()))
+                writer.Write("materials");
+            var settings = Autodesk.AdvanceSteel.ASSettings.ASSettingsHandler.Instance;
+            const string machine = Autodesk.AdvanceSteel.ASSettings.ASSettingsUtils.ASSettingsPath_MachineEnvironment;
+            settings.SetValue(machine, "DataPath", data);
+            settings.SetValue(machine, "SteelConnectionsDataPath", content);
+            try
+            {
+                var output = new StringWriter();
+                using (var session = StartProcess(output))
+                {
+                    session.Open(TestHost.Model(Proxy(10)));
+                    // The engine starts when the first steel model is made.
+                    Assert.True(Autodesk.SteelConnectionsDB.SteelModelManager.Instance.CreateAttachedModel(session.UIApplication.ActiveUIDocument.Document), output.ToString());
+                    Assert.Equal("materials", File.ReadAllText(Path.Combine(data, "AS_MaterialsPath.mdf")));
+                    Assert.Equal("26.0.7", File.ReadAllText(Path.Combine(data, "AS_ContentBuildNumber.txt")).Trim());
+                }
+            }
+            finally
+            {
+                settings.SetValue(machine, "DataPath", "");
+                settings.SetValue(machine, "SteelConnectionsDataPath", "");
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void TheConnectionCatalogueListsThePalettesConnectionTypesByCommandWithTheirCategory()
+        {
+            var content = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "steel-palette-" + Guid.NewGuid(), "V7")).FullName;
+            var typeId = Guid.NewGuid();
+            File.WriteAllText(Path.Combine(content, "SteelConnectionsData.xml"),
+                "<PaletteData><ResourceDll>Images.dll</ResourceDll><Categories><PaletteCategory><Name>Base plates</Name><Image>base.png</Image><Items>" +
+                $"<PaletteItem><TypeId>{typeId}</TypeId><Command>BasePlate2Holes</Command><Description>Base plate</Description></PaletteItem>" +
+                "</Items></PaletteCategory></Categories></PaletteData>");
+            var settings = Autodesk.AdvanceSteel.ASSettings.ASSettingsHandler.Instance;
+            const string machine = Autodesk.AdvanceSteel.ASSettings.ASSettingsUtils.ASSettingsPath_MachineEnvironment;
+            settings.SetValue(machine, "SteelConnectionsDataPath", content);
+            try
+            {
+                // The catalogue is read once a process, from the palette file of the steel connections' data folder.
+                ConnectionTypesContainer catalogue;
+                using (StartProcess(new StringWriter()))
+                    catalogue = (ConnectionTypesContainer)Activator.CreateInstance(typeof(ConnectionTypesContainer), true);
+                var item = catalogue.GetStructuralConnectionData("BASEPLATE2HOLES");
+                Assert.Equal(typeId, item.TypeId);
+                Assert.Equal("Base plates", item.CategoryName);
+                Assert.False(item.HasCodeCheckEngine);
+                Assert.Same(item, catalogue.GetConnectionByType(typeId));
+                Assert.Null(catalogue.GetConnectionByType(Guid.NewGuid()));
+                Assert.Equal("Images.dll", catalogue.ResourceDLL);
+            }
+            finally
+            {
+                settings.SetValue(machine, "SteelConnectionsDataPath", "");
+                Directory.Delete(Path.GetDirectoryName(content), true);
+            }
+        }
     }
 }
