@@ -366,5 +366,33 @@ namespace Tests
                 Directory.Delete(Path.GetDirectoryName(content), true);
             }
         }
+
+        [Fact]
+        public void APastedSteelElementIsLinkedToAPastedCopyOfItsSteelObject()
+        {
+            var output = new StringWriter();
+            using (var session = StartProcess(output))
+            {
+                session.Open(TestHost.Model(Proxy(10), Proxy(11)));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                var uid = DrawPlate(session, output, 2).GetUniqueId();
+                var callback = Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback;
+                var cutId = Guid.NewGuid();
+
+                // The host copies element 10 and pastes it as element 11.
+                callback.OnCopyElements(doc, new System.Collections.Generic.HashSet<ElementId> { new ElementId(10L) }, cutId);
+                callback.InitializeTargetDoc(doc, cutId);
+                // The pasted element comes with the copied element's parameters, its link among them.
+                foreach (var parameter in doc.GetElement(new ElementId(10L)).ParameterStore)
+                    doc.GetElement(new ElementId(11L)).ParameterStore[parameter.Key] = parameter.Value;
+                callback.OnPasteElements(doc, cutId, new System.Collections.Generic.Dictionary<ElementId, ElementId> { { new ElementId(10L), new ElementId(11L) } });
+
+                var pastedUid = SteelElementProperties.GetExternalId(doc, new ElementId(11L));
+                Assert.True(pastedUid != Guid.Empty && pastedUid != uid, output.ToString());
+                Assert.Equal(609.6, Width(doc, pastedUid), 6);
+                Assert.Equal(609.6, Width(doc, uid), 6);
+                callback.OnCutWillBeDestroyed(cutId);
+            }
+        }
     }
 }
