@@ -13,6 +13,7 @@ using LightboxCore;
 using LightboxCore.Model;
 using LightboxCore.Repository;
 using LightboxCoreImpl.UnitOfWork;
+using Reference = Autodesk.Revit.DB.Reference;
 
 namespace Autodesk.LightboxUI
 {

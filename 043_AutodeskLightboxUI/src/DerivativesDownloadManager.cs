@@ -1,6 +1,6 @@
 using Autodesk.Revit.ApplicationServices;
 using LightboxCore.Derivatives;
-using LightboxCore.Engine;
+using static LightboxCore.Engine;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -18,6 +18,24 @@ namespace LightboxCore
         /// <summary>GETs a path of the service and reads its JSON; null when the service has no such resource.</summary>
         public static async Task<T> GetAsync<T>(string path, string token) where T : class
         {
+            var body = await GetBytesAsync(path, token).ConfigureAwait(false);
+            if (body == null)
+            {
+                return null;
+            }
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(System.Text.Encoding.UTF8.GetString(body));
+            }
+            catch (JsonException e)
+            {
+                throw new DM.DeserializationException(e.Message);
+            }
+        }
+
+        /// <summary>GETs a path of the service and reads its body; null when the service has no such resource.</summary>
+        public static async Task<byte[]> GetBytesAsync(string path, string token)
+        {
             var request = new HttpRequestMessage(HttpMethod.Get, new Uri(Address, path));
             request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token ?? string.Empty);
             HttpResponseMessage response;
@@ -37,15 +55,7 @@ namespace LightboxCore
             {
                 throw new DM.ApiRequestException($"{(int)response.StatusCode} {response.ReasonPhrase}");
             }
-            var body = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-            try
-            {
-                return JsonConvert.DeserializeObject<T>(body);
-            }
-            catch (JsonException e)
-            {
-                throw new DM.DeserializationException(e.Message);
-            }
+            return await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
         }
     }
 }

@@ -4,8 +4,6 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 
-using Autodesk.LightboxCore.CoreModel;
-using Autodesk.LightboxCore.CoreModel.Models.Account;
 
 namespace Autodesk.LightboxUI.ChangesReview
 {

@@ -12,7 +12,7 @@ using System.Net.Http;
 using Autodesk.Revit;
 using LightboxCore.DM;
 using LightboxCore.Derivatives;
-using LightboxCore.Engine;
+using static LightboxCore.Engine;
 using LightboxCore.Model;
 using LightboxCoreImpl;
 

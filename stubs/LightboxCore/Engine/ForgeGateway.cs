@@ -4,8 +4,10 @@ using System;
 using System.Threading.Tasks;
 using LightboxCore.Derivatives;
 
-namespace LightboxCore.Engine
+namespace LightboxCore
 {
+    public static partial class Engine
+    {
     public static class ForgeGateway
     {
         /// <summary>Stand-in plumbing: the token the gateway signs its requests with.</summary>
@@ -18,5 +20,15 @@ namespace LightboxCore.Engine
             var manifest = await ServiceEndpoint.GetAsync<Manifest>($"modelderivative/v2/{regionPath}designdata/{Uri.EscapeDataString(base64VersionId)}/manifest", TokenProvider());
             return manifest ?? throw new DM.ApiRequestException($"No manifest for {base64VersionId}.");
         }
+
+        /// <summary>A derivative of a version (by its urn in the version's manifest), read from the service.</summary>
+        public static async Task<System.IO.MemoryStream> GetDerivativeStream(string base64VersionId, string derivativeUrn, string region)
+        {
+            var regionPath = string.Equals(region, "EMEA", StringComparison.OrdinalIgnoreCase) ? "regions/eu/"
+                : string.Equals(region, "APAC", StringComparison.OrdinalIgnoreCase) ? "regions/apac/" : string.Empty;
+            var data = await ServiceEndpoint.GetBytesAsync($"modelderivative/v2/{regionPath}designdata/{Uri.EscapeDataString(base64VersionId)}/manifest/{Uri.EscapeDataString(derivativeUrn)}", TokenProvider());
+            return new System.IO.MemoryStream(data ?? throw new DM.ApiRequestException($"No derivative {derivativeUrn} of {base64VersionId}."));
+        }
     }
+}
 }
