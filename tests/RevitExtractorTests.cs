@@ -103,6 +103,24 @@ namespace Tests
             Directory.Delete(folder, true);
         }
 
+        [Fact]
+        public void ALargeModelIsExtractedByEveryProcessOnACopyOfItsFolder()
+        {
+            var folder = Folder();
+            var model = Model(folder);
+            // Past the configured floor (10 MB) the extraction runs on as many processes as the configuration allows.
+            var large = JObject.Parse(File.ReadAllText(model));
+            ((JArray)large["elements"]).Add(new JObject { ["id"] = 4, ["class"] = "Element", ["name"] = new string('x', 11 * 1024 * 1024) });
+            File.WriteAllText(model, large.ToString());
+            var (exitCode, output) = Run(Path.Combine(folder, "index.json"), model);
+
+            Assert.Equal(0, exitCode);
+            Assert.Contains("[[extractor-metrics]]:{\"rvt-ClientExitCode\":\"0, 0, 0, 0\"}", output);
+            Assert.False(Directory.Exists(folder + "_1"));
+            Assert.True(File.Exists(Path.Combine(folder, "output", "2d", "3", "bubble.json")));
+            Directory.Delete(folder, true);
+        }
+
         [Theory]
         [InlineData("2015", null, ErrorCodes.UnsupportedVersionOlder, "older than 2019")]
         [InlineData("2030", null, ErrorCodes.UnsupportedVersionLater, "later than")]
