@@ -174,6 +174,35 @@ namespace Tests
             Assert.False(read.ModelExists(new Metadata { CentralModelGuid = Guid.NewGuid() }));
         }
 
+        [Fact]
+        public void AReadBringsTheStoredPartsNewerThanTheLocalCopyThroughTheirSignedAddresses()
+        {
+            Stored["version"] = 5;
+            Stored["resources"] = new JArray
+            {
+                new JObject { ["type"] = 2, ["number"] = 1, ["revision"] = 2, ["fileName"] = "elements-1.dat", ["content"] = new JObject { ["elements"] = new JArray(301, 302) } },
+                new JObject { ["type"] = 0, ["number"] = 0, ["revision"] = 5, ["fileName"] = "global.dat", ["content"] = new JObject { ["name"] = "Tower" } },
+                new JObject { ["type"] = 4, ["number"] = 0, ["revision"] = 4, ["fileName"] = "worksets.dat", ["content"] = new JObject { ["worksets"] = new JArray(7) } },
+            };
+            var read = Service<IModelDataReadService>();
+            var mine = new Metadata { LocalModelGuid = Guid.NewGuid() };
+            var (resources, token, _) = read.BeginReadData(null, mine, Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ReadDataOption.LatestRevisions);
+            // The local copy stands at version 3: the part of revision 2 it has already.
+            Assert.Equal(new[] { "global.dat", "worksets.dat" }, resources.Select(r => r.Item1.ResourceFileName).OrderBy(n => n));
+            Assert.Single(Stored["readers"]);
+
+            var helper = read.CreateResourceDownloadHelper(resources, token);
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "read026-" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (var resource in resources)
+                read.ReadData(mine, token, resource.Item1, Path.Combine(folder, resource.Item1.ResourceFileName), helper);
+            Assert.Equal("Tower", (string)JObject.Parse(File.ReadAllText(Path.Combine(folder, "global.dat")))["name"]);
+            Assert.Equal(7, (int)JObject.Parse(File.ReadAllText(Path.Combine(folder, "worksets.dat")))["worksets"][0]);
+
+            read.EndReadData(null, mine, token, mine.LocalModelGuid);
+            Assert.Empty(Stored["readers"]);
+            Assert.Equal(new[] { mine.LocalModelGuid }, Stored["clients"].Select(c => (Guid)c));
+        }
+
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>
         private class Metadata : ILocalDocumentMetadataAccessor
         {

@@ -10,9 +10,12 @@
 //   POST {"operation","arguments"}                       a call of the model service's contract (the first argument the
 //                                                         session token naming the project and model): single-user sessions
 //                                                         (who holds one, begin, end, invalidate), whether the model exists
-//                                                         and whether a local version is the latest ("version");
+//                                                         and whether a local version is the latest ("version"); a read of the
+//                                                         model's stored parts ("resources": type, number, revision, fileName,
+//                                                         content) newer than the reader's version, their signed addresses and
+//                                                         the read's end (the reader's local copy joins "clients");
 //                                                         a fault answers {"fault": contract name, "message"}
-//   GET  .../snapshots/P/M/FILE                           a snapshot's file, at the signed address the permissions gave
+//   GET  .../snapshots/P/M/FILE, .../data/P/M/FILE        a snapshot's or stored part's file, at the signed address given
 //   GET  .../projects/P/models/M                          the model: its name, when it was last synchronized and by whom
 //   POST .../projects/P/models/M/publish                  publishes the latest version ("version"), at once or as a job that
 //                                                         stays in progress for "publishPolls" status calls; the answer tells
@@ -34,7 +37,7 @@ namespace CloudModelService
     public class ModelServer : IDisposable
     {
         private static readonly Regex s_route = new Regex(@"projects/([^/]+)/models/([^/]+)/permissions(/users|/relinquish)?/?$");
-        private static readonly Regex s_snapshotRoute = new Regex(@"snapshots/([^/]+)/([^/]+)/([^/]+)$");
+        private static readonly Regex s_snapshotRoute = new Regex(@"(snapshots|data)/([^/]+)/([^/]+)/([^/]+)$");
         private static readonly Regex s_modelRoute = new Regex(@"projects/([^/]+)/models/([^/]+)(/publish/jobs/[^/]+|/publish|/versions/-?\d+/publish)?/?$");
         private JObject m_headers = new JObject();
         private readonly HttpListener m_listener = new HttpListener();
@@ -107,9 +110,10 @@ namespace CloudModelService
             {
                 lock (Models)
                 {
-                    var snapshot = Find(snapshotRoute.Groups[1].Value, snapshotRoute.Groups[2].Value)?["aeSnapshots"]?.Children<JObject>()
-                        .FirstOrDefault(s => (string)s["fileName"] == Uri.UnescapeDataString(snapshotRoute.Groups[3].Value));
-                    return snapshot?["snapshot"] is JObject content ? (HttpStatusCode.OK, content) : (HttpStatusCode.NotFound, new JObject { ["message"] = "No such snapshot." });
+                    var list = snapshotRoute.Groups[1].Value == "data" ? "resources" : "aeSnapshots";
+                    var snapshot = Find(snapshotRoute.Groups[2].Value, snapshotRoute.Groups[3].Value)?[list]?.Children<JObject>()
+                        .FirstOrDefault(s => (string)s["fileName"] == Uri.UnescapeDataString(snapshotRoute.Groups[4].Value));
+                    return snapshot?[list == "resources" ? "content" : "snapshot"] is JObject content ? (HttpStatusCode.OK, content) : (HttpStatusCode.NotFound, new JObject { ["message"] = "No such file." });
                 }
             }
             var authorization = request.Headers["Authorization"] ?? string.Empty;
@@ -122,7 +126,7 @@ namespace CloudModelService
             {
                 lock (Models)
                 {
-                    return ModelServiceCall((string)body["operation"], (JArray)body["arguments"]);
+                    return ModelServiceCall((string)body["operation"], (JArray)body["arguments"], request.Url);
                 }
             }
             var route = s_route.Match(request.Url.AbsolutePath);
@@ -283,9 +287,9 @@ namespace CloudModelService
         /// One call of the model service: the model is the one the session token names. A model held in a single-user session by
         /// another client can't be begun again (access denied); ending it takes the client that began it.
         /// </summary>
-        private (HttpStatusCode, JObject) ModelServiceCall(string operation, JArray arguments)
+        private (HttpStatusCode, JObject) ModelServiceCall(string operation, JArray arguments, Uri address)
         {
-            var token = (JObject)arguments[0];
+            var token = (JObject)(arguments[0]["SessionToken"] ?? arguments[0]);
             var model = Find((string)token["ProjectGUID"], (string)token["ModelIdentity"]?["IdentityGUID"]?["GUID"]);
             JObject Fault(string fault, string message) => new JObject { ["fault"] = fault, ["message"] = message };
             if (operation == "ModelExistsAsync")
@@ -319,6 +323,52 @@ namespace CloudModelService
                     {
                         model.Remove("singleUserSession");
                     }
+                    return (HttpStatusCode.OK, new JObject());
+                case "BeginReadDataAsync":
+                {
+                    // Every stored part newer than the reader's version, under the model's version.
+                    var from = (int?)arguments[0]["RequestedVersionFrom"]?["Version"]?["Minor"] ?? -1;
+                    var version = (int?)model["version"] ?? 0;
+                    var parts = new JArray((model["resources"] ?? new JArray()).Where(r => (int)r["revision"] > from).Select(r => new JObject
+                    {
+                        ["Key"] = new JObject
+                        {
+                            ["ResourceId"] = new JObject { ["ResourceType"] = r["type"], ["ResourceNumber"] = r["number"] },
+                            ["Revision"] = r["revision"], ["ResourceFileName"] = r["fileName"], ["TimelineVersion"] = r["revision"],
+                        },
+                        ["Value"] = new JObject { ["ResourceSize"] = ((JObject)r["content"]).ToString(Newtonsoft.Json.Formatting.None).Length },
+                    }));
+                    var access = Guid.NewGuid();
+                    model["readers"] = new JArray((model["readers"] ?? new JArray()).Append(access.ToString()));
+                    return (HttpStatusCode.OK, new JObject
+                    {
+                        ["result"] = new JObject
+                        {
+                            ["DataAccessToken"] = new JObject { ["AccessGuid"] = new JObject { ["GUID"] = access }, ["CreationDate"] = new JObject { ["GUIDValue"] = new JObject { ["GUID"] = Guid.NewGuid() } } },
+                            ["PossibleConflictsExist"] = false,
+                            ["ModelDataResourceMap"] = new JArray { new JObject { ["Key"] = new JObject { ["Version"] = new JObject { ["Major"] = 0, ["Minor"] = version } }, ["Value"] = parts } },
+                        },
+                    });
+                }
+                case "GetDataURIsListAsync":
+                case "GetDataURIAsync":
+                {
+                    Uri Signed(JToken info) => new Uri(address, $"/data/{model["projectGuid"]}/{model["modelGuid"]}/{Uri.EscapeDataString((string)info["ResourceFileName"])}");
+                    if (operation == "GetDataURIAsync")
+                    {
+                        return (HttpStatusCode.OK, new JObject { ["result"] = Signed(arguments[2]).AbsoluteUri });
+                    }
+                    var types = Enum.GetNames(typeof(Autodesk.Revit.RS.Common.ClientServer.DataContract.Model.ModelDataResourceType));
+                    return (HttpStatusCode.OK, new JObject
+                    {
+                        ["result"] = new JObject(((JArray)arguments[2]).Select(info => new JProperty(
+                            $"{info["Revision"]}|{info["ResourceId"]["ResourceNumber"]}|{types[(int)info["ResourceId"]["ResourceType"]]}", Signed(info).AbsoluteUri))),
+                    });
+                }
+                case "EndReadDataAsync":
+                    // The reader is done: its access ends, and its local copy is known to the model.
+                    model["readers"] = new JArray((model["readers"] ?? new JArray()).Where(r => (string)r != (string)arguments[1]["AccessGuid"]["GUID"]));
+                    model["clients"] = new JArray((model["clients"] ?? new JArray()).Append(arguments[2]).Distinct());
                     return (HttpStatusCode.OK, new JObject());
                 case "IsUpToDateAsync":
                     return (HttpStatusCode.OK, new JObject { ["result"] = ((int?)arguments[1]?["Version"]?["Minor"] ?? 0) >= ((int?)model["version"] ?? 0) });

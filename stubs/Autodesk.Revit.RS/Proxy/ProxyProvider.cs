@@ -1,7 +1,8 @@
 // Stand-in for the cloud model server's client-server library: hands out proxies to a service at an endpoint, kept for reuse until the
 // cache is cleared (as it is after each failed call). A call goes to the service as JSON over HTTP ({"operation", "arguments"}), with the
 // signed-in user's authorization; the answer's "result" comes back as the operation's task, its "fault" as the FaultException of that
-// fault contract. (This machine's WCF client can't carry the contracts' task-based operations.)
+// fault contract; a map whose keys are no strings goes as a list of {"Key", "Value"}. (This machine's WCF client can't carry the contracts'
+// task-based operations.)
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -23,6 +24,7 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy
         public static ProxyProvider Instance { get; } = new ProxyProvider();
 
         private static readonly HttpClient s_http = new HttpClient();
+        private static readonly JsonSerializer s_json = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new KeyedMapConverter() } });
         private readonly ConcurrentDictionary<string, object> _proxies = new ConcurrentDictionary<string, object>();
 
         public IClientProxy<T> GetStreamedProxy<T>(EndpointElement endpoint, bool useCache) where T : class => GetProxy<T>(endpoint, useCache);
@@ -60,13 +62,13 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
 
-            private static async Task<T> As<T>(Task<JToken> answer) => (await answer.ConfigureAwait(false)).ToObject<T>();
+            private static async Task<T> As<T>(Task<JToken> answer) => (await answer.ConfigureAwait(false)).ToObject<T>(s_json);
 
             private async Task<JToken> SendAsync(string operation, object[] arguments)
             {
                 var request = new HttpRequestMessage(HttpMethod.Post, _uri)
                 {
-                    Content = new StringContent(JsonConvert.SerializeObject(new { operation, arguments }), Encoding.UTF8, "application/json"),
+                    Content = new StringContent(JObject.FromObject(new { operation, arguments }, s_json).ToString(Formatting.None), Encoding.UTF8, "application/json"),
                 };
                 if (!string.IsNullOrEmpty(AuthHeaderInserter.OAuthHeader))
                     request.Headers.TryAddWithoutValidation("Authorization", AuthHeaderInserter.OAuthHeader);
@@ -89,6 +91,41 @@ namespace Autodesk.Revit.RS.Common.ClientServer.Proxy
                         throw new CommunicationException($"{(int)response.StatusCode}: {(string)body["message"]}");
                     return body["result"] ?? JValue.CreateNull();
                 }
+            }
+        }
+
+        /// <summary>A dictionary whose keys are objects, as a list of its pairs.</summary>
+        private class KeyedMapConverter : JsonConverter
+        {
+            private static Type[] Pair(Type type) =>
+                type.GetInterfaces().Concat(new[] { type }).FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(System.Collections.Generic.IDictionary<,>))?.GetGenericArguments();
+
+            public override bool CanConvert(Type objectType) => Pair(objectType) is Type[] pair && pair[0] != typeof(string);
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                writer.WriteStartArray();
+                foreach (System.Collections.DictionaryEntry entry in (System.Collections.IDictionary)value)
+                {
+                    writer.WriteStartObject();
+                    writer.WritePropertyName("Key");
+                    serializer.Serialize(writer, entry.Key);
+                    writer.WritePropertyName("Value");
+                    serializer.Serialize(writer, entry.Value);
+                    writer.WriteEndObject();
+                }
+                writer.WriteEndArray();
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                var pair = Pair(objectType);
+                var map = (System.Collections.IDictionary)Activator.CreateInstance(objectType.IsInterface ? typeof(System.Collections.Generic.Dictionary<,>).MakeGenericType(pair) : objectType);
+                foreach (JObject entry in JArray.Load(reader))
+                {
+                    map[entry["Key"].ToObject(pair[0], serializer)] = entry["Value"].ToObject(pair[1], serializer);
+                }
+                return map;
             }
         }
 
