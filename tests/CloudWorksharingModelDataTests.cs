@@ -203,6 +203,24 @@ namespace Tests
             Assert.Equal(new[] { mine.LocalModelGuid }, Stored["clients"].Select(c => (Guid)c));
         }
 
+        [Fact]
+        public void ACachedModelFileIsMadeFromTheCentralModelsStoredParts()
+        {
+            Stored["version"] = 2;
+            Stored["resources"] = new JArray
+            {
+                new JObject { ["type"] = 0, ["number"] = 0, ["revision"] = 1, ["fileName"] = "global.dat", ["content"] = new JObject { ["name"] = "Tower" } },
+                new JObject { ["type"] = 2, ["number"] = 1, ["revision"] = 2, ["fileName"] = "elements-1.dat", ["content"] = new JObject { ["elements"] = new JArray(301) } },
+            };
+            var file = Path.Combine(Path.GetTempPath(), "cache026-" + Guid.NewGuid().ToString("N"), "tower.rvt");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            Service<Autodesk.Revit.CloudWorksharing.ModelData.CollaborationCache.ICollaborationCacheService>().CreateRvtFileFromCentralModel(file, "US", new Guid(Project), new Guid(Model), false, true);
+            using (var archive = System.IO.Compression.ZipFile.OpenRead(file))
+                Assert.Contains("elements-1.dat", archive.Entries.Select(e => e.FullName));
+            // An existing file is kept unless it may be overwritten.
+            Assert.ThrowsAny<Exception>(() => Service<Autodesk.Revit.CloudWorksharing.ModelData.CollaborationCache.ICollaborationCacheService>().CreateRvtFileFromCentralModel(file, "US", new Guid(Project), new Guid(Model), false, false));
+        }
+
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>
         private class Metadata : ILocalDocumentMetadataAccessor
         {

@@ -13,7 +13,8 @@
 //                                                         and whether a local version is the latest ("version"); a read of the
 //                                                         model's stored parts ("resources": type, number, revision, fileName,
 //                                                         content) newer than the reader's version, their signed addresses and
-//                                                         the read's end (the reader's local copy joins "clients");
+//                                                         the read's end (the reader's local copy joins "clients"); the format of
+//                                                         its data ("dataFormat", 2017 unless set);
 //                                                         a fault answers {"fault": contract name, "message"}
 //   GET  .../snapshots/P/M/FILE, .../data/P/M/FILE        a snapshot's or stored part's file, at the signed address given
 //   GET  .../projects/P/models/M                          the model: its name, when it was last synchronized and by whom
@@ -370,6 +371,8 @@ namespace CloudModelService
                     model["readers"] = new JArray((model["readers"] ?? new JArray()).Where(r => (string)r != (string)arguments[1]["AccessGuid"]["GUID"]));
                     model["clients"] = new JArray((model["clients"] ?? new JArray()).Append(arguments[2]).Distinct());
                     return (HttpStatusCode.OK, new JObject());
+                case "ModelDataFormatVersionAsync":
+                    return (HttpStatusCode.OK, new JObject { ["result"] = (int?)model["dataFormat"] ?? (int)Autodesk.Revit.RS.Common.ClientServer.DataContract.Model.DataFormatVersion.DataFormat2017 });
                 case "IsUpToDateAsync":
                     return (HttpStatusCode.OK, new JObject { ["result"] = ((int?)arguments[1]?["Version"]?["Minor"] ?? 0) >= ((int?)model["version"] ?? 0) });
                 case "InvalidateSingleUserModelSessionAsync":
