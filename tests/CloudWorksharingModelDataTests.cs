@@ -221,6 +221,27 @@ namespace Tests
             Assert.ThrowsAny<Exception>(() => Service<Autodesk.Revit.CloudWorksharing.ModelData.CollaborationCache.ICollaborationCacheService>().CreateRvtFileFromCentralModel(file, "US", new Guid(Project), new Guid(Model), false, false));
         }
 
+        [Fact]
+        public void AStreamFileInThePacCacheIsCopiedInsteadOfDownloaded()
+        {
+            var read = Service<IModelDataReadService>();
+            var episode = Guid.NewGuid();
+            var root = (string)typeof(Autodesk.Revit.CloudWorksharing.ModelData.PacCache.PacCacheService)
+                .GetField("_localCachePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var cached = Path.Combine(root, Project, Model, episode.ToString(), "elements-1.dat");
+            Directory.CreateDirectory(Path.GetDirectoryName(cached));
+            File.WriteAllText(cached, "cached");
+            var target = Path.Combine(Path.GetTempPath(), "pac026-" + Guid.NewGuid().ToString("N"), "elements-1.dat");
+            // The signed address serves no such part: only the cache can answer.
+            var signed = new Uri(ModelService, $"data/{Project}/{Model}/elements-1.dat");
+            read.ReadData(new Metadata(), "elements-1.dat", episode, signed, target);
+            Assert.Equal("cached", File.ReadAllText(target));
+            // A cached file still being written (a .tmp beside it) is not taken: the part is downloaded, and here that fails.
+            File.WriteAllText(cached + ".tmp", string.Empty);
+            Assert.ThrowsAny<Exception>(() => read.ReadData(new Metadata(), "elements-1.dat", episode, signed, target + ".2"));
+            Assert.False(File.Exists(target + ".2"));
+        }
+
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>
         private class Metadata : ILocalDocumentMetadataAccessor
         {
