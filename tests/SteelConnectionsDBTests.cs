@@ -394,5 +394,24 @@ namespace Tests
                 callback.OnCutWillBeDestroyed(cutId);
             }
         }
+
+        [Fact]
+        public void SavingReportsTheModelsSteelObjectsToAnalytics()
+        {
+            var output = new StringWriter();
+            using (var session = StartProcess(output))
+            {
+                session.Open(TestHost.Model(Proxy(10)));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                DrawPlate(session, output, 2);
+                session.Save();
+                var analytics = SteelADPAnalytics.Instance.Events.Last(e => e.Key == "ModelAnalytics").Value;
+                // The plate is linked to a host element: it counts as a plate element and a plate object.
+                Assert.Equal("1", analytics["NumPlateElements"]);
+                Assert.Equal("1", analytics["NumTotalPlateObjects"]);
+                Assert.Equal("0", analytics["NumTotalBoltPatternObjects"]);
+                Assert.Contains("Analytics ModelAnalytics: ", output.ToString());
+            }
+        }
     }
 }

@@ -1,7 +1,8 @@
 namespace Autodesk.SteelConnectionsDB
 {
-    internal class RequestId
+    /// <summary>The requests a connection's dialog hands its handler.</summary>
+    internal enum RequestId
     {
-        public static dynamic UpdateCodeCheckParameters { get; set; }
+        UpdateCodeCheckParameters,
     }
 }

@@ -1,8 +1,14 @@
+using System.Diagnostics;
+
 namespace Autodesk.SteelConnectionsDB
 {
-    internal class SCB
+    /// <summary>Where in the source the caller stands, for assertions that name it.</summary>
+    internal static class SCB
     {
-        public static dynamic LINE { get; set; }
-        public static string FILE { get; set; }
+        /// <summary>The caller's line; 0 without debugging symbols.</summary>
+        public static int LINE => new StackFrame(1, true).GetFileLineNumber();
+
+        /// <summary>The caller's source file; empty without debugging symbols.</summary>
+        public static string FILE => new StackFrame(1, true).GetFileName() ?? string.Empty;
     }
 }

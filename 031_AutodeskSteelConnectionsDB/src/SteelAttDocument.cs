@@ -30,6 +30,7 @@ namespace Autodesk.SteelConnectionsDB
             RvtDoc = rvtDoc;
             RevitLink = new RvtExtLink_Std(rvtDoc);
             RevitChanges = new ChangesFromRvt(rvtDoc);
+            RedrawASync = new RedrawRvtElements(rvtDoc);
         }
 
         public Document RvtDoc { get; }
@@ -45,7 +46,7 @@ namespace Autodesk.SteelConnectionsDB
         public ChangesFromRvt RevitChanges { get; }
         public TasksQueue Tasks { get; } = new TasksQueue();
         public SubelementsInfo SubelementsInfo { get; } = new SubelementsInfo();
-        public RedrawRvtElements RedrawASync { get; } = new RedrawRvtElements();
+        public RedrawRvtElements RedrawASync { get; }
         /// <summary>The changes made to the model and not yet checked in.</summary>
         public SteelModelChangesIncrement ModelChanges { get; set; }
         /// <summary>The unique ids of the custom connection templates the model holds.</summary>
