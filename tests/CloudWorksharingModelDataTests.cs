@@ -242,6 +242,31 @@ namespace Tests
             Assert.False(File.Exists(target + ".2"));
         }
 
+        [Fact]
+        public void AWriteIsBegunFromTheModelsVersionByOneWriterAndCommittedAsTheNextVersion()
+        {
+            Stored["version"] = 3;
+            var write = Service<IModelDataWriteService>();
+            var mine = new Metadata { LocalModelGuid = Guid.NewGuid() };
+            var token = write.BeginWriteData(null, mine, 4);
+            // A second writer waits for the first, and here gives up.
+            Assert.ThrowsAny<Exception>(() => write.BeginWriteData(null, new Metadata(), 4));
+            write.AbortWriteData(mine, token);
+            Assert.Null(Stored["writer"]);
+
+            token = write.BeginWriteData(null, mine, 4);
+            var part = new Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataResource
+            {
+                Id = new Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataResourceId(Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataResourceType.ElementTable, 1),
+                Name = "elements-1.dat", Revision = 4, Version = 4,
+            };
+            Assert.Equal(new Guid(Model), write.CommitWriteData(null, mine, token, new[] { part }, 4, Guid.NewGuid(), true, string.Empty, string.Empty, "sync"));
+            Assert.Equal(4, (int)Stored["version"]);
+            Assert.Equal("elements-1.dat", (string)Stored["resources"].Single()["fileName"]);
+            // A local copy behind the model's version must synchronize before it writes.
+            Assert.ThrowsAny<Exception>(() => write.BeginWriteData(null, mine, 5));
+        }
+
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>
         private class Metadata : ILocalDocumentMetadataAccessor
         {

@@ -14,7 +14,9 @@
 //                                                         model's stored parts ("resources": type, number, revision, fileName,
 //                                                         content) newer than the reader's version, their signed addresses and
 //                                                         the read's end (the reader's local copy joins "clients"); the format of
-//                                                         its data ("dataFormat", 2017 unless set);
+//                                                         its data ("dataFormat", 2017 unless set); a write begun from the model's
+//                                                         version by one writer at a time ("writer"), aborted, or committed as the
+//                                                         new version with the parts it wrote (their upload is not stood in);
 //                                                         a fault answers {"fault": contract name, "message"}
 //   GET  .../snapshots/P/M/FILE, .../data/P/M/FILE        a snapshot's or stored part's file, at the signed address given
 //   GET  .../projects/P/models/M                          the model: its name, when it was last synchronized and by whom
@@ -371,6 +373,47 @@ namespace CloudModelService
                     model["readers"] = new JArray((model["readers"] ?? new JArray()).Where(r => (string)r != (string)arguments[1]["AccessGuid"]["GUID"]));
                     model["clients"] = new JArray((model["clients"] ?? new JArray()).Append(arguments[2]).Distinct());
                     return (HttpStatusCode.OK, new JObject());
+                case "BeginWriteDataAsync":
+                    // One writer at a time, and only from a local copy at the model's version.
+                    if (model["writer"] != null)
+                    {
+                        return (HttpStatusCode.InternalServerError, Fault("ModelAccessContentionFault", "Another user is writing to the model."));
+                    }
+                    if (((int?)arguments[1]?["Version"]?["Minor"] ?? 0) < ((int?)model["version"] ?? 0))
+                    {
+                        return (HttpStatusCode.InternalServerError, Fault("ModelHasNewVersionFault", "The model has a newer version: synchronize first."));
+                    }
+                    var writer = Guid.NewGuid();
+                    model["writer"] = writer;
+                    return (HttpStatusCode.OK, new JObject
+                    {
+                        ["result"] = new JObject { ["AccessGuid"] = new JObject { ["GUID"] = writer }, ["CreationDate"] = new JObject { ["GUIDValue"] = new JObject { ["GUID"] = Guid.NewGuid() } } },
+                    });
+                case "CommitWriteAsync":
+                case "CommitWriteDataAsync":
+                case "AbortWriteDataAsync":
+                {
+                    var request = (JObject)arguments[0];
+                    if ((string)model["writer"] != (string)request["DataAccessToken"]?["AccessGuid"]?["GUID"])
+                    {
+                        return (HttpStatusCode.InternalServerError, Fault("ModelDataAccessTokenInvalidFault", "The write was not begun with this token."));
+                    }
+                    model.Remove("writer");
+                    if (operation == "AbortWriteDataAsync")
+                    {
+                        return (HttpStatusCode.OK, new JObject());
+                    }
+                    // The new version and the parts written with it; a part of the same kind and number takes the old one's place.
+                    var version = (int)request["LocalNewModelVersion"]["Version"]["Minor"];
+                    model["version"] = version;
+                    var resources = (JArray)(model["resources"] ?? (model["resources"] = new JArray()));
+                    foreach (var written in (JArray)request["Resources"] ?? new JArray())
+                    {
+                        resources.Where(r => (int)r["type"] == (int)written["Id"]["ResourceType"] && (int)r["number"] == (int)written["Id"]["ResourceNumber"]).ToList().ForEach(r => r.Remove());
+                        resources.Add(new JObject { ["type"] = written["Id"]["ResourceType"], ["number"] = written["Id"]["ResourceNumber"], ["revision"] = version, ["fileName"] = written["Name"] });
+                    }
+                    return (HttpStatusCode.OK, new JObject { ["result"] = new JObject { ["ModelIdentity"] = new JObject { ["IdentityGUID"] = new JObject { ["GUID"] = model["modelGuid"] } } } });
+                }
                 case "ModelDataFormatVersionAsync":
                     return (HttpStatusCode.OK, new JObject { ["result"] = (int?)model["dataFormat"] ?? (int)Autodesk.Revit.RS.Common.ClientServer.DataContract.Model.DataFormatVersion.DataFormat2017 });
                 case "IsUpToDateAsync":
