@@ -1,0 +1,52 @@
+// Stand-in for the coordination-model change library: the ids an associations store gives local elements (their element
+// ids as text) and the outside objects that references point at (the store's reference to the link's cloud model, the
+// object's original id and the link's version).
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.CoordinationModelDB;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.LightboxDB
+{
+    public static class Utils
+    {
+        public static string GetIdFor_LocalElement(Element element) => element.Id.ToString();
+
+        public static string GetIdFor_Reference_ToLocalElement(Document document, Reference reference) => reference.ElementId.ToString();
+
+        /// <summary>
+        /// The store's reference to the cloud model the referenced outside object is in (-1 when the store has none), the
+        /// object's original id and the link's version (0 when it has none); left as they were when the reference points at no
+        /// outside object.
+        /// </summary>
+        public static void GetDataFor_Reference_ToExternalElement(Document document, Reference reference, ref int referenceId, ref string externalId, ref int version)
+        {
+            var data = ExternalDataTypeUtils.GetExternalDataType(document, reference.ElementId);
+            var originalId = data == null ? string.Empty : ExternalDataTypeManager.GetOriginalExternalId(document, reference);
+            if (originalId.Length == 0)
+            {
+                return;
+            }
+            var projectId = RevitRepoStorageHelper.GetOrCreateLightboxProjectId(document);
+            referenceId = LightboxCore.Engine.GetReferencesRepository(projectId).FindReferenceId(ExternalDataTypeUtils.GetProjectId(data), ExternalDataTypeUtils.GetItemId(data));
+            externalId = originalId;
+            version = int.TryParse(data.GetProperty("Version"), out var number) ? number : 0;
+        }
+
+        /// <summary>The references whose local element or outside object has associations in the document's store; false when none has.</summary>
+        public static bool KeepRvtReferencesWithAssociations(Document document, IList<Reference> references, ref IList<Reference> kept)
+        {
+            var associations = LightboxCore.Engine.GetAssociationsRepository(RevitRepoStorageHelper.GetOrCreateLightboxProjectId(document));
+            kept = references.Where(reference =>
+            {
+                int referenceId = -1;
+                string externalId = null;
+                int version = 0;
+                GetDataFor_Reference_ToExternalElement(document, reference, ref referenceId, ref externalId, ref version);
+                return externalId != null ? associations.FindByExternalId(referenceId, externalId).Any()
+                    : associations.FindByLocalId(GetIdFor_Reference_ToLocalElement(document, reference)).Any();
+            }).ToList();
+            return kept.Count > 0;
+        }
+    }
+}
