@@ -169,8 +169,13 @@ namespace Tests
             Stored["version"] = 3;
             Assert.True(read.ModelExists(new Metadata()));
             Assert.True(read.IsUpToDate(new Metadata()));
+            Assert.Equal(Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataState.UpToDate, read.GetModelStates(new Metadata()).DataState);
             Stored["version"] = 4;
+            Stored["syncQueue"] = true;
             Assert.False(read.IsUpToDate(new Metadata()));
+            var states = read.GetModelStates(new Metadata());
+            Assert.Equal(Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataState.OutOfDate, states.DataState);
+            Assert.Equal(Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelRuntimeState.SyncQueueEnabled, states.RuntimeState);
             Assert.False(read.ModelExists(new Metadata { CentralModelGuid = Guid.NewGuid() }));
         }
 

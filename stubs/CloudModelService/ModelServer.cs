@@ -25,6 +25,7 @@
 //                                                         how often to poll ("pollFrequency" seconds)
 //   GET  .../projects/P/models/M/publish/jobs/J           how the publish job stands
 //   GET  .../projects/P/models/M/versions/V/publish       the published version (-1: the latest published)
+//   POST .../projects/P/models/M/states                   whether the caller's local version is out of date, and the sync queue
 // A call without a bearer token answers 401; an unknown model 404 ModelMissing; a busy model 409 ModelAccessContention.
 using System;
 using System.IO;
@@ -41,7 +42,7 @@ namespace CloudModelService
     {
         private static readonly Regex s_route = new Regex(@"projects/([^/]+)/models/([^/]+)/permissions(/users|/relinquish)?/?$");
         private static readonly Regex s_snapshotRoute = new Regex(@"(snapshots|data)/([^/]+)/([^/]+)/([^/]+)$");
-        private static readonly Regex s_modelRoute = new Regex(@"projects/([^/]+)/models/([^/]+)(/publish/jobs/[^/]+|/publish|/versions/-?\d+/publish)?/?$");
+        private static readonly Regex s_modelRoute = new Regex(@"projects/([^/]+)/models/([^/]+)(/publish/jobs/[^/]+|/publish|/versions/-?\d+/publish|/states)?/?$");
         private JObject m_headers = new JObject();
         private readonly HttpListener m_listener = new HttpListener();
 
@@ -137,7 +138,7 @@ namespace CloudModelService
             {
                 lock (Models)
                 {
-                    return ModelRoute(modelRoute);
+                    return ModelRoute(modelRoute, body);
                 }
             }
             if (!route.Success)
@@ -193,7 +194,7 @@ namespace CloudModelService
             string.Equals((string)m["projectGuid"], project, StringComparison.OrdinalIgnoreCase) &&
             string.Equals((string)m["modelGuid"], model, StringComparison.OrdinalIgnoreCase));
 
-        private (HttpStatusCode, JObject) ModelRoute(Match route)
+        private (HttpStatusCode, JObject) ModelRoute(Match route, JObject body)
         {
             var model = Models["models"].Children<JObject>().FirstOrDefault(m =>
                 string.Equals((string)m["projectGuid"], route.Groups[1].Value, StringComparison.OrdinalIgnoreCase) &&
@@ -203,6 +204,16 @@ namespace CloudModelService
                 return (HttpStatusCode.NotFound, new JObject { ["code"] = "ModelMissing", ["message"] = "No such model." });
             }
             var path = route.Groups[3].Value;
+            if (path == "/states")
+            {
+                // Out of date while the caller's local version is behind the model's; the sync queue as the model says.
+                var local = (int?)body.GetValue("localModelVersion", StringComparison.OrdinalIgnoreCase) ?? 0;
+                return (HttpStatusCode.OK, new JObject
+                {
+                    ["dataState"] = local < ((int?)model["version"] ?? 0) ? 1 : 0,
+                    ["runtimeState"] = (bool?)model["syncQueue"] == true ? 1 : 0,
+                });
+            }
             if (path.Length == 0)
             {
                 return (HttpStatusCode.OK, new JObject
