@@ -9,6 +9,7 @@ using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.DB.ExternalService.ExternalServices;
 using CloudConfigService;
 using CloudManagementService;
+using CloudModelService;
 using Host;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -18,7 +19,90 @@ namespace Tests
     public class CloudWorksharingDocumentManagementTests
     {
         private static readonly Uri ManagementService = new Uri("http://localhost:48091/");
+        private static readonly Uri ModelService = new Uri("http://localhost:48092/");
         private const string Project = "6f1c2a10-0000-4000-8000-0000000000a1";
+        private const string HostModel = "9b7d3e20-0000-4000-8000-0000000000b1";
+        private const string Annex = "9b7d3e20-0000-4000-8000-0000000000b2";
+        private const string OtherProject = "6f1c2a10-0000-4000-8000-0000000000a2";
+        private static readonly Guid AnnexEpisode = new Guid("0e1f2a3b-0000-4000-8000-0000000000c1");
+        private static readonly Guid A360Server = new Guid("D2C3617D-7A16-45BC-B395-44897852F485");
+
+        [Fact]
+        public void PublishingACloudModelPublishesItsLatestVersionWithTheVersioningService()
+        {
+            WithManagementService((session, management, models) =>
+            {
+                session.Open(CloudModel(HostModel));
+                // Signed out, the request is refused and journaled; nothing is published.
+                Assert.StartsWith("handed to ", session.Run("CLOUD_MODEL_PUBLISH"));
+                Assert.Null(models.Models["models"][0]["publishedVersion"]);
+                Assert.Contains($"Published model {HostModel} failed", session.Output.ToString());
+
+                AdWebServicesBase.GetInstance().LoggedIn = true;
+                session.Run("CLOUD_MODEL_PUBLISH");
+                Assert.Equal(5, (int)models.Models["models"][0]["publishedVersion"]);
+                Assert.Contains("PublishModel: Publish request is accepted by server, status is Completed", session.Output.ToString());
+
+                // A model with no model GUID sends no request.
+                session.Open(CloudModel(Guid.Empty.ToString()));
+                session.Run("CLOUD_MODEL_PUBLISH");
+                Assert.Contains("PublishModel: Invalid model guid.", session.Output.ToString());
+            });
+        }
+
+        [Fact]
+        public void ACloudLinkLoadsFromALocalCopyMadeFromItsCentralModelOnce()
+        {
+            WithManagementService((session, management, models) =>
+            {
+                AdWebServicesBase.GetInstance().LoggedIn = true;
+                var cache = Path.Combine(Path.GetTempPath(), "cloudcache-" + Guid.NewGuid().ToString("N"));
+                CloudCentralModels.CacheFolder = cache;
+                try
+                {
+                    var model = CloudModel(HostModel);
+                    model["cloudCentralModels"] = JArray.FromObject(new[] { new { modelGuid = Annex, version = 3, episode = AnnexEpisode } });
+                    ((JArray)model["elements"]).Add(Link("Annex", Project, Annex));
+                    session.Open(model);
+                    var copy = Path.Combine(cache, Project, Annex + ".rvt");
+                    Assert.Equal($"Annex: Loaded from {copy}", session.Run("RELOAD_LINKS"));
+                    Assert.Contains("latestCentralVersion=3", File.ReadAllText(copy));
+                    Assert.Contains("has been successfully recreated from its central model", session.Output.ToString());
+                    // Reloaded, the copy is up to date with its central model and stays.
+                    Assert.Equal($"Annex: Loaded from {copy}", session.Run("RELOAD_LINKS"));
+                    Assert.Contains("is already up-to-date with its central model", session.Output.ToString());
+
+                    // A link into another project is refused.
+                    var other = CloudModel(HostModel);
+                    ((JArray)other["elements"]).Add(Link("Elsewhere", OtherProject, Annex));
+                    session.Open(other);
+                    Assert.Equal("Elsewhere: Failure: InvalidLinkBetweenDifferentA360ProjectsException", session.Run("RELOAD_LINKS"));
+                }
+                finally
+                {
+                    CloudCentralModels.CacheFolder = Path.Combine(Path.GetTempPath(), "HostCloudCache");
+                    if (Directory.Exists(cache)) Directory.Delete(cache, true);
+                }
+            });
+        }
+
+        private static JObject CloudModel(string modelGuid)
+        {
+            var model = TestHost.Model();
+            model["central"] = JObject.FromObject(new { cloud = true, region = "US", projectGuid = Project, modelGuid });
+            return model;
+        }
+
+        private static JObject Link(string name, string project, string model) => JObject.FromObject(new
+        {
+            id = 10, @class = "RevitLinkType", name,
+            parameters = new
+            {
+                LinkServerId = A360Server.ToString(),
+                LinkReference = $"LinkedModelRegion=US;LinkedModelProjectId={project};LinkedModelModelId={model}",
+                LinkLoaded = 1,
+            },
+        });
 
         [Fact]
         public void StartRegistersTheLookupEntitlementAndDocumentManagementServices()
@@ -78,21 +162,32 @@ namespace Tests
                 Assert.Equal(24, lookups.GetProjectVersion("US", new Guid(Project)));
                 lookups.GetHubIdAndProjectId("US", new Guid(Project), out var hubId, out var projectId);
                 Assert.Equal(("b.hub-1", "b.project-1"), (hubId, projectId));
-                Assert.Equal(new[] { "Tower" }, lookups.GetProjects("US").Select(p => p.Name).ToArray());
+                Assert.Equal(new[] { "Tower", "Depot" }, lookups.GetProjects("US").Select(p => p.Name).ToArray());
             });
         }
 
         /// <summary>Starts the cloud parts with the management service on this machine, signed out until the test signs in.</summary>
-        private static void WithManagementService(Action<HostSession, ManagementServer> test)
+        private static void WithManagementService(Action<HostSession, ManagementServer> test) =>
+            WithManagementService((session, management, models) => test(session, management));
+
+        private static void WithManagementService(Action<HostSession, ManagementServer, ModelServer> test)
         {
             var config = CloudConfigurationTests.Config();
             config["rcm"]["regions"][0]["endpoints"]["mgmt"] = new JObject { ["scheme"] = ManagementService.Scheme, ["host"] = ManagementService.Host, ["port"] = ManagementService.Port };
             config["rcm"]["regions"][0]["endpoints"]["gateway"] = config["rcm"]["regions"][0]["endpoints"]["mgmt"].DeepClone();
-            var data = JObject.Parse("{'projects':[{'id':'" + Project + "','name':'Tower','version':24,'externalServices':[{'id':'b.project-1','name':'docs','data':{'hubId':'b.hub-1'}}]}]}");
+            config["rcm"]["regions"][0]["endpoints"]["model"] = new JObject { ["scheme"] = ModelService.Scheme, ["host"] = ModelService.Host, ["port"] = ModelService.Port };
+            config["rcm"]["regions"][0]["endpoints"]["versioning"] = config["rcm"]["regions"][0]["endpoints"]["model"].DeepClone();
+            var data = JObject.Parse("{'projects':[{'id':'" + Project + "','name':'Tower','version':24,'externalServices':[{'id':'b.project-1','name':'docs','data':{'hubId':'b.hub-1'}}]},"
+                + "{'id':'" + OtherProject + "','name':'Depot','version':23}]}");
+            var models = JObject.FromObject(new { models = new[] { new { projectGuid = Project, modelGuid = HostModel, name = "Tower", version = 5, lastTimeModified = "2026-01-02T03:04:05", lastUserEdited = "ana" },
+                new { projectGuid = Project, modelGuid = Annex, name = "Annex", version = 3, lastTimeModified = "2026-01-02T03:04:05", lastUserEdited = "ben" },
+                new { projectGuid = OtherProject, modelGuid = Annex, name = "Annex", version = 3, lastTimeModified = "2026-01-02T03:04:05", lastUserEdited = "ben" } } });
             using (var configServer = CloudConfigurationTests.Serve(config))
             using (var management = new ManagementServer(data, ManagementService))
+            using (var modelServer = new ModelServer(models, ModelService))
             {
                 management.Start();
+                modelServer.Start();
                 using (var session = TestHost.Start(new StringWriter(), CloudConfigurationTests.Manifest, "Autodesk.Revit.CloudWorksharing.Clients",
                     "Autodesk.Revit.CloudWorksharing.ModelData", "Autodesk.Revit.CloudWorksharing.ModelEditingPermissions", "Autodesk.Revit.CloudWorksharing.DocumentManagement"))
                 {
@@ -100,7 +195,7 @@ namespace Tests
                     ManageSSO.AccessToken = "token-1";
                     try
                     {
-                        test(session, management);
+                        test(session, management, modelServer);
                     }
                     finally
                     {

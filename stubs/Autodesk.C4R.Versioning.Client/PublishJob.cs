@@ -1,8 +1,8 @@
-// Stand-in for the cloud model versioning service's REST client library: the publish job the service accepted, and its status.
+// Stand-in for the cloud model versioning service's REST client library: a publish job as the service answers a publish request.
 namespace Autodesk.C4R.Versioning.Client
 {
     public class PublishJob
     {
-        public PublishJobStatus Status { get; set; }
+        public Entities.ModelVersionPublishStatus Status { get; set; }
     }
 }

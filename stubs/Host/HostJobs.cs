@@ -43,6 +43,8 @@ namespace Host
             ["ALIGNMENTS"] = AlignmentJobs.Properties,
             ["ALIGNMENT_STATION_LABELS"] = AlignmentJobs.StationLabelSet,
             ["IDLE"] = IdleJob.Wait,
+            ["CLOUD_MODEL_PUBLISH"] = CloudModelJobs.Publish,
+            ["RELOAD_LINKS"] = CloudModelJobs.ReloadLinks,
             ["ANALYTICAL_AUTOMATION_TOLERANCES"] = AnalyticalAutomationJobs.Tolerances,
             ["ANALYTICAL_AUTOMATION_PHYSICAL_TO_ANALYTICAL"] = AnalyticalAutomationJobs.PhysicalToAnalytical,
             ["ANALYTICAL_AUTOMATION_IN_PLAN"] = AnalyticalAutomationJobs.InPlan,

@@ -39,6 +39,11 @@ namespace Host
                 document.CloudProjectId = (string)central["projectId"] ?? string.Empty;
                 document.CloudModelUrn = (string)central["modelUrn"] ?? string.Empty;
             }
+            // The cloud's central models as the host's cloud cache sees them: each one's latest version and episode.
+            foreach (JObject cloudModel in model["cloudCentralModels"] ?? new JArray())
+            {
+                Autodesk.Revit.DB.Collaborate.CloudCentralModels.Latest[(Guid)cloudModel["modelGuid"]] = ((int)cloudModel["version"], (Guid)cloudModel["episode"]);
+            }
             foreach (JObject item in model["elements"] ?? new JArray())
             {
                 document.AddElement(ReadElement(item, document), (long?)item["id"] ?? 0);
