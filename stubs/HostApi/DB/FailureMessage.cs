@@ -21,5 +21,12 @@ namespace Autodesk.Revit.DB
             m_failingElements.Add(id);
             return this;
         }
+
+        public FailureMessage SetFailingElements(ICollection<ElementId> ids)
+        {
+            m_failingElements.Clear();
+            m_failingElements.AddRange(ids);
+            return this;
+        }
     }
 }
