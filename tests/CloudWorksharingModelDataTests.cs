@@ -272,6 +272,24 @@ namespace Tests
             Assert.ThrowsAny<Exception>(() => write.BeginWriteData(null, mine, 5));
         }
 
+        [Fact]
+        public void ANewCloudModelIsCreatedOnceAndALocalCopyRegistersAndSynchronizesWithIt()
+        {
+            var write = Service<IModelDataWriteService>();
+            var created = new Metadata { CentralModelGuid = Guid.NewGuid(), LocalModelGuid = Guid.NewGuid() };
+            Assert.Equal(created.CentralModelGuid, write.CreateModel(created, true));
+            var model = m_models.Models["models"].Single(m => (Guid)m["modelGuid"] == created.CentralModelGuid);
+            Assert.True((bool)model["singleUser"]);
+            Assert.ThrowsAny<Exception>(() => write.CreateModel(created, false));
+
+            var read = Service<IModelDataReadService>();
+            read.RegisterClientModelId(created, created.LocalModelGuid);
+            Assert.Equal(new[] { created.LocalModelGuid }, model["clients"].Select(c => (Guid)c));
+            Assert.Throws<ArgumentException>(() => read.RegisterClientModelId(created, Guid.Empty));
+            write.StartSyncWithCentralAsync(created).Wait();
+            Assert.Equal(created.LocalModelGuid, (Guid)model["syncing"]);
+        }
+
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>
         private class Metadata : ILocalDocumentMetadataAccessor
         {

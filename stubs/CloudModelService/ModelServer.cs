@@ -17,6 +17,8 @@
 //                                                         its data ("dataFormat", 2017 unless set); a write begun from the model's
 //                                                         version by one writer at a time ("writer"), aborted, or committed as the
 //                                                         new version with the parts it wrote (their upload is not stood in);
+//                                                         a synchronization started ("syncing": the local copy); a new model of
+//                                                         the token's identity ("singleUser" when its properties say so);
 //                                                         a fault answers {"fault": contract name, "message"}
 //   GET  .../snapshots/P/M/FILE, .../data/P/M/FILE        a snapshot's or stored part's file, at the signed address given
 //   GET  .../projects/P/models/M                          the model: its name, when it was last synchronized and by whom
@@ -310,6 +312,21 @@ namespace CloudModelService
             {
                 return (HttpStatusCode.OK, new JObject { ["result"] = model != null });
             }
+            if (operation == "CreateModelAsync" || operation == "CreateModelWithProperties")
+            {
+                // A new model of the token's project and identity, at version 0; single-user when its properties say so.
+                if (model != null)
+                {
+                    return (HttpStatusCode.InternalServerError, Fault("ModelAlreadyExistsFault", "The model exists already."));
+                }
+                ((JArray)Models["models"]).Add(new JObject
+                {
+                    ["projectGuid"] = token["ProjectGUID"], ["modelGuid"] = token["ModelIdentity"]["IdentityGUID"]["GUID"], ["version"] = 0,
+                    ["singleUser"] = arguments.Count > 5 && (int)arguments[5] == (int)Autodesk.Revit.RS.Common.ClientServer.DataContract.Model.ModelProperties.SingleUser,
+                    ["users"] = new JArray(), ["ownedElements"] = new JArray(), ["ownedWorksets"] = new JArray(),
+                });
+                return (HttpStatusCode.OK, new JObject { ["result"] = token["ModelIdentity"] });
+            }
             if (model == null)
             {
                 return (HttpStatusCode.InternalServerError, Fault("ModelMissingFault", "No such model."));
@@ -425,6 +442,10 @@ namespace CloudModelService
                     }
                     return (HttpStatusCode.OK, new JObject { ["result"] = new JObject { ["ModelIdentity"] = new JObject { ["IdentityGUID"] = new JObject { ["GUID"] = model["modelGuid"] } } } });
                 }
+                case "StartSyncWithCentralAsync":
+                    // The local copy at this version is synchronizing with the model.
+                    model["syncing"] = arguments[1]?["HistoryCheckInfo"]?["ClientModelGuid"]?["GUID"];
+                    return (HttpStatusCode.OK, new JObject());
                 case "ModelDataFormatVersionAsync":
                     return (HttpStatusCode.OK, new JObject { ["result"] = (int?)model["dataFormat"] ?? (int)Autodesk.Revit.RS.Common.ClientServer.DataContract.Model.DataFormatVersion.DataFormat2017 });
                 case "IsUpToDateAsync":
