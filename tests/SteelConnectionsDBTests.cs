@@ -413,5 +413,38 @@ namespace Tests
                 Assert.Contains("Analytics ModelAnalytics: ", output.ToString());
             }
         }
+
+        [Fact]
+        public void AMovedHostBeamMovesItsSteelBeamWhenThePendingChangesRun()
+        {
+            var output = new StringWriter();
+            using (var session = StartProcess(output))
+            {
+                session.Open(TestHost.Model(Beam(20, "Steel S235")));
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                var member = doc.GetElement(new ElementId(20L));
+                Assert.True(Autodesk.SteelConnectionsDB.SteelModelManager.Instance.CreateAttachedModel(doc), output.ToString());
+                Guid uid;
+                using (var transaction = new FabricationTransaction(doc, false, "link beam"))
+                {
+                    var id = ASCreator.Create(doc, (BeamData)member.GetObjectData(doc));
+                    uid = Autodesk.AdvanceSteel.CADAccess.FilerObject.GetFilerObject(id).GetUniqueId();
+                    transaction.Commit();
+                }
+                SteelElementProperties.AddToElement(member, uid, true);
+                var steelBeam = (Autodesk.AdvanceSteel.Modelling.Beam)Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetASObject(doc, uid);
+                Assert.Equal(6096.0, steelBeam.GetPointAtEnd().x, 6);
+
+                // The user lengthens the member to 30 ft; the host tells the member's steel element.
+                Edit(doc, "Lengthen", () => member.Location = new LocationCurve(Line.CreateBound(new XYZ(0, 0, 10), new XYZ(30, 0, 10))));
+                var callback = Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback;
+                callback.GetObject(doc, uid).UpdateFrom(member.Id);
+                Assert.True(callback.AreChangesRegistered(doc), output.ToString());
+                callback.AddFabricationData(doc, new ElementId[0], true);
+                steelBeam = (Autodesk.AdvanceSteel.Modelling.Beam)Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetASObject(doc, uid);
+                Assert.Equal(9144.0, steelBeam.GetPointAtEnd().x, 6);
+                Assert.Equal(3048.0, steelBeam.GetPointAtEnd().z, 6);
+            }
+        }
     }
 }

@@ -50,6 +50,17 @@ namespace Autodesk.SteelConnectionsDB
             else
                 return null;
             data.Material = element.ParameterStore.TryGetValue("Material", out var material) ? material as string : null;
+            if (data is BeamData beam)
+            {
+                // The member's system line in millimetres, its section by its type's name.
+                beam.IsColumn = category == BuiltInCategory.OST_StructuralColumns;
+                beam.SectionSize = element.Name;
+                if (element.Location is LocationCurve line)
+                {
+                    beam.StartPoint = Autodesk.SteelConnections.ASRvtGeomConversions.GeometryConversion.ScaleToMM(Autodesk.SteelConnections.ASRvtGeomConversions.GeometryConversion.ToPoint(line.Curve.GetEndPoint(0)));
+                    beam.EndPoint = Autodesk.SteelConnections.ASRvtGeomConversions.GeometryConversion.ScaleToMM(Autodesk.SteelConnections.ASRvtGeomConversions.GeometryConversion.ToPoint(line.Curve.GetEndPoint(1)));
+                }
+            }
             data.IsConcreteObject = data.Material != null && data.Material.StartsWith("Concrete");
             if (data.IsConcreteObject)
                 data.ObjectType = ObjectData.StructuralObjectType.ConcreteBeam;

@@ -77,6 +77,18 @@ namespace Autodesk.AdvanceSteel.Modelling
         public override eObjectType Type() => eObjectType.kBeam;
         protected internal override IEnumerable<eObjectType> Kinds() => new[] { eObjectType.kBeamObj, eObjectType.kBeamObject };
 
+        public void SetSysStart(Point3d point)
+        {
+            m_start = new Point3d(point);
+            MarkModified();
+        }
+
+        public void SetSysEnd(Point3d point)
+        {
+            m_end = new Point3d(point);
+            MarkModified();
+        }
+
         public Point3d GetPointAtStart() => new Point3d(m_start);
         public Point3d GetPointAtEnd() => new Point3d(m_end);
 

@@ -1,8 +1,15 @@
-// Stand-in for the host's API: DynamicProfiles, with the members the steel add-ins use.
+// Stand-in for the host's API: the profile definitions of structural members (framing and columns along a curve).
 namespace Autodesk.Revit.DB
 {
-    public class DynamicProfiles
+    public static class DynamicProfiles
     {
-        public static global::Autodesk.Revit.DB.StructuralElementDefinitionData GetStructuralElementDefinitionData(global::Autodesk.Revit.DB.Document p0, global::Autodesk.Revit.DB.ElementId p1) { return default; }
+        /// <summary>The member's profile definition; none for an element that is no structural member along a curve.</summary>
+        public static StructuralElementDefinitionData GetStructuralElementDefinitionData(Document document, ElementId id)
+        {
+            var element = document.GetElement(id);
+            var category = element?.Category?.BuiltInCategory;
+            bool member = category == BuiltInCategory.OST_StructuralFraming || category == BuiltInCategory.OST_StructuralColumns;
+            return member && element.Location is LocationCurve ? new StructuralElementDefinitionData() : null;
+        }
     }
 }

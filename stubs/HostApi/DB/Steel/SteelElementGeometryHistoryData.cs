@@ -1,11 +1,27 @@
-// Stand-in for the host's API: SteelElementGeometryHistoryData, with the members the steel add-ins use.
+// Stand-in for the host's API: the history of how a steel element's graphics were made, kept as the add-in's bytes.
+using System;
+using System.Runtime.InteropServices;
+
 namespace Autodesk.Revit.DB.Steel
 {
     public class SteelElementGeometryHistoryData
     {
-        public global::System.Guid GetGuid() { return default; }
-        public int GetGeometryGenerationHistorySize() { return default; }
-        public void GetGeometryGenerationHistory(global::System.IntPtr p0) { }
-        public void SetGeometryGenerationHistory(global::System.IntPtr p0, int p1) { }
+        private readonly Guid m_uid;
+        private byte[] m_history = new byte[0];
+
+        public SteelElementGeometryHistoryData(Guid uid) { m_uid = uid; }
+
+        public Guid GetGuid() => m_uid;
+
+        public int GetGeometryGenerationHistorySize() => m_history.Length;
+
+        /// <summary>Copies the history into the buffer, which holds its size.</summary>
+        public void GetGeometryGenerationHistory(IntPtr buffer) => Marshal.Copy(m_history, 0, buffer, m_history.Length);
+
+        public void SetGeometryGenerationHistory(IntPtr buffer, int size)
+        {
+            m_history = new byte[size];
+            Marshal.Copy(buffer, m_history, 0, size);
+        }
     }
 }
