@@ -63,6 +63,8 @@ namespace LightboxCore
             Associations[index] = association;
         }
 
+        public bool Remove(Association association) => Associations.RemoveAll(a => Same(a, association)) > 0;
+
         internal static bool Same(Association a, Association b) => a.LocalId == b.LocalId && a.ReferenceId == b.ReferenceId && a.ExternalId == b.ExternalId;
 
         public int FindReferenceId(string projectId, string lineageId) =>

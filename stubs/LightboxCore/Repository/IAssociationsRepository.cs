@@ -10,5 +10,7 @@ namespace LightboxCore.Repository
         IEnumerable<Association> FindByExternalId(int referenceId, string externalId);
         IEnumerable<Association> FindByExternalReferenceId(int referenceId);
         void Update(Association association);
+        /// <summary>Removes the association of the same local element, reference and outside object; false when there is none.</summary>
+        bool Remove(Association association);
     }
 }
