@@ -86,6 +86,33 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void SavingACloudModelUnderAnotherNameUnloadsItsCloudLinks()
+        {
+            WithManagementService((session, management, models) =>
+            {
+                var model = CloudModel(HostModel);
+                ((JArray)model["elements"]).Add(Link("Annex", Project, Annex));
+                var other = Link("Site", Project, Annex);
+                other["id"] = 11;
+                other["parameters"]["LinkServerId"] = Guid.NewGuid().ToString();
+                ((JArray)model["elements"]).Add(other);
+                var document = session.Open(model).Document;
+                var path = Path.Combine(Path.GetTempPath(), "tower-" + Guid.NewGuid().ToString("N") + ".json");
+                try
+                {
+                    Assert.Equal("saved as " + path, session.Run("SAVE_AS:" + path));
+                    Assert.False(RevitLinkType.IsLoaded(document, new ElementId(10)));
+                    // A link of another server stays loaded.
+                    Assert.True(RevitLinkType.IsLoaded(document, new ElementId(11)));
+                }
+                finally
+                {
+                    File.Delete(path);
+                }
+            });
+        }
+
         private static JObject CloudModel(string modelGuid)
         {
             var model = TestHost.Model();

@@ -1,5 +1,6 @@
-// Stand-in for the host CAD program: its jobs on cloud models: publishing the active cloud model, and reloading the
-// active model's links through the servers of the host's external resource service (a cloud link through its server).
+// Stand-in for the host CAD program: its jobs on cloud models: publishing the active cloud model, reloading the active
+// model's links through the servers of the host's external resource service (a cloud link through its server), and the
+// host's Save As, which tells the add-ins around the save.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +27,17 @@ namespace Host
             }
             server.PublishModel(document, document.GetCloudModelPath());
             return "handed to " + server.GetName();
+        }
+
+        /// <summary>The host's Save As of the active model to the file the job names (SAVE_AS:path), with SavingAs and SavedAs around it.</summary>
+        public static string SaveAs(HostSession session)
+        {
+            var document = session.ActiveUIDocument.Document;
+            var path = System.IO.Path.GetFullPath(session.JobArguments ?? document.Title + ".json");
+            session.Application.RaiseDocumentSavingAs(document, path, false);
+            document.SaveAs(path, new SaveAsOptions { OverwriteExistingFile = true });
+            session.Application.RaiseDocumentSavedAs(document, false);
+            return "saved as " + path;
         }
 
         /// <summary>

@@ -45,6 +45,7 @@ namespace Host
             ["IDLE"] = IdleJob.Wait,
             ["CLOUD_MODEL_PUBLISH"] = CloudModelJobs.Publish,
             ["RELOAD_LINKS"] = CloudModelJobs.ReloadLinks,
+            ["SAVE_AS"] = CloudModelJobs.SaveAs,
             ["ANALYTICAL_AUTOMATION_TOLERANCES"] = AnalyticalAutomationJobs.Tolerances,
             ["ANALYTICAL_AUTOMATION_PHYSICAL_TO_ANALYTICAL"] = AnalyticalAutomationJobs.PhysicalToAnalytical,
             ["ANALYTICAL_AUTOMATION_IN_PLAN"] = AnalyticalAutomationJobs.InPlan,
