@@ -263,11 +263,16 @@ namespace Tests
             var part = new Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataResource
             {
                 Id = new Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataResourceId(Autodesk.Revit.CloudWorksharing.ModelData.DataContracts.ModelDataResourceType.ElementTable, 1),
-                Name = "elements-1.dat", Revision = 4, Version = 4,
+                Name = "elements-1.dat", Revision = 4, Version = 4, ResourceObject = "elements-1-v4",
             };
+            // The part goes to the storage service under the temporary credentials the model service hands out.
+            var local = Path.Combine(Path.GetTempPath(), "write026-" + Guid.NewGuid().ToString("N") + ".dat");
+            File.WriteAllText(local, "{\"elements\":[301,305]}");
+            write.GetWriteDataTask(mine, write.GetWriteDataCredentials(mine), part, local, new CancellationTokenSource()).Wait();
             Assert.Equal(new Guid(Model), write.CommitWriteData(null, mine, token, new[] { part }, 4, Guid.NewGuid(), true, string.Empty, string.Empty, "sync"));
             Assert.Equal(4, (int)Stored["version"]);
             Assert.Equal("elements-1.dat", (string)Stored["resources"].Single()["fileName"]);
+            Assert.Equal(new[] { 301, 305 }, Stored["resources"].Single()["content"]["elements"].Values<int>());
             // A local copy behind the model's version must synchronize before it writes.
             Assert.ThrowsAny<Exception>(() => write.BeginWriteData(null, mine, 5));
         }

@@ -16,7 +16,9 @@
 //                                                         the read's end (the reader's local copy joins "clients"); the format of
 //                                                         its data ("dataFormat", 2017 unless set); a write begun from the model's
 //                                                         version by one writer at a time ("writer"), aborted, or committed as the
-//                                                         new version with the parts it wrote (their upload is not stood in);
+//                                                         new version with the parts it wrote, each with what was uploaded under
+//                                                         its object's name; temporary storage credentials for the uploads;
+//   PUT  /BUCKET/KEY                                      an upload to the storage service, signed with such credentials
 //                                                         a synchronization started ("syncing": the local copy); a new model of
 //                                                         the token's identity ("singleUser" when its properties say so);
 //                                                         a fault answers {"fault": contract name, "message"}
@@ -123,6 +125,21 @@ namespace CloudModelService
                 }
             }
             var authorization = request.Headers["Authorization"] ?? string.Empty;
+            if (request.HttpMethod == "PUT")
+            {
+                // An upload to the storage service, signed with temporary credentials that the model service handed out.
+                lock (Models)
+                {
+                    var issued = (Models["credentials"] ?? new JArray()).Values<string>();
+                    if (!issued.Any(key => authorization.Contains("Credential=" + key + "/")))
+                    {
+                        return (HttpStatusCode.Forbidden, new JObject { ["message"] = "The upload is not signed with credentials of the model service." });
+                    }
+                    var uploads = (JObject)(Models["uploads"] ?? (Models["uploads"] = new JObject()));
+                    uploads[Uri.UnescapeDataString(request.Url.AbsolutePath.TrimStart('/'))] = new StreamReader(request.InputStream).ReadToEnd();
+                    return (HttpStatusCode.OK, new JObject());
+                }
+            }
             if (!authorization.StartsWith("Bearer ") || authorization.Length == "Bearer ".Length)
             {
                 return (HttpStatusCode.Unauthorized, new JObject { ["message"] = "No bearer token." });
@@ -438,9 +455,29 @@ namespace CloudModelService
                     foreach (var written in (JArray)request["Resources"] ?? new JArray())
                     {
                         resources.Where(r => (int)r["type"] == (int)written["Id"]["ResourceType"] && (int)r["number"] == (int)written["Id"]["ResourceNumber"]).ToList().ForEach(r => r.Remove());
-                        resources.Add(new JObject { ["type"] = written["Id"]["ResourceType"], ["number"] = written["Id"]["ResourceNumber"], ["revision"] = version, ["fileName"] = written["Name"] });
+                        // Its content is what was uploaded under its object's name, when it was.
+                        var uploaded = ((JObject)Models["uploads"])?.Properties().FirstOrDefault(u => u.Name.EndsWith($"/{model["modelGuid"]}/{written["ResourceObject"]}"));
+                        resources.Add(new JObject
+                        {
+                            ["type"] = written["Id"]["ResourceType"], ["number"] = written["Id"]["ResourceNumber"], ["revision"] = version, ["fileName"] = written["Name"],
+                            ["content"] = uploaded == null ? null : JObject.Parse((string)uploaded.Value),
+                        });
                     }
                     return (HttpStatusCode.OK, new JObject { ["result"] = new JObject { ["ModelIdentity"] = new JObject { ["IdentityGUID"] = new JObject { ["GUID"] = model["modelGuid"] } } } });
+                }
+                case "GetWriteDataCredentialsAsync":
+                {
+                    // Temporary storage credentials for the model's folder of uploads, for an hour.
+                    var key = "ASIA" + Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant();
+                    Models["credentials"] = new JArray((Models["credentials"] ?? new JArray()).Append(key));
+                    return (HttpStatusCode.OK, new JObject
+                    {
+                        ["result"] = new JObject
+                        {
+                            ["Path"] = $"{model["projectGuid"]}/{model["modelGuid"]}/{{0}}", ["AccessKey"] = key, ["SecretAccessKey"] = Guid.NewGuid().ToString("N"),
+                            ["SessionToken"] = Guid.NewGuid().ToString("N"), ["Expiration"] = DateTime.UtcNow.AddHours(1),
+                        },
+                    });
                 }
                 case "StartSyncWithCentralAsync":
                     // The local copy at this version is synchronizing with the model.

@@ -63,6 +63,8 @@ namespace Autodesk.RevitServer.Storage.S3
                     Key = request.Key,
                     ContentType = request.ContentType,
                     FilePath = localFile,
+                    // A storage service on this machine takes the file as it is, not in signed chunks.
+                    UseChunkEncoding = string.IsNullOrEmpty(serviceUrl),
                 }, cancellationToken).ConfigureAwait(false);
             }
         }

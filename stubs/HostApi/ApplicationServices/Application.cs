@@ -178,7 +178,7 @@ namespace Autodesk.Revit.ApplicationServices
         public static void PostInHouseDbgWarn(string message, string owner, string date, int line, string file) => Console.WriteLine($"[debug warning] {message}");
 
         /// <summary>The host's in-house debug note: the stand-in prints it.</summary>
-        public static void PostInHouseDbgInfo(string message, string owner, string date, int line, string file) => Console.WriteLine($"[debug info] {message}");
+        public static void PostInHouseDbgInfo(string message, string owner, string date, int line = 0, string file = null) => Console.WriteLine($"[debug info] {message}");
 
         /// <summary>Stand-in plumbing: the host's cloud browser asks for the hubs, a hub's projects, or a folder's contents.</summary>
         public void RaiseGetHubsRequested(GetHubsRequestedEventArgs args) => GetHubsRequested?.Invoke(this, args);

@@ -7,5 +7,6 @@ namespace Autodesk.Revit.DB
         REFERENCE_TYPE_LINEAR,
         REFERENCE_TYPE_SURFACE,
         REFERENCE_TYPE_SUBELEMENT,
+        REFERENCE_TYPE_LINKED_ELEMENT,
     }
 }

@@ -16,5 +16,7 @@ namespace Autodesk.Revit.UI.Events
         /// <summary>Enabled unless a handler says otherwise: handlers may narrow it with &=.</summary>
         public bool CanExecute { get; set; } = true;
         public bool IsAllowedInEditMode { get; set; }
+        /// <summary>Whether the command's button shows checked.</summary>
+        public bool IsChecked { get; set; }
     }
 }
