@@ -80,7 +80,7 @@ namespace Autodesk.LightboxUI.ChangesReview
 
             if (invokeJS)
             {
-                Autodesk.UI.Windows.WebOnDesktop.Controls.JavaScriptHelper.InvokeJavaScriptCallback(_rvtEventCallback, parameters);
+                JavaScriptHelper.InvokeJavaScriptCallback(_rvtEventCallback, parameters);
             }
         }
 
@@ -231,7 +231,7 @@ namespace Autodesk.LightboxUI.ChangesReview
         {
             try
             {
-                Autodesk.UI.Windows.WebOnDesktop.Controls.JavaScriptHelper.InvokeJavaScriptCallback(_rvtGetSelectedChangedObjectsCallback, new object[] { item, modelContext});
+                JavaScriptHelper.InvokeJavaScriptCallback(_rvtGetSelectedChangedObjectsCallback, new object[] { item, modelContext});
             }
             catch (Exception ex)
             {
@@ -453,7 +453,7 @@ namespace Autodesk.LightboxUI.ChangesReview
             if(currentThemeData != _themeData)
             {
                 _themeData = currentThemeData;
-                Autodesk.UI.Windows.WebOnDesktop.Controls.JavaScriptHelper.InvokeJavaScriptCallback(_rvtThemeDataUpdatedCallback, new object[] {_themeData});
+                JavaScriptHelper.InvokeJavaScriptCallback(_rvtThemeDataUpdatedCallback, new object[] {_themeData});
             }
         }
 
@@ -461,7 +461,7 @@ namespace Autodesk.LightboxUI.ChangesReview
         {
             var jscmc = new { CoordinationModels = cms, Context = ctx };
             string json5 = JsonConvert.SerializeObject(jscmc);
-            Autodesk.UI.Windows.WebOnDesktop.Controls.JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsUpdateAllCallback, new object[] { json5 });
+            JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsUpdateAllCallback, new object[] { json5 });
         }
 
         /// <summary>
@@ -474,7 +474,7 @@ namespace Autodesk.LightboxUI.ChangesReview
                 JSChangesReviewInteropData coord = new JSChangesReviewInteropData();
                 coord.CoordinationModels = new List<JSCoordinationModel>(addedOrUpdated.Values);
                 string json2 = JsonConvert.SerializeObject(coord);
-                Autodesk.UI.Windows.WebOnDesktop.Controls.JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsAddedOrModifiedCallback, new object[] { json2 });
+                JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsAddedOrModifiedCallback, new object[] { json2 });
             }
         }
 
@@ -483,13 +483,13 @@ namespace Autodesk.LightboxUI.ChangesReview
             if (deleted != null && deleted.Count > 0)
             {
                 string json3 = JsonConvert.SerializeObject(deleted);
-                Autodesk.UI.Windows.WebOnDesktop.Controls.JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsDeletedCallback, new object[] { json3 });
+                JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsDeletedCallback, new object[] { json3 });
             }
         }
 
         public void ShowLoadingCallback(bool showLoading)
         {
-            Autodesk.UI.Windows.WebOnDesktop.Controls.JavaScriptHelper.InvokeJavaScriptCallback(_rvtShowLoadingCallback, new object[] { showLoading });
+            JavaScriptHelper.InvokeJavaScriptCallback(_rvtShowLoadingCallback, new object[] { showLoading });
         }
 
     }
