@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.CoordinationModelDB
 {
-    public class Utilities
+    public static class Utilities
     {
         public static string GetFormattedFileSize(string absoluteFilePath)
         {
@@ -27,7 +27,7 @@ namespace Autodesk.CoordinationModelDB
             return retFileSize;
         }
 
-        public static bool IsValidAutodeskDocsLink(ExternalDataType edt)
+        public static bool IsValidAutodeskDocsLink(this ExternalDataType edt)
         {
             if (edt == null)
                 return false;
