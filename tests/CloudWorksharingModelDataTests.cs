@@ -293,6 +293,15 @@ namespace Tests
             Assert.Throws<ArgumentException>(() => read.RegisterClientModelId(created, Guid.Empty));
             write.StartSyncWithCentralAsync(created).Wait();
             Assert.Equal(created.LocalModelGuid, (Guid)model["syncing"]);
+
+            // Its first save: begun, the model file uploaded under the save's credentials, committed as version 1.
+            var local = Path.Combine(Path.GetTempPath(), "save026-" + Guid.NewGuid().ToString("N") + ".rvt");
+            File.WriteAllText(local, "{\"model\":\"central\"}");
+            var save = write.BeginSave(created, 1, true);
+            Assert.True(write.UploadFile(created, save, local, "central.rvt"));
+            Assert.Equal(created.CentralModelGuid, write.CommitSave(created, save, 1, Guid.NewGuid(), string.Empty, "Central", "first save", true));
+            Assert.Equal(1, (int)model["version"]);
+            Assert.Equal("{\"model\":\"central\"}", (string)model["savedFiles"]["central.rvt"]);
         }
 
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>

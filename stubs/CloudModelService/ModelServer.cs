@@ -17,7 +17,9 @@
 //                                                         its data ("dataFormat", 2017 unless set); a write begun from the model's
 //                                                         version by one writer at a time ("writer"), aborted, or committed as the
 //                                                         new version with the parts it wrote, each with what was uploaded under
-//                                                         its object's name; temporary storage credentials for the uploads;
+//                                                         its object's name; temporary storage credentials for the uploads; a
+//                                                         save begun, its files uploaded and committed as the model's version
+//                                                         ("savedFiles");
 //   PUT  /BUCKET/KEY                                      an upload to the storage service, signed with such credentials
 //                                                         a synchronization started ("syncing": the local copy); a new model of
 //                                                         the token's identity ("singleUser" when its properties say so);
@@ -418,22 +420,21 @@ namespace CloudModelService
                     model["readers"] = new JArray((model["readers"] ?? new JArray()).Where(r => (string)r != (string)arguments[1]["AccessGuid"]["GUID"]));
                     model["clients"] = new JArray((model["clients"] ?? new JArray()).Append(arguments[2]).Distinct());
                     return (HttpStatusCode.OK, new JObject());
+                case "BeginSaveAsync":
                 case "BeginWriteDataAsync":
                     // One writer at a time, and only from a local copy at the model's version.
                     if (model["writer"] != null)
                     {
                         return (HttpStatusCode.InternalServerError, Fault("ModelAccessContentionFault", "Another user is writing to the model."));
                     }
-                    if (((int?)arguments[1]?["Version"]?["Minor"] ?? 0) < ((int?)model["version"] ?? 0))
+                    if (operation == "BeginWriteDataAsync" && ((int?)arguments[1]?["Version"]?["Minor"] ?? 0) < ((int?)model["version"] ?? 0))
                     {
                         return (HttpStatusCode.InternalServerError, Fault("ModelHasNewVersionFault", "The model has a newer version: synchronize first."));
                     }
                     var writer = Guid.NewGuid();
                     model["writer"] = writer;
-                    return (HttpStatusCode.OK, new JObject
-                    {
-                        ["result"] = new JObject { ["AccessGuid"] = new JObject { ["GUID"] = writer }, ["CreationDate"] = new JObject { ["GUIDValue"] = new JObject { ["GUID"] = Guid.NewGuid() } } },
-                    });
+                    var writeAccess = new JObject { ["AccessGuid"] = new JObject { ["GUID"] = writer }, ["CreationDate"] = new JObject { ["GUIDValue"] = new JObject { ["GUID"] = Guid.NewGuid() } } };
+                    return (HttpStatusCode.OK, new JObject { ["result"] = operation == "BeginSaveAsync" ? new JObject { ["DataAccessToken"] = writeAccess } : writeAccess });
                 case "CommitWriteAsync":
                 case "CommitWriteDataAsync":
                 case "AbortWriteDataAsync":
@@ -465,6 +466,22 @@ namespace CloudModelService
                     }
                     return (HttpStatusCode.OK, new JObject { ["result"] = new JObject { ["ModelIdentity"] = new JObject { ["IdentityGUID"] = new JObject { ["GUID"] = model["modelGuid"] } } } });
                 }
+                case "CommitSaveAsync":
+                {
+                    // The saved model's version, and the files uploaded for it.
+                    var request = (JObject)arguments[0];
+                    if ((string)model["writer"] != (string)request["DataAccessToken"]?["AccessGuid"]?["GUID"])
+                    {
+                        return (HttpStatusCode.InternalServerError, Fault("ModelDataAccessTokenInvalidFault", "The save was not begun with this token."));
+                    }
+                    model.Remove("writer");
+                    model["version"] = request["TargetVersion"]["Minor"];
+                    var prefix = $"{model["projectGuid"]}/{model["modelGuid"]}/saves/";
+                    model["savedFiles"] = new JObject(((JObject)Models["uploads"] ?? new JObject()).Properties()
+                        .Where(u => u.Name.Contains(prefix)).Select(u => new JProperty(u.Name.Substring(u.Name.IndexOf(prefix) + prefix.Length), u.Value)));
+                    return (HttpStatusCode.OK, new JObject { ["result"] = new JObject { ["ModelIdentity"] = new JObject { ["IdentityGUID"] = new JObject { ["GUID"] = model["modelGuid"] } } } });
+                }
+                case "GetDataWritingCredentialsAsync":
                 case "GetWriteDataCredentialsAsync":
                 {
                     // Temporary storage credentials for the model's folder of uploads, for an hour.
@@ -474,7 +491,7 @@ namespace CloudModelService
                     {
                         ["result"] = new JObject
                         {
-                            ["Path"] = $"{model["projectGuid"]}/{model["modelGuid"]}/{{0}}", ["AccessKey"] = key, ["SecretAccessKey"] = Guid.NewGuid().ToString("N"),
+                            ["Path"] = operation == "GetDataWritingCredentialsAsync" ? $"{model["projectGuid"]}/{model["modelGuid"]}/saves/{arguments[3]}" : $"{model["projectGuid"]}/{model["modelGuid"]}/{{0}}", ["AccessKey"] = key, ["SecretAccessKey"] = Guid.NewGuid().ToString("N"),
                             ["SessionToken"] = Guid.NewGuid().ToString("N"), ["Expiration"] = DateTime.UtcNow.AddHours(1),
                         },
                     });
