@@ -129,6 +129,7 @@ namespace Tests
             var index = JObject.Parse(File.ReadAllText(Path.Combine(folder, "index.json")));
             Assert.Equal(new long[] { 1 }, index["views3d"].Values<long>());
             Assert.Equal(new long[] { 2, 3 }, index["views2d"].Values<long>());
+            Assert.True(index["Has3DViewing"].Value<bool>() && index["Has2DViewing"].Value<bool>());
             Directory.Delete(folder, true);
         }
 

@@ -31,6 +31,8 @@ namespace SharedViews
             {
                 ["views3d"] = new JArray(view3dIds.Select(id => id.Value)),
                 ["views2d"] = new JArray(view2dIds.Select(id => id.Value)),
+                ["Has3DViewing"] = view3dIds.Count > 0,
+                ["Has2DViewing"] = view2dIds.Count > 0,
             }.ToString());
 
             string extractor = Path.Combine(Path.GetDirectoryName(typeof(ExtractorHelper).Assembly.Location), ExtractorFileName);
