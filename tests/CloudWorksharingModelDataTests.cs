@@ -222,6 +222,11 @@ namespace Tests
             Service<Autodesk.Revit.CloudWorksharing.ModelData.CollaborationCache.ICollaborationCacheService>().CreateRvtFileFromCentralModel(file, "US", new Guid(Project), new Guid(Model), false, true);
             using (var archive = System.IO.Compression.ZipFile.OpenRead(file))
                 Assert.Contains("elements-1.dat", archive.Entries.Select(e => e.FullName));
+            // At timeline version 1 the model had only its first part.
+            var early = Path.Combine(Path.GetDirectoryName(file), "tower-v1.rvt");
+            Service<Autodesk.Revit.CloudWorksharing.ModelData.CollaborationCache.ICollaborationCacheService>().CreateRvtFileFromCentralModel(early, "US", new Guid(Project), new Guid(Model), 1, false, true);
+            using (var archive = System.IO.Compression.ZipFile.OpenRead(early))
+                Assert.Equal(new[] { "global.dat" }, archive.Entries.Select(e => e.FullName).Where(n => n.EndsWith(".dat")));
             // An existing file is kept unless it may be overwritten.
             Assert.ThrowsAny<Exception>(() => Service<Autodesk.Revit.CloudWorksharing.ModelData.CollaborationCache.ICollaborationCacheService>().CreateRvtFileFromCentralModel(file, "US", new Guid(Project), new Guid(Model), false, false));
         }

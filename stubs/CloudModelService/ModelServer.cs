@@ -32,6 +32,7 @@
 //   GET  .../projects/P/models/M/publish/jobs/J           how the publish job stands
 //   GET  .../projects/P/models/M/versions/V/publish       the published version (-1: the latest published)
 //   POST .../projects/P/models/M/states                   whether the caller's local version is out of date, and the sync queue
+//   GET  .../projects/P/models/M/data/versions/V          the stored parts as they stood at timeline version V, to be read
 // A call without a bearer token answers 401; an unknown model 404 ModelMissing; a busy model 409 ModelAccessContention.
 using System;
 using System.IO;
@@ -48,7 +49,7 @@ namespace CloudModelService
     {
         private static readonly Regex s_route = new Regex(@"projects/([^/]+)/models/([^/]+)/permissions(/users|/relinquish)?/?$");
         private static readonly Regex s_snapshotRoute = new Regex(@"(snapshots|data)/([^/]+)/([^/]+)/([^/]+)$");
-        private static readonly Regex s_modelRoute = new Regex(@"projects/([^/]+)/models/([^/]+)(/publish/jobs/[^/]+|/publish|/versions/-?\d+/publish|/states)?/?$");
+        private static readonly Regex s_modelRoute = new Regex(@"projects/([^/]+)/models/([^/]+)(/publish/jobs/[^/]+|/publish|/versions/-?\d+/publish|/states|/data/versions/\d+)?/?$");
         private JObject m_headers = new JObject();
         private readonly HttpListener m_listener = new HttpListener();
 
@@ -225,6 +226,28 @@ namespace CloudModelService
                 return (HttpStatusCode.NotFound, new JObject { ["code"] = "ModelMissing", ["message"] = "No such model." });
             }
             var path = route.Groups[3].Value;
+            if (path.StartsWith("/data/versions/"))
+            {
+                // The model's stored parts as they stood at that timeline version, to be read.
+                var target = int.Parse(path.Substring("/data/versions/".Length));
+                var episode = Guid.NewGuid();
+                return (HttpStatusCode.OK, new JObject
+                {
+                    ["dataAccessToken"] = new JObject { ["accessGuid"] = Guid.NewGuid(), ["modelCreationEpisode"] = episode },
+                    ["dataResources"] = new JObject
+                    {
+                        [target.ToString()] = new JObject
+                        {
+                            ["timelineVersion"] = target, ["episodeGuid"] = episode,
+                            ["resources"] = new JArray((model["resources"] ?? new JArray()).Where(r => (int)r["revision"] <= target).Select(r => new JObject
+                            {
+                                ["type"] = r["type"], ["number"] = r["number"], ["revision"] = r["revision"], ["fileName"] = r["fileName"],
+                                ["size"] = r["content"]?.ToString(Newtonsoft.Json.Formatting.None).Length ?? 0,
+                            })),
+                        },
+                    },
+                });
+            }
             if (path == "/states")
             {
                 // Out of date while the caller's local version is behind the model's; the sync queue as the model says.
