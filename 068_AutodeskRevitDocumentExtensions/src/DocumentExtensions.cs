@@ -32,6 +32,14 @@ namespace Autodesk.Revit.DocumentExtensions
       return ModelType.Local;
     }
 
+    /// <summary>
+    /// A document service, as the host's extended API resolves it; null when no add-in registered one.
+    /// </summary>
+    public static T GetService<T>(this Document document) where T : class
+    {
+      return document.Application.GetExtendedApiService<T>();
+    }
+
     public static Guid GetProjectGuid(this Document document)
     {
       // Only cloud models carry a project identifier; every other model type yields Guid.Empty.

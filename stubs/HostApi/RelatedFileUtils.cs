@@ -24,5 +24,24 @@ namespace Autodesk.Revit
             });
             return RelatedFileResult.Success;
         }
+
+        /// <summary>Makes a file of a past version of a cloud central model (a version the central has reached), stamped like a local file.</summary>
+        public static RelatedFileResult CreateFileFromCloudVersion(ModelPath cloudPath, ModelPath filePath, bool overwrite, RelatedFileType fileType, int version)
+        {
+            var path = ModelPathUtils.ConvertModelPathToUserVisiblePath(filePath);
+            if (!CloudCentralModels.Latest.TryGetValue(cloudPath.GetModelGUID(), out var latest) || version < 1 || version > latest.Version
+                || (!overwrite && File.Exists(path)))
+            {
+                return RelatedFileResult.Failure;
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, new[]
+            {
+                "modelIdentity=" + cloudPath.GetModelGUID(),
+                "latestCentralVersion=" + version,
+                "central=" + ModelPathUtils.ConvertModelPathToUserVisiblePath(cloudPath),
+            });
+            return RelatedFileResult.Success;
+        }
     }
 }

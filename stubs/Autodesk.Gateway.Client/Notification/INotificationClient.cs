@@ -8,5 +8,8 @@ namespace Autodesk.Gateway.Client.Notification
     {
         /// <summary>The real-time channel of a cloud model.</summary>
         Task<GetChannelResponseV2> GetChannelV2Async(GetChannelRequestV2 request);
+
+        /// <summary>The settings of the real-time messaging service the channels are on.</summary>
+        Task<GetChannelConfigurationResponse> GetChannelConfigurationAsync(GetChannelConfigurationRequest request);
     }
 }

@@ -18,5 +18,8 @@ namespace Autodesk.Gateway.Client.Notification
 
         public Task<GetChannelResponseV2> GetChannelV2Async(GetChannelRequestV2 request) =>
             SendAsync<GetChannelResponseV2>(HttpMethod.Get, $"notification/v2/projects/{request.ProjectGuid}/models/{request.ModelGuid}/channel", request, null, CancellationToken.None);
+
+        public Task<GetChannelConfigurationResponse> GetChannelConfigurationAsync(GetChannelConfigurationRequest request) =>
+            SendAsync<GetChannelConfigurationResponse>(HttpMethod.Get, "notification/v2/channel/configuration", request, null, CancellationToken.None);
     }
 }

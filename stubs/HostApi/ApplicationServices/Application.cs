@@ -69,6 +69,11 @@ namespace Autodesk.Revit.ApplicationServices
         public void WriteJournalComment(string comment, bool addTimeStamp) =>
             Journal.WriteLine(addTimeStamp ? $"journal {DateTime.Now:HH:mm:ss}: {comment}" : $"journal: {comment}");
 
+        /// <summary>Checks the user's settings before a cloud operation; the stand-in keeps no settings that could be invalid.</summary>
+        public static void ValidateUserConfigurationSettings(bool forCloudOperation)
+        {
+        }
+
         /// <summary>A service that an add-in registered while the extended API was configured; null if none did.</summary>
         public ServiceType GetExtendedApiService<ServiceType>() =>
             m_extendedApiServices == null ? default(ServiceType) : m_extendedApiServices.GetService<ServiceType>();
@@ -247,5 +252,11 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in plumbing: raises the synchronize-with-central pair around a synchronization.</summary>
         public void RaiseDocumentSynchronizingWithCentral(Document document) => DocumentSynchronizingWithCentral?.Invoke(this, new DocumentSynchronizingWithCentralEventArgs { Document = document });
         public void RaiseDocumentSynchronizedWithCentral(Document document) => DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs { Document = document });
+        public event EventHandler<WorksharedOperationProgressChangedEventArgs> WorksharedOperationProgressChanged;
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+        /// <summary>Stand-in plumbing: reports the progress of a worksharing operation as the host does.</summary>
+        public void RaiseWorksharedOperationProgressChanged(WorksharedOperationProgressChangedEventArgs args) => WorksharedOperationProgressChanged?.Invoke(this, args);
+        /// <summary>Stand-in plumbing: reports the progress of a long operation as the host does.</summary>
+        public void RaiseProgressChanged(ProgressChangedEventArgs args) => ProgressChanged?.Invoke(this, args);
     }
 }

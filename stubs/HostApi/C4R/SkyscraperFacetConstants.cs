@@ -19,5 +19,6 @@ namespace Autodesk.Revit.C4R
         HubId,
         CorrelationId,
         OperationResult,
+        SyncWithCentralIsConcurrent,
     }
 }

@@ -10,6 +10,11 @@ namespace Autodesk.Revit.DB
         {
         }
 
+        public CloudPath(string region, Guid projectGuid, Guid modelGuid)
+            : base($"Autodesk Docs://{projectGuid}/{modelGuid}", false, true, projectGuid, modelGuid, region)
+        {
+        }
+
         public string VersionUrn { get; private set; } = string.Empty;
 
         public void SetVersionUrn(string versionUrn) => VersionUrn = versionUrn ?? string.Empty;

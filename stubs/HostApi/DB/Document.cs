@@ -46,6 +46,15 @@ namespace Autodesk.Revit.DB
 
         public ModelPath GetWorksharingCentralModelPath() => CentralModelPath;
 
+        /// <summary>The GUIDs of the central model and its project (empty when the document has no central).</summary>
+        public Guid WorksharingCentralGUID => CentralModelPath.GetModelGUID();
+        public Guid WorksharingProjectGUID => CentralModelPath.GetProjectGUID();
+        /// <summary>A workshared document opened as a local copy of its central model.</summary>
+        public bool IsLocalModel => IsWorkshared && !CentralModelPath.Empty;
+
+        public PrintManager PrintManager => m_printManager ??= new PrintManager(this);
+        private PrintManager m_printManager;
+
         public ModelPath GetCloudModelPath() => CentralModelPath.CloudPath
             ? CentralModelPath
             : throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not a cloud model.");
@@ -75,6 +84,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Exports the model as IFC into the folder; false when the folder doesn't exist.</summary>
         public bool Export(string folder, string name, Autodesk.Revit.DB.IFC.IFCExportOptions options) =>
             System.IO.Directory.Exists(folder) && Autodesk.Revit.DB.IFC.IfcWriter.Write(this, System.IO.Path.Combine(folder, name), options);
+
+        public void SaveAs(ModelPath path, SaveAsOptions options) => SaveAs(path.UserVisiblePath, options);
 
         /// <summary>Saves the document under another name, which it takes; the host's writer writes the file.</summary>
         public void SaveAs(string filepath, SaveAsOptions options)

@@ -29,6 +29,8 @@ namespace Autodesk.Revit.DB
 
         public Guid GetModelGUID() => m_modelGuid;
 
+        public string GetPath() => m_path;
+
         /// <summary>Stand-in plumbing: the path as the user sees it.</summary>
         internal string UserVisiblePath => m_path;
     }

@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
 
         public static ModelPath ConvertUserVisiblePathToModelPath(string path) => new ModelPath(path);
 
+        public static ModelPath ConvertCloudGUIDsToCloudPath(string region, System.Guid projectGuid, System.Guid modelGuid) => new CloudPath(region, projectGuid, modelGuid);
+
         /// <summary>A hash of the document's path (SHA-256, hex), so the path itself is not reported; empty for an unsaved document.</summary>
         public static string HashDocumentPathName(Document document)
         {

@@ -9,6 +9,10 @@ namespace Autodesk.Revit.DB
 
         public bool Audit { get; set; }
 
+        public bool AllowOpeningLocalByWrongUser { get; set; }
+
+        public DetachFromCentralOption DetachFromCentralOption { get; set; } = DetachFromCentralOption.DoNotDetach;
+
         public void SetOpenWorksetsConfiguration(WorksetConfiguration openConfiguration) => m_worksetConfiguration = openConfiguration;
 
         public WorksetConfiguration GetOpenWorksetsConfiguration() => m_worksetConfiguration;

@@ -4,5 +4,11 @@ namespace Autodesk.Revit.DB
     public class SaveAsOptions
     {
         public bool OverwriteExistingFile { get; set; }
+
+        private WorksharingSaveAsOptions m_worksharingOptions;
+
+        public void SetWorksharingOptions(WorksharingSaveAsOptions worksharingOptions) => m_worksharingOptions = worksharingOptions;
+
+        public WorksharingSaveAsOptions GetWorksharingOptions() => m_worksharingOptions;
     }
 }

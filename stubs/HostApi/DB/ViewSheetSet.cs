@@ -15,6 +15,21 @@ namespace Autodesk.Revit.DB
         public ElementId SheetOrganizationId => LookupParameter(nameof(SheetOrganizationId))?.AsElementId() ?? ElementId.InvalidElementId;
         public ElementId ViewOrganizationId => LookupParameter(nameof(ViewOrganizationId))?.AsElementId() ?? ElementId.InvalidElementId;
 
+        /// <summary>The set's views; setting them keeps them in the set's parameters.</summary>
+        public ViewSet Views
+        {
+            get
+            {
+                var views = new ViewSet();
+                foreach (var id in Ids(ParameterValues.TryGetValue("Views", out var value) ? Convert.ToString(value) : string.Empty))
+                {
+                    views.Insert(Document.GetElement(id) as View);
+                }
+                return views;
+            }
+            set => ParameterValues["Views"] = string.Join(",", value.Cast<View>().Select(v => v.Id.Value));
+        }
+
         public IList<View> OrderedViewList
         {
             get

@@ -19,5 +19,13 @@ namespace Autodesk.Revit.DB
         Rendering,
         ColumnSchedule,
         Walkthrough,
+        ProjectBrowser,
+        SystemBrowser,
+        Report,
+        CostReport,
+        LoadsReport,
+        PresureLossReport,
+        PanelSchedule,
+        Internal,
     }
 }

@@ -79,6 +79,34 @@ namespace Autodesk.Revit.UI
             DocumentFileOpener(userVisiblePath);
         }
 
+        /// <summary>Opens a model as the active document: a file through the host's opener; a cloud model only where the host has one.</summary>
+        public UIDocument OpenAndActivateDocument(Autodesk.Revit.DB.ModelPath modelPath, Autodesk.Revit.DB.OpenOptions openOptions, bool detachAndPrompt)
+        {
+            if (modelPath.CloudPath)
+            {
+                CloudModelOpener(modelPath, openOptions);
+            }
+            else
+            {
+                DocumentFileOpener(modelPath.UserVisiblePath);
+            }
+            return ActiveUIDocument;
+        }
+
+        /// <summary>Stand-in plumbing: opens a cloud model as the active document; the host stand-in has no cloud models of its own.</summary>
+        public System.Action<Autodesk.Revit.DB.ModelPath, Autodesk.Revit.DB.OpenOptions> CloudModelOpener { get; set; } =
+            (path, options) => throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host can't reach the cloud model " + path.GetModelGUID() + ".");
+
+        /// <summary>Shows whether the active cloud model may be switched, and who is synchronizing it now.</summary>
+        public void UpdateWorksharingActivityIndicator(bool canSwitchModel, System.Collections.Generic.IList<string> syncingUsernames = null)
+        {
+            WorksharingActivity = (canSwitchModel, syncingUsernames ?? new string[0]);
+            System.Console.WriteLine($"[Worksharing activity] can switch model: {canSwitchModel}; synchronizing: {string.Join(", ", WorksharingActivity.SyncingUsernames)}");
+        }
+
+        /// <summary>Stand-in plumbing: what the worksharing activity indicator shows now.</summary>
+        public (bool CanSwitchModel, System.Collections.Generic.IList<string> SyncingUsernames) WorksharingActivity { get; private set; }
+
         /// <summary>Stand-in plumbing: opens a model file as the active document; the host start sets it to its model format.</summary>
         public System.Action<string> DocumentFileOpener { get; set; } = path => throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host opens no model files.");
 

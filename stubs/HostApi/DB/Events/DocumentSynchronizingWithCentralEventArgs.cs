@@ -4,5 +4,6 @@ namespace Autodesk.Revit.DB.Events
     public class DocumentSynchronizingWithCentralEventArgs : System.EventArgs
     {
         public Document Document { get; set; }
+        public SynchronizeWithCentralOptions Options { get; set; }
     }
 }

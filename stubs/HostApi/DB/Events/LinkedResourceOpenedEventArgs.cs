@@ -5,5 +5,6 @@ namespace Autodesk.Revit.DB.Events
     {
         public dynamic Status { get; set; }
         public global::Autodesk.Revit.DB.Document Document { get; set; }
+        public string LinkedResourcePathName { get; set; }
     }
 }

@@ -3,5 +3,6 @@ namespace Autodesk.Revit.DB.Events
 {
     public class LinkedResourceOpeningEventArgs
     {
+        public string LinkedResourcePathName { get; set; }
     }
 }

@@ -20,6 +20,7 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.SiteInsertService] = new SingleServerService(BuiltInExternalServices.SiteInsertService),
             [BuiltInExternalServices.SiteLinkerUIService] = new ExternalService(BuiltInExternalServices.SiteLinkerUIService),
             [BuiltInExternalServices.ExternalDataManagerService] = new MultiServerService(BuiltInExternalServices.ExternalDataManagerService),
+            [BuiltInExternalServices.ExternalResourceUIService] = new ExternalService(BuiltInExternalServices.ExternalResourceUIService),
             [BuiltInExternalServices.ExternalUIService] = new SingleServerService(BuiltInExternalServices.ExternalUIService),
             [BuiltInExternalServices.SnappingService] = new MultiServerService(BuiltInExternalServices.SnappingService),
             [BuiltInExternalServices.ExternalDataTypeService] = new ExternalService(BuiltInExternalServices.ExternalDataTypeService),

@@ -17,6 +17,7 @@ namespace Autodesk.Revit.DB.ExternalService.ExternalServices
         public static ExternalServiceId SiteInsertService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0010"));
         public static ExternalServiceId SiteLinkerUIService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0011"));
         public static ExternalServiceId ExternalDataManagerService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0012"));
+        public static ExternalServiceId ExternalResourceUIService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0016"));
         public static ExternalServiceId ExternalUIService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0013"));
         public static ExternalServiceId SnappingService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0014"));
         public static ExternalServiceId ExternalDataTypeService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0015"));
