@@ -20,7 +20,20 @@ namespace ATFRevitRCEHost
             var engine = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, ".."));
             var lcid = args.Length > 2 && int.TryParse(args[2], out var language) ? language : 0;
             var socket = Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + Common.Pipe.Replace('/', '_'));
-            File.Delete(socket);
+            // One host serves the pipe: a running one keeps it, a stale socket file is taken over.
+            using (var probe = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.Unix, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Unspecified))
+            {
+                try
+                {
+                    probe.Connect(new System.Net.Sockets.UnixDomainSocketEndPoint(socket));
+                    Console.Error.WriteLine($"A host already serves {Common.Pipe}.");
+                    return 1;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    File.Delete(socket);
+                }
+            }
 
             var builder = WebApplication.CreateBuilder();
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -34,7 +47,6 @@ namespace ATFRevitRCEHost
             Console.WriteLine($"engine {engine}, pipe {Common.Pipe} at {socket}");
             Console.WriteLine("READY.");
             app.WaitForShutdown();
-            File.Delete(socket);
             return 0;
         }
     }

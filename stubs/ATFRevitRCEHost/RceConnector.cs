@@ -2,7 +2,7 @@
 // stand-in's JSON model file (stubs/Host's format), read and kept open here; the reports are the interface's XML files
 // (ATFRevitGrpcInterface's classes); a translation runs the host program (Host.exe of the engine folder, under mono), whose
 // translation service hands the model to the active translation server (part 058). What needs the host's renderer or its
-// file importers (images, families from DWG/SAT, IFC export) is refused as unimplemented.
+// file importers (images, families from DWG/SAT) is refused as unimplemented; an IFC export is the host program's.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -259,8 +259,12 @@ namespace ATFRevitRCEHost
         public override Task<VoidArg> CreateRfaFile(CreateRfaFileArg request, ServerCallContext context) =>
             throw new RpcException(new Status(StatusCode.Unimplemented, "The host's DWG and SAT importers are not part of this stand-in."));
 
-        public override Task<VoidArg> CreateIfcFile(StringStringStringArg request, ServerCallContext context) =>
-            throw new RpcException(new Status(StatusCode.Unimplemented, "The host's IFC exporter is not part of this stand-in."));
+        /// <summary>The host program's IFC export of the open model.</summary>
+        public override Task<VoidArg> CreateIfcFile(StringStringStringArg request, ServerCallContext context)
+        {
+            var outcome = RunHost(request.Value1, $"EXPORT_IFC:{Path.GetFullPath(request.Value2)},{request.Value3}");
+            return outcome == "exported" ? Done : throw new RpcException(new Status(StatusCode.Internal, $"IFC export: {outcome}"));
+        }
 
         public override Task<VoidArg> Shutdown(VoidArg request, ServerCallContext context)
         {
@@ -275,14 +279,16 @@ namespace ATFRevitRCEHost
 
         private static TranslationInfo Versions() => new TranslationInfo { RevitVersion = Common.Version.Major };
 
-        /// <summary>Runs the host program on the open model (as it stands here) with its translation job, and relays what it printed.</summary>
-        private bool RunTranslation(string revitFileName, string output, string viewId, string atfMajorVersion)
+        private bool RunTranslation(string revitFileName, string output, string viewId, string atfMajorVersion) =>
+            RunHost(revitFileName, $"ATF_TRANSLATE:{Path.GetFullPath(output)},ViewId={viewId};ATFMajorVersion={atfMajorVersion}") == "translated";
+
+        /// <summary>Runs the host program on the open model (as it stands here) with one job, relays what it printed, and answers the job's outcome.</summary>
+        private string RunHost(string revitFileName, string job)
         {
             var model = Path.GetTempFileName();
             File.WriteAllText(model, Document(revitFileName).ToJsonString());
-            var options = $"ViewId={viewId};ATFMajorVersion={atfMajorVersion}";
             var start = new ProcessStartInfo("mono") { RedirectStandardOutput = true, UseShellExecute = false };
-            foreach (var argument in new[] { Path.Combine(m_engine, "Host.exe"), "--model", model, $"ATF_TRANSLATE:{Path.GetFullPath(output)},{options}" })
+            foreach (var argument in new[] { Path.Combine(m_engine, "Host.exe"), "--model", model, job })
             {
                 start.ArgumentList.Add(argument);
             }
@@ -290,12 +296,12 @@ namespace ATFRevitRCEHost
             var lines = host.StandardOutput.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries);
             host.WaitForExit();
             File.Delete(model);
-            var outcome = lines.FirstOrDefault(l => l.StartsWith("job ATF_TRANSLATE:")) ?? "job ATF_TRANSLATE: no outcome";
             foreach (var line in lines.Where(l => l.StartsWith("host:") || l.StartsWith("job ")))
             {
                 Report(line);
             }
-            return outcome.EndsWith(": translated");
+            var outcome = lines.FirstOrDefault(l => l.StartsWith($"job {job}: "));
+            return outcome == null ? "no outcome" : outcome.Substring($"job {job}: ".Length);
         }
 
         private int AddShapes(JsonObject model, string exchangeFile, DirectShapeCreationMode mode, string marker)

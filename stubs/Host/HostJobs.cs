@@ -38,6 +38,7 @@ namespace Host
             ["STRUCTURAL_MEMBER_FORCES"] = UpdateMemberForces,
             ["ATF_TRANSLATE"] = AtfTranslationJob.Translate,
             ["ATF_TRANSLATE_GEOMETRY"] = AtfTranslationJob.TranslateGeometry,
+            ["EXPORT_IFC"] = IfcExportJob.Export,
             ["TYPE_PROPERTIES_EXTERNAL_BUTTONS"] = session => ExternalButtons(session, false),
             ["EXTERNAL_BUTTON_CLICK"] = session => ExternalButtons(session, true),
             ["ALIGNMENTS"] = AlignmentJobs.Properties,

@@ -184,11 +184,23 @@ namespace Tests
             Assert.Contains("is not an exchange file", Broker("updatervt", "shapes.rvt", "model.atfx").error);
         }
 
-        [Theory]
-        [InlineData("image", "a.rvt", "a.jpg", "/ViewId=1")]
-        [InlineData("createifc", "a.rvt", "a.ifc", "/Version=IFC2x3")]
-        public void WhatNeedsTheHostsEnginesIsRefused(params string[] args) =>
-            Assert.Contains("Unimplemented", Broker(args).error);
+        [Fact]
+        public void WhatNeedsTheHostsRendererOrImportersIsRefused()
+        {
+            File.WriteAllText(In("a.dwg"), string.Empty);
+            File.WriteAllText(In("options.xml"), "<Options />");
+            Assert.Contains("Unimplemented", Broker("image", "a.rvt", "a.jpg", "/ViewId=1").error);
+            Assert.Contains("Unimplemented", Broker("createrfa", "a.rfa", "a.dwg", "options.xml", "/Metric").error);
+        }
+
+        [Fact]
+        public void CreateIfcExportsTheModelThroughTheHostProgram()
+        {
+            Assert.Equal(string.Empty, Broker("createifc", "a.rvt", "a.ifc", "/Version=IFC4x3").error);
+            var ifc = File.ReadAllText(In("a.ifc"));
+            Assert.Contains("FILE_SCHEMA(('IFC4X3'));", ifc);
+            Assert.Contains("'Basic Wall'", ifc);
+        }
 
         [Fact]
         public void InitChecksItsOptionsAndRefusesAnUnsignedHost()

@@ -10,5 +10,6 @@ namespace Autodesk.Revit.DB.IFC
         IFCBCA = 22,
         IFC2x3CV2 = 24,
         IFC4 = 25,
+        IFC4x3,
     }
 }

@@ -9,7 +9,7 @@ namespace Autodesk.Revit.DB.IFC
     {
         public static bool Write(Document document, string path, IFCExportOptions options)
         {
-            var schema = options.FileVersion == IFCVersion.IFC4 ? "IFC4" : "IFC2X3";
+            var schema = options.FileVersion == IFCVersion.IFC4 ? "IFC4" : options.FileVersion == IFCVersion.IFC4x3 ? "IFC4X3" : "IFC2X3";
             var lines = new[]
             {
                 "ISO-10303-21;",
