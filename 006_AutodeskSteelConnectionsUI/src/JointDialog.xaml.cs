@@ -9,7 +9,6 @@ using RevitExternalDefinition = Autodesk.Revit.DB.ExternalDefinition;
 
 namespace Autodesk.SteelConnectionsUI
 {
-  using Autodesk.SteelConnectionsDB.Forms;
   using System;
   using System.Diagnostics;
   using System.Runtime.InteropServices;
@@ -17,7 +16,6 @@ namespace Autodesk.SteelConnectionsUI
   using System.Windows.Documents;
   using System.Windows.Media;
   using System.Windows.Navigation;
-  using Autodesk.SteelConnections.Utilities;
   using UserInterfaceUtility.Framework.Processes;
 
   /// <summary>
@@ -48,7 +46,7 @@ namespace Autodesk.SteelConnectionsUI
 
     private bool _hasCodeCheckEngine;
 
-    private MemoryJoint _memJoint = null;
+    private MemorySMJoint _memJoint = null;
     private bool disposedValue;
 
     #region constructor
@@ -232,7 +230,7 @@ namespace Autodesk.SteelConnectionsUI
               UserAutoConstructionObject connection = fObj as UserAutoConstructionObject;
               if (null != connection)
               {
-                _memJoint = new MemoryJoint(connection, _doc, Handler);
+                _memJoint = new MemorySMJoint(connection, _doc, Handler);
                 // _Rule is passed boxed because the call takes it by ref as ValueType. It is
                 // copied back only when the call succeeds and returns an IntPtr.
                 ValueType vtRule = _Rule;

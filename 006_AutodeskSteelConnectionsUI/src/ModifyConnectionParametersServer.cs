@@ -70,7 +70,7 @@ namespace Autodesk.SteelConnectionsUI
                         var filerObj = Autodesk.AdvanceSteel.CADAccess.FilerObject.GetFilerObjectByHandle(extHandle);
 
                         Guid outMainGuid = Guid.Empty;
-                        var isSubelement = SteelModelUtilities.IsSubelement(filerObj, ref outMainGuid);
+                        var isSubelement = SteelModelUtilities.IsSubelement(filerObj, out outMainGuid);
                         if (isSubelement)
                         {
                            id = link.GetRevitId(outMainGuid);
@@ -164,7 +164,7 @@ namespace Autodesk.SteelConnectionsUI
 
       public ExternalServiceId GetServiceId()
       {
-         return ExternalServices.BuiltInExternalServices.ModifyConnectionParametersService;
+         return Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.ModifyConnectionParametersService;
       }
 
       public string GetVendorId()

@@ -54,7 +54,7 @@ namespace Autodesk.SteelConnectionsUI
                         var filerObj = Autodesk.AdvanceSteel.CADAccess.FilerObject.GetFilerObjectByHandle(extHandle);
 
                         Guid outMainGuid = Guid.Empty;
-                        var isSubelement = SteelModelUtilities.IsSubelement(filerObj, ref outMainGuid);
+                        var isSubelement = SteelModelUtilities.IsSubelement(filerObj, out outMainGuid);
                         if (isSubelement)
                         {
                            id = link.GetRevitId(outMainGuid);
@@ -126,7 +126,7 @@ namespace Autodesk.SteelConnectionsUI
 
       public ExternalServiceId GetServiceId()
       {
-         return ExternalServices.BuiltInExternalServices.ModifyConnectionRangesService;
+         return Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.ModifyConnectionRangesService;
       }
 
       public string GetVendorId()

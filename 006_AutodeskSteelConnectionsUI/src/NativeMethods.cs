@@ -20,6 +20,7 @@ namespace Autodesk.SteelConnectionsUI
         public const int GWL_STYLE = -16;
         public const int GWL_EXSTYLE = -20;
         public const int GWL_WNDPROC = -4;
+        public const uint WS_OVERLAPPED = 0x00000000;
         public const uint WS_EX_TRANSPARENT = 0x00000020;
         public const uint WS_EX_CONTROLPARENT = 0x00010000;
         public const uint WS_CHILD = 0x40000000;
@@ -121,6 +122,10 @@ namespace Autodesk.SteelConnectionsUI
         [DllImport("user32.dll")]
         internal static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
 
+        /// <summary>The same, for a style given as unsigned flags.</summary>
+        [DllImport("user32.dll")]
+        internal static extern int SetWindowLong(IntPtr hWnd, int nIndex, uint dwNewLong);
+
         /// <summary>
         /// Returns the style bits as unsigned so they can be masked against the uint flag
         /// constants.
@@ -162,6 +167,10 @@ namespace Autodesk.SteelConnectionsUI
         /// <returns>The result of the message processing.</returns>
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         internal static extern IntPtr SendMessage(IntPtr hwnd, Int32 msg, IntPtr wParam, IntPtr lParam);
+
+        /// <summary>The same, for a message given as an unsigned constant.</summary>
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        internal static extern IntPtr SendMessage(IntPtr hwnd, uint msg, IntPtr wParam, IntPtr lParam);
                
         /// <summary>
         /// Sets the window on the foreground.

@@ -34,7 +34,7 @@ namespace Autodesk.SteelConnectionsUI
         private readonly List<Expander> _expanders = new List<Expander>();
         private readonly List<Button> _buttons = new List<Button>();
         private readonly List<IControlHost> _hosterJointPages = new List<IControlHost>();
-        private MemoryJoint _memJoint;
+        private MemorySMJoint _memJoint;
         private IntPtr _rule = IntPtr.Zero;
         private Document _doc;
 
@@ -250,7 +250,7 @@ namespace Autodesk.SteelConnectionsUI
                             var oEntity = filer as UserAutoConstructionObject;
                             if (null != (FilerObject)oEntity)
                             {
-                                _memJoint = new MemoryJoint(oEntity, _doc, Handler);
+                                _memJoint = new MemorySMJoint(oEntity, _doc, Handler);
                                 var type = UserAutoConstructionObject.GUIDimension.eNoDimChain;
                                 // _rule is passed boxed so the native call can both read the
                                 // existing rule and hand back a new one.

@@ -3,13 +3,13 @@
 using Autodesk.AdvanceSteel.ApplicabilityRanges;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.SteelConnectionsDB;
-using Autodesk.SteelConnectionsDB.Export;
 using Autodesk.SteelConnectionsUI.GUI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using UserInterfaceUtility.MVVM;
 
 #endregion // Namespaces
 

@@ -14,6 +14,7 @@ using Autodesk.SteelConnectionsUI.Properties;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using UserInterfaceUtility.MVVM;
 using System.Linq;
 
 namespace Autodesk.SteelConnectionsUI

@@ -13,10 +13,8 @@ using System.Diagnostics;
 using Autodesk.SteelConnectionsDB;
 using Autodesk.SteelConnectionsDB.Utils;
 using Autodesk.Revit.Exceptions;
-using Autodesk.SteelConnectionsDB.BackupHandler;
 using RvtExternalService = Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.DB.ExternalService;
-using Autodesk.SteelConnectionsDB.ExternalService;
 
 namespace Autodesk.SteelConnectionsUI
 {
@@ -219,7 +217,7 @@ namespace Autodesk.SteelConnectionsUI
                     {
                         bool eventToExecutePending = false;
 
-                        SteelModelManager.Instance.Idling(revitDoc, ref eventToExecutePending);
+                        SteelModelManager.Instance.Idling(revitDoc, out eventToExecutePending);
 
                         //if Idling() return to TRUE that means there is pending eventexecution and
                         // so set the SetRaiseWithoutDelay

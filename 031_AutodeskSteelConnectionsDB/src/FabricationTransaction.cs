@@ -16,8 +16,8 @@ namespace Autodesk.SteelConnectionsDB
     {
         private readonly Transaction _rvtTransaction;
 
-        public FabricationTransaction(Document doc, bool isReadOnly, string name)
-            : this(doc, isReadOnly, name, true, true) { }
+        public FabricationTransaction(Document doc, bool doRollback, string okMessage)
+            : this(doc, doRollback, okMessage, true, true) { }
 
         public FabricationTransaction(Document doc, bool isReadOnly, string name, bool bAskRevit2UpdateGraphics)
             : this(doc, isReadOnly, name, bAskRevit2UpdateGraphics, true) { }

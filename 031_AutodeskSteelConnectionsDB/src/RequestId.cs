@@ -4,5 +4,10 @@ namespace Autodesk.SteelConnectionsDB
     internal enum RequestId
     {
         UpdateCodeCheckParameters,
+        kModify,
+        kModifyFromUIWeb,
+        Deleted,
+        BottomPlateChanged,
+        RotationAngle,
     }
 }

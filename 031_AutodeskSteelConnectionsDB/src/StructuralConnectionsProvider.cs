@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.SteelConnectionsDB
 {

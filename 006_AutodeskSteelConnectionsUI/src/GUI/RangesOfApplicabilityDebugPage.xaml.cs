@@ -24,7 +24,6 @@ using DotNetRoots.Convert;
 using Autodesk.SteelConnectionsDB;
 using Autodesk.SteelConnections.ASRvtGeomConversions;
 
-using Control = Autodesk.Windows.Control;
 
 namespace Autodesk.SteelConnectionsUI.GUI
 {

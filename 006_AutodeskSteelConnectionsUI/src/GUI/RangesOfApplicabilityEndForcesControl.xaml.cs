@@ -1,6 +1,6 @@
 using Autodesk.AdvanceSteel.ApplicabilityRanges;
 using Autodesk.Revit.DB;
-using SectionShapeUtils;
+using static Autodesk.SteelConnectionsUI.SectionShapeUtils;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -15,7 +15,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using Autodesk.SteelConnectionsDB;
 
-using Control = Autodesk.Windows.Control;
 
 namespace Autodesk.SteelConnectionsUI.GUI
 {

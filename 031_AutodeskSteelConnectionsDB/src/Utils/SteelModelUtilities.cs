@@ -1193,7 +1193,7 @@ namespace Autodesk.SteelConnectionsDB.Utils
         /// Adds to referencesHashSet the main members of the assembly containing reference. Welds
         /// that are not in the main member location add nothing.
         /// </summary>
-        public static void GetSteelAssemblyForReference(Document doc, Reference reference,  HashSet<Reference> referencesHashSet)
+        public static void GetSteelAssemblyForReference(this Document doc, Reference reference,  HashSet<Reference> referencesHashSet)
         {
             var fo = GetFilerObjectFromReference(doc, reference);
 

@@ -21,6 +21,9 @@ namespace Autodesk.AdvanceSteel.ConstructionTypes
         private string m_reportPath = Path.GetTempPath();
         private string m_lastReport = string.Empty;
 
+        /// <summary>How the joint's dialog is sized: unknown, the default size, sized to its pages, or without dimension chains.</summary>
+        public enum GUIDimension { DIMENSION_UNKNOWN, DIMENSION_DEFAULT, DIMENSION_AUTO, eNoDimChain }
+
         /// <summary>A handler of an event about one object of a database.</summary>
         public delegate void ObjectEventHandler(OpenDatabase db, ObjectId id);
 

@@ -89,5 +89,8 @@ namespace Autodesk.Revit.DB
         OST_StructConnections,
         OST_AnalyticalMember,
         OST_AnalyticalPanel,
+        OST_StructConnectionPlates,
+        OST_StructConnectionProfiles,
+        OST_StructConnectionWelds,
     }
 }

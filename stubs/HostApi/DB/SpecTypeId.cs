@@ -11,5 +11,14 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Force { get; } = new ForgeTypeId("spec:force");
         public static ForgeTypeId Moment { get; } = new ForgeTypeId("spec:moment");
         public static ForgeTypeId WireDiameter { get; } = new ForgeTypeId("spec:wireDiameter");
+        public static ForgeTypeId Angle { get; } = new ForgeTypeId("spec:angle");
+        public static ForgeTypeId Area { get; } = new ForgeTypeId("spec:area");
+        public static ForgeTypeId Custom { get; } = new ForgeTypeId("spec:custom");
+        public static ForgeTypeId MomentOfInertia { get; } = new ForgeTypeId("spec:momentOfInertia");
+        public static ForgeTypeId SectionModulus { get; } = new ForgeTypeId("spec:sectionModulus");
+        public static ForgeTypeId Stress { get; } = new ForgeTypeId("spec:stress");
+        public static ForgeTypeId Volume { get; } = new ForgeTypeId("spec:volume");
+        public static ForgeTypeId Weight { get; } = new ForgeTypeId("spec:weight");
+        public static ForgeTypeId WeightPerUnitLength { get; } = new ForgeTypeId("spec:weightPerUnitLength");
     }
 }

@@ -51,5 +51,11 @@ namespace Autodesk.Revit.UI
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.CreateAddInCommandBinding(revitCommandId);
 
         public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.RemoveAddInCommandBinding(revitCommandId);
+
+        /// <summary>Registers the add-in's builder of context menu items under a name.</summary>
+        public void RegisterContextMenu(string name, IContextMenuCreator creator) => ContextMenuCreators[name] = creator;
+
+        /// <summary>Stand-in plumbing: the context menu builders registered, by name.</summary>
+        public System.Collections.Generic.Dictionary<string, IContextMenuCreator> ContextMenuCreators { get; } = new System.Collections.Generic.Dictionary<string, IContextMenuCreator>();
     }
 }

@@ -25,6 +25,9 @@ namespace Autodesk.Revit.DB.ExternalService
             [BuiltInExternalServices.SnappingService] = new MultiServerService(BuiltInExternalServices.SnappingService),
             [BuiltInExternalServices.ExternalDataTypeService] = new ExternalService(BuiltInExternalServices.ExternalDataTypeService),
             [BuiltInExternalServices.ATFTranslationService] = new SingleServerService(BuiltInExternalServices.ATFTranslationService),
+            [BuiltInExternalServices.ModifyConnectionParametersService] = new SingleServerService(BuiltInExternalServices.ModifyConnectionParametersService),
+            [BuiltInExternalServices.HoleDefinitionService] = new SingleServerService(BuiltInExternalServices.HoleDefinitionService),
+            [BuiltInExternalServices.ModifyConnectionRangesService] = new SingleServerService(BuiltInExternalServices.ModifyConnectionRangesService),
         };
 
         /// <summary>The service of this id; null when the host has none.</summary>

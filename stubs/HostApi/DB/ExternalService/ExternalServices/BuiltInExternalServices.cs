@@ -22,5 +22,8 @@ namespace Autodesk.Revit.DB.ExternalService.ExternalServices
         public static ExternalServiceId SnappingService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0014"));
         public static ExternalServiceId ExternalDataTypeService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0015"));
         public static ExternalServiceId ATFTranslationService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0058"));
+        public static ExternalServiceId ModifyConnectionParametersService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0106"));
+        public static ExternalServiceId HoleDefinitionService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0107"));
+        public static ExternalServiceId ModifyConnectionRangesService { get; } = new ExternalServiceId(new Guid("5c1f0e9a-2b6d-4c1e-9f3a-0b11c10d0108"));
     }
 }

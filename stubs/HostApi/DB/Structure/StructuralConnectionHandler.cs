@@ -1,5 +1,5 @@
 // Stand-in for the host's API: StructuralConnectionHandler, with the members the steel add-ins use.
-namespace Autodesk.Revit.DB
+namespace Autodesk.Revit.DB.Structure
 {
     public class StructuralConnectionHandler : global::Autodesk.Revit.DB.Element
     {
