@@ -55,6 +55,10 @@ namespace Autodesk.SteelConnectionsDB
 
         public bool Any() => _changes.Count > 0;
 
+        /// <summary>Whether a change of this type on the steel object waits to run.</summary>
+        internal bool HasChange(Guid uid, SteelElementChangeType changeType) =>
+            _changes.Any(c => c.ChangeType == changeType && c.TargetSteelElementIds.Contains(uid));
+
         /// <summary>Forgets the registered changes and the values shown for them.</summary>
         public void ClearChanges()
         {

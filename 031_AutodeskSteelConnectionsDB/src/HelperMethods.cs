@@ -27,6 +27,10 @@ namespace Autodesk.SteelConnectionsDB
             s_environmentSet = true;
         }
 
+        /// <summary>Whether the document's pending steel changes hold one of this type on the steel object.</summary>
+        internal static bool IsTaskOfTypeXInProgressForSteelElement(Document doc, Guid steelElementId, SteelElementChangeType changeType) =>
+            SteelModelManager.Instance.GetAttachments(doc)?.RevitChanges.HasChange(steelElementId, changeType) ?? false;
+
         internal static void EnsureAddinEnvironmentSet()
         {
             if (!s_environmentSet)

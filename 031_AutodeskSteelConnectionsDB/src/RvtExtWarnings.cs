@@ -295,6 +295,9 @@ namespace Autodesk.SteelConnectionsDB
         internal static FailureDefinitionId InvalidContourCut_Error { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b06"));
         internal static FailureDefinitionId WrongModifier { get; } = new FailureDefinitionId(new Guid("3b6f2b1e-7a51-4c1f-9d2a-0c1e5f6a7b07"));
 
+        /// <summary>Told when the connection's parameters are asked for while the steel model copies it.</summary>
+        internal static string ModificationOfConnectionParametersIsNotAllowedWarning => "The connection's parameters cannot be modified while the connection is being copied.";
+
         /// <summary>The warnings collected while a change of the steel model is replayed; null outside it.</summary>
         internal static MemoryWarningsList MemoryWarnings { get; set; }
 

@@ -10,5 +10,8 @@ namespace Autodesk.SteelConnectionsDB
         kCreateJoint,
         kJointChanged,
         kJointDesignChanged,
+        BatchCopy,
+        kPresizeJoint,
+        kVerifyJoint,
     }
 }

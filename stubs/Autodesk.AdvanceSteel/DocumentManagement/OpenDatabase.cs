@@ -14,6 +14,9 @@ namespace Autodesk.AdvanceSteel.DocumentManagement
 
         public CADLink.Database.Database CADDatabase { get; }
 
+        /// <summary>The units the database's values are shown in.</summary>
+        public DotNetRoots.Units.UnitsSet Units { get; set; }
+
         public event EventHandler<DatabaseEventArgs> ObjectAppended;
         public event EventHandler<DatabaseEventArgs> ObjectModified;
         public event EventHandler<DatabaseEventArgs> ObjectErased;

@@ -4,7 +4,7 @@ using System.Collections;
 
 namespace Autodesk.Revit.DB
 {
-    public class DocumentSetIteratorForward : IEnumerator, IDisposable
+    public class DocumentSetIteratorForward : DocumentSetIterator
     {
         private readonly IEnumerator m_documents;
 
@@ -13,12 +13,12 @@ namespace Autodesk.Revit.DB
             m_documents = documents.GetEnumerator();
         }
 
-        public object Current => m_documents.Current;
+        public override object Current => m_documents.Current;
 
-        public bool MoveNext() => m_documents.MoveNext();
+        public override bool MoveNext() => m_documents.MoveNext();
 
-        public void Reset() => m_documents.Reset();
+        public override void Reset() => m_documents.Reset();
 
-        public void Dispose() { }
+        public override void Dispose() { }
     }
 }

@@ -15,5 +15,12 @@ namespace Autodesk.Revit.UI.Events
         public RevitCommandId CommandId { get; }
         public Document ActiveDocument { get; }
         public bool UsingCommandData { get; set; }
+
+        /// <summary>Set by a handler to cancel the command; once set, it stays cancelled.</summary>
+        public new bool Cancel
+        {
+            get => IsCancelled();
+            set { if (value) base.Cancel(); }
+        }
     }
 }

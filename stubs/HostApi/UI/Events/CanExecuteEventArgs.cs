@@ -3,16 +3,10 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI.Events
 {
-    public class CanExecuteEventArgs : Autodesk.Revit.DB.Events.RevitAPIEventArgs
+    public class CanExecuteEventArgs : CommandEventArgs
     {
-        public CanExecuteEventArgs(RevitCommandId commandId, Document document)
-        {
-            CommandId = commandId;
-            ActiveDocument = document;
-        }
+        public CanExecuteEventArgs(RevitCommandId commandId, Document document) : base(commandId, document) { }
 
-        public RevitCommandId CommandId { get; }
-        public Document ActiveDocument { get; }
         /// <summary>Enabled unless a handler says otherwise: handlers may narrow it with &=.</summary>
         public bool CanExecute { get; set; } = true;
         public bool IsAllowedInEditMode { get; set; }
