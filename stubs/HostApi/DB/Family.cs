@@ -18,5 +18,11 @@ namespace Autodesk.Revit.DB
             get => Enum.TryParse(LookupParameter(nameof(StructuralSectionShape))?.AsString(), out StructuralSectionShape shape) ? shape : StructuralSectionShape.Other;
             set => ParameterValues[nameof(StructuralSectionShape)] = value.ToString();
         }
+
+        public Autodesk.Revit.DB.Structure.StructuralMaterialType StructuralMaterialType
+        {
+            get => Enum.TryParse(LookupParameter(nameof(StructuralMaterialType))?.AsString(), out Autodesk.Revit.DB.Structure.StructuralMaterialType type) ? type : Autodesk.Revit.DB.Structure.StructuralMaterialType.Undefined;
+            set => ParameterValues[nameof(StructuralMaterialType)] = value.ToString();
+        }
     }
 }

@@ -59,6 +59,11 @@ namespace Autodesk.Revit.DB
                 message = $"\"{stringToParse}\" is not a valid value.";
                 return false;
             }
+            if (valueParsingOptions?.AllowedValues == AllowedValues.Positive && number <= 0)
+            {
+                message = $"\"{stringToParse}\" is not a positive value.";
+                return false;
+            }
             value = number / unit.PerInternalUnit;
             return true;
         }

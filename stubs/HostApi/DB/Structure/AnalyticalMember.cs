@@ -11,6 +11,9 @@ namespace Autodesk.Revit.DB.Structure
     {
         public AnalyticalMember(Document document) : base(document) { }
 
+        /// <summary>The member's analytical line.</summary>
+        public Curve GetCurve() => (Location as LocationCurve)?.Curve;
+
         private IEnumerable<(bool Start, double[] Values)> Ends(string parameter) =>
             (ParameterStore.TryGetValue(parameter, out var value) ? value as string : null ?? string.Empty)
                 .Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries).Select(end => end.Split(':'))

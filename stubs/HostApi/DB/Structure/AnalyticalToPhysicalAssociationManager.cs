@@ -46,6 +46,18 @@ namespace Autodesk.Revit.DB.Structure
         }
 
         /// <summary>Removes the element's associations, from it and from its counterparts; only inside a transaction.</summary>
+        /// <summary>The one element associated with this one; invalid when it has none or several.</summary>
+        public ElementId GetAssociatedElementId(ElementId id)
+        {
+            var store = m_document.GetElement(id)?.ParameterStore;
+            if (store == null || !store.TryGetValue(AssociatedParameter, out var value))
+            {
+                return ElementId.InvalidElementId;
+            }
+            var counterparts = ((string)value).Split(' ').Where(t => t.Length > 0).ToList();
+            return counterparts.Count == 1 ? new ElementId(long.Parse(counterparts[0])) : ElementId.InvalidElementId;
+        }
+
         public void RemoveAssociation(ElementId id)
         {
             if (!m_document.IsModifiable)
