@@ -23,6 +23,9 @@ namespace Autodesk.SteelConnectionsDB
 
         public StructuralConnectionHandler Connection { get; private set; }
 
+        /// <summary>The result of the joint's last design check, as the design page shows it.</summary>
+        public Autodesk.AdvanceSteel.ConstructionTypes.UserAutoConstructionObject.NodeStatus CheckStatus { get; set; }
+
         /// <summary>Shows the connection's pages; false when they could not be shown.</summary>
         public bool DisplayConnectionPages() => ShowConnectionPages();
 

@@ -39,6 +39,8 @@ namespace Autodesk.AdvanceSteel.ConstructionTypes
             FailedCheck,
             CalculationWarning,
             CalculationError,
+            OK,
+            WARN,
         }
 
         public UserAutoConstructionObject() { }
