@@ -25,13 +25,11 @@ using Autodesk.Revit.CloudWorksharing.UI.ExportViewSelector;
 using Autodesk.Revit.DocumentExtensions;
 using Autodesk.Revit.DocumentExtensions.Eventing;
 using Autodesk.Revit.CloudWorksharing.UI.SyncQueue;
-using Autodesk.Revit.DB.Extensibility;
 using Autodesk.Extensions;
 using Autodesk.Revit.CloudWorksharing.DocumentManagement;
 using Autodesk.Revit.ApplicationExtensions;
 using Autodesk.Revit.Addin.ExportViewSelector;
 using Microsoft.Extensions.DependencyInjection;
-using Autodesk.Revit.CloudWorksharing.UI.Interface;
 
 
 namespace Autodesk.Revit.CloudWorksharing.UI

@@ -54,9 +54,9 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Activities
             {
                 // Every message carries all users' activity flags, so the syncing set is rebuilt
                 // from it each time.
-                foreach(var (key,value) in evt.Message.AllActivities)
+                foreach(var activity in evt.Message.AllActivities)
                 {
-                    ManageSyncingUsers(value, key);
+                    ManageSyncingUsers(activity.Value, activity.Key);
                 }
                 this.handleModelSync(modelSyncActivity, evt.Message.UserId);
             }

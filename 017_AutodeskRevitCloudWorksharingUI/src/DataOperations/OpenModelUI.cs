@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Forms.Integration;
-using Autodesk.Extensions.UI.Abstractions.WPF;
 using Autodesk.Revit.CloudWorksharing.Shared;
-using Autodesk.Revit.CloudWorksharing.UI.ExceptionChain;
-using Autodesk.Revit.CloudWorksharing.UI.Logger;
-using Autodesk.Revit.CloudWorksharing.UI.Services;
 using Autodesk.Revit.CloudWorksharing.UI.Views;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.ExceptionHandling.Abstractions;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 

@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using Autodesk.Extensions.RevitIntegration;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.CloudWorksharing.DocumentManagement;
 using Autodesk.Revit.CloudWorksharing.Shared;
@@ -7,6 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Collaborate;
 using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
+using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 using DataStorageClient.Exceptions;
 
 namespace Autodesk.Revit.CloudWorksharing.UI.Link;

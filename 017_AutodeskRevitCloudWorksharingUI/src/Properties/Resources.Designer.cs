@@ -148,6 +148,11 @@ public class Resources
     public static string String_Revit_TroubleshootModelCorrupted => ResourceManager.GetString("String_Revit_TroubleshootModelCorrupted", resourceCulture);
     public static string String_SingleUserTroubleShootingResourceId => ResourceManager.GetString("String_SingleUserTroubleShootingResourceId", resourceCulture);
     public static string SWCWindowTitle => ResourceManager.GetString("SWCWindowTitle", resourceCulture);
+    public static string SWCRetry => ResourceManager.GetString("SWCRetry", resourceCulture);
+    public static string SWCStepReloadLatest => ResourceManager.GetString("SWCStepReloadLatest", resourceCulture);
+    public static string SWCStepSaveToCentral => ResourceManager.GetString("SWCStepSaveToCentral", resourceCulture);
+    public static string SWCStepSaveToLocal => ResourceManager.GetString("SWCStepSaveToLocal", resourceCulture);
+    public static string SWCSuccessMessage => ResourceManager.GetString("SWCSuccessMessage", resourceCulture);
     public static string SyncQueueWindowTitle => ResourceManager.GetString("SyncQueueWindowTitle", resourceCulture);
     public static string TroubleShootingHelpResourceId => ResourceManager.GetString("TroubleShootingHelpResourceId", resourceCulture);
     public static string UnauthenticatedUserMessage => ResourceManager.GetString("UnauthenticatedUserMessage", resourceCulture);

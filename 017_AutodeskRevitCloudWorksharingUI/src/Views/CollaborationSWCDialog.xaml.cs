@@ -1,9 +1,5 @@
 using Autodesk.Revit.CloudWorksharing.UI.DataOperations;
-using Autodesk.Revit.CloudWorksharing.UI.Measures;
-using Autodesk.Revit.CloudWorksharing.UI.Models;
-using Autodesk.Revit.CloudWorksharing.UI.Presenters;
 using Autodesk.Revit.CloudWorksharing.UI.Utils;
-using Autodesk.Revit.CloudWorksharing.UI.ViewModels;
 using Autodesk.Revit.CloudWorksharing.UI.Views;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI.Events;

@@ -13,12 +13,12 @@ namespace Autodesk.Revit.UI
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not of a view.");
             }
-            UIView = view;
+            UIView = new UIView(viewId);
             Content = new TextBlock { Text = view.Title };
         }
 
-        /// <summary>The view it previews.</summary>
-        public View UIView { get; }
+        /// <summary>The window of the view it previews.</summary>
+        public UIView UIView { get; }
 
         public void Dispose()
         {

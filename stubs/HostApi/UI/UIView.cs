@@ -5,7 +5,8 @@ namespace Autodesk.Revit.UI
 {
     public class UIView
     {
-        internal UIView(ElementId viewId)
+        /// <summary>Stand-in plumbing: the window of a view (the host and its preview control make them).</summary>
+        public UIView(ElementId viewId)
         {
             ViewId = viewId;
         }
