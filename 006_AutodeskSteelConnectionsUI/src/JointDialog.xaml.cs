@@ -234,7 +234,7 @@ namespace Autodesk.SteelConnectionsUI
                 // _Rule is passed boxed because the call takes it by ref as ValueType. It is
                 // copied back only when the call succeeds and returns an IntPtr.
                 ValueType vtRule = _Rule;
-                IsValidConnectionPages = connection.GetConnectionPages(ref vtRule, _memJoint, out jointPages, out promptsPages, out groupsPages, out groupsNames, out title, out guiDimensionVAr);
+                IsValidConnectionPages = connection.GetConnectionPages(ref vtRule, _memJoint, ref jointPages, ref promptsPages, ref groupsPages, ref groupsNames, ref title, ref guiDimensionVAr);
                 if (IsValidConnectionPages)
                 {
                   if (vtRule is System.IntPtr ptr)

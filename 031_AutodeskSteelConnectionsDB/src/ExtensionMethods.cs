@@ -19,6 +19,23 @@ namespace Autodesk.SteelConnectionsDB
             Language = application.Language;
         }
 
+        /// <summary>The language code of the help pages for each host language.</summary>
+        internal static Dictionary<LanguageType, string> HelpURLMap { get; } = new Dictionary<LanguageType, string>
+        {
+            [LanguageType.English_USA] = "enu", [LanguageType.English_GB] = "enu", [LanguageType.German] = "deu", [LanguageType.Spanish] = "esp",
+            [LanguageType.French] = "fra", [LanguageType.Italian] = "ita", [LanguageType.Dutch] = "nld", [LanguageType.Chinese_Simplified] = "chs",
+            [LanguageType.Chinese_Traditional] = "cht", [LanguageType.Japanese] = "jpn", [LanguageType.Korean] = "kor", [LanguageType.Russian] = "rus",
+            [LanguageType.Czech] = "csy", [LanguageType.Polish] = "plk", [LanguageType.Hungarian] = "hun", [LanguageType.Brazilian_Portuguese] = "ptb",
+        };
+
+        /// <summary>The add-in's help page in the host's language (English where it has none).</summary>
+        internal static string ApplicationHelpURL =>
+            "http://help.example/rvt-steel-connections-2020-" + (HelpURLMap.TryGetValue(Language, out var code) ? code : HelpURLMap[LanguageType.English_USA]);
+
+        /// <summary>Whether the analytical member has forces at its start (true) or end (false).</summary>
+        internal static bool HasStructuralMemberForces(Autodesk.Revit.DB.Structure.AnalyticalMember member, bool start) =>
+            System.Linq.Enumerable.Any(member.GetMemberForces(), forces => forces.Start == start);
+
         /// <summary>The efforts a joint's filer holds, as WriteEfforts stores them.</summary>
         internal static List<Effort> ReadEfforts(IFiler filer)
         {

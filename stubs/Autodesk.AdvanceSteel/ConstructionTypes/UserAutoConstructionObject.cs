@@ -131,6 +131,27 @@ namespace Autodesk.AdvanceSteel.ConstructionTypes
 
         public void Dispose() { }
 
+        // The joint's property and design pages are the steel engine's own native windows, which the stand-in does not build:
+        // it hands out no pages, and the callers show none.
+
+        public bool GetConnectionPages(ref ValueType rule, IStressModuleJoint joint, ref IntPtr[] pages, ref string[] prompts, ref int[][] groups,
+            ref string[] groupNames, ref string title, ref GUIDimension dimension)
+        {
+            pages = new IntPtr[0];
+            prompts = new string[0];
+            groups = new int[0][];
+            groupNames = new string[0];
+            return false;
+        }
+
+        public void FreeConnectionPages(IntPtr rule) { }
+
+        public void GetConnectionDesignPages(IStressModuleJoint joint, out IntPtr[] pages, out string[] names)
+        {
+            pages = new IntPtr[0];
+            names = new string[0];
+        }
+
         /// <summary>No design module runs here: the report says so and lists the efforts the joint holds for its module; the status is a calculation error.</summary>
         private NodeStatus RunDesign(string what, out string report, out string resume)
         {
