@@ -177,6 +177,29 @@ namespace Tests
         }
 
         [Fact]
+        public void BrowsingATeamHubListsItsProjectsAndTheTopFoldersFoldersAndModels()
+        {
+            WithManagementService((session, management) =>
+            {
+                AdWebServicesBase.GetInstance().LoggedIn = true;
+                management.Data["hubs"] = JArray.Parse("[{'id':'a.hub-1','name':'Team','region':'US','projects':[{'id':'a.project-2','name':'Yard'},{'id':'a.project-1','name':'Tower',"
+                    + "'folders':[{'id':'urn:adsk.wipprod:fs.folder:co.top','name':'Project Files','folders':[{'id':'urn:adsk.wipprod:fs.folder:co.2','name':'Plans'}],"
+                    + "'items':[{'id':'urn:adsk.wipprod:dm.lineage:m1','displayName':'Tower.rvt','extension':{'type':'items:autodesk.bim360:C4RModel'},'modelGuid':'" + HostModel + "','tip':{'version':{'name':'Tower v5'}}},"
+                    + "{'id':'urn:adsk.wipprod:dm.lineage:d1','displayName':'Notes.pdf','extension':{'type':'items:autodesk.core:File'}}]}]}]}]");
+                var projects = new Autodesk.Revit.DB.Events.GetProjectsRequestedEventArgs("a.hub-1", "US");
+                session.Application.RaiseGetProjectsRequested(projects);
+                Assert.Equal(new[] { "Tower", "Yard" }, projects.Projects.Select(p => p.Name).ToArray());
+
+                // A team hub's single top folder is opened at once; only its cloud models are listed.
+                var contents = new Autodesk.Revit.DB.Events.GetFolderContentsRequestedEventArgs("a.hub-1", "US", "a.project-1", null);
+                session.Application.RaiseGetFolderContentsRequested(contents);
+                Assert.Equal("urn:adsk.wipprod:fs.folder:co.top", contents.FolderId);
+                Assert.Equal(new[] { "Plans" }, contents.Folders.Select(f => f.Name).ToArray());
+                Assert.Equal(new[] { ("Tower v5", new Guid(HostModel)) }, contents.Models.Select(m => (m.Name, m.ModelGuid)).ToArray());
+            });
+        }
+
+        [Fact]
         public void ProjectLookupsAskTheManagementServiceForTheSignedInUser()
         {
             WithManagementService((session, management) =>

@@ -5,10 +5,13 @@
 //   POST .../v1/projects/search    the projects whose version is in {"versionFilter":[...]} (all when it is empty)
 //   GET  .../v1/projects/P         the project
 //   POST .../v1/projects           creates the project of the body (a new id when it has none)
-// It also answers the gateway's data-management calls on the hubs of the file ({"hubs":[{"id","name","region","projects":[{"id","name"}]}]}):
-//   GET  .../dm/hubs               the hubs
-//   GET  .../dm/hubs/H/projects    the hub's projects
-// A call without a bearer token answers 401; an unknown project or hub 404.
+// It also answers the gateway's data-management calls on the hubs of the file ({"hubs":[{"id","name","region","projects":[{"id","name",
+// "folders":[{"id","name","folders":[...],"items":[{"id","displayName","extension":{"type"},"modelGuid"}]}]}]}]}):
+//   GET  .../dm/hubs                              the hubs
+//   GET  .../dm/hubs/H/projects                   the hub's projects
+//   GET  .../dm/hubs/H/projects/P/topFolders      the project's top folders
+//   GET  .../dm/projects/P/folders/F/contents     the folder's folders and items
+// A call without a bearer token answers 401; an unknown project, hub or folder 404.
 using System;
 using System.IO;
 using System.Linq;
@@ -22,7 +25,8 @@ namespace CloudManagementService
 {
     public class ManagementServer : IDisposable
     {
-        private static readonly Regex s_hubRoute = new Regex(@"dm/hubs(?:/([^/]+)/projects)?/?$");
+        private static readonly Regex s_hubRoute = new Regex(@"dm/hubs(?:/([^/]+)/projects(?:/([^/]+)/topFolders)?)?/?$");
+        private static readonly Regex s_folderRoute = new Regex(@"dm/projects/([^/]+)/folders/([^/]+)/contents/?$");
         private static readonly Regex s_route = new Regex(@"v1/(users|projects)(?:/([^/]+))?/?$");
         private readonly HttpListener m_listener = new HttpListener();
 
@@ -94,9 +98,26 @@ namespace CloudManagementService
                     return (HttpStatusCode.OK, new JObject { ["hubs"] = new JObject { ["data"] = Data["hubs"] ?? new JArray() } });
                 }
                 var hub = Find("hubs", hubRoute.Groups[1].Value);
-                return hub == null
-                    ? (HttpStatusCode.NotFound, new JObject { ["message"] = "No such hub." })
-                    : (HttpStatusCode.OK, new JObject { ["projects"] = hub["projects"] ?? new JArray() });
+                if (hub == null || !hubRoute.Groups[2].Success)
+                {
+                    return hub == null
+                        ? (HttpStatusCode.NotFound, new JObject { ["message"] = "No such hub." })
+                        : (HttpStatusCode.OK, new JObject { ["projects"] = hub["projects"] ?? new JArray() });
+                }
+                var hubProject = hub["projects"]?.Children<JObject>().FirstOrDefault(p => (string)p["id"] == hubRoute.Groups[2].Value);
+                return hubProject == null
+                    ? (HttpStatusCode.NotFound, new JObject { ["message"] = "No such project." })
+                    : (HttpStatusCode.OK, new JObject { ["folders"] = hubProject["folders"] ?? new JArray() });
+            }
+            var folderRoute = s_folderRoute.Match(request.Url.AbsolutePath);
+            if (folderRoute.Success)
+            {
+                var folderId = Uri.UnescapeDataString(folderRoute.Groups[2].Value);
+                var folder = Data.SelectTokens("$.hubs[*].projects[*]").FirstOrDefault(p => (string)p["id"] == Uri.UnescapeDataString(folderRoute.Groups[1].Value))
+                    ?.SelectTokens("$..folders[*]").FirstOrDefault(f => (string)f["id"] == folderId);
+                return folder == null
+                    ? (HttpStatusCode.NotFound, new JObject { ["message"] = "No such folder." })
+                    : (HttpStatusCode.OK, new JObject { ["folders"] = folder["folders"] ?? new JArray(), ["folderItems"] = folder["items"] ?? new JArray() });
             }
             var route = s_route.Match(request.Url.AbsolutePath);
             if (!route.Success)

@@ -1,8 +1,10 @@
 // Stand-in for the cloud gateway's REST client library: a file (item) of a folder, with its latest (tip) version.
 using Autodesk.Extensions;
+using Newtonsoft.Json;
 
 namespace Autodesk.Gateway.Client.Entities.Generic
 {
+    [JsonConverter(typeof(ItemConverter))]
     public class Item
     {
         public string Id { get; set; }
