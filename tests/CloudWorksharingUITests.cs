@@ -17,8 +17,8 @@ namespace Tests
             using (TestHost.Start(output, "Autodesk.Revit.CloudWorksharing.UI"))
             {
             }
-            // The open-model observer it makes first holds a WPF window: Mono has none.
-            Assert.Contains("add-in CloudWorksharingUI: Autodesk.Revit.CloudWorksharing.UI.CloudWorksharingUiApplication failed to start: Could not load file or assembly 'PresentationFramework", output.ToString());
+            // The open-model observer it makes first holds a WPF window: Mono has none (the load error's text depends on what failed to load before).
+            Assert.Contains("add-in CloudWorksharingUI: Autodesk.Revit.CloudWorksharing.UI.CloudWorksharingUiApplication failed to start: ", output.ToString());
         }
 
         [Fact]
