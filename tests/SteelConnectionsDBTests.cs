@@ -230,6 +230,31 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void APlatesLocalChangesAreKeptAndCheckedInWhenTheDocumentSynchronizesWithCentral()
+        {
+            var output = new StringWriter();
+            var path = Path.GetTempFileName();
+            using (var session = StartProcess(output))
+            {
+                var model = TestHost.Model(Proxy(10));
+                model["path"] = path;
+                model["central"] = new JObject { ["path"] = path };
+                session.Open(model);
+                var doc = session.UIApplication.ActiveUIDocument.Document;
+                DrawPlate(session, output, 2);
+                var att = Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetAttachments(doc);
+                Assert.True(att.ModelChanges != null && att.ModelChanges.AnyChanges(), output.ToString());
+
+                doc.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions());
+                var info = SteelModelInfo.Instance(doc);
+                Assert.Equal(1, info.GetExtModelChangesIncrementsCount());
+                Assert.Equal(0, info.GetExtModelLocalChangesIncrementSize());
+                Assert.Null(att.ModelChanges);
+            }
+            File.Delete(path);
+        }
+
         private static Autodesk.AdvanceSteel.Modelling.Plate DrawPlate(Host.HostSession session, StringWriter output, double width)
         {
             var doc = session.UIApplication.ActiveUIDocument.Document;

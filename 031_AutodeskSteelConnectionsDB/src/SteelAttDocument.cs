@@ -58,7 +58,7 @@ namespace Autodesk.SteelConnectionsDB
         public UndoInfo GetUndoInfo()
         {
             if (_undoInfo == null && Db?.CADDatabase != null)
-                _undoInfo = new UndoInfo(Db.CADDatabase);
+                _undoInfo = new UndoInfo(this);
             return _undoInfo;
         }
 

@@ -180,7 +180,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         /// <summary>Stand-in plumbing: the model as it stands, to be put back with Restore.</summary>
-        internal byte[] Snapshot() => Snapshot(m_objects.Values);
+        public byte[] Snapshot() => Snapshot(m_objects.Values);
 
         private byte[] Snapshot(IEnumerable<FilerObject> objects)
         {
@@ -192,7 +192,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         /// <summary>Stand-in plumbing: puts back the model of a snapshot.</summary>
-        internal void Restore(byte[] state) => Load(state);
+        public void Restore(byte[] state) => Load(state);
 
         private void Load(byte[] state)
         {

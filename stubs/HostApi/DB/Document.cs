@@ -148,7 +148,7 @@ namespace Autodesk.Revit.DB
             IsModified = true;
         }
 
-        /// <summary>Synchronizes a workshared document with its central model: the stand-in's central model is the document's own file.</summary>
+        /// <summary>Synchronizes a workshared document with its central model: the stand-in's central model is the document's own file; the steel add-in's local changes are checked in.</summary>
         public void SynchronizeWithCentral(TransactWithCentralOptions transactOptions, SynchronizeWithCentralOptions syncOptions)
         {
             if (!IsWorkshared)
@@ -156,7 +156,12 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not workshared.");
             }
             Application.RaiseDocumentSynchronizingWithCentral(this);
+            // The steel add-in hands over its local changes, which become the central model's next change increment.
+            var steel = Steel.SteelModelManager.GetInstance().Callback;
+            if (steel != null && steel.PrepareForCheckin(this))
+                Steel.SteelModelInfo.Instance(this).CommitLocalIncrement();
             Save();
+            steel?.CheckinEnded(this);
             Application.RaiseDocumentSynchronizedWithCentral(this);
         }
 

@@ -1,23 +1,26 @@
-// Stand-in for the steel modelling library: the undo record of a steel model. The engine's undo is not rebuilt: each undo item keeps the model as it stood before and after its changes, and undo or redo puts that state back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.Revit.DB;
 
-namespace Autodesk.AdvanceSteel.CADAccess
+namespace Autodesk.SteelConnectionsDB
 {
-    public class UndoInfo
+    /// <summary>The undo record of an attached steel model: each undo item keeps the model as it stood before and after its changes, and undo or redo puts that state back.</summary>
+    internal class UndoInfo
     {
-        private readonly AutoCAD.DatabaseServices.Database m_database;
+        private readonly SteelAttDocument m_attachments;
+        private readonly Autodesk.AutoCAD.DatabaseServices.Database m_database;
         private readonly Dictionary<Guid, Tuple<byte[], byte[]>> m_items = new Dictionary<Guid, Tuple<byte[], byte[]>>();
         private readonly List<Guid> m_pendingTasks = new List<Guid>();
         private readonly HashSet<ElementId> m_lastStepElements = new HashSet<ElementId>();
         private byte[] m_state;
 
-        public UndoInfo(AutoCAD.DatabaseServices.Database database)
+        public UndoInfo(SteelAttDocument attachments)
         {
-            m_database = database;
-            m_state = database.Snapshot();
+            m_attachments = attachments;
+            m_database = attachments.Db.CADDatabase;
+            m_state = m_database.Snapshot();
         }
 
         /// <summary>The id of a new undo item for the steel changes of the transaction being closed.</summary>
@@ -26,12 +29,13 @@ namespace Autodesk.AdvanceSteel.CADAccess
         /// <summary>The id of a new undo item for warnings: one only while a transaction commits.</summary>
         public Guid GetUndoItemIdForWarnings(bool committing) => committing ? Guid.NewGuid() : Guid.Empty;
 
-        /// <summary>Records the model's changes since the last record under the undo item, asks the host to redraw the changed elements, and gives the item's index.</summary>
+        /// <summary>Records the model's changes since the last record under the undo item, keeps them with the model's local changes, asks the host to redraw the changed elements, and gives the item's index.</summary>
         public int HandleModelChanges(Guid undoItemId, ref string info, RevitUpdater updater, bool askHostToUpdateGraphics)
         {
             var after = m_database.Snapshot();
             m_items[undoItemId] = Tuple.Create(m_state, after);
             m_state = after;
+            SteelDwgServices.Instance.Changes.IntegrateAndResetChanges(m_attachments);
             if (updater != null)
             {
                 updater.CollectChangedElements();
