@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -19,6 +20,7 @@ using DataStorageClient.Exceptions;
 using DataStorageServices;
 using Host;
 using Newtonsoft.Json.Linq;
+using PacService;
 using Xunit;
 
 namespace Tests
@@ -250,6 +252,25 @@ namespace Tests
             File.WriteAllText(cached + ".tmp", string.Empty);
             Assert.ThrowsAny<Exception>(() => read.ReadData(new Metadata(), "elements-1.dat", episode, signed, target + ".2"));
             Assert.False(File.Exists(target + ".2"));
+        }
+
+        [Fact]
+        public void AStreamFileAskedForIsFetchedIntoThePacCacheForTheSynchronizingEpisode()
+        {
+            Stored["resources"] = new JArray { new JObject { ["fileName"] = "elements-1.dat", ["content"] = new JObject { ["elements"] = new JArray(301) } } };
+            using (var service = new PacServer(LocalCloudCache.getDefaultRootPath(), ModelService, new Uri(ConfigurationManager.AppSettings["PacServiceEndpoint"])))
+            {
+                service.Start();
+                var pac = Service<Autodesk.Revit.CloudWorksharing.ModelData.PacCache.IPacCacheService>();
+                var episode = Guid.NewGuid();
+                var target = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pac026-" + Guid.NewGuid().ToString("N"))).FullName, "elements-1.dat");
+                pac.SendBeginSyncActivity("US", new Guid(Project), new Guid(Model), Guid.NewGuid(), episode, 3, null, ReadDataOption.LatestRevisions);
+                Assert.False(pac.CopyStreamFile(new Guid(Project), new Guid(Model), episode, "elements-1.dat", target));
+                pac.SendDownloadStreamFileActivity("US", new Guid(Project), new Guid(Model), "elements-1.dat");
+                for (var wait = 0; wait < 100 && !pac.CopyStreamFile(new Guid(Project), new Guid(Model), episode, "elements-1.dat", target); wait++)
+                    Thread.Sleep(50);
+                Assert.Equal(301, (int)JObject.Parse(File.ReadAllText(target))["elements"][0]);
+            }
         }
 
         [Fact]
