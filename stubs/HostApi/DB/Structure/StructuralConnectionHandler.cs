@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB.Structure
         public StructuralConnectionHandler(global::Autodesk.Revit.DB.Document document) : base(document) { }
         public global::Autodesk.Revit.DB.ElementId GetTypeId() { return default; }
         public global::Autodesk.Revit.DB.XYZ GetOrigin() => (Location as global::Autodesk.Revit.DB.LocationPoint)?.Point ?? global::Autodesk.Revit.DB.XYZ.Zero;
+        public global::Autodesk.Revit.DB.Structure.ConnectionHandlerTypeData GetConnectionHandlerTypeData(global::Autodesk.Revit.DB.Document p0) =>
+            p0.GetElement(GetTypeId() ?? global::Autodesk.Revit.DB.ElementId.InvalidElementId) is global::Autodesk.Revit.DB.Structure.StructuralConnectionHandlerType type
+                ? new global::Autodesk.Revit.DB.Structure.ConnectionHandlerTypeData(type.ParameterStore.TryGetValue("HasCodeCheckEngine", out var value) && value is bool has && has) : null;
         public bool GetFailed() { return default; }
         public bool OverrideTypeParams { get; set; }
         public global::Autodesk.Revit.DB.ExtObjectId GetExtObjectId(global::Autodesk.Revit.DB.Document p0) { return default; }
