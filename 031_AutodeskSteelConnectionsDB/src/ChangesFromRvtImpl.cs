@@ -10,6 +10,7 @@ using Autodesk.AdvanceSteel.DatabaseServices;
 using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.AdvanceSteel.Geometry;
 using Autodesk.AdvanceSteel.Modelling;
+using Connector = Autodesk.AdvanceSteel.Modelling.Connector;
 using Autodesk.AdvanceSteel.Connection;
 using Autodesk.AdvanceSteel.Contours;
 using Autodesk.AdvanceSteel.StructuralAnalysis;

@@ -3,6 +3,7 @@ using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.AdvanceSteel.CADLink.Database;
 using Autodesk.AdvanceSteel.DocumentManagement;
 using Document = Autodesk.Revit.DB.Document;
+using Connector = Autodesk.AdvanceSteel.Modelling.Connector;
 using Autodesk.AdvanceSteel.Geometry;
 using Autodesk.AdvanceSteel.Modelling;
 using Autodesk.AdvanceSteel.Profiles;

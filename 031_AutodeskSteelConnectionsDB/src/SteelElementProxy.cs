@@ -15,6 +15,7 @@ using Autodesk.AdvanceSteel.ConstructionTypes;
 using Autodesk.SteelConnectionsDB.Utils;
 
 using Autodesk.AdvanceSteel.Modelling;
+using Connector = Autodesk.AdvanceSteel.Modelling.Connector;
 using Autodesk.AdvanceSteel.Arrangement;
 using Autodesk.AdvanceSteel.Connection;
 
