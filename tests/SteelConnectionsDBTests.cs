@@ -234,7 +234,7 @@ namespace Tests
         public void APlatesLocalChangesAreKeptAndCheckedInWhenTheDocumentSynchronizesWithCentral()
         {
             var output = new StringWriter();
-            var path = Path.GetTempFileName();
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
             using (var session = StartProcess(output))
             {
                 var model = TestHost.Model(Proxy(10));
@@ -251,6 +251,36 @@ namespace Tests
                 Assert.Equal(1, info.GetExtModelChangesIncrementsCount());
                 Assert.Equal(0, info.GetExtModelLocalChangesIncrementSize());
                 Assert.Null(att.ModelChanges);
+            }
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void AnotherUsersCheckedInChangesReachTheDocumentWhenItSynchronizesWithCentral()
+        {
+            var output = new StringWriter();
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+            using (var session = StartProcess(output))
+            {
+                var model = TestHost.Model(Proxy(10));
+                model["path"] = path;
+                model["central"] = new JObject { ["path"] = path };
+                var mine = session.Open(model).Document;
+                var uid = DrawPlate(session, output, 2).GetUniqueId();
+                mine.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions());
+                // Another user's local copy of the central model, synchronized once.
+                var copy = Host.ModelFile.Load(path);
+                copy["path"] = path;
+                copy["central"] = model["central"];
+                var theirs = session.Open(copy).Document;
+                theirs.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions());
+
+                Assert.True(Autodesk.Revit.DB.Steel.SteelModelManager.GetInstance().Callback.ModifyExternalObject(mine, uid, new Reference[0], GeomObjectType.PLATE, new[] { Rectangle(3, 1) }, XYZ.BasisZ), output.ToString());
+                mine.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions());
+                Assert.Equal(609.6, Width(theirs, uid), 6);
+                theirs.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions());
+                Assert.Equal(914.4, Width(theirs, uid), 6);
+                Assert.Equal(2, SteelModelInfo.Instance(theirs).GetExtModelChangesIncrementsCount());
             }
             File.Delete(path);
         }

@@ -34,8 +34,9 @@ namespace Host
             Application.Journal = output;
             UIApplication = new UIApplication(Application);
             UIControlledApplication = new UIControlledApplication(UIApplication);
-            // A document saved under another name is written in the model format.
+            // A document saved under another name is written in the model format; a central model's file is read in it.
             Document.ModelWriter = (document, path) => ModelFile.Save(ModelFile.Write(new UIDocument(document)), path);
+            Document.ModelReader = (application, path) => ModelFile.Open(ModelFile.Load(path), application).Document;
             // The host's UI thread schedules the continuations that add-ins put on its synchronization context (here on the thread pool).
             if (System.Threading.SynchronizationContext.Current == null)
             {

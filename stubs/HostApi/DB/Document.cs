@@ -107,6 +107,9 @@ namespace Autodesk.Revit.DB
         public static Action<Document, string> ModelWriter { get; set; } = (document, path) =>
             throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host writes no model files.");
 
+        /// <summary>Stand-in plumbing: reads a model file as a document of the application; the host start sets it to its model format.</summary>
+        public static Func<Autodesk.Revit.ApplicationServices.Application, string, Document> ModelReader { get; set; }
+
         /// <summary>Stand-in plumbing: a workshared document opened from its central model's own file.</summary>
         public bool IsCentralModel { get; set; }
 
@@ -148,7 +151,7 @@ namespace Autodesk.Revit.DB
             IsModified = true;
         }
 
-        /// <summary>Synchronizes a workshared document with its central model: the stand-in's central model is the document's own file; the steel add-in's local changes are checked in.</summary>
+        /// <summary>Synchronizes a workshared document with its central model: the stand-in's central model is the document's own file; the steel add-in reloads the central's latest changes, and its local changes are checked in.</summary>
         public void SynchronizeWithCentral(TransactWithCentralOptions transactOptions, SynchronizeWithCentralOptions syncOptions)
         {
             if (!IsWorkshared)
@@ -156,8 +159,17 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not workshared.");
             }
             Application.RaiseDocumentSynchronizingWithCentral(this);
-            // The steel add-in hands over its local changes, which become the central model's next change increment.
+            // Reload latest: the central model's change increments that this document has not yet synchronized reach it, and the steel add-in replays them.
             var steel = Steel.SteelModelManager.GetInstance().Callback;
+            if (steel != null && ModelReader != null && System.IO.File.Exists(PathName))
+            {
+                var info = Steel.SteelModelInfo.Instance(this);
+                int synchronized = info.GetExtModelChangesIncrementsCount();
+                var central = Steel.SteelModelInfo.Instance(ModelReader(Application, PathName));
+                info.ReloadIncrements(central);
+                steel.ReloadLatest(this, central.ExtModelId, synchronized);
+            }
+            // The steel add-in hands over its local changes, which become the central model's next change increment.
             if (steel != null && steel.PrepareForCheckin(this))
                 Steel.SteelModelInfo.Instance(this).CommitLocalIncrement();
             Save();

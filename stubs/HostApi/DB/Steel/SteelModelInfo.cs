@@ -79,6 +79,16 @@ namespace Autodesk.Revit.DB.Steel
             ResetLocalIncrementalChanges();
         }
 
+        /// <summary>Stand-in plumbing: on a sync with central the central model's change increments that the document has not yet synchronized are taken over.</summary>
+        public void ReloadIncrements(SteelModelInfo central)
+        {
+            int count = central.GetExtModelChangesIncrementsCount();
+            for (int i = GetExtModelChangesIncrementsCount(); i < count; ++i)
+                Write("Increment." + i, central.Read("Increment." + i));
+            if (count > GetExtModelChangesIncrementsCount())
+                Write("IncrementCount", count.ToString());
+        }
+
         /// <summary>The data kept for the flavour: a workset's own, else the central model's (the document is not workshared here).</summary>
         private static SteelModelFlavour Kept(SteelModelFlavour flavour) => flavour == SteelModelFlavour.Workset ? SteelModelFlavour.Workset : SteelModelFlavour.Master;
 
