@@ -341,6 +341,7 @@ namespace Host
             {
                 try
                 {
+                    UIControlledApplication.ActiveAddInId = Guid.TryParse(manifest.AddInId, out var addInId) ? new AddInId(addInId) : null;
                     var result = application is IExternalDBApplication dbApplication
                         ? dbApplication.OnShutdown(UIControlledApplication.ControlledApplication).ToString()
                         : ((IExternalApplication)application).OnShutdown(UIControlledApplication).ToString();

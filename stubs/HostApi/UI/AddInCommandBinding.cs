@@ -13,6 +13,9 @@ namespace Autodesk.Revit.UI
 
         public RevitCommandId RevitCommandId { get; }
 
+        /// <summary>Stand-in plumbing: the add-in that made the binding, when the host knows it.</summary>
+        public Autodesk.Revit.DB.AddInId AddInId { get; internal set; }
+
         public event EventHandler<CanExecuteEventArgs> CanExecute;
         public event EventHandler<BeforeExecutedEventArgs> BeforeExecuted;
         public event EventHandler<ExecutedEventArgs> Executed;

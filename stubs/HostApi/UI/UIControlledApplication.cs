@@ -48,7 +48,18 @@ namespace Autodesk.Revit.UI
 
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => m_uiApplication.RegisterDockablePane(id, title, provider);
 
-        public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.CreateAddInCommandBinding(revitCommandId);
+        /// <summary>An add-in that asks again for a command it bound gets its own binding back (to take its handlers off).</summary>
+        public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
+        {
+            var bound = m_uiApplication.GetBinding(revitCommandId);
+            if (bound != null && ActiveAddInId != null && bound.AddInId?.GUID == ActiveAddInId.GUID)
+            {
+                return bound;
+            }
+            var binding = m_uiApplication.CreateAddInCommandBinding(revitCommandId);
+            binding.AddInId = ActiveAddInId;
+            return binding;
+        }
 
         public void RemoveAddInCommandBinding(RevitCommandId revitCommandId) => m_uiApplication.RemoveAddInCommandBinding(revitCommandId);
 
