@@ -3,6 +3,7 @@ using System;
 using Autodesk.AdvanceSteel.Arrangement;
 using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.AdvanceSteel.ConstructionTypes;
+using Autodesk.AdvanceSteel.Contours;
 using Autodesk.AdvanceSteel.Modelling;
 
 namespace Autodesk.AdvanceSteel.Connection
@@ -17,7 +18,7 @@ namespace Autodesk.AdvanceSteel.Connection
         /// <summary>The coordinate system as the holes stand, the same as CS here.</summary>
         public Matrix3d CSExact => CS;
 
-        public void SetHoleType(Hole.eHoleType type) => Hole = Hole.Create(type, Hole);
+        public void SetHoleType(Hole.eHoleType type) => Hole = Hole.Create(type, Hole?.Diameter ?? 0.0);
 
         /// <summary>The engine would recut the holes; the stand-in tells the database that the feature changed.</summary>
         public void updateYourself() => MarkModified();

@@ -45,16 +45,24 @@ namespace Autodesk.AdvanceSteel.ConstructionTypes
         public IEnumerable<ObjectId> GetFeatures(bool includeDrivenByJoints) =>
             Resolve(m_features).OfType<FeatureObject>().Where(f => includeDrivenByJoints || !f.HasDrivingPassiveConstructionObject).Select(f => f.GetObjectId()).ToList();
 
-        /// <summary>The parts that the part is joined to by a bolt pattern or a weld.</summary>
+        /// <summary>The parts that the part is joined to by a bolt pattern or a weld; for a bolt pattern or weld, the parts it joins.</summary>
         public void GetConnectedElements(out IEnumerable<ObjectId> connectedElements)
         {
             var id = GetObjectId();
+            if (DrivingPassiveConstructionObject is ConnectionConstructionObject means)
+            {
+                connectedElements = means.Drivers.ToList();
+                return;
+            }
             connectedElements = DrivenJoints().OfType<ConnectionConstructionObject>()
                 .SelectMany(c => c.Drivers).Where(d => !d.Equals(id)).Distinct().ToList();
         }
 
         /// <summary>The connection whose means this part is (a bolt pattern, a weld), none for a part that joins nothing.</summary>
         public Connection.Connection GetConnection() => (DrivingPassiveConstructionObject as ConnectionConstructionObject)?.GetConnection();
+
+        /// <summary>The part's name as the engine shows it: its kind and handle.</summary>
+        public string GetName() => $"{GetType().Name} {Handle}";
 
         /// <summary>The engine would rebuild the connection means; the stand-in tells its database that it changed.</summary>
         public void UpdateYourselfAsConnectionMeans() => MarkModified();

@@ -1,14 +1,13 @@
-// Stand-in for the steel modelling library: a countersunk or tapped hole.
+// Stand-in for the steel modelling library: a countersunk, headed, tapped or angled hole.
 using System;
 
-namespace Autodesk.AdvanceSteel.Modelling
+namespace Autodesk.AdvanceSteel.Contours
 {
     [Serializable]
     public class ExtendedHole : Hole
     {
-        public ExtendedHole(double diameter) : base(diameter) { }
+        public ExtendedHole(eHoleType type, double diameter) : base(type, diameter) { }
 
-        public override eHoleType Type => eHoleType.kLongExtended;
         public double Alpha_e { get; set; }
         public double SunkDepth { get; set; }
         public bool IsTappingRight { get; set; }

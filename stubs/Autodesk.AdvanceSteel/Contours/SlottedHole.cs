@@ -1,7 +1,7 @@
 // Stand-in for the steel modelling library: a slotted hole, its slot length and direction.
 using System;
 
-namespace Autodesk.AdvanceSteel.Modelling
+namespace Autodesk.AdvanceSteel.Contours
 {
     [Serializable]
     public class SlottedHole : Hole
@@ -10,11 +10,12 @@ namespace Autodesk.AdvanceSteel.Modelling
         {
             HORIZONTAL,
             VERTICAL,
+            horizontal = HORIZONTAL,
+            vertical = VERTICAL,
         }
 
-        public SlottedHole(double diameter) : base(diameter) { }
+        public SlottedHole(double diameter) : base(eHoleType.kLong, diameter) { }
 
-        public override eHoleType Type => eHoleType.kLong;
         public double SlotLength { get; set; }
         public eDirection SlotDirection { get; set; }
 
