@@ -31,6 +31,7 @@ namespace Autodesk.ADPDesktopSDK.Facets
             AdpScopeAspects = 1 << 16,
             Generic = 1 << 17,
             User = 1 << 18,
+            Model = 1 << 19,
             ScopeDocument = 1 << 21,
             ScopeFeatureTool = 1 << 22,
             ScopeFramework = 1 << 23,

@@ -60,6 +60,8 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Sends an analytics record: the stand-in keeps it in the journal, and nothing leaves this machine.</summary>
         public void SendAdpData(Autodesk.ADPDesktopSDK.Facets.Core core) => Journal.WriteLine("AdpData: " + core);
 
+        public void SendAdpData(Autodesk.Revit.DB.AddInId addInId, Autodesk.ADPDesktopSDK.Facets.Core core) => Journal.WriteLine($"AdpData: addin={addInId.GUID};{core}");
+
         /// <summary>Whether the host is playing a journal back.</summary>
         public bool IsJournalPlaying() => ApplicationServices.Journal.PlaybackFolder != null;
 
