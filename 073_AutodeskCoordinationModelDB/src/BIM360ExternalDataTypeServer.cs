@@ -5,6 +5,10 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExternalData;
 using Autodesk.Revit.DB.ExternalService;
+using Autodesk.Revit.UI.Enums;
+using Autodesk.CoordinationModelDB.ForgeUtils;
+using LightboxCore.DM;
+using LightboxCoreImpl;
 using ExternalServices = Autodesk.Revit.DB.ExternalService.ExternalServices;
 
 namespace Autodesk.CoordinationModelDB
@@ -247,6 +251,192 @@ namespace Autodesk.CoordinationModelDB
             return AdjustLocalPointForMirroring(doc, view, handleInstanceId, inPoint, ref adjustedPoint);
         }
 
+        #region Changes between versions
+        /// <summary>
+        /// The change library's side of the links, told when a link's data is reloaded.
+        /// </summary>
+        public ILightboxProxy LightboxProxy { get; set; }
+
+        /// <summary>
+        /// The objects of the cloud model views, by version.
+        /// </summary>
+        public ModelViewObjects ModelViewObjects { get; } = new ModelViewObjects();
+
+        // The viewer ids of the links' objects, by data source, version label (empty for the version the changes were
+        // asked against) and outside id.
+        private readonly Dictionary<string, Dictionary<string, Dictionary<string, ulong>>> m_lmvIds = new Dictionary<string, Dictionary<string, Dictionary<string, ulong>>>();
+        // Mappings collected while the changes between versions are worked out (off the host's thread), taken on idle.
+        private readonly List<(string DataSource, Dictionary<string, ulong> Changed, string PrevVersionLabel, Dictionary<string, ulong> Deleted)> m_collectedIdsMappings = new List<(string, Dictionary<string, ulong>, string, Dictionary<string, ulong>)>();
+        // The local folders of downloaded model view versions, by item and version label; those not yet drawn.
+        private readonly Dictionary<(string ItemId, string VersionLabel), string> m_localModelViewVersions = new Dictionary<(string, string), string>();
+        private readonly HashSet<(string ItemId, string VersionLabel)> m_localModelViewVersionsToDraw = new HashSet<(string, string)>();
+        // The objects drawn in override colours, by link instance.
+        private readonly Dictionary<ElementId, (HashSet<ulong> LmvIds, GraphicsData Graphics, string VersionLabel)> m_colorOverrides = new Dictionary<ElementId, (HashSet<ulong>, GraphicsData, string)>();
+
+        /// <summary>
+        /// All the versions of a cloud model, as the data-management service lists them.
+        /// </summary>
+        public static QueryResult GetAllVersionsForCloudCoordinationModel(string projectId, string itemId, ref List<BIMVersion> versions)
+        {
+            if (!Authenticator.IsLoginValid())
+            {
+                return QueryResult.Unauthorized;
+            }
+            try
+            {
+                IDMApiProxy dmProxy = new DMApiProxy(ForgeAddresses.Environment, Authenticator.GetToken);
+                var reply = System.Threading.Tasks.Task.Run(() => dmProxy.GetItemVersionsAsync(projectId, itemId)).Result;
+                if (reply?.Data == null)
+                {
+                    return QueryResult.NotFound;
+                }
+                versions = BIMVersion.GetItems(reply.Data);
+                return QueryResult.Succeeded;
+            }
+            catch (AggregateException)
+            {
+                return QueryResult.Undefined;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the viewer ids of the objects changed between two versions of a link (added and modified ones in the
+        /// newer version, deleted ones in the previous version), to be taken when the host is idle.
+        /// </summary>
+        public void CollectChangedObjectsIdsMapping(string dataSource, Dictionary<string, ulong> changedLmvIds, string prevVersionLabel, Dictionary<string, ulong> deletedLmvIds)
+        {
+            lock (m_collectedIdsMappings)
+            {
+                m_collectedIdsMappings.Add((dataSource, changedLmvIds, prevVersionLabel, deletedLmvIds));
+            }
+        }
+
+        /// <summary>
+        /// Takes the collected viewer ids into the links' look-ups; true when there were any.
+        /// </summary>
+        public bool ProcessCollectedChangedObjectsIdsMapping()
+        {
+            List<(string DataSource, Dictionary<string, ulong> Changed, string PrevVersionLabel, Dictionary<string, ulong> Deleted)> collected;
+            lock (m_collectedIdsMappings)
+            {
+                collected = m_collectedIdsMappings.ToList();
+                m_collectedIdsMappings.Clear();
+            }
+            foreach (var mapping in collected)
+            {
+                if (!m_lmvIds.TryGetValue(mapping.DataSource, out var byVersion))
+                {
+                    m_lmvIds[mapping.DataSource] = byVersion = new Dictionary<string, Dictionary<string, ulong>>();
+                }
+                AddLmvIds(byVersion, string.Empty, mapping.Changed);
+                AddLmvIds(byVersion, mapping.PrevVersionLabel ?? string.Empty, mapping.Deleted);
+            }
+            return collected.Count > 0;
+        }
+
+        private static void AddLmvIds(Dictionary<string, Dictionary<string, ulong>> byVersion, string versionLabel, Dictionary<string, ulong> lmvIds)
+        {
+            if (!byVersion.TryGetValue(versionLabel, out var ids))
+            {
+                byVersion[versionLabel] = ids = new Dictionary<string, ulong>();
+            }
+            foreach (var pair in lmvIds ?? new Dictionary<string, ulong>())
+            {
+                ids[pair.Key] = pair.Value;
+            }
+        }
+
+        /// <summary>
+        /// The viewer ids of a link's objects, by outside id, in the version with the given label (null: the version
+        /// the changes were asked against); objects whose ids are not known are left out.
+        /// </summary>
+        public Dictionary<string, ulong> FindLmvIds(ExternalDataType data, IEnumerable<string> externalIds, string versionLabel = null)
+        {
+            var found = new Dictionary<string, ulong>();
+            if (data != null && externalIds != null && m_lmvIds.TryGetValue(data.DataSource, out var byVersion)
+                && byVersion.TryGetValue(versionLabel ?? string.Empty, out var ids))
+            {
+                foreach (var externalId in externalIds)
+                {
+                    if (ids.TryGetValue(externalId, out var lmvId))
+                    {
+                        found[externalId] = lmvId;
+                    }
+                }
+            }
+            return found;
+        }
+
+        /// <summary>
+        /// The local folder of a model view version downloaded before; null when there is none.
+        /// </summary>
+        public string GetLocalPathToModelViewVersionFromCache(string itemId, string versionLabel)
+        {
+            lock (m_localModelViewVersions)
+            {
+                return m_localModelViewVersions.TryGetValue((itemId, versionLabel), out var path) && Directory.Exists(path) ? path : null;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the local folder a model view version was downloaded to (under the session's folder), to be drawn.
+        /// </summary>
+        public void AddLocalPathToModelViewVersionInCache(string itemId, string versionLabel, string localPath, string sessionFolder)
+        {
+            if (!Path.GetFullPath(localPath).StartsWith(Path.GetFullPath(sessionFolder), StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+            lock (m_localModelViewVersions)
+            {
+                m_localModelViewVersions[(itemId, versionLabel)] = localPath;
+                m_localModelViewVersionsToDraw.Add((itemId, versionLabel));
+            }
+        }
+
+        /// <summary>
+        /// Makes the drawings of the model view versions downloaded since the last call, so their objects (deleted in
+        /// later versions) can be shown; true when there were any.
+        /// </summary>
+        public bool CreateOrUpdateDrawingsForLocalSvfFiles()
+        {
+            lock (m_localModelViewVersions)
+            {
+                var drawn = m_localModelViewVersionsToDraw.Where(key => Directory.Exists(m_localModelViewVersions[key])).ToList();
+                foreach (var key in drawn)
+                {
+                    m_localModelViewVersionsToDraw.Remove(key);
+                    CoordinationModelDBApplication.WriteJournalComment($"Coordination model: drawing of {key.ItemId} version {key.VersionLabel} from {m_localModelViewVersions[key]}");
+                }
+                return drawn.Count > 0;
+            }
+        }
+
+        /// <summary>
+        /// Draws the given objects of a link instance (by viewer id, from the version with the given label, null for the
+        /// current one) in the override colour, its other objects in the default colour; false when there are none.
+        /// </summary>
+        public bool OverrideGraphicsColor(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, HashSet<ulong> lmvIds, GraphicsData graphicsData, string versionLabel)
+        {
+            if (data == null || lmvIds == null || lmvIds.Count == 0)
+            {
+                return false;
+            }
+            m_colorOverrides[handleInstanceId] = (new HashSet<ulong>(lmvIds), graphicsData, versionLabel);
+            CoordinationModelDBApplication.WriteJournalComment($"Coordination model: objects {string.Join(", ", lmvIds)} of instance {handleInstanceId} drawn in the override colour");
+            return true;
+        }
+
+        /// <summary>
+        /// Draws a link instance's objects in their own colours again; false when none were overridden.
+        /// </summary>
+        public bool ResetGraphicsColorOverride(Document doc, View view, ExternalDataType data, ElementId handleInstanceId)
+        {
+            return m_colorOverrides.Remove(handleInstanceId);
+        }
+
+        #endregion
+
         #region IExternalServer
         public Guid GetServerId() { return Id; }
         public ExternalServiceId GetServiceId() { return ExternalServices.BuiltInExternalServices.ExternalDataTypeService; }
@@ -404,6 +594,7 @@ namespace Autodesk.CoordinationModelDB
         public void DataReloaded(Document doc, ElementId handleTypeId, ExternalDataType curData, ExternalDataType newData)
         {
             m_missingCloudLinks.Remove(curData.DataSource);
+            LightboxProxy?.ExternalDataReloaded(doc, handleTypeId, curData, newData);
         }
 
         public IList<int> PickPoint(Document doc, View view, ExternalDataType data, ElementId handleInstanceId, int xCoord, int yCoord, double pickEps)

@@ -197,6 +197,9 @@ namespace Autodesk.Revit.UI
         /// <summary>The host's main window: the stand-in has none.</summary>
         public System.IntPtr MainWindowHandle => System.IntPtr.Zero;
 
+        /// <summary>The host's main window's extents: none, as the stand-in has no window.</summary>
+        public Autodesk.Revit.DB.Rectangle MainWindowExtents => null;
+
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
         {
             if (Bindings.ContainsKey(revitCommandId))

@@ -48,6 +48,10 @@ namespace Autodesk.Revit.UI
 
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => m_uiApplication.RegisterDockablePane(id, title, provider);
 
+        public DockablePane GetDockablePane(DockablePaneId id) => m_uiApplication.GetDockablePane(id);
+
+        public System.Collections.Generic.List<RibbonPanel> GetRibbonPanels() => m_uiApplication.RibbonPanels;
+
         /// <summary>An add-in that asks again for a command it bound gets its own binding back (to take its handlers off).</summary>
         public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
         {
