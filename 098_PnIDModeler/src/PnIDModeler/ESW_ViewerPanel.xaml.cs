@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using UIFrameworkServices;
+using PnIDModeler.Web;
 
 namespace PnIDModeler
 {

@@ -11,7 +11,7 @@ namespace PnIDModeler.Models
             PartId = null;
         }
 
-        public PnIDKey(string projectId, string drawingId, string lineGroupId, string partId, string branchId = null)
+        public PnIDKey(string projectId, string drawingId, string lineGroupId = null, string partId = null, string branchId = null)
         {
             ProjectId = projectId;
             DrawingId = drawingId;

@@ -956,9 +956,9 @@ namespace PnIDModeler.Models
                             PartInfoViewModel partInfo = new PartInfoViewModel(key.LineId, part, partType, -1,
                                 PartInfoViewModel.PartEndType.Inline, false, false);
                             partList.Add(partInfo);
-                            PartInfoViewModel linePartInfo2 = new PartInfoViewModel(key.LineId, connectedLineInBranch, PartRowType.PipeLines,
+                            PartInfoViewModel lineAfterPartInfo = new PartInfoViewModel(key.LineId, connectedLineInBranch, PartRowType.PipeLines,
                                                             InLinePartIndex, PartInfoViewModel.PartEndType.Inline, false, false);
-                            partList.Add(linePartInfo2);
+                            partList.Add(lineAfterPartInfo);
                             InLinePartIndex++;
                         }
                         continue;

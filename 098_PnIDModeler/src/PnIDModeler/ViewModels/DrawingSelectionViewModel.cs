@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using PnIDModeler.Models;
 using Autodesk.ProcessPower.ProjectManager;
 using PnIDModeler.Resources;
-using PnIDModeler.Properties;
 using Autodesk.UI.Windows;
 using Color = System.Windows.Media.Color;
 using Autodesk.Plant.Projects.Client.Models;

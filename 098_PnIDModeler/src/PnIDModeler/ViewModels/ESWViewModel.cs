@@ -10,7 +10,6 @@ using Autodesk.ProcessPower.ProjectManager;
 using System.Linq;
 using Autodesk.Revit.DB;
 using System.Windows;
-using PnIDModeler.Properties;
 using Autodesk.UI.Windows;
 using Autodesk.ProcessPower.DataObjects;
 using System.Linq.Expressions;

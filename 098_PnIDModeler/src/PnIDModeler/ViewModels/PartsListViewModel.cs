@@ -12,8 +12,8 @@ using System.Windows.Threading;
 using System.Windows.Automation;
 using Autodesk.Revit;
 using System.Windows.Automation.Peers;
-using PnIDModeler.Models.Data;
 using static PnIDModeler.ClientApp;
+using RelayCommand = UserInterfaceUtility.MVVM.RelayCommand<object>;
 
 namespace PnIDModeler.ViewModels
 {
@@ -437,7 +437,7 @@ namespace PnIDModeler.ViewModels
                 ShowDrawing(partInfoVM);
             // A part that is not mapped goes through IgnorePart with false rather than PlacePart.
             // Mapped parts are placed at iIndex.
-            if (partInfoVM.MappingStatus == PartMappingStatus.NOTMAPPED)//If it is Newlyadded part
+            if (partInfoVM.MappingStatus == PartStatus.NotMapped)//If it is Newlyadded part
             {
                 ClientApp.HostApp.IgnorePart(partInfoVM, false);
             }

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using PnIDModeler.Models;
-using PnIDModeler.Models.Data;
 namespace PnIDModeler.ViewModels
 {
     /// <summary>

@@ -9,8 +9,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using Autodesk.Plant.Common.Exceptions;
 using Autodesk.ProcessPower.P360.Data;
-using Autodesk.ProcessPower.PnIDModeler.Web;
-using ClientApp = Autodesk.ProcessPower.PnIDModeler.ClientApp;
+using PnIDModeler.Web;
+using ClientApp = PnIDModeler.ClientApp;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI
 {

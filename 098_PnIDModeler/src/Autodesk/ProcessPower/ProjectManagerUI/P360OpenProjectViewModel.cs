@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Input;
+using P360RelayCommand = UserInterfaceUtility.MVVM.RelayCommand<object>;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI
 {
