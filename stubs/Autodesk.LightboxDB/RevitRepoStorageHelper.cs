@@ -29,6 +29,10 @@ namespace Autodesk.LightboxDB
             return (string)id;
         }
 
+        /// <summary>Whether the document has a store already.</summary>
+        public static bool HasLightboxProjectId(Document document) =>
+            document.ProjectInformation.ParameterStore.TryGetValue(ProjectIdParameter, out var id) && !string.IsNullOrEmpty(id as string);
+
         /// <summary>The open document of the store; null when none is.</summary>
         public static Document GetRevitDocument(string projectId) =>
             projectId != null && s_documents.TryGetValue(projectId, out var reference) && reference.TryGetTarget(out var document) && document.IsValidObject ? document : null;

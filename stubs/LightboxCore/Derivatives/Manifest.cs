@@ -6,6 +6,8 @@ namespace LightboxCore.Derivatives
     public class Manifest
     {
         public string Urn { get; set; }
+        /// <summary>"success" once the service made the derivatives; "pending" or "inprogress" while it makes them.</summary>
+        public string Status { get; set; }
         public List<Derivative> Derivatives { get; set; }
     }
 }

@@ -44,6 +44,8 @@ namespace LightboxCore
         public List<ElementsGroup> Groups { get; set; } = new List<ElementsGroup>();
         public List<RulesSet> RulesSets { get; set; } = new List<RulesSet>();
         public List<string> Acknowledged { get; set; } = new List<string>();
+        /// <summary>The outside objects' changes found for each reference, by reference id.</summary>
+        public Dictionary<int, List<ChangeInfo>> Changes { get; set; } = new Dictionary<int, List<ChangeInfo>>();
 
         public IEnumerable<Association> FindByLocalId(string localId) => Associations.Where(a => a.LocalId == localId).ToList();
 
