@@ -1,6 +1,6 @@
 // Stand-in for the cloud P&ID services: an OData $filter, parsed and tested on entities. It takes what the OData client
-// writes: and, or, not, eq, ne, gt, ge, lt, le, startswith/endswith/contains, paths (Tag, Drawings/Id), any/all over a
-// collection (Drawings/any(y:y/Id eq '1')), string, number, true/false/null literals and parentheses.
+// writes: and, eq, ne, startswith, paths (Tag, Drawings/Id), any over a collection (Drawings/any(y:y/Id eq '1')),
+// string, number and null literals and parentheses.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,7 +33,7 @@ namespace PlantCloudService
                 m_tokens.Add(match.Value.Trim());
                 at += match.Length;
             }
-            var test = Or();
+            var test = And();
             if (m_at != m_tokens.Count)
             {
                 throw new FormatException("Bad $filter near: " + m_tokens[m_at]);
@@ -58,66 +58,30 @@ namespace PlantCloudService
             m_at++;
         }
 
-        private Node Or()
-        {
-            var left = And();
-            while (Peek == "or")
-            {
-                Next();
-                var l = left;
-                var r = And();
-                left = (e, v) => Truth(l(e, v)) || Truth(r(e, v));
-            }
-            return left;
-        }
-
         private Node And()
         {
-            var left = Not();
+            var left = Comparison();
             while (Peek == "and")
             {
                 Next();
                 var l = left;
-                var r = Not();
+                var r = Comparison();
                 left = (e, v) => Truth(l(e, v)) && Truth(r(e, v));
             }
             return left;
-        }
-
-        private Node Not()
-        {
-            if (Peek == "not")
-            {
-                Next();
-                var operand = Not();
-                return (e, v) => !Truth(operand(e, v));
-            }
-            return Comparison();
         }
 
         private Node Comparison()
         {
             var left = Primary();
             var op = Peek;
-            if (!new[] { "eq", "ne", "gt", "ge", "lt", "le" }.Contains(op))
+            if (op != "eq" && op != "ne")
             {
                 return left;
             }
             Next();
             var right = Primary();
-            return (e, v) =>
-            {
-                var order = Compare(left(e, v), right(e, v));
-                switch (op)
-                {
-                    case "eq": return order == 0;
-                    case "ne": return order != 0;
-                    case "gt": return order > 0;
-                    case "ge": return order >= 0;
-                    case "lt": return order < 0;
-                    default: return order <= 0;
-                }
-            };
+            return (e, v) => (Compare(left(e, v), right(e, v)) == 0) == (op == "eq");
         }
 
         private Node Primary()
@@ -125,7 +89,7 @@ namespace PlantCloudService
             var token = Next();
             if (token == "(")
             {
-                var inner = Or();
+                var inner = And();
                 Expect(")");
                 return inner;
             }
@@ -141,29 +105,24 @@ namespace PlantCloudService
             }
             switch (token)
             {
-                case "true": return (e, v) => true;
-                case "false": return (e, v) => false;
                 case "null": return (e, v) => JValue.CreateNull();
                 case "startswith":
-                case "endswith":
-                case "contains":
                     Expect("(");
-                    var source = Or();
+                    var source = And();
                     Expect(",");
-                    var part = Or();
+                    var prefix = And();
                     Expect(")");
                     return (e, v) =>
                     {
-                        var s = (string)source(e, v);
-                        var p = (string)part(e, v);
-                        return s != null && p != null && (token == "startswith" ? s.StartsWith(p, StringComparison.Ordinal)
-                            : token == "endswith" ? s.EndsWith(p, StringComparison.Ordinal) : s.Contains(p));
+                        var text = (string)source(e, v);
+                        var start = (string)prefix(e, v);
+                        return text != null && start != null && text.StartsWith(start, StringComparison.Ordinal);
                     };
             }
             return Path(token);
         }
 
-        /// <summary>A member path from the entity (or from a lambda variable), which may end in any(...) or all(...).</summary>
+        /// <summary>A member path from the entity (or from a lambda variable), which may end in any(...).</summary>
         private Node Path(string first)
         {
             Node node = (e, v) => v.TryGetValue(first, out var bound) ? bound : e[first];
@@ -172,26 +131,14 @@ namespace PlantCloudService
                 Next();
                 var name = Next();
                 var owner = node;
-                if ((name == "any" || name == "all") && Peek == "(")
+                if (name == "any" && Peek == "(")
                 {
                     Next();
-                    if (Peek == ")")
-                    {
-                        Next();
-                        node = (e, v) => owner(e, v) is JArray items && items.Count > 0;
-                        continue;
-                    }
                     var variable = Next();
                     Expect(":");
-                    var body = Or();
+                    var body = And();
                     Expect(")");
-                    var any = name == "any";
-                    node = (e, v) =>
-                    {
-                        var items = owner(e, v) as JArray ?? new JArray();
-                        Func<JToken, bool> holds = item => Truth(body(e, new Dictionary<string, JToken>(v) { [variable] = item }));
-                        return any ? items.Any(holds) : items.All(holds);
-                    };
+                    node = (e, v) => (owner(e, v) as JArray ?? new JArray()).Any(item => Truth(body(e, new Dictionary<string, JToken>(v) { [variable] = item })));
                     continue;
                 }
                 node = (e, v) => owner(e, v) is JObject value ? value[name] : null;

@@ -1,6 +1,6 @@
 // Stand-in for the cloud P&ID services: an HTTP server on this machine that serves the plant projects of a JSON file
 // (see examples/pnid-project.json) to the OData client, the plant clients and the modeler's own requests:
-//   GET  p360data/Projects('P')/DataSets('PnID')/Tables('T')/Rows?$filter=..&$expand=..&$orderby=..   OData: the file's
+//   GET  p360data/Projects('P')/DataSets('PnID')/Tables('T')/Rows?$filter=..&$expand=..&$orderby=C   OData: the file's
 //        entity tree ("Projects", and under each entity its collections), an entity by its "Id"; a collection answers
 //        {"value":[...]} a page at a time ("pageSize", "@odata.nextLink" with $skip); a collection of entities with an
 //        "Id" is a navigation property, left out of an entry unless $expand names it; a type cast segment (a.b.C) is passed over
@@ -184,15 +184,10 @@ namespace PlantCloudService
                 var filter = new ODataFilter(query["$filter"]);
                 entries = entries.Where(filter.Matches);
             }
-            if (query["$orderby"] != null)
+            var order = query["$orderby"];
+            if (order != null)
             {
-                foreach (var column in query["$orderby"].Split(',').Reverse())
-                {
-                    var parts = column.Trim().Split(' ');
-                    var ordered = entries.ToList();
-                    var sorted = ordered.OrderBy(e => e, Comparer<JObject>.Create((a, b) => ODataFilter.Compare(a[parts[0]], b[parts[0]]))).ToList();
-                    entries = parts.Length > 1 && parts[1] == "desc" ? Enumerable.Reverse(sorted) : sorted;
-                }
+                entries = entries.OrderBy(e => e, Comparer<JObject>.Create((a, b) => ODataFilter.Compare(a[order], b[order])));
             }
             var all = entries.ToList();
             var skip = int.Parse(query["$skip"] ?? "0");

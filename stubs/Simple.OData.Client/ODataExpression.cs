@@ -15,10 +15,8 @@ namespace Simple.OData.Client
     {
         private static readonly Dictionary<ExpressionType, string> s_operators = new Dictionary<ExpressionType, string>
         {
-            { ExpressionType.AndAlso, "and" }, { ExpressionType.OrElse, "or" },
+            { ExpressionType.AndAlso, "and" },
             { ExpressionType.Equal, "eq" }, { ExpressionType.NotEqual, "ne" },
-            { ExpressionType.GreaterThan, "gt" }, { ExpressionType.GreaterThanOrEqual, "ge" },
-            { ExpressionType.LessThan, "lt" }, { ExpressionType.LessThanOrEqual, "le" },
         };
 
         private readonly ParameterExpression m_root;
@@ -55,16 +53,6 @@ namespace Simple.OData.Client
                     return "null";
                 case string text:
                     return "'" + text.Replace("'", "''") + "'";
-                case bool flag:
-                    return flag ? "true" : "false";
-                case DateTime time:
-                    return time.ToString("o", CultureInfo.InvariantCulture);
-                case DateTimeOffset time:
-                    return time.ToString("o", CultureInfo.InvariantCulture);
-                case Guid id:
-                    return id.ToString();
-                case Enum _:
-                    return "'" + value + "'";
                 default:
                     return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
@@ -78,13 +66,10 @@ namespace Simple.OData.Client
             }
             switch (node)
             {
-                case UnaryExpression unary when unary.NodeType == ExpressionType.Not:
-                    return "not (" + WriteNode(unary.Operand) + ")";
                 case UnaryExpression unary:
                     return WriteNode(unary.Operand);
                 case BinaryExpression binary when s_operators.ContainsKey(binary.NodeType):
-                    var both = binary.NodeType == ExpressionType.AndAlso || binary.NodeType == ExpressionType.OrElse;
-                    return Group(WriteNode(binary.Left), both) + " " + s_operators[binary.NodeType] + " " + Group(WriteNode(binary.Right), both);
+                    return WriteNode(binary.Left) + " " + s_operators[binary.NodeType] + " " + WriteNode(binary.Right);
                 case MemberExpression member:
                     return Path(member.Expression, member.Member.Name);
                 case ParameterExpression parameter:
@@ -105,20 +90,11 @@ namespace Simple.OData.Client
                     // A dynamic property of the entry: the dictionary that holds it stands for the entry itself.
                     var owner = call.Object is MemberExpression bag ? bag.Expression : call.Object;
                     return Path(owner, (string)Expression.Lambda(call.Arguments[0]).Compile().DynamicInvoke());
-                case "StartsWith":
-                case "EndsWith":
-                case "Contains" when call.Object != null && call.Object.Type == typeof(string):
-                    return call.Method.Name.ToLowerInvariant() + "(" + WriteNode(call.Object) + "," + WriteNode(call.Arguments[0]) + ")";
-                case "Any":
-                case "All":
-                    var source = WriteNode(call.Arguments[0]);
-                    if (call.Arguments.Count == 1)
-                    {
-                        return source + "/any()";
-                    }
+                case "StartsWith" when call.Object != null:
+                    return "startswith(" + WriteNode(call.Object) + "," + WriteNode(call.Arguments[0]) + ")";
+                case "Any" when call.Arguments.Count == 2:
                     var lambda = (LambdaExpression)call.Arguments[1];
-                    var variable = lambda.Parameters[0].Name;
-                    return source + "/" + call.Method.Name.ToLowerInvariant() + "(" + variable + ":" + WriteNode(lambda.Body) + ")";
+                    return WriteNode(call.Arguments[0]) + "/any(" + lambda.Parameters[0].Name + ":" + WriteNode(lambda.Body) + ")";
             }
             throw new NotSupportedException("Not an OData function: " + call.Method);
         }
@@ -135,11 +111,6 @@ namespace Simple.OData.Client
                 return name;
             }
             return WriteNode(owner) + "/" + name;
-        }
-
-        private static string Group(string text, bool logical)
-        {
-            return logical && (text.Contains(" and ") || text.Contains(" or ")) ? "(" + text + ")" : text;
         }
 
         private static bool UsesParameter(Expression node)
