@@ -15,7 +15,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.LightboxDB;
-using Autodesk.UI.Windows.WebOnDesktop.Utils;
 using Autodesk.Revit.UI.Selection;
 
 namespace Autodesk.LightboxUI
@@ -778,7 +777,7 @@ namespace Autodesk.LightboxUI
 												// Associations whose LocalId does not parse, or
 												// parses to an ID not above InvalidElementId, are
 												// skipped.
-												if (ElementId.TryParse(assoc.LocalId, ref currentLocalElemId) &&
+												if (ElementId.TryParse(assoc.LocalId, out currentLocalElemId) &&
 													ElementId.InvalidElementId < currentLocalElemId)
 												{
 													localObjects.Add(currentLocalElemId);

@@ -22,7 +22,9 @@ namespace Autodesk.LightboxUI
         /// </summary>
         DockablePaneId m_LBDockablePaneId = new DockablePaneId(new Guid("AC5F914E-1771-42DB-B666-B49AB6D9F428"));
         UIControlledApplication m_RvtUIControlledApp;
-        ExternalModelChangesPanePage m_DockablePanePage;
+        // Kept as an object, so the helper loads where WPF is absent (the page is made when the pane is registered).
+        object m_DockablePanePageObject;
+        ExternalModelChangesPanePage m_DockablePanePage { get => (ExternalModelChangesPanePage)m_DockablePanePageObject; set => m_DockablePanePageObject = value; }
         ChangesModelessUI m_ModelessUI;
 
         static DockablePaneHelper Instance;

@@ -32,7 +32,9 @@ namespace Autodesk.LightboxUI
         /// session.
         /// </summary>
         List<LBCmdBinding> _commands;
-        private ChangesReviewPanePage _changesReviewView = null;
+        // Kept as an object, so the application loads where WPF is absent (the page is made in OnStartup).
+        private object _changesReviewViewObject = null;
+        private ChangesReviewPanePage _changesReviewView { get => (ChangesReviewPanePage)_changesReviewViewObject; set => _changesReviewViewObject = value; }
         private ChangesReviewController _changesReviewController = null;
         /// <summary>
         /// Set from the ini flag on startup and passed to the changes review command; nonzero means
@@ -146,15 +148,7 @@ namespace Autodesk.LightboxUI
             // the list.
             _commands.Add(new ChangesReviewCmd(application, _disableCloudInDoDEnv));
 
-            // The view must exist before the controller, which takes it in its constructor, and
-            // both must exist before the pane is registered with them.
-            _changesReviewView = new ChangesReviewPanePage(application.ControlledApplication.Language);
-            _changesReviewController = new ChangesReviewController(_changesReviewView);
-
-            // Registers this instance for the UIProxy callbacks such as ChangesCalculationFinished
-            // and ExecuteDynamoScripts.
-            Autodesk.LightboxDB.LightboxClientManager.GetInstance().UIProxy = this;
-            ChangesReviewDockablePaneHelper.GetInstance().RegisterChangesReviewDockablePane(application, _changesReviewController, _changesReviewView);
+            RegisterChangesReviewPane(application);
 
             application.ThemeChanged += ThemeChanged;
 
@@ -170,6 +164,23 @@ namespace Autodesk.LightboxUI
             }
 
             return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// The changes review pane, its page (WPF) and controller; apart from OnStartup, so that the start runs up to the
+        /// page where WPF is absent.
+        /// </summary>
+        private void RegisterChangesReviewPane(UIControlledApplication application)
+        {
+            // The view must exist before the controller, which takes it in its constructor, and
+            // both must exist before the pane is registered with them.
+            _changesReviewView = new ChangesReviewPanePage(application.ControlledApplication.Language);
+            _changesReviewController = new ChangesReviewController(_changesReviewView);
+
+            // Registers this instance for the UIProxy callbacks such as ChangesCalculationFinished
+            // and ExecuteDynamoScripts.
+            Autodesk.LightboxDB.LightboxClientManager.GetInstance().UIProxy = this;
+            ChangesReviewDockablePaneHelper.GetInstance().RegisterChangesReviewDockablePane(application, _changesReviewController, _changesReviewView);
         }
 
         private void Application_SelectionChanged(object sender, Autodesk.Revit.UI.Events.SelectionChangedEventArgs e)

@@ -47,6 +47,8 @@ namespace Autodesk.CoordinationModelDB
             Status,
             InstancesCount,
             Cloud,
+            ModelDescription,
+            ModelViewDescription,
         }
 
         private static BIM360ExternalDataTypeServer s_server = null;

@@ -1,10 +1,11 @@
 // Stand-in for the coordination-model change library: associations of a document's elements, kept in its associations
 // store. An association between two local elements refers to the project's own reference; one with an object of a
-// coordination model refers to the store's reference to that cloud model.
+// coordination model refers to the store's reference to that cloud model. An element's counterparts include the analytical or physical elements the host associates with it.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.CoordinationModelDB;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 using LightboxCore;
 using LightboxCore.Model;
 using LightboxCore.Repository;
@@ -83,6 +84,10 @@ namespace Autodesk.LightboxDB
             var localReferenceId = ReferencesRepoHelper.GetLocalProjectReferenceId(projectId);
             var references = Engine.GetReferencesRepository(projectId);
             var elementId = Utils.GetIdFor_Reference_ToLocalElement(document, reference);
+            foreach (var associated in AnalyticalToPhysicalAssociationManager.GetAnalyticalToPhysicalAssociationManager(document).GetAssociatedElementIds(reference.ElementId))
+            {
+                local.Add(new Reference(document.GetElement(associated)));
+            }
             foreach (var association in Of(document, projectId, Engine.GetAssociationsRepository(projectId), reference))
             {
                 var counterpart = association.ReferenceId == localReferenceId

@@ -1,10 +1,11 @@
 // Stand-in for the coordination-model change library: the ids an associations store gives local elements (their element
 // ids as text) and the outside objects that references point at (the store's reference to the link's cloud model, the
-// object's original id and the link's version).
+// object's original id and the link's version); whether an element has associations, in the store or with its analytical or physical counterparts.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.CoordinationModelDB;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.LightboxDB
 {
@@ -44,7 +45,8 @@ namespace Autodesk.LightboxDB
                 int version = 0;
                 GetDataFor_Reference_ToExternalElement(document, reference, ref referenceId, ref externalId, ref version);
                 return externalId != null ? associations.FindByExternalId(referenceId, externalId).Any()
-                    : associations.FindByLocalId(GetIdFor_Reference_ToLocalElement(document, reference)).Any();
+                    : associations.FindByLocalId(GetIdFor_Reference_ToLocalElement(document, reference)).Any()
+                    || AnalyticalToPhysicalAssociationManager.GetAnalyticalToPhysicalAssociationManager(document).GetAssociatedElementIds(reference.ElementId).Count > 0;
             }).ToList();
             return kept.Count > 0;
         }

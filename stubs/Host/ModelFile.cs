@@ -1,6 +1,6 @@
 // Stand-in for the host CAD program: the model file, a plain JSON list of elements (the stand-in's own format,
 // since the host's can't be had). Each element has id, class, category, name, parameters and points; a point
-// location adds rotation and mirrored. The file also names the active view, the selection and, when workshared, the central model.
+// location adds rotation and mirrored. The file also names the active view, the selection, the elements the user picks ("pick") and, when workshared, the central model.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,6 +66,7 @@ namespace Host
             }
             var selection = (model["selection"] ?? new JArray()).Select(id => new ElementId((long)id)).ToList();
             uiDocument.Selection.SetElementIds(selection);
+            uiDocument.Selection.PickedElementIds = (model["pick"] ?? new JArray()).Select(id => new ElementId((long)id)).ToList();
             return uiDocument;
         }
 

@@ -33,7 +33,9 @@ namespace Autodesk.LightboxUI.ChangesReview
     /// </summary>
     public class ChangesReviewController
     {
-        private ChangesReviewPanePage _pageView;
+        // Kept as an object, so the controller loads where WPF is absent.
+        private object _pageViewObject;
+        private ChangesReviewPanePage _pageView { get => (ChangesReviewPanePage)_pageViewObject; set => _pageViewObject = value; }
         public ChangesReviewCacheDataManager CacheDataManager
         {
             get { return _cacheDataManager; }

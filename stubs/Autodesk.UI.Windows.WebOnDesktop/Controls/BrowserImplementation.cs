@@ -8,5 +8,6 @@ namespace Autodesk.UI.Windows.WebOnDesktop.Controls
         Native,
         Cef,
         CefSharp,
+        Awesomium,
     }
 }

@@ -24,6 +24,8 @@ namespace Autodesk.Revit.DB
 
         public static bool operator ==(ElementId a, ElementId b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
+        public static bool operator <(ElementId a, ElementId b) => a.Value < b.Value;
+        public static bool operator >(ElementId a, ElementId b) => a.Value > b.Value;
         public static bool TryParse(string text, out ElementId id)
         {
             id = long.TryParse(text, out var value) ? new ElementId(value) : null;

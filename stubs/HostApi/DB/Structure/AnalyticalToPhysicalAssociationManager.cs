@@ -58,6 +58,14 @@ namespace Autodesk.Revit.DB.Structure
             return counterparts.Count == 1 ? new ElementId(long.Parse(counterparts[0])) : ElementId.InvalidElementId;
         }
 
+        /// <summary>The elements associated with this one.</summary>
+        public ISet<ElementId> GetAssociatedElementIds(ElementId id)
+        {
+            var store = m_document.GetElement(id)?.ParameterStore;
+            return new HashSet<ElementId>(store != null && store.TryGetValue(AssociatedParameter, out var value)
+                ? ((string)value).Split(' ').Where(t => t.Length > 0).Select(t => new ElementId(long.Parse(t))) : Enumerable.Empty<ElementId>());
+        }
+
         public void RemoveAssociation(ElementId id)
         {
             if (!m_document.IsModifiable)
