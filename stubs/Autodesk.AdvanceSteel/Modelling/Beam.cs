@@ -10,7 +10,7 @@ using Autodesk.AdvanceSteel.Geometry;
 namespace Autodesk.AdvanceSteel.Modelling
 {
     [Serializable]
-    public class Beam : AtomicElement
+    public class Beam : MainAlias
     {
         private readonly Dictionary<eTag, Tuple<Point3d, eSide>> m_tags = new Dictionary<eTag, Tuple<Point3d, eSide>>();
         private Point3d m_start = Point3d.kOrigin;

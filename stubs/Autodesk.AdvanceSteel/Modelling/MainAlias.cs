@@ -1,4 +1,4 @@
-// Stand-in for the steel modelling library: a member of the host model as the steel model sees it; finds the parts joined to it.
+// Stand-in for the steel modelling library: a main part of the steel model (a beam, a plate) as its assemblies see it; finds the parts joined to it.
 using System;
 using System.Collections.Generic;
 using System.Linq;

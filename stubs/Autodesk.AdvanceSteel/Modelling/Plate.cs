@@ -10,7 +10,7 @@ using Autodesk.AdvanceSteel.Geometry;
 namespace Autodesk.AdvanceSteel.Modelling
 {
     [Serializable]
-    public class Plate : AtomicElement
+    public class Plate : MainAlias
     {
         private Polyline3d m_contour = new Polyline3d();
 

@@ -28,7 +28,8 @@ namespace Autodesk.Revit.UI
             return CanExecute == null || args.CanExecute;
         }
 
-        /// <summary>Stand-in plumbing: runs the command as the host does, BeforeExecuted first.</summary>
+        /// <summary>Stand-in plumbing: runs the command as the host does, BeforeExecuted first (which may cancel it); the add-in's
+        /// Executed, else the host's own command (which changes nothing here).</summary>
         public bool RaiseExecuted(UIApplication sender)
         {
             var document = sender.ActiveUIDocument?.Document;
@@ -39,7 +40,7 @@ namespace Autodesk.Revit.UI
                 return false;
             }
             Executed?.Invoke(sender, new ExecutedEventArgs(RevitCommandId, document));
-            return Executed != null;
+            return true;
         }
     }
 }

@@ -31,6 +31,8 @@ namespace Autodesk.AdvanceSteel.CADLink.Database
         public bool Equals(ObjectId other) => other is object && Value == other.Value;
         public override bool Equals(object obj) => Equals(obj as ObjectId);
         public override int GetHashCode() => Value.GetHashCode();
+        public static bool operator ==(ObjectId left, ObjectId right) => left is null ? right is null : left.Equals(right);
+        public static bool operator !=(ObjectId left, ObjectId right) => !(left == right);
         public override string ToString() => Handle;
     }
 }
