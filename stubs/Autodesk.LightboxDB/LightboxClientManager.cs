@@ -51,7 +51,7 @@ namespace Autodesk.LightboxDB
             }
         }
 
-        /// <summary>Acknowledges the changes of the objects associated with the element; the number acknowledged.</summary>
+        /// <summary>Acknowledges the changes (not acknowledged yet) of the objects associated with the element; the number acknowledged.</summary>
         public int IgnoreChangesForRvtElement(Document doc, ElementId elementId, ChangesStatus changes) =>
             ForElement(doc, elementId, changes, "IgnoreChanges", (projectId, association) =>
             {
@@ -71,7 +71,8 @@ namespace Autodesk.LightboxDB
             }
             var projectId = RevitRepoStorageHelper.GetOrCreateLightboxProjectId(doc);
             int done = RulesEngine.Change(doc, projectId, request, () => Engine.GetAssociationsRepository(projectId).FindByLocalId(elementId.ToString())
-                .Where(a => a.ReferenceId == changes.ReferenceId && (changes.ModifiedElements.ContainsKey(a.ExternalId) || changes.DeletedElements.ContainsKey(a.ExternalId)))
+                .Where(a => a.ReferenceId == changes.ReferenceId && (changes.ModifiedElements.ContainsKey(a.ExternalId) || changes.DeletedElements.ContainsKey(a.ExternalId))
+                    && !Engine.ChangesTracker.IsAcknowledged(projectId, a.ReferenceId, a.ExternalId))
                 .Count(a => act(projectId, a)));
             if (done > 0)
             {
