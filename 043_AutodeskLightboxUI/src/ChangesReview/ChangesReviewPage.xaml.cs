@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using System.Text.RegularExpressions;
 using Autodesk.LightboxDB.Analytics;
 using AddInJournalClient;
-using Autodesk.LightboxDB.Analytics.GA;
 using Autodesk.LightboxDB.Analytics.Logging;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;

@@ -26,6 +26,7 @@ namespace Autodesk.Revit.DB
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
         public static bool operator <(ElementId a, ElementId b) => a.Value < b.Value;
         public static bool operator >(ElementId a, ElementId b) => a.Value > b.Value;
+        public static ElementId Parse(string text) => new ElementId(long.Parse(text));
         public static bool TryParse(string text, out ElementId id)
         {
             id = long.TryParse(text, out var value) ? new ElementId(value) : null;

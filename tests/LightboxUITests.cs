@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.CoordinationModelDB;
+using Autodesk.CoordinationModelDB.ForgeUtils;
+using Autodesk.LightboxDB;
+using Autodesk.Revit;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.Proxy.DB;
+using CloudConfigService;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Application = Autodesk.Revit.ApplicationServices.Application;
+
+namespace Tests
+{
+    /// <summary>Part 043, the change-review panes and association commands.</summary>
+    public class LightboxUITests
+    {
+        private const string AddAssociation = "ID_COORDINATION_ADD_LOCAL_ASSOCIATION";
+        private const string RemoveAssociation = "ID_COORDINATION_REMOVE_ASSOCIATION";
+        private const string HighlightCounterparts = "ID_COORDINATION_HIGHLIGHT_ASSOCIATIONS";
+
+        /// <summary>An analytical column (2), a physical column (3) and a wall (4): the analytical one selected, the other two picked.</summary>
+        private static JObject Frame()
+        {
+            var model = TestHost.Model(
+                JObject.FromObject(new { id = 2, @class = "AnalyticalMember", category = "OST_ColumnAnalytical", name = "Column A1" }),
+                JObject.FromObject(new { id = 3, @class = "Element", category = "OST_StructuralColumns", name = "Column 1" }),
+                JObject.FromObject(new { id = 4, @class = "Element", category = "OST_Walls", name = "Wall 1" }));
+            model["selection"] = new JArray(2);
+            model["pick"] = new JArray(3, 4);
+            return model;
+        }
+
+        private static string Associated(JObject saved, long id) => (string)saved["elements"].Single(e => (long)e["id"] == id)["parameters"]?["AssociatedElements"];
+
+        [Fact]
+        public void TheAnalyticalElementIsAssociatedWithThePickedPhysicalElements()
+        {
+            var output = new StringWriter();
+            using (var session = TestHost.Start(output, "Autodesk.LightboxUI"))
+            {
+                session.Open(Frame());
+                Assert.Equal("executed", session.Run(AddAssociation));
+                var saved = session.Save();
+                Assert.Equal("3 4", Associated(saved, 2));
+                Assert.Equal("2", Associated(saved, 3));
+                Assert.Equal("2", Associated(saved, 4));
+                // The analytical element stays selected, so the command can run again on it.
+                Assert.Equal(new long[] { 2 }, saved["selection"].Select(id => (long)id));
+            }
+            Assert.Contains("binds command " + AddAssociation, output.ToString());
+        }
+
+        [Fact]
+        public void CounterpartsAreHighlightedThenTheAssociationsRemoved()
+        {
+            using (var session = TestHost.Start(new StringWriter(), "Autodesk.LightboxUI"))
+            {
+                var document = session.Open(Frame()).Document;
+                session.Run(AddAssociation);
+                Assert.Equal("executed", session.Run(HighlightCounterparts));
+                Assert.Equal(new long[] { 3, 4 }, LightboxClientManagerProxy.GetInstance().GetHighlightedReferences(document).Select(r => r.ElementId.Value).OrderBy(v => v));
+                Assert.True(TemporaryElementGraphicsOverrides.HasAnyTemporaryGraphicsOverridesWithSelectionColor(document));
+
+                Assert.Equal("executed", session.Run(RemoveAssociation));
+                var saved = session.Save();
+                Assert.Null(Associated(saved, 2));
+                Assert.Null(Associated(saved, 3));
+                Assert.Null(Associated(saved, 4));
+                Assert.False(TemporaryElementGraphicsOverrides.HasAnyTemporaryGraphicsOverridesWithSelectionColor(document));
+                // With the associations gone, neither command is offered for the element.
+                Assert.Equal("disabled", session.Run(HighlightCounterparts));
+                Assert.Equal("disabled", session.Run(RemoveAssociation));
+            }
+        }
+
+        [Fact]
+        public void AnAssociationStartsFromOneAnalyticalElementOutsideFamilies()
+        {
+            using (var session = TestHost.Start(new StringWriter(), "Autodesk.LightboxUI"))
+            {
+                // A physical element selected: the association starts from an analytical one.
+                var model = Frame();
+                model["selection"] = new JArray(3);
+                session.Open(model);
+                Assert.Equal("disabled", session.Run(AddAssociation));
+                // Two elements selected.
+                model["selection"] = new JArray(2, 3);
+                session.Open(model);
+                Assert.Equal("disabled", session.Run(AddAssociation));
+                // A family document.
+                model["selection"] = new JArray(2);
+                model["familyDocument"] = true;
+                session.Open(model);
+                Assert.Equal("disabled", session.Run(AddAssociation));
+            }
+        }
+
+        [Fact]
+        public void AnAssociationNeedsAPhysicalElementPicked()
+        {
+            using (var session = TestHost.Start(new StringWriter(), "Autodesk.LightboxUI"))
+            {
+                // Only another analytical element picked: the host refuses an association with no physical side, and nothing changes.
+                var model = Frame();
+                ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 5, @class = "AnalyticalMember", category = "OST_BeamAnalytical", name = "Beam A1" }));
+                model["pick"] = new JArray(5);
+                session.Open(model);
+                Assert.StartsWith("failed: ArgumentException", session.Run(AddAssociation));
+                var saved = session.Save();
+                Assert.Null(Associated(saved, 2));
+                Assert.Null(Associated(saved, 5));
+            }
+        }
+
+        [Fact]
+        public void TheChangesReviewCommandRunsUpToItsPane()
+        {
+            var output = new StringWriter();
+            using (var session = TestHost.Start(output, "Autodesk.LightboxUI"))
+            {
+                session.Open(Frame());
+                // The pane's page is WPF: where WPF is absent the start ends at it, with the command bound and no pane to show.
+                Assert.Equal("executed", session.Run("ID_COORDINATIONMODEL_CHANGESREVIEW"));
+            }
+            Assert.Contains("binds command ID_COORDINATIONMODEL_CHANGESREVIEW", output.ToString());
+        }
+
+        [Fact]
+        public void TheDumpCommandWritesTheCoordinationStateFiles()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lightbox043-" + Guid.NewGuid().ToString("N"))).FullName;
+            var current = Environment.CurrentDirectory;
+            Application.DebugModes.Add("Lightbox_Changes");
+            try
+            {
+                using (var session = TestHost.Start(new StringWriter(), "Autodesk.LightboxUI"))
+                {
+                    session.Open(Frame());
+                    Environment.CurrentDirectory = folder;
+                    var message = string.Empty;
+                    var command = new Autodesk.LightboxUI.DumpCoordinationStateCmd();
+                    Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, command.Execute(new Autodesk.Revit.UI.ExternalCommandData(session.UIApplication), ref message, new ElementSet()));
+                    command.Execute(new Autodesk.Revit.UI.ExternalCommandData(session.UIApplication), ref message, new ElementSet());
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+                Application.DebugModes.Remove("Lightbox_Changes");
+            }
+            var dumps = Directory.GetFiles(folder, "LBCoordinationState_*.json").OrderBy(f => f).ToList();
+            Assert.Equal(2, dumps.Count);
+            // No cloud model is linked: the state asks for one.
+            Assert.Equal("Start coordination - Link cloud view", (string)JObject.Parse(File.ReadAllText(dumps[0]))["_stateDesc"]);
+        }
+
+        private const string ItemId = "urn:adsk.wipprod:dm.lineage:Tw-1";
+        private const string Version2 = "dXJuOnR3LTE_dmVyc2lvbj0y";
+
+        private static void Write(string root, string path, object body)
+        {
+            var file = Path.Combine(root, path);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, JsonConvert.SerializeObject(body));
+        }
+
+        /// <summary>The cloud service's answers: an item with versions 1 and 2 (labels 1 and 2), version 2's manifest and its view's objects.</summary>
+        private static string Cloud()
+        {
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloud043-" + Guid.NewGuid().ToString("N"))).FullName;
+            Write(root, $"data/v1/projects/b.p1/items/{ItemId}/versions", new
+            {
+                data = new object[]
+                {
+                    new { type = "versions", id = "v1", attributes = new { versionNumber = 1, extension = new { data = new { revisionDisplayLabel = 1 } } } },
+                    new
+                    {
+                        type = "versions", id = "v2", attributes = new { versionNumber = 2, extension = new { data = new { revisionDisplayLabel = 2 } } },
+                        relationships = new { derivatives = new { data = new { id = Version2 } } },
+                    },
+                },
+            });
+            Write(root, $"modelderivative/v2/designdata/{Version2}/manifest", new
+            {
+                urn = Version2,
+                derivatives = new[] { new { outputType = "svf", children = new[] { new { role = "geometry", name = "3D", guid = "g-3d", children = new object[0] } } } },
+            });
+            var metadata = $"modelderivative/v2/designdata/{Version2}/metadata/g-3d";
+            Write(root, metadata + "/index.json", new
+            {
+                data = new { objects = new[] { new { objectid = 1, name = "Tower", objects = new[] { new { objectid = 2, name = "Beam" }, new { objectid = 3, name = "Slab" } } } } },
+            });
+            Write(root, metadata + "/properties", new
+            {
+                data = new { collection = new[] { new { objectid = 1, externalId = "e-tower" }, new { objectid = 2, externalId = "e-beam" }, new { objectid = 3, externalId = "e-slab" } } },
+            });
+            return root;
+        }
+
+        [Fact]
+        public void AVersionDiffReadsTheViewsObjectsAndTheirViewerIdsByVersion()
+        {
+            var signedIn = AdWebServicesBase.GetInstance().LoggedIn;
+            using (var cloud = new ConfigServer(Cloud(), new Uri("http://localhost:48174/")))
+            {
+                cloud.Start();
+                LightboxCore.ServiceEndpoint.Address = new Uri("http://localhost:48174/");
+                var server = BIM360ExternalDataTypeServer.GetBIM360ExternalDataTypeServer();
+                try
+                {
+                    List<BIMVersion> versions = null;
+                    AdWebServicesBase.GetInstance().LoggedIn = false;
+                    Assert.Equal(QueryResult.Unauthorized, BIM360ExternalDataTypeServer.GetAllVersionsForCloudCoordinationModel("b.p1", ItemId, ref versions));
+                    AdWebServicesBase.GetInstance().LoggedIn = true;
+                    Assert.Equal(QueryResult.NotFound, BIM360ExternalDataTypeServer.GetAllVersionsForCloudCoordinationModel("b.p1", "urn:other", ref versions));
+                    Assert.Equal(QueryResult.Succeeded, BIM360ExternalDataTypeServer.GetAllVersionsForCloudCoordinationModel("b.p1", ItemId, ref versions));
+                    Assert.Equal(new[] { 1, 2 }, versions.Select(v => v.DisplayVersion));
+
+                    // The changed objects' hierarchy comes from the view's object tree, each object with its outside id.
+                    var trees = server.ModelViewObjects.GetObjectHierarchy("b.p1", "US", ItemId, "2", "3D").Result;
+                    var root = Assert.Single(trees).Root;
+                    Assert.Equal("e-tower", root.Data.ExternalId);
+                    Assert.Equal(new[] { "e-beam", "e-slab" }, root.Children.Select(c => c.Data.ExternalId));
+                    Assert.Equal(3ul, root.Children[1].Data.LmvId);
+                    // A version without derivatives has no objects.
+                    Assert.Empty(server.ModelViewObjects.GetObjectHierarchy("b.p1", "US", ItemId, "1", "3D").Result);
+                }
+                finally
+                {
+                    AdWebServicesBase.GetInstance().LoggedIn = signedIn;
+                }
+            }
+
+            // Viewer ids of the changed objects are found once the host is idle: modified ones in the newer version, deleted ones in the previous one.
+            var link = new ExternalDataType(Guid.NewGuid(), BIM360ExternalDataTypeServer.Id, new Dictionary<string, string> { ["DataSource"] = "urn:diff-043" });
+            var linkServer = BIM360ExternalDataTypeServer.GetBIM360ExternalDataTypeServer();
+            linkServer.CollectChangedObjectsIdsMapping(link.DataSource, new Dictionary<string, ulong> { ["e-beam"] = 2 }, "1", new Dictionary<string, ulong> { ["e-wall"] = 9 });
+            Assert.Empty(linkServer.FindLmvIds(link, new[] { "e-beam" }));
+            Assert.True(linkServer.ProcessCollectedChangedObjectsIdsMapping());
+            Assert.False(linkServer.ProcessCollectedChangedObjectsIdsMapping());
+            Assert.Equal(2ul, linkServer.FindLmvIds(link, new[] { "e-beam", "e-wall" }).Single(p => p.Key == "e-beam").Value);
+            Assert.Equal(new[] { "e-wall" }, linkServer.FindLmvIds(link, new[] { "e-beam", "e-wall" }, "1").Keys);
+        }
+    }
+}
