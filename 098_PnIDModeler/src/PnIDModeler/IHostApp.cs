@@ -55,7 +55,7 @@ namespace PnIDModeler
         void invokeOpenProjectDialog(Boolean bOpenAssociatedProject);
 
         string GetAssociatedProjectName();
-        BitmapImage GetAssociatedProjectImage();
+        object GetAssociatedProjectImage();
 
         void ResetEntitlement();
         Boolean HasEntitlement();

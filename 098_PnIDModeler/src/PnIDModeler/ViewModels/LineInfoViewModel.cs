@@ -53,7 +53,7 @@ namespace PnIDModeler.ViewModels
         #region Private members
 
         private Row _LineRow;
-        private ListCollectionView _PartCollection;
+        private ICollectionView _PartCollection;
 
         #endregion
 

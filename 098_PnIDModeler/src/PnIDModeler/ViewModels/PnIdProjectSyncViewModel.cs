@@ -73,7 +73,7 @@ namespace PnIDModeler.ViewModels
                 // Null when no project is associated or no host app exists.
                 if (HasAssociatedProject && ClientApp.HostApp != null)
                 {
-                    return ClientApp.HostApp.GetAssociatedProjectImage();
+                    return ClientApp.HostApp.GetAssociatedProjectImage() as BitmapImage;
                 }
 
                 return null;

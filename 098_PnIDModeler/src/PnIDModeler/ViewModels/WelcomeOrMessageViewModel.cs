@@ -143,7 +143,7 @@ namespace PnIDModeler.ViewModels
             {
                 if (HasAssociatedProject && ClientApp.HostApp != null)
                 {
-                    return ClientApp.HostApp.GetAssociatedProjectImage();
+                    return ClientApp.HostApp.GetAssociatedProjectImage() as BitmapImage;
                 }
                 
                 return null;
