@@ -11,6 +11,10 @@
 //   GET  .../dm/hubs/H/projects                   the hub's projects
 //   GET  .../dm/hubs/H/projects/P/topFolders      the project's top folders
 //   GET  .../dm/projects/P/folders/F/contents     the folder's folders and items
+// and the gateway's notification service, when the file has its messaging settings ({"notification":{"subscribeKey","cipherKey",
+// "heartbeatInterval","presenceTimeout"}}):
+//   GET  .../notification/v2/channel/configuration               the messaging settings
+//   GET  .../notification/v2/projects/P/models/M/channel         the model's channel (one a model: "P.M")
 // A call without a bearer token answers 401; an unknown project, hub or folder 404.
 using System;
 using System.IO;
@@ -27,6 +31,7 @@ namespace CloudManagementService
     {
         private static readonly Regex s_hubRoute = new Regex(@"dm/hubs(?:/([^/]+)/projects(?:/([^/]+)/topFolders)?)?/?$");
         private static readonly Regex s_folderRoute = new Regex(@"dm/projects/([^/]+)/folders/([^/]+)/contents/?$");
+        private static readonly Regex s_notificationRoute = new Regex(@"notification/v2/(?:projects/([^/]+)/models/([^/]+)/channel|channel/configuration)/?$");
         private static readonly Regex s_route = new Regex(@"v1/(users|projects)(?:/([^/]+))?/?$");
         private readonly HttpListener m_listener = new HttpListener();
 
@@ -118,6 +123,13 @@ namespace CloudManagementService
                 return folder == null
                     ? (HttpStatusCode.NotFound, new JObject { ["message"] = "No such folder." })
                     : (HttpStatusCode.OK, new JObject { ["folders"] = folder["folders"] ?? new JArray(), ["folderItems"] = folder["items"] ?? new JArray() });
+            }
+            var notificationRoute = s_notificationRoute.Match(request.Url.AbsolutePath);
+            if (notificationRoute.Success)
+            {
+                return !(Data["notification"] is JObject notification) ? (HttpStatusCode.NotFound, new JObject { ["message"] = "No notification service." })
+                    : notificationRoute.Groups[1].Success ? (HttpStatusCode.OK, new JObject { ["channelId"] = $"{notificationRoute.Groups[1].Value}.{notificationRoute.Groups[2].Value}" })
+                    : (HttpStatusCode.OK, notification);
             }
             var route = s_route.Match(request.Url.AbsolutePath);
             if (!route.Success)
