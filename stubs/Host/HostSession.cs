@@ -26,8 +26,10 @@ namespace Host
         {
             Output = output;
             FormsDialogs.Install(output);
-            // A new host starts with its external services empty.
+            // A new host starts with its external services, failure definitions and updaters empty.
             Autodesk.Revit.DB.ExternalService.ExternalServiceRegistry.Reset();
+            FailureDefinition.Reset();
+            UpdaterRegistry.Reset();
             HostRibbon.Reset();
             LoadedAddIns.All.Clear();
             Application = new Application();
@@ -336,7 +338,10 @@ namespace Host
                 Application.RaiseDocumentClosing(ActiveUIDocument.Document);
                 UIApplication.ActiveUIDocument = null;
             }
-            UIApplication.RaiseApplicationClosing();
+            foreach (var failure in UIApplication.RaiseApplicationClosing())
+            {
+                Output.WriteLine($"application closing: a handler failed: {(failure.InnerException ?? failure).Message}");
+            }
             foreach (var (manifest, application) in Enumerable.Reverse(m_applications))
             {
                 try

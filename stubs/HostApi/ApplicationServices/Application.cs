@@ -247,12 +247,23 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<LinkedResourceOpeningEventArgs> LinkedResourceOpening;
         public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral;
         public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
+        public event EventHandler<FamilyLoadingIntoDocumentEventArgs> FamilyLoadingIntoDocument;
+        public event EventHandler<FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument;
+        /// <summary>Stand-in plumbing: raises the family-loading pair around a family's load into a document.</summary>
+        public void RaiseFamilyLoadingIntoDocument(Document document, string familyName) => FamilyLoadingIntoDocument?.Invoke(this, new FamilyLoadingIntoDocumentEventArgs(document, familyName));
+        public void RaiseFamilyLoadedIntoDocument(Document document, string familyName, ElementId originalFamilyId, ElementId newFamilyId) =>
+            FamilyLoadedIntoDocument?.Invoke(this, new FamilyLoadedIntoDocumentEventArgs(document, familyName, originalFamilyId, newFamilyId));
         /// <summary>The current user's data folder of the host.</summary>
         public string CurrentUsersDataFolderPath => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "HostUserData");
         /// <summary>Stand-in plumbing: raises DocumentClosed after a document has closed.</summary>
         public void RaiseDocumentClosed(int documentId) => DocumentClosed?.Invoke(this, new DocumentClosedEventArgs { DocumentId = documentId });
         /// <summary>Stand-in plumbing: raises the synchronize-with-central pair around a synchronization.</summary>
-        public void RaiseDocumentSynchronizingWithCentral(Document document) => DocumentSynchronizingWithCentral?.Invoke(this, new DocumentSynchronizingWithCentralEventArgs { Document = document });
+        public bool RaiseDocumentSynchronizingWithCentral(Document document)
+        {
+            var args = new DocumentSynchronizingWithCentralEventArgs { Document = document };
+            DocumentSynchronizingWithCentral?.Invoke(this, args);
+            return !args.IsCancelled();
+        }
         public void RaiseDocumentSynchronizedWithCentral(Document document) => DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs { Document = document });
         public event EventHandler<WorksharedOperationProgressChangedEventArgs> WorksharedOperationProgressChanged;
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;

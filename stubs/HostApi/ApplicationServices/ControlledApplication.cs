@@ -60,6 +60,8 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<LinkedResourceOpeningEventArgs> LinkedResourceOpening { add => m_application.LinkedResourceOpening += value; remove => m_application.LinkedResourceOpening -= value; }
         public event EventHandler<DocumentSynchronizingWithCentralEventArgs> DocumentSynchronizingWithCentral { add => m_application.DocumentSynchronizingWithCentral += value; remove => m_application.DocumentSynchronizingWithCentral -= value; }
         public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral { add => m_application.DocumentSynchronizedWithCentral += value; remove => m_application.DocumentSynchronizedWithCentral -= value; }
+        public event EventHandler<FamilyLoadingIntoDocumentEventArgs> FamilyLoadingIntoDocument { add => m_application.FamilyLoadingIntoDocument += value; remove => m_application.FamilyLoadingIntoDocument -= value; }
+        public event EventHandler<FamilyLoadedIntoDocumentEventArgs> FamilyLoadedIntoDocument { add => m_application.FamilyLoadedIntoDocument += value; remove => m_application.FamilyLoadedIntoDocument -= value; }
         public event EventHandler<WorksharedOperationProgressChangedEventArgs> WorksharedOperationProgressChanged { add => m_application.WorksharedOperationProgressChanged += value; remove => m_application.WorksharedOperationProgressChanged -= value; }
         public event EventHandler<DocumentOpeningEventArgs> DocumentOpening { add => m_application.DocumentOpening += value; remove => m_application.DocumentOpening -= value; }
     }

@@ -9,5 +9,6 @@ namespace Autodesk.Revit.ApplicationServices
         Structure,
         Architecture,
         LT,
+        Vasari,
     }
 }

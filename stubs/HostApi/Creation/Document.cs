@@ -26,5 +26,26 @@ namespace Autodesk.Revit.Creation
             m_document.AddElement(modelCurve);
             return modelCurve;
         }
+
+        /// <summary>An instance of the family type at the point; it takes the parameters its type declares (the stand-in's families have no definition).</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Autodesk.Revit.DB.Structure.StructuralType structuralType)
+        {
+            if (!m_document.IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not in a transaction.");
+            }
+            if (symbol == null || symbol.Document != m_document)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The family type is not in the document.");
+            }
+            var instance = new FamilyInstance(m_document) { Category = symbol.Category, Name = symbol.Name, Location = new LocationPoint(location) };
+            foreach (var parameter in symbol.ParameterStore)
+            {
+                instance.ParameterStore[parameter.Key] = parameter.Value;
+            }
+            instance.ParameterStore["TypeId"] = symbol.Id.Value;
+            m_document.AddElement(instance);
+            return instance;
+        }
     }
 }

@@ -92,5 +92,6 @@ namespace Autodesk.Revit.DB
         OST_StructConnectionPlates,
         OST_StructConnectionProfiles,
         OST_StructConnectionWelds,
+        OST_MechanicalEquipment,
     }
 }

@@ -158,7 +158,8 @@ namespace Autodesk.Revit.DB
             {
                 throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document is not workshared.");
             }
-            Application.RaiseDocumentSynchronizingWithCentral(this);
+            if (!Application.RaiseDocumentSynchronizingWithCentral(this))
+                throw new Autodesk.Revit.Exceptions.OperationCanceledException("An add-in cancelled the synchronization with central.");
             // Reload latest: the central model's change increments that this document has not yet synchronized reach it, and the steel add-in replays them.
             var steel = Steel.SteelModelManager.GetInstance().Callback;
             if (steel != null && ModelReader != null && System.IO.File.Exists(PathName))
@@ -309,10 +310,15 @@ namespace Autodesk.Revit.DB
                 PutBack(snapshot);
                 return;
             }
-            var added = m_elements.Keys.Where(id => !snapshot.ContainsKey(id)).Select(id => new ElementId(id)).ToList();
-            var deleted = snapshot.Keys.Where(id => !m_elements.ContainsKey(id)).Select(id => new ElementId(id)).ToList();
-            var modified = m_elements.Where(pair => snapshot.TryGetValue(pair.Key, out var before) && StateOf(before) != StateOf(pair.Value))
-                .Select(pair => pair.Value.Id).ToList();
+            List<ElementId> added = null, deleted = null, modified = null;
+            void Changes()
+            {
+                added = m_elements.Keys.Where(id => !snapshot.ContainsKey(id)).Select(id => new ElementId(id)).ToList();
+                deleted = snapshot.Keys.Where(id => !m_elements.ContainsKey(id)).Select(id => new ElementId(id)).ToList();
+                modified = m_elements.Where(pair => snapshot.TryGetValue(pair.Key, out var before) && StateOf(before) != StateOf(pair.Value))
+                    .Select(pair => pair.Value.Id).ToList();
+            }
+            Changes();
             if (added.Count + deleted.Count + modified.Count > 0)
             {
                 IsModified = true;
@@ -326,6 +332,8 @@ namespace Autodesk.Revit.DB
             {
                 Application?.WriteJournalComment($"an updater failed: {(e.InnerException ?? e).Message}", false);
             }
+            // What the updaters changed belongs to the transaction too.
+            Changes();
             try
             {
                 Application?.RaiseDocumentChanged(new Autodesk.Revit.DB.Events.DocumentChangedEventArgs(this, added, modified, deleted, m_transactionNames.Last()));

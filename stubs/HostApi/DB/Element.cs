@@ -123,7 +123,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The entity of the schema; one that is not valid when the element holds none.</summary>
         public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema)
         {
-            var key = DataStorage.EntityKey(schema.GUID);
+            var key = ExtensibleStorage.DataStorage.EntityKey(schema.GUID);
             if (!ParameterStore.ContainsKey(key))
             {
                 return new ExtensibleStorage.Entity();
@@ -138,7 +138,7 @@ namespace Autodesk.Revit.DB
 
         public void SetEntity(ExtensibleStorage.Entity entity)
         {
-            var key = DataStorage.EntityKey(entity.Schema.GUID);
+            var key = ExtensibleStorage.DataStorage.EntityKey(entity.Schema.GUID);
             ParameterStore[key] = entity.Schema.SchemaName;
             foreach (var pair in entity.Values)
             {

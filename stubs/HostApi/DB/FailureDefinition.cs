@@ -31,6 +31,15 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Stand-in plumbing: a new host starts with no failures registered.</summary>
+        public static void Reset()
+        {
+            lock (s_definitions)
+            {
+                s_definitions.Clear();
+            }
+        }
+
         /// <summary>Stand-in plumbing: the registered failure of the id, else null.</summary>
         public static FailureDefinition Find(FailureDefinitionId id)
         {

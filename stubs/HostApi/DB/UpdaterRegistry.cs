@@ -27,6 +27,13 @@ namespace Autodesk.Revit.DB
             s_triggers.RemoveAll(t => t.Item1.Equals(id));
         }
 
+        /// <summary>Stand-in plumbing: a new host starts with no updaters.</summary>
+        public static void Reset()
+        {
+            s_updaters.Clear();
+            s_triggers.Clear();
+        }
+
         /// <summary>Stand-in plumbing: runs each updater whose triggers match the changed elements (the host does this before a transaction commits).</summary>
         public static void RunUpdaters(Document document, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted)
         {

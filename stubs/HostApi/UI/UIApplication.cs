@@ -28,9 +28,37 @@ namespace Autodesk.Revit.UI
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged;
         public event System.EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs> ApplicationClosing;
+        public event System.EventHandler<Autodesk.Revit.UI.Events.TransferringProjectStandardsEventArgs> TransferringProjectStandards;
+        public event System.EventHandler<Autodesk.Revit.UI.Events.TransferredProjectStandardsEventArgs> TransferredProjectStandards;
 
-        /// <summary>Stand-in plumbing: the host raises it as it closes, before its add-ins shut down.</summary>
-        public void RaiseApplicationClosing() => ApplicationClosing?.Invoke(this, new Autodesk.Revit.UI.Events.ApplicationClosingEventArgs());
+        /// <summary>Stand-in plumbing: the Transfer Project Standards dialog from a source document into a target; the add-ins offer their items and
+        /// the dialog answers with its default, every item checked; returns the items transferred.</summary>
+        public System.Collections.Generic.IDictionary<System.Guid, string> TransferProjectStandards(Autodesk.Revit.DB.Document source, Autodesk.Revit.DB.Document target)
+        {
+            var offering = new Autodesk.Revit.UI.Events.TransferringProjectStandardsEventArgs(source, target);
+            TransferringProjectStandards?.Invoke(this, offering);
+            var chosen = new System.Collections.Generic.Dictionary<System.Guid, string>(offering.GetExternalItems());
+            TransferredProjectStandards?.Invoke(this, new Autodesk.Revit.UI.Events.TransferredProjectStandardsEventArgs(source, target, chosen));
+            return chosen;
+        }
+
+        /// <summary>Stand-in plumbing: the host raises it as it closes, before its add-ins shut down; each handler runs on its own, and what a failing one threw is returned (the host goes on).</summary>
+        public IList<System.Exception> RaiseApplicationClosing()
+        {
+            var failures = new List<System.Exception>();
+            foreach (System.EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs> handler in ApplicationClosing?.GetInvocationList() ?? new System.Delegate[0])
+            {
+                try
+                {
+                    handler(this, new Autodesk.Revit.UI.Events.ApplicationClosingEventArgs());
+                }
+                catch (System.Exception e)
+                {
+                    failures.Add(e);
+                }
+            }
+            return failures;
+        }
 
         /// <summary>Stand-in plumbing: whether the host runs as a viewer, where models can't be changed.</summary>
         public bool IsViewerModeActive { get; set; }

@@ -39,6 +39,8 @@ namespace Autodesk.Revit.UI
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => m_uiApplication.DockableFrameVisibilityChanged += value; remove => m_uiApplication.DockableFrameVisibilityChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.DockableFrameFocusChangedEventArgs> DockableFrameFocusChanged { add => m_uiApplication.DockableFrameFocusChanged += value; remove => m_uiApplication.DockableFrameFocusChanged -= value; }
         public event System.EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs> ApplicationClosing { add => m_uiApplication.ApplicationClosing += value; remove => m_uiApplication.ApplicationClosing -= value; }
+        public event System.EventHandler<Autodesk.Revit.UI.Events.TransferringProjectStandardsEventArgs> TransferringProjectStandards { add => m_uiApplication.TransferringProjectStandards += value; remove => m_uiApplication.TransferringProjectStandards -= value; }
+        public event System.EventHandler<Autodesk.Revit.UI.Events.TransferredProjectStandardsEventArgs> TransferredProjectStandards { add => m_uiApplication.TransferredProjectStandards += value; remove => m_uiApplication.TransferredProjectStandards -= value; }
 
         public event System.EventHandler<Autodesk.Revit.UI.Events.SelectionChangedEventArgs> SelectionChanged { add => m_uiApplication.SelectionChanged += value; remove => m_uiApplication.SelectionChanged -= value; }
 

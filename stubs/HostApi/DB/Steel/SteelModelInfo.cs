@@ -95,11 +95,11 @@ namespace Autodesk.Revit.DB.Steel
         private Element Storage(bool create)
         {
             foreach (var element in m_document.AllElements)
-                if (element is DataStorage && element.Name == StorageName)
+                if (element is Autodesk.Revit.DB.ExtensibleStorage.DataStorage && element.Name == StorageName)
                     return element;
             if (!create)
                 return null;
-            var storage = DataStorage.Create(m_document);
+            var storage = Autodesk.Revit.DB.ExtensibleStorage.DataStorage.Create(m_document);
             storage.Name = StorageName;
             return storage;
         }

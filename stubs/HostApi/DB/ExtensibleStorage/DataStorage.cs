@@ -2,7 +2,7 @@
 // parameters named after its schema's GUID (one for the entity, one a field), so it survives the model file.
 using System;
 
-namespace Autodesk.Revit.DB
+namespace Autodesk.Revit.DB.ExtensibleStorage
 {
     public class DataStorage : Element
     {
