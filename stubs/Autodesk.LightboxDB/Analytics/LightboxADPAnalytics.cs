@@ -1,7 +1,7 @@
 // Stand-in for the coordination-model change library: its usage analytics. No analytics service is reached: each
 // collected waypoint, with its attributes, goes to the analytics log at once.
 using System.Collections.Generic;
-using Autodesk.LightboxDB.Analytics.GA;
+using System.Linq;
 using Autodesk.LightboxDB.Analytics.Logging;
 
 namespace Autodesk.LightboxDB.Analytics
@@ -12,7 +12,8 @@ namespace Autodesk.LightboxDB.Analytics
 
         public void CollectADPData(string waypoint, Dictionary<string, string> attributes, bool send)
         {
-            AnalyticsLogger.Log(new AnalyticsEvent(waypoint, attributes));
+            var pairs = (attributes ?? new Dictionary<string, string>()).Select(pair => pair.Key + "=" + pair.Value);
+            AnalyticsLogger.Log($"{waypoint}: {string.Join("; ", pairs)}");
         }
     }
 }
