@@ -51,8 +51,8 @@ namespace Tests
             return doc;
         }
 
-        private static FilerObjectT Steel<FilerObjectT>(Document doc, long id) where FilerObjectT : class =>
-            Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetASObject(doc, SteelElementProperties.GetExternalId(doc, new ElementId(id))) as FilerObjectT;
+        private static T Steel<T>(Document doc, long id) where T : class =>
+            Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetASObject(doc, SteelElementProperties.GetExternalId(doc, new ElementId(id))) as T;
 
         [Fact]
         public void TheStartRegistersTheEditBlockTheAssemblyCommandAndTheThreeServersAndMapsTheModelsUnits()
