@@ -246,5 +246,53 @@ namespace Tests
             Assert.Equal(2ul, linkServer.FindLmvIds(link, new[] { "e-beam", "e-wall" }).Single(p => p.Key == "e-beam").Value);
             Assert.Equal(new[] { "e-wall" }, linkServer.FindLmvIds(link, new[] { "e-beam", "e-wall" }, "1").Keys);
         }
+
+        [Fact]
+        public void ThePreviousVersionsDerivativeFilesAreDownloadedForItsDeletedObjects()
+        {
+            const string version = "dXJuOnR3LTE_dmVyc2lvbj0x";
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloud043-" + Guid.NewGuid().ToString("N"))).FullName;
+            var designData = $"modelderivative/v2/designdata/{version}/manifest";
+            Write(root, designData + "/index.json", new
+            {
+                urn = "urn:base",
+                derivatives = new[] { new { outputType = "svf", children = new object[] { new { role = "resource", urn = "urn:base/out/a/0.pdb" },
+                    new { role = "geometry", name = "3D", guid = "g-3d", children = new[] { new { role = "graphics", urn = "urn:base/out/a/0.svf" } } } } } },
+            });
+            // The view's svf is a package whose manifest lists its assets; embedded ones are not downloaded.
+            var svf = new MemoryStream();
+            using (var zip = new System.IO.Compression.ZipArchive(svf, System.IO.Compression.ZipArchiveMode.Create, true))
+            using (var writer = new StreamWriter(zip.CreateEntry("manifest.json").Open()))
+            {
+                writer.Write(JsonConvert.SerializeObject(new { assets = new[] { new { URI = "0.pf" }, new { URI = "embed:/0.json" } } }));
+            }
+            Directory.CreateDirectory(Path.Combine(root, designData, "urn:base/out/a"));
+            File.WriteAllBytes(Path.Combine(root, designData, "urn:base/out/a/0.svf"), svf.ToArray());
+            File.WriteAllText(Path.Combine(root, designData, "urn:base/out/a/0.pf"), "fragments");
+            var target = Path.Combine(root, "download");
+            using (var cloud = new ConfigServer(root, new Uri("http://localhost:48175/")))
+            {
+                cloud.Start();
+                LightboxCore.ServiceEndpoint.Address = new Uri("http://localhost:48175/");
+                var downloads = new Autodesk.LightboxUI.DerivativesMultithreadedDownloadManager();
+                var (downloaded, svfPath) = downloads.DownloadSvfAssetsAsync(target, version, "3D", "US").Result;
+                Assert.True(downloaded);
+                Assert.Equal(Path.Combine(target, version, "out", "a", "0.svf"), svfPath);
+                Assert.Equal("fragments", File.ReadAllText(Path.Combine(target, version, "out", "a", "0.pf")));
+                Assert.True(File.Exists(Path.Combine(target, version, "manifest.json")));
+                // A view the manifest lacks downloads nothing.
+                Assert.False(new Autodesk.LightboxUI.DerivativesMultithreadedDownloadManager().DownloadSvfAssetsAsync(target, version, "Plan", "US").Result.Item1);
+            }
+
+            // Its folder is kept for the item's version until the link server has drawn it.
+            var server = BIM360ExternalDataTypeServer.GetBIM360ExternalDataTypeServer();
+            Assert.Null(server.GetLocalPathToModelViewVersionFromCache(ItemId, "1"));
+            server.AddLocalPathToModelViewVersionInCache(ItemId, "1", Path.Combine(target, version), root);
+            server.AddLocalPathToModelViewVersionInCache(ItemId, "0", Path.GetTempPath(), root);
+            Assert.Equal(Path.Combine(target, version), server.GetLocalPathToModelViewVersionFromCache(ItemId, "1"));
+            Assert.Null(server.GetLocalPathToModelViewVersionFromCache(ItemId, "0"));
+            Assert.True(server.CreateOrUpdateDrawingsForLocalSvfFiles());
+            Assert.False(server.CreateOrUpdateDrawingsForLocalSvfFiles());
+        }
     }
 }
