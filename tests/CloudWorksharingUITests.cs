@@ -186,20 +186,53 @@ namespace Tests
         [Fact]
         public void TheLinkErrorsServerServesWhileACloudModelsViewIsActive()
         {
-            WithPart((session, output) =>
+            Guid project = Guid.NewGuid(), other = Guid.NewGuid(), tower = Guid.NewGuid(), annex = Guid.NewGuid();
+            var models = new Uri("http://localhost:48118/");
+            var config = CloudConfigurationTests.Config();
+            config["rcm"]["regions"][0]["endpoints"]["mgmt"] = new JObject { ["scheme"] = Gateway.Scheme, ["host"] = Gateway.Host, ["port"] = Gateway.Port };
+            config["rcm"]["regions"][0]["endpoints"]["model"] = new JObject { ["scheme"] = models.Scheme, ["host"] = models.Host, ["port"] = models.Port };
+            var management = JObject.FromObject(new { projects = new[] { new { id = project, name = "Tower", version = 24 }, new { id = other, name = "Depot", version = 24 } } });
+            using (var modelServer = new CloudModelService.ModelServer(JObject.FromObject(new { models = new[] {
+                new { projectGuid = project, modelGuid = tower, name = "Tower", version = 5, lastTimeModified = "2026-01-02T03:04:05", lastUserEdited = "ana" },
+                new { projectGuid = other, modelGuid = annex, name = "Annex", version = 3, lastTimeModified = "2026-01-02T03:04:05", lastUserEdited = "ben" } } }), models))
             {
-                var service = ExternalServiceRegistry.GetService(BuiltInExternalServices.ExternalResourceUIService);
-                var cloud = session.Open(CloudModel("Tower", Guid.NewGuid(), Guid.NewGuid())).Document;
-                session.UIApplication.RaiseViewActivated(null, cloud.AllElements.OfType<View>().Single());
-                var server = (IExternalResourceUIServer)service.GetServer(new Guid("8B62DA07-5508-41AC-8A06-FF5CE9836F56"));
-                // It shows the errors of the document management part's link server.
-                Assert.Equal(session.Application.GetExtendedApiService<Autodesk.Revit.CloudWorksharing.DocumentManagement.ICloudWorksharingDocumentManagementService>().A360ResourceServerId,
-                    server.GetDBServerId());
+                modelServer.Start();
+                WithPart((session, output) =>
+                {
+                    var service = ExternalServiceRegistry.GetService(BuiltInExternalServices.ExternalResourceUIService);
+                    var model = CloudModel("Tower", project, tower);
+                    ((JArray)model["elements"]).Add(JObject.FromObject(new
+                    {
+                        id = 10, @class = "RevitLinkType", name = "Annex",
+                        parameters = new { LinkServerId = "D2C3617D-7A16-45BC-B395-44897852F485", LinkReference = $"LinkedModelRegion=US;LinkedModelProjectId={other};LinkedModelModelId={annex}", LinkLoaded = 1 },
+                    }));
+                    var cloud = session.Open(model).Document;
+                    session.UIApplication.RaiseViewActivated(null, cloud.AllElements.OfType<View>().Single());
+                    var server = (IExternalResourceUIServer)service.GetServer(new Guid("8B62DA07-5508-41AC-8A06-FF5CE9836F56"));
+                    // It shows the errors of the document management part's link server: a link into another project is refused.
+                    Assert.Equal(session.Application.GetExtendedApiService<Autodesk.Revit.CloudWorksharing.DocumentManagement.ICloudWorksharingDocumentManagementService>().A360ResourceServerId,
+                        server.GetDBServerId());
+                    ManageSSO.UserId = "user-1";
+                    ManageSSO.AccessToken = "token-1";
+                    AdWebServicesBase.GetInstance().LoggedIn = true;
+                    var console = Console.Out;
+                    var shown = new StringWriter();
+                    Console.SetOut(shown);
+                    try
+                    {
+                        Assert.Equal("Annex: Failure", session.Run("RELOAD_LINKS"));
+                    }
+                    finally
+                    {
+                        Console.SetOut(console);
+                    }
+                    Assert.Contains("[TaskDialog] " + Autodesk.Revit.CloudWorksharing.UI.Properties.Resources.InvalidLinkTitle + ": ", shown.ToString());
 
-                var local = session.Open(TestHost.Model(new JObject { ["class"] = "View", ["name"] = "Level 1" })).Document;
-                session.UIApplication.RaiseViewActivated(null, local.AllElements.OfType<View>().Single());
-                Assert.Empty(service.GetRegisteredServerIds());
-            });
+                    var local = session.Open(TestHost.Model(new JObject { ["class"] = "View", ["name"] = "Level 1" })).Document;
+                    session.UIApplication.RaiseViewActivated(null, local.AllElements.OfType<View>().Single());
+                    Assert.Empty(service.GetRegisteredServerIds());
+                }, config, management);
+            }
         }
 
         [Fact]

@@ -70,7 +70,14 @@ namespace Host
                     continue;
                 }
                 var path = content.GetLinkDataPath();
-                // The failures the host's own servers kept are reported with the load.
+                // The UI servers of the link's server are handed the load, to show the user the failures it kept.
+                var uiService = ExternalServiceRegistry.GetService(BuiltInExternalServices.ExternalResourceUIService);
+                foreach (var uiServer in uiService.GetRegisteredServerIds().Select(uiService.GetServer).OfType<Autodesk.Revit.UI.IExternalResourceUIServer>()
+                    .Where(ui => ui.GetDBServerId() == reference.ServerId).ToList())
+                {
+                    uiServer.HandleLoadResourceResults(session.ActiveUIDocument.Document, new List<ExternalResourceLoadData> { new ExternalResourceLoadData() });
+                }
+                // The failures the host's own servers kept (and no UI server took) are reported with the load.
                 var failures = (server as IExternalResourceServerInternal)?.GetAndClearAllExceptions().Select(e => e.GetType().Name) ?? Enumerable.Empty<string>();
                 results.Add($"{type.Name}: {content.LoadStatus}" + (path == null ? string.Empty : " from " + ModelPathUtils.ConvertModelPathToUserVisiblePath(path))
                     + string.Concat(failures.Select(failure => ": " + failure)));
