@@ -65,13 +65,15 @@ namespace Tests
                 Assert.Equal("executed", session.Run(HighlightCounterparts));
                 Assert.Equal(new long[] { 3, 4 }, LightboxClientManagerProxy.GetInstance().GetHighlightedReferences(document).Select(r => r.ElementId.Value).OrderBy(v => v));
                 Assert.True(TemporaryElementGraphicsOverrides.HasAnyTemporaryGraphicsOverridesWithSelectionColor(document));
+                // A new selection while no changes pane is shown takes the highlight off.
+                session.Run("SELECT:2");
+                Assert.False(TemporaryElementGraphicsOverrides.HasAnyTemporaryGraphicsOverridesWithSelectionColor(document));
 
                 Assert.Equal("executed", session.Run(RemoveAssociation));
                 var saved = session.Save();
                 Assert.Null(Associated(saved, 2));
                 Assert.Null(Associated(saved, 3));
                 Assert.Null(Associated(saved, 4));
-                Assert.False(TemporaryElementGraphicsOverrides.HasAnyTemporaryGraphicsOverridesWithSelectionColor(document));
                 // With the associations gone, neither command is offered for the element.
                 Assert.Equal("disabled", session.Run(HighlightCounterparts));
                 Assert.Equal("disabled", session.Run(RemoveAssociation));
@@ -114,6 +116,47 @@ namespace Tests
                 var saved = session.Save();
                 Assert.Null(Associated(saved, 2));
                 Assert.Null(Associated(saved, 5));
+            }
+        }
+
+        private static IEnumerable<long> Counterparts(Document document, long id)
+        {
+            IList<Reference> local = new List<Reference>();
+            var external = new Dictionary<ElementId, HashSet<string>>();
+            RevitAssociationsHelper.GetValidCounterpartsForElement(document, new Reference(document.GetElement(new ElementId(id))), ref local, ref external);
+            return local.Select(r => r.ElementId.Value).OrderBy(v => v);
+        }
+
+        [Fact]
+        public void TheDebugRibbonsManyToManyAssociationsAreMadeEditedAndRemoved()
+        {
+            using (var session = TestHost.Start(new StringWriter(), "Autodesk.LightboxUI"))
+            {
+                var model = Frame();
+                ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 5, @class = "Element", category = "OST_StructuralColumns", name = "Column 2" }));
+                var document = session.Open(model).Document;
+                var selection = session.ActiveUIDocument.Selection;
+                void Click(Autodesk.Revit.UI.IExternalCommand command, params long[] picks)
+                {
+                    selection.PickedElementIds = picks.Select(id => new ElementId(id)).ToList();
+                    var message = string.Empty;
+                    command.Execute(new Autodesk.Revit.UI.ExternalCommandData(session.UIApplication), ref message, new ElementSet());
+                }
+                // The physical column and wall with the analytical column.
+                Click(new Autodesk.LightboxUI.AddMMAssociationCmd(), 2, 3, 4);
+                Assert.Equal(new long[] { 3, 4 }, Counterparts(document, 2));
+                // The second column joins the first column's side.
+                Click(new Autodesk.LightboxUI.AddElementsToMMAssocCmd(), 3, 5);
+                Assert.Equal(new long[] { 3, 4, 5 }, Counterparts(document, 2));
+                Assert.Equal(new long[] { 2 }, Counterparts(document, 5));
+                // The first column leaves the analytical column's association.
+                Click(new Autodesk.LightboxUI.RemoveElementsFromMMAssocCmd(), 2, 3);
+                Assert.Equal(new long[] { 4, 5 }, Counterparts(document, 2));
+                Assert.Empty(Counterparts(document, 3));
+                // All of the analytical column's associations go.
+                Click(new Autodesk.LightboxUI.RemoveMMAssociationCmd(), 2);
+                Assert.Empty(Counterparts(document, 2));
+                Assert.Empty(Counterparts(document, 5));
             }
         }
 

@@ -26,7 +26,17 @@ namespace Autodesk.Revit.UI.Selection
         private int m_picked;
 
         /// <summary>Stand-in plumbing: the elements the user picks when a command asks; with none, the selected ones.</summary>
-        public IList<ElementId> PickedElementIds { get; set; } = new List<ElementId>();
+        public IList<ElementId> PickedElementIds
+        {
+            get => m_pickedElementIds;
+            set
+            {
+                m_pickedElementIds = value;
+                m_picked = 0;
+            }
+        }
+
+        private IList<ElementId> m_pickedElementIds = new List<ElementId>();
 
         private List<Element> PickSource() => (PickedElementIds.Count > 0 ? PickedElementIds : GetElementIds()).Select(m_document.GetElement).Where(e => e != null).ToList();
 
