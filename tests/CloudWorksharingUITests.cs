@@ -180,6 +180,13 @@ namespace Tests
 
                 teammate.SetPresenceState().Channels(new[] { $"{project}.{model}" }).State(new Dictionary<string, object> { { "swc", "False" } }).Execute(new PNSetStateResultExt((r, s) => { }));
                 IdleUntil(session, () => session.UIApplication.WorksharingActivity.SyncingUsernames.Count == 0);
+
+                // The service tells the channel has expired: the model's observer is dropped until the model's view is activated again.
+                PubnubNetwork.Publish(origin, "sub-key", $"{project}.{model}", "{\"Message\":[],\"ChannelStatus\":[\"expired\"]}");
+                IdleUntil(session, () => output.ToString().Contains($"Channel for urn:{model} becomes unavailable."));
+                session.UIApplication.RaiseViewActivated(null, document.AllElements.OfType<View>().Single());
+                teammate.SetPresenceState().Channels(new[] { $"{project}.{model}" }).State(new Dictionary<string, object> { { "swc", "True" } }).Execute(new PNSetStateResultExt((r, s) => { }));
+                IdleUntil(session, () => session.UIApplication.WorksharingActivity.SyncingUsernames.Count == 1);
             }, config, gateway);
         }
 
@@ -303,6 +310,21 @@ namespace Tests
                 Assert.StartsWith("failed: ", session.Run("ID_VIEWS_FOR_A360"));
                 Assert.False(document.IsModifiable);
             });
+        }
+
+        [Fact]
+        public void TheSelectorsNewSetDropsMissingViewsAndTakesTheDefaultNameWhenGivenNone()
+        {
+            using (var session = TestHost.Start(new StringWriter()))
+            {
+                var view = session.Open(TestHost.Model(new JObject { ["class"] = "View", ["name"] = "Level 1" })).Document.AllElements.OfType<View>().Single();
+                var upgraded = Autodesk.Revit.CloudWorksharing.UI.ExportViewSelector.ExportViewSelectorDlgInitialData.CreateWithNewSet(null, new List<View> { null, view }, "Upgraded");
+                Assert.Equal(new[] { view }, upgraded.NewSetViews);
+                Assert.Empty(upgraded.IncludedViewSheetSetIds);
+                Assert.Equal("Upgraded", upgraded.DefaultViewSetName);
+                Assert.Equal(Autodesk.Revit.CloudWorksharing.UI.Properties.Resources.STR_DefaultSetName,
+                    Autodesk.Revit.CloudWorksharing.UI.ExportViewSelector.ExportViewSelectorDlgInitialData.CreateWithNewSet(new ElementId[0], null, "").DefaultViewSetName);
+            }
         }
 
         [Fact]
