@@ -153,10 +153,18 @@ namespace Tests
                 Click(new Autodesk.LightboxUI.RemoveElementsFromMMAssocCmd(), 2, 3);
                 Assert.Equal(new long[] { 4, 5 }, Counterparts(document, 2));
                 Assert.Empty(Counterparts(document, 3));
+                // A deleted element's associations go with it (the part's association updater).
+                using (var transaction = new Transaction(document, "Delete"))
+                {
+                    transaction.Start();
+                    document.Delete(new ElementId(5));
+                    transaction.Commit();
+                }
+                Assert.Equal(new long[] { 4 }, Counterparts(document, 2));
                 // All of the analytical column's associations go.
                 Click(new Autodesk.LightboxUI.RemoveMMAssociationCmd(), 2);
                 Assert.Empty(Counterparts(document, 2));
-                Assert.Empty(Counterparts(document, 5));
+                Assert.Empty(Counterparts(document, 4));
             }
         }
 

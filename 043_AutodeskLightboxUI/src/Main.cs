@@ -148,8 +148,6 @@ namespace Autodesk.LightboxUI
             // the list.
             _commands.Add(new ChangesReviewCmd(application, _disableCloudInDoDEnv));
 
-            RegisterChangesReviewPane(application);
-
             application.ThemeChanged += ThemeChanged;
 
             RegisterAdWebServiceObserver();
@@ -162,6 +160,9 @@ namespace Autodesk.LightboxUI
             {
                 DBConfigurationHelper.Instance.Initialize();
             }
+
+            // Last, as nothing above needs it: where WPF is absent the start ends at its page.
+            RegisterChangesReviewPane(application);
 
             return Result.Succeeded;
         }
