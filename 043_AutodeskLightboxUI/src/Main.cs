@@ -161,6 +161,9 @@ namespace Autodesk.LightboxUI
                 DBConfigurationHelper.Instance.Initialize();
             }
 
+            // Registers this instance for the UIProxy callbacks such as ChangesCalculationFinished
+            // and ExecuteDynamoScripts.
+            Autodesk.LightboxDB.LightboxClientManager.GetInstance().UIProxy = this;
             // Last, as nothing above needs it: where WPF is absent the start ends at its page.
             RegisterChangesReviewPane(application);
 
@@ -177,10 +180,6 @@ namespace Autodesk.LightboxUI
             // both must exist before the pane is registered with them.
             _changesReviewView = new ChangesReviewPanePage(application.ControlledApplication.Language);
             _changesReviewController = new ChangesReviewController(_changesReviewView);
-
-            // Registers this instance for the UIProxy callbacks such as ChangesCalculationFinished
-            // and ExecuteDynamoScripts.
-            Autodesk.LightboxDB.LightboxClientManager.GetInstance().UIProxy = this;
             ChangesReviewDockablePaneHelper.GetInstance().RegisterChangesReviewDockablePane(application, _changesReviewController, _changesReviewView);
         }
 
