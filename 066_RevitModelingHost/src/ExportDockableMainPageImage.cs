@@ -7,6 +7,7 @@ using System.Windows;
 
 using System.Windows.Forms;
 using PnIDModeler;
+using PnIDModeler.Views;
 
 namespace RevitModelingHost
 {

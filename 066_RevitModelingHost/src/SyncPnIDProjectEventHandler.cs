@@ -8,6 +8,7 @@ using PnIDModeler.Models;
 
 using RevitModelingHost.RevitHelpers;
 using RevitModelingHost.ViewModels;
+using UserInterfaceUtility.Framework.APIHandlers;
 using System;
 using System.Windows;
 using PnIDModeler.Views;

@@ -44,6 +44,11 @@ namespace RevitModelingHost.Views
             }
         }
 
+        private void OnHelpClick(object sender, RoutedEventArgs e)
+        {
+            OnContextHelp();
+        }
+
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = true;

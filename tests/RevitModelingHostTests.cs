@@ -1,0 +1,365 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PnIdPart = Autodesk.ProcessPower.P360.Data.PnIdPart;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.UI;
+using Host;
+using Newtonsoft.Json.Linq;
+using PnIDModeler;
+using PnIDModeler.Models;
+using PnIDModeler.ViewModels;
+using RevitModelingHost;
+using RevitModelingHost.RevitHelpers;
+using RevitModelingHost.ViewModels;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The P&amp;ID modeler's host add-in (part 066). Mono has no WPF: its start registers the pane (a WPF page) first and stops
+    /// there. So the start is also run as a host does whose session registered the pane already (the add-in skips it then):
+    /// everything else registers, and the jobs run from there up to the pane's page or a dialog.
+    /// </summary>
+    public class RevitModelingHostTests
+    {
+        private const string Manifest = "RevitModelingHost";
+
+        /// <summary>A pane registered under the modeler's id before the add-in starts, showing nothing.</summary>
+        private sealed class RegisteredPane : IDockablePaneProvider
+        {
+            public void SetupDockablePane(DockablePaneProviderData data) => data.VisibleByDefault = false;
+        }
+
+        private static HostSession StartWithPane(StringWriter output)
+        {
+            var session = new HostSession(output);
+            session.UIApplication.RegisterDockablePane(new DockablePaneId(DockableWindowUtils._Id), "P&ID", new RegisteredPane());
+            session.LoadAddIns(HostSession.AddInsFolder, m => Path.GetFileNameWithoutExtension(m.File) == Manifest);
+            return session;
+        }
+
+        private static JObject E(long id, string cls, string category, string name, object parameters = null)
+        {
+            var element = JObject.FromObject(new { id, @class = cls, category, name, parameters = parameters ?? new { } });
+            if (category == null)
+                element.Remove("category");
+            return element;
+        }
+
+        /// <summary>A gate valve family with a type, a pipe type and a piping system type, a level and a placed valve.</summary>
+        private static JObject Plant() => TestHost.Model(
+            E(10, "Family", "OST_PipeAccessory", "Gate Valve"),
+            E(11, "FamilySymbol", "OST_PipeAccessory", "GV 50", new { Family = "10", Mark = "" }),
+            E(30, "ElementType", "OST_PipeCurves", "Standard", new { Mark = "" }),
+            E(31, "ElementType", "OST_PipingSystem", "Hot Water"),
+            E(40, "Level", null, "Level 1"),
+            E(20, "FamilyInstance", "OST_PipeAccessory", "GV 50", new { TypeId = 11, Mark = "V-1" }));
+
+        private static PartInfoViewModel Part(string id, string line, string pnidClass, PartRowType type, params (string, object)[] properties)
+        {
+            var row = new PnIdPart { Id = id };
+            row.Properties["PnPClassName"] = pnidClass;
+            foreach (var (name, value) in properties)
+                row.Properties[name] = value;
+            return new PartInfoViewModel(line, row, type, 0, PartInfoViewModel.PartEndType.Inline, false, false);
+        }
+
+        private static void InTransaction(Document doc, Action action)
+        {
+            using (var transaction = new Transaction(doc, "Test"))
+            {
+                transaction.Start();
+                action();
+                transaction.Commit();
+            }
+        }
+
+        private static void MapSettings(Document doc) => InTransaction(doc, () =>
+        {
+            PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField, new Dictionary<string, string> { ["GateValve"] = "11" });
+            PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PipeMappingField, new Dictionary<string, string> { ["Pipe"] = "30" });
+            PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.SystemMappingField, new Dictionary<string, string> { ["HW"] = "31" });
+            PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PropertyMappingField, new Dictionary<string, string> { ["Tag"] = "Mark" });
+        });
+
+        [Fact]
+        public void StartStopsAtThePanesPage()
+        {
+            var output = new StringWriter();
+            using (var session = TestHost.Start(output, Manifest))
+            {
+                Assert.Contains("RevitModelingHost.RevitPnIDIteropRibbonPanel failed to start", output.ToString());
+                Assert.Null(session.UIApplication.GetBinding(RevitCommandId.LookupCommandId("ID_MEP_PNID_MODELER")));
+                Assert.Contains("add-in ExportDockableMainPageXml: command RevitModelingHost.ExportDockableMainPageXml", output.ToString());
+            }
+        }
+
+        [Fact]
+        public void StartRegistersCommandsUpdatersAndFailuresThenShutdownRemovesThem()
+        {
+            var output = new StringWriter();
+            UpdaterId pipes;
+            using (var session = StartWithPane(output))
+            {
+                var text = output.ToString();
+                Assert.Contains("RevitPnIDIteropRibbonPanel started, Succeeded", text);
+                foreach (var command in new[] { "ID_MEP_PNID_MODELER", "ID_MEP_PNID_SETTINGS", "ID_DEBUG_EXPORT_PNID_VIEWER" })
+                    Assert.Contains("binds command " + command, text);
+                pipes = new PipePropertyUpdater(session.UIControlledApplication.ActiveAddInId).GetUpdaterId();
+                Assert.True(UpdaterRegistry.IsUpdaterRegistered(pipes));
+                Assert.True(UpdaterRegistry.IsUpdaterRegistered(new AccessoryAndEquipmentPropertyUpdater(session.UIControlledApplication.ActiveAddInId).GetUpdaterId()));
+                Assert.Equal(FailureSeverity.Warning, FailureDefinition.Find(GlobalInfo.SchemaLostWarningId).Severity);
+                Assert.NotNull(FailureDefinition.Find(GlobalInfo.MiniWarningId));
+                Assert.IsType<RevitHostApp>(ClientApp.HostApp);
+            }
+            Assert.False(UpdaterRegistry.IsUpdaterRegistered(pipes));
+        }
+
+        /// <summary>The host's entitlement server of a test: entitled or not.</summary>
+        private sealed class Entitlement : Autodesk.Revit.DB.ExternalService.IEntitlementExternalServer
+        {
+            private readonly bool m_entitled;
+            public Entitlement(bool entitled) => m_entitled = entitled;
+            public Guid GetServerId() => new Guid("0660C0DE-0000-4000-8000-000000000066");
+            public Autodesk.Revit.DB.ExternalService.ExternalServiceId GetServiceId() => Autodesk.Revit.DB.ExternalService.ExternalServices.BuiltInExternalServices.EntitlementExternalService;
+            public string GetName() => "Test entitlement";
+            public string GetVendorId() => "TEST";
+            public string GetDescription() => GetName();
+            public bool HasCloudModelEntitlement(bool allowThrow) => m_entitled;
+            public bool HasWorksharedCloudModelEntitlement(bool allowThrow) => m_entitled;
+        }
+
+        [Fact]
+        public void ModelerCommandNeedsASignInAndTheEntitlement()
+        {
+            var output = new StringWriter();
+            var sso = Autodesk.Revit.AdWebServicesBase.GetInstance();
+            sso.SignIn(false);
+            try
+            {
+                using (var session = StartWithPane(output))
+                {
+                    var doc = session.Open(Plant()).Document;
+                    // Signed out, the sign-in dialog is answered as cancelled: the document opens no project.
+                    Assert.Equal("executed", session.Run("ID_MEP_PNID_MODELER"));
+                    Assert.Null(PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode()));
+                    // Signed in without the entitlement, the pane's welcome page (WPF) is all it shows.
+                    sso.SignIn(true);
+                    Assert.StartsWith("failed:", session.Run("ID_MEP_PNID_MODELER"));
+                    Assert.Contains("PnIDModeler PnIdModelerCommandExecute: no entitlement", output.ToString());
+                    Assert.Null(PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode()));
+                    // Entitled, the document gets its modeler context and the pane its page.
+                    Autodesk.Revit.DB.EntitlementExternalServiceUtils.RegisterEntitlementExternalServer(new Entitlement(true));
+                    Assert.StartsWith("failed:", session.Run("ID_MEP_PNID_MODELER"));
+                    Assert.NotNull(PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode()));
+                    // The viewer export needs the pane's viewer page.
+                    Assert.Equal("disabled", session.Run("ID_DEBUG_EXPORT_PNID_VIEWER"));
+                }
+            }
+            finally
+            {
+                sso.SignIn(false);
+            }
+        }
+
+        [Fact]
+        public void SettingsCommandRunsUpToItsWindowAndSavesWhatTheDialogHolds()
+        {
+            var output = new StringWriter();
+            using (var session = StartWithPane(output))
+            {
+                var doc = session.Open(Plant()).Document;
+                var outcome = session.Run("ID_MEP_PNID_SETTINGS");
+                Assert.True(outcome.Contains("PresentationFramework"), outcome + output);
+                // The dialog's view model, as its OK saves it.
+                var dialog = new SettingsDialogViewModel(doc);
+                var accessories = dialog.ObjectMapping.Tabs.Single(t => t.Type == TabbedObjectMappingViewModel.MappingType.ePipeAccessory);
+                accessories.ObjectMappings.Add(new ObjectMapping { PnIDTableId = "GateValve", PnIDDisplayName = "Gate Valve", FamilyTypeId = new ElementId(11) });
+                accessories.ObjectMappings.Add(new ObjectMapping { PnIDTableId = "Reducer", PnIDDisplayName = "Reducer" });
+                dialog.SystemMappings.Add(new SystemMapping { PnIDServiceFullName = "HW", PipingSystemTypeId = new ElementId(31) });
+                dialog.Save(doc);
+                var saved = session.Save();
+                doc = session.Open(saved).Document;
+                Assert.Equal(new ElementId(11), SettingsDialogViewModel.getObjectMappingData(doc, TabbedObjectMappingViewModel.MappingType.ePipeAccessory).Single().FamilyTypeId);
+                Assert.Equal("HW", SettingsDialogViewModel.getSystemMappingData(doc).Single().PnIDServiceFullName);
+                // The filters narrow the rows.
+                accessories.FiteringType = TabbedObjectMappingViewModel.FilterType.NotMapped;
+                Assert.Equal("Reducer", accessories.CurrentObjectMapping.Single().PnIDTableId);
+                accessories.FiteringType = TabbedObjectMappingViewModel.FilterType.Volve;
+                Assert.Equal("GateValve", accessories.CurrentObjectMapping.Single().PnIDTableId);
+                accessories.FiteringType = TabbedObjectMappingViewModel.FilterType.FittingReducer;
+                Assert.Equal("Reducer", accessories.CurrentObjectMapping.Single().PnIDTableId);
+                dialog.UpdateContentScreen(SettingsDialogViewModel.SettingsMappingType.eObjectMapping);
+                Assert.Same(dialog.ObjectMapping, dialog.CurrentContent);
+                doc.IsFamilyDocument = true;
+                Assert.Equal("disabled", session.Run("ID_MEP_PNID_SETTINGS"));
+            }
+        }
+
+        [Fact]
+        public void TransferProjectStandardsCopiesTheSettingsByTypeName()
+        {
+            var output = new StringWriter();
+            using (var session = StartWithPane(output))
+            {
+                var source = session.Open(Plant()).Document;
+                MapSettings(source);
+                // The target has the valve type and the pipe type under other ids, and no piping system type.
+                var target = ModelFile.Open(TestHost.Model(
+                    E(50, "Family", "OST_PipeAccessory", "Gate Valve"),
+                    E(51, "FamilySymbol", "OST_PipeAccessory", "GV 50", new { Family = "50" }),
+                    E(52, "ElementType", "OST_PipeCurves", "Standard")), session.Application).Document;
+                var transferred = session.UIApplication.TransferProjectStandards(source, target);
+                Assert.Equal("P&ID Modeler Settings", transferred.Values.Single());
+                session.Idle();
+                Assert.Contains("ran external event TransferPnIDSettingsEventHandler", output.ToString());
+                Assert.Equal("51", PnIDDataStorageUtils.GetSettingsData(target, PnIDDataStorageUtils.PipeAccessoryMappingField)["GateValve"]);
+                Assert.Equal("52", PnIDDataStorageUtils.GetSettingsData(target, PnIDDataStorageUtils.PipeMappingField)["Pipe"]);
+                Assert.Empty(PnIDDataStorageUtils.GetSettingsData(target, PnIDDataStorageUtils.SystemMappingField));
+                Assert.Equal("Mark", PnIDDataStorageUtils.GetSettingsData(target, PnIDDataStorageUtils.PropertyMappingField)["Tag"]);
+                // A document without settings offers nothing.
+                Assert.Empty(session.UIApplication.TransferProjectStandards(ModelFile.Open(TestHost.Model(), session.Application).Document, source));
+            }
+        }
+
+        [Fact]
+        public void DeletingAMappedElementDropsItFromTheMappingWithAWarning()
+        {
+            using (var session = StartWithPane(new StringWriter()))
+            {
+                var doc = session.Open(Plant()).Document;
+                var valve = Part("P1", "L1", "GateValve", PartRowType.InlineAssets);
+                var helper = new PnIdMappingHelper(doc, new DocumentInstancemappingData(doc));
+                Assert.True(helper.MapPart(valve, new List<ElementId> { new ElementId(20) }));
+                InTransaction(doc, () => doc.Delete(new ElementId(20)));
+                Assert.Empty(helper.MappedElements(valve, out bool ignored));
+                Assert.Empty(PnIDDataStorageUtils.ReadInstanceMapping(doc, PnIDDataStorageUtils.getAllIntanceMappingDataStorages(doc)["L1"]).Mapping);
+                Assert.Equal(GlobalInfo.SchemaLostWarningId, doc.PostedFailures.Single().GetFailureDefinitionId());
+                // Deleting an element that maps nothing posts nothing.
+                InTransaction(doc, () => doc.Delete(new ElementId(40)));
+                Assert.Single(doc.PostedFailures);
+            }
+        }
+
+        [Fact]
+        public void PartsArePlacedMappedIgnoredAndClearedWithTheirStatus()
+        {
+            using (var session = StartWithPane(new StringWriter()))
+            {
+                var doc = session.Open(Plant()).Document;
+                MapSettings(doc);
+                var helper = new PnIdMappingHelper(doc, new DocumentInstancemappingData(doc));
+                var valve = Part("P1", "L1", "GateValve", PartRowType.InlineAssets, ("Tag", "V-7"));
+                Assert.Equal(PartStatus.NotMapped, helper.GetPartStatus(valve));
+                var placed = doc.GetElement(helper.PlacePart(valve, 0, out string error));
+                Assert.Equal("V-7", placed.LookupParameter("Mark").AsString());
+                Assert.Equal(11, placed.GetTypeId().Value);
+                Assert.Equal(PartStatus.Mapped, helper.GetPartStatus(valve));
+                // The element's parameter no longer matches the part's tag.
+                InTransaction(doc, () => placed.LookupParameter("Mark").Set("V-8"));
+                Assert.Equal(PartStatus.MappedWithIssues, helper.GetPartStatus(valve));
+                Assert.True(helper.GetPartMatchStatus(valve).Single(m => m.PnIDPropertyName == "Tag").PropertyMismatch);
+                Assert.True(helper.IgnorePart(valve, true));
+                Assert.Equal(PartStatus.Ignore, helper.GetPartStatus(valve));
+                Assert.True(helper.ClearMap(valve));
+                Assert.Equal(PartStatus.NotMapped, helper.GetPartStatus(valve));
+                Assert.False(helper.ClearMap(valve));
+                // A pipe takes its service's system type; a class mapped to no type is refused.
+                var pipe = doc.GetElement(helper.PlacePart(Part("L1", "L1", "Pipe", PartRowType.PipeLines, ("Service", "HW")), 1, out error));
+                Assert.Equal(31L, Convert.ToInt64(pipe.LookupParameter("SystemTypeId").AsValueString()));
+                Assert.Null(helper.PlacePart(Part("P2", "L1", "CheckValve", PartRowType.InlineAssets), 0, out error));
+                Assert.Contains("CheckValve", error);
+                // Mapped to an element of another type than the class's, the part has issues.
+                Assert.True(helper.MapPart(valve, new List<ElementId> { pipe.Id }));
+                Assert.True(helper.GetPartMatchStatus(valve).Single(m => m.PnIDPropertyName == "PnPClassName").PropertyMismatch);
+            }
+        }
+
+        [Fact]
+        public void ProjectLinkAndMappingStoragesAreKeptInTheModel()
+        {
+            var output = new StringWriter();
+            using (var session = StartWithPane(output))
+            {
+                var doc = session.Open(Plant()).Document;
+                MapSettings(doc);
+                // After a project sync, the worker sets up a storage a line and end part, from the API context.
+                var raise = typeof(GlobalInfo).Assembly.GetType("RevitModelingHost.SyncPnIDProjectEventHandler").GetMethod("raiseNewEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                raise.Invoke(null, new object[] { doc.GetHashCode(), new HashSet<string> { "L1", "L2" }, new HashSet<string> { "T-1" } });
+                session.Idle();
+                Assert.Contains("ran external event PnIDExternalEventHandlerManager", output.ToString());
+                Assert.Equal(new[] { "L1", "L2", "T-1" }, PnIDDataStorageUtils.getAllIntanceMappingDataStorages(doc).Keys.OrderBy(k => k));
+                // A sync without lines drops the document's context.
+                raise.Invoke(null, new object[] { doc.GetHashCode(), new HashSet<string>(), new HashSet<string>() });
+                session.Idle();
+                Assert.Null(PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode()));
+                InTransaction(doc, () =>
+                {
+                    PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
+                    PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", "PRJ-1", "Plant One", "");
+                });
+                // (Not reopened by the host: a linked document asks the host application, which Mono can't load, for the entitlement.)
+                doc = ModelFile.Open(session.Save(), session.Application).Document;
+                Assert.Equal("PRJ-1", PnIDDataStorageUtils.GetAssociatedProjectIdData(doc));
+                Assert.Equal("US", PnIDDataStorageUtils.GetAssociatedProjectRegion(doc));
+                // Linking another project drops the link and the instance mapping; the settings stay when kept.
+                InTransaction(doc, () => PnIDDataStorageUtils.ClearDataStoragesOnPnIdProjectChanged(doc, true));
+                Assert.Null(PnIDDataStorageUtils.GetAssociatedProjectIdData(doc));
+                Assert.Empty(PnIDDataStorageUtils.getAllIntanceMappingDataStorages(doc));
+                Assert.Single(PnIDDataStorageUtils.GetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField));
+                InTransaction(doc, () => PnIDDataStorageUtils.ClearDataStoragesOnPnIdProjectChanged(doc, false));
+                Assert.Empty(PnIDDataStorageUtils.GetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField));
+            }
+        }
+
+        [Fact]
+        public void ReloadingAMappedFamilyRemapsItsClass()
+        {
+            using (var session = StartWithPane(new StringWriter()))
+            {
+                var doc = session.Open(Plant()).Document;
+                MapSettings(doc);
+                // The reload replaces the family and its type under new ids.
+                session.Application.RaiseFamilyLoadingIntoDocument(doc, "Gate Valve");
+                InTransaction(doc, () =>
+                {
+                    var family = new Family(doc) { Name = "Gate Valve" };
+                    doc.AddElement(family, 60);
+                    var type = new FamilySymbol(doc) { Name = "GV 50" };
+                    doc.AddElement(type, 61);
+                    type.Family = family;
+                    doc.Delete(new List<ElementId> { new ElementId(11), new ElementId(10) });
+                });
+                session.Application.RaiseFamilyLoadedIntoDocument(doc, "Gate Valve", new ElementId(10), new ElementId(60));
+                Assert.Equal("61", PnIDDataStorageUtils.GetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField)["GateValve"]);
+            }
+        }
+
+        [Fact]
+        public void SigningOutDropsTheLoadedProjects()
+        {
+            using (var session = StartWithPane(new StringWriter()))
+            {
+                var doc = session.Open(Plant()).Document;
+                PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                Autodesk.Revit.AdWebServicesBase.GetInstance().SignIn(false);
+                Assert.Null(PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode()));
+            }
+        }
+
+        [Fact]
+        public void ExportCommandsRunUpToThePanesPage()
+        {
+            using (var session = StartWithPane(new StringWriter()))
+            {
+                session.Open(Plant());
+                var failure = Assert.ThrowsAny<Exception>(() => session.Run("ExportDockableMainPageXml"));
+                Assert.Contains("PresentationFramework", failure.Message);
+            }
+        }
+    }
+}
