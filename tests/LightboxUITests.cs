@@ -9,6 +9,7 @@ using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Proxy.DB;
 using CloudConfigService;
+using Host;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -127,6 +128,40 @@ namespace Tests
             return local.Select(r => r.ElementId.Value).OrderBy(v => v);
         }
 
+        /// <summary>A click on a debug ribbon button (whose buttons don't load under Mono): the user picks the given elements.</summary>
+        private static void Click(HostSession session, Autodesk.Revit.UI.IExternalCommand command, params long[] picks)
+        {
+            session.ActiveUIDocument.Selection.PickedElementIds = picks.Select(id => new ElementId(id)).ToList();
+            var message = string.Empty;
+            command.Execute(new Autodesk.Revit.UI.ExternalCommandData(session.UIApplication), ref message, new ElementSet());
+        }
+
+        [Fact]
+        public void RemovingAssociationsTakesTheStoresOnlyUnderTheDebugMode()
+        {
+            using (var session = TestHost.Start(new StringWriter(), "Autodesk.LightboxUI"))
+            {
+                var model = Frame();
+                model["selection"] = new JArray(3);
+                var document = session.Open(model).Document;
+                Click(session, new Autodesk.LightboxUI.AddMMAssociationCmd(), 2, 3, 4);
+                // Without it the host's analytical associations are removed, and the associations store keeps its own.
+                Assert.Equal("executed", session.Run(RemoveAssociation));
+                Assert.Equal(new long[] { 2 }, Counterparts(document, 3));
+                Application.DebugModes.Add("Lightbox_Changes");
+                try
+                {
+                    Assert.Equal("executed", session.Run(RemoveAssociation));
+                    Assert.Empty(Counterparts(document, 3));
+                    Assert.Equal(new long[] { 4 }, Counterparts(document, 2));
+                }
+                finally
+                {
+                    Application.DebugModes.Remove("Lightbox_Changes");
+                }
+            }
+        }
+
         [Fact]
         public void TheDebugRibbonsManyToManyAssociationsAreMadeEditedAndRemoved()
         {
@@ -135,13 +170,7 @@ namespace Tests
                 var model = Frame();
                 ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 5, @class = "Element", category = "OST_StructuralColumns", name = "Column 2" }));
                 var document = session.Open(model).Document;
-                var selection = session.ActiveUIDocument.Selection;
-                void Click(Autodesk.Revit.UI.IExternalCommand command, params long[] picks)
-                {
-                    selection.PickedElementIds = picks.Select(id => new ElementId(id)).ToList();
-                    var message = string.Empty;
-                    command.Execute(new Autodesk.Revit.UI.ExternalCommandData(session.UIApplication), ref message, new ElementSet());
-                }
+                void Click(Autodesk.Revit.UI.IExternalCommand command, params long[] picks) => LightboxUITests.Click(session, command, picks);
                 // The physical column and wall with the analytical column.
                 Click(new Autodesk.LightboxUI.AddMMAssociationCmd(), 2, 3, 4);
                 Assert.Equal(new long[] { 3, 4 }, Counterparts(document, 2));
