@@ -81,6 +81,8 @@ namespace Tests
                     Assert.Equal("P-101", context.getStartPart(key).PartTag);
                     Assert.Equal(PartRowType.MechanicalEquipment, context.getStartPart(key).RowType);
                     Assert.Equal("TK-101", context.getEndPart(key).PartTag);
+                    // The project's services: the picklist's with their descriptions, and those only line groups name.
+                    Assert.Equal(new[] { "CW=Cooling Water", "PW=", "ST=Steam" }, context.AvailablePnIDServiceNames.Select(s => s.Key + "=" + s.Value));
                     // The cache leaves the drawing out of its key: the line group is the same on every drawing.
                     Assert.Same(context.getInlinePartList(key), context.getInlinePartList(new PnIDKey("prj-1", "2", line.LineId)));
                 }
