@@ -21,8 +21,11 @@ namespace Tests
     /// calls: these tests start 066 and call 098's jobs as 066 does, over the plant cloud service stand-in serving
     /// examples/pnid-project.json where the modeler's PnPCloudConfig.json points.
     /// </summary>
-    public class PnIDModelerTests
+    public class PnIDModelerTests : IDisposable
     {
+        /// <summary>Each test signs in; the next test's user starts signed out again.</summary>
+        public void Dispose() => AdWebServicesBase.GetInstance().SignIn(false);
+
         private static readonly string Example = Path.Combine(HostSession.AddInsFolder, "..", "examples", "pnid-project.json");
 
         private static PlantCloudServer Serve()
