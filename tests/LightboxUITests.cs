@@ -198,6 +198,42 @@ namespace Tests
         }
 
         [Fact]
+        public void TheDebugChangeCommandsRunUpToTheirWindows()
+        {
+            Application.DebugModes.Add("Lightbox_Changes");
+            try
+            {
+                var output = new StringWriter();
+                using (var session = TestHost.Start(output, "Autodesk.LightboxUI"))
+                {
+                    // A cloud model's link type (6) and its placed instance (7).
+                    var model = Frame();
+                    ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 6, @class = "Element", name = "Tower", parameters = new Dictionary<string, object>
+                    {
+                        ["ExternalDataId"] = "7b0c9a52-2e1f-4f4e-9d3a-56a1c0de0043", ["ExternalDataServerId"] = BIM360ExternalDataTypeServer.Id.ToString(),
+                        ["ExternalDataProperty:PathType"] = "Cloud", ["ExternalDataProperty:ProjectId"] = "b.p1", ["ExternalDataProperty:ItemId"] = ItemId,
+                    } }));
+                    ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 7, @class = "Element", name = "Tower", parameters = new { ExternalDataLinkTypeId = new { id = 6 } } }));
+                    model["selection"] = new JArray(3);
+                    session.Open(model);
+                    // The rules of an element's associations are shown in a WPF window, which Mono can't load.
+                    Assert.Equal("disabled", session.Run("ID_COORDINATION_APPLICABLE_RULES"));
+                    Click(session, new Autodesk.LightboxUI.AddMMAssociationCmd(), 2, 3, 4);
+                    Assert.Contains("PresentationFramework", session.Run("ID_COORDINATION_APPLICABLE_RULES"));
+                    // Checking a cloud link's changes shows the changes pane (a WPF page) first.
+                    Assert.Equal("disabled", session.Run("ID_COORDINATION_CHECK_CHANGES"));
+                    session.Run("SELECT:7");
+                    Assert.Equal("executed", session.Run("ID_COORDINATION_CHECK_CHANGES"));
+                }
+                Assert.Contains("binds command ID_COORDINATION_CHECK_CHANGES", output.ToString());
+            }
+            finally
+            {
+                Application.DebugModes.Remove("Lightbox_Changes");
+            }
+        }
+
+        [Fact]
         public void TheChangesReviewCommandRunsUpToItsPane()
         {
             var output = new StringWriter();
