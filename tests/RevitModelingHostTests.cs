@@ -6,6 +6,7 @@ using PnIdPart = Autodesk.ProcessPower.P360.Data.PnIdPart;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
+using Autodesk.ProcessPower.ProjectManagerUI;
 using Host;
 using Newtonsoft.Json.Linq;
 using PnIDModeler;
@@ -35,6 +36,10 @@ namespace Tests
 
         private static HostSession StartWithPane(StringWriter output)
         {
+            // A new host process: the add-in's and the modeler's static state start empty (the host's application is taken when it is idle).
+            GlobalInfo.s_uiApplication = null;
+            ClientApp.ModelerViewModel = null;
+            PnIdModelerContext.clearAllPnIDModelerContext();
             var session = new HostSession(output);
             session.UIApplication.RegisterDockablePane(new DockablePaneId(DockableWindowUtils._Id), "P&ID", new RegisteredPane());
             session.LoadAddIns(HostSession.AddInsFolder, m => Path.GetFileNameWithoutExtension(m.File) == Manifest);
@@ -313,6 +318,69 @@ namespace Tests
                 Assert.Single(PnIDDataStorageUtils.GetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField));
                 InTransaction(doc, () => PnIDDataStorageUtils.ClearDataStoragesOnPnIdProjectChanged(doc, false));
                 Assert.Empty(PnIDDataStorageUtils.GetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField));
+            }
+        }
+
+        [Fact]
+        public void ALinkedCloudProjectIsSyncedAndItsPartsStatusFollowsTheModel()
+        {
+            var example = JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "pnid-project.json")));
+            var sso = Autodesk.Revit.AdWebServicesBase.GetInstance();
+            using (var server = new PlantCloudService.PlantCloudServer(example, new Uri("http://localhost:48095/")))
+            using (var session = StartWithPane(new StringWriter()))
+            {
+                server.Start();
+                sso.AccessToken = "token-1";
+                sso.SignIn(true);
+                try
+                {
+                    var doc = session.Open(Plant()).Document;
+                    session.Idle();
+                    Autodesk.Revit.DB.EntitlementExternalServiceUtils.RegisterEntitlementExternalServer(new Entitlement(true));
+                    var project = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
+                    var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                    // Linking lists the project's drawings with their thumbnails (WPF images): under Mono its transaction rolls back.
+                    var thrown = Assert.ThrowsAny<Exception>(() => GlobalInfo.changeAssociatedPnIdProject(doc, project, false));
+                    Assert.Contains("PresentationCore", thrown.Message);
+                    Assert.Null(PnIDDataStorageUtils.GetAssociatedProjectIdData(doc));
+                    InTransaction(doc, () =>
+                    {
+                        PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
+                        PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", project.Id, project.Name, "");
+                    });
+                    // The first drawing's line group, as the pane loads it; after a sync the host sets up the storages of its lines
+                    // and of its start and end parts from the API context.
+                    var line = context.createLineInfoListCache("US", new PnIDKey("prj-1", "1")).Single();
+                    context.createPartListCache("US", new PnIDKey("prj-1", "1", line.LineId));
+                    ClientApp.HostApp.UpdateInstanceMappingStorage(doc.GetHashCode());
+                    session.Idle();
+                    var storages = PnIDDataStorageUtils.getAllIntanceMappingDataStorages(doc);
+                    var parts = context.getAllPartsByProject(PnIDKey.NewProjectIdKey("prj-1"));
+                    Assert.Contains(parts.First(p => p.PartTag == "P-101").PartId, storages.Keys);
+                    Assert.Contains(parts.First(p => p.PartTag == "V-101").LineId, storages.Keys);
+
+                    // A valve mapped to the placed valve: its tag differs from the element's mark until the model is edited.
+                    var valve = parts.First(p => p.PartTag == "V-101");
+                    InTransaction(doc, () =>
+                    {
+                        PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField, new Dictionary<string, string> { [valve.PartType] = "11" });
+                        PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PropertyMappingField, new Dictionary<string, string> { ["Tag"] = "Mark" });
+                    });
+                    session.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(20) });
+                    ClientApp.HostApp.MapPart(valve);
+                    Assert.Equal(PartStatus.MappedWithIssues, valve.MappingStatus);
+                    // The host is idle between the user's actions (the mapping read again from the model).
+                    session.Idle();
+                    InTransaction(doc, () => doc.GetElement(new ElementId(20)).LookupParameter("Mark").Set("V-101"));
+                    Assert.Equal(PartStatus.Mapped, valve.MappingStatus);
+                    session.Idle();
+                    InTransaction(doc, () => doc.Delete(new ElementId(20)));
+                    Assert.Equal(PartStatus.NotMapped, valve.MappingStatus);
+                }
+                finally
+                {
+                    sso.SignIn(false);
+                }
             }
         }
 

@@ -32,12 +32,15 @@ namespace RevitModelingHost
             UpdaterRegistry.UnregisterUpdater(new AccessoryAndEquipmentPropertyUpdater(application.ActiveAddInId).GetUpdaterId());
         }
 
-        /// <summary>The deleted elements leave the mapping storages; a warning is posted when any was mapped.</summary>
+        /// <summary>The deleted elements leave the mapping storages; when any was mapped, its parts are read again and a warning is posted.</summary>
         internal static void ForgetDeleted(UpdaterData data)
         {
             Document doc = data.GetDocument();
-            if (PnIDDataStorageUtils.RemoveDeletedElements(doc, data.GetDeletedElementIds()).Count > 0)
-                doc.PostFailure(new FailureMessage(GlobalInfo.SchemaLostWarningId));
+            HashSet<string> parts = PnIDDataStorageUtils.RemoveDeletedElements(doc, data.GetDeletedElementIds());
+            if (parts.Count == 0)
+                return;
+            PnIdMappingHelper.ClearPartsStatus(doc, parts);
+            doc.PostFailure(new FailureMessage(GlobalInfo.SchemaLostWarningId));
         }
 
         public void Execute(UpdaterData data) => ForgetDeleted(data);

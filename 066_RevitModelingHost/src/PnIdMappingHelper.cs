@@ -37,7 +37,7 @@ namespace RevitModelingHost
                 if (m_mappingData.TryGetPart(id, out DocumentInstancemappingData.PartOwner owner))
                     partIds.Add(owner.PartId);
             }
-            ClearParts(doc, partIds);
+            ClearPartsStatus(doc, partIds);
         }
 
         /// <summary>Every part of the changed instance mapping storages, as they read now and as they read before.</summary>
@@ -51,10 +51,11 @@ namespace RevitModelingHost
                 partIds.UnionWith(mapping.Ignored);
                 partIds.UnionWith(m_mappingData.PartsOfStorage(id));
             }
-            ClearParts(doc, partIds);
+            ClearPartsStatus(doc, partIds);
         }
 
-        private static void ClearParts(Document doc, HashSet<string> partIds)
+        /// <summary>The parts of the document's project lose their status, so that the pane reads it again.</summary>
+        internal static void ClearPartsStatus(Document doc, HashSet<string> partIds)
         {
             PnIdModelerContext context = PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode());
             if (partIds.Count == 0 || context == null || context.SelectedProject == null)

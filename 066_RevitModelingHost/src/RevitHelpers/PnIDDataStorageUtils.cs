@@ -193,25 +193,27 @@ namespace RevitModelingHost.RevitHelpers
             return mapping;
         }
 
-        /// <summary>Deleted elements are taken out of every instance mapping storage that names them; returns those that were mapped.</summary>
-        public static List<ElementId> RemoveDeletedElements(Document doc, ICollection<ElementId> deletedIds)
+        /// <summary>Deleted elements are taken out of every instance mapping storage that names them; returns the parts they were mapped to.</summary>
+        public static HashSet<string> RemoveDeletedElements(Document doc, ICollection<ElementId> deletedIds)
         {
             HashSet<long> deleted = new HashSet<long>(deletedIds.Select(id => id.Value));
-            List<ElementId> removed = new List<ElementId>();
+            HashSet<string> parts = new HashSet<string>();
             foreach (KeyValuePair<string, ElementId> storage in getAllIntanceMappingDataStorages(doc))
             {
                 InstanceMapping mapping = ReadInstanceMapping(doc, storage.Value);
-                List<long> gone = mapping.Mapping.Values.SelectMany(ids => ids).Where(deleted.Contains).ToList();
-                if (gone.Count == 0)
+                List<string> touched = mapping.Mapping.Where(m => m.Value.Any(deleted.Contains)).Select(m => m.Key).ToList();
+                if (touched.Count == 0)
                     continue;
-                foreach (List<long> ids in mapping.Mapping.Values)
-                    ids.RemoveAll(deleted.Contains);
-                foreach (string part in mapping.Mapping.Where(m => m.Value.Count == 0).Select(m => m.Key).ToList())
-                    mapping.Mapping.Remove(part);
+                foreach (string part in touched)
+                {
+                    mapping.Mapping[part].RemoveAll(deleted.Contains);
+                    if (mapping.Mapping[part].Count == 0)
+                        mapping.Mapping.Remove(part);
+                }
                 WriteInstanceMapping(doc.GetElement(storage.Value), storage.Key, mapping);
-                removed.AddRange(gone.Select(id => new ElementId(id)));
+                parts.UnionWith(touched);
             }
-            return removed;
+            return parts;
         }
 
         /// <summary>Writes a storage's mapping (inside the caller's transaction).</summary>
