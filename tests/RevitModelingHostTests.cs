@@ -255,31 +255,37 @@ namespace Tests
             using (var session = StartWithPane(new StringWriter()))
             {
                 var doc = session.Open(Plant()).Document;
+                session.Idle();
                 MapSettings(doc);
-                var helper = new PnIdMappingHelper(doc, new DocumentInstancemappingData(doc));
+                // The pane's calls to the host application.
+                var host = ClientApp.HostApp;
                 var valve = Part("P1", "L1", "GateValve", PartRowType.InlineAssets, ("Tag", "V-7"));
-                Assert.Equal(PartStatus.NotMapped, helper.GetPartStatus(valve));
-                var placed = doc.GetElement(helper.PlacePart(valve, 0, out string error));
+                Assert.Equal(PartStatus.NotMapped, host.GetPartStatus(valve));
+                host.PlacePart(valve);
+                var placed = doc.GetElement(session.ActiveUIDocument.Selection.GetElementIds().Single());
                 Assert.Equal("V-7", placed.LookupParameter("Mark").AsString());
                 Assert.Equal(11, placed.GetTypeId().Value);
-                Assert.Equal(PartStatus.Mapped, helper.GetPartStatus(valve));
+                Assert.Equal(PartStatus.Mapped, host.GetPartStatus(valve));
                 // The element's parameter no longer matches the part's tag.
                 InTransaction(doc, () => placed.LookupParameter("Mark").Set("V-8"));
-                Assert.Equal(PartStatus.MappedWithIssues, helper.GetPartStatus(valve));
-                Assert.True(helper.GetPartMatchStatus(valve).Single(m => m.PnIDPropertyName == "Tag").PropertyMismatch);
-                Assert.True(helper.IgnorePart(valve, true));
-                Assert.Equal(PartStatus.Ignore, helper.GetPartStatus(valve));
-                Assert.True(helper.ClearMap(valve));
-                Assert.Equal(PartStatus.NotMapped, helper.GetPartStatus(valve));
-                Assert.False(helper.ClearMap(valve));
+                Assert.Equal(PartStatus.MappedWithIssues, host.GetPartStatus(valve));
+                Assert.True(host.GetPartMatchStatus(valve).Single(m => m.PnIDPropertyName == "Tag").PropertyMismatch);
+                host.IgnorePart(valve, true);
+                Assert.Equal(PartStatus.Ignore, host.GetPartStatus(valve));
+                host.ClearMap(valve);
+                Assert.Equal(PartStatus.NotMapped, host.GetPartStatus(valve));
                 // A pipe takes its service's system type; a class mapped to no type is refused.
-                var pipe = doc.GetElement(helper.PlacePart(Part("L1", "L1", "Pipe", PartRowType.PipeLines, ("Service", "HW")), 1, out error));
+                var pipeLine = Part("L1", "L1", "Pipe", PartRowType.PipeLines, ("Service", "HW"));
+                host.PlacePart(pipeLine, 1);
+                var pipe = doc.GetElement(session.ActiveUIDocument.Selection.GetElementIds().Single());
                 Assert.Equal(31L, Convert.ToInt64(pipe.LookupParameter("SystemTypeId").AsValueString()));
-                Assert.Null(helper.PlacePart(Part("P2", "L1", "CheckValve", PartRowType.InlineAssets), 0, out error));
-                Assert.Contains("CheckValve", error);
-                // Mapped to an element of another type than the class's, the part has issues.
-                Assert.True(helper.MapPart(valve, new List<ElementId> { pipe.Id }));
-                Assert.True(helper.GetPartMatchStatus(valve).Single(m => m.PnIDPropertyName == "PnPClassName").PropertyMismatch);
+                var elements = doc.AllElements.Count();
+                host.PlacePart(Part("P2", "L1", "CheckValve", PartRowType.InlineAssets));
+                Assert.Equal(elements, doc.AllElements.Count());
+                // Mapped to the selection, an element of another type than the class's: the part has issues.
+                host.MapPart(valve);
+                Assert.True(host.GetPartMatchStatus(valve).Single(m => m.PnIDPropertyName == "PnPClassName").PropertyMismatch);
+                Assert.Equal(PartStatus.MappedWithIssues, host.GetPartStatus(valve));
             }
         }
 
@@ -307,8 +313,11 @@ namespace Tests
                     PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
                     PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", "PRJ-1", "Plant One", "");
                 });
-                // (Not reopened by the host: a linked document asks the host application, which Mono can't load, for the entitlement.)
-                doc = ModelFile.Open(session.Save(), session.Application).Document;
+                // Reopened, the linked document opens its project only for an entitled user (the host's entitlement server has none).
+                doc = session.Open(session.Save()).Document;
+                System.Threading.Thread.Sleep(200);
+                session.Idle();
+                Assert.Null(PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode()));
                 Assert.Equal("PRJ-1", PnIDDataStorageUtils.GetAssociatedProjectIdData(doc));
                 Assert.Equal("US", PnIDDataStorageUtils.GetAssociatedProjectRegion(doc));
                 // Linking another project drops the link and the instance mapping; the settings stay when kept.
