@@ -434,8 +434,8 @@ namespace Tests
             using (var session = StartWithPane(new StringWriter()))
             {
                 session.Open(Plant());
-                var failure = Assert.ThrowsAny<Exception>(() => session.Run("ExportDockableMainPageXml"));
-                Assert.Contains("PresentationFramework", failure.Message);
+                foreach (var command in new[] { "ExportDockableMainPageXml", "ExportDockableMainPageImage", "ExportLMVImage" })
+                    Assert.StartsWith("failed:", session.Run(command));
             }
         }
     }

@@ -197,10 +197,19 @@ namespace Host
             }
             else if (m_commands.FirstOrDefault(m => m.FullClassName == job || m.Name == job) is Manifest manifest)
             {
-                var command = (IExternalCommand)Assembly.LoadFrom(manifest.Assembly).GetType(manifest.FullClassName, true).GetConstructor(Type.EmptyTypes).Invoke(null);
-                var message = string.Empty;
-                var result = command.Execute(new ExternalCommandData(UIApplication), ref message, new ElementSet());
-                outcome = string.IsNullOrEmpty(message) ? result.ToString() : $"{result}: {message}";
+                try
+                {
+                    var command = (IExternalCommand)Assembly.LoadFrom(manifest.Assembly).GetType(manifest.FullClassName, true).GetConstructor(Type.EmptyTypes).Invoke(null);
+                    var message = string.Empty;
+                    var result = command.Execute(new ExternalCommandData(UIApplication), ref message, new ElementSet());
+                    outcome = string.IsNullOrEmpty(message) ? result.ToString() : $"{result}: {message}";
+                }
+                catch (Exception e)
+                {
+                    // What the command threw, as the host reports a failing add-in command.
+                    while (e.InnerException != null) e = e.InnerException;
+                    outcome = $"failed: {e.GetType().Name}: {e.Message}";
+                }
             }
             else if (m_services.FirstOrDefault(d => job.StartsWith(ServiceName(d.ServiceType) + ".")) is ServiceDescriptor service)
             {
