@@ -29,7 +29,10 @@ namespace RevitModelingHost
                         PnIdProjectSyncer.CloudDocProjectKey project = new PnIdProjectSyncer.CloudDocProjectKey(context);
                         if (context.getDrawingInfoList(project.Key) == null)
                             context.createDrawingInfoListCache(project.Region, project.Key);
-                        if (bInvalidateView && s_fetches.ContainsKey(docHash))
+                        bool stopped;
+                        lock (s_fetches)
+                            stopped = !s_fetches.ContainsKey(docHash);
+                        if (bInvalidateView && !stopped)
                             ClientApp.InvalidateView();
                     }
                     finally
