@@ -394,6 +394,41 @@ namespace Tests
         }
 
         [Fact]
+        public void SynchronizingWithCentralIsCancelledWhileTheProjectLoads()
+        {
+            var example = JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "pnid-project.json")));
+            var sso = Autodesk.Revit.AdWebServicesBase.GetInstance();
+            using (var server = new PlantCloudService.PlantCloudServer(example, new Uri("http://localhost:48095/")))
+            using (var session = StartWithPane(new StringWriter()))
+            {
+                server.Start();
+                sso.AccessToken = "token-1";
+                sso.SignIn(true);
+                try
+                {
+                    var doc = session.Open(Plant()).Document;
+                    doc.IsWorkshared = true;
+                    var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                    context.SelectedProject = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
+                    // The cloud service answers nothing while its data is held: the project is loading.
+                    lock (server.Data)
+                    {
+                        PnIdProjectSyncer.startSyncer(doc);
+                        Assert.True(PnIdProjectSyncer.isSyncing(doc));
+                        Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => doc.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions()));
+                    }
+                    for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
+                        System.Threading.Thread.Sleep(50);
+                    Assert.False(PnIdProjectSyncer.isSyncing(doc));
+                }
+                finally
+                {
+                    sso.SignIn(false);
+                }
+            }
+        }
+
+        [Fact]
         public void ReloadingAMappedFamilyRemapsItsClass()
         {
             using (var session = StartWithPane(new StringWriter()))
