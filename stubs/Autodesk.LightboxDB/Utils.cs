@@ -1,6 +1,6 @@
 // Stand-in for the coordination-model change library: the ids an associations store gives local elements (their element
 // ids as text) and the outside objects that references point at (the store's reference to the link's cloud model, the
-// object's original id and the link's version); whether an element has associations, in the store or with its analytical or physical counterparts.
+// object's original id and the link's version), the host's reference to an element of a linked model; whether an element has associations, in the store or with its analytical or physical counterparts.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.CoordinationModelDB;
@@ -32,6 +32,25 @@ namespace Autodesk.LightboxDB
             referenceId = LightboxCore.Engine.GetReferencesRepository(projectId).FindReferenceId(ExternalDataTypeUtils.GetProjectId(data), ExternalDataTypeUtils.GetItemId(data));
             externalId = originalId;
             version = int.TryParse(data.GetProperty("Version"), out var number) ? number : 0;
+        }
+
+        /// <summary>
+        /// The reference, in the host document, to an element of the linked model read from the given file: through the first
+        /// link instance of that model that holds the element; null when none does.
+        /// </summary>
+        public static Reference GetReferenceInHostDocForElementInRevitLinkedInstance(Document hostDocument, string linkedPath, ElementId linkedId)
+        {
+            var path = System.IO.Path.GetFullPath(linkedPath);
+            foreach (var instance in hostDocument.AllElements.OfType<RevitLinkInstance>())
+            {
+                var linked = instance.GetLinkDocument();
+                var element = linked != null && string.Equals(linked.PathName, path, System.StringComparison.OrdinalIgnoreCase) ? linked.GetElement(linkedId) : null;
+                if (element != null)
+                {
+                    return new Reference(element).CreateLinkReference(instance);
+                }
+            }
+            return null;
         }
 
         /// <summary>The references whose local element or outside object has associations in the document's store; false when none has.</summary>

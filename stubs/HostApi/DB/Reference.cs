@@ -17,7 +17,17 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in plumbing: the face's index in the element's geometry; -1 for the element itself.</summary>
         public int FaceIndex { get; } = -1;
 
-        public bool EqualTo(Reference other) => other != null && ElementId == other.ElementId && FaceIndex == other.FaceIndex;
+        public bool EqualTo(Reference other) => other != null && ElementId == other.ElementId && FaceIndex == other.FaceIndex && LinkedElementId == other.LinkedElementId;
+
+        private Reference(ElementId instanceId, ElementId linkedElementId)
+        {
+            ElementId = instanceId;
+            LinkedElementId = linkedElementId;
+            ElementReferenceType = ElementReferenceType.REFERENCE_TYPE_LINKED_ELEMENT;
+        }
+
+        /// <summary>This reference (to an element of a linked model) as the host document sees it: the link instance, and the element in its model.</summary>
+        public Reference CreateLinkReference(RevitLinkInstance instance) => new Reference(instance.Id, ElementId);
 
         public ElementId ElementId { get; }
         public ElementId LinkedElementId { get; } = ElementId.InvalidElementId;

@@ -21,6 +21,7 @@ namespace Autodesk.Revit.UI.Selection
         {
             m_selected = elementIds.ToList();
             m_picked = 0;
+            m_references = new List<Reference>();
         }
 
         private int m_picked;
@@ -79,9 +80,20 @@ namespace Autodesk.Revit.UI.Selection
                 .Select(e => new Reference(e)).ToList();
         }
 
-        public void SetReferences(IList<Reference> references) => SetElementIds(references.Select(r => r.ElementId).ToList());
+        public void SetReferences(IList<Reference> references)
+        {
+            SetElementIds(references.Select(r => r.ElementId).Distinct().ToList());
+            m_references = references.ToList();
+        }
 
-        /// <summary>References to the selected elements.</summary>
-        public IList<Reference> GetReferences() => GetElementIds().Select(id => new Reference(m_document.GetElement(id))).ToList();
+        private List<Reference> m_references = new List<Reference>();
+
+        /// <summary>References to the selected elements: those last set as references (such as an element of a linked model) where they still are.</summary>
+        public IList<Reference> GetReferences()
+        {
+            var ids = GetElementIds();
+            var kept = m_references.Where(r => ids.Contains(r.ElementId)).ToList();
+            return kept.Concat(ids.Where(id => !kept.Any(r => r.ElementId == id)).Select(id => new Reference(m_document.GetElement(id)))).ToList();
+        }
     }
 }
