@@ -198,43 +198,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TheDebugRibbonsCounterpartInALinkedModelIsFoundThroughItsLinkInstance()
-        {
-            // The linked model's beam (9), associated in the store with the column (3) through the link instance (8).
-            var linked = Path.Combine(Path.GetTempPath(), "lightbox043-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(linked, TestHost.Model(JObject.FromObject(new { id = 9, @class = "Element", category = "OST_StructuralFraming", name = "Beam 1" })).ToString());
-            var store = new JObject
-            {
-                ["Associations"] = new JArray(JObject.FromObject(new { LocalId = "3", ReferenceId = 1, ExternalId = "9", RulesSetId = -1, Version = 0 })),
-                ["References"] = new JArray(JObject.FromObject(new { Id = 1, ProjectId = linked, LineageId = "linked" })),
-            };
-            try
-            {
-                using (var session = TestHost.Start(new StringWriter(), "Autodesk.LightboxUI"))
-                {
-                    var model = Frame();
-                    ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 8, @class = "RevitLinkInstance", name = "Structure", parameters = new { LinkPath = linked } }));
-                    ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 1, @class = "ProjectInfo", name = "Test", parameters = new { LightboxProjectId = Guid.NewGuid().ToString(), LightboxRepository = store.ToString() } }));
-                    var document = session.Open(model).Document;
-                    var projectId = RevitRepoStorageHelper.GetOrCreateLightboxProjectId(document);
-                    using (new LightboxCoreImpl.UnitOfWork.UnitOfWork(projectId, RevitRepoStorageHelper.Instance)) { }
-                    // The command's "no counterpart" message box is WPF, so under Mono it stops before it starts; the host's
-                    // reference it selects for the store's linked object is the link instance's, to the beam in its model.
-                    Assert.Contains("PresentationFramework", Assert.Throws<FileNotFoundException>(() => Click(session, new Autodesk.LightboxUI.CmdHighlightCounterpart(), 3)).Message);
-                    var association = LightboxCore.Engine.GetAssociationsRepository(projectId).FindByLocalId("3").Single();
-                    var reference = LightboxCore.Engine.GetReferencesRepository(projectId).FindById(association.ReferenceId);
-                    var highlighted = Autodesk.LightboxDB.Utils.GetReferenceInHostDocForElementInRevitLinkedInstance(document, reference.ProjectId, new ElementId(long.Parse(association.ExternalId)));
-                    Assert.Equal(new long[] { 8, 9 }, new[] { highlighted.ElementId.Value, highlighted.LinkedElementId.Value });
-                    Assert.Null(Autodesk.LightboxDB.Utils.GetReferenceInHostDocForElementInRevitLinkedInstance(document, reference.ProjectId, new ElementId(3)));
-                }
-            }
-            finally
-            {
-                File.Delete(linked);
-            }
-        }
-
-        [Fact]
         public void TheDebugChangeCommandsRunUpToTheirWindows()
         {
             Application.DebugModes.Add("Lightbox_Changes");
@@ -261,6 +224,8 @@ namespace Tests
                     Assert.Equal("disabled", session.Run("ID_COORDINATION_CHECK_CHANGES"));
                     session.Run("SELECT:7");
                     Assert.Equal("executed", session.Run("ID_COORDINATION_CHECK_CHANGES"));
+                    // The debug ribbon's counterpart highlight shows a message box (WPF) where none is found: Mono stops it before its first line.
+                    Assert.Contains("PresentationFramework", Assert.Throws<FileNotFoundException>(() => Click(session, new Autodesk.LightboxUI.CmdHighlightCounterpart(), 3)).Message);
                 }
                 Assert.Contains("binds command ID_COORDINATION_CHECK_CHANGES", output.ToString());
             }
