@@ -236,6 +236,74 @@ namespace Tests
         }
 
         [Fact]
+        public void CheckingChangesReloadsACloudLinkAtItsNewestVersionAndStoresTheChangesAtIdle()
+        {
+            // Version 1 of the cloud model has its view too: the tower, the beam named otherwise and a wall, no slab.
+            const string version1 = "dXJuOnR3LTE_dmVyc2lvbj0x";
+            var root = Cloud();
+            var versions = JObject.Parse(File.ReadAllText(Path.Combine(root, $"data/v1/projects/b.p1/items/{ItemId}/versions")));
+            versions["data"][0]["relationships"] = JObject.FromObject(new { derivatives = new { data = new { id = version1 } } });
+            Write(root, $"data/v1/projects/b.p1/items/{ItemId}/versions", versions);
+            Write(root, $"modelderivative/v2/designdata/{version1}/manifest", JObject.Parse(File.ReadAllText(Path.Combine(root, $"modelderivative/v2/designdata/{Version2}/manifest"))));
+            Write(root, $"modelderivative/v2/designdata/{version1}/metadata/g-3d/properties", new
+            {
+                data = new { collection = new object[] { new { objectid = 1, externalId = "e-tower" }, new { objectid = 2, externalId = "e-beam", name = "Girder" }, new { objectid = 4, externalId = "e-wall" } } },
+            });
+            var model = Frame();
+            var store = new { References = new[] { new { Id = 1, ProjectId = "b.p1", LineageId = ItemId, LastKnownVersion = 1 } } };
+            ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 1, @class = "ProjectInfo", name = "Project Information",
+                parameters = new { LightboxProjectId = "lb-043", LightboxRepository = JsonConvert.SerializeObject(store) } }));
+            ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 6, @class = "Element", name = "Tower", parameters = new Dictionary<string, object>
+            {
+                ["ExternalDataId"] = "7b0c9a52-2e1f-4f4e-9d3a-56a1c0de0043", ["ExternalDataServerId"] = BIM360ExternalDataTypeServer.Id.ToString(),
+                ["ExternalDataProperty:PathType"] = "Cloud", ["ExternalDataProperty:ProjectId"] = "b.p1", ["ExternalDataProperty:ItemId"] = ItemId,
+                ["ExternalDataProperty:Version"] = "1", ["ExternalDataProperty:ViewName"] = "3D",
+            } }));
+            ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 7, @class = "Element", name = "Tower", parameters = new { ExternalDataLinkTypeId = new { id = 6 } } }));
+            model["selection"] = new JArray(7);
+            var signedIn = AdWebServicesBase.GetInstance().LoggedIn;
+            var server = BIM360ExternalDataTypeServer.GetBIM360ExternalDataTypeServer();
+            Application.DebugModes.Add("Lightbox_Changes");
+            var output = new StringWriter();
+            using (var cloud = new ConfigServer(root, new Uri("http://localhost:48176/")))
+            using (var session = TestHost.Start(output, "Autodesk.CoordinationModelDB", "Autodesk.LightboxUI"))
+            {
+                try
+                {
+                    cloud.Start();
+                    LightboxCore.ServiceEndpoint.Address = new Uri("http://localhost:48176/");
+                    AdWebServicesBase.GetInstance().LoggedIn = true;
+                    // Under Mono the start ends at the changes pane's WPF page, before it hands the link server the change library's proxy.
+                    server.LightboxProxy = LightboxProxyImpl.Instance;
+                    var document = session.Open(model).Document;
+                    // The command shows the changes pane before it asks for the update: under Mono its WPF page stops it there, so the
+                    // update it asks for next is asked here.
+                    Assert.Equal("executed", session.Run("ID_COORDINATION_CHECK_CHANGES"));
+                    Assert.Equal("1", ExternalDataTypeManager.GetExternalDataType(document, new ElementId(6)).GetProperty("Version"));
+                    ExternalDataTypeManager.BeginUpdateLinkToLatestExternalData(document, new ElementId(6));
+                    Assert.Equal("2", ExternalDataTypeManager.GetExternalDataType(document, new ElementId(6)).GetProperty("Version"));
+                    // The changes are worked out in the background and reach the store when the host is idle.
+                    for (int i = 0; i < 100 && LightboxCore.Engine.ChangesTracker.GetObjectChanges("lb-043", 1).Count == 0; i++)
+                    {
+                        System.Threading.Thread.Sleep(50);
+                        session.Idle();
+                    }
+                    var changes = LightboxCore.Engine.ChangesTracker.GetObjectChanges("lb-043", 1).ToDictionary(c => c.ExternalId, c => c.ChangeType);
+                    Assert.Equal(new Dictionary<string, LightboxCore.Model.ChangeTypeEnum> { ["e-beam"] = LightboxCore.Model.ChangeTypeEnum.MODIFY, ["e-slab"] = LightboxCore.Model.ChangeTypeEnum.ADD, ["e-wall"] = LightboxCore.Model.ChangeTypeEnum.DELETE }, changes);
+                    Assert.Equal(2, LightboxCore.Engine.GetReferencesRepository("lb-043").FindById(1).LastKnownVersion);
+                    // The link is at the newest version now: the update reloads nothing.
+                    Assert.False(server.UpdateToLatestExternalData(document, new ElementId(6), ExternalDataTypeManager.GetExternalDataType(document, new ElementId(6))));
+                }
+                finally
+                {
+                    server.LightboxProxy = null;
+                    AdWebServicesBase.GetInstance().LoggedIn = signedIn;
+                    Application.DebugModes.Remove("Lightbox_Changes");
+                }
+            }
+        }
+
+        [Fact]
         public void TheChangesReviewCommandRunsUpToItsPane()
         {
             var output = new StringWriter();

@@ -545,23 +545,23 @@ namespace Autodesk.CoordinationModelDB
         }
 
         /// <summary>
-        /// A local link's data again when its file's size changed since it was linked; null when it is unchanged, or for a
-        /// cloud link (its versions are chosen in the model browser).
+        /// A local link's data again when its file's size changed since it was linked, a cloud link's at the cloud model's
+        /// newest version (its label) when that is another; null when it is unchanged or the versions can't be read.
         /// </summary>
         public ExternalDataType GetLatestExternalData(ElementId handleTypeId, ExternalDataType data)
         {
-            if (data.GetProperty(LinkProperties.PathType.ToString()) == "Cloud")
-            {
-                return null;
-            }
-            var doc = ExternalDataTypeManagerDocument;
-            var size = Utilities.GetFormattedFileSize(PathUtilities.MakeAbsolutePathFromDocument(doc, data.DataSource));
-            if (size == data.GetProperty(LinkProperties.FileSize.ToString()))
+            var cloud = data.GetProperty(LinkProperties.PathType.ToString()) == "Cloud";
+            var property = (cloud ? LinkProperties.Version : LinkProperties.FileSize).ToString();
+            List<BIMVersion> versions = null;
+            var value = !cloud ? Utilities.GetFormattedFileSize(PathUtilities.MakeAbsolutePathFromDocument(ExternalDataTypeManagerDocument, data.DataSource))
+                : GetAllVersionsForCloudCoordinationModel(ExternalDataTypeUtils.GetProjectId(data), ExternalDataTypeUtils.GetItemId(data), ref versions) == QueryResult.Succeeded
+                    ? versions.OrderBy(v => v.VersionNumber).LastOrDefault()?.DisplayVersion.ToString() : null;
+            if (value == null || value == data.GetProperty(property))
             {
                 return null;
             }
             var latest = new ExternalDataType(data.Id, data.ServerId, data.GetPropertiesInformation());
-            latest.SetProperty(LinkProperties.FileSize.ToString(), size);
+            latest.SetProperty(property, value);
             latest.SetInitialTransform(data.GetInitialTransform());
             return latest;
         }

@@ -77,9 +77,14 @@ namespace Autodesk.Revit.DB
     {
       return Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.AddLink(document, data.getProxy());
     }
+    /// <summary>
+    /// The link type takes the new data and is reloaded with it; the data's server is told (the data before and after).
+    /// </summary>
     public static void UpdateExternalDataTypeForLink(Document document, ElementId linkTypeId, ExternalDataType data)
     {
+      ExternalDataType current = GetExternalDataType(document, linkTypeId);
       Autodesk.Revit.Proxy.DB.ExternalDataTypeManagerProxy.UpdateExternalDataTypeForLink(document, linkTypeId, data.getProxy());
+      GetExternalDataTypeServer(data.ServerId)?.DataReloaded(document, linkTypeId, current, data);
     }
     public static void ReloadLink(Document document, ElementId linkTypeId, [MarshalAs(UnmanagedType.U1)] bool reloadFrom)
     {
