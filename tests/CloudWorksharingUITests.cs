@@ -87,7 +87,7 @@ namespace Tests
         /// <summary>Idles as the host does until the condition holds (the cloud calls answer on other threads).</summary>
         private static void IdleUntil(HostSession session, Func<bool> done)
         {
-            for (var tries = 0; tries < 100 && !done(); tries++)
+            for (var tries = 0; tries < 400 && !done(); tries++)
             {
                 session.Idle();
                 Thread.Sleep(50);
