@@ -473,5 +473,53 @@ namespace Tests
                     Assert.StartsWith("failed:", session.Run(command));
             }
         }
+
+        [Fact]
+        public void ASyncedProjectsLinesAndEndPartsGetTheirStorages()
+        {
+            var example = JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "pnid-project.json")));
+            var sso = Autodesk.Revit.AdWebServicesBase.GetInstance();
+            var output = new StringWriter();
+            using (var server = new PlantCloudService.PlantCloudServer(example, new Uri("http://localhost:48095/")))
+            using (var session = StartWithPane(output))
+            {
+                server.Start();
+                sso.AccessToken = "token-1";
+                sso.SignIn(true);
+                try
+                {
+                    var doc = session.Open(Plant()).Document;
+                    session.Idle();
+                    var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                    context.SelectedProject = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
+                    InTransaction(doc, () =>
+                    {
+                        PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
+                        PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", "prj-1", context.SelectedProject.Name, "");
+                    });
+                    // Under Mono the drawing list's request stops at the thumbnails (WPF): the syncer's error goes to the journal.
+                    PnIdProjectSyncer.startSyncer(doc);
+                    for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
+                        System.Threading.Thread.Sleep(50);
+                    Assert.Contains("PnIdProjectSyncer: Could not load file or assembly 'PresentationCore", output.ToString());
+                    // The project's two drawings, as the pane's drawing selection lists them.
+                    var rows = example.SelectTokens("$.Projects[0].DataSets[0].Tables[?(@.Id == 'PnPDrawings')].Rows[?(@.PnPType == 'DWG')]");
+                    var drawings = new System.Collections.ObjectModel.ObservableCollection<DrawingInfoViewModel>(rows.Select(row =>
+                        new DrawingInfoViewModel(new Autodesk.ProcessPower.P360.Data.Row { Id = (string)row["Id"], Properties = row.ToObject<Dictionary<string, object>>() })));
+                    context.cacheDrawingInfoList(drawings, PnIDKey.NewProjectIdKey("prj-1"));
+                    PnIdProjectSyncer.startSyncer(doc);
+                    for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
+                        System.Threading.Thread.Sleep(50);
+                    session.Idle();
+                    // The worker sets up a storage for each drawing's line and each non-pipe start or end part of the project.
+                    Assert.Equal(new[] { "100", "110", "300", "305", "306", "308" }, PnIDDataStorageUtils.getAllIntanceMappingDataStorages(doc).Keys.OrderBy(k => k));
+                    Assert.DoesNotContain("DocumentChanged handler failed", output.ToString());
+                }
+                finally
+                {
+                    sso.SignIn(false);
+                }
+            }
+        }
     }
 }
