@@ -121,8 +121,10 @@ namespace Tests
             Directory.CreateDirectory(Path.Combine(root, "jobs"));
             File.WriteAllText(Path.Combine(root, "jobs", "J1.json"), "{\"id\":\"J1\",\"status\":\"FAILED\",\"routine\":\"r\"}");
             var web = AdWebServicesBase.GetInstance();
-            // The service's address is a user setting: it points at this machine for the test.
+            // The service's address and routine are user settings: the address points at this machine for the test. Mono's
+            // settings file holds only the settings saved, and reads one it lacks as empty, so the routine is saved too.
             Autodesk.LCASUIClient.Settings1.Default.baseUrl = "http://localhost:48135/analysis/v1";
+            Autodesk.LCASUIClient.Settings1.Default.RoutineId = "r";
             Autodesk.LCASUIClient.Settings1.Default.Save();
             using (var server = new AnalysisServer(root, new Uri("http://localhost:48135/")))
             {
