@@ -19,7 +19,7 @@ namespace Tests
         private const string ItemId = "urn:adsk.wipprod:dm.lineage:Ab3-x_9";
         private const string VersionUrn = "dXJuOmFkc2sud2lwcHJvZDpmcy5maWxlOnZmLkFiMy14Xzk_dmVyc2lvbj0y";
 
-        private static void Write(string root, string path, object body)
+        internal static void Write(string root, string path, object body)
         {
             var file = Path.Combine(root, path);
             Directory.CreateDirectory(Path.GetDirectoryName(file));

@@ -243,9 +243,9 @@ namespace Tests
             var root = Cloud();
             var versions = JObject.Parse(File.ReadAllText(Path.Combine(root, $"data/v1/projects/b.p1/items/{ItemId}/versions")));
             versions["data"][0]["relationships"] = JObject.FromObject(new { derivatives = new { data = new { id = version1 } } });
-            Write(root, $"data/v1/projects/b.p1/items/{ItemId}/versions", versions);
-            Write(root, $"modelderivative/v2/designdata/{version1}/manifest", JObject.Parse(File.ReadAllText(Path.Combine(root, $"modelderivative/v2/designdata/{Version2}/manifest"))));
-            Write(root, $"modelderivative/v2/designdata/{version1}/metadata/g-3d/properties", new
+            CoordinationModelDBTests.Write(root, $"data/v1/projects/b.p1/items/{ItemId}/versions", versions);
+            CoordinationModelDBTests.Write(root, $"modelderivative/v2/designdata/{version1}/manifest", JObject.Parse(File.ReadAllText(Path.Combine(root, $"modelderivative/v2/designdata/{Version2}/manifest"))));
+            CoordinationModelDBTests.Write(root, $"modelderivative/v2/designdata/{version1}/metadata/g-3d/properties", new
             {
                 data = new { collection = new object[] { new { objectid = 1, externalId = "e-tower" }, new { objectid = 2, externalId = "e-beam", name = "Girder" }, new { objectid = 4, externalId = "e-wall" } } },
             });
@@ -348,18 +348,11 @@ namespace Tests
         private const string ItemId = "urn:adsk.wipprod:dm.lineage:Tw-1";
         private const string Version2 = "dXJuOnR3LTE_dmVyc2lvbj0y";
 
-        private static void Write(string root, string path, object body)
-        {
-            var file = Path.Combine(root, path);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, JsonConvert.SerializeObject(body));
-        }
-
         /// <summary>The cloud service's answers: an item with versions 1 and 2 (labels 1 and 2), version 2's manifest and its view's objects.</summary>
         private static string Cloud()
         {
             var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloud043-" + Guid.NewGuid().ToString("N"))).FullName;
-            Write(root, $"data/v1/projects/b.p1/items/{ItemId}/versions", new
+            CoordinationModelDBTests.Write(root, $"data/v1/projects/b.p1/items/{ItemId}/versions", new
             {
                 data = new object[]
                 {
@@ -371,17 +364,17 @@ namespace Tests
                     },
                 },
             });
-            Write(root, $"modelderivative/v2/designdata/{Version2}/manifest", new
+            CoordinationModelDBTests.Write(root, $"modelderivative/v2/designdata/{Version2}/manifest", new
             {
                 urn = Version2,
                 derivatives = new[] { new { outputType = "svf", children = new[] { new { role = "geometry", name = "3D", guid = "g-3d", children = new object[0] } } } },
             });
             var metadata = $"modelderivative/v2/designdata/{Version2}/metadata/g-3d";
-            Write(root, metadata + "/index.json", new
+            CoordinationModelDBTests.Write(root, metadata + "/index.json", new
             {
                 data = new { objects = new[] { new { objectid = 1, name = "Tower", objects = new[] { new { objectid = 2, name = "Beam" }, new { objectid = 3, name = "Slab" } } } } },
             });
-            Write(root, metadata + "/properties", new
+            CoordinationModelDBTests.Write(root, metadata + "/properties", new
             {
                 data = new { collection = new[] { new { objectid = 1, externalId = "e-tower" }, new { objectid = 2, externalId = "e-beam" }, new { objectid = 3, externalId = "e-slab" } } },
             });
@@ -439,7 +432,7 @@ namespace Tests
             const string version = "dXJuOnR3LTE_dmVyc2lvbj0x";
             var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloud043-" + Guid.NewGuid().ToString("N"))).FullName;
             var designData = $"modelderivative/v2/designdata/{version}/manifest";
-            Write(root, designData + "/index.json", new
+            CoordinationModelDBTests.Write(root, designData + "/index.json", new
             {
                 urn = "urn:base",
                 derivatives = new[] { new { outputType = "svf", children = new object[] { new { role = "resource", urn = "urn:base/out/a/0.pdb" },

@@ -46,6 +46,28 @@ namespace Tests
             return session;
         }
 
+        /// <summary>The plant cloud service stand-in serving the example project, and a host with the pane whose user is signed in.</summary>
+        private static void SignedInToThePlantCloud(StringWriter output, Action<HostSession, PlantCloudService.PlantCloudServer, JObject> test)
+        {
+            var example = JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "pnid-project.json")));
+            var sso = Autodesk.Revit.AdWebServicesBase.GetInstance();
+            using (var server = new PlantCloudService.PlantCloudServer(example, new Uri("http://localhost:48095/")))
+            using (var session = StartWithPane(output))
+            {
+                server.Start();
+                sso.AccessToken = "token-1";
+                sso.SignIn(true);
+                try
+                {
+                    test(session, server, example);
+                }
+                finally
+                {
+                    sso.SignIn(false);
+                }
+            }
+        }
+
         private static JObject E(long id, string cls, string category, string name, object parameters = null)
         {
             var element = JObject.FromObject(new { id, @class = cls, category, name, parameters = parameters ?? new { } });
@@ -331,101 +353,69 @@ namespace Tests
         }
 
         [Fact]
-        public void ALinkedCloudProjectIsSyncedAndItsPartsStatusFollowsTheModel()
+        public void ALinkedCloudProjectsPartStatusFollowsTheModel()
         {
-            var example = JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "pnid-project.json")));
-            var sso = Autodesk.Revit.AdWebServicesBase.GetInstance();
-            using (var server = new PlantCloudService.PlantCloudServer(example, new Uri("http://localhost:48095/")))
-            using (var session = StartWithPane(new StringWriter()))
+            SignedInToThePlantCloud(new StringWriter(), (session, server, example) =>
             {
-                server.Start();
-                sso.AccessToken = "token-1";
-                sso.SignIn(true);
-                try
+                var doc = session.Open(Plant()).Document;
+                session.Idle();
+                Autodesk.Revit.DB.EntitlementExternalServiceUtils.RegisterEntitlementExternalServer(new Entitlement(true));
+                var project = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
+                var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                // Linking lists the project's drawings with their thumbnails (WPF images): under Mono its transaction rolls back.
+                var thrown = Assert.ThrowsAny<Exception>(() => GlobalInfo.changeAssociatedPnIdProject(doc, project, false));
+                Assert.Contains("PresentationCore", thrown.Message);
+                Assert.Null(PnIDDataStorageUtils.GetAssociatedProjectIdData(doc));
+                InTransaction(doc, () =>
                 {
-                    var doc = session.Open(Plant()).Document;
-                    session.Idle();
-                    Autodesk.Revit.DB.EntitlementExternalServiceUtils.RegisterEntitlementExternalServer(new Entitlement(true));
-                    var project = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
-                    var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
-                    // Linking lists the project's drawings with their thumbnails (WPF images): under Mono its transaction rolls back.
-                    var thrown = Assert.ThrowsAny<Exception>(() => GlobalInfo.changeAssociatedPnIdProject(doc, project, false));
-                    Assert.Contains("PresentationCore", thrown.Message);
-                    Assert.Null(PnIDDataStorageUtils.GetAssociatedProjectIdData(doc));
-                    InTransaction(doc, () =>
-                    {
-                        PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
-                        PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", project.Id, project.Name, "");
-                    });
-                    // The first drawing's line group, as the pane loads it; after a sync the host sets up the storages of its lines
-                    // and of its start and end parts from the API context.
-                    var line = context.createLineInfoListCache("US", new PnIDKey("prj-1", "1")).Single();
-                    context.createPartListCache("US", new PnIDKey("prj-1", "1", line.LineId));
-                    ClientApp.HostApp.UpdateInstanceMappingStorage(doc.GetHashCode());
-                    session.Idle();
-                    var storages = PnIDDataStorageUtils.getAllIntanceMappingDataStorages(doc);
-                    var parts = context.getAllPartsByProject(PnIDKey.NewProjectIdKey("prj-1"));
-                    Assert.Contains(parts.First(p => p.PartTag == "P-101").PartId, storages.Keys);
-                    Assert.Contains(parts.First(p => p.PartTag == "V-101").LineId, storages.Keys);
+                    PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
+                    PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", project.Id, project.Name, "");
+                });
+                // The first drawing's line group, as the pane loads it.
+                var line = context.createLineInfoListCache("US", new PnIDKey("prj-1", "1")).Single();
+                context.createPartListCache("US", new PnIDKey("prj-1", "1", line.LineId));
+                var parts = context.getAllPartsByProject(PnIDKey.NewProjectIdKey("prj-1"));
 
-                    // A valve mapped to the placed valve: its tag differs from the element's mark until the model is edited.
-                    var valve = parts.First(p => p.PartTag == "V-101");
-                    InTransaction(doc, () =>
-                    {
-                        PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField, new Dictionary<string, string> { [valve.PartType] = "11" });
-                        PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PropertyMappingField, new Dictionary<string, string> { ["Tag"] = "Mark" });
-                    });
-                    session.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(20) });
-                    ClientApp.HostApp.MapPart(valve);
-                    Assert.Equal(PartStatus.MappedWithIssues, valve.MappingStatus);
-                    // The host is idle between the user's actions (the mapping read again from the model).
-                    session.Idle();
-                    InTransaction(doc, () => doc.GetElement(new ElementId(20)).LookupParameter("Mark").Set("V-101"));
-                    Assert.Equal(PartStatus.Mapped, valve.MappingStatus);
-                    session.Idle();
-                    InTransaction(doc, () => doc.Delete(new ElementId(20)));
-                    Assert.Equal(PartStatus.NotMapped, valve.MappingStatus);
-                }
-                finally
+                // A valve mapped to the placed valve: its tag differs from the element's mark until the model is edited.
+                var valve = parts.First(p => p.PartTag == "V-101");
+                InTransaction(doc, () =>
                 {
-                    sso.SignIn(false);
-                }
-            }
+                    PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PipeAccessoryMappingField, new Dictionary<string, string> { [valve.PartType] = "11" });
+                    PnIDDataStorageUtils.SetSettingsData(doc, PnIDDataStorageUtils.PropertyMappingField, new Dictionary<string, string> { ["Tag"] = "Mark" });
+                });
+                session.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { new ElementId(20) });
+                ClientApp.HostApp.MapPart(valve);
+                Assert.Equal(PartStatus.MappedWithIssues, valve.MappingStatus);
+                // The host is idle between the user's actions (the mapping read again from the model).
+                session.Idle();
+                InTransaction(doc, () => doc.GetElement(new ElementId(20)).LookupParameter("Mark").Set("V-101"));
+                Assert.Equal(PartStatus.Mapped, valve.MappingStatus);
+                session.Idle();
+                InTransaction(doc, () => doc.Delete(new ElementId(20)));
+                Assert.Equal(PartStatus.NotMapped, valve.MappingStatus);
+            });
         }
 
         [Fact]
         public void SynchronizingWithCentralIsCancelledWhileTheProjectLoads()
         {
-            var example = JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "pnid-project.json")));
-            var sso = Autodesk.Revit.AdWebServicesBase.GetInstance();
-            using (var server = new PlantCloudService.PlantCloudServer(example, new Uri("http://localhost:48095/")))
-            using (var session = StartWithPane(new StringWriter()))
+            SignedInToThePlantCloud(new StringWriter(), (session, server, example) =>
             {
-                server.Start();
-                sso.AccessToken = "token-1";
-                sso.SignIn(true);
-                try
+                var doc = session.Open(Plant()).Document;
+                doc.IsWorkshared = true;
+                var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                context.SelectedProject = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
+                // The cloud service answers nothing while its data is held: the project is loading.
+                lock (server.Data)
                 {
-                    var doc = session.Open(Plant()).Document;
-                    doc.IsWorkshared = true;
-                    var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
-                    context.SelectedProject = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
-                    // The cloud service answers nothing while its data is held: the project is loading.
-                    lock (server.Data)
-                    {
-                        PnIdProjectSyncer.startSyncer(doc);
-                        Assert.True(PnIdProjectSyncer.isSyncing(doc));
-                        Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => doc.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions()));
-                    }
-                    for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
-                        System.Threading.Thread.Sleep(50);
-                    Assert.False(PnIdProjectSyncer.isSyncing(doc));
+                    PnIdProjectSyncer.startSyncer(doc);
+                    Assert.True(PnIdProjectSyncer.isSyncing(doc));
+                    Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => doc.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions()));
                 }
-                finally
-                {
-                    sso.SignIn(false);
-                }
-            }
+                for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.False(PnIdProjectSyncer.isSyncing(doc));
+            });
         }
 
         [Fact]
@@ -477,49 +467,36 @@ namespace Tests
         [Fact]
         public void ASyncedProjectsLinesAndEndPartsGetTheirStorages()
         {
-            var example = JObject.Parse(File.ReadAllText(Path.Combine(HostSession.AddInsFolder, "..", "examples", "pnid-project.json")));
-            var sso = Autodesk.Revit.AdWebServicesBase.GetInstance();
             var output = new StringWriter();
-            using (var server = new PlantCloudService.PlantCloudServer(example, new Uri("http://localhost:48095/")))
-            using (var session = StartWithPane(output))
+            SignedInToThePlantCloud(output, (session, server, example) =>
             {
-                server.Start();
-                sso.AccessToken = "token-1";
-                sso.SignIn(true);
-                try
+                var doc = session.Open(Plant()).Document;
+                session.Idle();
+                var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                context.SelectedProject = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
+                InTransaction(doc, () =>
                 {
-                    var doc = session.Open(Plant()).Document;
-                    session.Idle();
-                    var context = PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
-                    context.SelectedProject = P360OpenProjectDialogViewModel.OpenPnIdProject("US", "prj-1", true);
-                    InTransaction(doc, () =>
-                    {
-                        PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
-                        PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", "prj-1", context.SelectedProject.Name, "");
-                    });
-                    // Under Mono the drawing list's request stops at the thumbnails (WPF): the syncer's error goes to the journal.
-                    PnIdProjectSyncer.startSyncer(doc);
-                    for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
-                        System.Threading.Thread.Sleep(50);
-                    Assert.Contains("PnIdProjectSyncer: Could not load file or assembly 'PresentationCore", output.ToString());
-                    // The project's two drawings, as the pane's drawing selection lists them.
-                    var rows = example.SelectTokens("$.Projects[0].DataSets[0].Tables[?(@.Id == 'PnPDrawings')].Rows[?(@.PnPType == 'DWG')]");
-                    var drawings = new System.Collections.ObjectModel.ObservableCollection<DrawingInfoViewModel>(rows.Select(row =>
-                        new DrawingInfoViewModel(new Autodesk.ProcessPower.P360.Data.Row { Id = (string)row["Id"], Properties = row.ToObject<Dictionary<string, object>>() })));
-                    context.cacheDrawingInfoList(drawings, PnIDKey.NewProjectIdKey("prj-1"));
-                    PnIdProjectSyncer.startSyncer(doc);
-                    for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
-                        System.Threading.Thread.Sleep(50);
-                    session.Idle();
-                    // The worker sets up a storage for each drawing's line and each non-pipe start or end part of the project.
-                    Assert.Equal(new[] { "100", "110", "300", "305", "306", "308" }, PnIDDataStorageUtils.getAllIntanceMappingDataStorages(doc).Keys.OrderBy(k => k));
-                    Assert.DoesNotContain("DocumentChanged handler failed", output.ToString());
-                }
-                finally
-                {
-                    sso.SignIn(false);
-                }
-            }
+                    PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
+                    PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", "prj-1", context.SelectedProject.Name, "");
+                });
+                // Under Mono the drawing list's request stops at the thumbnails (WPF): the syncer's error goes to the journal.
+                PnIdProjectSyncer.startSyncer(doc);
+                for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.Contains("PnIdProjectSyncer: Could not load file or assembly 'PresentationCore", output.ToString());
+                // The project's two drawings, as the pane's drawing selection lists them.
+                var rows = example.SelectTokens("$.Projects[0].DataSets[0].Tables[?(@.Id == 'PnPDrawings')].Rows[?(@.PnPType == 'DWG')]");
+                var drawings = new System.Collections.ObjectModel.ObservableCollection<DrawingInfoViewModel>(rows.Select(row =>
+                    new DrawingInfoViewModel(new Autodesk.ProcessPower.P360.Data.Row { Id = (string)row["Id"], Properties = row.ToObject<Dictionary<string, object>>() })));
+                context.cacheDrawingInfoList(drawings, PnIDKey.NewProjectIdKey("prj-1"));
+                PnIdProjectSyncer.startSyncer(doc);
+                for (int wait = 0; PnIdProjectSyncer.isSyncing(doc) && wait < 200; wait++)
+                    System.Threading.Thread.Sleep(50);
+                session.Idle();
+                // The worker sets up a storage for each drawing's line and each non-pipe start or end part of the project.
+                Assert.Equal(new[] { "100", "110", "300", "305", "306", "308" }, PnIDDataStorageUtils.getAllIntanceMappingDataStorages(doc).Keys.OrderBy(k => k));
+                Assert.DoesNotContain("DocumentChanged handler failed", output.ToString());
+            });
         }
     }
 }

@@ -231,32 +231,7 @@ namespace Tests
         }
 
         [Fact]
-        public void APlatesLocalChangesAreKeptAndCheckedInWhenTheDocumentSynchronizesWithCentral()
-        {
-            var output = new StringWriter();
-            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-            using (var session = StartProcess(output))
-            {
-                var model = TestHost.Model(Proxy(10));
-                model["path"] = path;
-                model["central"] = new JObject { ["path"] = path };
-                session.Open(model);
-                var doc = session.UIApplication.ActiveUIDocument.Document;
-                DrawPlate(session, output, 2);
-                var att = Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetAttachments(doc);
-                Assert.True(att.ModelChanges != null && att.ModelChanges.AnyChanges(), output.ToString());
-
-                doc.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions());
-                var info = SteelModelInfo.Instance(doc);
-                Assert.Equal(1, info.GetExtModelChangesIncrementsCount());
-                Assert.Equal(0, info.GetExtModelLocalChangesIncrementSize());
-                Assert.Null(att.ModelChanges);
-            }
-            File.Delete(path);
-        }
-
-        [Fact]
-        public void AnotherUsersCheckedInChangesReachTheDocumentWhenItSynchronizesWithCentral()
+        public void APlatesLocalChangesAreCheckedInAndAnotherUsersReachTheDocumentWhenItSynchronizesWithCentral()
         {
             var output = new StringWriter();
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
@@ -267,7 +242,13 @@ namespace Tests
                 model["central"] = new JObject { ["path"] = path };
                 var mine = session.Open(model).Document;
                 var uid = DrawPlate(session, output, 2).GetUniqueId();
+                // The plate's changes are kept as the model's local changes until a sync checks them in.
+                var att = Autodesk.SteelConnectionsDB.SteelModelManager.Instance.GetAttachments(mine);
+                Assert.True(att.ModelChanges != null && att.ModelChanges.AnyChanges(), output.ToString());
                 mine.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions());
+                Assert.Equal(1, SteelModelInfo.Instance(mine).GetExtModelChangesIncrementsCount());
+                Assert.Equal(0, SteelModelInfo.Instance(mine).GetExtModelLocalChangesIncrementSize());
+                Assert.Null(att.ModelChanges);
                 // Another user's local copy of the central model, synchronized once.
                 var copy = Host.ModelFile.Load(path);
                 copy["path"] = path;

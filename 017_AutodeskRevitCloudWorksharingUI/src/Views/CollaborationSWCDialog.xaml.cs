@@ -394,19 +394,8 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Views
                     case SWCStep.Start:
                         InitProgress();
                         break;
-                    case SWCStep.STLBefore:
-                        HandleSTLBefore();
-                        break;
-                    case SWCStep.RL:
-                        HandleRL();
-                        break;
-                    case SWCStep.STC:
-                        HandleSTC();
-                        break;
-                    case SWCStep.STLAfter:
-                        HandleSTLAfter();
-                        break;
                     default:
+                        HandleCurrentStep();
                         break;
                 }
             }
