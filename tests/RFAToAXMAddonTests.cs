@@ -48,19 +48,21 @@ namespace Tests
         }
 
         [Fact]
-        public void EachFamilyOfTheLibraryIsLoggedAndTheFoldersRemembered()
+        public void EachFamilyIsConvertedInItsSubFolderAndOneThatCantBeOpenedIsLoggedFailed()
         {
             var families = Path.Combine(m_folder, "families");
             Directory.CreateDirectory(Path.Combine(families, "Doors"));
-            File.WriteAllText(Path.Combine(families, "Doors", "Door.rfa"), string.Empty);
-            File.WriteAllText(Path.Combine(families, "Chair.rfa"), string.Empty);
-            File.WriteAllText(Path.Combine(families, "notes.txt"), string.Empty);
+            File.WriteAllText(Path.Combine(families, "Doors", "Door.rfa"), "{ \"elements\": [ { \"category\": \"OST_Doors\", \"name\": \"Panel\" } ] }");
+            File.WriteAllText(Path.Combine(families, "Chair.rfa"), "{ \"elements\": [] }");
+            File.WriteAllText(Path.Combine(families, "Broken.rfa"), "not a family");
             var output = Run(families);
             Assert.Contains("dialog Conversion Failed: Some families could not be converted. -> close", output);
             var log = File.ReadAllLines(Path.Combine(m_folder, "content", "RFAToAXMAddon.log.txt"));
             Assert.Equal("Family library: " + families, log[0]);
-            Assert.Equal(2, Array.FindAll(log, line => line.StartsWith("Failed: ")).Length);
-            Assert.Contains(log, line => line.StartsWith("Failed: " + Path.Combine(families, "Doors", "Door.rfa") + ": the template "));
+            Assert.Contains("Converted: " + Path.Combine(families, "Doors", "Door.rfa") + " -> " + Path.Combine(m_folder, "content", "Doors", "Door.axm"), log);
+            Assert.Contains("Converted: " + Path.Combine(families, "Chair.rfa") + " -> " + Path.Combine(m_folder, "content", "Chair.axm"), log);
+            Assert.Single(log, line => line.StartsWith("Failed: " + Path.Combine(families, "Broken.rfa")));
+            Assert.Contains("\"name\": \"Panel\"", File.ReadAllText(Path.Combine(m_folder, "content", "Doors", "Door.axm")));
             Assert.Contains("<FamilyLibraryPath>" + families + "</FamilyLibraryPath>", File.ReadAllText(RecentPaths));
         }
     }

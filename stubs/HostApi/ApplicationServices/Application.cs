@@ -96,6 +96,18 @@ namespace Autodesk.Revit.ApplicationServices
 
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
 
+        /// <summary>Opens a model file (a family or a project) in the host's model format; a file not in it throws.</summary>
+        public Document OpenDocumentFile(string fileName)
+        {
+            var document = Document.ModelReader(this, fileName);
+            document.PathName = Path.GetFullPath(fileName);
+            document.Title = Path.GetFileNameWithoutExtension(fileName);
+            return document;
+        }
+
+        /// <summary>A new, unsaved project made from a template file in the host's model format.</summary>
+        public Document NewProjectDocument(string templateFileName) => Document.ModelReader(this, templateFileName);
+
         /// <summary>The user's library folders by name (Options, File Locations, Places); a copy, set back with SetLibraryPaths.</summary>
         public IDictionary<string, string> GetLibraryPaths() => new Dictionary<string, string>(m_libraryPaths);
 

@@ -262,6 +262,18 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
+        /// <summary>Loads this family document into a project, in a transaction of its own; null when a family of its name is there already.</summary>
+        public Family LoadFamily(Document targetDocument)
+        {
+            using (var transaction = new Transaction(targetDocument, "Load family " + Title))
+            {
+                transaction.Start();
+                targetDocument.LoadFamily(PathName, out var family);
+                transaction.Commit();
+                return family;
+            }
+        }
+
         /// <summary>Stand-in plumbing: adds an element under the given id, or the next free one.</summary>
         public ElementId AddElement(Element element, long id = 0)
         {
