@@ -3,11 +3,11 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Part 078: the FormIt converter's application and its About FormIt command, from the start.</summary>
+    /// <summary>Part 078: the conceptual-design converter's application and its About command, from the start.</summary>
     public class FormItConverterTests
     {
         [Fact]
-        public void TheStartStopsAtTheRibbonsWpfIconsAndAboutFormItFailsWithNoUrlOpener()
+        public void TheStartStopsAtTheRibbonsWpfIconsAndItsAboutCommandFailsWithNoUrlOpener()
         {
             var output = new StringWriter();
             using (var session = TestHost.Start(output, "FormItConverter"))

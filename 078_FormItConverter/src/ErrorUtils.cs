@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 namespace FormItConverter
 {
     /// <summary>
-    /// The failures the FormIt conversion posts, registered once while the host starts.
+    /// The failures the conversion to and from the conceptual-design program posts, registered once while the host starts.
     /// </summary>
     public static class ErrorUtils
     {
@@ -18,7 +18,7 @@ namespace FormItConverter
             {
                 return;
             }
-            FailureDefinition.CreateFailureDefinition(ConversionFailedId, FailureSeverity.Warning, "The FormIt content could not be converted.");
+            FailureDefinition.CreateFailureDefinition(ConversionFailedId, FailureSeverity.Warning, "The conceptual-design content could not be converted.");
             initialized_ = true;
         }
     }

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace LaunchFormIt
 {
     /// <summary>
-    /// Acts on the messages FormIt sends: camera sync on or off, FormIt's camera for the host's 3D
+    /// Acts on the messages the conceptual-design program sends: camera sync on or off, its camera for the host's 3D
     /// view, and closing the link. Host model changes run on the host's thread, through its dispatcher.
     /// </summary>
     public class EventManager
@@ -52,7 +52,7 @@ namespace LaunchFormIt
                 return;
             }
             XYZ Point(string name) => new XYZ((double)json[name]["X"], (double)json[name]["Y"], (double)json[name]["Z"]);
-            using (Transaction transaction = new Transaction(docUI.Document, "FormIt camera"))
+            using (Transaction transaction = new Transaction(docUI.Document, "Conceptual-design camera"))
             {
                 transaction.Start();
                 view.SetOrientation(new ViewOrientation3D(Point("Eye"), Point("Up"), Point("Forward")));

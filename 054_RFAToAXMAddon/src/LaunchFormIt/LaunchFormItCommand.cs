@@ -8,7 +8,7 @@ using Autodesk.Revit.UI;
 namespace LaunchFormIt
 {
     /// <summary>
-    /// The host's Launch FormIt command: starts FormIt (found on the PATH) and links it to the
+    /// The host's command that launches the conceptual-design program: starts it (found on the PATH) and links it to the
     /// active document, one link a document, which follows the document's name and 3D camera.
     /// </summary>
     public static class LaunchFormItCommand
