@@ -147,6 +147,41 @@ namespace Tests
         }
 
         [Fact]
+        public void ASelectionInTheViewerPlacesThePartWhoseDrawingHandleItIs()
+        {
+            using (Serve())
+            using (var session = Start(new StringWriter()))
+            {
+                var doc = session.Open(TestHost.Model(JObject.FromObject(new { id = 10, @class = "Family", category = "OST_PipeAccessory", name = "Check Valve" }),
+                    JObject.FromObject(new { id = 11, @class = "FamilySymbol", category = "OST_PipeAccessory", name = "CV 100", parameters = new { Family = "10", Mark = "" } }))).Document;
+                using (var transaction = new Transaction(doc, "Map"))
+                {
+                    transaction.Start();
+                    RevitModelingHost.RevitHelpers.PnIDDataStorageUtils.SetSettingsData(doc, RevitModelingHost.RevitHelpers.PnIDDataStorageUtils.PipeAccessoryMappingField, new Dictionary<string, string> { ["CheckValve"] = "11" });
+                    RevitModelingHost.RevitHelpers.PnIDDataStorageUtils.SetSettingsData(doc, RevitModelingHost.RevitHelpers.PnIDDataStorageUtils.PropertyMappingField, new Dictionary<string, string> { ["Tag"] = "Mark" });
+                    transaction.Commit();
+                }
+                // The host's application, as the add-in takes it when the host is idle (under Mono its start stops at the pane).
+                GlobalInfo.s_UIApplication = session.UIApplication;
+                try
+                {
+                    OpenProject(out LineInfoViewModel line);
+                    var parts = new PartsListViewModel { SelectedLine = line };
+                    // An ignored valve (a part not yet mapped is only un-ignored): the viewer's selection of its handle places it.
+                    ClientApp.HostApp.IgnorePart(parts.PartsList.Single(p => p.PartTag == "V-102"), true);
+                    parts.PlacePartFromHandle("3A2");
+                    var placed = doc.GetElement(session.ActiveUIDocument.Selection.GetElementIds().Single());
+                    Assert.Equal("V-102", placed.LookupParameter("Mark").AsString());
+                    Assert.Equal(11, placed.GetTypeId().Value);
+                }
+                finally
+                {
+                    PnIdModelerContext.removePnIDModelerContext(ClientApp.HostApp.getCurrentRevitDocHashCode());
+                }
+            }
+        }
+
+        [Fact]
         public void CloudRequestsCarryTheUsersTokenAndRegionAndNeedASignIn()
         {
             using (Serve())

@@ -419,6 +419,35 @@ namespace Tests
         }
 
         [Fact]
+        public void ASyncThatBringsAnotherProjectLinkOpensThatProject()
+        {
+            SignedInToThePlantCloud(new StringWriter(), (session, server, example) =>
+            {
+                var doc = session.Open(Plant()).Document;
+                doc.IsWorkshared = true;
+                doc.PathName = Path.Combine(Path.GetTempPath(), "pnid-sync-" + Guid.NewGuid().ToString("N") + ".json");
+                try
+                {
+                    // The link is the one before the sync: no project is opened.
+                    doc.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions());
+                    // The central model's link to the cloud project reaches the model during the sync, after the add-in recorded it had none.
+                    session.Application.DocumentSynchronizingWithCentral += (s, e) => InTransaction(doc, () =>
+                    {
+                        PnIDDataStorageUtils.SetupDataStoragesOnDocumentOpened(doc);
+                        PnIDDataStorageUtils.SetAssociatedProjectInfoData(doc, "US", "prj-1", "Water Treatment Plant", "");
+                    });
+                    // Mono has no WPF: opening the project (which ends at the pane's page) can't load its types.
+                    var thrown = Assert.ThrowsAny<Exception>(() => doc.SynchronizeWithCentral(new TransactWithCentralOptions(), new SynchronizeWithCentralOptions()));
+                    Assert.Contains("GlobalInfo.application_DocumentSyncedWithCenter", thrown.StackTrace);
+                }
+                finally
+                {
+                    File.Delete(doc.PathName);
+                }
+            });
+        }
+
+        [Fact]
         public void ReloadingAMappedFamilyRemapsItsClass()
         {
             using (var session = StartWithPane(new StringWriter()))

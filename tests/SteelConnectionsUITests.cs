@@ -81,6 +81,16 @@ namespace Tests
         }
 
         [Fact]
+        public void TheShutdownRemovesTheEditCommandBindingsTheStartMade()
+        {
+            var session = Start(new StringWriter());
+            var ids = new[] { "ID_EDIT_COPY", "ID_OFFSET", "ID_EDIT_PASTE_ALIGNED_SAME_PLACE" }.Select(Autodesk.Revit.UI.RevitCommandId.LookupCommandId).ToList();
+            Assert.All(ids, id => Assert.NotNull(session.UIApplication.GetBinding(id)));
+            session.Dispose();
+            Assert.All(ids, id => Assert.Null(session.UIApplication.GetBinding(id)));
+        }
+
+        [Fact]
         public void IdentifyingTheAssemblyOfASelectedBoltSelectsThePlatesItJoins()
         {
             var output = new StringWriter();

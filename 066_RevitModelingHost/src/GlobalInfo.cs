@@ -496,6 +496,14 @@ namespace RevitModelingHost
 
         public static void application_DocumentSyncedWithCenter(object sender, DocumentSynchronizedWithCentralEventArgs e)
         {
+            Document doc = e.Document;
+            if (doc == null || !s_accociatedPnIdProject.TryGetValue(doc.GetHashCode(), out string strAssociatedPnIDProject))
+                return;
+
+            // The sync may have brought another project link from central: that project is opened again.
+            if (strAssociatedPnIDProject != PnIDDataStorageUtils.GetAssociatedProjectIdData(doc))
+                openAssociatedPnIdProject(doc, false);
+            s_accociatedPnIdProject.Remove(doc.GetHashCode());
         }
 
         public static void application_DocumentChanged(object sender, DocumentChangedEventArgs e)

@@ -44,6 +44,10 @@ namespace Autodesk.SteelConnectionsUI.Commands
 
 		internal static void UnRegisterCommands(Autodesk.Revit.UI.UIControlledApplication application)
 		{
+			foreach (string commandName in _delegateBeforeExecuteCommands)
+			{
+				application.RemoveAddInCommandBinding(Autodesk.Revit.UI.RevitCommandId.LookupCommandId(commandName));
+			}
 		}
 
 		/// <summary>

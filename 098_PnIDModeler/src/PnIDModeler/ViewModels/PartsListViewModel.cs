@@ -449,6 +449,16 @@ namespace PnIDModeler.ViewModels
 
         public void PlacePartFromHandle(string dwgHandle)
         {
+            // Same lookup order as PlacePart: start, end, then the inline list; the first match is placed.
+            if (StartPart != null && PlacePartFromHandleAndRow(dwgHandle, StartPart))
+                return;
+            if (EndPart != null && PlacePartFromHandleAndRow(dwgHandle, EndPart))
+                return;
+            foreach (PartInfoViewModel partInfoVM in PartsList)
+            {
+                if (PlacePartFromHandleAndRow(dwgHandle, partInfoVM))
+                    return;
+            }
         }
 
         private bool PlacePartFromHandleAndRow(String dwgHandle, PartInfoViewModel piVM)
