@@ -182,6 +182,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AJobOnTheActiveCloudModelIsHandedItsMetadataByTheHost()
+        {
+            // The local copy knows version 3 of its central (the host's cloud cache).
+            m_session.Open(new JObject
+            {
+                ["central"] = new JObject { ["cloud"] = true, ["region"] = "US", ["projectGuid"] = Project, ["modelGuid"] = Model },
+                ["cloudCentralModels"] = new JArray { new JObject { ["modelGuid"] = Model, ["version"] = 3, ["episode"] = Guid.Empty } },
+            });
+            Stored["version"] = 3;
+            Assert.Equal("true", m_session.Run("IModelDataReadService.ModelExists"));
+            Assert.Equal("true", m_session.Run("IModelDataReadService.IsUpToDate"));
+            Stored["version"] = 4;
+            Assert.Equal("false", m_session.Run("IModelDataReadService.IsUpToDate"));
+            CloudCentralModels.Latest.Remove(new Guid(Model));
+        }
+
+        [Fact]
         public void AReadBringsTheStoredPartsNewerThanTheLocalCopyThroughTheirSignedAddresses()
         {
             Stored["version"] = 5;

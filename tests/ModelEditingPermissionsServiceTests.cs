@@ -65,7 +65,7 @@ namespace Tests
         [Fact]
         public void RelinquishingByNameFreesOnlyTheUsersThatHoldPermissions()
         {
-            Assert.Equal("null", m_session.Run($"IModelEditingPermissionsService.RelinquishUsers:US,\"{Project}\",\"{Model}\",[\"ben\"]"));
+            Assert.Equal("null", m_session.Run($"IModelEditingPermissionsService.RelinquishUsers:US,\"{Project}\",\"{Model}\",[\"ben\",\"cleo\"]"));
             Assert.Equal(new[] { "ana" }, Stored["users"].Select(u => (string)u["userName"]));
             Assert.Equal(new[] { 301L }, Stored["ownedElements"].Select(e => (long)e["elementId"]));
             // Nobody of these names holds permissions: the service is not asked to relinquish.

@@ -249,7 +249,7 @@ namespace Host
 
         /// <summary>
         /// Calls a method of an extended API service as the add-ins that resolve it do: "Method" or "Method:arg,arg" (a document
-        /// parameter takes the active document);
+        /// parameter takes the active document; one of the open cloud model's metadata or central-locked callback, the host's own);
         /// "Method.Method:arg" calls a method of the first one's result, "Method(arg).Method:arg" with arguments of its own.
         /// The arguments are converted to the parameters' types (a JSON object to an object; an empty one is the default);
         /// a task is awaited; the result is printed as JSON.
@@ -266,15 +266,16 @@ namespace Host
                     : step == names.Length - 1 && parts.Length > 1 ? SplitTop(parts[1], ',').ToArray() : new string[0];
                 names[step] = open >= 0 ? names[step].Substring(0, open) : names[step];
                 var count = arguments.Length;
-                var method = (step == 0 ? serviceType : result.GetType()).GetMethods().FirstOrDefault(m => m.Name == names[step] && m.GetParameters().Count(p => p.ParameterType != typeof(Document)) == count);
+                var method = (step == 0 ? serviceType : result.GetType()).GetMethods().FirstOrDefault(m => m.Name == names[step] && m.GetParameters().Count(p => !Filled(p.ParameterType)) == count);
                 if (method == null)
                 {
                     return $"no method {names[step]} with {count} arguments";
                 }
-                // A document parameter is the active document, as the add-ins that call the service pass it.
+                // A document parameter is the active document, and the open cloud model's metadata or callback the host's own, as the add-ins that call the service pass them.
                 var given = arguments.AsEnumerable().GetEnumerator();
                 var values = method.GetParameters().Select(p => p.ParameterType == typeof(Document)
                     ? ActiveUIDocument?.Document
+                    : Filled(p.ParameterType) ? new LocalDocumentMetadata(ActiveUIDocument.Document)
                     : given.MoveNext() ? Argument(given.Current, p.ParameterType) : null).ToArray();
                 result = method.Invoke(result, values);
                 if (result is System.Threading.Tasks.Task task)
@@ -290,19 +291,23 @@ namespace Host
         private static string ServiceName(Type type) => !type.IsGenericType ? type.Name
             : type.Name.Substring(0, type.Name.IndexOf('`')) + "<" + string.Join(",", type.GetGenericArguments().Select(ServiceName)) + ">";
 
+        /// <summary>A parameter that the host fills itself: the active document, or the open cloud model's metadata or central-locked callback.</summary>
+        private static bool Filled(Type type) => type == typeof(Document) || type == typeof(Autodesk.Revit.CloudWorksharing.ModelData.ILocalDocumentMetadataAccessor)
+            || type == typeof(Autodesk.Revit.CloudWorksharing.ModelData.ICentralLockedCallBackWrapper);
+
         private static object Argument(string value, Type type) =>
             value.Length == 0 && type.IsValueType ? Activator.CreateInstance(type)
             : typeof(IConvertible).IsAssignableFrom(type) ? Convert.ChangeType(value, type)
             : JsonConvert.DeserializeObject(value, type);
 
-        /// <summary>Splits at the separators that stand outside braces and parentheses.</summary>
+        /// <summary>Splits at the separators that stand outside braces, brackets and parentheses.</summary>
         private static IEnumerable<string> SplitTop(string text, char separator)
         {
             var depth = 0;
             var start = 0;
             for (var i = 0; i < text.Length; i++)
             {
-                depth += text[i] == '{' || text[i] == '(' ? 1 : text[i] == '}' || text[i] == ')' ? -1 : 0;
+                depth += text[i] == '{' || text[i] == '[' || text[i] == '(' ? 1 : text[i] == '}' || text[i] == ']' || text[i] == ')' ? -1 : 0;
                 if (text[i] == separator && depth == 0)
                 {
                     yield return text.Substring(start, i - start);
