@@ -104,11 +104,13 @@ namespace Tests
                 Assert.Equal("failed: NotImplementedException: IDocumentEventingProvidersFactory for Local is not implemented.",
                     session.Run("IDocumentEventingService.ReportSyncWithCentralEventAsync:false"));
                 session.Application.GetExtendedApiService<IDocumentEventingService>().UnregisterSyncQueueUpdatedEventObserverAsync(document, Guid.NewGuid()).Wait();
+                session.Application.GetExtendedApiService<IDocumentEventingService>().UnregisterSyncWithCentralEventObserverAsync(document, Guid.NewGuid()).Wait();
                 var dictionary = session.Application.GetExtendedApiService<IServiceDictionary<ModelType, IDocumentEventingProvidersFactory>>();
                 dictionary.Add(ModelType.Cloud, new Factory());
                 Assert.Throws<ArgumentException>(() => dictionary.Add(ModelType.Cloud, new Factory()));
             }
             Assert.Contains("No SyncQueueUpdatedEventing dispatcher has been created from model", output.ToString());
+            Assert.Contains("No SyncWithCentralEventing dispatcher has been created from model", output.ToString());
         }
 
         [Fact]

@@ -100,8 +100,9 @@ namespace Tests
                 web.UserId = "user-1";
                 try
                 {
-                    // The page reads the model's storage when it opens; this model holds no job.
-                    ExtensibleStorageHelper.ReadfromStorage(session.Open(Loads()).Document);
+                    // The check reads the model's storage; this model holds no job, so what was read before is reset.
+                    ExtensibleStorageHelper.SetStorageField(StorageFields.JobId, "other");
+                    session.Open(Loads());
                     string outcome = null;
                     var dialogs = Dialogs(() => outcome = session.Run("LCASUICheckJob"));
                     Assert.Equal("Succeeded", outcome);
@@ -254,13 +255,34 @@ namespace Tests
                 saved = session.Save();
             }
             ExtensibleStorageHelper.SetStorageField(StorageFields.JobId, "other");
+            var root = Path.Combine(Path.GetTempPath(), "lcas-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "jobs"));
+            File.WriteAllText(Path.Combine(root, "jobs", "J7.json"), "{\"id\":\"J7\",\"status\":\"PROCESSING\",\"routine\":\"r\"}");
+            var web = AdWebServicesBase.GetInstance();
+            Autodesk.LCASUIClient.Settings1.Default.baseUrl = "http://localhost:48135/analysis/v1";
+            Autodesk.LCASUIClient.Settings1.Default.RoutineId = "r";
+            Autodesk.LCASUIClient.Settings1.Default.Save();
+            using (var server = new AnalysisServer(root, new Uri("http://localhost:48135/")))
             using (var session = TestHost.Start(new StringWriter(), Manifest))
             {
-                ExtensibleStorageHelper.ReadfromStorage(session.Open(saved).Document);
+                server.Start();
+                web.LoggedIn = true;
+                web.AccessToken = "token-1";
+                web.UserId = "user-1";
+                try
+                {
+                    // The reopened model's check reads its stored job and asks the service for it (under Mono the answer's
+                    // handling, which names the page's WPF type, fails to load, and the check reports an error).
+                    session.Open(saved);
+                    Assert.Contains("analysis service: GET /analysis/v1/jobs/J7", Dialogs(() => session.Run("LCASUICheckJob")));
+                }
+                finally
+                {
+                    web.LoggedIn = false;
+                    Directory.Delete(root, true);
+                    Autodesk.LCASUIClient.Settings1.Default.Reset();
+                }
                 Assert.Equal(("J7", "Poland"), (ExtensibleStorageHelper.GetStorageField(StorageFields.JobId), ExtensibleStorageHelper.GetStorageField(StorageFields.CountryName)));
-                // A model without the storage resets what was read before.
-                ExtensibleStorageHelper.ReadfromStorage(session.Open(Loads()).Document);
-                Assert.Equal(string.Empty, ExtensibleStorageHelper.GetStorageField(StorageFields.JobId));
             }
         }
 

@@ -345,6 +345,55 @@ namespace Tests
             Assert.Equal("Start coordination - Link cloud view", (string)JObject.Parse(File.ReadAllText(dumps[0]))["_stateDesc"]);
         }
 
+        [Fact]
+        public void TheExecuteRulesButtonRunsTheRuleScriptsOfTheElementsWhoseCounterpartsChanged()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lightbox043-" + Guid.NewGuid().ToString("N"), "Scripts")).Parent.FullName;
+            // The rule's script in the script folder: a selection node, which the run hands the element, into an output node.
+            File.WriteAllText(Path.Combine(folder, "Scripts", "Copy marks.dyn"), JsonConvert.SerializeObject(new
+            {
+                Name = "Copy marks",
+                Nodes = new object[]
+                {
+                    new { ConcreteType = "Dynamo.Nodes.DSModelElementsSelection, DSRevitNodesUI", Id = Guid.NewGuid(), Outputs = new[] { new { Id = "out" } } },
+                    new { ConcreteType = "CoreNodeModels.Watch, CoreNodeModels", Id = Guid.NewGuid(), Inputs = new[] { new { Id = "in" } } },
+                },
+                Connectors = new[] { new { Start = "out", End = "in" } },
+            }));
+            var rule = Guid.NewGuid();
+            LightboxCore.Engine.RulesManager.Register(new LightboxCore.Model.Rule { RuleId = rule, Name = "Copy marks" });
+            // The physical column (3) is associated under the rule's set with the cloud model's beam, which changed; 8 is a placed cloud model.
+            var store = new
+            {
+                References = new[] { new { Id = 1, ProjectId = "b.p1", LineageId = ItemId, LastKnownVersion = 1 } },
+                Associations = new[] { new { LocalId = "3", ReferenceId = 1, ExternalId = "e-beam", RulesSetId = 1, Version = 1 } },
+                RulesSets = new[] { new { Id = 1, Rules = new[] { rule } } },
+                Changes = new Dictionary<int, object> { [1] = new[] { new { ExternalId = "e-beam", ChangeType = "MODIFY" } } },
+            };
+            var model = Frame();
+            ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 1, @class = "ProjectInfo", name = "Project Information",
+                parameters = new { LightboxProjectId = "lb-043-rules", LightboxRepository = JsonConvert.SerializeObject(store) } }));
+            ((JArray)model["elements"]).Add(JObject.FromObject(new { id = 8, @class = "DirectShape", name = "Tower" }));
+            var current = Environment.CurrentDirectory;
+            try
+            {
+                using (var session = TestHost.Start(new StringWriter(), "Autodesk.LightboxUI"))
+                {
+                    session.Open(model);
+                    Environment.CurrentDirectory = folder;
+                    Click(session, new Autodesk.LightboxUI.CmdApplyRulesOnChanges(), 8);
+                    var workspace = Dynamo.Applications.DynamoRevit.RevitDynamoModel.CurrentWorkspace;
+                    Assert.Equal("Copy marks", workspace.Name);
+                    Assert.Equal(new[] { "3" }, (List<string>)workspace.Nodes.Last().CachedValue);
+                    Assert.Empty(LightboxCore.Engine.ChangesTracker.GetObjectChanges("lb-043-rules", 1));
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
+        }
+
         private const string ItemId = "urn:adsk.wipprod:dm.lineage:Tw-1";
         private const string Version2 = "dXJuOnR3LTE_dmVyc2lvbj0y";
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -66,7 +65,9 @@ namespace Tests
             var output = new StringWriter();
             using (TestHost.Start(output, Manifest))
             {
-                ParametersServiceAnalytics.Instance.collectADPData(new Dictionary<string, string> { ["action"] = "select", ["count"] = "2" });
+                // The page reports through its host object, which offers it the function.
+                Assert.Contains("collectADPData", UnifiedParameters.Interop.HostApp.HostObjectFunctions);
+                new UnifiedParameters.Interop.HostApp(null).collectADPData("{\"action\":\"select\",\"count\":\"2\"}");
             }
             Assert.Contains("AdpData: addin=7b1a3c2e-0370-4d3a-9f1e-34a0c0de0037;scope=Autodesk, Product, InstrumentedComponent, Overridden;type=Technical, Product;waypoint Rvt.ParametersService;action=select;count=2", output.ToString());
         }

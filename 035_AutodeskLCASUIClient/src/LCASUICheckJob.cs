@@ -60,6 +60,7 @@ namespace Autodesk.LCASUIClient
                 // never started here.
                 var callService = new LCASServiceCaller(_revitDoc, _messagesHelper, helper.LoadCombinationsReady, ExtensibleStorageHelper.SetStorageField);
 
+                ExtensibleStorageHelper.ReadfromStorage(_revitDoc);
                 var jobId = ExtensibleStorageHelper.GetStorageField(StorageFields.JobId);
 
                 // This is a one-shot check, not polling: the current job state is fetched once and

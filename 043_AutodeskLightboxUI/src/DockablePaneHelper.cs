@@ -2,8 +2,13 @@ using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.LightboxDB;
+using Dynamo.Applications;
+using Dynamo.Nodes;
+using LightboxCore;
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Windows.Controls;
@@ -251,6 +256,32 @@ namespace Autodesk.LightboxUI
 
         internal void ExecuteDynamoScripts(Document doc, ElementId localElemId)
         {
+            // Each rule of the element's associations runs its script ("<rule name>.dyn") from the script folder
+            // (relative to the working folder, as the state dump's files are), on a fresh engine model with the element selected.
+            var folder = new DynamoScriptPlayerSettings().Path;
+            var projectId = RevitRepoStorageHelper.GetOrCreateLightboxProjectId(doc);
+            var rulesRepo = Engine.GetRulesSetRepository(projectId);
+            var ruleIds = Engine.GetAssociationsRepository(projectId).FindByLocalId(localElemId.ToString())
+                .SelectMany(assoc => rulesRepo.FindById(assoc.RulesSetId)?.Rules ?? new List<Guid>()).Distinct();
+            foreach (var ruleId in ruleIds)
+            {
+                var script = Path.Combine(folder, Engine.RulesManager.GetRuleById(ruleId)?.Name + ".dyn");
+                var data = new DynamoRevitCommandData
+                {
+                    Application = new UIApplication(doc.Application),
+                    JournalData = new Dictionary<string, string> { { "dynShowUI", "false" }, { "dynAutomation", "true" }, { "dynModelShutDown", "true" } },
+                };
+                if (File.Exists(script) && new DynamoRevit().ExecuteCommand(data) == Result.Succeeded)
+                {
+                    DynamoRevit.RevitDynamoModel.OpenFileFromPath(script, true);
+                    var workspace = DynamoRevit.RevitDynamoModel.CurrentWorkspace;
+                    foreach (var selection in workspace.Nodes.OfType<DSModelElementsSelection>())
+                    {
+                        selection.UpdateSelection(new[] { doc.GetElement(localElemId) });
+                    }
+                    workspace.Run();
+                }
+            }
         }
 
         internal void ExecuteAllChangesRequests(Document doc)

@@ -1,7 +1,7 @@
 // Stand-in for the cloud load-combination analysis service: an HTTP server on this machine over a folder.
 // GET <base>/jobs/ID answers the job jobs/ID.json, DELETE <base>/jobs/ID deletes it and answers it as it was; both need a
 // bearer token, else 401. Any other GET answers the file at that path (a job's output names it as its signed URL).
-// A missing file answers 404.
+// A missing file answers 404. Each request is printed.
 using System;
 using System.IO;
 using System.Net;
@@ -46,6 +46,7 @@ namespace LCASService
 
         private void Answer(HttpListenerContext context)
         {
+            Console.WriteLine($"analysis service: {context.Request.HttpMethod} {context.Request.Url.AbsolutePath}");
             var segments = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).Trim('/').Split('/');
             var isJob = segments.Length >= 2 && segments[segments.Length - 2] == "jobs";
             var path = Path.GetFullPath(isJob ? Path.Combine(m_root, "jobs", segments[segments.Length - 1] + ".json") : Path.Combine(m_root, string.Join("/", segments)));

@@ -19,10 +19,12 @@ namespace UnifiedParameters.Interop
         /// <summary>The functions the page calls on window.HostApp.</summary>
         public static readonly IList<string> HostObjectFunctions = new[]
         {
-            nameof(getOAuth2Token), nameof(getRevitProductInfo), nameof(getRequest), nameof(addParametersToProject), nameof(closeDialog),
+            nameof(getOAuth2Token), nameof(getRevitProductInfo), nameof(getRequest), nameof(addParametersToProject), nameof(closeDialog), nameof(collectADPData),
         };
 
-        private readonly Views.EditParametersWindow m_window;
+        // Kept as an object, so the host object loads where WPF is absent.
+        private readonly object m_windowObject;
+        private Views.EditParametersWindow m_window => (Views.EditParametersWindow)m_windowObject;
         private readonly Document m_document;
         private readonly ForgeTypeId m_requiredDataType;
         private readonly IList<ForgeTypeId> m_prohibitedDataTypes;
@@ -33,7 +35,7 @@ namespace UnifiedParameters.Interop
 
         public HostApp(Views.EditParametersWindow window)
         {
-            m_window = window;
+            m_windowObject = window;
         }
 
         public HostApp(Views.EditParametersWindow window, Document doc, ForgeTypeId requiredDataType, ProjectParameterAccess projectParameters, IList<string> paramNames, bool requireCategoryBinding)
@@ -103,6 +105,12 @@ namespace UnifiedParameters.Interop
         public void closeDialog()
         {
             m_window.Dispatcher.Invoke(() => m_window.DialogResult = false);
+        }
+
+        /// <summary>Records the page's analytics attributes (a JSON object of names and values).</summary>
+        public void collectADPData(string attributes)
+        {
+            ParametersServiceAnalytics.Instance.collectADPData(JsonConvert.DeserializeObject<Dictionary<string, string>>(attributes));
         }
 
         public List<ParameterClosure> GetParametersToAddToProject() => m_parametersToAdd;

@@ -41,7 +41,7 @@ namespace Autodesk.Revit.DocumentExtensions.Eventing
     {
       // Lookup only; unregistering never creates providers, and a model with none is logged to the
       // journal and ignored.
-      var (dispatcher, emitter) = GetSyncWithCentralEventingProviders(document, toAdd: false);
+      var dispatcher = GetSyncWithCentralEventingProviders(document, toAdd: false)?.Item1;
       if(dispatcher == null)
       {
         document.Application.WriteJournalComment($"No SyncWithCentralEventing dispatcher has been created from model {document.GetModelGuid()}, so ignore unreistering observer {observerId}", true);
