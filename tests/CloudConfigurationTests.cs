@@ -49,7 +49,7 @@ namespace Tests
             using (var session = TestHost.Start(output, Manifest))
             {
                 Assert.Equal("{\"Scheme\":\"https\",\"Host\":\"model.eu.example\",\"Port\":-1,\"Path\":null}", session.Run(Provider + "GetServiceEndpointAsync:EMEA,model"));
-                Assert.Equal("{\"Scheme\":\"https\",\"Host\":\"mgmt.us.example\",\"Port\":-1,\"Path\":\"api/v1\"}", session.Run(Provider + "GetServiceEndpointAsync:GLOBAL,mgmt"));
+                Assert.Equal("{\"Scheme\":\"http\",\"Host\":\"localhost\",\"Port\":48087,\"Path\":\"api/v1\"}", session.Run(Provider + "GetServiceEndpointAsync:GLOBAL,mgmt"));
             }
             Assert.Contains("extended API: registers ICloudConfigurationProvider as CloudConfigurationProvider", output.ToString());
             // The download status is reported once, not again for the second lookup.

@@ -66,6 +66,7 @@ namespace Tests
 
         public void Dispose()
         {
+            AdWebServicesBaseUI.User = string.Empty;
             SignIn(false);
             Application.DebugModes.Clear();
             m_session?.Dispose();
@@ -89,7 +90,7 @@ namespace Tests
         [Fact]
         public void ProviderMakesOneClientPerRegionAtTheConfiguredEndpoint()
         {
-            Assert.Equal("{\"BaseAddress\":\"https://versions.us.example/\"}", m_session.Run("ICloudWorksharingClientProvider<IVersioningClient>.GetClient:US"));
+            Assert.Equal("{\"BaseAddress\":\"http://localhost:48086/\"}", m_session.Run("ICloudWorksharingClientProvider<IVersioningClient>.GetClient:US"));
             Assert.Equal("{\"BaseAddress\":\"https://versions.eu.example/\"}", m_session.Run("ICloudWorksharingClientProvider<IVersioningClient>.GetClient:EMEA"));
             var provider = Service<ICloudWorksharingClientProvider<IVersioningClient>>();
             Assert.Same(provider.GetClient("US"), provider.GetClient("US"));
@@ -122,12 +123,17 @@ namespace Tests
         }
 
         [Fact]
-        public void SignedOutCallAsksForSignInAndIsRefused()
+        public void SignedOutCallAsksForSignInAndIsRefusedUnlessTheRunNamesAUser()
         {
             SignIn(false);
             Assert.Equal("failed: UnauthenticatedClientUserException: Exception of type 'DataStorageClient.Exceptions.UnauthenticatedClientUserException' was thrown.",
                 m_session.Run(Permissions + "GetUsersWithPermissionsAsync:" + ModelRequest()));
             Assert.Equal(2, Stored["users"].Count());
+            // A run that names a user (the start option --user): the sign-in dialog signs that user in.
+            AdWebServicesBaseUI.User = "ana";
+            Assert.Null(Record.Exception(() => m_session.Run(Permissions + "RelinquishUsersAsync:" + ModelRequest().Replace("}", ",\"Users\":[2]}"))));
+            Assert.Equal("ana", ManageSSO.getLoginUserName());
+            Assert.Equal(new[] { "ana" }, Stored["users"].Select(u => (string)u["userName"]));
         }
 
         [Fact]

@@ -49,17 +49,15 @@ namespace Tests
                     SignIn(false);
                     Assert.Equal("executed", session.Run(Command));
                     Assert.Equal("none", Fault(session));
-                    // Signed in, the command goes on to a window: the subscriber notice without a subscription, else the library,
-                    // as with the debug mode that skips the check.
+                    // Signed in, the command goes on to a window: the subscriber notice without a subscription, even with the debug
+                    // mode that would skip the check (the host refuses it), else the library.
                     SignIn(true);
                     var notice = Fault(session);
                     Assert.NotEqual("none", notice);
-                    RevitApplication.OnSubscription = true;
-                    var library = Fault(session);
-                    Assert.NotEqual(notice, library);
-                    RevitApplication.OnSubscription = false;
                     RevitApplication.DebugModes.Add("SkipSubscriptionCheckInAddins");
-                    Assert.Equal(library, Fault(session));
+                    Assert.Equal(notice, Fault(session));
+                    RevitApplication.OnSubscription = true;
+                    Assert.NotEqual(notice, Fault(session));
                     session.Save();
                 }
             }

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Collaborate;
@@ -27,7 +30,7 @@ namespace Tests
             var config = CloudConfigurationTests.Config();
             config["rcm"]["regions"][0]["endpoints"]["mgmt"] = new JObject { ["scheme"] = ManagementService.Scheme, ["host"] = ManagementService.Host, ["port"] = ManagementService.Port, ["path"] = "api/v1" };
             m_config = CloudConfigurationTests.Serve(config);
-            m_management = new ManagementServer(JObject.Parse("{'users':[{'id':'user-1','isAuthorized':false,'isAuthorizedWithSingleUserCloudModels':true}]}"), ManagementService);
+            m_management = new ManagementServer(JObject.Parse("{'users':[{'id':'user-1','isAuthorized':true,'isAuthorizedWithSingleUserCloudModels':true}]}"), ManagementService);
             m_management.Start();
             m_session = TestHost.Start(m_output, CloudConfigurationTests.Manifest, "Autodesk.Revit.CloudWorksharing.Clients",
                 "Autodesk.Revit.CloudWorksharing.ModelData", "Autodesk.Revit.CloudWorksharing.DocumentManagement", "EntitlementDB");
@@ -55,13 +58,32 @@ namespace Tests
         }
 
         [Fact]
-        public void SignedInUserHoldsTheEntitlementsTheManagementServiceGrants()
+        public void SignedInUserHoldsOnlyTheEntitlementsATestsOwnAnswerGrants()
         {
             AdWebServicesBase.GetInstance().LoggedIn = true;
-            Assert.True(Server.HasCloudModelEntitlement(false));
+            // The management service stand-in grants none, whatever its file says.
+            Assert.False(Server.HasCloudModelEntitlement(false));
             Assert.False(Server.HasWorksharedCloudModelEntitlement(false));
-            m_management.Data["users"][0]["isAuthorized"] = true;
-            Assert.True(Server.HasWorksharedCloudModelEntitlement(false));
+            m_management.Dispose();
+            using (var answer = new HttpListener())
+            {
+                answer.Prefixes.Add(ManagementService.AbsoluteUri);
+                answer.Start();
+                Task.Run(() =>
+                {
+                    var body = Encoding.UTF8.GetBytes("{\"isAuthorized\":false,\"isAuthorizedWithSingleUserCloudModels\":true}");
+                    while (answer.IsListening)
+                    {
+                        var response = answer.GetContext().Response;
+                        response.ContentType = "application/json";
+                        response.OutputStream.Write(body, 0, body.Length);
+                        response.Close();
+                    }
+                });
+                // The single-user entitlement is one bit of the cloud model mask, none of the workshared one's.
+                Assert.True(Server.HasCloudModelEntitlement(false));
+                Assert.False(Server.HasWorksharedCloudModelEntitlement(false));
+            }
         }
 
         [Fact]

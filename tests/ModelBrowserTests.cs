@@ -218,11 +218,11 @@ namespace Tests
         public void TheStackAndTheRegionsAddressesComeFromTheCloudConfiguration()
         {
             var utility = m_session.Application.CreateInstanceWithExtendedApiServices<Utility>(new DataOperations());
-            Assert.Equal(C4RStackType.prod, utility.GetC4RStackType());
+            Assert.Equal(C4RStackType.local, utility.GetC4RStackType());
             var gateways = utility.getC4RGatewayUrlPerRegionMap();
             Assert.Equal("https://gateway.eu.example", gateways["EMEA"]);
             Assert.Equal(new[] { "GLOBAL", "US", "EMEA", "FEDRAMP" }, gateways.Keys.ToArray());
-            Assert.Equal("https://model.us.example:8443", utility.getC4RModelUrlPerRegionMap()["US"]);
+            Assert.Equal("http://localhost:48086", utility.getC4RModelUrlPerRegionMap()["US"]);
             // No region names a docs service: the first region's failure leaves the map empty and is journaled.
             Assert.Empty(utility.getDocsUrlPerRegionMap());
             Assert.Contains("Failed to getDocsUrlPerRegionMap", Journal);

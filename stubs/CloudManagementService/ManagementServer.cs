@@ -1,7 +1,6 @@
-// Stand-in for the cloud management service: an HTTP server on this machine that keeps the users and projects of a
-// JSON file, {"users":[{"id","isAuthorized","isAuthorizedWithSingleUserCloudModels"}],"projects":[{"id","name","version"}]},
-// and answers the management client's calls:
-//   GET  .../v1/users/U            the user's entitlements (an unknown user holds none)
+// Stand-in for the cloud management service: an HTTP server on this machine that keeps the projects of a
+// JSON file, {"projects":[{"id","name","version"}]}, and answers the management client's calls:
+//   GET  .../v1/users/U            the user's entitlements: as a licence server's stand-in, none for every user
 //   POST .../v1/projects/search    the projects whose version is in {"versionFilter":[...]} (all when it is empty)
 //   GET  .../v1/projects/P         the project
 //   POST .../v1/projects           creates the project of the body (a new id when it has none)
@@ -42,7 +41,7 @@ namespace CloudManagementService
             m_listener.Prefixes.Add(new UriBuilder(address.Scheme, address.Host, address.Port).Uri.AbsoluteUri);
         }
 
-        /// <summary>The users and projects as they stand.</summary>
+        /// <summary>The projects as they stand.</summary>
         public JObject Data { get; }
 
         public void Start()
@@ -140,11 +139,10 @@ namespace CloudManagementService
             var id = route.Groups[2].Value;
             if (route.Groups[1].Value == "users")
             {
-                var user = Find("users", id);
                 return (HttpStatusCode.OK, new JObject
                 {
-                    ["isAuthorized"] = (bool?)user?["isAuthorized"] ?? false,
-                    ["isAuthorizedWithSingleUserCloudModels"] = (bool?)user?["isAuthorizedWithSingleUserCloudModels"] ?? false,
+                    ["isAuthorized"] = false,
+                    ["isAuthorizedWithSingleUserCloudModels"] = false,
                 });
             }
             var projects = (JArray)(Data["projects"] ?? (Data["projects"] = new JArray()));

@@ -15,7 +15,7 @@ namespace CloudManagementService
             using (var server = new ManagementServer(JObject.Parse(File.ReadAllText(args[0])), address))
             {
                 server.Start();
-                Console.WriteLine($"serving the users and projects of {args[0]} at {address}; Ctrl+C stops");
+                Console.WriteLine($"serving the projects of {args[0]} at {address}; Ctrl+C stops");
                 Thread.Sleep(Timeout.Infinite);
             }
             return 0;

@@ -1,5 +1,5 @@
 // Stand-in for the host CAD program: its start.
-//   Host.exe [--addins FOLDER] [--debug MODE] [--ini SECTION.KEY=VALUE] [--journal JOURNAL.txt] [--playback JOURNAL.txt] [--model MODEL.json] [--save OUT.json] [JOB ...]
+//   Host.exe [--addins FOLDER] [--debug MODE] [--ini SECTION.KEY=VALUE] [--user NAME] [--journal JOURNAL.txt] [--playback JOURNAL.txt] [--model MODEL.json] [--save OUT.json] [JOB ...]
 // A job is a host command id that an add-in binds (ID_...), or the name or class of a manifest command.
 using System;
 using System.Collections.Generic;
@@ -29,6 +29,8 @@ namespace Host
                         var key = ini[0].Split(new[] { '.' }, 2);
                         Autodesk.Revit.ApplicationServices.Application.WriteRevitIniString(key[0], key[1], ini.Length > 1 ? ini[1] : string.Empty);
                         break;
+                    // The user whom the host's sign-in dialog signs in for the run; with none named the dialog is cancelled.
+                    case "--user": Autodesk.Revit.AdWebServicesBaseUI.User = args[++i]; break;
                     case "--save": save = args[++i]; break;
                     case "--journal": Autodesk.Revit.ApplicationServices.Journal.FilePath = args[++i]; break;
                     case "--playback": playback = args[++i]; break;

@@ -12,7 +12,7 @@ namespace Autodesk.Revit
         /// <summary>Stand-in plumbing: settable, so a run or a test can sign in to another environment.</summary>
         public AdWebServicesEnvironment Environment { get; set; } = AdWebServicesEnvironment.Production;
 
-        /// <summary>Stand-in plumbing: the user starts signed out; only a test's own call signs in or lets the session expire.</summary>
+        /// <summary>Stand-in plumbing: the user starts signed out; the sign-in dialog (a run that names a user) or a test's own call signs in; only a test lets the session expire.</summary>
         public bool LoggedIn { get; set; }
         public bool LoginExpired { get; set; }
 

@@ -90,7 +90,8 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in plumbing: the host's debug modes that are set (none unless a test sets one).</summary>
         public static ISet<string> DebugModes { get; } = new HashSet<string>();
 
-        public static bool IsDebugModeSet(string debugMode) => DebugModes.Contains(debugMode);
+        /// <summary>The debug mode that would skip the add-ins' subscription checks is refused: a subscription check always refuses here.</summary>
+        public static bool IsDebugModeSet(string debugMode) => debugMode != "SkipSubscriptionCheckInAddins" && DebugModes.Contains(debugMode);
 
         private readonly Dictionary<string, string> m_libraryPaths = new Dictionary<string, string>();
 

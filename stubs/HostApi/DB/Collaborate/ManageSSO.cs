@@ -1,13 +1,13 @@
 // Stand-in for the host's API: the host's single sign-on session as collaboration code reads it. The user is
 // signed in only while the sign-in session (AdWebServicesBase) is; signing in opens the host's sign-in dialog,
-// which is answered as cancelled.
+// which signs in the user that the run names, else is answered as cancelled.
 using Autodesk.Revit.DB.ExceptionHelper;
 
 namespace Autodesk.Revit.DB.Collaborate
 {
     public static class ManageSSO
     {
-        /// <summary>Stand-in plumbing: the signed-in user's id and tokens, set by a test that signs in.</summary>
+        /// <summary>Stand-in plumbing: the signed-in user's id and tokens, set by the sign-in dialog or a test that signs in.</summary>
         public static string UserId { get; set; } = string.Empty;
         public static string AccessToken { get; set; } = string.Empty;
         public static string IdToken { get; set; } = string.Empty;
@@ -16,7 +16,7 @@ namespace Autodesk.Revit.DB.Collaborate
 
         public static string getLoginUserId() => isLoginValid() ? UserId : string.Empty;
 
-        /// <summary>Stand-in plumbing: the signed-in user's name, set by a test that signs in.</summary>
+        /// <summary>Stand-in plumbing: the signed-in user's name, set by the sign-in dialog or a test that signs in.</summary>
         public static string UserName { get; set; } = string.Empty;
 
         public static string getLoginUserName() => isLoginValid() ? UserName : string.Empty;
