@@ -118,7 +118,7 @@ namespace Tests
                     var client = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "Autodesk.Revit.Config.Client");
                     file = Path.Combine(Path.GetDirectoryName(client.Location), ConfigurationManager.AppSettings["ServiceConfigLocation"]);
                     File.WriteAllText(file, Config().ToString());
-                    Assert.Contains("gateway.us.example", session.Run(Provider + "GetServiceEndpointAsync:US,gateway"));
+                    Assert.Contains("\"Port\":48087", session.Run(Provider + "GetServiceEndpointAsync:US,gateway"));
                 }
                 Assert.Empty(RevitCloudConfigADPInfo.Records);
             }

@@ -81,6 +81,8 @@ namespace Host
             {
                 Output.WriteLine($"extended API: registers {ServiceName(service.ServiceType)} as {service.ImplementationType?.Name ?? service.ServiceType.Name}");
             }
+            // As the host starts, its sign-in dialog signs in the user that the run names.
+            if (!string.IsNullOrEmpty(Autodesk.Revit.AdWebServicesBaseUI.User)) Autodesk.Revit.AdWebServicesBaseUI.GetInstance().Login();
             foreach (var failure in Application.RaiseApplicationInitialized())
             {
                 Output.WriteLine($"application initialized: a handler failed: {(failure.InnerException ?? failure).Message}");
