@@ -12,6 +12,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.SteelConnectionsDB;
+using SteelConnectionsInterfaces;
 
 namespace Autodesk.SteelConnectionsUI
 {

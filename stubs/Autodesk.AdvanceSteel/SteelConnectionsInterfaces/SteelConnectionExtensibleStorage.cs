@@ -1,4 +1,6 @@
 // Stand-in for the steel connections' storage in the host model: a connection's parameter sets (connection, code check, settings) kept on the connection element, one parameter per set whose lines read name=value.
+using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Autodesk.AdvanceSteel.ConstructionTypes;
@@ -9,6 +11,9 @@ namespace SteelConnectionsInterfaces
     public static class SteelConnectionExtensibleStorage
     {
         private const string VersionItem = "#version";
+
+        /// <summary>The schema (parameter) name of each kind of set, which names the set's journal entries.</summary>
+        public static readonly Dictionary<SteelConnectionParametersType, string> SchemaMap = Enum.GetValues(typeof(SteelConnectionParametersType)).Cast<SteelConnectionParametersType>().ToDictionary(t => t, ParameterName);
 
         /// <summary>The parameter set of that kind stored on the connection; none when the connection holds none.</summary>
         public static SteelConnectionParameters ReadParameters(Document document, Element connection, SteelConnectionParametersType type)
@@ -29,7 +34,7 @@ namespace SteelConnectionsInterfaces
                 else
                     filer.WriteItem(value, name);
             }
-            return new SteelConnectionParameters { Type = type, Filer = filer };
+            return new SteelConnectionParameters { Type = type, HeaderName = SchemaMap[type], Filer = filer };
         }
 
         private static string ParameterName(SteelConnectionParametersType type) => "SteelConnectionParameters." + type;

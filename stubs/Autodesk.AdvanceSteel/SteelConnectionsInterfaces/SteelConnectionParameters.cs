@@ -6,6 +6,7 @@ namespace SteelConnectionsInterfaces
     public class SteelConnectionParameters
     {
         public SteelConnectionParametersType Type { get; set; }
+        public string HeaderName { get; set; }
         public IFiler Filer { get; set; } = new Filer();
     }
 }
