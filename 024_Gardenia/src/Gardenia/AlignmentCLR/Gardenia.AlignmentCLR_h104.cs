@@ -1,7 +1,5 @@
 using System.Runtime.InteropServices;
 
-using Gardenia.Alignment;
-
 namespace Gardenia.AlignmentCLR
 {
     /// <summary>

@@ -2,7 +2,6 @@ namespace Gardenia.Math
 {
     using global::System;
     using global::System.Runtime.InteropServices;
-    using Gardenia.Alignment;
 
     public unsafe class VecMatOps
     {
@@ -14,7 +13,7 @@ namespace Gardenia.Math
         public static float NaN()
         {
             // Builds a quiet NaN from its bit pattern.
-            return BitConverter.Int32BitsToSingle(0x7FC00000);
+            return BitConverter.ToSingle(BitConverter.GetBytes(0x7FC00000), 0);
         }
 
         /// <summary>
@@ -100,7 +99,6 @@ namespace Gardenia.Std
 {
     using global::System;
     using global::System.Runtime.InteropServices;
-    using Gardenia.Alignment;
 
     public unsafe class VecMatOps
     {
