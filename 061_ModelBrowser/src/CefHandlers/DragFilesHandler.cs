@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using CefSharp;
-using CefSharp.Wpf;
-using ModelBrowser.ExternalLogging;
 
 namespace ModelBrowser.CefHandlers
 {
