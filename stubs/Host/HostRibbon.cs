@@ -6,7 +6,7 @@ namespace Host
 {
     public static class HostRibbon
     {
-        /// <summary>The host's buttons that add-ins search for: Load Autodesk Family (from the cloud content library).</summary>
+        /// <summary>The host's buttons that add-ins search for: the family load from the cloud content library.</summary>
         public static readonly string[] ButtonIds = { "ID_FAMILY_LOAD_CLOUD" };
 
         /// <summary>A new host's ribbon: its own buttons, enabled, each with the UI framework's record in its tag.</summary>

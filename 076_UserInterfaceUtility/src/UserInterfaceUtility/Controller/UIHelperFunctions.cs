@@ -3,7 +3,7 @@ using Autodesk.Revit.UI;
 namespace UserInterfaceUtility.Controller
 {
     /// <summary>
-    /// Warnings shown in Revit task dialogs.
+    /// Warnings shown in the host's task dialogs.
     /// </summary>
     public static class UIHelperFunctions
     {

@@ -6,7 +6,7 @@ namespace UserInterfaceUtility.Framework.APIHandlers
 {
     /// <summary>
     /// Keeps the external event handlers that the add-ins register while they start, since external
-    /// events can only be created in the Revit API context, and hands each worker to a free one.
+    /// events can only be created in the host's API context, and hands each worker to a free one.
     /// </summary>
     public class ExternalEventsManager
     {
@@ -31,7 +31,7 @@ namespace UserInterfaceUtility.Framework.APIHandlers
         }
 
         /// <summary>
-        /// Returns false when no handler is registered or free, or when Revit refuses the event.
+        /// Returns false when no handler is registered or free, or when the host refuses the event.
         /// </summary>
         public bool Execute(IExternalEventWorker worker)
         {

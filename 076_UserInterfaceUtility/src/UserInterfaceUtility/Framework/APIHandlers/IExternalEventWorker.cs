@@ -4,7 +4,7 @@ using Autodesk.Revit.UI;
 namespace UserInterfaceUtility.Framework.APIHandlers
 {
     /// <summary>
-    /// One piece of work that must run in the Revit API context; an ExternalEventHandler runs it.
+    /// One piece of work that must run in the host's API context; an ExternalEventHandler runs it.
     /// </summary>
     public interface IExternalEventWorker
     {
