@@ -8,8 +8,8 @@ namespace Tests
 {
     /// <summary>
     /// The environment switcher (part 080), a WPF program of its own: Mono has no WPF, so its window and view model can't load
-    /// here. The switch its buttons run (SwitcherHelper) and the recent-file lists it swaps in the host's ini file are tested
-    /// over a host settings folder made in the test (the user's application data points at it).
+    /// here. Tested: the switch its buttons run (SwitcherHelper) refusing without the host's ini file, and the recent-file lists it
+    /// swaps in that file, over a host settings folder made in the test (the user's application data points at it).
     /// </summary>
     public class EnvironmentSwitcherTests : IDisposable
     {
