@@ -134,6 +134,43 @@ namespace Tests
         }
 
         [Fact]
+        public void CreateCopiesExtractsAndZipsTheModelForTheUpload()
+        {
+            var model = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".rvt");
+            var project = Project(model);
+            project["format"] = "2024";
+            File.WriteAllText(model, project.ToString());
+            var output = new StringWriter();
+            using (var session = TestHost.Start(output))
+            {
+                var document = session.Open(project).Document;
+                var handedOn = new TaskCompletionSource<string>();
+                // The controller's steps after the name dialog up to the upload, without its notices and page (WPF).
+                new TPLPipeline<Document, string>()
+                    .AddStep<Document, Tuple<string, string>>(DocManager.PrepareDataFiles)
+                    .AddStepAsync<Tuple<string, string>, string>(files => ExtractorHelper.ExtractData(files.Item1, files.Item2,
+                        new List<ElementId> { new ElementId(1) }, new List<ElementId> { new ElementId(2) }, default, null))
+                    .AddStep<string, string>(folder => SimpleShareDataWrapper.GenerateCollaborationFile(folder, "Tower views"))
+                    .SetResultCallback(handedOn.SetResult)
+                    .Execute(document);
+                Assert.True(handedOn.Task.Wait(TimeSpan.FromMinutes(2)));
+
+                var file = handedOn.Task.Result;
+                Assert.Equal("Tower views.collaboration", Path.GetFileName(file));
+                using (var zip = System.IO.Compression.ZipFile.OpenRead(file))
+                {
+                    var entries = zip.Entries.Select(entry => entry.FullName).ToList();
+                    Assert.Contains("bubble.json", entries);
+                    Assert.DoesNotContain(Path.GetFileName(file), entries);
+                    Assert.Equal(File.ReadAllText(Path.Combine(Path.GetDirectoryName(file), "bubble.json")),
+                        new StreamReader(zip.GetEntry("bubble.json").Open()).ReadToEnd());
+                }
+                DocManager.SafeDeleteFolder(Path.GetDirectoryName(Path.GetDirectoryName(file)));
+            }
+            File.Delete(model);
+        }
+
+        [Fact]
         public async Task PipelineRunsItsStepsInOrder()
         {
             var result = new TaskCompletionSource<string>();
