@@ -27,6 +27,22 @@ namespace UIFrameworkInterop
         private static CEADashboardForm m_pInstance = null;
 
         //--------------------------------------------------------------------------------------------------
+        public CEADashboardForm()
+        {
+            // The results control fills the whole window.
+            CEAResultsCtrl pCEActrl = new CEAResultsCtrl();
+            pCEActrl.Dock = DockStyle.Fill;
+            Controls.Add(pCEActrl);
+            m_pCEActrl = pCEActrl;
+            m_bFirstShow = true;
+            Activated += new EventHandler(CEADashboardForm_Activate);
+            Deactivate += new EventHandler(CEADashboardForm_Deactivate);
+            FormClosing += new FormClosingEventHandler(CEADashboardForm_FormClosing);
+            Resize += new EventHandler(CEADashboardForm_FormResize);
+            m_bDashboardInitialized = true;
+            s_bIsWellConstructed = true;
+        }
+        //--------------------------------------------------------------------------------------------------
         internal static CEADashboardForm GetInstance()
         {
             // Every caller gets the one shared instance, which is created on first use. Nothing

@@ -57,6 +57,7 @@ namespace Host
             ["PICK_FILE"] = ExternalDataJobs.PickFile,
             ["SELECT"] = ExternalDataJobs.Select,
             ["SNAP"] = ExternalDataJobs.Snap,
+            ["RESULTS_DASHBOARD"] = ResultsDashboardJob.Show,
         };
 
         /// <summary>The custom field server of the host's bending detail schedule fields.</summary>

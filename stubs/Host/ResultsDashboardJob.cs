@@ -1,0 +1,66 @@
+// Stand-in for the host CAD program: its energy-analysis results dashboard (part 048's window), which the host shows from its own
+// command ("RESULTS_DASHBOARD", or "RESULTS_DASHBOARD:300,200" where the user drags it to 300,200 before closing it). The window
+// lives on a thread of its own with its message loop; the host calls its members from its own thread.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Host
+{
+    internal static class ResultsDashboardJob
+    {
+        /// <summary>Shows the dashboard, closes it as the user does with its close box, shows it again, then cleans it up; prints each state.</summary>
+        public static string Show(HostSession session)
+        {
+            var type = Assembly.LoadFrom(Path.Combine(HostSession.AddInsFolder, "UIFrameworkInterop.dll")).GetType("UIFrameworkInterop.CEADashboardForm", true);
+            Form dashboard = null;
+            var created = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                dashboard = (Form)type.GetMethod("GetInstance", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+                Call(dashboard, "DisplayDialog");
+                created.Set();
+                Application.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            // Not waited for: under Mono the loop sees the end that Cleanup asks for only when a later message wakes it.
+            thread.IsBackground = true;
+            thread.Start();
+            created.Wait();
+
+            var states = new List<string> { State(dashboard) };
+            Activation(dashboard, true);
+            if (session.JobArguments != null)
+            {
+                var place = session.JobArguments.Split(',').Select(int.Parse).ToArray();
+                dashboard.Invoke(new Action(() => dashboard.Location = new Point(place[0], place[1])));
+            }
+            dashboard.Invoke(new Action(dashboard.Close));
+            Activation(dashboard, false);
+            states.Add(State(dashboard));
+            Call(dashboard, "DisplayDialog");
+            states.Add(State(dashboard));
+            Call(dashboard, "Cleanup");
+            return string.Join("; ", states);
+        }
+
+        private static void Call(Form dashboard, string member) => dashboard.GetType().GetMethod(member).Invoke(dashboard, null);
+
+        /// <summary>
+        /// What the window system tells the window as it is activated when shown and loses activation when hidden (WM_ACTIVATE):
+        /// Xvfb runs no window manager, which would.
+        /// </summary>
+        private static void Activation(Form dashboard, bool active) => dashboard.Invoke(new Action(() =>
+            typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(dashboard, new object[] { Message.Create(dashboard.Handle, 0x0006, (IntPtr)(active ? 1 : 0), IntPtr.Zero) })));
+
+        /// <summary>Read on the window's thread, after what was posted to it before.</summary>
+        private static string State(Form dashboard) =>
+            (string)dashboard.Invoke(new Func<string>(() => $"{(dashboard.Visible ? "shown" : "hidden")} at {dashboard.Location.X},{dashboard.Location.Y}"));
+    }
+}
