@@ -21,13 +21,13 @@ namespace SharedViews
             return Tuple.Create(folder, mainFile);
         }
 
-        /// <summary>A workshared model whose central model is on a Revit Server.</summary>
+        /// <summary>A workshared model whose central model is on the on-premises model server.</summary>
         public static bool IsRevitServerCentralFile(Document document)
         {
             return document.IsWorkshared && document.GetWorksharingCentralModelPath().ServerPath;
         }
 
-        /// <summary>A model that links a model from a Revit Server (an RSN:// path).</summary>
+        /// <summary>A model that links a model from the on-premises model server (an RSN:// path).</summary>
         public static bool HasLinkFileFromRevitServer(Document document)
         {
             return document.AllElements.OfType<RevitLinkType>()
