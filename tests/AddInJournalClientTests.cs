@@ -92,6 +92,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHostHandsEachDialogAnAddInShowsToTheClient()
+        {
+            var journal = NewJournal();
+            var output = new StringWriter();
+            using (TestHost.Start(output))
+            {
+                StartJournaling(output);
+                var (form, button) = Window();
+                // Closed after the click (Mono closes a modal form as soon as a button sets its result, before the click's handlers run).
+                button.Click += (s, e) => form.BeginInvoke(new Action(form.Close));
+                form.AcceptButton = button;
+                // A modal dialog of an add-in: the host answers it with its OK button, and the client journals that click.
+                form.ShowDialog();
+            }
+            Assert.Contains("AddInEvent: WinformWindow(MainForm,Main \\(1\\)).WinformButton(0,okButton).Click()", File.ReadAllLines(journal));
+        }
+
+        [Fact]
         public void PlaybackOfAMissingWindowIsAFatalError()
         {
             var journal = NewJournal();

@@ -17,6 +17,9 @@ namespace Host
 
         private static int s_hostThread;
 
+        /// <summary>The add-in journaling client's recording of a window by its handle, once the host journals add-ins: each dialog shown is handed to it.</summary>
+        public static Action<string> Recorder { get; set; }
+
         public static void Install(TextWriter output)
         {
             s_hostThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
@@ -26,6 +29,7 @@ namespace Host
             }
             s_output = output;
             s_shown.Clear();
+            Recorder = null;
         }
 
         private static IEnumerable<Control> All(Control control) => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
@@ -46,6 +50,7 @@ namespace Host
                     s_answered.Remove(form);
                 };
                 form.VisibleChanged += hidden;
+                Recorder?.Invoke(form.Handle.ToString());
                 var key = form.GetType().FullName + ":" + form.Text;
                 s_shown[key] = s_shown.TryGetValue(key, out var count) ? count + 1 : 1;
                 var button = s_shown[key] > 1 ? form.CancelButton ?? form.AcceptButton : form.AcceptButton;

@@ -12,7 +12,7 @@ namespace Host
         private const string AddInEvent = "AddInEvent: ";
         private const string RibbonEvent = "RibbonEvent: ";
 
-        /// <summary>Starts add-in journaling, as the host does when it loads its journaling engine.</summary>
+        /// <summary>Starts add-in journaling, as the host does when it loads its journaling engine; from then on each dialog an add-in shows is recorded.</summary>
         public static Type Start(string addInsFolder, TextWriter output)
         {
             var manager = Assembly.LoadFrom(Path.Combine(addInsFolder, "AddInJournalClient.dll")).GetType("AddInJournalClient.JournalManager", true);
@@ -24,6 +24,7 @@ namespace Host
             {
                 output.WriteLine($"journal: add-in journaling did not start fully: {(e.InnerException ?? e).Message}");
             }
+            FormsDialogs.Recorder = handle => manager.GetMethod("RecordWindowJournal").Invoke(null, new object[] { handle });
             return manager;
         }
 

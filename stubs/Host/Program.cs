@@ -42,6 +42,10 @@ namespace Host
                 {
                     JournalPlayback.Play(playback, folder, Console.Out);
                 }
+                else
+                {
+                    JournalPlayback.Start(folder, Console.Out);
+                }
                 if (model == null)
                 {
                     return 0;
