@@ -164,6 +164,27 @@ namespace Tests
         }
 
         [Fact]
+        public void SavedToolPathsAreReportedToAnalyticsOnceTheHostOpensTheManager()
+        {
+            var output = new StringWriter();
+            var (session, _, _) = Start(output);
+            try
+            {
+                using (session)
+                {
+                    session.Run("MACRO_MANAGER");
+                    FakeTools("8.0.100");
+                }
+                Assert.Contains("AdpData: addin=5a0c3f9e-0390-4b7e-9a39-0390c0de0039;", output.ToString());
+                Assert.Contains("Rvt.MacroManager.ConfigPath", output.ToString());
+            }
+            finally
+            {
+                Settings.Default.Reset();
+            }
+        }
+
+        [Fact]
         public void ErrorDialogsHelpLinksOpenTheirTopics()
         {
             Assert.Contains("[help] ContextId: HID_MACRO_OPERATION_ERROR", Console(() => new MacroOperationErrorViewModel().MacroOperationErrorHyperLinkHelpCommand.Execute(null)));
