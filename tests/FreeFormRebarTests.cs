@@ -107,6 +107,31 @@ namespace Tests
         }
 
         [Fact]
+        public void TransversalStirrupsAreTrimmedInTheRunThatMadeThemAndInALaterOne()
+        {
+            var set = Set(Transversal, "MaximumSpacing", 1, 4.0, "2:0,2:1,2:2,2:4", "2:1", "2:2", "2:5", "2:3", "2:5");
+            using (var session = TestHost.Start(new StringWriter(), "FreeFormRebar"))
+            {
+                var model = TestHost.Model(Beam(), set);
+                model["selection"] = new JArray(3);
+                session.Open(model);
+                Assert.StartsWith("4 bars", session.Run("REBAR_FREE_FORM"));
+                var trimmed = session.Run("REBAR_FREE_FORM:trim");
+                Assert.StartsWith("4 bars", trimmed);
+                set = (JObject)session.Save()["elements"].Single(e => (long)e["id"] == 3);
+                // The normals the server set at each stirrup's ends are kept with its bars.
+                Assert.StartsWith("(-1.000000000, 0.000000000, 0.000000000);(-1.000000000, 0.000000000, 0.000000000) | ", (string)set["parameters"]["TerminationNormals"]);
+                using (var later = TestHost.Start(new StringWriter(), "FreeFormRebar"))
+                {
+                    model = TestHost.Model(Beam(), set);
+                    model["selection"] = new JArray(3);
+                    later.Open(model);
+                    Assert.Equal(trimmed, later.Run("REBAR_FREE_FORM:trim"));
+                }
+            }
+        }
+
+        [Fact]
         public void TransversalSetWithoutOrientationFaceFails()
         {
             var result = Regenerate(new StringWriter(), Set(Transversal, "MaximumSpacing", 1, 4.0, "2:0,2:1,2:2,2:4", "2:1", "2:2", "2:5", "2:3"), out _);

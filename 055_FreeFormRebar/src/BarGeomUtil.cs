@@ -28,6 +28,8 @@ namespace FreeFormRebar
             RebarUpdateCurvesData updater = data.GetRebarUpdateCurvesData();
             if (updater.GetNumberOfBars() <= 0)
             {
+                // No bars yet: no previous bar, null as for an empty first bar.
+                OldBar = null;
                 return false;
             }
 

@@ -2,7 +2,7 @@
 // names, as the host does when the set or its host changes ("REBAR_FREE_FORM" on the selected element; ":trim" trims and extends
 // its bars instead of generating them). The set is an element of the model file with the parameters ServerId,
 // its handles' constraints "Constraint.<handle tag>" (faces as "elementId:faceIndex,…"), LayoutRule, BarsNumber, Spacing, BarDiameter and BendingRadius;
-// the bars the server hands back are saved in its parameter Bars, which a trim starts from.
+// the bars the server hands back are saved in its parameter Bars and their termination normals in TerminationNormals, which a trim starts from.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -51,6 +51,16 @@ namespace Host
                 updateData.BarGeometry.Add(bar.Split(new[] { ") (" }, StringSplitOptions.None).Select(line => line.Split(new[] { ")-(" }, StringSplitOptions.None))
                     .Select(ends => (Curve)Line.CreateBound(Point(ends[0]), Point(ends[1]))).ToList());
             }
+            // Their termination normals as the server set them ("(x, y, z);(x, y, z)" at the start and end of a bar, bars apart by " | ").
+            var normals = (set.LookupParameter("TerminationNormals")?.AsString() ?? "").Split(new[] { " | " }, StringSplitOptions.None);
+            for (var bar = 0; bar < normals.Length; bar++)
+            {
+                var ends = normals[bar].Split(';');
+                for (var end = 0; end < ends.Length; end++)
+                {
+                    if (ends[end].Length > 0) updateData.SetTerminationPlaneNormalForBarIdx(end, bar, Point(ends[end]));
+                }
+            }
             session.Output.WriteLine($"host: regenerates free-form rebar set {set.Id.Value} with {server.GetName()}");
             bool done;
             IList<IList<Curve>> bars;
@@ -77,6 +87,7 @@ namespace Host
             {
                 transaction.Start();
                 set.LookupParameter("Bars").Set(string.Join(" | ", bars.Select(bar => string.Join(" ", bar.Select(curve => curve.GetEndPoint(0) + "-" + curve.GetEndPoint(1))))));
+                set.ParameterStore["TerminationNormals"] = string.Join(" | ", bars.Select((bar, index) => string.Join(";", new[] { 0, 1 }.Select(end => updateData.GetTerminationPlaneNormalForBarIdx(end, index)?.ToString()))));
                 transaction.Commit();
             }
             return $"{bars.Count} bars: " + string.Join(" | ", bars.Select(bar => string.Join(" ", bar.Select(curve => curve.GetEndPoint(0) + "-" + curve.GetEndPoint(1)))))
