@@ -90,6 +90,8 @@ namespace Tests
                 var labels = elements.Where(e => (string)e["class"] == "SpotDimension").ToList();
                 Assert.Equal(6, labels.Count);
                 Assert.All(labels, l => Assert.Equal(2L, (long)l["parameters"]["HostId"]));
+                // Each label stands at the alignment's point at its station: 100 m on, the end of the first line, on the 10 % grade.
+                Assert.Equal("328.083989501312 0 65.6167979002625", (string)labels[1]["parameters"]["Point"]);
                 Assert.Single(elements.Where(e => (string)e["name"] == "Heavy End Tick Mark"));
             }
         }

@@ -61,6 +61,10 @@ namespace Host
             return $"{alignments.Count} alignments";
         }
 
+        /// <summary>The alignment's point at a station, where the host places a station label of a set.</summary>
+        public static XYZ PointAtStation(Element element, double station) =>
+            (XYZ)Call(ApiType("Alignment").GetMethod("Get", new[] { typeof(Element) }).Invoke(null, new object[] { element }), "GetPointAtStation", station);
+
         /// <summary>
         /// The station label set tool on the selected alignment in the active view, in one transaction: the model's first label set type
         /// that is recommended for sets (made when it has none) and the default interval and offset.

@@ -39,6 +39,7 @@ namespace Host
             // A document saved under another name is written in the model format; a central model's file is read in it.
             Document.ModelWriter = (document, path) => ModelFile.Save(ModelFile.Write(new UIDocument(document)), path);
             Document.ModelReader = (application, path) => ModelFile.Open(ModelFile.Load(path), application).Document;
+            SpotDimension.AlignmentPointAtStation = AlignmentJobs.PointAtStation;
             // The host's UI thread schedules the continuations that add-ins put on its synchronization context (here on the thread pool).
             if (System.Threading.SynchronizationContext.Current == null)
             {

@@ -8,6 +8,9 @@ namespace Autodesk.Revit.DB
     {
         public SpotDimension(Document document) : base(document) { }
 
+        /// <summary>Stand-in plumbing: the alignment's point at a station, which the host computes from the alignment (its start hands it in).</summary>
+        public static System.Func<Element, double, XYZ> AlignmentPointAtStation { get; set; }
+
         public ReferenceArray References
         {
             get
@@ -51,7 +54,7 @@ namespace Autodesk.Revit.DB
             var ids = new List<ElementId>();
             for (var station = System.Math.Ceiling(startStation / interval - 1e-9) * interval; station <= endStation + 1e-9; station += interval)
             {
-                var label = CreateAlignmentStationLabel(alignment, view, XYZ.Zero, false, XYZ.Zero, XYZ.Zero);
+                var label = CreateAlignmentStationLabel(alignment, view, AlignmentPointAtStation(alignment, station), false, XYZ.Zero, XYZ.Zero);
                 label.ParameterStore["TypeId"] = typeId.Value;
                 label.ParameterStore["Offset"] = offset;
                 label.ParameterStore[BuiltInParameter.SPOT_LEADER_ELEVATION.ToString()] = station;
