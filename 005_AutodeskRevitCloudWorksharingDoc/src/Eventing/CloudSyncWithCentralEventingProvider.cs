@@ -64,12 +64,14 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
                 {
                     return false;
                 }
-                // Subscribe comes before adding the observer, so early messages can arrive while
-                // the dictionary is still empty.
+            }
+            // Throws on a duplicate ObserverId. The observer is added before subscribing, so the
+            // first messages (who is syncing now) reach it.
+            _observers.Add(observer.ObserverId, observer);
+            if (needSubscribe)
+            {
                 _pubNubProxy.SubscribeWithPresence(_channelId, processMessage);
             }
-            // Throws on a duplicate ObserverId after a possible subscription.
-            _observers.Add(observer.ObserverId, observer);
             return true;
         }
 
