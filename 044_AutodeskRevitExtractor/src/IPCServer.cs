@@ -14,13 +14,14 @@ namespace Autodesk.RevitExtractor
     internal class IPCServer : IDisposable
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(IPCServer));
+        private static readonly object s_receiveLock = new object();
         private readonly NamedPipeServerStream m_pipe;
         private readonly Task m_connected;
         private readonly object m_writeLock = new object();
         private StreamWriter m_writer;
 
         /// <summary>
-        /// Raised on the pipe's reading thread for each message the client sends.
+        /// Raised on the pipe's reading thread for each message the client sends; the messages of all clients are handled one at a time.
         /// </summary>
         public event EventHandler<string> OnMessageReceived;
 
@@ -46,7 +47,10 @@ namespace Autodesk.RevitExtractor
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    OnMessageReceived?.Invoke(this, line);
+                    lock (s_receiveLock)
+                    {
+                        OnMessageReceived?.Invoke(this, line);
+                    }
                 }
             }
             catch (Exception e) when (e is IOException || e is ObjectDisposedException)
