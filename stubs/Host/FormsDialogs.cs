@@ -58,8 +58,7 @@ namespace Host
                 s_output.WriteLine($"dialog {form.Text}: {string.Join(" | ", texts)} -> {(button as Control)?.Text ?? "close"}");
                 form.BeginInvoke(new Action(() =>
                 {
-                    // A click focuses its button first, as a mouse click does, whatever window the X server has made active.
-                    if (button != null) { (button as Control)?.Focus(); button.PerformClick(); } else form.Close();
+                    if (button != null) button.PerformClick(); else form.Close();
                 }));
             }
         }

@@ -25,10 +25,11 @@ namespace Host
                 dashboard = (Form)type.GetMethod("GetInstance", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
                 Call(dashboard, "DisplayDialog");
                 created.Set();
-                Application.Run();
+                // The loop's context names the dashboard: under Mono, the end that Cleanup asks for (Application.ExitThread) reaches
+                // only such a loop, and would otherwise end the next modal dialog of the process's first window thread.
+                Application.Run(new ApplicationContext(dashboard));
             });
             thread.SetApartmentState(ApartmentState.STA);
-            // Not waited for: under Mono the loop sees the end that Cleanup asks for only when a later message wakes it.
             thread.IsBackground = true;
             thread.Start();
             created.Wait();
