@@ -17,6 +17,8 @@ namespace Tests
                 Assert.NotEqual("shown at 300,200", states[0]);
                 Assert.Equal(" hidden at 300,200", states[1]);
                 Assert.Equal(" shown at 300,200", states[2]);
+                // A later command of the run shows the same window again where the first left it.
+                Assert.Equal("shown at 300,200; hidden at 300,200; shown at 300,200", session.Run("RESULTS_DASHBOARD"));
             }
         }
     }

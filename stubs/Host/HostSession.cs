@@ -61,6 +61,8 @@ namespace Host
         public UIDocument ActiveUIDocument => UIApplication.ActiveUIDocument;
         /// <summary>What a host job is given after its name ("REBAR_SPLIT:2,5"); null when nothing.</summary>
         public string JobArguments { get; private set; }
+        /// <summary>The energy-analysis results dashboard once a command has shown it; cleaned up at the host's shutdown.</summary>
+        internal System.Windows.Forms.Form ResultsDashboard { get; set; }
 
         /// <summary>The add-ins folder: where the host's own assembly stands (the build output).</summary>
         public static string AddInsFolder => Path.GetDirectoryName(new Uri(typeof(HostSession).Assembly.CodeBase).LocalPath);
@@ -375,6 +377,7 @@ namespace Host
                 }
             }
             m_applications.Clear();
+            ResultsDashboardJob.Cleanup(this);
         }
     }
 }

@@ -14,25 +14,36 @@ namespace Host
 {
     internal static class ResultsDashboardJob
     {
-        /// <summary>Shows the dashboard, closes it as the user does with its close box, shows it again, then cleans it up; prints each state.</summary>
+        /// <summary>
+        /// Shows the dashboard (the run's first command gets the one dashboard and starts its thread; a later one shows it again where it
+        /// was left), closes it as the user does with its close box, shows it again; prints each state. The host cleans it up at its shutdown.
+        /// </summary>
         public static string Show(HostSession session)
         {
-            var type = Assembly.LoadFrom(Path.Combine(HostSession.AddInsFolder, "UIFrameworkInterop.dll")).GetType("UIFrameworkInterop.CEADashboardForm", true);
-            Form dashboard = null;
-            var created = new ManualResetEventSlim();
-            var thread = new Thread(() =>
+            var dashboard = session.ResultsDashboard;
+            if (dashboard != null)
             {
-                dashboard = (Form)type.GetMethod("GetInstance", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
                 Call(dashboard, "DisplayDialog");
-                created.Set();
-                // The loop's context names the dashboard: under Mono, the end that Cleanup asks for (Application.ExitThread) reaches
-                // only such a loop, and would otherwise end the next modal dialog of the process's first window thread.
-                Application.Run(new ApplicationContext(dashboard));
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            created.Wait();
+            }
+            else
+            {
+                var type = Assembly.LoadFrom(Path.Combine(HostSession.AddInsFolder, "UIFrameworkInterop.dll")).GetType("UIFrameworkInterop.CEADashboardForm", true);
+                var created = new ManualResetEventSlim();
+                var thread = new Thread(() =>
+                {
+                    dashboard = (Form)type.GetMethod("GetInstance", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+                    Call(dashboard, "DisplayDialog");
+                    created.Set();
+                    // The loop's context names the dashboard: under Mono, the end that Cleanup asks for (Application.ExitThread) reaches
+                    // only such a loop, and would otherwise end the next modal dialog of the process's first window thread.
+                    Application.Run(new ApplicationContext(dashboard));
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+                created.Wait();
+                session.ResultsDashboard = dashboard;
+            }
 
             var states = new List<string> { State(dashboard) };
             Activation(dashboard, true);
@@ -46,8 +57,17 @@ namespace Host
             states.Add(State(dashboard));
             Call(dashboard, "DisplayDialog");
             states.Add(State(dashboard));
-            Call(dashboard, "Cleanup");
             return string.Join("; ", states);
+        }
+
+        /// <summary>The host's shutdown: the dashboard, if a command showed it, is cleaned up once (its thread ends).</summary>
+        public static void Cleanup(HostSession session)
+        {
+            if (session.ResultsDashboard != null)
+            {
+                Call(session.ResultsDashboard, "Cleanup");
+                session.ResultsDashboard = null;
+            }
         }
 
         private static void Call(Form dashboard, string member) => dashboard.GetType().GetMethod(member).Invoke(dashboard, null);
