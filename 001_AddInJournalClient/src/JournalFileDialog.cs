@@ -55,7 +55,7 @@ namespace AddInJournalClient
             }
             catch (System.Exception e)
             {
-                JournalWriter.WriteComment(e.ToString());
+                JournalWriter.WriteComment("{0}", e.ToString());
             }
         }
 

@@ -30,7 +30,7 @@ namespace AddInJournalClient
             }
             catch (Exception ex)
             {
-                JournalWriter.WriteComment(ex.ToString());
+                JournalWriter.WriteComment("{0}", ex.ToString());
             }
         }
 
