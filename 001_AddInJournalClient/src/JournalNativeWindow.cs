@@ -213,7 +213,7 @@ namespace AddInJournalClient
             }
             catch (System.Exception e)
             {
-                JournalWriter.WriteFatalError(e.ToString());
+                JournalWriter.WriteFatalError("{0}", e.ToString());
             }
             return true;
         }

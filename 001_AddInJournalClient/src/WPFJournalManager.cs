@@ -215,7 +215,7 @@ namespace AddInJournalClient
             }
             catch (Exception e)
             {
-                JournalWriter.WriteFatalError(e.ToString());
+                JournalWriter.WriteFatalError("{0}", e.ToString());
             }
             return true;
         }

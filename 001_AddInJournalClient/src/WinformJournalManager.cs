@@ -250,7 +250,7 @@ namespace AddInJournalClient
             }
             catch (Exception ex)
             {
-                JournalWriter.WriteFatalError(ex.ToString());
+                JournalWriter.WriteFatalError("{0}", ex.ToString());
             }
 
             return true;
