@@ -54,8 +54,9 @@ namespace AddInJournalClient
                 return;
             DataGridCell cell = Get<DataGridCell>();
             TextBlock block = cell.Content as TextBlock;
-            block.Text = Convert.ToString(items[0]);
-            BindingExpression expression = block.GetBindingExpression(TextBlock.TextProperty);
+            if (block != null)
+                block.Text = Convert.ToString(items[0]);
+            BindingExpression expression = block != null ? block.GetBindingExpression(TextBlock.TextProperty) : null;
             if (expression != null)
                 expression.UpdateSource();
             else
@@ -70,7 +71,8 @@ namespace AddInJournalClient
                 if (bol)
                 {
                     TextBox box = cell.Content as TextBox;
-                    box.Text = Convert.ToString(items[0]);
+                    if (box != null)
+                        box.Text = Convert.ToString(items[0]);
                     BindingGroup bindingGroup = cell.BindingGroup;
                     if (bindingGroup != null)
                     {
