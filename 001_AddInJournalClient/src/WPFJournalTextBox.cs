@@ -40,7 +40,7 @@ namespace AddInJournalClient
         /// Holds the last text that was recorded, so leaving focus again with the same text writes
         /// no duplicate entry.
         /// </summary>
-        protected string m_preText = "";
+        protected string m_preText = null;
         public void OnLostFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             try
