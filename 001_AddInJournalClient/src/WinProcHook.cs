@@ -32,6 +32,18 @@ namespace AddInJournalClient
             int nIndex,         // offset of value to set
             IntPtr newProc);    // value to set
 
+        [DllImport("User32", EntryPoint = "SetWindowLongPtr")]
+        private static extern IntPtr SetWindowLongPtr64(
+            IntPtr hWnd,        // window handle
+            int nIndex,         // offset of value to set
+            IntPtr newProc);    // value to set
+
+        private static IntPtr SetWindowProc(IntPtr hWnd, int nIndex, IntPtr newProc)
+        {
+            return IntPtr.Size == 8 ? SetWindowLongPtr64(hWnd, nIndex, newProc)
+                                    : SetWindowLong(hWnd, nIndex, newProc);
+        }
+
         [DllImport("User32", EntryPoint = "CallWindowProc")]
         private static extern IntPtr CallWindowProc(
             IntPtr lpPrevWndFunc,   // address of previous procedure
@@ -63,7 +75,7 @@ namespace AddInJournalClient
             IntPtr WindowProcPointer = Marshal.GetFunctionPointerForDelegate(m_newWndProc);
 
             //set new WndProc - returns old one
-            m_oldWndProc = SetWindowLong(hwnd, GWL_WNDPROC, WindowProcPointer);
+            m_oldWndProc = SetWindowProc(hwnd, GWL_WNDPROC, WindowProcPointer);
         }
 
         public void Detach()
@@ -73,7 +85,7 @@ namespace AddInJournalClient
                 // The old procedure is restored before the handle is freed, so the window stops
                 // calling the delegate before it becomes collectable. Clearing m_hwnd makes a
                 // second Detach do nothing.
-                SetWindowLong(m_hwnd, GWL_WNDPROC, m_oldWndProc);
+                SetWindowProc(m_hwnd, GWL_WNDPROC, m_oldWndProc);
                 m_hwnd = IntPtr.Zero;
                 m_gcHandle.Free();
             }
