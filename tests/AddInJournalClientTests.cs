@@ -92,6 +92,34 @@ namespace Tests
         }
 
         [Fact]
+        public void AClearedComboSelectionIsPlayedBackAsCleared()
+        {
+            var journal = NewJournal();
+            var output = new StringWriter();
+            StartJournaling(output);
+            var (form, button) = Window();
+            form.Name = "ComboForm";
+            var combo = new ComboBox { Name = "material", DropDownStyle = ComboBoxStyle.DropDownList };
+            combo.Items.AddRange(new object[] { "Steel", "Wood" });
+            form.Controls.Add(combo);
+            form.Show();
+            combo.SelectedIndex = 1;
+            JournalManager.RecordWindowJournal(form.Handle.ToString());
+            combo.Focus();
+            // The user clears the selection; played back, it clears again instead of failing on item -1.
+            combo.SelectedIndex = -1;
+            var played = Path.Combine(Path.GetTempPath(), "played-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.Copy(journal, played);
+            button.Focus();
+            combo.SelectedIndex = 1;
+            journal = NewJournal();
+            Assert.Equal(1, JournalPlayback.Play(played, HostSession.AddInsFolder, output));
+            Assert.Equal(-1, combo.SelectedIndex);
+            Assert.DoesNotContain(File.ReadAllLines(journal), line => line.StartsWith("FatalError"));
+            form.Close();
+        }
+
+        [Fact]
         public void TheHostHandsEachDialogAnAddInShowsToTheClient()
         {
             var journal = NewJournal();

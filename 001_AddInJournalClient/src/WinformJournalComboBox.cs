@@ -20,8 +20,7 @@ namespace AddInJournalClient
                 if (IsControlFocused())
                 {
                     ComboBox comboBox = Get<ComboBox>();
-                    // With no selection SelectedIndex is -1, so playing it back fails on the Items
-                    // lookup.
+                    // With no selection SelectedIndex is -1, and playback clears the selection for it.
                     Record("SelectItem", comboBox.SelectedIndex, comboBox.Text);
                 }
             }
@@ -40,6 +39,11 @@ namespace AddInJournalClient
         {
             int i = Convert.ToInt32(index);
             ComboBox comboBox = Get<ComboBox>();
+            if (i < 0)
+            {
+                comboBox.SelectedIndex = -1;
+                return;
+            }
             string text1 = comboBox.GetItemText(comboBox.Items[i]);
             if (text1.Equals(text))
                 comboBox.SelectedIndex = i;
