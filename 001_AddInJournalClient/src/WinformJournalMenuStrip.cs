@@ -60,6 +60,7 @@ namespace AddInJournalClient
                 if (DropDownItem == null || DropDownItem.DropDown.Items.Count == 0)
                 {
                     m_activeItem = Item;
+                    Item.Click -= new EventHandler(Item_Click);
                     WinformEventInstaller wei = new WinformEventInstaller(Item);
                     wei.AddEventHandler("Click", this, "Item_Click");
                     return;
