@@ -12,9 +12,8 @@ namespace AddInJournalClient
         public override void AddEventHandlers()
         {
             AddEventHandler("MouseDown", "OnMouseDown");
-            // Click is used as the mouse-up signal, so a release that does not count as a click is
-            // never recorded.
-            AddEventHandler("Click", "OnMouseUp");
+            // MouseUp is used as the mouse-up signal, so every release is recorded.
+            AddEventHandler("MouseUp", "OnMouseUp");
             AddEventHandler("MouseMove", "OnMouseMove");
             AddEventHandler("MouseWheel", "OnMouseWheel");
             AddEventHandler("SizeChanged", "OnSizeChanged");
@@ -36,8 +35,7 @@ namespace AddInJournalClient
         {
             try
             {
-                // The cast relies on Click supplying MouseEventArgs for mouse clicks; a keyboard
-                // click throws and ends up as a journal comment.
+                // The cast relies on MouseUp supplying MouseEventArgs.
                 MouseEventArgs evt = (MouseEventArgs)e;
                 Record("MouseUp", evt.Button, evt.X, evt.Y);    
             }
