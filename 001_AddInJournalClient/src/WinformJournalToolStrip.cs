@@ -96,6 +96,11 @@ namespace AddInJournalClient
         protected virtual void dropDownItem_DropDownClosed(object sender, EventArgs e)
         {
             ToolStripDropDownItem parentItem = sender as ToolStripDropDownItem;
+            ToolStripDropDown ownerDropDown = parentItem.Owner as ToolStripDropDown;
+            if (ownerDropDown != null && ownerDropDown.OwnerItem != null)
+            {
+                return;
+            }
             StopDropDownListener(parentItem);
         }
 
