@@ -120,6 +120,33 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUncheckedTreeNodeIsPlayedBackAsUnchecked()
+        {
+            var journal = NewJournal();
+            var output = new StringWriter();
+            StartJournaling(output);
+            var (form, button) = Window();
+            form.Name = "TreeForm";
+            var tree = new TreeView { Name = "layers", CheckBoxes = true };
+            var node = tree.Nodes.Add("Walls");
+            node.Checked = true;
+            form.Controls.Add(tree);
+            form.Show();
+            JournalManager.RecordWindowJournal(form.Handle.ToString());
+            tree.Focus();
+            node.Checked = false;
+            var played = Path.Combine(Path.GetTempPath(), "played-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.Copy(journal, played);
+            button.Focus();
+            node.Checked = true;
+            NewJournal();
+            // Focusing the tree selected its node, then its box was cleared: both are played back.
+            Assert.Equal(2, JournalPlayback.Play(played, HostSession.AddInsFolder, output));
+            Assert.False(node.Checked);
+            form.Close();
+        }
+
+        [Fact]
         public void TheHostHandsEachDialogAnAddInShowsToTheClient()
         {
             var journal = NewJournal();

@@ -255,9 +255,9 @@ namespace AddInJournalClient
         {
             System.Windows.Forms.TreeNode nodeToClick = TreeViewUtil.FindTreeNode(Get<System.Windows.Forms.TreeView>().Nodes,fullPath);
             nodeToClick.EnsureVisible();
-            // Always sets Checked to true. A recorded "Check" never clears a box, whatever its
-            // state at record time.
-            nodeToClick.Checked = true;
+            // Toggles Checked, as the recorded keyboard action did, so a recorded "Check" can
+            // either set or clear a box.
+            nodeToClick.Checked = !nodeToClick.Checked;
         }
 
         private void Expand(string fullPath)
