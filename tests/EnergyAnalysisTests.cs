@@ -63,6 +63,34 @@ namespace Tests
         }
 
         [Fact]
+        public void CheckEamMatchesASpaceWhoseNameHoldsAnApostrophe()
+        {
+            var model = Office();
+            Element(model, 20)["parameters"]["ComposedName"] = "1 Bob's Office";
+            var report = CheckEam(model);
+            Assert.DoesNotContain("regression", report);
+            Assert.DoesNotContain("space not in gbxml", report);
+        }
+
+        [Fact]
+        public void CheckEamReadsTheExportedNumbersUnderACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            string report;
+            try
+            {
+                report = CheckEam(Office());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+            // gbXML writes a dot decimal: read as such, the sound model's values still match.
+            Assert.DoesNotContain("mismatch", report);
+        }
+
+        [Fact]
         public void CheckEamWarnsOfTheFirstRegressionAndReportsEachWithItsSurfaces()
         {
             var model = Office();

@@ -48,7 +48,7 @@ namespace EnergyAnalysis.PropertyTests
                 // Match spaces by Name since CADObjectId is not stored in EAM.
                 // this might have ambiguities if mulitple spaces have the same name
 
-                var gbSpaces = root.SelectNodes($"//gb:Space/gb:Name[text() ='{space.ComposedName}']", nsmgr);
+                var gbSpaces = root.SelectNodes($"//gb:Space/gb:Name[text() ={XPathLiteral(space.ComposedName)}]", nsmgr);
                 // Spaces that are missing or duplicated get no zone mapping, so later surface
                 // checks that need them throw and are reported as surface trouble.
                 if (gbSpaces.Count == 0)
@@ -70,11 +70,11 @@ namespace EnergyAnalysis.PropertyTests
 
                 if (feet)
                 {
-                    var gbxmlArea = double.Parse(gbxmlSpace.SelectSingleNode("gb:Area", nsmgr).InnerText);
+                    var gbxmlArea = double.Parse(gbxmlSpace.SelectSingleNode("gb:Area", nsmgr).InnerText, CultureInfo.InvariantCulture);
                     if (!PropertyTestLibrary.aproxEq(space.Area, gbxmlArea)) 
                         messages.Add($" mismatched space.Area {space.Area}!={gbxmlArea} : {PropertyTestLibrary.SpaceInfo(space)}");
 
-                    var gbxmlVolume = double.Parse(gbxmlSpace.SelectSingleNode("gb:Volume", nsmgr).InnerText);
+                    var gbxmlVolume = double.Parse(gbxmlSpace.SelectSingleNode("gb:Volume", nsmgr).InnerText, CultureInfo.InvariantCulture);
                     if (!PropertyTestLibrary.aproxEq(space.Volume, gbxmlVolume))
                         messages.Add($" mismatched space.Volume {space.Volume}!={gbxmlVolume} : {PropertyTestLibrary.SpaceInfo(space)}");
                 }
@@ -282,7 +282,7 @@ namespace EnergyAnalysis.PropertyTests
                         // not read.
                         if (!double.IsNaN(opening.GetWindowType().Transmittance))
                         {
-                            var gbxmlTransmitness = double.Parse(gbxmlWindowType.SelectSingleNode($"gb:Transmittance", nsmgr).InnerText);
+                            var gbxmlTransmitness = double.Parse(gbxmlWindowType.SelectSingleNode($"gb:Transmittance", nsmgr).InnerText, CultureInfo.InvariantCulture);
                             if (!PropertyTestLibrary.aproxEq(opening.GetWindowType().Transmittance, gbxmlTransmitness))
                                 messages.Add($" mismatching Transmittance {opening.GetWindowType().Transmittance} != {gbxmlTransmitness} : {opening.GetWindowType().WindowTypeName}");
                         }
@@ -291,6 +291,13 @@ namespace EnergyAnalysis.PropertyTests
             }
 
             return messages;
+        }
+
+        private static string XPathLiteral(string value)
+        {
+            if (!value.Contains("'")) return "'" + value + "'";
+            if (!value.Contains("\"")) return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
 
         /// <summary>
@@ -330,14 +337,14 @@ namespace EnergyAnalysis.PropertyTests
             // neither read nor compared. The same rule applies to the checks that follow.
             if (!double.IsNaN(material.ThermalResistance) && material.ThermalResistance != 0)
             {
-                var gbxmlRvalue = double.Parse(gbxmlMeterial.SelectSingleNode("gb:R-value", nsmgr).InnerText);
+                var gbxmlRvalue = double.Parse(gbxmlMeterial.SelectSingleNode("gb:R-value", nsmgr).InnerText, CultureInfo.InvariantCulture);
                 if (!PropertyTestLibrary.aproxEq(material.ThermalResistance, gbxmlRvalue))
                     messages.Add($" mismatching R-value = {gbxmlRvalue} != {material.ThermalResistance}=material.ThermalResistance : {material.MaterialName}");
             }
 
             if (!double.IsNaN(material.Thickness) && material.Thickness != 0)
             {
-                var gbxmlThickness = double.Parse(gbxmlMeterial.SelectSingleNode("gb:Thickness", nsmgr).InnerText);
+                var gbxmlThickness = double.Parse(gbxmlMeterial.SelectSingleNode("gb:Thickness", nsmgr).InnerText, CultureInfo.InvariantCulture);
                 // Revit stores thickness in feet and the gbxml layer is in meters, so the value is
                 // scaled by 0.3048 before comparing, e.g. 0.5 ft becomes 0.1524 m.
                 if (!PropertyTestLibrary.aproxEq(material.Thickness * 0.3048, gbxmlThickness))
@@ -346,7 +353,7 @@ namespace EnergyAnalysis.PropertyTests
 
             if (!double.IsNaN(material.ThermalConductivity) && material.ThermalConductivity != 0)
             {
-                var gbxmlConductivity = double.Parse(gbxmlMeterial.SelectSingleNode("gb:Conductivity", nsmgr).InnerText);
+                var gbxmlConductivity = double.Parse(gbxmlMeterial.SelectSingleNode("gb:Conductivity", nsmgr).InnerText, CultureInfo.InvariantCulture);
                 // Conductivity carries one length unit in its denominator, so feet-based Revit
                 // values are scaled by 0.3048 to reach W/(m·K), e.g. 2.0 becomes 0.6096.
                 if (!PropertyTestLibrary.aproxEq(material.ThermalConductivity * 0.3048, gbxmlConductivity))
@@ -355,7 +362,7 @@ namespace EnergyAnalysis.PropertyTests
 
             if (!double.IsNaN(material.SpecificHeatCapacity) && material.SpecificHeatCapacity != 0)
             {
-                var gbxmlSpecificHeat = double.Parse(gbxmlMeterial.SelectSingleNode("gb:SpecificHeat", nsmgr).InnerText);
+                var gbxmlSpecificHeat = double.Parse(gbxmlMeterial.SelectSingleNode("gb:SpecificHeat", nsmgr).InnerText, CultureInfo.InvariantCulture);
                 // Specific heat carries length squared, so the scale factor is 0.3048², which is
                 // 0.09290304, e.g. 10 ft²/(K·s²) becomes 0.9290304 J/(kg·K).
                 if (!PropertyTestLibrary.aproxEq(material.SpecificHeatCapacity * 0.09290304, gbxmlSpecificHeat))
@@ -364,7 +371,7 @@ namespace EnergyAnalysis.PropertyTests
             
             if (!double.IsNaN(material.Density) && material.Density != 0)
             {
-                var gbxmlDensity = double.Parse(gbxmlMeterial.SelectSingleNode("gb:Density", nsmgr).InnerText);
+                var gbxmlDensity = double.Parse(gbxmlMeterial.SelectSingleNode("gb:Density", nsmgr).InnerText, CultureInfo.InvariantCulture);
                 // Density is per cubic foot in Revit, and one cubic meter holds about 35.3146667
                 // cubic feet, e.g. 1 kg/ft³ becomes about 35.31 kg/m³.
                 if (!PropertyTestLibrary.aproxEq(material.Density * 35.3146667, gbxmlDensity))
@@ -386,7 +393,7 @@ namespace EnergyAnalysis.PropertyTests
             {
                 // Only the first U-value element is compared. If a construction has no U-value,
                 // this throws out of the method to the caller.
-                var gbxmlUvalue = double.Parse(gbxmlConstruction.SelectNodes($"gb:U-value", nsmgr)[0].InnerText);
+                var gbxmlUvalue = double.Parse(gbxmlConstruction.SelectNodes($"gb:U-value", nsmgr)[0].InnerText, CultureInfo.InvariantCulture);
                 if (!PropertyTestLibrary.aproxEq(construction.HeatTransferCoefficient, gbxmlUvalue))
                     messages.Add($" mismatching U-value={gbxmlUvalue} != {construction.HeatTransferCoefficient}=HeatTransferCoefficient on construction : {PropertyTestLibrary.ConstructionInfo(construction)}");
             }
@@ -395,7 +402,7 @@ namespace EnergyAnalysis.PropertyTests
             {
                 try
                 {
-                    var gbxmlAbsorptance = double.Parse(gbxmlConstruction.SelectNodes($"gb:Absorptance", nsmgr)[0].InnerText);
+                    var gbxmlAbsorptance = double.Parse(gbxmlConstruction.SelectNodes($"gb:Absorptance", nsmgr)[0].InnerText, CultureInfo.InvariantCulture);
                     if (!PropertyTestLibrary.aproxEq(construction.Absorptance, gbxmlAbsorptance))
                         messages.Add($" mismatching Absorptance={gbxmlAbsorptance} != {construction.Absorptance}=Absorptance on construction : {PropertyTestLibrary.ConstructionInfo(construction)}");
                 }
