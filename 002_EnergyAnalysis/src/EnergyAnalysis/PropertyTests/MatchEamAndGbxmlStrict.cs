@@ -4,6 +4,7 @@ using Autodesk.Revit.DB.Mechanical;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using static PropertyTesting.PropertyTestLibrary;
@@ -79,7 +80,7 @@ namespace EnergyAnalysis.PropertyTests
       {
         // The space name is placed inside an XPath string literal and must equal the Name text
         // exactly. This is why space names have to be unique for a one-to-one match.
-        XmlNodeList xmlSpaceNames = root.SelectNodes("//gb:Space/gb:Name[text() ='" + analyticalSpace.ComposedName + "']", nsmgr);
+        XmlNodeList xmlSpaceNames = root.SelectNodes("//gb:Space/gb:Name[text() =" + XPathLiteral(analyticalSpace.ComposedName) + "]", nsmgr);
         if (xmlSpaceNames.Count == 0)
         {
           result.Add(" space not in gbxml: " + SpaceInfo(analyticalSpace));
@@ -98,12 +99,12 @@ namespace EnergyAnalysis.PropertyTests
         // match area and volume
         if (imperial)
         {
-          double xmlArea = Double.Parse(xmlSpace.SelectSingleNode("gb:Area", nsmgr).InnerText);
+          double xmlArea = Double.Parse(xmlSpace.SelectSingleNode("gb:Area", nsmgr).InnerText, CultureInfo.InvariantCulture);
           if (!aproxEq(analyticalSpace.Area, xmlArea))
           {
             result.Add($" mismatched space.Area {analyticalSpace.Area}!={xmlArea} : {SpaceInfo(analyticalSpace)}");
           }
-          double xmlVol = Double.Parse(xmlSpace.SelectSingleNode("gb:Volume", nsmgr).InnerText);
+          double xmlVol = Double.Parse(xmlSpace.SelectSingleNode("gb:Volume", nsmgr).InnerText, CultureInfo.InvariantCulture);
           if (!aproxEq(analyticalSpace.Volume, xmlVol))
           {
             result.Add($" mismatched space.Volume {analyticalSpace.Volume}!={xmlVol} : {SpaceInfo(analyticalSpace)}");
@@ -307,7 +308,7 @@ namespace EnergyAnalysis.PropertyTests
           // its own and the remaining checks for the surface still run.
           try
           {
-            double azimuth = Double.Parse(xmlSurface.SelectSingleNode("gb:RectangularGeometry/gb:Azimuth", nsmgr).InnerText);
+            double azimuth = Double.Parse(xmlSurface.SelectSingleNode("gb:RectangularGeometry/gb:Azimuth", nsmgr).InnerText, CultureInfo.InvariantCulture);
             // Revit gives the angle in radians and gbXML stores degrees; for example, π/2 becomes
             // 90. The message prints the raw radian value next to the degrees.
             if (!aproxEq(analyticalSurface.Azimuth * 180 / Math.PI, azimuth))
@@ -318,7 +319,7 @@ namespace EnergyAnalysis.PropertyTests
           catch (Exception e) { result.Add($" couldn't check Azimuth {e.Message} : {SurfaceInfo(analyticalSurface)}"); }
           try
           {
-            double tilt = Double.Parse(xmlSurface.SelectSingleNode("gb:RectangularGeometry/gb:Tilt", nsmgr).InnerText);
+            double tilt = Double.Parse(xmlSurface.SelectSingleNode("gb:RectangularGeometry/gb:Tilt", nsmgr).InnerText, CultureInfo.InvariantCulture);
             // Tilt uses the same radian-to-degree conversion as azimuth; for example, π becomes
             // 180.
             if (!aproxEq(analyticalSurface.Tilt * 180 / Math.PI, tilt))
@@ -331,7 +332,7 @@ namespace EnergyAnalysis.PropertyTests
           {
             try
             {
-              double width = Double.Parse(xmlSurface.SelectSingleNode("gb:RectangularGeometry/gb:Width", nsmgr).InnerText);
+              double width = Double.Parse(xmlSurface.SelectSingleNode("gb:RectangularGeometry/gb:Width", nsmgr).InnerText, CultureInfo.InvariantCulture);
               if (!aproxEq(analyticalSurface.Width, width))
               {
                 result.Add($" mismatched surface.Width {analyticalSurface.Width}!= {width}: {SurfaceInfo(analyticalSurface)}");
@@ -340,7 +341,7 @@ namespace EnergyAnalysis.PropertyTests
             catch (Exception e) { result.Add($" couldn't check Width {e.Message} : {SurfaceInfo(analyticalSurface)}"); }
             try
             {
-              double height = Double.Parse(xmlSurface.SelectSingleNode("gb:RectangularGeometry/gb:Height", nsmgr).InnerText);
+              double height = Double.Parse(xmlSurface.SelectSingleNode("gb:RectangularGeometry/gb:Height", nsmgr).InnerText, CultureInfo.InvariantCulture);
               if (!aproxEq(analyticalSurface.Height, height))
               {
                 result.Add($" mismatched surface.Height {analyticalSurface.Height}!= {height}: {SurfaceInfo(analyticalSurface)}");
@@ -400,7 +401,7 @@ namespace EnergyAnalysis.PropertyTests
           // compare.
           if (!Double.IsNaN(analyticalOpening.GetWindowType().Transmittance))
           {
-            double value = Double.Parse(xmlWindowType.SelectSingleNode("gb:Transmittance", nsmgr).InnerText);
+            double value = Double.Parse(xmlWindowType.SelectSingleNode("gb:Transmittance", nsmgr).InnerText, CultureInfo.InvariantCulture);
             if (!aproxEq(analyticalOpening.GetWindowType().Transmittance, value))
             {
               result.Add($" mismatching Transmittance {analyticalOpening.GetWindowType().Transmittance} != {value} : {analyticalOpening.GetWindowType().WindowTypeName}");
@@ -411,7 +412,7 @@ namespace EnergyAnalysis.PropertyTests
         {
           try
           {
-            double width = Double.Parse(xmlOpening.SelectSingleNode("gb:RectangularGeometry/gb:Width", nsmgr).InnerText);
+            double width = Double.Parse(xmlOpening.SelectSingleNode("gb:RectangularGeometry/gb:Width", nsmgr).InnerText, CultureInfo.InvariantCulture);
             if (!aproxEq(analyticalOpening.Width, width))
             {
               result.Add($" mismatched opening.Width {analyticalOpening.Width}!= {width}: {analyticalOpening.OpeningName}");
@@ -420,7 +421,7 @@ namespace EnergyAnalysis.PropertyTests
           catch (Exception e) { result.Add($" couldn't check opening.Width {e.Message} : {analyticalOpening.OpeningName}"); }
           try
           {
-            double height = Double.Parse(xmlOpening.SelectSingleNode("gb:RectangularGeometry/gb:Height", nsmgr).InnerText);
+            double height = Double.Parse(xmlOpening.SelectSingleNode("gb:RectangularGeometry/gb:Height", nsmgr).InnerText, CultureInfo.InvariantCulture);
             if (!aproxEq(analyticalOpening.Height, height))
             {
               result.Add($" mismatched opening.Height {analyticalOpening.Height}!= {height}:{analyticalOpening.OpeningName}");
@@ -430,6 +431,16 @@ namespace EnergyAnalysis.PropertyTests
         }
       }
       return result;
+    }
+
+    /// <summary>
+    /// Quotes a value as an XPath string literal.
+    /// </summary>
+    private static string XPathLiteral(string value)
+    {
+      if (!value.Contains("'")) return "'" + value + "'";
+      if (!value.Contains("\"")) return "\"" + value + "\"";
+      return "concat('" + value.Replace("'", "',\"'\",'") + "')";
     }
 
     /// <summary>
@@ -470,9 +481,9 @@ namespace EnergyAnalysis.PropertyTests
           // The Coordinate children are read as X, Y, Z in that order. A point counts as present
           // if any CartesianPoint in the loop matches within tolerance, so point order and count
           // are not compared.
-          if (aproxEq(gbx, Double.Parse(cartesianPoints[0].InnerText))
-            && aproxEq(gby, Double.Parse(cartesianPoints[1].InnerText))
-            && aproxEq(gbz, Double.Parse(cartesianPoints[2].InnerText)))
+          if (aproxEq(gbx, Double.Parse(cartesianPoints[0].InnerText, CultureInfo.InvariantCulture))
+            && aproxEq(gby, Double.Parse(cartesianPoints[1].InnerText, CultureInfo.InvariantCulture))
+            && aproxEq(gbz, Double.Parse(cartesianPoints[2].InnerText, CultureInfo.InvariantCulture)))
           {
             found = true;
             break;
