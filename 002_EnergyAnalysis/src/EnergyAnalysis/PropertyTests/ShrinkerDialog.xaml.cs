@@ -44,9 +44,10 @@ namespace EnergyAnalysis.PropertyTests
             using StreamWriter dbgOut = File.AppendText("shrinker.txt");
 
             var shrinker = new Shrinker() { RevitDoc = doc, Prop = prop!, DebugOutput = dbgOut };
-            // Int32.Parse throws on empty or non-numeric text in the step box, before any
-            // shrinking starts.
-            shrinker.Shrink(Int32.Parse(this.shrink_steps.Text));
+            // Empty or non-numeric text in the step box means no shrinking starts.
+            if (!Int32.TryParse(this.shrink_steps.Text, out int steps))
+                return;
+            shrinker.Shrink(steps);
             dbgOut.Close();
         }
 
