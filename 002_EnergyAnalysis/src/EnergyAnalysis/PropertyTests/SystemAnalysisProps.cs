@@ -202,7 +202,7 @@ namespace EnergyAnalysis.PropertyTests
                 {
                     diff.Add($" diff at {dbgPath}, {l} != null");
                 }
-                else if (!l.Equals(r))
+                else if (!JToken.DeepEquals(l, r))
                 { 
                     if (l.Type != r.Type)
                     {
