@@ -342,9 +342,9 @@ public class GbxmlProps {
         foreach (XmlNode cartestianPoints in xmlPolyLoop.SelectNodes("gb:CartesianPoint", nsmgr)) {
             var coorx = cartestianPoints.SelectNodes("gb:Coordinate", nsmgr);
             Vector3 vert = new Vector3(
-                float.Parse(coorx[0].InnerText),
-                float.Parse(coorx[1].InnerText),
-                float.Parse(coorx[2].InnerText)
+                float.Parse(coorx[0].InnerText, CultureInfo.InvariantCulture),
+                float.Parse(coorx[1].InnerText, CultureInfo.InvariantCulture),
+                float.Parse(coorx[2].InnerText, CultureInfo.InvariantCulture)
             );
             vertices.Add(vert);
         }
