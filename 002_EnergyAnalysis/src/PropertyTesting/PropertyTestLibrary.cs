@@ -248,7 +248,7 @@ namespace PropertyTesting
                     // Only nodes that fail the predicate are reported. A predicate that throws
                     // stops the whole check, because nothing here wraps it the way Should does.
                     if (!pred(node, ns))
-                        list.Add(" " + NodeInfo(node as System.Xml.XmlElement));
+                        list.Add(" " + NodeInfo(node));
                 }
                 return list;
            };
