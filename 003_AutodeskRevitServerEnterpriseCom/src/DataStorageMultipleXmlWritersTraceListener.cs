@@ -161,7 +161,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
         {
             SortedDictionary<int, string> sortedFilePathDictionary = new SortedDictionary<int, string>();
             mExistingGreatestFileNum = -1;
-            DirectoryInfo directoryInfo = new DirectoryInfo(mDirectoryPath);
+            DirectoryInfo directoryInfo = new DirectoryInfo(String.IsNullOrEmpty(mDirectoryPath) ? "." : mDirectoryPath);
             // Picks up files from earlier runs so numbering continues after the highest number
             // found and old files count toward the limit.
             FileInfo[] fileInfoArray = directoryInfo.GetFiles(String.Format("{0}.*{1}", mFileNameWithoutExt, mFileExtention), SearchOption.TopDirectoryOnly);
