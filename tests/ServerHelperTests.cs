@@ -176,6 +176,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FileDownloaderReplacesALongerEarlierCopyWhole()
+        {
+            string peerFile = Path.Combine(mRoot, "peers", "node1", "Projects", "a.dat");
+            Directory.CreateDirectory(Path.GetDirectoryName(peerFile));
+            File.WriteAllText(peerFile, "new");
+            string copy = Path.Combine(mRoot, "local", "Projects", "a.dat");
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.WriteAllText(copy, "an earlier, longer copy");
+
+            Assert.True(new FileDownloader("node1", Path.Combine(mRoot, "local")).DownloadFile("bob", "bob", Path.Combine("Projects", "a.dat")));
+            Assert.Equal("new", File.ReadAllText(copy));
+        }
+
+        [Fact]
         public void ServerDebugSwitchesReadTheLastIntegerLineOfTheirName()
         {
             string ini = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ServerDebugMode).Assembly.CodeBase).LocalPath), "ServerDebug.ini");

@@ -148,9 +148,9 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
             using (FileDownloadMessageStream downloadMessageStream = streamedProxy.Proxy.DownloadFileUsingRelativePathName(downloadRequestMessage))
             {
               this.SharedUtils.createFolder(Path.GetDirectoryName(targetPath));
-              // OpenOrCreate does not truncate, so a shorter download over an existing longer file
-              // leaves old trailing bytes.
-              using (FileStream fileStream = File.Open(targetPath, FileMode.OpenOrCreate, FileAccess.Write))
+              // Create truncates an existing file, so a shorter download over an existing longer
+              // file leaves no old trailing bytes.
+              using (FileStream fileStream = File.Open(targetPath, FileMode.Create, FileAccess.Write))
               {
                 if (this.UsingCancelToken)
                 {
@@ -183,6 +183,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
         catch (Exception ex)
         {
           failed = true;
+          this.IsSuccess = false;
           LogUtils.logException(ex);
         }
         finally
