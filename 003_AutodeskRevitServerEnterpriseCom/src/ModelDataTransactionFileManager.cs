@@ -46,14 +46,16 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
       catch (Exception ex)
       {
         LogUtils.logException(ex);
-        try
+        for (int index = this.mOperations.Count - 1; index >= 0; --index)
         {
-          for (int index = this.mOperations.Count - 1; index >= 0; --index)
+          try
+          {
             this.mOperations[index].Rollback();
-        }
-        catch (Exception rollbackEx)
-        {
-          LogUtils.logException(rollbackEx);
+          }
+          catch (Exception rollbackEx)
+          {
+            LogUtils.logException(rollbackEx);
+          }
         }
         preparingEnlistment.ForceRollback(ex);
       }
@@ -64,7 +66,16 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
       try
       {
         for (int index = this.mOperations.Count - 1; index >= 0; --index)
-          this.mOperations[index].Rollback();
+        {
+          try
+          {
+            this.mOperations[index].Rollback();
+          }
+          catch (Exception opEx)
+          {
+            LogUtils.logException(opEx);
+          }
+        }
       }
       catch (Exception ex)
       {
