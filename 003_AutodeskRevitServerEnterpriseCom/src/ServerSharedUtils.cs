@@ -172,6 +172,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
                 {
                     LogUtils.LogMessage("Unable to change permissions for mutex with name: " + strMutexName + " Current user is: " + userName);
                     LogUtils.LogMessage(uex);
+                    throw;
                 }
             }
             return namedMutex;
