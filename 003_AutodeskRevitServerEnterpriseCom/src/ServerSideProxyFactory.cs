@@ -25,17 +25,25 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
 
         public static T GetChannel(MessageHeaders headers)
         {
-            // The shared list is read and added to without a lock.
-            foreach ( var proxyFactory in ProxyFactories)
+            // The shared list is read and added to under a lock.
+            ServerSideProxyFactory<T> sideProxyFactory = null;
+            lock (m_proxyFactories)
             {
-                if (proxyFactory.IsMatchingFactory(headers))
+                foreach ( var proxyFactory in ProxyFactories)
                 {
-                    return proxyFactory.CreateChannel(headers.To);
+                    if (proxyFactory.IsMatchingFactory(headers))
+                    {
+                        sideProxyFactory = proxyFactory;
+                        break;
+                    }
+                }
+
+                if (sideProxyFactory == null)
+                {
+                    sideProxyFactory = new ServerSideProxyFactory<T>(headers);
+                    ProxyFactories.Add(sideProxyFactory);
                 }
             }
-
-            var sideProxyFactory = new ServerSideProxyFactory<T>(headers);
-            ProxyFactories.Add(sideProxyFactory);
             return sideProxyFactory.CreateChannel(headers.To);
         }
 
