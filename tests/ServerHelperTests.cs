@@ -80,6 +80,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFirstPassCommitOfACreateNewCentralLeavesItsUploadsForTheSecondPass()
+        {
+            var safety = new ServerTransactionalSafety { SharedUtils = new SharedUtils() };
+            var bob = new UserName("bob");
+            var token = new ServiceSessionToken("bob", "bob", "pc", "s1");
+            safety.CreateDataFolder(new SaveRequestMessage(token, true), ModelPath);
+            string upload = safety.GetPathForFileUploadOrDownload(ModelPath, "first.dat", token);
+            File.WriteAllText(upload, "1");
+            Directory.CreateDirectory(ModelData);
+
+            safety.CommitData(ModelPath, bob, new VersionNumber(1), true, "", out _);
+            safety.CreateDataFolder(new SaveRequestMessage(token, false), ModelPath);
+
+            Assert.True(safety.IsInCreateNewCentralSecondPass(ModelPath, bob));
+            Assert.True(File.Exists(upload));
+        }
+
+        [Fact]
         public void AnotherUserAbortsASaveAndTheFlagNamesThem()
         {
             var safety = new ServerTransactionalSafety { SharedUtils = new SharedUtils() };

@@ -295,6 +295,12 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper.TransactionalSafe
             string strUserModelDataPath = UserDataFolderStoragePath(strModelPath, (string)userName);
             LogUtils.LogMessage("Beginning to CommitData to location:" + strModelDataPath);
 
+            if (firstPassForCreateNewCentral)
+            {
+                // The first pass keeps its files and token in the user's cache for the second pass.
+                return;
+            }
+
             if (IsInCreateNewCentralSecondPass(strModelPath, userName))
             {
                 DeleteNewCentralSecondPassToken(strUserModelDataPath);
