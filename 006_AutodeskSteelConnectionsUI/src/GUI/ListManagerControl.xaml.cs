@@ -369,7 +369,7 @@ namespace Autodesk.SteelConnectionsUI.GUI
         }
 
         /// <summary>
-        /// Fills the list once from the data manager and selects the first entry; with no items the
+        /// Refills the list from the data manager and selects the first entry; with no items the
         /// selection is null and the buttons are disabled.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -381,7 +381,10 @@ namespace Autodesk.SteelConnectionsUI.GUI
 
             // Subscribes on load; UserControl_DataContextChanged covers a data context set after
             // load.
+            dataMgr.FlaggedItemsChanged -= HandleErrorsChangedEvent;
             dataMgr.FlaggedItemsChanged += HandleErrorsChangedEvent;
+
+            ItemsList.Items.Clear();
 
             ListBoxItem firstItem = null;
 
