@@ -101,7 +101,7 @@ namespace Autodesk.SteelConnectionsUI.GUI
             }
             else if ((Converter as ValidationRule)?.Validate(value, culture).IsValid ?? false)
             {
-                retVal[0] = Converter?.ConvertBack(value, targetTypes[1], parameter, culture);
+                retVal[0] = Converter?.ConvertBack(value, targetTypes[0], parameter, culture);
             }
 
             return retVal.ToArray();
