@@ -72,8 +72,7 @@ namespace Autodesk.SteelConnectionsUI.GUI
                 // Returns -1 when the property has no entry in _comboValues, so such rows sort
                 // ahead of every listed parameter.
                 get => _comboValues.FirstOrDefault(x => x.Value == ParameterType)?.Idx ?? -1;
-                // An index that is not in _comboValues leaves ParameterType at the enum default,
-                // because the ?? null is applied to a value type.
+                // An index that is not in _comboValues sets ParameterType to null.
                 set => ParameterType = _comboValues.FirstOrDefault(x => x.Idx == value)?.Value ?? null;
             }
             public string RangeName { get; set; }
