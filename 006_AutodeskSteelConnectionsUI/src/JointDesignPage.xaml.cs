@@ -119,7 +119,7 @@ namespace Autodesk.SteelConnectionsUI
                             }
 
                             joint.GetConnectionDesignPages(_memSMJoint, out IntPtr[] pageHandles, out string[] pageNames);
-                            if (pageHandles != null && pageNames != null && pageHandles.Length == pageNames.Length)
+                            if (pageHandles != null && pageNames != null && pageHandles.Length == pageNames.Length && pageHandles.Length > 0)
                             {
                                 // Every handle except the last is destroyed here, because only the
                                 // simple torsor page is hosted inline. That page is always the
