@@ -325,8 +325,9 @@ namespace Autodesk.SteelConnectionsUI
             row.Key = newItemName;
             parent.RangeTable.Rows = allRows.ToArray();
 
-            // Throws KeyNotFoundException if the old name has no per-range data entry.
-            parent.rangesSpecificData[newItemName] = parent.rangesSpecificData[itemName];
+            // Moves the per-range data entry when the old name has one.
+            if (parent.rangesSpecificData.TryGetValue(itemName, out RangeSpecificData specificData))
+               parent.rangesSpecificData[newItemName] = specificData;
             parent.rangesSpecificData.Remove(itemName);
 
             parent.RenameAllErrorsForRange(itemName, newItemName);
