@@ -138,7 +138,7 @@ namespace Autodesk.SteelConnectionsUI
         /// </remarks>
         internal override void MakeRequest(RequestId reqType, ChangeInfo_BasicChange changeInfo)
         {
-            // Any exception from updating parameters or showing the warning is ignored.
+            // Any exception from updating parameters or showing the warning is reported to the user.
             try
             {
                 // Requests that arrive when no sheet exists, or after it is cleared, are dropped.
@@ -162,7 +162,10 @@ namespace Autodesk.SteelConnectionsUI
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                WF.MessageBox.Show(ex.Message);
+            }
         }
     }
 }

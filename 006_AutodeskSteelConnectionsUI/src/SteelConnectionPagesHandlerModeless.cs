@@ -244,8 +244,9 @@ namespace Autodesk.SteelConnectionsUI
                             break;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    WF.MessageBox.Show(ex.Message);
                 }
             }
         }
