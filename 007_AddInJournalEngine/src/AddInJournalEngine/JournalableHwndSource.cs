@@ -60,9 +60,12 @@ return null;
 }
 private void OnDisposed ( object sender, System.EventArgs e )
 {
-// Removes by name, so if another source later replaced this entry, that newer entry is removed
-// too.
+// Removes the entry only while it still refers to this source, so a newer source registered under
+// the same name stays registered.
+if ( s_registeredSources.TryGetValue ( m_name, out var current ) && ReferenceEquals ( current, this ) )
+{
 s_registeredSources.Remove ( m_name );
+}
 System.GC.KeepAlive ( this );
 }
 }
