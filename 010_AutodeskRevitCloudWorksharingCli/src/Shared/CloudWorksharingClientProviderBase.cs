@@ -27,20 +27,16 @@ namespace Autodesk.Revit.CloudWorksharing.Clients.Shared
         /// <returns></returns>
         public T GetClient(string region)
         {
-            // Double-checked locking: the unlocked check avoids locking once a client exists. The
-            // read on Dictionary is not synchronized with writes made under the lock.
-            if (!_clients.ContainsKey(region))
+            // Every read and write on the Dictionary is made under the lock.
+            lock (_lockObject)
             {
-                lock (_lockObject)
+                if (!_clients.ContainsKey(region))
                 {
-                    if (!_clients.ContainsKey(region))
-                    {
-                        _clients[region] = CreateClient(region);
-                    }
+                    _clients[region] = CreateClient(region);
                 }
-            }
 
-            return _clients[region];
+                return _clients[region];
+            }
         }
 
 
