@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -49,6 +50,8 @@ namespace ATFRevitBroker
         // The signature is checked before the process starts, so an unsigned exe never runs.
         SignatureValidator.Check(exe);
         Instance = new RceHostExe(exe, rcePath, hostPID, lcid, totalSeconds);
+        // The flag is reset before the wait starts. Only the "READY." line sets it back to true.
+        m_bProcessInitialized = false;
         // Start comes before the handlers are attached, but BeginOutputReadLine comes after, so no
         // lines are lost.
         Instance.Start();
@@ -56,8 +59,6 @@ namespace ATFRevitBroker
         Instance.ErrorDataReceived += OnErrorOutput;
         Instance.BeginOutputReadLine();
         Instance.BeginErrorReadLine();
-        // The flag is reset before the wait starts. Only the "READY." line sets it back to true.
-        m_bProcessInitialized = false;
         WaitInitializationDone();
       }
       else
@@ -141,12 +142,23 @@ namespace ATFRevitBroker
       var currentPath = Path.GetDirectoryName(currentProcess.MainModule.FileName);
 
       // Now see if the RceHost located where this broker is located is there and up
-      foreach (var process in processes.Where(p => p.HasExited is false))
+      foreach (var process in processes)
       {
-        // MainModule can throw for processes the broker cannot inspect.
-        var otherPath = Path.GetDirectoryName(process.MainModule.FileName);
-        if (string.Equals(otherPath, currentPath, StringComparison.OrdinalIgnoreCase))
-          return process;
+        try
+        {
+          if (process.HasExited)
+            continue;
+          // MainModule can throw for processes the broker cannot inspect.
+          var otherPath = Path.GetDirectoryName(process.MainModule.FileName);
+          if (string.Equals(otherPath, currentPath, StringComparison.OrdinalIgnoreCase))
+            return process;
+        }
+        catch (Win32Exception)
+        {
+        }
+        catch (InvalidOperationException)
+        {
+        }
       }
       return default;
     }
