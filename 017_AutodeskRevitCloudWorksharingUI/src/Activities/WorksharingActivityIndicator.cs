@@ -30,6 +30,7 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Activities
         private readonly IDocumentEventingProvidersFactory _documentEventingProvidersFactory;
         private Document _activeSupportedDocument;
         private ConcurrentQueue<Action> _mainThreadActions;
+        private readonly Dictionary<string, CloudSyncWithCentralEventObserver> _pendingObservers = new Dictionary<string, CloudSyncWithCentralEventObserver>();
         Dictionary<string, SubscribedModelInfo> mSubscribedModelInfo;
         /// <summary>
         /// Key for the placeholder entry added in the constructor, used when no supported document
@@ -279,15 +280,19 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Activities
             if (modelInfo.HasObserver)
                 return;
 
-            var handler = new CloudSyncWithCentralEventObserver(_logger, this, modelUrn);
+            CloudSyncWithCentralEventObserver handler;
+            if (!_pendingObservers.TryGetValue(modelUrn, out handler) || modelInfo.GetChannelTask == null)
+            {
+                handler = new CloudSyncWithCentralEventObserver(_logger, this, modelUrn);
+                _pendingObservers[modelUrn] = handler;
+            }
 
             try
             {
                 if (modelInfo.GetChannelTask == null)
                 {
                     // Returns straight after starting the task; the handler created on this call
-                    // is dropped, and the one created on the later idle that sees completion
-                    // provides the observer id that is stored.
+                    // is kept and provides the observer id that is stored once the task completes.
                     modelInfo.GetChannelTask = _activeSupportedDocument?.GetService<IDocumentEventingService>().RegisterSyncWithCentralEventObserverAsync(_activeSupportedDocument, handler);
                     return;
                 }
@@ -300,6 +305,7 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Activities
                 {
                     modelInfo.UpdateObserver(handler.ObserverId);
                     modelInfo.GetChannelTask = null;
+                    _pendingObservers.Remove(modelUrn);
                 }
                 else
                 {
@@ -312,6 +318,7 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Activities
             catch (Exception ex)
             {
                 _logger.JournalCollaborationException("WAI", "Fail to get channel for " + modelUrn, ex);
+                modelInfo.GetChannelTask = null;
             }
         }
 
@@ -443,29 +450,22 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Activities
 
         public void LoggedOut()
         {
-            // Removal of each document is queued rather than run here, because logout may arrive
-            // off the main thread; the cleanup is queued last so it runs after every observer has
-            // been unregistered.
-            foreach (var iter in mApp.Application.Documents)
-            {
-                var doc = iter as Document;
-                if (doc != null)
-                    _mainThreadActions.Enqueue(
-                    new Action(() =>
-                    {
-                        EndMonitoring(doc, false);
-                    }));
-            }
-
+            // The whole logout is queued, because it may arrive off the main thread: the indicator
+            // is reset first, then every observer is unregistered, and the cleanup runs last. It
+            // runs in order with what was queued before and after it, such as a new login's start.
             _mainThreadActions.Enqueue(
             new Action(() =>
             {
+                mApp.UpdateWorksharingActivityIndicator(false);
+                foreach (var iter in mApp.Application.Documents)
+                {
+                    var doc = iter as Document;
+                    if (doc != null)
+                        EndMonitoring(doc, false);
+                }
+
                 _documentEventingProvidersFactory.CleanupSycnWithCentralEventing_Temp();
             }));
-
-            // Called immediately, not queued, so the indicator is reset before the queued work
-            // runs.
-            mApp.UpdateWorksharingActivityIndicator(false);
         }
 
         public void LoggedIn()
