@@ -178,7 +178,7 @@ namespace Autodesk.Revit.CloudWorksharing.UI.DataOperations
 						oopts.AllowOpeningLocalByWrongUser = true;
 						SaveAsOptions saveAsOptions;
 						// Single-user copies keep worksets but open with all of them closed;
-						// workshared copies discard worksets, open them all, and are saved as
+						// workshared copies keep worksets, open them all, and are saved as
 						// central below.
 						if (isSingleUser)
 						{
@@ -190,7 +190,7 @@ namespace Autodesk.Revit.CloudWorksharing.UI.DataOperations
 						{
 							WorksetConfiguration worksetConfig = new WorksetConfiguration(WorksetConfigurationOption.OpenAllWorksets);
 							oopts.SetOpenWorksetsConfiguration(worksetConfig);
-							oopts.DetachFromCentralOption = DetachFromCentralOption.DetachAndDiscardWorksets;
+							oopts.DetachFromCentralOption = DetachFromCentralOption.DetachAndPreserveWorksets;
 						}
 						// Opening makes this the active document, which SaveCloudModelAsLocalFile
 						// then reads through ActiveUIDocument.
