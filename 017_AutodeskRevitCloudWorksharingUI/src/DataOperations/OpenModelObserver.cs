@@ -14,8 +14,8 @@ namespace Autodesk.Revit.CloudWorksharing.UI.DataOperations
     public class OpenModelObserver : OpenModelScopeBase
     {
         /// <summary>
-        /// Holds only one instance; registering again replaces the reference without disposing the
-        /// previous instance, which keeps its event handlers attached.
+        /// Holds only one instance; registering again disposes the previous instance before
+        /// replacing the reference.
         /// </summary>
         private static OpenModelObserver mSingleton;
 
@@ -28,6 +28,7 @@ namespace Autodesk.Revit.CloudWorksharing.UI.DataOperations
         /// </summary>
         public static void registerSingleton(UIApplication app)
         {
+            unregisterSingleton();
             mSingleton = new OpenModelObserver(app);
         }
 
