@@ -146,6 +146,52 @@ namespace Tests
         }
 
         [Fact]
+        public void TheReloadBarFollowsTheNextSynchronizationToo()
+        {
+            using (var session = TestHost.Start(new StringWriter()))
+            {
+                var document = session.Open(TestHost.Model()).Document;
+                var application = document.Application;
+                var reported = new List<double>();
+                new RLOpenMergeProgressHandler(application, reported.Add);
+                document.CentralModelPath = new CloudPath("US", Guid.NewGuid(), "Project", Guid.NewGuid(), "Model");
+                for (var sync = 0; sync < 2; sync++)
+                {
+                    application.RaiseDocumentSynchronizingWithCentral(document);
+                    application.RaiseWorksharedOperationProgressChanged(new DocumentReloadLatestProgressChangedEventArgs("cloud", RevitAPIEventStatus.Succeeded, true));
+                    application.RaiseProgressChanged(new ProgressChangedEventArgs(ProgressStage.Started, "Reload", 0, 100, 0));
+                    application.RaiseProgressChanged(new ProgressChangedEventArgs(ProgressStage.PositionChanged, "Reload", 0, 100, 80));
+                    // The synchronization ends while the merge is followed.
+                    application.RaiseDocumentSynchronizedWithCentral(document);
+                }
+                Assert.Equal(new[] { 0.4, 0.4 }, reported);
+            }
+        }
+
+        [Fact]
+        public void AStepWithNoPositionsLeavesTheReloadBarGoing()
+        {
+            using (var session = TestHost.Start(new StringWriter()))
+            {
+                var document = session.Open(TestHost.Model()).Document;
+                var application = document.Application;
+                var reported = new List<double>();
+                new RLOpenMergeProgressHandler(application, reported.Add);
+                document.CentralModelPath = new CloudPath("US", Guid.NewGuid(), "Project", Guid.NewGuid(), "Model");
+                application.RaiseDocumentSynchronizingWithCentral(document);
+                application.RaiseWorksharedOperationProgressChanged(new DocumentReloadLatestProgressChangedEventArgs("cloud", RevitAPIEventStatus.Succeeded, true));
+                application.RaiseProgressChanged(new ProgressChangedEventArgs(ProgressStage.Started, "Reload", 0, 100, 0));
+                application.RaiseProgressChanged(new ProgressChangedEventArgs(ProgressStage.Started, "Step", 5, 5, 5));
+                application.RaiseProgressChanged(new ProgressChangedEventArgs(ProgressStage.Finished, "Step", 5, 5, 5));
+                // The merge's range spreads what it has left (50%) over its last 20 positions.
+                application.RaiseProgressChanged(new ProgressChangedEventArgs(ProgressStage.PositionChanged, "Reload", 0, 100, 80));
+                application.RaiseProgressChanged(new ProgressChangedEventArgs(ProgressStage.PositionChanged, "Reload", 0, 100, 90));
+                Assert.Equal(new[] { 0.25 }, reported);
+                application.RaiseDocumentSynchronizedWithCentral(document);
+            }
+        }
+
+        [Fact]
         public void AfterSignInTheActivityIndicatorShowsWhoSynchronizesTheActiveCloudModel()
         {
             var origin = "pubnub." + Guid.NewGuid().ToString("N");

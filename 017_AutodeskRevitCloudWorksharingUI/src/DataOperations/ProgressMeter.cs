@@ -35,8 +35,8 @@ public class ProgressMeter
         // Example: parent at 40 with upper 100 gives the child 40 to 70.
         UpperPercent = Parent == null ? cMaxPercent : (Parent.UpperPercent - LowerPercent) * cScale + LowerPercent;
         CurrentPercent = LowerPercent;
-        // Equal lower and upper ranges divide by zero here, giving an infinite or NaN step.
-        StepPercent = (UpperPercent - LowerPercent) / (UpperRange - LowerRange);
+        // Equal lower and upper ranges give a zero step.
+        StepPercent = UpperRange != LowerRange ? (UpperPercent - LowerPercent) / (UpperRange - LowerRange) : 0;
     }
 
     public double moveTo(int position)
