@@ -36,6 +36,9 @@ public class RLOpenMergeProgressHandler : ProgressHandler
                 app.WorksharedOperationProgressChanged -= handleProgressChanged;
                 // No final report is sent, since the sync has already ended.
                 finish(false);
+                mStarted = false;
+                mIsInOpenMerge = false;
+                mHidenPercent = 0;
             }
         };
     }
