@@ -819,7 +819,7 @@ namespace DataStorageClient
 			{
 				try
 				{
-					retModelId = Retry.FuncWith5Params(DataStorageDataClientImplementation.CommitSave, sessionToken, version, comment, latestEpisodeGUID, creationDate);
+					retModelId = retryObj.FuncWith5Params(DataStorageDataClientImplementation.CommitSave, sessionToken, version, comment, latestEpisodeGUID, creationDate);
 				}
 				catch (Exception e)
 				{
