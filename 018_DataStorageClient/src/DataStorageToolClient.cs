@@ -405,11 +405,13 @@ namespace DataStorageClient
                     {
                         handle = WaitAnyHandles(waitHandles);
                     }
+                    downloadTask.Wait();
                 }
                 catch (AggregateException aggException)
                 {
                     DataStorageClientUtils.LogMessage(string.Format("Failed to download one or more data file(s) for model \"{0}\".", SourceModelLocation));
                     DataStorageClientUtils.LogMessage(aggException);
+                    result = false;
                 }
 
                 // A cleared result always becomes a ServerDataException, so callers never receive
