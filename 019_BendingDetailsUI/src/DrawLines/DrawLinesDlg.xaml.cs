@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using ReinforcementUtilities;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
@@ -133,14 +134,14 @@ namespace DrawLines
                 bool bHasFoundStartValue = false;
                 bool bHasFoundEndValue = false;
                 int iStartPosValue = 0;
-                // The scan stops one short of the end because each test may read sInput[i + 1].
+                // Tests that read sInput[i + 1] first check that it exists, so the last character is scanned too.
                 int iEndPosValue = sInput.Length - 1;
 
-                for (int i = 0; i < sInput.Length - 1; i++)
+                for (int i = 0; i < sInput.Length; i++)
                 {
                     if (!bHasFoundStartValue)
                     {
-                        if ((bCSformat && sInput[i] == '{' && sInput[i + 1] == '(') || (!bCSformat && sInput[i] == '{'))
+                        if ((bCSformat && i + 1 < sInput.Length && sInput[i] == '{' && sInput[i + 1] == '(') || (!bCSformat && sInput[i] == '{'))
                         {
                             if (bCSformat)
                             {
@@ -159,7 +160,7 @@ namespace DrawLines
 
                     if (bHasFoundStartValue)
                     {
-                        if ((bCSformat && sInput[i] == ')' && sInput[i + 1] == '}') || (!bCSformat && sInput[i] == '}'))
+                        if ((bCSformat && i + 1 < sInput.Length && sInput[i] == ')' && sInput[i + 1] == '}') || (!bCSformat && sInput[i] == '}'))
                         {
                             bHasFoundEndValue = true;
                             if (bCSformat)
@@ -240,9 +241,9 @@ namespace DrawLines
             var z = 0.0d;
             try
             {
-                x = Convert.ToDouble(stringXYZArrayValues[0]);
-                y = Convert.ToDouble(stringXYZArrayValues[1]);
-                z = Convert.ToDouble(stringXYZArrayValues[2]);
+                x = Convert.ToDouble(stringXYZArrayValues[0], CultureInfo.InvariantCulture);
+                y = Convert.ToDouble(stringXYZArrayValues[1], CultureInfo.InvariantCulture);
+                z = Convert.ToDouble(stringXYZArrayValues[2], CultureInfo.InvariantCulture);
 
             }
             catch (OverflowException)
@@ -314,6 +315,10 @@ namespace DrawLines
         /// </summary>
         private void createLine(XYZ pntStart, XYZ pntEnd)
         {
+            if (pntStart.DistanceTo(pntEnd) < m_doc.Application.ShortCurveTolerance)
+            {
+                return;
+            }
             Line line = Line.CreateBound(pntStart, pntEnd);
 
             // Normalize on identical points gives a zero vector; Line.CreateBound rejects such a
