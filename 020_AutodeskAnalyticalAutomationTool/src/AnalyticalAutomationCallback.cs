@@ -158,9 +158,10 @@ namespace Autodesk.AnalyticalAutomationTools
           if (dsNode != null && dsNode.Value != null)
           {
             // Get list of found references.
-            var foundReferences = (IList)dsNode.Value;
+            var foundReferences = dsNode.Value as IList;
             if (foundReferences == null)
             {
+              ProgressWindow.CloseStatusWindow();
               return references;
             }
 
@@ -168,6 +169,7 @@ namespace Autodesk.AnalyticalAutomationTools
             var forgeTypeId = doc.GetUnits().GetFormatOptions(SpecTypeId.Length).GetUnitTypeId();
             if (forgeTypeId == null)
             {
+              ProgressWindow.CloseStatusWindow();
               return references;
             }
 
