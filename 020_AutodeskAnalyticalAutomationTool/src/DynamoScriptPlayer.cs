@@ -360,7 +360,7 @@ namespace Autodesk.AnalyticalAutomationTools
                 {
                     // Takes the first node whose GUID matches the script input node id.
                     var dynNode = workspace.Nodes.Where(x => x.GUID
-                        .Equals(input.InputNodeId)).ToList().First();
+                        .Equals(input.InputNodeId)).ToList().FirstOrDefault();
 
                     if (dynNode != null)
                     {
