@@ -147,8 +147,8 @@ namespace Autodesk.AnalyticalAutomationTools.UI
             JsonObject = null;
             modelSelection.View.IsRunning = true;
 
-            // LoadDynamoPlayer runs on every Run, so each run adds another Completed handler to
-            // the shared player instance.
+            // LoadDynamoPlayer runs on every Run and keeps a single Completed handler on the
+            // shared player instance.
             RequestTypes.Add(RequestType.LoadDynamoPlayer);
             RequestTypes.Add(RequestType.RunScript);
             UIManager.RequestAccess();
@@ -340,15 +340,16 @@ namespace Autodesk.AnalyticalAutomationTools.UI
                 {
                     case RequestType.LoadDynamoPlayer:
                         //Register DynamoCompleted event
+                        DynamoScriptPlayer.Instance.Completed -= DynamoScript_Completed;
                         DynamoScriptPlayer.Instance.Completed += DynamoScript_Completed;
                         break;
                     case RequestType.RunScript:
-                        // Returning here, not breaking, drops every request after RunScript in
-                        // this batch; IsRunning also stays true because no RunCompleted will
-                        // follow.
+                        // Without a document or selection the run is skipped, IsRunning is reset
+                        // and the remaining requests in this batch are still handled.
                         if (document == null || SelectedElementsIds.Count == 0)
                         {
-                            return;
+                            modelSelection.View.IsRunning = false;
+                            break;
                         }
                         var scriptName = modelSelection.View.CurrentModelType.GetScriptName();
                         var nodeId = modelSelection.View.CurrentModelType.GetInputNodeId();
@@ -356,12 +357,14 @@ namespace Autodesk.AnalyticalAutomationTools.UI
 
                         try
                         {
-                            // Exceptions thrown at start-up are swallowed, and then no completion
-                            // request is queued from this path.
+                            // Exceptions thrown at start-up are logged and the running state is
+                            // reset; no completion request is queued from this path.
                             DynamoScriptPlayer.Instance.RunScriptAsynchronusly(document, scripInput);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            modelSelection.View.IsRunning = false;
+                            UIFrameworkServices.JournalService.outputComment("Failed to run " + scriptName + ": " + ex.Message);
                         }
                         break;
                     case RequestType.RunCompleted:
