@@ -206,9 +206,9 @@ namespace Autodesk.AnalyticalAutomationTools.UI
         {
             this.Dispatcher.Invoke(() =>
             {
-                // The last row, index MaxValue-1, is already ticked when Counter equals MaxValue;
+                // The last row, index MaxValue-1, is ticked here;
                 // UpdateState only ticks earlier rows.
-                OperationFinished(MaxValue); // set image to last item
+                OperationFinished(MaxValue - 1); // set image to last item
             }, DispatcherPriority.Background);
         }
         internal static void StartStatusWindow(DynamoScriptInput scriptInput)
