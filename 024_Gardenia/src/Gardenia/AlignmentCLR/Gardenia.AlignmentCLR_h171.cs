@@ -145,6 +145,7 @@ namespace Gardenia.AlignmentCLR
         {
             // Frees with the same size of 24 that was used in the allocation.
             Module1.delete((void*)__instance, 24ul);
+            __instance = null;
             GC.KeepAlive(this);
         }
 
@@ -186,7 +187,7 @@ namespace Gardenia.AlignmentCLR
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
         {
-            if (A_0)
+            if (A_0 && __ownsNativeInstance)
             {
                 returnInstance();
             }
