@@ -409,7 +409,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe NativeStd.NativeNode* AllocateNativeNodes(NativeCore.NativeAllocator* h, ulong nObjects, void* hint)
     {
-        return (NativeStd.NativeNode*)sct(nObjects, 16uL, hint);
+        return (NativeStd.NativeNode*)sct(nObjects * 16uL, 16uL, hint);
     }
 
     internal static unsafe NativeBucketHandle* CastNativeBucketHandle(NativeStd.NativeBucket* h) => (NativeBucketHandle*)h;
