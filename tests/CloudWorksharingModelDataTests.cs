@@ -248,6 +248,11 @@ namespace Tests
                 Assert.Equal(new[] { "global.dat" }, archive.Entries.Select(e => e.FullName).Where(n => n.EndsWith(".dat")));
             // An existing file is kept unless it may be overwritten.
             Assert.ThrowsAny<Exception>(() => Service<Autodesk.Revit.CloudWorksharing.ModelData.CollaborationCache.ICollaborationCacheService>().CreateRvtFileFromCentralModel(file, "US", new Guid(Project), new Guid(Model), false, false));
+            // A model file that can't be made there fails after one retry, not retried for ever.
+            var blocked = Path.Combine(Path.GetDirectoryName(file), "blocked.rvt");
+            Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(file), "CentralCache", "blocked.rvt"));
+            var making = System.Threading.Tasks.Task.Run(() => Service<Autodesk.Revit.CloudWorksharing.ModelData.CollaborationCache.ICollaborationCacheService>().CreateRvtFileFromCentralModel(blocked, "US", new Guid(Project), new Guid(Model), false, true));
+            Assert.Throws<AggregateException>(() => making.Wait(TimeSpan.FromSeconds(30)));
         }
 
         [Fact]

@@ -107,10 +107,11 @@ namespace DataStorageClient
 			string cachedCentralFolderPath = Path.Combine( Path.GetDirectoryName( strDestinationPath ), latestCentralCache );
 			string cachedCentralRvtPath = Path.Combine( cachedCentralFolderPath, Path.GetFileName( strDestinationPath ) );
 
-			// The whole download and generate cycle repeats when generation fails with anything
+			// The whole download and generate cycle repeats once when generation fails with anything
 			// other than a COM error. The failed pass deletes the cache, so the next precheck
 			// returns an invalid version and the retry becomes a full download and rebuild.
 			bool doWhileLoop = false;  // we might need to do the while loop to retry
+			bool bRetried = false;
 			do
 			{
 				doWhileLoop = false;
@@ -191,8 +192,11 @@ namespace DataStorageClient
 
 						// dump the cached central model rvt file so second attempt can succeed
 						dumpCachedCentralRvtAndCachedPermissions( cachedCentralRvtPath );
-						// No rethrow here. The cache was just deleted, so the next pass downloads
-						// everything again.
+						// The first failure is not rethrown. The cache was just deleted, so the next
+						// pass downloads everything again. A failure on the second attempt is rethrown.
+						if ( bRetried )
+							throw;
+						bRetried = true;
 						doWhileLoop = true;  // retry the phase 1 and 2.
 					}
 					finally
