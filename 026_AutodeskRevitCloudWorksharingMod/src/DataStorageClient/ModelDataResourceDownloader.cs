@@ -148,10 +148,12 @@ namespace DataStorageClient
                     // last event are still reported.
                     RevitDBService.reportDataTransferStatus(sizeToReport, totalSize);
                 }
+                downTask.Wait();
             }
             catch (AggregateException ae)
             {
                 DataStorageClientUtils.LogMessage(string.Format("Failed to download one or more data file(s) for model \"{0}\".", modelLocation));
+                retVal = false;
                 // This is reached only for an AggregateException raised while waiting.
                 // Per-resource failures arrive through retVal instead.
                 ModelServiceClient.HandleAggregateException(ae);
