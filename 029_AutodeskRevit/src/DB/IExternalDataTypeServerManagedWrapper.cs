@@ -146,8 +146,8 @@ Autodesk.Revit.DB.ExternalDataType externalData = null;
 global::Module1.ConvertExternalDataTypeProxyToPublic(data, ref externalData);
 Autodesk.Revit.DB.ExternalDataTypeStatus retVal = getManagedIExternalDataTypeServer().GetStatus(document, typeId, externalData);
 System.GC.KeepAlive(this);
-// The status value is returned directly, with no proxy conversion.
-return retVal;
+// The status value is cast directly to the proxy status type.
+return (Autodesk.Revit.Proxy.DB.ExternalDataTypeStatusProxy)retVal;
 }
 
 public virtual Autodesk.Revit.Proxy.DB.ExternalDataTypeProxy GetLatestExternalData(Autodesk.Revit.Proxy.DB.ElementIdProxy handleTypeId, Autodesk.Revit.Proxy.DB.ExternalDataTypeProxy data)
