@@ -451,9 +451,10 @@ namespace PressureLossReport
 					}
 				}
 				pMgr.remove(nameToDelete);
-				// Selecting index 0 before removing the item moves the selection off the deleted
-				// name. OnComboSelectionChanged then loads that format.
-				comboBoxFormat.SelectedIndex = 0;
+				// Selecting another entry (index 0, or index 1 when the deleted name is first) before
+				// removing the item moves the selection off the deleted name. OnComboSelectionChanged
+				// then loads that format.
+				comboBoxFormat.SelectedIndex = (comboBoxFormat.Items.IndexOf(nameToDelete) == 0) ? 1 : 0;
 				this.comboBoxFormat.Items.Remove(nameToDelete);
 				this.comboBoxFormat.Items.Refresh();
 			}
