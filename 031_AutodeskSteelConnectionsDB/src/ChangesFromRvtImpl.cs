@@ -1087,7 +1087,7 @@ namespace Autodesk.SteelConnectionsDB
                                     break;
                                 }
                                 ConnectionHoleFeature connectionHoleFeature17 = asObj as ConnectionHoleFeature;
-                                (connectionHoleFeature17.Hole as ExtendedHole).Alpha_e = GeometryConversion.ScaleToMM(((DoubleParameterValue)value).Value);
+                                (connectionHoleFeature17.Hole as ExtendedHole).Alpha_e = GeometryConversion.ToDegrees(((DoubleParameterValue)value).Value);
                                 break;
                             case SteelModel.BuIiltInParameterIds.HoleCountersunkToleranceFamId:
                                 if (!(asObj is ConnectionHoleFeature))
