@@ -477,9 +477,16 @@ namespace Autodesk.SteelConnectionsDB
         }
         catch (Exception eEx)
         {
-          // Exceptions are asserted and swallowed; templOpenDb may still hold a database if the
-          // failure came after cloning.
+          // Exceptions are asserted and swallowed; a database cloned before the failure is torn
+          // down so null is returned.
           SCAssert.Assert(false, "Cannot create template", eEx);
+          if (templOpenDb != null)
+          {
+            templOpenDb.CADDatabase.CloseInput(true);
+            DocumentManager.DestroyDatabase(templOpenDb.CADDatabase);
+            templOpenDb.CADDatabase.ReleaseDatabase();
+            templOpenDb = null;
+          }
         }
         finally
         {
