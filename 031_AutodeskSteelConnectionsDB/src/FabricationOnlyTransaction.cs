@@ -229,8 +229,15 @@ namespace Autodesk.SteelConnectionsDB
                     }
                     catch (System.Exception)
                     {
-                        _da.Dispose();
-                        _da = null;
+                        try
+                        {
+                            _da.Dispose();
+                        }
+                        finally
+                        {
+                            _da = null;
+                            releaseTransaction(true);
+                        }
                         throw;
                     }
 
@@ -345,8 +352,15 @@ namespace Autodesk.SteelConnectionsDB
                     }
                     catch (System.Exception)
                     {
-                        _da.Dispose();
-                        _da = null;
+                        try
+                        {
+                            _da.Dispose();
+                        }
+                        finally
+                        {
+                            _da = null;
+                            releaseTransaction(false);
+                        }
                         throw;
                     }
 
@@ -465,6 +479,46 @@ namespace Autodesk.SteelConnectionsDB
                         if (_task == null && AttachmentsModified != null)
                         {
                             AttachmentsModified(_attachments);
+                        }
+                    }
+                }
+            }
+        }
+
+        private void releaseTransaction(bool bRollback)
+        {
+            if (_attachments != null)
+            {
+                SteelAttDocument.TransactionInfo ti = _attachments.TransInfo;
+
+                if (ti != null)
+                {
+                    if (ti.Embedded == 1)
+                    {
+                        _attachments.TransInfo = null;
+                    }
+                    else
+                    {
+                        ti.Embedded--;
+                    }
+                }
+
+                if (bRollback)
+                {
+                    SteelDwgServices.Instance.Changes.ClearChanges(_attachments.ExtModelId);
+                }
+
+                if (!_isReadOnly && _attachments.Db != null)
+                {
+                    Autodesk.AdvanceSteel.CADLink.Database.Database asDb = _attachments.Db.CADDatabase;
+
+                    if (asDb != null)
+                    {
+                        SteelDwgServices.Instance.Enabler.MarkUndoEnd(asDb);
+
+                        if (bRollback)
+                        {
+                            SteelDwgServices.Instance.Enabler.Undo(asDb, 1);
                         }
                     }
                 }
