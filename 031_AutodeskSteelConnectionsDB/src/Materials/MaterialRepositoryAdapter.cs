@@ -216,10 +216,13 @@ namespace Autodesk.SteelConnectionsDB.Materials
                                 Material mat = GetASMaterial(attrvt.RvtDoc, m);
                                 if (null != mat)
                                 {
-                                    // Keys must be unique across the project's materials, because
-                                    // Dictionary.Add throws ArgumentException on a repeated key.
-                                    _materials.Add(mat.Key, mat);
-                                    newmaterials.Add(mat);
+                                    // When several materials share a Key, the first one found is
+                                    // kept and the later ones are skipped.
+                                    if (!_materials.ContainsKey(mat.Key))
+                                    {
+                                        _materials.Add(mat.Key, mat);
+                                        newmaterials.Add(mat);
+                                    }
                                 }
                             }
                         }
