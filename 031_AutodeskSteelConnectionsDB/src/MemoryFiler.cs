@@ -115,7 +115,7 @@ namespace Autodesk.SteelConnectionsDB
 
             var equal = changes.IndexOf('=', pos);
             // The '=' must fall inside the declared length of this entry.
-            if ((equal - end) < inlength)
+            if (equal > 0 && (equal - end) < inlength)
             {
               ret = true;
               var key = changes.Substring(pos, equal - pos);
@@ -152,6 +152,16 @@ namespace Autodesk.SteelConnectionsDB
               break;
             }
           }
+          else
+          {
+            ret = false;
+            break;
+          }
+        }
+        else
+        {
+          ret = false;
+          break;
         }
       }
       while (length > pos);
