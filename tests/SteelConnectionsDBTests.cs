@@ -135,6 +135,57 @@ namespace Tests
         }
 
         [Fact]
+        public void ANodesEffortsReadBackPastASetTooShortToKeep()
+        {
+            // Node 5 has a set holding only its load case name; node 6 a whole set, the name and the 12 forces.
+            var node = new NodeData();
+            node.Results.Add(new ElementId(5L), new System.Collections.Generic.List<object[]> { new object[] { "LC0" } });
+            node.Results.Add(new ElementId(6L), new System.Collections.Generic.List<object[]> { new object[] { "LC1" }.Concat(Enumerable.Range(1, 12).Select(i => (object)(double)i)).ToArray() });
+            var ms = new MemoryStream();
+            node.SaveTo(ms);
+            var read = new NodeData();
+            int index = 0;
+            read.SetFrom(ms.ToArray(), ref index);
+            Assert.Empty(read.Results[new ElementId(5L)]);
+            Assert.Equal(12.0, (double)Assert.Single(read.Results[new ElementId(6L)])[12]);
+            Assert.Equal(ms.Length, index);
+        }
+
+        [Fact]
+        public void ANodesEffortSetsAreIndexedAcrossAllItsNodeData()
+        {
+            NodeData Node(params string[] loadCases)
+            {
+                var data = new NodeData();
+                data.Drivers.Add(new ElementId(5L));
+                data.NodeEnd.Add(true);
+                data.Results.Add(new ElementId(5L), loadCases.Select(lc => new object[] { lc }.Concat(Enumerable.Repeat((object)1000.0, 12)).ToArray()).ToList());
+                return data;
+            }
+            // The design module asks for each of the node's sets, 0 to length - 1.
+            using (var joint = new MemorySMJoint(new Autodesk.AdvanceSteel.ConstructionTypes.UserAutoConstructionObject(), null, null,
+                new System.Collections.Generic.List<NodeData> { Node("LC1", "LC2"), Node("LC3") }))
+            {
+                Assert.Equal(3, joint.GetNodeEffortSetsLengthAtId("5"));
+                Assert.Equal(new[] { "LC1", "LC2", "LC3" }, Enumerable.Range(0, 3).Select(i => joint.GetNodeEffortSetAtId("5", i)?.LoadCaseName));
+            }
+        }
+
+        [Fact]
+        public void AConnectionsDetailedParametersReadBackPastAnItemOfAnotherType()
+        {
+            var filer = new Autodesk.AdvanceSteel.ConstructionTypes.Filer();
+            filer.WriteItem(true, "Flag");
+            filer.WriteItem(7, "Count");
+            var ms = new MemoryStream();
+            Autodesk.SteelConnectionsDB.Utils.SteelModelUtilities.SaveTo(filer, ms);
+            int index = 0;
+            var read = Autodesk.SteelConnectionsDB.Utils.SteelModelUtilities.DeserializeFiler(ms.ToArray(), ref index);
+            Assert.Equal(7, read.ReadItem("Count"));
+            Assert.Equal(ms.Length, index);
+        }
+
+        [Fact]
         public void ABeamsStructuralDataComesFromItsCategoryAndMaterial()
         {
             using (var session = TestHost.Start(new StringWriter(), Manifest))

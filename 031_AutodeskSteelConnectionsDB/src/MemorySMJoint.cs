@@ -277,6 +277,8 @@ namespace Autodesk.SteelConnectionsDB
         {
           var revitLink = extDoc.RevitLink;
 
+          if (null == _jointDesignData) return;
+
           var guidAtId = revitLink.GetExtUniqueId(revitLink.GetExtHandle(_connHandler.Connection.Id));
           var jointDesignData = _jointDesignData.GetCopy();
           ChangeInfo_BasicChange change = new ChangeInfo_JointDesignParameterChange(guidAtId, _joint.NSAModuleName + _joint.NSAModuleStandard, ref jointDesignData, extDoc.DefProvider.GetAllRevitMaterialIds()); 
@@ -362,19 +364,21 @@ namespace Autodesk.SteelConnectionsDB
       var nodeId = new ElementId(nodeIndex);
       foreach (var data in _nodesData)
       {
-        // The index is checked against each NodeData's own list, and the first match wins. The
-        // node must also be a driver there, with an end flag at the same position.
+        // The index runs across the NodeData lists in order, as counted by
+        // GetNodeEffortSetsLengthAtId. The node must also be a driver in the entry holding the
+        // index, with an end flag at the same position.
         if (data.Results.ContainsKey(nodeId)
-          && null != data.Results[nodeId]
-          && data.Results[nodeId].Count > effortSetIndex )
+          && null != data.Results[nodeId])
         {
-          // Pick the effort right away.
-          var driverIdx = data.Drivers.IndexOf(nodeId);
-          if (driverIdx > -1 && data.NodeEnd.Count > driverIdx)
+          if (data.Results[nodeId].Count > effortSetIndex)
           {
-            resultEffort = NodeData.GetEffort(data.Results[nodeId][effortSetIndex], data.NodeEnd[driverIdx]);
+            // Pick the effort right away.
+            var driverIdx = data.Drivers.IndexOf(nodeId);
+            if (driverIdx > -1 && data.NodeEnd.Count > driverIdx)
+              resultEffort = NodeData.GetEffort(data.Results[nodeId][effortSetIndex], data.NodeEnd[driverIdx]);
             break;
           }
+          effortSetIndex -= data.Results[nodeId].Count;
         }
       }
 
