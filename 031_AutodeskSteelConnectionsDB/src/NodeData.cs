@@ -71,6 +71,7 @@ namespace Autodesk.SteelConnectionsDB
           }
           else
           {
+            ms.Write(BitConverter.GetBytes(effort.Length), 0, 4);
             SCAssert.Assert(false, "Not enough data in effort");
           }
         }
