@@ -229,10 +229,10 @@ namespace Autodesk.SteelConnectionsDB
             System.Guid extUid;
             // An element missing from the snapshot yields an empty handle without touching the
             // dictionary.
-            if (_assocInv.TryGetValue(rvtId, out extUid))
+            if (_assocInv.TryGetValue(rvtId, out extUid) && ExtUidDictionary != null)
             {
-                // Unlike the other lookups this does not check for a null dictionary, so a missing
-                // attachment fails here.
+                // Like the other lookups this checks for a null dictionary, so a missing
+                // attachment yields an empty handle.
                 extHandle = ExtUidDictionary.GetHandle(extUid);
             }
             return extHandle;
@@ -254,9 +254,10 @@ namespace Autodesk.SteelConnectionsDB
                 System.Guid uid = ExtUidDictionary.GetUid(strHandle);
                 if (uid != System.Guid.Empty)
                 {
-                    // On a miss TryGetValue sets revitId to null, not InvalidElementId, so callers
-                    // may see null here.
-                    _assoc.TryGetValue(uid, out revitId);
+                    // On a miss TryGetValue sets revitId to null, so it is reset to
+                    // InvalidElementId.
+                    if (!_assoc.TryGetValue(uid, out revitId))
+                        revitId = Autodesk.Revit.DB.ElementId.InvalidElementId;
                 }
             }
             return revitId;
