@@ -193,9 +193,10 @@ namespace Autodesk.SteelConnectionsDB
                 RvtExtWarnings.ClearWarnings(doc, id);
                 RvtExtWarnings.FlushWarnings(doc, id);
             }
+            if (att != null)
             foreach (Guid uid in _uidsRemovedWarnings)
             {
-                // att is used without a null check here, unlike the posting loop below.
+                // att is checked for null before this loop, like in the posting loop below.
                 ElementId id = att.RevitLink.GetRevitId(uid);
                 // A uid with no element of its own is resolved through its host element; if
                 // neither resolves, it is skipped.
