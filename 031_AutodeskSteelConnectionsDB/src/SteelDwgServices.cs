@@ -464,6 +464,8 @@ namespace Autodesk.SteelConnectionsDB
 
             // synchronize all processes accessing and potentially updating the content
             LockMutex();
+            try
+            {
 
             // Testing Database Connection
             bool dbHealth = CheckSQLInstance();
@@ -553,9 +555,13 @@ namespace Autodesk.SteelConnectionsDB
                 ASRepository.Migration.DatabaseUpdater.Instance.PatchAllASDatabases();
             }
 
-            // Releases the lock taken before CheckSQLInstance. The SQL instance check, unpacking,
-            // updates and patches all run while it is held.
-            UnlockMutex();
+            }
+            finally
+            {
+                // Releases the lock taken before CheckSQLInstance, also when a step throws. The SQL
+                // instance check, unpacking, updates and patches all run while it is held.
+                UnlockMutex();
+            }
         }
 
 
