@@ -2585,7 +2585,8 @@ namespace Autodesk.SteelConnectionsDB
                 paramId.Value == JPBeamWebThickness ||
                 paramId.Value == JPMark ||
                 paramId.Value == JPMarkAssemblyPosition ||
-                paramId.Value == JPBeamStockType)
+                paramId.Value == JPBeamStockType ||
+                paramId.Value == JPBeamRelativePosition)
             {
                 return true;
             }
