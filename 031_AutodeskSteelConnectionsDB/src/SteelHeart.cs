@@ -16,6 +16,7 @@ namespace Autodesk.SteelConnectionsDB
         private const int       _nOutsideNotificationInterval = 200;      // 200 miliseconds
         private int             _nMissedBeatsCounter;
         private bool            _bDuringNotificationPeriod;
+        private volatile Thread _beatingThread;
        
         #endregion
 
@@ -84,8 +85,8 @@ namespace Autodesk.SteelConnectionsDB
                 // Progress is marked here once, straight away, because the worker thread's first
                 // mark may come only after it is scheduled.
                 WorkerProgressNotifier.MarkProgress();
-                // A second period can begin while the first thread still runs. Both threads then
-                // share _bAlive and the counter.
+                // A second period can begin while the first thread still runs. Only the most
+                // recently started thread keeps looping.
                 if (_bDuringNotificationPeriod)
                 {
                     ApplicationUtilities.WriteJournalComment("Cyborg: SteelHeart - Why do we StartBeating when another beating is in progress?",true);
@@ -93,6 +94,7 @@ namespace Autodesk.SteelConnectionsDB
                 _bDuringNotificationPeriod = true;
                 Thread thread = new Thread(MarkProgress);
                 thread.IsBackground = true;
+                _beatingThread = thread;
                 // Sets _bAlive before the thread starts. Otherwise the loop could read false and
                 // end before its first pass.
                 ImAlive();                          // a new beating begin
@@ -127,13 +129,18 @@ namespace Autodesk.SteelConnectionsDB
         private void MarkProgress()
         {
            
-            while (_bAlive)
+            while (_bAlive && Thread.CurrentThread == _beatingThread)
             {
                 // mark that we in progress
                 WorkerProgressNotifier.MarkProgress();
 
                 //sleep 200 milliseconds, we are in not in callback state
                 Thread.Sleep(_nOutsideNotificationInterval);
+
+                if (Thread.CurrentThread != _beatingThread)
+                {
+                    break;
+                }
 
                 // ImAlive resets this counter to zero, so only beats missed in a row count toward
                 // the limit.
