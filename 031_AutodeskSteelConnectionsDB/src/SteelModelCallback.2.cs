@@ -470,7 +470,8 @@ namespace Autodesk.SteelConnectionsDB
 
                                             if (bSuccess)
                                             {
-                                                SteelModelCallback.GetInputConnectionInfo(att, structuralConnectionHandler, out joinInputInfoList);
+                                                if (!SteelModelCallback.GetInputConnectionInfo(att, structuralConnectionHandler, out joinInputInfoList))
+                                                    joinInputInfoList = null;
                                             }
                                             fabricationTransaction.Commit();
                                         }
