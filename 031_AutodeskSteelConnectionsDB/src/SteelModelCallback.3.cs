@@ -66,10 +66,9 @@ namespace Autodesk.SteelConnectionsDB
 
             item.DelFromDb();
 
-            if (obj != null)
+            if (obj != null && FilerObject.GetFilerObjectByHandle(rel.GetExtHandle(connectionId)) != null)
             {
-              // Restore the default straight after the deletion, so later joint deletions still
-              // remove their driven objects.
+              // Restore the default only if the joint is still in the database after the deletion.
               obj.ShouldDeleteDrivenWhenDeleteJoint = true;
             }
 
