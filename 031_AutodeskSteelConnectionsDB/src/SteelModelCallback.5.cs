@@ -223,8 +223,9 @@ namespace Autodesk.SteelConnectionsDB
                         }
                         // Detailed connection handlers that carry warnings and are attached to the
                         // removed element are also unlinked, unless they are already marked as
-                        // intentionally disconnected.
+                        // intentionally disconnected. As above, a failed removal stops the loop.
                         ICollection<ElementId> idsWithErrors = SteelElementProperties.GetElemsWithWarnings(doc);
+                        if (bSucceeded)
                         foreach (ElementId id in idsWithErrors)
                         {
                           Element elem1 = doc.GetElement(id);
@@ -244,6 +245,8 @@ namespace Autodesk.SteelConnectionsDB
                               disconnectedElements.Add(key, prop.UniqueID);
                               IList<Reference> inputObjects = SteelConnectionUtil.GetInputMemberInfos(sh);
                               bSucceeded = SteelElementProperties.RemoveFromElement(sh as Element);
+                              if (bSucceeded == false)
+                                break;
                               sh.IsDisconnectedIntentionally = true;
                             }
                           }
