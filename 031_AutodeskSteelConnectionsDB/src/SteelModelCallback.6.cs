@@ -353,10 +353,9 @@ namespace Autodesk.SteelConnectionsDB
                             // convert XStream to byte[]
                             var strStreamBuffer = new MemoryStream(20);
                             SteelModelUtilities.SaveTo(io, strStreamBuffer);
-                            // GetBuffer returns the stream's whole internal array, whose length
-                            // can exceed the bytes written, so the size reported is the array
-                            // length.
-                            byte[] buffer = strStreamBuffer.GetBuffer();
+                            // ToArray copies only the bytes written to the stream, so the size
+                            // reported is the length of the saved data.
+                            byte[] buffer = strStreamBuffer.ToArray();
                             if (null != buffer
                                 && 0 < buffer.Count()
                                 )
