@@ -128,10 +128,10 @@ namespace Autodesk.SteelConnectionsDB
                                 break;
                         }
 
-                        if (isExcludeComponent)
+                        if (isExcludeComponent && !newComponents.ContainsKey(retObj.Handle))
                         {
-                            // Add throws on a repeated handle, so a GUID that appears twice among
-                            // the removed references and qualifies for exclusion aborts the loop.
+                            // A GUID that appears twice among the removed references is
+                            // excluded only once.
                             newComponents.Add(retObj.Handle, retObj.GetUniqueId());
 
                             List<ObjectId> exclusions = new List<ObjectId>();
