@@ -54,7 +54,8 @@ namespace Autodesk.SteelConnectionsDB
         _changedItems = new Dictionary<string, System.Guid>(other._changedItems);
         _newItems = new Dictionary<string, System.Guid>(other._newItems);
         _erasedItems = new Dictionary<string, System.Guid>(other._erasedItems);
-        _transferredItems = new Dictionary<System.Guid, HandleTransfer>(other._transferredItems);
+        _transferredItems = other._transferredItems.ToDictionary(kv => kv.Key,
+          kv => new HandleTransfer() { oldHandle = kv.Value.oldHandle, newHandle = kv.Value.newHandle });
         _transferredItemsOldHandleNewUid = new Dictionary<string, System.Guid>(other._transferredItemsOldHandleNewUid);
       }
       else
