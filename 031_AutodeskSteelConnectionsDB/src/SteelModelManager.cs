@@ -250,6 +250,7 @@ namespace Autodesk.SteelConnectionsDB
             catch (Exception e)
             {
                 SCAssert.Assert(false, e);
+                bSuccess = false;
             }
             return bSuccess;
         }
@@ -258,7 +259,7 @@ namespace Autodesk.SteelConnectionsDB
         {
             bool bSuccess = true;
 
-            Instance.RegisterExtModel(doc, strExtModel);
+            bSuccess = !String.IsNullOrWhiteSpace(Instance.RegisterExtModel(doc, strExtModel));
 
             return bSuccess;
         }
@@ -1838,9 +1839,17 @@ namespace Autodesk.SteelConnectionsDB
                     // The static open flag is raised before the workset reload and lowered only
                     // after the local increment has been replayed. Anything that reads it while
                     // the model is being rebuilt sees an open in progress. If LoadAttachedModel
-                    // yields no attachment, the flag is not lowered on this path.
+                    // throws or yields no attachment, the flag is lowered again.
                     SteelModelSyncState.DuringOpen = true;
-                    LoadAttachedModel(doc, SteelModelFlavour.Workset, nAlreadySyncdChanges, extChanges);
+                    try
+                    {
+                        LoadAttachedModel(doc, SteelModelFlavour.Workset, nAlreadySyncdChanges, extChanges);
+                    }
+                    catch
+                    {
+                        SteelModelSyncState.DuringOpen = false;
+                        throw;
+                    }
                     att = Instance.GetAttachments(doc);
                     if (null != att)
                     {
@@ -1872,6 +1881,7 @@ namespace Autodesk.SteelConnectionsDB
                     }
                     else
                     {
+                        SteelModelSyncState.DuringOpen = false;
                         SCAssert.Assert(false, "Reopen Steel model failed");
                     }
                     if (null != att)
