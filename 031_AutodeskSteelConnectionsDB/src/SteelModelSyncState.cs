@@ -105,8 +105,9 @@ namespace Autodesk.SteelConnectionsDB
     internal static void Remove(Document doc)
     {
       // Linked documents are removed before the host, because the link list is read from the
-      // host's state; if that state is gone, a throwaway state builds the list from the document.
-      HashSet<Document> linkedDocs = Instance(doc).GetLinkedProjects();
+      // host's state; if that state is gone, only the document's own entry is removed.
+      SteelModelSyncState state = GetState(doc);
+      HashSet<Document> linkedDocs = state != null ? state.GetLinkedProjects() : new HashSet<Document>();
       foreach (Document linkedDoc in linkedDocs)
       {
         _states.Remove(linkedDoc);
