@@ -138,6 +138,7 @@ namespace Autodesk.SteelConnectionsDB
                             ConstructionElement elt = fo as ConstructionElement;
 
                             bool findCandidate = true;
+                            bool restarted = false;
 
                             // Walks up from the element to the top owner. Passive drivers and
                             // feature owners are followed until neither applies. If that top is a
@@ -167,10 +168,15 @@ namespace Autodesk.SteelConnectionsDB
                                 if (elt is ConnectionConstructionObject)
                                 {
                                     FeatureObject feature = fo as FeatureObject;
-                                    if (null != feature)
+                                    if (restarted)
+                                    {
+                                        elt = null;
+                                    }
+                                    else if (null != feature)
                                     {
                                         elt = feature.GetOwner() as ConstructionElement;
                                         findCandidate = true;
+                                        restarted = true;
                                     }
                                     else
                                     {
