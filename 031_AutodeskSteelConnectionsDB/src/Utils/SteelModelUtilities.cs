@@ -224,9 +224,8 @@ namespace Autodesk.SteelConnectionsDB.Utils
         }
         /// <summary>
         /// Writes the version, the item count, then per item its UTF-16 key with a byte-length
-        /// prefix, a type tag and the value. Only int, double and string values are written; an
-        /// item of any other type leaves its key with no tag or value behind it, and
-        /// DeserializeFiler would then read the next key's bytes as that tag.
+        /// prefix, a type tag and the value. Only int, double and string items are counted and
+        /// written; an item of any other type is left out entirely.
         /// </summary>
         internal static void SaveTo(this ASConstructionTypes.IFiler filer, MemoryStream ms)
         {
@@ -238,13 +237,15 @@ namespace Autodesk.SteelConnectionsDB.Utils
             var nItemCount = 0;
             var items = filer.GetItems();
             if (items != null)
-                nItemCount = items.Count;
+                nItemCount = items.Count(i => IsSupportedFilerValue(i.Value));
             ms.Write(BitConverter.GetBytes(nItemCount), 0, 4);
             if (nItemCount > 0)
             {
                 //save each item
                 foreach (var item in items)
                 {
+                    if (!IsSupportedFilerValue(item.Value))
+                        continue;
                     var byteEntryString = Encoding.Unicode.GetBytes(item.Key);
                     int count = byteEntryString.Count();
                     ms.Write(BitConverter.GetBytes(count), 0, 4);
@@ -273,6 +274,11 @@ namespace Autodesk.SteelConnectionsDB.Utils
                 }
 
             }
+        }
+        private static bool IsSupportedFilerValue(object value)
+        {
+            var valueType = value.GetType();
+            return valueType == typeof(int) || valueType == typeof(double) || valueType == typeof(string);
         }
         /// <summary>
         /// Reads the layout written by the IFiler SaveTo, advancing nIdx past each field so the
