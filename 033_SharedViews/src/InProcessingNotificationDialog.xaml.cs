@@ -51,7 +51,7 @@ namespace SharedViews
 
     private void MediaElement_MediaEnded(object sender, RoutedEventArgs e)
     {
-      ((MediaElement)sender).Position = ((MediaElement)sender).Position.Add(TimeSpan.FromMilliseconds(1000));
+      ((MediaElement)sender).Position = TimeSpan.FromMilliseconds(1);
     }
   }
 }
