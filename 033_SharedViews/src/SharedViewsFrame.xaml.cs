@@ -67,6 +67,7 @@ namespace SharedViews
 
         WebBrowserControl m_browser;
         AdWebServieceObserver m_observer;
+        bool m_observerRegistered;
         HostObject m_hostObject;
         // Local files handed to the page by StartUpload; only these are served through https://local/.
         private readonly HashSet<string> m_uploadFilePaths = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -96,6 +97,7 @@ namespace SharedViews
             };
             // Removed again in onUnloaded through the observer id.
             AdWebServicesBase.GetInstance().AddObserver(m_observer);
+            m_observerRegistered = true;
 
             this.Unloaded += onUnloaded;
             this.Loaded += onLoaded;
@@ -217,9 +219,15 @@ namespace SharedViews
             // Only the observer is removed. The event handlers stay attached, so a reload keeps
             // the same subscriptions.
             AdWebServicesBase.GetInstance().RemoveObserver(m_observer.GetId());
+            m_observerRegistered = false;
         }
         private void onLoaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (!m_observerRegistered)
+            {
+                AdWebServicesBase.GetInstance().AddObserver(m_observer);
+                m_observerRegistered = true;
+            }
             UpdateSharedFrameBackground();
         }
 
