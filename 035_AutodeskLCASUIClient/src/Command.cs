@@ -38,7 +38,7 @@ namespace Autodesk.LCASUIClient
         }
         public Result ExecuteFromRibbon(Autodesk.Revit.DB.Document document)
         {
-            _application = document.Application;
+            _application = document?.Application;
             var uiapp = Main.GetUIControlledApplication();
 
             return ShowLoadCaseWPFApp(uiapp, document);
