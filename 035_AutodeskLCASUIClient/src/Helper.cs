@@ -21,6 +21,7 @@ namespace Autodesk.LCASUIClient
         /// </summary>
         private static MessagesHelper _messagesHelper;
         private Action<Document, string> _writeJobIdAction;
+        private bool _loadCombinationsRegistered;
 
         public static Uri ComposeUri(Uri baseAddress, string command)
         {
@@ -159,9 +160,12 @@ namespace Autodesk.LCASUIClient
                         {
                             Helper helper = new Helper(document);
                             helper.RegisterLoadCombinations(document, output, parentCaller);
-                            parentCaller.DeleteJob(jobId);
-                            ExtensibleStorageHelper.SetStorageField(StorageFields.JobId, string.Empty);
-                            parentCaller.LcasPage.ChangeProgressMessage(Resources.Dialogs.LoadCombinationsDownloadedMessage);
+                            if (helper._loadCombinationsRegistered)
+                            {
+                                parentCaller.DeleteJob(jobId);
+                                ExtensibleStorageHelper.SetStorageField(StorageFields.JobId, string.Empty);
+                                parentCaller.LcasPage.ChangeProgressMessage(Resources.Dialogs.LoadCombinationsDownloadedMessage);
+                            }
                         }
                         else
                         {
@@ -197,8 +201,11 @@ namespace Autodesk.LCASUIClient
                                 {
                                     Helper helper = new Helper(document);
                                     helper.RegisterLoadCombinations(document, output, parentCaller);
-                                    parentCaller.DeleteJob(jobId);
-                                    ExtensibleStorageHelper.SetStorageField(StorageFields.JobId, string.Empty);
+                                    if (helper._loadCombinationsRegistered)
+                                    {
+                                        parentCaller.DeleteJob(jobId);
+                                        ExtensibleStorageHelper.SetStorageField(StorageFields.JobId, string.Empty);
+                                    }
                                 }
                             }
                             else if (TaskDialogResult.CommandLink2 == taskDialogResult)
@@ -327,6 +334,7 @@ namespace Autodesk.LCASUIClient
                         CreateOrUpdateLoadCombination(document, loadCombinationJson, batchName);
                     }
                     transaction.Commit();
+                    _loadCombinationsRegistered = true;
                 }
 
                 // With the page open the page reports success instead of a dialog.
