@@ -228,7 +228,10 @@ namespace Autodesk.LCASUIClient.Interop.Helpers
                     var result = CreateLoadCombinationUsage(_revitDoc, createdLoadCombinationUsages[i]);
 
                     // Store this info to use to set created IDs back on the PD client side
-                    creaetResult.CreatedRecordsIdMap[createdLoadCombinationUsages[i].Id] = result.Value.Id;
+                    if (result.HasValue)
+                    {
+                        creaetResult.CreatedRecordsIdMap[createdLoadCombinationUsages[i].Id] = result.Value.Id;
+                    }
                 }
             }
             catch (Exception e)
