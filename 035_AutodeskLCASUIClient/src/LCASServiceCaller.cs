@@ -161,6 +161,12 @@ namespace Autodesk.LCASUIClient
             // non-numeric value throws inside the worker.
             Thread.Sleep(int.Parse(_settings1.PoolingPeriod) * 1000);
 
+            if (_backgroundWorker.CancellationPending)
+            {
+                e.Cancel = true;
+                return;
+            }
+
             // The stored id is checked again after the sleep. If it changed or was cleared
             // meanwhile, no request is made and Result stays null.
             if ((string)e.Argument == ExtensibleStorageHelper.GetStorageField(StorageFields.JobId))
