@@ -85,7 +85,7 @@ namespace Autodesk.LCASUIClient
                         TypeId="autodesk.components.gardenia.structural.analytical:loadCase-1.0.0"
                       }
                     }));
-                    (_inputStaticData as dynamic)["autodesk.components.gardenia.structural.analytical:loadCombination-2.0.0"] = new List<LoadCombinationJson>();
+                    (_inputStaticData as dynamic)["autodesk.components.gardenia.structural.analytical:loadCombination-2.0.0"] = JToken.FromObject(new List<LoadCombinationJson>());
                 }
 
                 // The region and standard filters come from extensible storage, not from the
