@@ -13,7 +13,7 @@ namespace Autodesk.LCASUIClient
         public bool IsLoggedIn
         {
             // A missing service instance reads as not logged in instead of throwing.
-            get => Autodesk.Revit.AdWebServicesBaseUI.GetInstance()?.IsLoggedIn() ?? false;
+            get => Autodesk.Revit.AdWebServicesBase.GetInstance()?.IsLoggedIn() ?? false;
         }
 
         /// <summary>

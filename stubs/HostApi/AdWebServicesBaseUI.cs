@@ -12,8 +12,6 @@ namespace Autodesk.Revit
 
         public static AdWebServicesBaseUI GetInstance() => s_instance;
 
-        public bool IsLoggedIn() => AdWebServicesBase.GetInstance().IsLoggedIn();
-
         /// <summary>Stand-in plumbing: the user that the run names, whom the dialog signs in; none unless a run or a test names one.</summary>
         public static string User { get; set; } = string.Empty;
 
