@@ -64,7 +64,7 @@ public static class MacroUtility
                 binFile = sdkPath;
                 // Puts the tool's own folder first in PATH, ahead of the machine, user and process
                 // PATH values, so the child finds that install first.
-                process.StartInfo.Environment.Add(EnvVarsPath, Path.GetDirectoryName(sdkPath) + ";" + LatestPathEnvironmentVariable);
+                process.StartInfo.Environment[EnvVarsPath] = Path.GetDirectoryName(sdkPath) + ";" + LatestPathEnvironmentVariable;
                 break;
             case MacroExtenalCommand.IDE:
                 var dotnetPath = GetValidPath(Properties.Settings.Default.DotNetSDKBin, MacroUtility.MacroExtenalCommand.SDK);
@@ -73,7 +73,7 @@ public static class MacroUtility
                     return;
                 binFile = vscodePath;
                 // The editor also gets the SDK folder on its PATH, so it can find dotnet.
-                process.StartInfo.Environment.Add(EnvVarsPath, Path.GetDirectoryName(dotnetPath) + ";" + Path.GetDirectoryName(vscodePath) + ";" + LatestPathEnvironmentVariable);
+                process.StartInfo.Environment[EnvVarsPath] = Path.GetDirectoryName(dotnetPath) + ";" + Path.GetDirectoryName(vscodePath) + ";" + LatestPathEnvironmentVariable;
                 break;
             default:
                 return;
