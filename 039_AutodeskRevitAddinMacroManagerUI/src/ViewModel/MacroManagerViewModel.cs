@@ -405,7 +405,7 @@ namespace Autodesk.Revit.Addin.MacroManagerUI.ViewModel
                                 return;
                             }
 
-                            SelectedMacroItem.Edit();
+                            SelectedMacroItem?.Edit();
                         }
                         catch (ProjectFileMissingException e)
                         {
