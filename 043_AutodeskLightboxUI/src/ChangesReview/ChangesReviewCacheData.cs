@@ -209,6 +209,7 @@ namespace Autodesk.LightboxUI.ChangesReview
                 if (versionRef is not null && versionPrev is not null && versionRef.VersionIndex > 1 && versionPrev.VersionIndex < versionRef.VersionIndex)
                 {
                     Dictionary<KeyValuePair<int, int>, JSModelChangesBetweenVersions> vals = null;
+                    lock (_versionsDataLock)
                     if (_mapDataSource2ChangesBetweenVersions is not null &&
                         _mapDataSource2ChangesBetweenVersions.TryGetValue(dataSource, out vals) &&
                         vals is not null)
