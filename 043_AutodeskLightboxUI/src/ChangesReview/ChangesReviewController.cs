@@ -443,11 +443,15 @@ namespace Autodesk.LightboxUI.ChangesReview
                                                     }
                                                     catch (AggregateException ae)
                                                     {
-                                                        // Only an AggregateException is caught here. Any
-                                                        // other exception from the download moves on to the
-                                                        // caller.
+                                                        // An AggregateException is counted by its inner
+                                                        // exceptions. Any other exception counts as one.
                                                         AggregateException flattenExceptions = ae.Flatten();
                                                         nExceptions = flattenExceptions.InnerExceptions.Count();
+                                                        success = false;
+                                                    }
+                                                    catch (Exception)
+                                                    {
+                                                        nExceptions = 1;
                                                         success = false;
                                                     }
 
@@ -1048,11 +1052,11 @@ namespace Autodesk.LightboxUI.ChangesReview
                                     if (pageContext.SelectedItemId != highContext.SelectedItemId ||
                                         !highContext.SelectedObjects.SequenceEqual(pageContext.SelectedObjects))
                                     {
-                                        // The selection is only passed on when it changed. When it
-                                        // did not, an empty set is passed on the redraw.
-                                        selectedInstanceObjectIds = pageContext.SelectedObjects;
                                         needsUpdate = true;
                                     }
+                                    // The selection is passed on every redraw so that it stays
+                                    // drawn.
+                                    selectedInstanceObjectIds = pageContext.SelectedObjects;
                                 }
                                 else if (!string.IsNullOrEmpty(highContext.SelectedItemId) && highContext.SelectedObjects != null && highContext.SelectedObjects.Any())
                                 {
@@ -1104,21 +1108,21 @@ namespace Autodesk.LightboxUI.ChangesReview
                                             // The filter flags hide categories. Only a category
                                             // whose flag is false sends its ids to be highlighted,
                                             // and hidden ones stay as empty sets.
-                                            if (pageContext.ChangesFilter.Added == false)
+                                            if (pageContext.ChangesFilter == null || pageContext.ChangesFilter.Added == false)
                                             {
                                                 if (modelChanges.Changes.AddedObjectIds != null)
                                                 {
                                                     addedObjectIds = modelChanges.Changes.AddedObjectIds.ToHashSet();
                                                 }
                                             }
-                                            if (pageContext.ChangesFilter.Modified == false)
+                                            if (pageContext.ChangesFilter == null || pageContext.ChangesFilter.Modified == false)
                                             {
                                                 if (modelChanges.Changes.ModifiedObjectIds != null)
                                                 {
                                                     modifiedObjectIds = modelChanges.Changes.ModifiedObjectIds.ToHashSet();
                                                 }
                                             }
-                                            if (pageContext.ChangesFilter.Deleted == false)
+                                            if (pageContext.ChangesFilter == null || pageContext.ChangesFilter.Deleted == false)
                                             {
                                                 if (modelChanges.Changes.DeletedObjectIds != null)
                                                 {
