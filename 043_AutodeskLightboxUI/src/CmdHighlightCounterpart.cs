@@ -104,6 +104,7 @@ namespace Autodesk.LightboxUI
                                 bool extElement = false;
                                 if (elem is RevitLinkInstance)
                                 {
+                                    var linkRef = elemRef;
                                     try
                                     {
                                         var selMode = Autodesk.Revit.UI.Selection.ObjectType.LinkedElement;
@@ -113,7 +114,7 @@ namespace Autodesk.LightboxUI
                                     catch (Exception exc)
                                     {
                                         Autodesk.Revit.ApplicationServices.Application.PostInHouseDbgWarn(exc.Message);
-                                        elemRef = null;
+                                        elemRef = linkRef;
                                     }
                                 }
 
