@@ -510,6 +510,9 @@ namespace Tests
                 Assert.True(File.Exists(Path.Combine(target, version, "manifest.json")));
                 // A view the manifest lacks downloads nothing.
                 Assert.False(new Autodesk.LightboxUI.DerivativesMultithreadedDownloadManager().DownloadSvfAssetsAsync(target, version, "Plan", "US").Result.Item1);
+                // An asset the service doesn't have fails the download.
+                File.Delete(Path.Combine(root, designData, "urn:base/out/a/0.pf"));
+                Assert.False(new Autodesk.LightboxUI.DerivativesMultithreadedDownloadManager().DownloadSvfAssetsAsync(Path.Combine(root, "again"), version, "3D", "US").Result.Item1);
             }
 
             // Its folder is kept for the item's version until the link server has drawn it.

@@ -307,11 +307,15 @@ namespace Autodesk.LightboxUI
                 {
                     var assetsUrns = GetSvfResourcesUrns(dataStream, svfDerivativeUrn);
                     var assetsInfo = await GetAssetDataStreamAsyncInParallel(assetsUrns, projectRegion);
-                    // Any missing asset skips the writes and leaves ret true, with only the .svf
+                    // Any missing asset skips the writes and reports failure, with only the .svf
                     // saved.
                     if (assetsInfo.Count == assetsUrns.Count())
                     {
                         ret = await DownloadAssetFileAsyncInParallel(manifest.Urn, assetsInfo);
+                    }
+                    else
+                    {
+                        ret = false;
                     }
                 }
             }
