@@ -503,6 +503,10 @@ namespace Tests
                 cloud.Start();
                 LightboxCore.ServiceEndpoint.Address = new Uri("http://localhost:48175/");
                 var downloads = new Autodesk.LightboxUI.DerivativesMultithreadedDownloadManager();
+                // A download into a folder that can't be made fails, and blocks none after it.
+                var blocked = Path.Combine(root, "blocked");
+                File.WriteAllText(blocked, "");
+                Assert.False(downloads.DownloadSvfAssetsAsync(blocked, version, "3D", "US").Result.Item1);
                 var (downloaded, svfPath) = downloads.DownloadSvfAssetsAsync(target, version, "3D", "US").Result;
                 Assert.True(downloaded);
                 Assert.Equal(Path.Combine(target, version, "out", "a", "0.svf"), svfPath);

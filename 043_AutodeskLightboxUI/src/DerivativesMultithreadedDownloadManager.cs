@@ -36,6 +36,7 @@ namespace Autodesk.LightboxUI
                 catch (DerivativesDownloadManager.InitializationException e)
                 {
                     dm = null;
+                    _versionFolderTimestamp.RemoveData(base64VersionId);
                     var msg = string.Format("Cannot initialize derivatives download manager \n {0}", e.Message);
                     Autodesk.Revit.ApplicationServices.Application.PostInHouseDbgWarn(msg, "Alex Morgan", "2023/07/14");
                 }
