@@ -163,6 +163,10 @@ namespace Autodesk.LightboxUI
                 var modifiedIds = addedExternalIds.Union(modifiedExternalIds).ToHashSet(); //both added and modified
 
                 BIM360ExternalDataTypeServer bim360Server = BIM360ExternalDataTypeServer.GetBIM360ExternalDataTypeServer();
+                if (bim360Server == null)
+                {
+                    return versionRuntimeData;
+                }
                 // Ids that cannot be resolved are dropped from the mapping. Later lookups
                 // therefore use ContainsKey and TryGetValue instead of the indexer.
                 var addOrMod_lmvIdsMapping = bim360Server.FindLmvIds(edt, modifiedIds);
