@@ -116,18 +116,14 @@ namespace Autodesk.LightboxUI
                     var repository = LightboxCore.Engine.GetRulesSetRepository(_strProjectId);
                     if (null != repository)
                     {
-                        // Once any association has a negative RulesSetId, this stays true for the
-                        // rest of the loop. From then on every rule is pre-checked for that
-                        // association and for all later ones.
+                        // True while the current association has a negative RulesSetId. Every
+                        // rule is then pre-checked for that association only.
                         var bApplyDefaultSelection = false;
                         // parse the associations list and extract DB IDs
                         for (int a = 0; a < _assocs.Count; a++)
                         {
                             var assoc = _assocs[a];
-                            if (assoc.RulesSetId < 0)
-                            {
-                                bApplyDefaultSelection = true;
-                            }
+                            bApplyDefaultSelection = assoc.RulesSetId < 0;
                             // The index is 1-based. It gives the fallback caption "ElemN" and the
                             // automation id "AssocN".
                             string strElemId = (a + 1).ToString();
