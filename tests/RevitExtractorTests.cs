@@ -174,6 +174,21 @@ namespace Tests
         }
 
         [Fact]
+        public void MessagesOfAnotherCodeAreAllKept()
+        {
+            var folder = Folder();
+            var task = new DocumentStructureTask(Model(folder), folder, Messages());
+            task.AddMessage(new GeometryNodeMessage(GeometryNodeMessageType.Error, ErrorCodes.View3DExportError, "{3D}"));
+            task.AddMessage(new GeometryNodeMessage(GeometryNodeMessageType.Error, ErrorCodes.View3DExportError, "North"));
+            task.SaveBubble(false);
+
+            var bubble = JObject.Parse(File.ReadAllText(task.SkeletonBubblePath));
+            Assert.Equal(new[] { "The 3D view {3D} could not be exported.", "The 3D view North could not be exported." },
+                bubble["messages"].Select(m => (string)m["message"]));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void MessageTextsAreReadByCodeFromTheMessagesFile()
         {
             var messages = Messages();

@@ -640,8 +640,12 @@ namespace Autodesk.RevitExtractor
                         group.OrderBy<GeometryNodeMessage, string>(msg => msg.Parameters[0])
                         .Select<GeometryNodeMessage, string>(msg => msg.Parameters[0]);
                     msg.Parameters[0] = string.Join(", ", parameters);
+                    _messages.Add(msg);
                 }
-                _messages.Add(msg);
+                else
+                {
+                    _messages.AddRange(group);
+                }
             }
         }
     }
