@@ -55,26 +55,28 @@ namespace Autodesk.Revit.Addin.ElectricalAnalyticalPowerDistributableNodeUI
         {
             Document document = args.ActiveDocument;
 
-            Transaction transaction = new Transaction(document, "Update connected phase");
-            transaction.Start();
+            using (Transaction transaction = new Transaction(document, "Update connected phase"))
+            {
+                transaction.Start();
 
-            List<ElementId> elementIds = RetrieveSelectedAnalyticalNodes(document);
-            if (elementIds.Count == 0)
-            {
-                return;
-            }
+                List<ElementId> elementIds = RetrieveSelectedAnalyticalNodes(document);
+                if (elementIds.Count == 0)
+                {
+                    return;
+                }
 
-            // Only the first selected node is shown. CanExecute allows exactly one selected
-            // element.
-            var downstreamNodesDlg = new DownstreamNodesDlg(document, elementIds.First());
-            bool? result = downstreamNodesDlg.ShowDialog();
-            if (result == true)
-            {
-                transaction.Commit();
-            }
-            else
-            {
-                transaction.RollBack();
+                // Only the first selected node is shown. CanExecute allows exactly one selected
+                // element.
+                var downstreamNodesDlg = new DownstreamNodesDlg(document, elementIds.First());
+                bool? result = downstreamNodesDlg.ShowDialog();
+                if (result == true)
+                {
+                    transaction.Commit();
+                }
+                else
+                {
+                    transaction.RollBack();
+                }
             }
         }
 
@@ -93,6 +95,12 @@ namespace Autodesk.Revit.Addin.ElectricalAnalyticalPowerDistributableNodeUI
             }
 
             var currentDoc = e.ActiveDocument;
+            if (currentDoc == null || uiApp.ActiveUIDocument == null)
+            {
+                e.CanExecute = false;
+                return;
+            }
+
             var selIds = uiApp.ActiveUIDocument.Selection.GetElementIds();
             if (selIds.Count != 1)
             {
