@@ -208,9 +208,10 @@ namespace SiteLinkerUI
       {
         _dcfailure = Util.ConvertAutodeskDriveException(e);
       }
-      catch (DesktopConnectorBIM360DocsNotFoundException)
+      catch (DesktopConnectorBIM360DocsNotFoundException e)
       {
-        // Ignore BIM 360 Doc not exists, we can access it later.
+        // BIM 360 Docs does not exist yet; record it so the page can report it.
+        _dcfailure = Util.ConvertAutodeskDriveException(e);
       }
       catch (DesktopConnectorRootException e)
       {
