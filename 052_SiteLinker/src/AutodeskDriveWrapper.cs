@@ -219,6 +219,8 @@ namespace SiteLinker
             WorkspacePathToItemResult[] item = _service.GetItemsByWorkspacePaths(new[] { path }).ToArray();
             if (item.Length != 1)
                 ADPWorker.ReportFailureAndThrow(new DesktopConnectorItemException(Result.NotFound));
+            if (item[0].Result != Result.Success)
+                ADPWorker.ReportFailureAndThrow(new DesktopConnectorItemException(item[0].Result));
 
             var propertyValuesResult = _service.GetProperties(new ItemId[] { item[0].Item.Id }, new string[] { MapToNewPropertyDefinitionId(property) });
             var propertyValuesArray = propertyValuesResult.Values.ToArray();
