@@ -65,6 +65,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ACoordinateSystemGivenOnlyByNameStillPlacesTheSite()
+        {
+            using (var session = TestHost.Start(new StringWriter(), "SiteLinker"))
+            {
+                session.Open(Model());
+                var file = LandXml("named.xml", Meters, Ground);
+                File.WriteAllText(file, File.ReadAllText(file).Replace(" ogcWktCode=\"\"", ""));
+                session.Run("LINK_TOPOGRAPHY:" + file);
+                var elements = session.Save()["elements"];
+                Assert.Equal("1000, 2000, 10", (string)elements.Single(e => (string)e["class"] == "ProjectLocation")["parameters"]["Origin"]);
+                Assert.Equal("UTM84-33N", (string)elements.Single(e => (string)e["class"] == "SiteLocation")["parameters"]["GeoCoordinateSystemName"]);
+            }
+        }
+
+        [Fact]
         public void ReloadFromAFileWithoutASurfaceReportsItRemoved()
         {
             using (var session = TestHost.Start(new StringWriter(), "SiteLinker"))

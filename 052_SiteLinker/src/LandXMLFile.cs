@@ -315,9 +315,9 @@ namespace SiteLinker
                     throw new AbortSiteLinkException("File contains no or more than one Coordinate System.");
                 }
                 var coordSys = coordSysList[0];
-                // A missing attribute throws here and is only journaled, leaving HasValidCS and
-                // HasRefPoint unset.
-                CoordinateSystem = coordSys.Attributes["ogcWktCode"].Value;
+                // A missing system name attribute throws here and is only journaled, leaving HasValidCS
+                // and HasRefPoint unset.
+                CoordinateSystem = coordSys.Attributes["ogcWktCode"]?.Value ?? string.Empty;
                 CoordinateSysName = coordSys.Attributes["horizontalCoordinateSystemName"].Value;
                 // Valid when either the WKT code or the system name is non-blank.
                 HasValidCS = !string.IsNullOrWhiteSpace(CoordinateSystem + CoordinateSysName);
