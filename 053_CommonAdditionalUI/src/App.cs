@@ -68,8 +68,8 @@ namespace CommonAdditionalUI
             try
             {
                 AdWebServicesBase webServicesBase = AdWebServicesBase.GetInstance();
-                // If GetInstance returns null, the field stays null and the Value read below
-                // throws.
+                // If GetInstance returns null, the field stays null and this call reports
+                // non-federal.
                 if (webServicesBase is not null)
                 {
                     isFedRampEnabled = webServicesBase.Environment == AdWebServicesEnvironment.FederalCloud;
@@ -82,7 +82,7 @@ namespace CommonAdditionalUI
                 JournalService.outputComment("IsFederalEnvironment failed due to " + ex.Message);
             }
 
-            return isFedRampEnabled.Value;
+            return isFedRampEnabled ?? false;
         }
 
         public Result OnStartup(UIControlledApplication uiApp)
