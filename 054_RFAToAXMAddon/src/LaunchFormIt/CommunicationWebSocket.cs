@@ -171,6 +171,8 @@ namespace LaunchFormIt
                         // could not be read.
                         if (portNumber is 0)
                         {
+                            m_running = RunStatus.Stopped;
+                            MainDispatcher.BeginInvoke(socketThreadCompleted);
                             return;
                         }
 
