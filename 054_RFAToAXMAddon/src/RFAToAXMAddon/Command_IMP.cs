@@ -134,12 +134,14 @@ namespace RFAToAXMAddon
             }
 
             if(resultLog != null)
+            {
                 resultLog.Save(); 
 
-            // Success needs both no exception and no per-file failure recorded in the result log.
-            ConversionResultForm resultForm = new ConversionResultForm(resultLog.getPath(),success && ! resultLog.hasFailure());
+                // Success needs both no exception and no per-file failure recorded in the result log.
+                ConversionResultForm resultForm = new ConversionResultForm(resultLog.getPath(),success && ! resultLog.hasFailure());
 
-            resultForm.ShowDialog();
+                resultForm.ShowDialog();
+            }
                        
             // Always Succeeded, even after errors; failures are reported only through the result
             // form.
