@@ -970,8 +970,8 @@ namespace FreeFormRebar
                                 RemoveToIdx(Bar2, idx2, secondEnd.endIdx);
                                 secondIdxSegment = Bar2[secondEnd.endIdx == 0 ? 0 : (Bar2.Count - 1)];
 
-                                if (!DoTrim(Bar1, firstIdxSegment.CurveTrf, interesctionPoint, firstEnd.endIdx, diameter) ||
-                                                                    !DoTrim(Bar2, secondIdxSegment.CurveTrf, interesctionPoint, secondEnd.endIdx, diameter))
+                                if (!DoTrim(Bar1, firstIdxSegment.CurveTrf, intPnt, firstEnd.endIdx, diameter) ||
+                                                                    !DoTrim(Bar2, secondIdxSegment.CurveTrf, intPnt, secondEnd.endIdx, diameter))
                                 {
                                     return false;
                                 }
@@ -1067,7 +1067,7 @@ namespace FreeFormRebar
                 return false;
             }
 
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -1243,7 +1243,7 @@ namespace FreeFormRebar
             bool isPos = GetSign(firstTang, secondTang);
             // The closing joint sets the sign. Each inner joint compares the end tangent of
             // segment i−1 with the start tangent of segment i.
-            for (int i = 1; i < bar.Count - 1; i++)
+            for (int i = 1; i < bar.Count; i++)
             {
                 firstTang = bar[i - 1].CurveTrf.ComputeDerivatives(1.0, true).BasisX.Normalize();
                 secondTang = bar[i].CurveTrf.ComputeDerivatives(0.0, true).BasisX.Normalize();
