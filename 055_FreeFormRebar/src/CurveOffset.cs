@@ -101,7 +101,7 @@ namespace FreeFormRebar
                                     // 5, an inward offset of 6 is rejected and an outward one
                                     // always kept. An infinite radius (double.MaxValue) keeps
                                     // everything.
-                                    if (dirOfNormalFromOriginalToNew.Normalize().DotProduct(derivative.BasisY.Normalize()) * curvatureRadius < Math.Abs(curvatureRadius))
+                                    if (dirOfNormalFromOriginalToNew.DotProduct(derivative.BasisY.Normalize()) < Math.Abs(curvatureRadius))
 
                                         newPointsList.Add(newPoint);
                                 }
@@ -328,7 +328,7 @@ namespace FreeFormRebar
 
                 if (DoubleUtils.AreEqual(distanceToSecondTargetInfo, Math.Abs(SecondOffset), DoubleUtils.OffsetTolerance()) &&
                     DoubleUtils.AreEqual(distanceToFirstTargetInfo, Math.Abs(FirstOffset), DoubleUtils.OffsetTolerance()))
-                    break;
+                    return tempPoint;
 
                 // A step that no longer moves the point counts as converged, even if the distances
                 // are still off tolerance.
@@ -575,6 +575,8 @@ namespace FreeFormRebar
                 if (firstCurveTangentAtEnd == null || firstCurvePointAtEnd == null || secondCurveTangentAtEnd == null || secondCurvePointAtEnd == null)
                     return null;
 
+                // getCurveTangentAtPoint gives the projected point first, so the *TangentAtEnd
+                // variables hold the points and the *PointAtEnd variables the tangents.
                 intersectionPointTrf = GeomUtils.getIntersectionPoint(firstCurveTangentAtEnd, firstCurvePointAtEnd, secondCurveTangentAtEnd, secondCurvePointAtEnd);
                 if (intersectionPointTrf == null)
                     return null;
@@ -954,7 +956,15 @@ namespace FreeFormRebar
                             // Samples whose rough offset fails are skipped without changing the
                             // current state, so they neither split the run nor join it.
                             if (newPoint == null)
+                            {
+                                if (i == Tesselating.Count - 1)
+                                {
+                                    Curve lastCurve = FreeFormCurveUtils.CreateSpline(points);
+                                    if (lastCurve != null)
+                                        Offsetable.Add(lastCurve);
+                                }
                                 continue;
+                            }
                             double curvatureRadius = getCurvatureRadius(tangent.BasisX, tangent.BasisY);
                             XYZ centerOfCurvature = point + (tangent.BasisY.Normalize().Multiply(curvatureRadius));
 
