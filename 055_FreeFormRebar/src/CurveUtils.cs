@@ -315,7 +315,7 @@ namespace FreeFormRebar
         {
             if(left == null || right == null) { return 0;}
             //get angles between edges
-            var halfAngle = Math.PI / 2 - (right.AngleTo(left) / 2);
+            var halfAngle = right.AngleTo(left) / 2;
 
             // compute router for angle
             var requiredBendingLength = 0.0;
@@ -327,8 +327,8 @@ namespace FreeFormRebar
             else
             {
                 // This is the fillet tangent length R·tan(θ/2). For a 90° turn, halfAngle is π/4,
-                // giving R·tan(π/8) ≈ 0.414R.
-                requiredBendingLength = bendingRadius * Math.Tan(halfAngle / 2);
+                // giving R·tan(π/4) = R.
+                requiredBendingLength = bendingRadius * Math.Tan(halfAngle);
             }
 
             return requiredBendingLength;
@@ -751,10 +751,11 @@ namespace FreeFormRebar
             double dotprod1 = deriv1.BasisX.Normalize().DotProduct(deriv3.BasisX.Normalize());
             double dotprod2 = deriv3.BasisX.Normalize().DotProduct(deriv2.BasisX.Normalize());
             // A portion is accepted as flat when tangent turning matches on both halves within tol
-            // and the second derivatives point the same way. Otherwise it is split at its midpoint
-            // recursively, with no depth limit.
+            // and either the second derivatives point the same way or the portion is nearly straight.
+            // Otherwise it is split at its midpoint recursively, with no depth limit.
             if (DoubleUtils.AreEqual(dotprod1, dotprod2, tol) &&
-                Math.Sign(deriv1.BasisY.Normalize().DotProduct(deriv2.BasisY.Normalize())) == 1)
+                (Math.Sign(deriv1.BasisY.Normalize().DotProduct(deriv2.BasisY.Normalize())) == 1 ||
+                 DoubleUtils.AreEqual(dotprod1, 1, tol)))
             {
                 pts.Add(point1);
             }
