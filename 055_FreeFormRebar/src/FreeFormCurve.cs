@@ -75,7 +75,7 @@ namespace FreeFormRebar
 
         public IList<XYZ> GetControlPointsReversed()
         {
-            var list = ControlPoints;
+            var list = new List<XYZ>(ControlPoints);
             list.Reverse();
             return list;
         }
