@@ -656,7 +656,9 @@ namespace FreeFormRebar
         /// </summary>
         public static List<Curve> GetSmartCurves(this FreeFormCurve thisCurve, double bendingRadius)
         {
-            List<Curve> curvesList = SplitCurveOnColinearityCheck(thisCurve.ControlPoints);
+            List<Curve> curvesList = thisCurve.ControlPoints.Count < 4
+                ? new List<Curve> { thisCurve.GetCurve() }
+                : SplitCurveOnColinearityCheck(thisCurve.ControlPoints);
 
             List<Curve> splitCurvesList = new List<Curve>();
 
