@@ -698,6 +698,11 @@ namespace FreeFormRebar {
 
         public bool GetBBoxCorners(out XYZ minPointTrf, out XYZ maxPointTrf) {
             // bbox is in document space and is null when the face had no curves.
+            minPointTrf = null;
+            maxPointTrf = null;
+            if (null == bbox) {
+                return false;
+            }
             minPointTrf = bbox.Min;
             maxPointTrf = bbox.Max;
             return true;
