@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 using Autodesk.Revit.DB;
 
 namespace FreeFormRebar
@@ -95,8 +96,8 @@ namespace FreeFormRebar
                     // The trailing spaces and line breaks stand for the Enter presses that end
                     // each command prompt, so they should not be trimmed.
                     sb.AppendLine("ucs w l ");
-                    sb.AppendLine(string.Join(",", bar[i].GetEndPoint(0).X.ToString(), bar[i].GetEndPoint(0).Y.ToString(), bar[i].GetEndPoint(0).Z.ToString()));
-                    sb.AppendLine(string.Join(",", bar[i].GetEndPoint(1).X.ToString(), bar[i].GetEndPoint(1).Y.ToString(), bar[i].GetEndPoint(1).Z.ToString()) + " ");
+                    sb.AppendLine(string.Join(",", bar[i].GetEndPoint(0).X.ToString(CultureInfo.InvariantCulture), bar[i].GetEndPoint(0).Y.ToString(CultureInfo.InvariantCulture), bar[i].GetEndPoint(0).Z.ToString(CultureInfo.InvariantCulture)));
+                    sb.AppendLine(string.Join(",", bar[i].GetEndPoint(1).X.ToString(CultureInfo.InvariantCulture), bar[i].GetEndPoint(1).Y.ToString(CultureInfo.InvariantCulture), bar[i].GetEndPoint(1).Z.ToString(CultureInfo.InvariantCulture)) + " ");
                 }
                 else if ((arc = bar[i] as Arc) != null)
                 {
@@ -113,10 +114,10 @@ namespace FreeFormRebar
                     newTrf.BasisY = arc.YDirection;
                     newTrf.BasisZ = normal;
 
-                    sb.AppendLine("ucs n 3point " + string.Join(",", newTrf.Origin.X, newTrf.Origin.Y, newTrf.Origin.Z) + " " + string.Join(",", (newTrf.Origin + newTrf.BasisX).X, (newTrf.Origin + newTrf.BasisX).Y, (newTrf.Origin + newTrf.BasisX).Z) + " " + string.Join(",", (newTrf.Origin + newTrf.BasisY).X, (newTrf.Origin + newTrf.BasisY).Y, (newTrf.Origin + newTrf.BasisY).Z));
+                    sb.AppendLine("ucs n 3point " + string.Join(",", newTrf.Origin.X.ToString(CultureInfo.InvariantCulture), newTrf.Origin.Y.ToString(CultureInfo.InvariantCulture), newTrf.Origin.Z.ToString(CultureInfo.InvariantCulture)) + " " + string.Join(",", (newTrf.Origin + newTrf.BasisX).X.ToString(CultureInfo.InvariantCulture), (newTrf.Origin + newTrf.BasisX).Y.ToString(CultureInfo.InvariantCulture), (newTrf.Origin + newTrf.BasisX).Z.ToString(CultureInfo.InvariantCulture)) + " " + string.Join(",", (newTrf.Origin + newTrf.BasisY).X.ToString(CultureInfo.InvariantCulture), (newTrf.Origin + newTrf.BasisY).Y.ToString(CultureInfo.InvariantCulture), (newTrf.Origin + newTrf.BasisY).Z.ToString(CultureInfo.InvariantCulture)));
                     // Points are mapped into the arc plane, where Z is zero, so only X and Y are
                     // written.
-                    sb.AppendLine("arc " + string.Join(",", newTrf.Inverse.OfPoint(start).X.ToString(), newTrf.Inverse.OfPoint(start).Y.ToString()) + " " + string.Join(",", newTrf.Inverse.OfPoint(mid).X.ToString(), newTrf.Inverse.OfPoint(mid).Y.ToString()) + " " + string.Join(",", newTrf.Inverse.OfPoint(end).X.ToString(), newTrf.Inverse.OfPoint(end).Y.ToString()));
+                    sb.AppendLine("arc " + string.Join(",", newTrf.Inverse.OfPoint(start).X.ToString(CultureInfo.InvariantCulture), newTrf.Inverse.OfPoint(start).Y.ToString(CultureInfo.InvariantCulture)) + " " + string.Join(",", newTrf.Inverse.OfPoint(mid).X.ToString(CultureInfo.InvariantCulture), newTrf.Inverse.OfPoint(mid).Y.ToString(CultureInfo.InvariantCulture)) + " " + string.Join(",", newTrf.Inverse.OfPoint(end).X.ToString(CultureInfo.InvariantCulture), newTrf.Inverse.OfPoint(end).Y.ToString(CultureInfo.InvariantCulture)));
                     // Restores world coordinates so the next segment is read in world space.
                     sb.AppendLine("ucs w ");
                 }
@@ -126,8 +127,8 @@ namespace FreeFormRebar
                     for (int k = 0; k < points.Count; k++)
                     {
                         if (k == 0) sb.AppendLine("spl ");
-                        if (k == points.Count - 1) sb.AppendLine(string.Join(",", points[k].X, points[k].Y, points[k].Z.ToString() + " "));
-                        else sb.AppendLine(string.Join(",", points[k].X, points[k].Y, points[k].Z));
+                        if (k == points.Count - 1) sb.AppendLine(string.Join(",", points[k].X.ToString(CultureInfo.InvariantCulture), points[k].Y.ToString(CultureInfo.InvariantCulture), points[k].Z.ToString(CultureInfo.InvariantCulture) + " "));
+                        else sb.AppendLine(string.Join(",", points[k].X.ToString(CultureInfo.InvariantCulture), points[k].Y.ToString(CultureInfo.InvariantCulture), points[k].Z.ToString(CultureInfo.InvariantCulture)));
                     }
                 }
             }
@@ -146,8 +147,8 @@ namespace FreeFormRebar
             for (int i = 0; i < points.Count; i++)
             {
                 if (i == 0) sb.AppendLine("3dpoly");
-                sb.AppendLine(string.Join(",", points[i].X.ToString(), points[i].Y.ToString(), points[i].Z.ToString()));
-                sb.AppendLine(string.Join(",", points[i].X.ToString(), points[i].Y.ToString(), points[i].Z.ToString()));
+                sb.AppendLine(string.Join(",", points[i].X.ToString(CultureInfo.InvariantCulture), points[i].Y.ToString(CultureInfo.InvariantCulture), points[i].Z.ToString(CultureInfo.InvariantCulture)));
+                sb.AppendLine(string.Join(",", points[i].X.ToString(CultureInfo.InvariantCulture), points[i].Y.ToString(CultureInfo.InvariantCulture), points[i].Z.ToString(CultureInfo.InvariantCulture)));
             }
             sb.AppendLine("");
             return sb.ToString();
