@@ -47,7 +47,7 @@ namespace FreeFormRebar
         /// </summary>
         public void ComputeFinalHookNormals(RebarCurveContainer barGeom, IList<FreeFormFace> HostFaces)
         {
-            IList<BarHooks> finalHookPlaneNormals = calculateHookPlaneNormals(barGeom.BarCurves, HostFaces);
+            IList<BarHooks> finalHookPlaneNormals = calculateHookPlaneNormals(barGeom.BarCurves, HostFaces) ?? new List<BarHooks>();
 
             // k selects the bar end: 0 is the start of the first curve, 1 is the end of the last
             // curve.
@@ -71,7 +71,7 @@ namespace FreeFormRebar
 
             // An empty result falls back to a copy of the initial hooks so that the adjustment
             // below still has data.
-            if (finalHookPlaneNormals.Count == 0)
+            if (finalHookPlaneNormals.Count == 0 && initialHookPlaneNormals != null)
                 finalHookPlaneNormals = new List<BarHooks>(initialHookPlaneNormals);
 
             if (finalHookPlaneNormals == null || finalHookPlaneNormals.Count == 0)
