@@ -347,7 +347,7 @@ namespace FreeFormRebar
             double dx = (direction.X > 0) ? direction.X : -direction.X;
             double dy = (direction.Y > 0) ? direction.Y : -direction.Y;
             double dz = (direction.Z > 0) ? direction.Z : -direction.Z;
-            if (dx + dy + dz < double.Epsilon)
+            if (dx + dy + dz < DoubleUtils.GetTolerance())
             {
                 XYZ vector = p2.Origin - p1.Origin;
                 // This is an exact zero test, so parallel planes that differ only by rounding are
