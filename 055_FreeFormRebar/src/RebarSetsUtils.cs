@@ -1014,6 +1014,10 @@ namespace FreeFormRebar
             crv = CurveOffset.adjustCurve(crv, crossPoint, false);
             isolinesAsCurves.Add(crv!);
           }
+          else
+          {
+            isolinesAsCurves.Add(crv);
+          }
         }
       }
       foreach (Curve isoline in isolinesAsCurves)
