@@ -245,7 +245,7 @@ namespace FreeFormRebar.ThreadUtils
                         {
                             int offset = i;
                             // Drops the shorter one, or the earlier one when lengths are equal.
-                            if (!DoubleUtils.IsLessThan(iso_start.ApproximateLength, iso_end.ApproximateLength))
+                            if (!DoubleUtils.IsLessThan(iso_end.ApproximateLength, iso_start.ApproximateLength))
                                 offset = i - 1;
 
                             for (int j = offset; j < isolines.Length - 1; j++)
