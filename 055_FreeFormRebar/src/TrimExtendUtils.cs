@@ -481,6 +481,7 @@ namespace FreeFormRebar
                             }
                         }
                     }
+                    bInfo.Bar = CurrentBar.ToList();
                     // If neither end resolved, Status is left unchanged and the bar counts as
                     // unsuccessful.
                     if (startConstraintApplied & endConstraintApplied)
