@@ -40,7 +40,7 @@ namespace Tests
                 },
                 new JObject
                 {
-                    ["id"] = 3, ["class"] = "DirectShape", ["category"] = "OST_IOSModelGroups", ["name"] = "site.nwd",
+                    ["id"] = 3, ["class"] = "DirectShape", ["category"] = "OST_Coordination_Model", ["name"] = "site.nwd",
                     ["parameters"] = new JObject { ["BoxMin"] = "0;0;0", ["BoxMax"] = "40;20;10" },
                 },
             },

@@ -33,7 +33,7 @@ namespace Autodesk.CoordinationModelUI
         return;
       }
 
-      IList<ElementId> allEids = new FilteredElementCollector(myDb, mySnapView2d.Id).OfCategory(BuiltInCategory.OST_IOSModelGroups).ToElementIds();
+      IList<ElementId> allEids = new FilteredElementCollector(myDb, mySnapView2d.Id).OfCategory(BuiltInCategory.OST_Coordination_Model).ToElementIds();
       ISet<ElementId> uniqueEids = new HashSet<ElementId>(allEids);
       // Nothing to snap to when the view holds no coordination model elements.
       if (uniqueEids.Count <= 0)

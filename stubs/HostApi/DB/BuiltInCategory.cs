@@ -33,6 +33,7 @@ namespace Autodesk.Revit.DB
         OST_IESLightingData,
         OST_IOSAttributes,
         OST_IOSModelGroups,
+        OST_Coordination_Model,
         OST_MEPAHUConnectionPoints,
         OST_MassCornerSupport,
         OST_MassCurtainWallGrid,
