@@ -297,17 +297,20 @@ namespace Autodesk.CoordinationModelUI
     {
       Autodesk.Revit.UI.UIApplication commandData = new Autodesk.Revit.UI.UIApplication(document.Application);
       var myWindow = default(LinksManagementWindow);
+      TransactionGroup transactionGroup = null;
+      bool groupBegun = false;
       try
       {
         // Instantiate MainWindow class
         myWindow = new LinksManagementWindow(new LinksManagementViewModel(document), String.Format("H{0}", s_commandId));
         myWindow.SetParent(commandData.MainWindowHandle);
 
-        TransactionGroup transactionGroup = new TransactionGroup(document, Resources.String_CoordinationModelManagement);
+        transactionGroup = new TransactionGroup(document, Resources.String_CoordinationModelManagement);
 
         // The DB application is notified before the group starts and after it ends, so both calls
         // bracket the dialog's edits.
         CoordinationModelDBApplication.OnBeginTransactionGroup(document);
+        groupBegun = true;
         transactionGroup.Start();
 
         myWindow.ShowDialog();
@@ -323,9 +326,8 @@ namespace Autodesk.CoordinationModelUI
           transactionGroup.RollBack();
         }
 
-        // Skipped if an exception escapes before this point; the exception is rethrown to the
+        // The end notification is sent in the finally block; exceptions are rethrown to the
         // caller.
-        CoordinationModelDBApplication.OnEndTransactionGroup(document);
       }
       catch (Exception ex)
       {
@@ -337,6 +339,9 @@ namespace Autodesk.CoordinationModelUI
         // The finally closes the window only if it is still visible after an exception.
         if (myWindow?.IsVisible == true)
           myWindow.Close();
+        transactionGroup?.Dispose();
+        if (groupBegun)
+          CoordinationModelDBApplication.OnEndTransactionGroup(document);
       }
     }
 
