@@ -534,7 +534,7 @@ namespace Autodesk.CoordinationModelUI.LinksManagement
                     return;
                 }           
 
-                var ed = dgItems.SelectedItem as ExternalDataUI;
+                var ed = (sender as System.Windows.FrameworkElement)?.DataContext as ExternalDataUI;
                 if (ed?.EDT != null)
                 {
                     PathType selected = args.AddedItems.Cast<PathType>().First();
