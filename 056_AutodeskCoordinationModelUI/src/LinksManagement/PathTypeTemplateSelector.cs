@@ -34,9 +34,9 @@ namespace Autodesk.CoordinationModelUI.LinksManagement
                 // null for an ExternalDataUI row.
                 if (data.Properties.TryGetValue(BIM360ExternalDataTypeServer.LinkProperties.Cloud.ToString(), out string cloudValue))
                 {
-                    // Only the exact string "Cloud" makes the path type read-only; any other value
+                    // Only a true boolean value makes the path type read-only; any other value
                     // gets the dropdown.
-                    if (cloudValue == "Cloud")
+                    if (bool.TryParse(cloudValue, out bool isCloud) && isCloud)
                     {
                         return TextTemplate;
                     }
