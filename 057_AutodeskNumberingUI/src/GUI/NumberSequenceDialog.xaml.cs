@@ -106,7 +106,8 @@ namespace Autodesk.NumberingUI.GUI
             // The context is captured on the calling thread because the loop bodies run on pool
             // threads. The bound collection is only changed through posted callbacks, so rows
             // arrive in no fixed order.
-            SynchronizationContext? synchronizationContext = SynchronizationContext.Current;
+            SynchronizationContext? synchronizationContext = SynchronizationContext.Current
+                ?? new System.Windows.Threading.DispatcherSynchronizationContext(Dispatcher);
             NumberingSequences.Clear();
 
             var numberingSchema = NumberingSchema;
@@ -282,6 +283,7 @@ namespace Autodesk.NumberingUI.GUI
                 {
                     RevitCommandHandlers.ErrorMessageBox.Show(Resource1.String_ErrorShiftNumbers);
                     trans.RollBack();
+                    return;
                 }
 
                 try
@@ -309,6 +311,7 @@ namespace Autodesk.NumberingUI.GUI
                 {
                     RevitCommandHandlers.ErrorMessageBox.Show(Resource1.String_ErrorChangeSequenceName);
                     trans.RollBack();
+                    return;
                 }
                 
                 if (valuesHaveChanged)
@@ -349,7 +352,9 @@ namespace Autodesk.NumberingUI.GUI
                 {
                     foreach (NumberingSequence item in seletedItems)
                     {
-                        numberingSchema.RemoveGaps(item.SequenceName);
+                        string sequenceName = item.IsSequenceNameReadOnly || item.SequenceNameUI == item.InitialSequenceNameUI
+                            ? item.SequenceName : item.SequenceNameUI;
+                        numberingSchema.RemoveGaps(sequenceName);
                     }
 
                     trans.Commit();
@@ -422,7 +427,7 @@ namespace Autodesk.NumberingUI.GUI
         }
 
         /// <summary>
-        /// Inverse of EncodeToUI, case-insensitive, so "ab" becomes 1*26+2=28. In numeric mode a
+        /// Inverse of EncodeToUI, case-insensitive, so "ab" becomes 1*26+2=28. In either mode a
         /// parse failure sets _hasErrors, shows a message and returns 0, which Apply skips.
         /// </summary>
         private int DecodeFromUI(string value)
@@ -431,10 +436,24 @@ namespace Autodesk.NumberingUI.GUI
             {
                 value = value.ToUpperInvariant();
                 int result = 0;
-                for (int i = 0; i < value.Length; i++)
+                try
                 {
-                    result *= 26;
-                    result += value[i] - 'A' + 1;
+                    for (int i = 0; i < value.Length; i++)
+                    {
+                        if (value[i] < 'A' || value[i] > 'Z')
+                        {
+                            throw new FormatException();
+                        }
+                        result = checked(result * 26 + (value[i] - 'A' + 1));
+                    }
+                }
+                catch
+                {
+                    _hasErrors = true;
+
+                    RevitCommandHandlers.ErrorMessageBox.Show("Please insert only letters!");
+
+                    return 0;
                 }
                 return result;
             }
