@@ -117,7 +117,7 @@ namespace  Autodesk.NumberingUI.GUI {
       // A selected row is required, because RemoveAt throws for index -1.
       int selectedIndex = MainDiagNumberingTemplates.SelectedIndex;
 
-      NumberingTemplatesDataSource.RemoveAt(selectedIndex);
+      NumberingTemplatesDataSource.RemoveAt(NumberingTemplatesDataSource.IndexOf(MainDiagNumberingTemplates.SelectedItem as NumberingTemplateInfo));
 
       // This keeps a row selected at the same position. Example: with three sets, deleting index 2
       // selects index 1. Deleting the only set selects -1, which leaves no selection.
@@ -224,7 +224,7 @@ namespace  Autodesk.NumberingUI.GUI {
 
           // The copy goes right after the selected set and takes that position's priority. Later
           // sets move down by one.
-          this.InsertTemplateAtIndex(x, this.MainDiagNumberingTemplates.SelectedIndex + 1);
+          this.InsertTemplateAtIndex(x, this.NumberingTemplatesDataSource.IndexOf(templateToCopy) + 1);
           this.CheckIfChangedAndEnableApply();
         }
     }
@@ -411,7 +411,7 @@ tg.Assimilate();
 
     private void SwapInNumberingTemplates(bool up)
     {
-      var selectedIndex = MainDiagNumberingTemplates.SelectedIndex;
+      var selectedIndex = NumberingTemplatesDataSource.IndexOf(MainDiagNumberingTemplates.SelectedItem as NumberingTemplateInfo);
       if (selectedIndex == -1)
         return;
       if (up == true && selectedIndex == 0)
@@ -441,7 +441,7 @@ tg.Assimilate();
 
       // The selection follows the moved item, so repeated Up or Down clicks keep moving the same
       // set.
-      MainDiagNumberingTemplates.SelectedIndex = changedItemIndex;
+      MainDiagNumberingTemplates.SelectedItem = selectedDuplicatedSchedule;
     }
 
     /// <summary>
@@ -469,7 +469,7 @@ tg.Assimilate();
       for (int i = index; i < this.NumberingTemplatesDataSource.Count; i++)
         this.NumberingTemplatesDataSource[i].Priority += 1;
 
-      this.MainDiagNumberingTemplates.SelectedIndex = index;
+      this.MainDiagNumberingTemplates.SelectedItem = template;
     }
 
     private void DownButton_Click(object sender, RoutedEventArgs e)
@@ -509,7 +509,7 @@ tg.Assimilate();
           Autodesk.Revit.ApplicationServices.Application.PostInHouseDbgWarn(
           @"Invalid Numbering Schema received for Numbering Template",
           "Alex Morgan", "08/07/2024");
-          return;
+          continue;
         }
 
         defaultInteractionTemplates.Add(new NumberingTemplateInfo(document,
