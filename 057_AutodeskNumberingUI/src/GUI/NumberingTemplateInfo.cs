@@ -122,11 +122,11 @@ namespace Autodesk.NumberingUI.GUI
             { return _NumberingOutputParameter; }
             set
             {
-                // A value that is not a NumberingParameter is compared and stored as null.
+                // A value that is not a NumberingParameter is ignored.
                 // Choosing a new output clears InvalidTemplate.
-                if (!_NumberingOutputParameter.Equal(value as NumberingParameter))
+                if (value is NumberingParameter newOutput && !_NumberingOutputParameter.Equal(newOutput))
                 {
-                    _NumberingOutputParameter = value as NumberingParameter;
+                    _NumberingOutputParameter = newOutput;
                     UpdateFormattingParametersWithNewOutput();
                     OnPropertyChanged(nameof(Scopes));
                     OnPropertyChanged(nameof(OutputParameter));
