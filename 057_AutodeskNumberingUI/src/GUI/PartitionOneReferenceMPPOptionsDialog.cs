@@ -84,6 +84,7 @@ namespace Autodesk.NumberingUI.GUI
             TemplateName = referenceInfo.NumberingSchemaName;
             PartitionName = referenceInfo.PartitionName;
             SchemaId = referenceInfo.NumberingSchemaId;
+            OnPropertyChanged(string.Empty);
         }
 
         /// <summary>
