@@ -345,6 +345,7 @@ namespace Autodesk.NumberingUI.GUI
         private void FillDataFromDocument(Document document, IList<BuiltInCategory>? used)
         {
             var myScopes = new List<CategoryInfo>();
+            used ??= Array.Empty<BuiltInCategory>();
             // With this debug flag the tree is flat, and child categories are listed under the
             // name "Parent - Child".
             bool squashChildCategories = Autodesk.Revit.ApplicationServices.Application.IsDebugModeSet("NumberingSquashScopeTreeView");
