@@ -70,8 +70,8 @@ namespace Autodesk.NumberingUI
         additionalName = idef.Name;
         if(string.IsNullOrEmpty(additionalName))
         {
-          // The IsDefined check is made on the NumberingParameter itself, not on its id value.
-          if(Enum.IsDefined(typeof(BuiltInParameter), @this))
+          // The IsDefined check is made on the id value converted to BuiltInParameter.
+          if(Enum.IsDefined(typeof(BuiltInParameter), (BuiltInParameter)@this.ParameterId.Value))
             additionalName = Enum.GetName(typeof(BuiltInParameter), @this.ParameterId.Value);
         }
       }

@@ -107,7 +107,7 @@ namespace Autodesk.NumberingUI.GUI
                     // A definition with an empty name falls back to the BuiltInParameter enum
                     // name, but only when the id is a defined enum value.
                     if (string.IsNullOrEmpty(referenceInfo.ParameterName) &&
-                        Enum.IsDefined(typeof(BuiltInParameter), info.NumberingParameterId))
+                        Enum.IsDefined(typeof(BuiltInParameter), (BuiltInParameter)info.NumberingParameterId.Value))
                     {
                         referenceInfo.ParameterName = Enum.GetName(typeof(BuiltInParameter), info.NumberingParameterId.Value);
                     }
