@@ -76,9 +76,13 @@ namespace ModelBrowser.ExternalEvents
 
         public ExternalEventRequest Raise(ExternalEventTaskType type, object[] parameters)
         {
-            // A still-pending event is disposed, but the disposed instance stays in the dictionary
-            // and is then raised below. The stored parameters are replaced either way.
-            if (m_events[type].IsPending) m_events[type].Dispose();
+            // A still-pending event is disposed and replaced by a new event for the same handler,
+            // which is then raised below. The stored parameters are replaced either way.
+            if (m_events[type].IsPending)
+            {
+                m_events[type].Dispose();
+                m_events[type] = ExternalEvent.CreateJournalable(m_eventHandlers[type]);
+            }
 
             if (!m_params.ContainsKey(type) || null == m_params[type])
             {
