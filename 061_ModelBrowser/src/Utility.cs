@@ -542,10 +542,9 @@ namespace ModelBrowser
                     _cloudConfigurationProvider.GatewayServiceName).Result;
                 if (endpt != null)
                 {
-                    // Unlike the per-region maps, this always appends the port, so an endpoint
-                    // without an explicit port yields a URL ending in ":-1". Any failure, or a
-                    // null endpoint, returns an empty string.
-                    return endpt.Scheme + "://" + endpt.Host + ":" + endpt.Port;
+                    // Like the per-region maps, the port is appended only when the endpoint has
+                    // one. Any failure, or a null endpoint, returns an empty string.
+                    return endpt.Port >= 0 ? endpt.Scheme + "://" + endpt.Host + ":" + endpt.Port : endpt.Scheme + "://" + endpt.Host;
                 }
             }
             catch (Exception)
@@ -568,7 +567,7 @@ namespace ModelBrowser
                     .Result;
                 if (endpt != null)
                 {
-                    return endpt.Scheme + "://" + endpt.Host + ":" + endpt.Port;
+                    return endpt.Port >= 0 ? endpt.Scheme + "://" + endpt.Host + ":" + endpt.Port : endpt.Scheme + "://" + endpt.Host;
                 }
             }
             catch (Exception)
