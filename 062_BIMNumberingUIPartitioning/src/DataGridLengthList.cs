@@ -45,9 +45,9 @@ namespace BIM.Numbering.UI.Partitioning
 
       foreach (string str in data)
       {
-        // The same culture goes to parse and format, so a list saved under one culture should be
-        // read back under it.
-        lengthList.Add((DataGridLength)_dataConverter.ConvertFromString(typeDescriptorContext, cultureInfo, str));
+        // The invariant culture goes to parse and format, so a list reads back the same under any
+        // culture.
+        lengthList.Add((DataGridLength)_dataConverter.ConvertFromString(typeDescriptorContext, CultureInfo.InvariantCulture, str));
       }
 
       return lengthList;
@@ -65,7 +65,7 @@ namespace BIM.Numbering.UI.Partitioning
 
       // Joined with bare commas, matching the split in ConvertFrom so the round trip keeps count
       // and order.
-      return string.Join(",", lengthList.Select(data => _dataConverter.ConvertToString(typeDescriptorContext, cultureInfo, data)).ToArray());
+      return string.Join(",", lengthList.Select(data => _dataConverter.ConvertToString(typeDescriptorContext, CultureInfo.InvariantCulture, data)).ToArray());
     }
   }
 }
