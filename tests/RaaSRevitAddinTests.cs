@@ -135,7 +135,8 @@ namespace Tests
                 try
                 {
                     Assert.Equal("NetWorkException", Assert.ThrowsAny<Exception>(() => Call("RenderServiceEntry", "UploadFile", upload)).GetType().Name);
-                    using (var service = new RenderService.RenderServer(Path.Combine(Path.GetTempPath(), "render-service-" + Guid.NewGuid().ToString("N")), new Uri("http://localhost:48064/")))
+                    var storage = Path.Combine(Path.GetTempPath(), "render-service-" + Guid.NewGuid().ToString("N"));
+                    using (var service = new RenderService.RenderServer(storage, new Uri("http://localhost:48064/")))
                     {
                         service.Start();
                         Call("RenderServiceEntry", "UploadFile", upload);
@@ -156,6 +157,9 @@ namespace Tests
                         });
                         // Only the exported view is in the scene.
                         Assert.Equal(new[] { "Entrance: COMPLETED 100", "{3D}: FAILED 0" }, statuses);
+                        // Storage that refuses the scene (its folder is gone) fails the upload: no address comes back to render.
+                        Directory.Delete(storage, true);
+                        Assert.Equal("UploadException", Assert.ThrowsAny<Exception>(() => Call("RenderServiceEntry", "UploadFile", upload)).GetType().Name);
                     }
                 }
                 finally

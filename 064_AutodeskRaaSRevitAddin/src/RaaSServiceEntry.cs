@@ -78,9 +78,9 @@ namespace Autodesk.RaaS.RevitAddin
                     var request = new HttpRequestMessage(HttpMethod.Put, s3EndPoint) { Content = content };
 
                     cancellationToken.ThrowIfCancellationRequested();
-                    // Only the send matters here; the response is disposed unread and its status
-                    // is not inspected.
-                    using (var response = client.SendAsync(request, cancellationToken).Result) { };
+                    // The response is disposed unread; a failed status is an upload failure, so
+                    // no final path is returned.
+                    using (var response = client.SendAsync(request, cancellationToken).Result) { if (!response.IsSuccessStatusCode) throw new UploadException(response.ReasonPhrase); };
                     cancellationToken.ThrowIfCancellationRequested();
                 }
             }
