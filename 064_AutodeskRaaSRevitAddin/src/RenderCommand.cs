@@ -408,10 +408,12 @@ namespace Autodesk.RaaS.RevitAddin
                     lock (locker)
                     {
                         jobJson = jobJson.Replace("$RAASDB_FILEURI", uri);
-                        // The submit call replaces the shared JobList as a whole. It runs under
+                        // The submitted jobs are added to the shared JobList. This runs under
                         // the same lock that the status poller holds while it works through the
                         // list.
-                        RenderServiceEntry.Render(jobJson, out JobList, cts.Token);
+                        List<JobIdNamePair> newJobs;
+                        RenderServiceEntry.Render(jobJson, out newJobs, cts.Token);
+                        JobList.AddRange(newJobs);
                     }
 
                     ShowNotification = true;
@@ -724,7 +726,7 @@ namespace Autodesk.RaaS.RevitAddin
 
         /// <summary>
         /// The same counting as the success message, based on the failure count and the last failed
-        /// view's name.
+        /// view's name; with no "two" text for failures, 2 also uses the "more" text.
         /// </summary>
         private static string _GetFailedRenderingInfo()
         {
@@ -735,7 +737,7 @@ namespace Autodesk.RaaS.RevitAddin
             }
             else if (CountFailRendering - 1 == 1)
             {
-                infoText = String.Format(Resources.STR_INFO_RENDERCOMPLETED_TWO, FailedViewName);
+                infoText = String.Format(Resources.STR_INFO_RENDERFAILED_MORE, FailedViewName, (CountFailRendering - 1));
             }
             else
             {
