@@ -28,17 +28,18 @@ namespace RevitModelingHost
                 int hegiht = (int)frameworkElement.ActualHeight;
                 int width = (int)frameworkElement.ActualWidth;
                 // FromVisual returns null when the element is not in a presentation source, e.g. a
-                // hidden pane. The chained call then throws.
-                Matrix toDevice = PresentationSource.FromVisual(frameworkElement).CompositionTarget.TransformToDevice;
+                // hidden pane. The identity transform, 96 DPI, is then used.
+                PresentationSource source = PresentationSource.FromVisual(frameworkElement);
+                Matrix toDevice = source != null ? source.CompositionTarget.TransformToDevice : Matrix.Identity;
 
                 // The device transform scales from 96 DPI. At 150% scaling M11 is 1.5, which gives
                 // 144 DPI.
                 double dpiX = toDevice.M11 * 96.0;
                 double dpiY = toDevice.M22 * 96.0;
 
-                // The pixel size comes from the truncated layout size. A collapsed element with
-                // zero size makes the bitmap constructor throw.
-                RenderTargetBitmap bitmap = new RenderTargetBitmap(width, hegiht, dpiX, dpiY, PixelFormats.Pbgra32);
+                // The pixel size comes from the truncated layout size scaled by the device transform.
+                // A collapsed element with zero size makes the bitmap constructor throw.
+                RenderTargetBitmap bitmap = new RenderTargetBitmap((int)Math.Ceiling(width * toDevice.M11), (int)Math.Ceiling(hegiht * toDevice.M22), dpiX, dpiY, PixelFormats.Pbgra32);
                 bitmap.Render(frameworkElement);
 
                 var saveFileDialog = new System.Windows.Forms.SaveFileDialog();
