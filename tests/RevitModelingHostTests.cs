@@ -353,6 +353,20 @@ namespace Tests
         }
 
         [Fact]
+        public void SettingsChangedBeforeAProjectIsOpenedFailNoHandler()
+        {
+            var output = new StringWriter();
+            using (var session = StartWithPane(output))
+            {
+                var doc = session.Open(Plant()).Document;
+                // The modeler's context stands, with no project opened yet.
+                PnIdModelerContext.createPnIDModelerContext(doc.GetHashCode());
+                MapSettings(doc);
+                Assert.DoesNotContain("DocumentChanged handler failed", output.ToString());
+            }
+        }
+
+        [Fact]
         public void ALinkedCloudProjectsPartStatusFollowsTheModel()
         {
             SignedInToThePlantCloud(new StringWriter(), (session, server, example) =>

@@ -383,8 +383,8 @@ namespace RevitModelingHost
                 // Contains on a dictionary of key/value pairs matches both the Guid and the
                 // display string, so an item only counts when its label equals the one offered in
                 // TransferringSettings. If TransferringSettings never ran, s_transferItems is
-                // still null here.
-                if (s_transferItems.Contains(pnidItem))
+                // still null here and no item counts.
+                if (s_transferItems != null && s_transferItems.Contains(pnidItem))
                 {
                     found = true;
                     break;
@@ -560,7 +560,7 @@ namespace RevitModelingHost
                 // examined.
                 if (alreadyModifiedElemIds.Contains(dataStorage.Id) || modifiedElemIds.Contains(dataStorage.Id) || deletedElemIds.Contains(dataStorage.Id))
                 {
-                    ObservableCollection<PartInfoViewModel> pnidParts = context.getAllPartsByProject(PnIDKey.NewProjectIdKey(context.SelectedProject.Id));
+                    ObservableCollection<PartInfoViewModel> pnidParts = context.SelectedProject == null ? null : context.getAllPartsByProject(PnIDKey.NewProjectIdKey(context.SelectedProject.Id));
                     if (pnidParts != null)
                     {
                         foreach (PartInfoViewModel pnidPart in pnidParts)
