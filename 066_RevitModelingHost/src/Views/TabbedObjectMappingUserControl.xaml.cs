@@ -178,6 +178,7 @@ namespace RevitModelingHost.Views
 
                     this.MainDataGrid.SelectedItem = item;
                     this.MainDataGrid.ScrollIntoView(item);
+                    this.MainDataGrid.UpdateLayout();
                     // The container exists only because the row was just scrolled into view and
                     // the layout was updated. With virtualization, a row off screen would give
                     // null.
