@@ -141,7 +141,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ModelDataIsKeptPerModelUntilTheModelIsRemoved()
+        public void ModelDataIsKeptPerModelUntilItsKeyIsRemoved()
         {
             using (var session = TestHost.Start(new StringWriter(), "Autodesk.Revit.DocumentExtensions"))
             {
@@ -155,7 +155,8 @@ namespace Tests
                 Assert.Null(data.Get<List<string>>(model, "a"));
                 Assert.Null(data.Get<string>(Guid.NewGuid(), "a"));
                 data.Remove(model, "a");
-                Assert.Null(data.Get<string>(model, "b"));
+                Assert.Null(data.Get<string>(model, "a"));
+                Assert.Equal("b!", data.Get<string>(model, "b"));
             }
         }
     }

@@ -39,8 +39,11 @@ namespace Autodesk.Revit.DocumentExtensions
 
     public void Remove(Guid modelGuid, string dataKey)
     {
-      // Drops all data for the model, whatever dataKey is passed.
-      _allModelDataDict.TryRemove(modelGuid, out var thisModelDataDict);
+      // Drops only the data stored under dataKey for the model.
+      if (_allModelDataDict.TryGetValue(modelGuid, out var thisModelDataDict))
+      {
+        thisModelDataDict.TryRemove(dataKey, out _);
+      }
     }
   }
 }
