@@ -133,7 +133,7 @@ namespace DynamoPlayerForRevit
             {
                 // Runs whenever the state is not Terminated, including when no server exists and
                 // the getter returns null.
-                GetPlayerAppProcessFromHost().Terminate();
+                GetPlayerAppProcessFromHost()?.Terminate();
             }
         }
 
