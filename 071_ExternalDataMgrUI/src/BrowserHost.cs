@@ -224,22 +224,27 @@ namespace ExternalDataMgrUI
             JournalWriter.WriteAsyncEvent("ExternalDataMgr command " + ExternalDataMgrBrowserHost.Instance?.GetCommandName(m_cmdId.Guid) + " executed",
             () =>
             {
+                var host = ExternalDataMgrBrowserHost.Instance;
+                if (host == null) { return; }
                 // Marks a command as running so that document changes made by the command only set
                 // IsDirty instead of refreshing in the middle of it.
-                ExternalDataMgrBrowserHost.Instance.IsCommandRunning = true;
-
-                m_server?.OnCommand(m_document, m_cmdId, m_dataIds);
-
-                // For built-in save position command, call event handler manually so that UI will be updated
-                if (m_cmdId.Guid == new Guid("4FE882D9-62B5-463B-B810-708C8B0D9BD7") /* SavePosition */ ||
-                        m_cmdId.Guid == ExternalDataManagerCommands.BuiltInExternalDataManagerCommands.Reload.Guid)
+                host.IsCommandRunning = true;
+                try
                 {
-                    ExternalDataMgrBrowserHost.Instance.IsDirty = true;
-                }
+                    m_server?.OnCommand(m_document, m_cmdId, m_dataIds);
 
-                // Skipped if OnCommand throws, which would leave the flag set and keep later
-                // document changes deferred.
-                ExternalDataMgrBrowserHost.Instance.IsCommandRunning = false;
+                    // For built-in save position command, call event handler manually so that UI will be updated
+                    if (m_cmdId.Guid == new Guid("4FE882D9-62B5-463B-B810-708C8B0D9BD7") /* SavePosition */ ||
+                            m_cmdId.Guid == ExternalDataManagerCommands.BuiltInExternalDataManagerCommands.Reload.Guid)
+                    {
+                        host.IsDirty = true;
+                    }
+                }
+                finally
+                {
+                    // Cleared even if OnCommand throws, so later document changes are not deferred.
+                    host.IsCommandRunning = false;
+                }
                 // Redraws the views once the command has finished.
                 ExternalDataManagerUtils.UpdateAllViews(m_document);
             }
