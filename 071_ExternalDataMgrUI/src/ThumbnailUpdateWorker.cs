@@ -58,8 +58,8 @@ namespace ExternalDataMgrUI
 
 
                         // Integer division truncates, so a very thin image can give a zero
-                        // dimension.
-                        var bmp = new Bitmap(image, (int)boundedWidth, (int)boundedHeight);
+                        // dimension; each is kept at one pixel at least.
+                        var bmp = new Bitmap(image, Math.Max(1, (int)boundedWidth), Math.Max(1, (int)boundedHeight));
                         var ms = new MemoryStream();
                         bmp.Save(ms, ImageFormat.Png);
                         var arr = ms.ToArray();
