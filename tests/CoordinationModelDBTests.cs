@@ -121,6 +121,13 @@ namespace Tests
             Assert.Equal(new[] { "0.svf", "0.pf", "objects_attrs.json.gz", "objects_vals.json.gz", "objects_avs.json.gz", "objects_offs.json.gz", "objects_ids.json.gz" },
                 resources.Select(r => r.LocalFileName));
             Assert.Equal("urn:base/out/a/objects_ids.json.gz", resources.Last().Urn);
+            // Without a resource entry there is no common folder: what was found keeps its path.
+            var graphicsOnly = JsonConvert.DeserializeObject<Manifest>(JsonConvert.SerializeObject(new
+            {
+                urn = "urn:base",
+                derivatives = new[] { new { outputType = "svf", children = new[] { new { role = "graphics", urn = "urn:base/out/a/0.svf" } } } },
+            }));
+            Assert.Equal(new[] { "/out/a/0.svf" }, DerivativeManifestsUtils.FindRelevantResources(graphicsOnly).Select(r => r.LocalFileName));
             Assert.Empty(DerivativeManifestsUtils.FindRelevantResources(null));
         }
 

@@ -65,6 +65,10 @@ namespace Autodesk.CoordinationModelDB.ForgeUtils
                             derivatives.AddRange(processResult);
                         }
                     }
+                    else
+                    {
+                        derivatives.AddRange(processResult);
+                    }
                 }
             }
 
