@@ -80,6 +80,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AlignWithNothingSelectedChangesNothing()
+        {
+            var output = new StringWriter();
+            using (var session = TestHost.Start(output, "AlignMultipleAnnotations"))
+            {
+                var model = TestHost.Model(View(1), Note(2, 1.0, 1.0, 1.0, 1.0));
+                model["activeView"] = 1;
+                session.Open(model);
+                Assert.Equal("executed", session.Run("ID_TEXTNOTE_LEFT_ALIGN"));
+                session.Save();
+            }
+            Assert.Contains("no changes", output.ToString());
+        }
+
+        [Fact]
         public void DistributeIsDisabledWithFewerThanThreeSelected()
         {
             using (var session = TestHost.Start(new StringWriter(), "AlignMultipleAnnotations"))

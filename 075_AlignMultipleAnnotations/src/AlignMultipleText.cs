@@ -217,6 +217,10 @@ namespace AlignMultipleAnnotations
 
             // Get references to elements from selected ids
             ICollection<ElementId> elementIds = uiDoc.Selection.GetElementIds();
+            if (elementIds.Count == 0)
+            {
+                return;
+            }
             Autodesk.Revit.DB.Document doc = uiDoc.Document;
 
             // Get transform to use when accessing the annotation crop region in the view
