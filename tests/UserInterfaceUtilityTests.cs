@@ -33,6 +33,13 @@ namespace Tests
             public string GetName() => "RenameWorker";
         }
 
+        private class FailingWorker : IExternalEventWorker
+        {
+            public void Execute(UIApplication app) => throw new InvalidOperationException("The worker failed.");
+
+            public string GetName() => "FailingWorker";
+        }
+
         private class Bindable : ObservableObject
         {
             private string m_name;
@@ -73,6 +80,31 @@ namespace Tests
                 ExternalEvent.RaisePending(session.UIApplication);
                 Assert.True(ExternalEventsManager.Instance.Execute(new RenameWorker()));
                 ExternalEvent.RaisePending(session.UIApplication);
+            }
+        }
+
+        [Fact]
+        public void AHandlerWhoseWorkerFailedTakesWorkAgain()
+        {
+            using (var session = TestHost.Start(new StringWriter()))
+            {
+                ExternalEventsManager.Instance.RegisterHandlers(false);
+                session.Open(TestHost.Model(JObject.FromObject(new { id = 1, @class = "View", category = "OST_Views", name = "Level 1" })));
+                var free = 0;
+                while (ExternalEventsManager.Instance.Execute(new RenameWorker()))
+                {
+                    free++;
+                }
+                ExternalEvent.RaisePending(session.UIApplication);
+                Assert.True(ExternalEventsManager.Instance.Execute(new FailingWorker()));
+                Assert.Throws<InvalidOperationException>(() => ExternalEvent.RaisePending(session.UIApplication));
+                var freeAfter = 0;
+                while (ExternalEventsManager.Instance.Execute(new RenameWorker()))
+                {
+                    freeAfter++;
+                }
+                ExternalEvent.RaisePending(session.UIApplication);
+                Assert.Equal(free, freeAfter);
             }
         }
 

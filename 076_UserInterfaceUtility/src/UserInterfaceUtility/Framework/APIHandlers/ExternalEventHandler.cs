@@ -63,8 +63,14 @@ namespace UserInterfaceUtility.Framework.APIHandlers
 
         public void Execute(UIApplication app)
         {
-            Worker.Execute(app);
-            Worker = null;
+            try
+            {
+                Worker.Execute(app);
+            }
+            finally
+            {
+                Worker = null;
+            }
         }
 
         public String GetName()
