@@ -298,7 +298,7 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI.Dialog
         IsModified = !(SelectedOrderByMode == InitialOrderByMode &&
                        (SelectedSheetSchema?.Id ?? ElementId.InvalidElementId) == _viewSheetSetEntity.SheetSchemaId &&
                        (SelectedViewSchema?.Id ?? ElementId.InvalidElementId) == _viewSheetSetEntity.ViewSchemaId &&
-                       SortedViews.Select(entity => entity.Id).SequenceEqual(_viewSheetSetEntity.ViewIds));
+                       SortedViews.Select(entity => entity.Id).SequenceEqual(_viewSheetSetEntity.ViewIds ?? Enumerable.Empty<ElementId>()));
       }
 
       private void UpdateSchemaComboBoxesVisibility()
