@@ -95,6 +95,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ARenamedSetHasChangesToSave()
+        {
+            var (_, _, model) = Open();
+            var plans = model.ViewSheetSets.OfType<ViewSheetSetEntity>().Single(s => s.Name == "Plans");
+            Assert.False(plans.IsModified);
+            plans.Name = "Plans and sheets";
+            Assert.True(plans.IsModified);
+        }
+
+        [Fact]
         public void ANameTakenByAnotherSetFailsTheSaveAndChangesNothing()
         {
             var (document, data, model) = Open();

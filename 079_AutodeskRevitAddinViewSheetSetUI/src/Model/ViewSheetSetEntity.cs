@@ -253,7 +253,7 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI.Model
                 // Re-reads the document set on every call, so each call rebuilds the id list.
                 var viewIds = ExtractViewIds(ViewSheetSet);
 
-                return (_name == ViewSheetSet.Name) &&
+                return (_name != ViewSheetSet.Name) ||
                          ((IsAutoSort) && (
                           ViewSchemaId != ViewSheetSet.ViewOrganizationId ||
                           SheetSchemaId != ViewSheetSet.SheetOrganizationId   ||
