@@ -247,6 +247,7 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI
             }
             catch (Autodesk.Revit.Exceptions.InvalidOperationException)
             {
+                return TransactionStatus.Error;
             }
             finally
             {
