@@ -308,6 +308,7 @@ namespace EnvironmentSwitcher.ViewModel
                     alertDialogViewModel.Message = Properties.Resources.ErrorMessage;
                     break;
             }
+            IsLoading = Visibility.Hidden;
             _dialogService.ShowDialog<DialogResults>(alertDialogViewModel, DialogType.Alert);
         }
 
