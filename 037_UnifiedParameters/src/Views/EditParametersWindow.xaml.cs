@@ -282,8 +282,8 @@ namespace UnifiedParameters.Views
                 return;
             }
 
-            // If launching the browser throws, Cancel is left unset and the exception is
-            // swallowed.
+            // If launching the browser throws, the exception is swallowed and the link is still
+            // not navigated.
             try
             {
                 // Open links in the User's default browser, rather than in Revit.
@@ -292,6 +292,7 @@ namespace UnifiedParameters.Views
             }
             catch (Exception)
             {
+                e.Cancel = true;
             }
         }
     }

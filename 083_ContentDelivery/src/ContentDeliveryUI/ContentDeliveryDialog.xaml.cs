@@ -253,6 +253,7 @@ namespace ContentDeliveryUI
             }
             catch (Exception)
             {
+                e.Cancel = true;
             }
         }
 
