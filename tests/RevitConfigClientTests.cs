@@ -62,5 +62,19 @@ namespace Tests
                 Assert.Equal(2, server.Requests);
             }
         }
+
+        [Fact]
+        public void ARegionWithoutStorageSettingsStillLoads()
+        {
+            var config = Config();
+            ((JObject)config["rcm"]["regions"][1]).Remove("s3");
+            using (Serve(config))
+            using (var session = TestHost.Start(new StringWriter(), Manifest))
+            {
+                Assert.Equal("{\"Scheme\":\"https\",\"Host\":\"model.eu.example\",\"Port\":-1,\"Path\":null}", session.Run(Provider + "GetServiceEndpointAsync:EMEA,model"));
+                Assert.Equal("\"\"", session.Run(Settings + "GetS3BucketNameAsync:EMEA"));
+                Assert.Equal("\"models-us\"", session.Run(Settings + "GetS3BucketNameAsync:US"));
+            }
+        }
     }
 }

@@ -391,7 +391,6 @@ namespace Autodesk.Revit.Config.Client
         /// <summary>
         /// Gets or Sets S3
         /// </summary>
-        [JsonRequired]
         public S3 S3 { get; }
     }
 

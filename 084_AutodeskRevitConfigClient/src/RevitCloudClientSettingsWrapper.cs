@@ -218,12 +218,12 @@ namespace Autodesk.Revit.Config.Client
         public async Task<string> GetS3BucketNameAsync(string geoRegionName)
         {
             var region = await GetRegionFromRevitConfigurationAsync(geoRegionName).ConfigureAwait(false);
-            if (region != null)
+            if (region?.S3 != null)
             {
                 return region.S3.BucketName;
             }
             mCsa.GetLogger()?.LogMessage("Fail to get s3 bucket name.");
-            // An empty string, not null, signals that the region was not found.
+            // An empty string, not null, signals that the region or its s3 section was not found.
             return string.Empty;
         }
 
@@ -231,7 +231,7 @@ namespace Autodesk.Revit.Config.Client
         public async Task<string> GetS3BucketRegionAsync(string geoRegionName)
         {
             var region = await GetRegionFromRevitConfigurationAsync(geoRegionName).ConfigureAwait(false);
-            if (region != null)
+            if (region?.S3 != null)
             {
                 return region.S3.Region;
             }
@@ -243,7 +243,7 @@ namespace Autodesk.Revit.Config.Client
         public async Task<string> GetS3StreamTemplateAsync(string geoRegionName)
         {
             var region = await GetRegionFromRevitConfigurationAsync(geoRegionName).ConfigureAwait(false);
-            if (region != null)
+            if (region?.S3 != null)
             {
                 return region.S3.StreamTemplate;
             }
