@@ -167,10 +167,10 @@ namespace Autodesk.Revit.Config.Client
 
         private static IAsyncPolicy<HttpResponseWrapper> GetCallTimeoutPolicy()
         {
-            return Policy.TimeoutAsync<HttpResponseWrapper>(10, Polly.Timeout.TimeoutStrategy.Optimistic,
+            return Policy.TimeoutAsync<HttpResponseWrapper>(10, Polly.Timeout.TimeoutStrategy.Pessimistic,
                 (context, timespan, task) =>
                 {
-                    // With the optimistic strategy the abandoned call may still be running; the
+                    // With the pessimistic strategy the abandoned call may still be running; the
                     // continuation observes it so that a later fault is not left unobserved.
                     return task?.ContinueWith(t => { });
                 }
