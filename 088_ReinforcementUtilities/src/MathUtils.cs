@@ -231,7 +231,7 @@ namespace ReinforcementUtilities
             XYZ pnt1After = plane.evaluate(pnt1Proj);
 
             // returns the new vector
-            return (pnt1After - pnt0After).Normalize();
+            return (pnt1After - pnt0After);
         }
 
         public static XYZ evaluate(this Plane plane, UV uv)
