@@ -59,7 +59,7 @@ namespace RebarSpliceUI.Dialog
             m_revitDocument = revitDocument;
             BarType = barType;
 
-            ElementId spliceTypeCategoryId = new ElementId(BuiltInCategory.OST_Coupler);
+            ElementId spliceTypeCategoryId = new ElementId(BuiltInCategory.OST_Splices);
             var splices = new FilteredElementCollector(revitDocument)
                 .OfCategoryId(spliceTypeCategoryId)
                 .ToElementIds()
