@@ -135,9 +135,9 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
     {
       // Saved so that onTabChanged runs only when the settings type actually changes.
       var prevSettingsType = CurrentSettings;
-      // Selection events bubble up from the nested conductor tab control; e.OriginalSource is used
-      // to read the index of the control that raised the event.
-      TabControl tabControl = e.OriginalSource as TabControl;
+      // Selection events bubble up from controls nested in the tab control; only those that the
+      // tab control raised itself (e.OriginalSource) change the settings type.
+      TabControl tabControl = e.OriginalSource == sender ? e.OriginalSource as TabControl : null;
       if (tabControl != null)
       {
         // The conductor subtype tabs are shown only on the first tab.
