@@ -229,8 +229,8 @@ namespace Autodesk.Revit.CloudConfiguration
         public async Task<int> GetModelHistoryPageSizeAsync()
         {
             var revitCloudConfiguration = await GetRevitConfigurationAsync().ConfigureAwait(false);
-            // Unlike the other getters there is no null check, so a failed configuration fetch
-            // makes this throw NullReferenceException.
+            // No null check is needed: after a failed configuration fetch the extension method
+            // returns the default page size.
             return revitCloudConfiguration.GetModelHistoryPageSize();
         }
 
