@@ -122,10 +122,10 @@ $@"   if(navigator.serviceWorker) {{
                     }
 
                     browser.Address = uriLoc;
-                    // In local-file mode the address set just above is replaced with an empty one.
+                    // In local-file mode the mapped local page address is kept.
                     if (useLocalFile)
                     {
-                        browser.Address = "";
+                        browser.Address = uriLoc;
                     }
                 }
             }
