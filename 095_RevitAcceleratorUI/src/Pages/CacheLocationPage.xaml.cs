@@ -1,6 +1,7 @@
 namespace RevitAccelerator.UI.Pages
 {
     using System;
+    using System.Runtime.InteropServices;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Threading;
@@ -32,14 +33,21 @@ namespace RevitAccelerator.UI.Pages
         }
 
         /// <summary>
-        /// The popup opens before the clipboard write; if SetText throws, the popup still shows and
-        /// the timer still closes it.
+        /// The popup opens only after the clipboard write succeeds, and the timer then closes it.
         /// </summary>
         private void CopyToClipboard_Click(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                Clipboard.SetText(FileNameTextBox.Text);
+            }
+            catch (ExternalException)
+            {
+                return;
+            }
+
             CopyConfirmPopup.IsOpen = true;
             _cacheLocationPathCopiedPopupTimer.Start();
-            Clipboard.SetText(FileNameTextBox.Text);
         }
 
         /// <summary>
