@@ -158,20 +158,22 @@ namespace MemberForcesUI
                     _mfEnd = rightMemberForces;
 
             }
-            else if (mfs.Count == 1 && rcs.Count == 1)
+            else if (mfs.Count == 1 && (rcs.Count == 1 || rcs.Count == 2))
             {
+                var ownRc = rcs.Count == 1 ? rcs[0] : (rcs.Where(x => x.Start == mfs[0].Start).FirstOrDefault() ?? rcs[0]);
+                var otherRc = rcs.Count == 1 ? rcs[0] : (rcs.Where(x => x.Start != mfs[0].Start).FirstOrDefault() ?? rcs[0]);
 
-                // With only one stored end, the other end is filled with zeros that carry the same
-                // release conditions. This way both totals receive a contribution from every
-                // member.
-                if (mfs[0].Start && rcs[0].Start)
+                // With only one stored end, the other end is filled with zeros that carry the other
+                // end's release conditions, or the same ones when only one is stored. This way both
+                // totals receive a contribution from every member.
+                if (mfs[0].Start && ownRc.Start)
                 {
                     if (_mfStart == null)
-                        _mfStart = new MemberForces(mfs[0], rcs[0]);
+                        _mfStart = new MemberForces(mfs[0], ownRc);
                     else
-                        _mfStart = _mfStart + new MemberForces(mfs[0], rcs[0]);
+                        _mfStart = _mfStart + new MemberForces(mfs[0], ownRc);
 
-                    MemberForces rightMemberForces = new MemberForces(false, new XYZ(0, 0, 0), new XYZ(0, 0, 0), rcs[0]);
+                    MemberForces rightMemberForces = new MemberForces(false, new XYZ(0, 0, 0), new XYZ(0, 0, 0), otherRc);
                     if (_mfEnd != null)
                         _mfEnd = _mfEnd + rightMemberForces;
                     else
@@ -181,11 +183,11 @@ namespace MemberForcesUI
                 else
                 {
                     if (_mfEnd == null)
-                        _mfEnd = new MemberForces(mfs[0], rcs[0]);
+                        _mfEnd = new MemberForces(mfs[0], ownRc);
                     else
-                        _mfEnd = _mfEnd + new MemberForces(mfs[0], rcs[0]);
+                        _mfEnd = _mfEnd + new MemberForces(mfs[0], ownRc);
 
-                    MemberForces rightMemberForces = new MemberForces(true, new XYZ(0, 0, 0), new XYZ(0, 0, 0), rcs[0]);
+                    MemberForces rightMemberForces = new MemberForces(true, new XYZ(0, 0, 0), new XYZ(0, 0, 0), otherRc);
                     if (_mfStart != null)
                         _mfStart = _mfStart + rightMemberForces;
                     else
@@ -221,8 +223,8 @@ namespace MemberForcesUI
 
                 else
                 {
-                    var leftRc = rcs.Where(x => !x.Start).FirstOrDefault();
-                    var rightRc = rcs.Where(x => x.Start).FirstOrDefault();
+                    var leftRc = rcs.Where(x => x.Start).FirstOrDefault();
+                    var rightRc = rcs.Where(x => !x.Start).FirstOrDefault();
                     if (_mfStart == null)
                         _mfStart = new MemberForces(mfs[1], leftRc);
                     else
