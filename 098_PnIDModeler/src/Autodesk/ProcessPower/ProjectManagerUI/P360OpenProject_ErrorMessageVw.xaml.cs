@@ -54,6 +54,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 // ButtonText is computed from ErrType, so its change is announced here because it
                 // has no setter of its own.
                 RaisePropertyChanged(nameof(ButtonText));
+                RaisePropertyChanged(nameof(C4RWarningVisibility));
             }
         } 
 
