@@ -98,7 +98,7 @@ namespace PnIDModeler
         {
             string strFilename = mappingFilePathTextbox.Text;
 
-            if (!IsTextValid(strFilename))
+            if (string.IsNullOrEmpty(strFilename) || string.Compare(Path.GetExtension(strFilename), ".xml", true) != 0)
             {
                 return;
             }
