@@ -1018,7 +1018,7 @@ namespace PnIDModeler.Models
                     }
 
                     endPartInfo = new PartInfoViewModel(key.LineId, connectedLineInBranch.EndParts.ElementAt(0), endPartTypeOfBranch,
-                    branchLineIndex, PartInfoViewModel.PartEndType.End, bUnFinished, false);
+                    branchLineIndex, PartInfoViewModel.PartEndType.End, false, bUnFinished);
                 }
                 else if (endPartTypeOfBranch == PartRowType.Reducer)
                 {
@@ -1078,7 +1078,7 @@ namespace PnIDModeler.Models
                                 //doesn't know, end part visible is not valid
                                 bUnFinished = true;
                             }
-                            else if (isWeldedConnected(connectedLineInBranch, tmp_line) || checkLoop(hostLine, tmp_line))
+                            else if (isWeldedConnected(nextLineInBranch, tmp_line) || checkLoop(hostLine, tmp_line))
                             {
                                 continue;
                             }
@@ -1764,6 +1764,14 @@ namespace PnIDModeler.Models
             return partInfoList;
         }
 
+        private bool isLineOnDrawing(PnIDKey drawingKey, string lineId)
+        {
+            if (drawingKey.DrawingId == null)
+                return true;
+            ObservableCollection<LineInfoViewModel> lineInfoList = this.getLineInfoList(new PnIDKey(drawingKey.ProjectId, drawingKey.DrawingId));
+            return lineInfoList != null && lineInfoList.Any(li => li.LineId == lineId);
+        }
+
         public ObservableCollection<PartInfoViewModel> getAllPartsByDrawing(PnIDKey key)
         {
             ObservableCollection<PartInfoViewModel> partInfoList = new ObservableCollection<PartInfoViewModel>();
@@ -1772,7 +1780,7 @@ namespace PnIDModeler.Models
             {
                 foreach (KeyValuePair<PnIDKey, ObservableCollection<PartInfoViewModel>> pair1 in this._inlinePartListCache)
                 {
-                    if (pair1.Key.ProjectId == cachekey.ProjectId && pair1.Key.DrawingId == cachekey.DrawingId)
+                    if (pair1.Key.ProjectId == cachekey.ProjectId && isLineOnDrawing(cachekey, pair1.Key.LineId))
                     {
                         foreach (PartInfoViewModel partInfoVM in pair1.Value)
                         {
@@ -1783,7 +1791,7 @@ namespace PnIDModeler.Models
                 }
                 foreach (KeyValuePair<PnIDKey, PartInfoViewModel> pair2 in this._startPartListCache)
                 {
-                    if (pair2.Key.ProjectId == cachekey.ProjectId && pair2.Key.DrawingId == cachekey.DrawingId)
+                    if (pair2.Key.ProjectId == cachekey.ProjectId && isLineOnDrawing(cachekey, pair2.Key.LineId))
                     {
                         if (pair2.Value != null)
                             partInfoList.Add(pair2.Value);
@@ -1791,7 +1799,7 @@ namespace PnIDModeler.Models
                 }
                 foreach (KeyValuePair<PnIDKey, PartInfoViewModel> pair3 in this._endPartListCache)
                 {
-                    if (pair3.Key.ProjectId == cachekey.ProjectId && pair3.Key.DrawingId == cachekey.DrawingId)
+                    if (pair3.Key.ProjectId == cachekey.ProjectId && isLineOnDrawing(cachekey, pair3.Key.LineId))
                     {
                         if (pair3.Value != null)
                             partInfoList.Add(pair3.Value);
