@@ -129,7 +129,7 @@ namespace PnIDModeler.ViewModels
                 {
                     var urn = this.DWGRow.Properties["Urn"] as string;
                     var bytes = System.Text.Encoding.UTF8.GetBytes(urn);
-                    urn = Convert.ToBase64String(bytes);
+                    urn = Uri.EscapeDataString(Convert.ToBase64String(bytes));
 
                     // Falls back to the GetAccessToken(true) call when the first one yields
                     // nothing.
