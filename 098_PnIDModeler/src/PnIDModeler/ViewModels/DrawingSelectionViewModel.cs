@@ -302,7 +302,7 @@ namespace PnIDModeler.ViewModels
 
                     if (orderedCollection.Count > 0)
                     {
-                        _LineCollection = new ListCollectionView(lineInfoViewModelCollection);
+                        _LineCollection = new ListCollectionView(orderedCollection);
                     }
                 }
                 return _LineCollection;
@@ -324,7 +324,7 @@ namespace PnIDModeler.ViewModels
                 // sort decide what is exported.
                 ListCollectionView LineCollectionListView = LineCollection as ListCollectionView;
                                       
-                for (int i = 0; i < LineCollectionListView.Count; ++i)
+                for (int i = 0; LineCollectionListView != null && i < LineCollectionListView.Count; ++i)
                 {                                  
                         lineInfoViewModelExporterCollection.Add(new LineInfoViewModelExporter(LineCollectionListView.GetItemAt(i) as LineInfoViewModel));                   
                 }
@@ -368,7 +368,7 @@ namespace PnIDModeler.ViewModels
                 // Exports through the view, so only items that pass its filter are included.
                 ListCollectionView DrawingCollectionListView = DrawingCollection as ListCollectionView;                
 
-                for (int i = 0; i < DrawingCollectionListView.Count; i++)
+                for (int i = 0; DrawingCollectionListView != null && i < DrawingCollectionListView.Count; i++)
                 {
                     drawingInfoViewModelCollection.Add(new DrawingInfoViewModelExporter
                         (DrawingCollectionListView.GetItemAt(i) as DrawingInfoViewModel));                    
@@ -386,7 +386,7 @@ namespace PnIDModeler.ViewModels
 
                 // Unlike DrawingCollectionExporter, this exports every drawing in the cached list
                 // without applying any view filter.
-                foreach (DrawingInfoViewModel drawingInfoViewModel in DrawingsList)
+                foreach (DrawingInfoViewModel drawingInfoViewModel in DrawingsList ?? new ObservableCollection<DrawingInfoViewModel>())
                 {
                     drawingInfoViewModelCollection.Add(new DrawingInfoViewModelExporter(drawingInfoViewModel));
                 }
