@@ -15,6 +15,9 @@ namespace PnIDModeler.Web
 
     public class GetDrawingsListRequest : P360Request
     {
+        // The request is made on the UI thread, so this is the dispatcher the view refreshes go to.
+        private readonly System.Windows.Threading.Dispatcher uiDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+
         public GetDrawingsListRequest(string region, string projectId, string projectNamespace)
         {
             this.Region = region;
@@ -142,11 +145,11 @@ namespace PnIDModeler.Web
 
                 newDrawings.Add(dwg);
                 // The view is refreshed after every row so that thumbnails appear as they arrive.
-                // This call is made from the background task, so CurrentDispatcher is that
-                // thread's dispatcher, not the UI one.
+                // This call is made from the background task, so the refresh is marshalled to
+                // the UI dispatcher that made the request.
                 if (updateView)
                 {
-                    System.Windows.Threading.Dispatcher.CurrentDispatcher.Invoke(() => {
+                    uiDispatcher.Invoke(() => {
                         var selectionViewModel = ClientApp.ModelerViewModel.CurrentPage as PnIDModeler.ViewModels.DrawingSelectionViewModel;
                         if (selectionViewModel != null)
                         {
