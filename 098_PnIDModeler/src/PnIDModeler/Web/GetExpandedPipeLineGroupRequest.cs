@@ -144,7 +144,7 @@ namespace PnIDModeler.Web
                                         .WithProperties(p => p.Properties)
                                         .FindEntriesAsync()).Result;
                 }
-                catch { }
+                catch { start_parts = new List<PnIdPart>(); }
 
                 line.InlineParts = new List<PnIdPart>(start_parts);
                 foreach (PnIdPart part in line.InlineParts)
