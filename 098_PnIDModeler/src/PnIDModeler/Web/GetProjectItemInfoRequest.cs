@@ -160,9 +160,10 @@ namespace PnIDModeler.Web
             }
             catch (Exception ex)
             {
-                // Any exception is caught here, and the method then returns null just as it does
-                // when nothing matches.
+                // Any exception is passed on to the caller, so an error is not taken for a lookup
+                // with no match.
                 string msg = ex.Message;
+                throw;
             }
 
             return null;
