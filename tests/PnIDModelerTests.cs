@@ -59,7 +59,7 @@ namespace Tests
         [Fact]
         public void TheDocumentsContextBuildsALineGroupsPartListFromTheCloudProject()
         {
-            using (Serve())
+            using (var server = Serve())
             using (var session = Start(new StringWriter()))
             {
                 Assert.IsType<RevitHostApp>(ClientApp.HostApp);
@@ -88,6 +88,10 @@ namespace Tests
                     Assert.Equal(new[] { "CW=Cooling Water", "PW=", "ST=Steam" }, context.AvailablePnIDServiceNames.Select(s => s.Key + "=" + s.Value));
                     // The cache leaves the drawing out of its key: the line group is the same on every drawing.
                     Assert.Same(context.getInlinePartList(key), context.getInlinePartList(new PnIDKey("prj-1", "2", line.LineId)));
+                    // Picklist values and line groups past the first page are read too.
+                    lock (server.Data)
+                        server.Data["pageSize"] = 1;
+                    Assert.Equal(new[] { "CW", "PW", "ST" }, ClientApp.GetServicesList().Keys);
                 }
                 finally
                 {

@@ -83,6 +83,23 @@ namespace PnIDModeler.Web
               .FindEntriesAsync(annotations);
           }).Result;
 
+          // Later pages of the picklist's values are read by following NextPageLink.
+          while (annotations.NextPageLink != null)
+          {
+            Uri nextPage = annotations.NextPageLink;
+            IEnumerable<Row> pageRows = Task.Run(() =>
+            {
+              return P360SimpleODataClient.CreateClient(Region)
+                .For<ProjectInfo>("Projects").Key(ProjectId)
+                .NavigateTo<DataSetInfo>(prj => (prj as ProjectInfo).DataSets).Key("PnID")
+                .NavigateTo<Table>(ds => ds.Tables).Key("PnPPicklistValues")
+                .NavigateTo<Row>(dsr => dsr.Rows).Filter(row2 => (int)row2.Properties["PicklistId"] == sericeId)
+                .WithProperties(p => p.Properties)
+                .FindEntriesAsync(nextPage, annotations);
+            }).Result;
+            specfKeyRow = specfKeyRow.Concat(pageRows).ToList();
+          }
+
           foreach (var row2 in specfKeyRow)
           {
             var key = row2.Properties["PicklistValue"];
@@ -111,7 +128,23 @@ namespace PnIDModeler.Web
           .FindEntriesAsync(annotations);
       }).Result;
 
-      // Only the first page of line groups is read here; NextPageLink is not followed.
+      // Later pages of line groups are read by following NextPageLink.
+      while (annotations.NextPageLink != null)
+      {
+        Uri nextPage = annotations.NextPageLink;
+        IEnumerable<Row> pageRows = Task.Run(() =>
+        {
+          return P360SimpleODataClient.CreateClient(Region)
+            .For<ProjectInfo>("Projects").Key(ProjectId)
+            .NavigateTo<DataSetInfo>(prj => (prj as ProjectInfo).DataSets).Key("PnID")
+            .NavigateTo<Table>(ds => ds.Tables).Key("PipeLineGroup")
+            .NavigateTo<Row>(dsr => dsr.Rows)
+            .WithProperties(p => p.Properties)
+            .FindEntriesAsync(nextPage, annotations);
+        }).Result;
+        pipeLineGroupRows = pipeLineGroupRows.Concat(pageRows).ToList();
+      }
+
       foreach (var row in pipeLineGroupRows)
       {
         if (row.Properties.ContainsKey("Service"))
