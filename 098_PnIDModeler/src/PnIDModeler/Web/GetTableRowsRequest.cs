@@ -58,8 +58,7 @@ namespace PnIDModeler.Web
       // == .../Projects('8')/DataSets('PnID')/Tables('<TableName>')/Rows
       ODataFeedAnnotations annotations = new ODataFeedAnnotations();
 
-      // Only the first page is read; NextPageLink is not followed, so a large table can come back
-      // partial.
+      // The first page is read here; further pages are read below by following NextPageLink.
       IEnumerable<Row> rows = Task.Run(() =>
       {
         return P360SimpleODataClient.CreateClient(Region)
@@ -74,6 +73,21 @@ namespace PnIDModeler.Web
       // Copying into a list enumerates the result once, so the response holds materialised rows.
       List<Row> tableRowsList = new List<Row>();
       tableRowsList.AddRange(rows);
+      while (annotations.NextPageLink != null)
+      {
+        System.Uri nextPageLink = annotations.NextPageLink;
+        IEnumerable<Row> nextRows = Task.Run(() =>
+        {
+          return P360SimpleODataClient.CreateClient(Region)
+            .For<ProjectInfo>("Projects").Key(ProjectId)
+            .NavigateTo<DataSetInfo>(prj => prj.DataSets).Key("PnID")
+            .NavigateTo<Table>(ds => ds.Tables).Key(TableName)
+            .NavigateTo<Row>(dsr => dsr.Rows)
+            .WithProperties(p => p.Properties)
+            .FindEntriesAsync(nextPageLink, annotations);
+        }).Result;
+        tableRowsList.AddRange(nextRows);
+      }
       return new GetTableRowsResponse { TableRowsList = tableRowsList };
     }
   }
