@@ -100,26 +100,26 @@ public class APIVector3d
     /// </summary>
     public void op_Multiply(ref APIVector3d a, APIUnitVector3d v)
     {
-        var x2 = v.y;
-        var y2 = x;
-        var x3 = v.x;
-        var y3 = y;
-        var z2 = z;
-        var z3 = v.z;
-        var vec = new APIVector3d(z3 * y3 - z2 * x2, z2 * x3 - z3 * y2, y2 * x2 - y3 * x3);
+        var vy = v.y;
+        var tx = x;
+        var vx = v.x;
+        var ty = y;
+        var tz = z;
+        var vz = v.z;
+        var vec = new APIVector3d(vz * ty - tz * vy, tz * vx - vz * tx, tx * vy - ty * vx);
 
         a = new APIVector3d(vec);
     }
 
     public void op_Multiply(ref APIVector3d a, APIVector3d v)
     {
-        var x2 = v.y;
-        var y2 = x;
-        var x3 = v.x;
-        var y3 = y;
-        var z2 = z;
-        var z3 = v.z;
-        a = new APIVector3d(z3 * y3 - z2 * x2, z2 * x3 - z3 * y2, y2 * x2 - y3 * x3);
+        var vy = v.y;
+        var tx = x;
+        var vx = v.x;
+        var ty = y;
+        var tz = z;
+        var vz = v.z;
+        a = new APIVector3d(vz * ty - tz * vy, tz * vx - vz * tx, tx * vy - ty * vx);
     }
 
     public void op_Division(ref APIVector3d a, double scalar)
@@ -154,12 +154,12 @@ public class APIVector3d
     /// </summary>
     public APIVector3d normalize()
     {
-        var v2 = length();
-        if (v2 > APIWSMConstants.APIWSM_MACHINE_TOL)
+        var len = length();
+        if (len > APIWSMConstants.APIWSM_MACHINE_TOL)
         {
-            x /= v2;
-            y /= v2;
-            z /= v2;
+            x /= len;
+            y /= len;
+            z /= len;
         }
         else
         {
@@ -169,9 +169,9 @@ public class APIVector3d
     }
     public void getNormalized(ref APIVector3d a)
     {
-        var v2 = length();
-        a = v2 > APIWSMConstants.APIWSM_MACHINE_TOL
-            ? new APIVector3d(x / v2, y / v2, z / v2)
+        var len = length();
+        a = len > APIWSMConstants.APIWSM_MACHINE_TOL
+            ? new APIVector3d(x / len, y / len, z / len)
             : new APIVector3d(0d, 0d, 0d);
     }
     public double dist(APIVector3d v)
@@ -179,25 +179,25 @@ public class APIVector3d
         // The subtraction replaces vec with a new instance, so starting it as null is harmless.
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.length();
+        var len = vec.length();
         GC.KeepAlive(this);
-        return v2;
+        return len;
     }
     public double distSqrd(APIVector3d v)
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthSqrd();
+        var lenSqrd = vec.lengthSqrd();
         GC.KeepAlive(this);
-        return v2;
+        return lenSqrd;
     }
     public double distRect(APIVector3d v)
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthRect();
+        var lenRect = vec.lengthRect();
         GC.KeepAlive(this);
-        return v2;
+        return lenRect;
     }
     /// <summary>
     /// epsSqrd is a squared tolerance, because it is compared with the squared distance.
@@ -206,61 +206,61 @@ public class APIVector3d
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthSqrd();
+        var lenSqrd = vec.lengthSqrd();
         GC.KeepAlive(this);
-        return v2 <= epsSqrd;
+        return lenSqrd <= epsSqrd;
     }
     public bool isAlmostEqual(APIVector3d v)
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthSqrd();
+        var lenSqrd = vec.lengthSqrd();
         GC.KeepAlive(this);
         // This fixed threshold is squared, so it allows a distance of about 0.00316.
-        return v2 <= 1.0E-05;
+        return lenSqrd <= 1.0E-05;
     }
     public bool isEqualRect(APIVector3d v, double epsRect)
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthRect();
+        var lenRect = vec.lengthRect();
         GC.KeepAlive(this);
-        return v2 <= epsRect;
+        return lenRect <= epsRect;
     }
     /// <summary>
     /// Returns an angle in [0, pi] radians. Returns 0 when either vector has zero length. The dot
     /// product is clamped near ±1 so Acos always gets an argument in range.
     /// </summary>
-    public double angle(APIVector3d A_0)
+    public double angle(APIVector3d v)
     {
         APIVector3d vec = null;
         APIVector3d vec2 = null;
         getNormalized(ref vec);
-        A_0.getNormalized(ref vec2);
+        v.getNormalized(ref vec2);
         if (vec.lengthSqrd() <= 1E-24 || vec2.lengthSqrd() <= 1E-24)
         {
             return 0d;
         }
-        var num = vec.op_Modulus(vec2);
+        var dot = vec.op_Modulus(vec2);
         // Rounding can push the dot product of unit vectors slightly beyond ±1, where Acos returns
         // NaN.
-        if (num <= -0.9999999999)
+        if (dot <= -0.9999999999)
         {
             return 3.1415926535897931d;
         }
-        return num >= 0.9999999999 ? 0d : Math.Acos(num);
+        return dot >= 0.9999999999 ? 0d : Math.Acos(dot);
     }
     /// <summary>
     /// Both vectors must already be unit length; no normalization is done here.
     /// </summary>
-    public double angleBetweenNormalized(APIVector3d A_0)
+    public double angleBetweenNormalized(APIVector3d v)
     {
-        var num = A_0.y * y + A_0.x * x + A_0.z * z;
-        if (num <= -0.9999999999)
+        var dot = v.y * y + v.x * x + v.z * z;
+        if (dot <= -0.9999999999)
         {
             return 3.1415926535897931d;
         }
-        return num >= 0.9999999999 ? 0d : Math.Acos(num);
+        return dot >= 0.9999999999 ? 0d : Math.Acos(dot);
     }
     public void op_AdditionAssignment(APIVector3d v)
     {
@@ -278,18 +278,18 @@ public class APIVector3d
     /// Multiplies by the upper-left 3×3 part of the matrix only, so any translation is ignored.
     /// This is correct for direction vectors.
     /// </summary>
-    public void op_MultiplicationAssignment(APITransf3d A_0)
+    public void op_MultiplicationAssignment(APITransf3d transform)
     {
         var vec = default(APIVector3d);
-        var num = A_0.op_FunctionCall(2UL, 0UL) * x;
-        var num2 = A_0.op_FunctionCall(2UL, 1UL) * y;
-        var num3 = A_0.op_FunctionCall(1UL, 0UL) * x;
-        var num4 = A_0.op_FunctionCall(1UL, 1UL) * y;
-        var num5 = A_0.op_FunctionCall(0UL, 0UL) * x;
-        var num6 = A_0.op_FunctionCall(0UL, 1UL) * y;
-        vec = new APIVector3d(num5 + num6 + A_0.op_FunctionCall(0UL, 2UL) * z, num3 + num4 +
-                A_0.op_FunctionCall(1UL, 2UL) * z, num + num2 +
-                A_0.op_FunctionCall(2UL, 2UL) * z);
+        var m20x = transform.op_FunctionCall(2UL, 0UL) * x;
+        var m21y = transform.op_FunctionCall(2UL, 1UL) * y;
+        var m10x = transform.op_FunctionCall(1UL, 0UL) * x;
+        var m11y = transform.op_FunctionCall(1UL, 1UL) * y;
+        var m00x = transform.op_FunctionCall(0UL, 0UL) * x;
+        var m01y = transform.op_FunctionCall(0UL, 1UL) * y;
+        vec = new APIVector3d(m00x + m01y + transform.op_FunctionCall(0UL, 2UL) * z, m10x + m11y +
+                transform.op_FunctionCall(1UL, 2UL) * z, m20x + m21y +
+                transform.op_FunctionCall(2UL, 2UL) * z);
         op_Assign(vec);
     }
     public void op_MultiplicationAssignment(double scalar)
@@ -338,29 +338,29 @@ public class APIVector3d
     /// Parallel or antiparallel: after normalizing, the two unit vectors match, or they cancel out
     /// when added. A zero vector is never parallel to anything.
     /// </summary>
-    public bool isParallel(APIVector3d __unnamed000, double epsNorSqrd)
+    public bool isParallel(APIVector3d v, double epsNorSqrd)
     {
         APIVector3d vec = null;
         APIVector3d vec2 = null;
         getNormalized(ref vec);
-        __unnamed000.getNormalized(ref vec2);
+        v.getNormalized(ref vec2);
         if (!vec.isExactNull() && !vec2.isExactNull())
         {
             var vec3 = default(APIVector3d);
             vec.op_Subtraction(ref vec3, vec2);
-            int num;
+            int parallel;
             if (vec3.lengthSqrd() <= epsNorSqrd)
             {
-                num = 1;
+                parallel = 1;
             }
             else
             {
                 var vec4 = default(APIVector3d);
                 vec.op_Addition(ref vec4, vec2);
-                num = vec4.lengthSqrd() <= epsNorSqrd ? 1 : 0;
+                parallel = vec4.lengthSqrd() <= epsNorSqrd ? 1 : 0;
             }
             GC.KeepAlive(this);
-            return num != 0;
+            return parallel != 0;
         }
         return false;
     }
@@ -368,25 +368,25 @@ public class APIVector3d
     /// Same test as isParallel, but without normalizing first; both vectors must already be unit
     /// length.
     /// </summary>
-    public bool isParallelNorm(APIVector3d __unnamed000, double epsNorSqrd)
+    public bool isParallelNorm(APIVector3d v, double epsNorSqrd)
     {
-        if (!isExactNull() && !__unnamed000.isExactNull())
+        if (!isExactNull() && !v.isExactNull())
         {
             var vec = default(APIVector3d);
-            op_Subtraction(ref vec, __unnamed000);
-            int num;
+            op_Subtraction(ref vec, v);
+            int parallel;
             if (vec.lengthSqrd() <= epsNorSqrd)
             {
-                num = 1;
+                parallel = 1;
             }
             else
             {
                 var vec2 = default(APIVector3d);
-                op_Addition(ref vec2, __unnamed000);
-                num = vec2.lengthSqrd() <= epsNorSqrd ? 1 : 0;
+                op_Addition(ref vec2, v);
+                parallel = vec2.lengthSqrd() <= epsNorSqrd ? 1 : 0;
             }
             GC.KeepAlive(this);
-            return num != 0;
+            return parallel != 0;
         }
         return false;
     }
@@ -394,28 +394,28 @@ public class APIVector3d
     /// epsNor bounds |cos| of the angle and is not squared. A zero vector is never perpendicular to
     /// anything.
     /// </summary>
-    public bool isPerpend(APIUnitVector3d __unnamed000, double epsNor)
+    public bool isPerpend(APIUnitVector3d v, double epsNor)
     {
         var vec = new APIUnitVector3d(this, true);
-        if (!vec.isExactNull() && !__unnamed000.isExactNull())
+        if (!vec.isExactNull() && !v.isExactNull())
         {
-            int num = Math.Abs(vec.op_Modulus(__unnamed000)) < epsNor ? 1 : 0;
+            int perpendicular = Math.Abs(vec.op_Modulus(v)) < epsNor ? 1 : 0;
             GC.KeepAlive(this);
-            return num != 0;
+            return perpendicular != 0;
         }
         return false;
     }
-    public bool isPerpend(APIVector3d __unnamed000, double epsNor)
+    public bool isPerpend(APIVector3d v, double epsNor)
     {
         APIVector3d vec = null;
         APIVector3d vec2 = null;
         getNormalized(ref vec);
-        __unnamed000.getNormalized(ref vec2);
+        v.getNormalized(ref vec2);
         if (!vec.isExactNull() && !vec2.isExactNull())
         {
-            int num = Math.Abs(vec.op_Modulus(vec2)) < epsNor ? 1 : 0;
+            int perpendicular = Math.Abs(vec.op_Modulus(vec2)) < epsNor ? 1 : 0;
             GC.KeepAlive(this);
-            return num != 0;
+            return perpendicular != 0;
         }
         return false;
     }
@@ -429,17 +429,17 @@ public class APIVector3d
     /// </summary>
     public int dominantDirection()
     {
-        var v = Math.Abs(x);
-        var v2 = Math.Abs(y);
-        if (v < v2)
+        var absX = Math.Abs(x);
+        var absY = Math.Abs(y);
+        if (absX < absY)
         {
-            if (v2 < Math.Abs(z))
+            if (absY < Math.Abs(z))
             {
                 return 2;
             }
             return 1;
         }
-        if (v < Math.Abs(z))
+        if (absX < Math.Abs(z))
         {
             return 2;
         }
