@@ -85,24 +85,24 @@ public class APIUnitVector3d
 
     public void op_Multiply(ref APIVector3d a, APIVector3d v)
     {
-        var x2 = v.y;
-        var y2 = x;
-        var x3 = v.x;
-        var y3 = y;
-        var z2 = z;
-        var z3 = v.z;
-        a = new APIVector3d(z3 * y3 - z2 * x2, z2 * x3 - z3 * y2, y2 * x2 - y3 * x3);
+        var vy = v.y;
+        var tx = x;
+        var vx = v.x;
+        var ty = y;
+        var tz = z;
+        var vz = v.z;
+        a = new APIVector3d(vz * ty - tz * vy, tz * vx - vz * tx, tx * vy - ty * vx);
     }
 
     public void op_Multiply(ref APIVector3d a, APIUnitVector3d v)
     {
-        var x2 = v.y;
-        var y2 = x;
-        var x3 = v.x;
-        var y3 = y;
-        var z2 = z;
-        var z3 = v.z;
-        a = new APIVector3d(z3 * y3 - z2 * x2, z2 * x3 - z3 * y2, y2 * x2 - y3 * x3);
+        var vy = v.y;
+        var tx = x;
+        var vx = v.x;
+        var ty = y;
+        var tz = z;
+        var vz = v.z;
+        a = new APIVector3d(vz * ty - tz * vy, tz * vx - vz * tx, tx * vy - ty * vx);
     }
 
     public void op_Division(ref APIVector3d a, double scalar)
@@ -114,54 +114,54 @@ public class APIUnitVector3d
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.length();
+        var len = vec.length();
         GC.KeepAlive(this);
-        return v2;
+        return len;
     }
     public double distSqrd(APIUnitVector3d v)
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthSqrd();
+        var lenSqrd = vec.lengthSqrd();
         GC.KeepAlive(this);
-        return v2;
+        return lenSqrd;
     }
     public double distRect(APIUnitVector3d v)
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthRect();
+        var lenRect = vec.lengthRect();
         GC.KeepAlive(this);
-        return v2;
+        return lenRect;
     }
     public bool isEqual(APIUnitVector3d v, double epsSqrd)
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthSqrd();
+        var lenSqrd = vec.lengthSqrd();
         GC.KeepAlive(this);
-        return v2 <= epsSqrd;
+        return lenSqrd <= epsSqrd;
     }
     public bool isEqualRect(APIUnitVector3d v, double epsRect)
     {
         var vec = default(APIVector3d);
         op_Subtraction(ref vec, v);
-        var v2 = vec.lengthRect();
+        var lenRect = vec.lengthRect();
         GC.KeepAlive(this);
-        return v2 <= epsRect;
+        return lenRect <= epsRect;
     }
     /// <summary>
     /// Both vectors must be unit length; the result is in [0, pi], with the dot product clamped
     /// near ±1 to keep Acos from returning NaN.
     /// </summary>
-    public double angle(APIUnitVector3d A_0)
+    public double angle(APIUnitVector3d v)
     {
-        var num = A_0.y * y + A_0.x * x + A_0.z * z;
-        if (num <= -0.9999999999)
+        var dot = v.y * y + v.x * x + v.z * z;
+        if (dot <= -0.9999999999)
         {
             return 3.1415926535897931d;
         }
-        return num >= 0.9999999999 ? 0d : Math.Acos(num);
+        return dot >= 0.9999999999 ? 0d : Math.Acos(dot);
     }
     /// <summary>
     /// The helper axis is Y when this vector is near Z, otherwise Z, so the cross product does not
@@ -188,59 +188,59 @@ public class APIUnitVector3d
     /// Rotates with the 3×3 part of the matrix and then normalizes again, so scaling in the matrix
     /// does not change the unit length.
     /// </summary>
-    public void op_MultiplicationAssignment(APITransf3d A_0)
+    public void op_MultiplicationAssignment(APITransf3d transform)
     {
         var vec = default(APIUnitVector3d);
-        var num = A_0.op_FunctionCall(2UL, 0UL) * x;
-        var num2 = A_0.op_FunctionCall(2UL, 1UL) * y;
-        var num3 = A_0.op_FunctionCall(1UL, 0UL) * x;
-        var num4 = A_0.op_FunctionCall(1UL, 1UL) * y;
-        var num5 = A_0.op_FunctionCall(0UL, 0UL) * x;
-        var num6 = A_0.op_FunctionCall(0UL, 1UL) * y;
-        vec = new APIUnitVector3d(num5 + num6 + A_0.op_FunctionCall(0UL, 2UL) * z, num3 + num4 +
-                A_0.op_FunctionCall(1UL, 2UL) * z, num + num2 +
-                A_0.op_FunctionCall(2UL, 2UL) * z, true);
+        var m20x = transform.op_FunctionCall(2UL, 0UL) * x;
+        var m21y = transform.op_FunctionCall(2UL, 1UL) * y;
+        var m10x = transform.op_FunctionCall(1UL, 0UL) * x;
+        var m11y = transform.op_FunctionCall(1UL, 1UL) * y;
+        var m00x = transform.op_FunctionCall(0UL, 0UL) * x;
+        var m01y = transform.op_FunctionCall(0UL, 1UL) * y;
+        vec = new APIUnitVector3d(m00x + m01y + transform.op_FunctionCall(0UL, 2UL) * z, m10x + m11y +
+                transform.op_FunctionCall(1UL, 2UL) * z, m20x + m21y +
+                transform.op_FunctionCall(2UL, 2UL) * z, true);
         op_Assign(vec);
     }
-    public bool isParallel(APIVector3d __unnamed000, double epsNorSqrd)
+    public bool isParallel(APIVector3d v, double epsNorSqrd)
     {
         // Within an instance method this can never be null, so only the exact-zero check does
         // anything.
         if (this != null && !isExactNull())
         {
-            return new APIVector3d(this).isParallel(__unnamed000, epsNorSqrd);
+            return new APIVector3d(this).isParallel(v, epsNorSqrd);
         }
         return false;
     }
-    public bool isParallel(APIUnitVector3d __unnamed000, double epsNorSqrd)
+    public bool isParallel(APIUnitVector3d v, double epsNorSqrd)
     {
-        if (!isExactNull() && !__unnamed000.isExactNull())
+        if (!isExactNull() && !v.isExactNull())
         {
             var vec = default(APIVector3d);
-            op_Subtraction(ref vec, __unnamed000);
-            int num;
+            op_Subtraction(ref vec, v);
+            int parallel;
             if (vec.lengthSqrd() <= epsNorSqrd)
             {
-                num = 1;
+                parallel = 1;
             }
             else
             {
                 var vec2 = default(APIVector3d);
-                op_Addition(ref vec2, __unnamed000);
-                num = vec2.lengthSqrd() <= epsNorSqrd ? 1 : 0;
+                op_Addition(ref vec2, v);
+                parallel = vec2.lengthSqrd() <= epsNorSqrd ? 1 : 0;
             }
             GC.KeepAlive(this);
-            return num != 0;
+            return parallel != 0;
         }
         return false;
     }
-    public bool isPerpend(APIUnitVector3d __unnamed000, double epsNor)
+    public bool isPerpend(APIUnitVector3d v, double epsNor)
     {
-        if (!isExactNull() && !__unnamed000.isExactNull())
+        if (!isExactNull() && !v.isExactNull())
         {
-            int num = Math.Abs(op_Modulus(__unnamed000)) < epsNor ? 1 : 0;
+            int perpendicular = Math.Abs(op_Modulus(v)) < epsNor ? 1 : 0;
             GC.KeepAlive(this);
-            return num != 0;
+            return perpendicular != 0;
         }
         return false;
     }
@@ -250,17 +250,17 @@ public class APIUnitVector3d
     }
     public int dominantDirection()
     {
-        var v = Math.Abs(x);
-        var v2 = Math.Abs(y);
-        if (v < v2)
+        var absX = Math.Abs(x);
+        var absY = Math.Abs(y);
+        if (absX < absY)
         {
-            if (v2 < Math.Abs(z))
+            if (absY < Math.Abs(z))
             {
                 return 2;
             }
             return 1;
         }
-        if (v < Math.Abs(z))
+        if (absX < Math.Abs(z))
         {
             return 2;
         }
@@ -279,25 +279,25 @@ public class APIUnitVector3d
         z = zz;
         if (bVerifyLength)
         {
-            var num = xx * xx + yy * yy + zz * zz;
+            var len = xx * xx + yy * yy + zz * zz;
             // Comparing the squared length avoids a square root for near-zero input. 1e-24 is the
             // square of the machine tolerance.
-            if (num > 1E-24)
+            if (len > 1E-24)
             {
-                num = Math.Sqrt(num);
-                if (Math.Abs(xx) >= num)
+                len = Math.Sqrt(len);
+                if (Math.Abs(xx) >= len)
                 {
                     x = Module1._dsign(xx) != 0 ? -1d : 1d;
                     z = 0;
                     y = 0;
                 }
-                else if (Math.Abs(yy) >= num)
+                else if (Math.Abs(yy) >= len)
                 {
                     y = Module1._dsign(yy) != 0 ? -1d : 1d;
                     z = 0;
                     x = 0;
                 }
-                else if (Math.Abs(zz) >= num)
+                else if (Math.Abs(zz) >= len)
                 {
                     z = Module1._dsign(zz) != 0 ? -1d : 1d;
                     y = 0;
@@ -305,9 +305,9 @@ public class APIUnitVector3d
                 }
                 else
                 {
-                    x = xx / num;
-                    y = yy / num;
-                    z = zz / num;
+                    x = xx / len;
+                    y = yy / len;
+                    z = zz / len;
                 }
             }
             else
