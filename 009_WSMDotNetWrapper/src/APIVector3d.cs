@@ -246,7 +246,7 @@ public class APIVector3d
         // NaN.
         if (dot <= -0.9999999999)
         {
-            return 3.1415926535897931d;
+            return Math.PI;
         }
         return dot >= 0.9999999999 ? 0d : Math.Acos(dot);
     }
@@ -258,7 +258,7 @@ public class APIVector3d
         var dot = v.y * y + v.x * x + v.z * z;
         if (dot <= -0.9999999999)
         {
-            return 3.1415926535897931d;
+            return Math.PI;
         }
         return dot >= 0.9999999999 ? 0d : Math.Acos(dot);
     }
