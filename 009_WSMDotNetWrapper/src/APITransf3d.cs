@@ -41,10 +41,10 @@ namespace WSMDotNetWrapper
             {
                 for (ulong column = 0uL; column < 4; column++)
                 {
-                    double valuePtr = Module1.vaPtr(another.wsmTransf3d, row, column);
+                    double value = Module1.vaPtr(another.wsmTransf3d, row, column);
                     // This keeps another reachable while its raw pointer is still in use.
                     GC.KeepAlive(another);
-                    Module1.zsPtr(wsmTransf3d, row, column, valuePtr);
+                    Module1.zsPtr(wsmTransf3d, row, column, value);
                 }
             }
 
@@ -87,22 +87,21 @@ namespace WSMDotNetWrapper
         /// column 3 of rows 0 to 2 holds the translation.
         /// </summary>
         [SpecialName]
-        public unsafe double op_FunctionCall(ulong i1, ulong i2)
+        public unsafe double op_FunctionCall(ulong row, ulong column)
         {
-            double result = Module1.vaPtr(wsmTransf3d, i1, i2);
+            double result = Module1.vaPtr(wsmTransf3d, row, column);
             GC.KeepAlive(this);
             return result;
         }
 
         public APITransf3d multiply(APITransf3d t)
         {
-            APITransf3d result = op_Multiply(t);
-            return result;
+            return op_Multiply(t);
         }
 
-        public unsafe void setValue(ulong i1, ulong i2, double newValue)
+        public unsafe void setValue(ulong row, ulong column, double newValue)
         {
-            Module1.zsPtr(wsmTransf3d, i1, i2, newValue);
+            Module1.zsPtr(wsmTransf3d, row, column, newValue);
             GC.KeepAlive(this);
         }
 
