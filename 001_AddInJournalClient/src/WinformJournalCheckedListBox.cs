@@ -53,11 +53,11 @@ namespace AddInJournalClient
             // Convert.ToInt32 throws on a non-numeric index, and an index outside Items throws.
             int i = Convert.ToInt32(index);
             CheckedListBox checkedListBox = Get<CheckedListBox>();
-            string text1 = checkedListBox.GetItemText(checkedListBox.Items[i]);
-            if (text1.Equals(text))
+            string itemText = checkedListBox.GetItemText(checkedListBox.Items[i]);
+            if (itemText.Equals(text))
                 checkedListBox.SelectedIndex = i;
             else
-                JournalWriter.WriteFatalError("Text of selection not match [{0}] != [{1}]", text1, text);
+                JournalWriter.WriteFatalError("Text of selection not match [{0}] != [{1}]", itemText, text);
         }
 
         /// <summary>
@@ -69,11 +69,11 @@ namespace AddInJournalClient
             CheckState newState = (CheckState)Enum.Parse(typeof(CheckState), state);
             int i = int.Parse(index);
             CheckedListBox checkedListBox = Get<CheckedListBox>();
-            string text1 = checkedListBox.GetItemText(checkedListBox.Items[i]);
-            if (text1.Equals(text))
+            string itemText = checkedListBox.GetItemText(checkedListBox.Items[i]);
+            if (itemText.Equals(text))
                 checkedListBox.SetItemCheckState(i, newState);
             else
-                JournalWriter.WriteFatalError("Text of Checked Item not match [{0}] != [{1}]", text1, text);
+                JournalWriter.WriteFatalError("Text of Checked Item not match [{0}] != [{1}]", itemText, text);
         }
     }
 }

@@ -44,11 +44,11 @@ namespace AddInJournalClient
                 comboBox.SelectedIndex = -1;
                 return;
             }
-            string text1 = comboBox.GetItemText(comboBox.Items[i]);
-            if (text1.Equals(text))
+            string itemText = comboBox.GetItemText(comboBox.Items[i]);
+            if (itemText.Equals(text))
                 comboBox.SelectedIndex = i;
             else
-                JournalWriter.WriteFatalError("Text of Selection not match [{0}] != [{1}]", text1, text);
+                JournalWriter.WriteFatalError("Text of Selection not match [{0}] != [{1}]", itemText, text);
         }
         #endregion "For Playback Only"
 
