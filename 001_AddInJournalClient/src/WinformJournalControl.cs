@@ -104,7 +104,7 @@ namespace AddInJournalClient
         /// <typeparam name="T">The specified winform control type</typeparam>
         public T Get<T>() where T : Control
         {
-            return (T)(object)WinformControl;
+            return (T)WinformControl;
         }
 
         public bool IsControlFocused(bool includeChildren = true)
