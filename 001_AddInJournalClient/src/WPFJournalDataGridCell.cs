@@ -67,8 +67,7 @@ namespace AddInJournalClient
                 dataGrid.CurrentCell = new DataGridCellInfo(cell);
                 if (!dataGrid.SelectedCells.Contains(dataGrid.CurrentCell))
                     dataGrid.SelectedCells.Add(dataGrid.CurrentCell);
-                bool bol = dataGrid.BeginEdit();
-                if (bol)
+                if (dataGrid.BeginEdit())
                 {
                     TextBox box = cell.Content as TextBox;
                     if (box != null)

@@ -133,8 +133,7 @@ namespace AddInJournalClient
         {
             // Reads the grid's private "_toolStrip" field; this depends on the framework's
             // internal field name.
-            ToolStrip parent = (ToolStrip)ReflectionUtil.GetProperty<PropertyGrid>(this.WinformControl, "_toolStrip");
-            return parent;
+            return (ToolStrip)ReflectionUtil.GetProperty<PropertyGrid>(this.WinformControl, "_toolStrip");
         }
 
         /// <summary>

@@ -187,8 +187,7 @@ namespace AddInJournalClient
                     {
                         JournalWriter.WriteFYI("Get a control with mismatched type:" + controlClass);
                     }
-                    Control resultControl = targetControl;
-                    return resultControl;
+                    return targetControl;
                 }
                 else
                 {
