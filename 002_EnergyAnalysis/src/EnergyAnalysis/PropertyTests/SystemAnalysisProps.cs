@@ -209,12 +209,12 @@ namespace EnergyAnalysis.PropertyTests
                         diff.Add($"mismatched type at {dbgPath}, {l}!= {r}");
                     }
                     else if (l.Type == JTokenType.Float 
-                        && l  as JValue is var long_left && long_left is not null
-                        && r as JValue is var long_right && long_right is not null)
+                        && l  as JValue is var leftValue && leftValue is not null
+                        && r as JValue is var rightValue && rightValue is not null)
                     {
                         // Floats pass unless they differ by more than 90 percent of the left value
                         // plus 3; for example, left 10 allows a difference up to 12.
-                        if (Math.Abs((Double)long_left.Value - (Double)long_right.Value) > Math.Abs(.9 * (Double)long_left.Value) + 3.0)
+                        if (Math.Abs((Double)leftValue.Value - (Double)rightValue.Value) > Math.Abs(.9 * (Double)leftValue.Value) + 3.0)
                         {
                             diff.Add($"signifigant diff at {dbgPath}, {l} !~ {r}");
                         }
@@ -223,9 +223,9 @@ namespace EnergyAnalysis.PropertyTests
                     {
                         // Recurses into each property of the left object, building a dotted path
                         // such as ".a.b" for the messages.
-                        foreach (KeyValuePair<string, JToken?> obj1 in jl)
+                        foreach (KeyValuePair<string, JToken?> property in jl)
                         {
-                            diff.AddRange(RecusiveCheck(obj1.Value, r[obj1.Key], dbgPath + "." + obj1.Key));
+                            diff.AddRange(RecusiveCheck(property.Value, r[property.Key], dbgPath + "." + property.Key));
                         }
                     }
                     else
