@@ -194,8 +194,7 @@ namespace EnergyAnalysis.Dialogs
         /// <returns></returns>
         string GetAnalysisReportName()
         {
-            string reportName = ReportName.Text.Trim();
-            return reportName;
+            return ReportName.Text.Trim();
         }
 
         /// <summary>
