@@ -375,7 +375,7 @@ namespace PropertyTesting
         // Only surfaces whose host is in the walls category are checked. Shade is accepted
         // alongside the three wall types. If the host element has no category, reading
         // BuiltInCategory throws.
-        if (null != e && (long)BuiltInCategory.OST_Walls == (long)e.Category.BuiltInCategory && gbXMLSurfaceType.InteriorWall != surface.Type && gbXMLSurfaceType.ExteriorWall != surface.Type && gbXMLSurfaceType.UndergroundWall != surface.Type && gbXMLSurfaceType.Shade != surface.Type)
+        if (null != e && BuiltInCategory.OST_Walls == e.Category.BuiltInCategory && gbXMLSurfaceType.InteriorWall != surface.Type && gbXMLSurfaceType.ExteriorWall != surface.Type && gbXMLSurfaceType.UndergroundWall != surface.Type && gbXMLSurfaceType.Shade != surface.Type)
         {
           errors.Add($" surface produced by a wall does not have a wall like type, surface.Type = {surface.Type}: {PropertyTestLibrary.SurfaceInfo(surface)}");
         }
