@@ -138,7 +138,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
         failed = false;
         try
         {
-          LogUtils.LogMessage(string.Format("Attempt #{0}: Started downloading file \"{1}\" from server \"{2}\".", (object) attempt, (object) relativePath, (object) this.SourceServer));
+          LogUtils.LogMessage(string.Format("Attempt #{0}: Started downloading file \"{1}\" from server \"{2}\".", attempt, relativePath, this.SourceServer));
           using (IClientProxy<IModelService> streamedProxy = this.GetStreamedProxy(this.SourceServer))
           {
             // A new session token and random id on every attempt, so retries do not reuse one.
@@ -199,7 +199,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
           }
           else
             outcome = "Successfully downloaded";
-          LogUtils.LogMessage(string.Format("{0} file \"{1}\" from server \"{2}\".", (object) outcome, (object) relativePath, (object) this.SourceServer));
+          LogUtils.LogMessage(string.Format("{0} file \"{1}\" from server \"{2}\".", outcome, relativePath, this.SourceServer));
         }
       }
       while (!this.IsSuccess && attempt++ < this.m_NumAttempts);

@@ -321,7 +321,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
 
     /// <summary>

@@ -31,7 +31,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
       }
       catch (Exception)
       {
-        LogUtils.logComment(string.Format("Error moving {0} to {1}", (object) this.mSourceFilePath, (object) this.mTargetFilePath));
+        LogUtils.logComment(string.Format("Error moving {0} to {1}", this.mSourceFilePath, this.mTargetFilePath));
         throw;
       }
       this.Moved = true;
@@ -49,7 +49,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
         this.Moved = false;
       }
       else
-        LogUtils.logComment(string.Format("Cannot roll back moving file {0} to {1}", (object) this.mSourceFilePath, (object) this.mTargetFilePath));
+        LogUtils.logComment(string.Format("Cannot roll back moving file {0} to {1}", this.mSourceFilePath, this.mTargetFilePath));
     }
   }
 }

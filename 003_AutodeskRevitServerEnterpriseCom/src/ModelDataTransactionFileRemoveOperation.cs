@@ -36,7 +36,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
       }
       catch (Exception)
       {
-        LogUtils.logComment(string.Format("Error moving {0} to {1}.", (object) this.FilePathToRemove, (object) destFileName));
+        LogUtils.logComment(string.Format("Error moving {0} to {1}.", this.FilePathToRemove, destFileName));
         throw;
       }
       this.Removed = true;
@@ -56,7 +56,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
         this.Removed = false;
       }
       else
-        LogUtils.logComment(string.Format("Cannot roll back removing file {0}", (object) this.FilePathToRemove));
+        LogUtils.logComment(string.Format("Cannot roll back removing file {0}", this.FilePathToRemove));
     }
   }
 }

@@ -11,7 +11,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
     /// Wraps a Win32Exception built from the code above, so callers see a system message for it.
     /// </summary>
     public ModelDataTransactionInvalidStatusException()
-      : base((Exception) new Win32Exception((int) ModelDataTransactionInvalidStatusException.XACT_E_NOTRANSACTION))
+      : base(new Win32Exception((int) ModelDataTransactionInvalidStatusException.XACT_E_NOTRANSACTION))
     {
     }
   }

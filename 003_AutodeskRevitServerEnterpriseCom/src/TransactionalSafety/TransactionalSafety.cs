@@ -113,7 +113,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper.TransactionalSafe
 
             if (ServerDebugMode.IsTransactionalSafetyEnabled())
             {
-                string userName = (string)sessionToken.UserName;
+                string userName = sessionToken.UserName;
 
                 if (!string.IsNullOrEmpty(userName))
                 {
