@@ -180,8 +180,7 @@ namespace FMEExporterUI
 
             // The file prompt follows configuration choice; cancelling it returns false even
             // though exportOptions was already updated from the chosen configuration.
-            bool bSelected2 = promptForFileName(document, ref outputRVZPath);
-            if (bSelected2)
+            if (promptForFileName(document, ref outputRVZPath))
             {
                string FileExtension = dialog.GetFileExtension();
                // The IFC name keeps the chosen base name with the extension the dialog reports,
