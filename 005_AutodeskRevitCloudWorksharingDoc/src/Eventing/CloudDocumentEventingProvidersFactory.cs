@@ -66,8 +66,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
             var modelUrn = document.GetCloudModelUrn();
             // Each call creates a new provider with its own polling timer, so two calls for the
             // same document poll the service independently.
-            var provider = new CloudSyncQueueUpdatedEventingProvider(_journalLogger, _modelSyncQueueClientProvider, region, projectId, modelUrn);
-            return provider;
+            return new CloudSyncQueueUpdatedEventingProvider(_journalLogger, _modelSyncQueueClientProvider, region, projectId, modelUrn);
         }
 
         /// <summary>
