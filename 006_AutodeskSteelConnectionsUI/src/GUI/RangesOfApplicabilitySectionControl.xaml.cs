@@ -46,17 +46,17 @@ namespace Autodesk.SteelConnectionsUI.GUI
 				// -1 means no selection when there is no shape descriptor. 0 is used when no
 				// positive shape is stored. FindIndex also yields -1 for a shape missing from the
 				// supported list.
-				int num = -1;
+				int index = -1;
 				if (this.rangeSectionShape != null)
 				{
-					num = 0;
+					index = 0;
 					int? shapeEnum = this.rangeSectionShape.FixedVal as int?;
 					if (shapeEnum != null && shapeEnum.GetValueOrDefault() > 0)
 					{
-						num = this.SectionShapes.FindIndex((SectionShapeUI shape) => (int)shape.SectionShapeVal == shapeEnum);
+						index = this.SectionShapes.FindIndex((SectionShapeUI shape) => (int)shape.SectionShapeVal == shapeEnum);
 					}
 				}
-				return num;
+				return index;
 			}
 			set
 			{
@@ -782,8 +782,7 @@ namespace Autodesk.SteelConnectionsUI.GUI
 		{
 			if (sender != null)
 			{
-				bool flag = e != null;
-				if (flag)
+				if (e != null)
 				{
 					e.Handled = true;
 				}
