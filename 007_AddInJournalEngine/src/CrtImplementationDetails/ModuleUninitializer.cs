@@ -1,6 +1,6 @@
 using AddInJournalEngine;
 
-namespace b {
+namespace CrtImplementationDetails {
     /// <summary>
     /// A stack of handlers run when the app domain unloads or the process exits, newest first
     /// because Stack enumerates in last-in order.

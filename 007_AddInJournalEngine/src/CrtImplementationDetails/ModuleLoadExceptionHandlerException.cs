@@ -1,6 +1,6 @@
-namespace b {
+namespace CrtImplementationDetails {
     [System.Serializable]
-    internal class ModuleLoadExceptionHandlerException : global::b.ModuleLoadException
+    internal class ModuleLoadExceptionHandlerException : global::CrtImplementationDetails.ModuleLoadException
 {
 /// <summary>
 /// Layout is type, message, primary exception text, nested exception text, each framed by start and

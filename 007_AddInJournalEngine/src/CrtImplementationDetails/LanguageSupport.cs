@@ -1,4 +1,4 @@
-namespace b {
+namespace CrtImplementationDetails {
     /// <summary>
     /// An 8-byte opaque native type, the size of one long.
     /// </summary>

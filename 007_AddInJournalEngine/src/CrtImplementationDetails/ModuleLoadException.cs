@@ -1,4 +1,4 @@
-namespace b {
+namespace CrtImplementationDetails {
     /// <summary>
     /// Serializable, so it keeps the serialization constructor needed to rebuild it across
     /// boundaries.
