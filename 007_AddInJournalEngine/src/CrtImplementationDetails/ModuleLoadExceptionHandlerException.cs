@@ -13,10 +13,8 @@ System.Exception m_nestedException = default;
 /// </summary>
 protected ModuleLoadExceptionHandlerException ( System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context ) : base ( info, context )
 {
-var name = "NestedException";
-System.Type type = typeof(System.Exception);
 // Reads the value under the same key that GetObjectData writes; the two keys must stay identical.
-this.NestedException = ( ( System.Exception ) ( info.GetValue ( name, type ) ) );
+this.NestedException = ( ( System.Exception ) ( info.GetValue ( "NestedException", typeof(System.Exception) ) ) );
 System.GC.KeepAlive ( this );
 }
 public ModuleLoadExceptionHandlerException ( string message, System.Exception innerException, System.Exception nestedException ) : base ( message, innerException )
@@ -41,26 +39,26 @@ this.m_nestedException = value;
 /// </summary>
 public override string ToString ( )
 {
-string nested;
+string inner;
 
-string text;
+string nested;
 
 if ( null != ( this.InnerException ) )
 {
-nested = ( ( this.InnerException.ToString ( ) ) );
+inner = ( ( this.InnerException.ToString ( ) ) );
 }
 else
 {
-nested = string.Empty;
+inner = string.Empty;
 }
 if ( null != ( this.NestedException ) )
 {
 
-text = this.NestedException.ToString ( );
+nested = this.NestedException.ToString ( );
 }
 else
 {
-text = string.Empty;
+nested = string.Empty;
 }
 var type = this.GetType ( );
 string message;
@@ -74,20 +72,20 @@ else
 message = string.Empty;
 }
 string innerText;
-if ( null != ( nested ) )
+if ( null != ( inner ) )
 {
 
-innerText = nested;
+innerText = inner;
 }
 else
 {
 innerText = string.Empty;
 }
 string nestedText;
-if ( null != ( text ) )
+if ( null != ( nested ) )
 {
 
-nestedText = text;
+nestedText = nested;
 }
 else
 {
@@ -104,10 +102,7 @@ return result;
 public override void GetObjectData ( System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context )
 {
 base.GetObjectData ( info, context );
-var name = "NestedException";
-System.Exception nestedException = this.NestedException;
-System.Type type = typeof(System.Exception);
-info.AddValue ( name, nestedException, type );
+info.AddValue ( "NestedException", this.NestedException, typeof(System.Exception) );
 System.GC.KeepAlive ( this );
 }
 }
