@@ -22,8 +22,8 @@ chars [ 2 ] = '.';
 chars [ 3 ] = ',';
 chars [ 4 ] = '\\';
 i = 0;
-var num = chars.Length;
-if ( i < num )
+var count = chars.Length;
+if ( i < count )
 {
 do
 {
@@ -33,7 +33,7 @@ return true;
 }
 i = i + 1;
 }
-while ( i < num );
+while ( i < count );
 }
 return false;
 }
