@@ -21,7 +21,7 @@ return m_name;
 /// </summary>
 public JournalableHwndSource ( System.Windows.Interop.HwndSourceParameters parameters ) : base ( parameters )
 {
-bool flag2 = default;
+bool registered = default;
 
 try
 {
@@ -31,13 +31,13 @@ m_name = name;
 // block.
 s_registeredSources [ name ] = this;
 Disposed += new System.EventHandler ( OnDisposed );
-flag2 = true;
+registered = true;
 }
 finally
 {
-if ( ! ( flag2 ) )
+if ( ! ( registered ) )
 {
-((System.IDisposable)(this)).Dispose ( );
+Dispose ( );
 }
 }
 return;
@@ -50,7 +50,7 @@ public unsafe static JournalableHwndSource Find ( string name )
 if ( s_registeredSources.ContainsKey ( ((name)) ) )
 {
 var source = s_registeredSources [ name ];
-if ( ! ( ((System.Collections.Generic.IDictionary<string, JournalableHwndSource>) s_registeredSources ) [name] == null ) && ! ( ( ( ( source ) as System.Windows.Interop.HwndSource ).IsDisposed) ) )
+if ( ! ( s_registeredSources [name] == null ) && ! ( source.IsDisposed ) )
 {
 
 return source;
