@@ -14,9 +14,9 @@ long m_data;
 
 #region Methods
 [global::System.Runtime.CompilerServices.SpecialName]
-public static unsafe void UnloadModule ( global::std.NativeBuffer* A_0 )
+public static unsafe void UnloadModule ( global::std.NativeBuffer* buffer )
 {
-global::Module1.mo((global::NativeModule*)(A_0));
+global::Module1.mo((global::NativeModule*)(buffer));
 }
 #endregion
 
