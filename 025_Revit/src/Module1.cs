@@ -21,14 +21,11 @@ internal partial class Module1
 		// A null proxy has three outcomes. With no convParam the call returns and leaves
 		// *nativeObj as it was. With UseNullPtr it writes a null pointer. Any other option throws
 		// ArgumentNullExceptionProxy.
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (ForgeTypeId*)0L;
 					return;
@@ -65,8 +62,7 @@ internal partial class Module1
 	internal unsafe static void* ReleaseScheduleItem(ScheduleItem* h, uint flags)
 	{
 		Module1.uja((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
 			// The size passed to delete must match the native record size, here 56 bytes. Change
 			// it only together with the record layout.
@@ -83,11 +79,9 @@ internal partial class Module1
 	internal unsafe static void* ReleaseCustomFieldData(CustomFieldData* h, uint flags)
 	{
 		Module1.sln((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
-			bool flag2 = (flags & 4U) == 0U;
-			if (flag2)
+			if ((flags & 4U) == 0U)
 			{
 				Module1.slm((void*)h);
 			}
@@ -104,8 +98,7 @@ internal partial class Module1
 	{
 		// The handle slot holds the raw record pointer in its first 8 bytes.
 		CustomFieldData* ptr = (CustomFieldData*)(*(long*)nativeObj);
-		bool flag = ptr == null;
-		if (flag)
+		if (ptr == null)
 		{
 			managedObj = null;
 		}
@@ -119,14 +112,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertCustomFieldGraphicsToNative(CustomFieldGraphicsProxy managedObj, CustomFieldGraphics** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (CustomFieldGraphics*)0L;
 					return;
@@ -145,14 +135,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertCustomFieldInformationToNative(CustomFieldInformationProxy managedObj, CustomFieldInformation** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (CustomFieldInformation*)0L;
 					return;
@@ -171,14 +158,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertCustomFieldNecessaryDataToNative(CustomFieldNecessaryDataProxy managedObj, CustomFieldNecessaryData** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (CustomFieldNecessaryData*)0L;
 					return;
@@ -200,8 +184,7 @@ internal partial class Module1
 		// The slot is neither cleared nor handed over. The proxy is built with owned = false, so
 		// the handle keeps ownership and must outlive the proxy.
 		CustomFieldOneRowData* ptr = (CustomFieldOneRowData*)(*(long*)nativeObj);
-		bool flag = ptr == null;
-		if (flag)
+		if (ptr == null)
 		{
 			managedObj = null;
 		}
@@ -214,14 +197,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertCustomFieldOneRowDataToNative(CustomFieldOneRowDataProxy managedObj, CustomFieldOneRowData** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (CustomFieldOneRowData*)0L;
 					return;
@@ -244,14 +224,11 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ConvertConstGNodeToNative(GeometryObjectProxy managedObj, GNode** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = null;
 					return;
@@ -270,14 +247,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertGNodeToNative(GeometryObjectProxy managedObj, GNode** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = null;
 					return;
@@ -297,8 +271,7 @@ internal partial class Module1
 	internal unsafe static void* ReleaseCustomFieldInformation(CustomFieldInformation* h, uint flags)
 	{
 		Module1.slo((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
 			// The sized delete covers 64 bytes. It runs only when bit 0 is set.
 			Module1.delete((void*)h, 64UL);
@@ -310,8 +283,7 @@ internal partial class Module1
 	internal unsafe static void* ReleaseCustomFieldNecessaryData(CustomFieldNecessaryData* h, uint flags)
 	{
 		Module1.slp((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
 			// The sized delete covers 24 bytes, and only when bit 0 is set.
 			Module1.delete((void*)h, 24UL);
@@ -335,8 +307,7 @@ internal partial class Module1
 	internal unsafe static void* ReleaseCustomFieldValue(CustomFieldValue* h, uint flags)
 	{
 		Module1.slq((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
 			// The sized delete covers 24 bytes, and only when bit 0 is set.
 			Module1.delete((void*)h, 24UL);
@@ -348,8 +319,7 @@ internal partial class Module1
 	internal unsafe static void* ReleaseCustomFieldOneRowData(CustomFieldOneRowData* h, uint flags)
 	{
 		Module1.slr((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
 			// The sized delete covers 232 bytes, and only when bit 0 is set.
 			Module1.delete((void*)h, 232UL);
@@ -361,8 +331,7 @@ internal partial class Module1
 	internal unsafe static void* ReleaseCustomFieldGraphics(CustomFieldGraphics* h, uint flags)
 	{
 		Module1.sls((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
 			// The sized delete covers 16 bytes, and only when bit 0 is set.
 			Module1.delete((void*)h, 16UL);
@@ -384,14 +353,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertCustomFieldValueToNative(CustomFieldValueProxy managedObj, CustomFieldValue** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (CustomFieldValue*)0L;
 					return;
@@ -424,14 +390,11 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ConvertBoundedSpaceToNative(BoundingBoxXYZProxy managedObj, BoundedSpace** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (BoundedSpace*)0L;
 					return;
@@ -453,14 +416,11 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ConvertRenderSettingsToNative(RenderingSettingsProxy managedObj, GRenderSettings** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (GRenderSettings*)0L;
 					return;
@@ -479,14 +439,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertViewOrientation3DToNative(ViewOrientation3DProxy managedObj, ViewOrientation3D** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (ViewOrientation3D*)0L;
 					return;
@@ -517,14 +474,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertViewportToNative(ViewportProxy managedObj, Viewport** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (Viewport*)0L;
 					return;
@@ -553,14 +507,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertPlanViewRangeToNative(PlanViewRangeProxy managedObj, PlanViewRange** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (PlanViewRange*)0L;
 					return;
@@ -585,14 +536,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertImageTypeOptionsToNative(ImageTypeOptionsProxy managedObj, ImageTypeOptions** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (ImageTypeOptions*)0L;
 					return;
@@ -628,11 +576,9 @@ internal partial class Module1
 		// Unlike the pointer converters, convParam is read without a null check. With UseNullPtr a
 		// null proxy returns without writing, so the uint at *nativeObj keeps its previous value
 		// rather than becoming zero.
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-			if (!flag2)
+			if (convParam.Option != ManagedProxyToNativeOption.UseNullPtr)
 			{
 				throw new ArgumentNullExceptionProxy(new FunctionIdProxy("F:\\Ship26.3\\2026_px64\\Source\\Foundation\\UtilityAPI\\Source\\APIAColorProxyTypeConverter.h", 40, "APIAColorProxyTypeConverter::ManagedToNative"), convParam.ArgName, convParam.ToString());
 			}
@@ -648,8 +594,7 @@ internal partial class Module1
 		// This follows the same ownership hand-off as ConvertCustomFieldDataToManaged: the slot is
 		// cleared and the proxy owns the record.
 		ScheduleHeightsOnSheet* ptr = (ScheduleHeightsOnSheet*)(*(long*)nativeObj);
-		bool flag = ptr == null;
-		if (flag)
+		if (ptr == null)
 		{
 			managedObj = null;
 		}
@@ -687,8 +632,7 @@ internal partial class Module1
 	{
 		// A null pointer yields a null proxy. Otherwise the proxy only borrows the schema (owned =
 		// false).
-		bool flag = nativeObj == null;
-		if (flag)
+		if (nativeObj == null)
 		{
 			managedObj = null;
 		}
@@ -701,14 +645,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertViewScheduleExportOptionsToNative(ViewScheduleExportOptionsProxy managedObj, ViewScheduleExportOptions** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (ViewScheduleExportOptions*)0L;
 					return;
@@ -728,8 +669,7 @@ internal partial class Module1
 	internal unsafe static void* ReleaseScheduleHeightsOnSheet(ScheduleHeightsOnSheet* h, uint flags)
 	{
 		Module1.smx((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
 			// The sized delete covers 40 bytes, and only when bit 0 is set.
 			Module1.delete((void*)h, 40UL);
@@ -753,8 +693,7 @@ internal partial class Module1
 	internal unsafe static void* ReleaseDatasmithRevitExporterOptions(DatasmithRevitExporterOptions* h, uint flags)
 	{
 		Module1.smy((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
 			// The sized delete covers 40 bytes, and only when bit 0 is set.
 			Module1.delete((void*)h, 40UL);
@@ -771,14 +710,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertLeaderToNative(LeaderProxy managedObj, Leader** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (Leader*)0L;
 					return;
@@ -809,14 +745,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertFormatOptionsToNative(FormatOptionsProxy managedObj, FormatOptions** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (FormatOptions*)0L;
 					return;
@@ -840,11 +773,9 @@ internal partial class Module1
 	internal unsafe static void* ReleaseDimensionEqualityLabelFormatting(DimensionEqualityLabelFormatting* h, uint flags)
 	{
 		Module1.tzw((void*)h);
-		bool flag = (flags & 1U) > 0U;
-		if (flag)
+		if ((flags & 1U) > 0U)
 		{
-			bool flag2 = (flags & 4U) == 0U;
-			if (flag2)
+			if ((flags & 4U) == 0U)
 			{
 				Module1.skh((void*)h);
 			}
@@ -866,14 +797,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertDimensionEqualityLabelFormattingToNative(DimensionEqualityLabelFormattingProxy managedObj, DimensionEqualityLabelFormatting** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (DimensionEqualityLabelFormatting*)0L;
 					return;
@@ -896,14 +824,11 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ConvertConstGLineToNative(LineProxy managedObj, GLine** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (GLine*)0L;
 					return;
@@ -922,14 +847,11 @@ internal partial class Module1
 
 	internal unsafe static void ConvertGLineToNative(LineProxy managedObj, GLine** nativeObj, ManagedProxyToNativeParameter convParam)
 	{
-		bool flag = managedObj == null;
-		if (flag)
+		if (managedObj == null)
 		{
-			bool flag2 = convParam == null;
-			if (!flag2)
+			if (convParam != null)
 			{
-				bool flag3 = convParam.Option == ManagedProxyToNativeOption.UseNullPtr;
-				if (flag3)
+				if (convParam.Option == ManagedProxyToNativeOption.UseNullPtr)
 				{
 					*nativeObj = (GLine*)0L;
 					return;
