@@ -157,19 +157,19 @@ internal unsafe partial class Module1
         }
     }
     
-    internal static void* DeleteNativePlane(global::Plane* h, uint A_0)
+    internal static void* DeleteNativePlane(global::Plane* h, uint flags)
     {
         // Runs the destroy step on the native plane before any memory is freed, so the object is
         // torn down whatever the flag bits ask for afterwards.
         sfm(h);
-        // Bit 0 of A_0 asks for the storage to be freed as well as destroyed; with bit 0 clear
+        // Bit 0 of flags asks for the storage to be freed as well as destroyed; with bit 0 clear
         // only the destroy step runs and the memory stays with the caller.
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             // Bit 2 picks how the storage is released: with bit 2 clear it goes through snh, with
-            // bit 2 set it goes through a sized delete. For example A_0 = 1 reaches snh, A_0 = 5
-            // reaches delete(h, 216), and A_0 = 4 frees nothing because bit 0 is clear.
-            if ((A_0 & 4) == 0)
+            // bit 2 set it goes through a sized delete. For example flags = 1 reaches snh, flags = 5
+            // reaches delete(h, 216), and flags = 4 frees nothing because bit 0 is clear.
+            if ((flags & 4) == 0)
             {
                 snh(h);
             }
@@ -313,36 +313,36 @@ internal unsafe partial class Module1
         }
     }
     
-    internal static void* DeleteExternalDataManagerCommandNative(global::ExternalDataManagerCommand* h, uint A_0)
+    internal static void* DeleteExternalDataManagerCommandNative(global::ExternalDataManagerCommand* h, uint flags)
     {
-        // Destroys the native command first; only when bit 0 of A_0 is set is its 40-byte storage
+        // Destroys the native command first; only when bit 0 of flags is set is its 40-byte storage
         // released as well. The pointer is returned either way.
         sno(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 40);
         }
         return h;
     }
     
-    internal static void* DeleteExternalDataManagerDataItemNative(global::ExternalDataManagerDataItem* h, uint A_0)
+    internal static void* DeleteExternalDataManagerDataItemNative(global::ExternalDataManagerDataItem* h, uint flags)
     {
-        // Destroys the native data item; bit 0 of A_0 then decides whether its 96-byte storage is
+        // Destroys the native data item; bit 0 of flags then decides whether its 96-byte storage is
         // freed too.
         snp(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 96);
         }
         return h;
     }
     
-    internal static void* DeleteExternalDataManagerToolNative(global::ExternalDataManagerTool* h, uint A_0)
+    internal static void* DeleteExternalDataManagerToolNative(global::ExternalDataManagerTool* h, uint flags)
     {
-        // Destroys the native tool; bit 0 of A_0 then decides whether its 24-byte storage is freed
+        // Destroys the native tool; bit 0 of flags then decides whether its 24-byte storage is freed
         // too.
         snq(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 24);
         }
@@ -359,12 +359,12 @@ internal unsafe partial class Module1
         return h;
     }
     
-    internal static void* DeleteExternalDataManagerUtilsNative(global::ExternalDataManagerUtils* h, uint A_0)
+    internal static void* DeleteExternalDataManagerUtilsNative(global::ExternalDataManagerUtils* h, uint flags)
     {
-        // Destroys the native utils object; bit 0 of A_0 then decides whether its 16-byte storage
+        // Destroys the native utils object; bit 0 of flags then decides whether its 16-byte storage
         // is freed too.
         sns(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 16);
         }
@@ -769,12 +769,12 @@ internal unsafe partial class Module1
         }
     }
     
-    internal static void* DeleteImageTypeOptionsNative(global::ImageTypeOptions* h, uint A_0)
+    internal static void* DeleteImageTypeOptionsNative(global::ImageTypeOptions* h, uint flags)
     {
-        // Destroys the native image type options; bit 0 of A_0 then decides whether its 136-byte
+        // Destroys the native image type options; bit 0 of flags then decides whether its 136-byte
         // storage is freed too.
         smc(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 136);
         }

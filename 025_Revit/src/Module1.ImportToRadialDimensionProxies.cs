@@ -154,21 +154,21 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Tears down a native LinkLoadResult and returns the same address. A_0 is a flag word. If bit
+    /// Tears down a native LinkLoadResult and returns the same address. flags is a flag word. If bit
     /// 1 is clear, only the first call runs and the memory stays allocated. If bit 1 is set, bit 4
-    /// chooses between the sized delete and the other call. For example, A_0 = 1 runs the first
-    /// call and then sol, while A_0 = 5 runs it and then a 256-byte delete.
+    /// chooses between the sized delete and the other call. For example, flags = 1 runs the first
+    /// call and then sol, while flags = 5 runs it and then a 256-byte delete.
     /// </summary>
-    internal static unsafe void* DestroyLinkLoadResult(LinkLoadResult* h, uint A_0)
+    internal static unsafe void* DestroyLinkLoadResult(LinkLoadResult* h, uint flags)
     {
         // This runs for every flag value, before any memory is released, so it must never be moved
         // after the branches below.
         tmc(h);
         // If bit 1 is clear, the object is handled in place and its storage is left to the caller.
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
             // Bit 4 clear selects the other release call instead of the sized delete.
-            if ((A_0 & 4u) == 0u)
+            if ((flags & 4u) == 0u)
             {
                 sol(h);
             }
@@ -280,12 +280,12 @@ internal partial class Module1
         return new InstanceProxy(pNativeObj, owned);
     }
 
-    internal static unsafe void* ReleaseLeader(Leader* h, uint A_0)
+    internal static unsafe void* ReleaseLeader(Leader* h, uint flags)
     {
         soo(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
-            if ((A_0 & 4u) == 0u)
+            if ((flags & 4u) == 0u)
             {
                 smz(h);
             }
@@ -349,8 +349,8 @@ internal partial class Module1
     internal static unsafe void LightFamilyFromNative(NativeRecord013* nativeObj, ref LightFamilyProxy managedObj)
     {
         // Reads only the first pointer-sized field of the record; any other fields are ignored.
-        nint num = (nint)(*(nuint*)nativeObj);
-        if (num == 0)
+        nint nativeAddress = (nint)(*(nuint*)nativeObj);
+        if (nativeAddress == 0)
         {
             managedObj = null;
         }
@@ -359,7 +359,7 @@ internal partial class Module1
             // The slot is zeroed before the wrapper is built. After this step the record no longer
             // refers to the object, and the wrapper created with owned = true is its only owner,
             // so it is not freed twice.
-            LightFamily* pNativeObj = (LightFamily*)num;
+            LightFamily* pNativeObj = (LightFamily*)nativeAddress;
             *(nuint*)nativeObj = 0;
             managedObj = new LightFamilyProxy(pNativeObj, true);
         }
@@ -370,29 +370,29 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void LightTypeFromNative(NativeRecord018* nativeObj, ref LightTypeProxy managedObj)
     {
-        nint num = (nint)(*(nuint*)nativeObj);
-        if (num == 0)
+        nint nativeAddress = (nint)(*(nuint*)nativeObj);
+        if (nativeAddress == 0)
         {
             managedObj = null;
         }
         else
         {
-            LightType* pNativeObj = (LightType*)num;
+            LightType* pNativeObj = (LightType*)nativeAddress;
             *(nuint*)nativeObj = 0;
             managedObj = new LightTypeProxy(pNativeObj, true);
         }
     }
 
     /// <summary>
-    /// Runs the first call, then frees 32 bytes only when bit 1 of A_0 is set. Unlike the three-way
+    /// Runs the first call, then frees 32 bytes only when bit 1 of flags is set. Unlike the three-way
     /// release methods, this one has no bit 4 branch.
     /// </summary>
-    internal static unsafe void* ReleaseLightFamily(LightFamily* h, uint A_0)
+    internal static unsafe void* ReleaseLightFamily(LightFamily* h, uint flags)
     {
         tih(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
-            // There is no alternate release call here, so bit 4 of A_0 has no effect.
+            // There is no alternate release call here, so bit 4 of flags has no effect.
             delete(h, 32uL);
         }
         void* result = h;
@@ -405,14 +405,14 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void LightGroupManagerFromNative(NativeRecord014* nativeObj, ref LightGroupManagerProxy managedObj)
     {
-        nint num = (nint)(*(nuint*)nativeObj);
-        if (num == 0)
+        nint nativeAddress = (nint)(*(nuint*)nativeObj);
+        if (nativeAddress == 0)
         {
             managedObj = null;
         }
         else
         {
-            LightGroupManager* pNativeObj = (LightGroupManager*)num;
+            LightGroupManager* pNativeObj = (LightGroupManager*)nativeAddress;
             *(nuint*)nativeObj = 0;
             managedObj = new LightGroupManagerProxy(pNativeObj, true);
         }
@@ -424,27 +424,27 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void LightGroupFromNative(NativeRecord015* nativeObj, ref Autodesk.Revit.Proxy.DB.Lighting.LightGroupProxy managedObj)
     {
-        nint num = (nint)(*(nuint*)nativeObj);
-        if (num == 0)
+        nint nativeAddress = (nint)(*(nuint*)nativeObj);
+        if (nativeAddress == 0)
         {
             managedObj = null;
         }
         else
         {
             // This is the native type, not the managed wrapper of the same name.
-            LightGroupProxy* pNativeObj = (LightGroupProxy*)num;
+            LightGroupProxy* pNativeObj = (LightGroupProxy*)nativeAddress;
             *(nuint*)nativeObj = 0;
             managedObj = new Autodesk.Revit.Proxy.DB.Lighting.LightGroupProxy(pNativeObj, true);
         }
     }
 
     /// <summary>
-    /// Frees 24 bytes when bit 1 of A_0 is set. The first call always runs.
+    /// Frees 24 bytes when bit 1 of flags is set. The first call always runs.
     /// </summary>
-    internal static unsafe void* ReleaseLightGroupManager(LightGroupManager* h, uint A_0)
+    internal static unsafe void* ReleaseLightGroupManager(LightGroupManager* h, uint flags)
     {
         sop(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
             delete(h, 24uL);
         }
@@ -453,12 +453,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Frees 32 bytes when bit 1 of A_0 is set. The first call always runs.
+    /// Frees 32 bytes when bit 1 of flags is set. The first call always runs.
     /// </summary>
-    internal static unsafe void* ReleaseLightGroup(LightGroupProxy* h, uint A_0)
+    internal static unsafe void* ReleaseLightGroup(LightGroupProxy* h, uint flags)
     {
         soq(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
             delete(h, 32uL);
         }
@@ -510,12 +510,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Frees 24 bytes when bit 1 of A_0 is set. The first call always runs.
+    /// Frees 24 bytes when bit 1 of flags is set. The first call always runs.
     /// </summary>
-    internal static unsafe void* ReleaseLightType(LightType* h, uint A_0)
+    internal static unsafe void* ReleaseLightType(LightType* h, uint flags)
     {
         thf(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
             delete(h, 24uL);
         }
@@ -568,12 +568,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Frees 136 bytes when bit 1 of A_0 is set. The first call always runs.
+    /// Frees 136 bytes when bit 1 of flags is set. The first call always runs.
     /// </summary>
-    internal static unsafe void* ReleaseMultiReferenceAnnotationOptions(MultiReferenceAnnotationOptions* h, uint A_0)
+    internal static unsafe void* ReleaseMultiReferenceAnnotationOptions(MultiReferenceAnnotationOptions* h, uint flags)
     {
         sow(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
             delete(h, 136uL);
         }
@@ -615,12 +615,12 @@ internal partial class Module1
     /// <summary>
     /// Uses the same three-way flag scheme as DestroyLinkLoadResult, with a 32-byte sized delete.
     /// </summary>
-    internal static unsafe void* ReleaseOrdinateDimSetting(OrdinateDimSetting* h, uint A_0)
+    internal static unsafe void* ReleaseOrdinateDimSetting(OrdinateDimSetting* h, uint flags)
     {
         txu(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
-            if ((A_0 & 4u) == 0u)
+            if ((flags & 4u) == 0u)
             {
                 snb(h);
             }
@@ -680,12 +680,12 @@ internal partial class Module1
     /// <summary>
     /// Uses the same three-way flag scheme as DestroyLinkLoadResult, with a 48-byte sized delete.
     /// </summary>
-    internal static unsafe void* ReleasePointLocationOnCurve(PointLocationOnCurve* h, uint A_0)
+    internal static unsafe void* ReleasePointLocationOnCurve(PointLocationOnCurve* h, uint flags)
     {
         tct(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
-            if ((A_0 & 4u) == 0u)
+            if ((flags & 4u) == 0u)
             {
                 spb(h);
             }
@@ -728,12 +728,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Frees 32 bytes when bit 1 of A_0 is set. The first call always runs.
+    /// Frees 32 bytes when bit 1 of flags is set. The first call always runs.
     /// </summary>
-    internal static unsafe void* ReleaseProjectBrowserTabInfo(ProjectBrowserTabInfo* h, uint A_0)
+    internal static unsafe void* ReleaseProjectBrowserTabInfo(ProjectBrowserTabInfo* h, uint flags)
     {
         spd(h);
-        if ((A_0 & 1u) != 0u)
+        if ((flags & 1u) != 0u)
         {
             delete(h, 32uL);
         }

@@ -62,8 +62,8 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void MoveQwordsWithScratchA(void* toObj, void* fromObj, ulong count)
     {
-        ulong num = count * 8L;
-        ryk(toObj, num, fromObj, num);
+        ulong byteCount = count * 8L;
+        ryk(toObj, byteCount, fromObj, byteCount);
     }
 
     /// <summary>
@@ -77,8 +77,8 @@ internal partial class Module1
 
     internal static unsafe void MoveQwordsWithScratchB(void* toObj, void* fromObj, ulong count)
     {
-        ulong num = count * 8L;
-        ryk(toObj, num, fromObj, num);
+        ulong byteCount = count * 8L;
+        ryk(toObj, byteCount, fromObj, byteCount);
     }
 
     internal static unsafe void MoveQwordsFlaggedB(void* toObj, void* fromObj, ulong count, [MarshalAs(UnmanagedType.U1)] bool __unnamed003)
@@ -88,8 +88,8 @@ internal partial class Module1
 
     internal static unsafe void MoveQwordsWithScratchC(void* toObj, void* fromObj, ulong count)
     {
-        ulong num = count * 8L;
-        ryk(toObj, num, fromObj, num);
+        ulong byteCount = count * 8L;
+        ryk(toObj, byteCount, fromObj, byteCount);
     }
 
     internal static unsafe void MoveQwordsFlaggedC(void* toObj, void* fromObj, ulong count, [MarshalAs(UnmanagedType.U1)] bool __unnamed003)
@@ -99,8 +99,8 @@ internal partial class Module1
 
     internal static unsafe void MoveQwordsWithScratchD(void* toObj, void* fromObj, ulong count)
     {
-        ulong num = count * 8L;
-        ryk(toObj, num, fromObj, num);
+        ulong byteCount = count * 8L;
+        ryk(toObj, byteCount, fromObj, byteCount);
     }
 
     internal static unsafe void MoveQwordsFlaggedD(void* toObj, void* fromObj, ulong count, [MarshalAs(UnmanagedType.U1)] bool __unnamed003)
@@ -110,8 +110,8 @@ internal partial class Module1
 
     internal static unsafe void MoveQwordsWithScratchE(void* toObj, void* fromObj, ulong count)
     {
-        ulong num = count * 8L;
-        ryk(toObj, num, fromObj, num);
+        ulong byteCount = count * 8L;
+        ryk(toObj, byteCount, fromObj, byteCount);
     }
 
     internal static unsafe void MoveQwordsFlaggedE(void* toObj, void* fromObj, ulong count, [MarshalAs(UnmanagedType.U1)] bool __unnamed003)
@@ -121,8 +121,8 @@ internal partial class Module1
 
     internal static unsafe void MoveQwordsWithScratchF(void* toObj, void* fromObj, ulong count)
     {
-        ulong num = count * 8L;
-        ryk(toObj, num, fromObj, num);
+        ulong byteCount = count * 8L;
+        ryk(toObj, byteCount, fromObj, byteCount);
     }
 
     internal static unsafe void MoveQwordsFlaggedF(void* toObj, void* fromObj, ulong count, [MarshalAs(UnmanagedType.U1)] bool __unnamed003)
@@ -504,15 +504,15 @@ internal partial class Module1
     /// Only the node pointer is stored. The list argument is ignored, so iterators carry no
     /// owning-list information and compare by node alone.
     /// </summary>
-    internal static unsafe NativeStd.NativeIteratorA* InitNativeNodeA(NativeStd.NativeIteratorA* h, NativeStd.NativeNodeA* A_0, NativeStd.NativeListA* A_1)
+    internal static unsafe NativeStd.NativeIteratorA* InitNativeNodeA(NativeStd.NativeIteratorA* h, NativeStd.NativeNodeA* node, NativeStd.NativeListA* list)
     {
-        *(long*)h = (long)A_0;
+        *(long*)h = (long)node;
         return h;
     }
 
-    internal static unsafe NativeStd.NativeIteratorB* InitNativeNodeB(NativeStd.NativeIteratorB* h, NativeStd.NativeNodeB* A_0, NativeStd.NativeListB* A_1)
+    internal static unsafe NativeStd.NativeIteratorB* InitNativeNodeB(NativeStd.NativeIteratorB* h, NativeStd.NativeNodeB* node, NativeStd.NativeListB* list)
     {
-        *(long*)h = (long)A_0;
+        *(long*)h = (long)node;
         return h;
     }
 

@@ -614,8 +614,8 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void CopyUintBlock(void* toObj, void* fromObj, ulong count)
 	{
-		ulong num = count * 4UL;
-		Module1.ryk(toObj, num, fromObj, num);
+		ulong byteCount = count * 4UL;
+		Module1.ryk(toObj, byteCount, fromObj, byteCount);
 	}
 
 
