@@ -181,8 +181,7 @@ internal partial class Module1
         }
         // The pointer is returned even when the memory has just been freed, so callers may compare
         // it but must not dereference it.
-        void* result = h;
-        return result;
+        return h;
     }
 
     /// <summary>
@@ -294,8 +293,7 @@ internal partial class Module1
                 delete(h, 144uL);
             }
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     internal static unsafe object LeaderProxy_Leader_Creator(Leader* pNativeObj, [MarshalAs(UnmanagedType.U1)] bool owned)
@@ -395,8 +393,7 @@ internal partial class Module1
             // There is no alternate release call here, so bit 4 of flags has no effect.
             delete(h, 32uL);
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     /// <summary>
@@ -448,8 +445,7 @@ internal partial class Module1
         {
             delete(h, 24uL);
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     /// <summary>
@@ -462,8 +458,7 @@ internal partial class Module1
         {
             delete(h, 32uL);
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     internal static unsafe void LightShapeToNative(LightShapeProxy managedObj, LightShape** nativeObj, ManagedProxyToNativeParameter convParam)
@@ -519,8 +514,7 @@ internal partial class Module1
         {
             delete(h, 24uL);
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     internal static unsafe object LineAndTextAttrSymbolProxy_LineAndTextAttrSymbol_Creator(LineAndTextAttrSymbol* pNativeObj, [MarshalAs(UnmanagedType.U1)] bool owned)
@@ -577,8 +571,7 @@ internal partial class Module1
         {
             delete(h, 136uL);
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     internal static unsafe void MultiReferenceAnnotationOptionsToNative(MultiReferenceAnnotationOptionsProxy managedObj, MultiReferenceAnnotationOptions** nativeObj, ManagedProxyToNativeParameter convParam)
@@ -629,8 +622,7 @@ internal partial class Module1
                 delete(h, 32uL);
             }
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     internal static unsafe object Path3dProxy_Path3d_Creator(Path3d* pNativeObj, [MarshalAs(UnmanagedType.U1)] bool owned)
@@ -694,8 +686,7 @@ internal partial class Module1
                 delete(h, 48uL);
             }
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     internal static unsafe object PointLocationOnCurveProxy_PointLocationOnCurve_Creator(PointLocationOnCurve* pNativeObj, [MarshalAs(UnmanagedType.U1)] bool owned)
@@ -737,8 +728,7 @@ internal partial class Module1
         {
             delete(h, 32uL);
         }
-        void* result = h;
-        return result;
+        return h;
     }
 
     internal static unsafe object ProjectInfoProxy_ProjectInfo_Creator(ProjectInfo* pNativeObj, [MarshalAs(UnmanagedType.U1)] bool owned)
