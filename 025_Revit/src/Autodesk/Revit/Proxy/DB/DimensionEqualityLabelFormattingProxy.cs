@@ -79,9 +79,9 @@ namespace Autodesk.Revit.Proxy.DB
 			}
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			this.ReleaseUnmanagedResources(A_0);
+			this.ReleaseUnmanagedResources(disposing);
 		}
 
 		public void Dispose()

@@ -82,10 +82,10 @@ namespace Autodesk.Revit.Proxy.DB
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // Local release first, then the base, in a finally so the base always runs.
-          if (A_0)
+          if (disposing)
           {
 				try
 				{
@@ -93,7 +93,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
           }
           else
@@ -104,7 +104,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
           }
 		}

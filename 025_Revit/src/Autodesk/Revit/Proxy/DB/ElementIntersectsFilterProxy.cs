@@ -57,11 +57,11 @@ namespace Autodesk.Revit.Proxy.DB
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // The base call sits in finally so the native filter is still released if the local hook
           // throws.
-          if (A_0)
+          if (disposing)
           {
 				try
 				{
@@ -69,7 +69,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
           }
           else
@@ -80,7 +80,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
           }
 		}

@@ -80,11 +80,11 @@ namespace Autodesk.Revit.Proxy.DB
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // The base dispose is guarded by finally so the native filter is released even if the
           // hook throws.
-          if (A_0)
+          if (disposing)
           {
 				try
 				{
@@ -92,7 +92,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
           }
           else
@@ -103,7 +103,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
           }
 		}

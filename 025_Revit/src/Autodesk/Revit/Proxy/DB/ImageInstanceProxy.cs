@@ -26,10 +26,10 @@ namespace Autodesk.Revit.Proxy.DB
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// The base dispose runs in finally so it still happens if local cleanup throws.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
@@ -37,7 +37,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
 			}
 			else
@@ -48,7 +48,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
 			}
 		}

@@ -63,11 +63,11 @@ namespace Autodesk.Revit.Proxy.DB
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// Order matters: owned native data is released first, then the base, and the weak
 			// handle last, each in a finally so one failure does not skip the rest.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
@@ -77,7 +77,7 @@ namespace Autodesk.Revit.Proxy.DB
 				{
 					try
 					{
-						base.Dispose(A_0);
+						base.Dispose(disposing);
 					}
 					finally
 					{
@@ -94,7 +94,7 @@ namespace Autodesk.Revit.Proxy.DB
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
 			}
 		}

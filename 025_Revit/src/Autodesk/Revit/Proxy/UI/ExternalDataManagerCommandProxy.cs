@@ -135,10 +135,10 @@ namespace Autodesk.Revit.Proxy.UI
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // Both branches only release native memory; there are no managed members to free.
-          if (A_0)
+          if (disposing)
           {
 			this.ReleaseUnmanagedResources(true);
           }

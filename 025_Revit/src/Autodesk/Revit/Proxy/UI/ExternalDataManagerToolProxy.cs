@@ -132,10 +132,10 @@ namespace Autodesk.Revit.Proxy.UI
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // Both paths release native memory only.
-          if (A_0)
+          if (disposing)
           {
 			this.ReleaseUnmanagedResources(true);
           }

@@ -98,19 +98,19 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		public unsafe bool IsValidObject  { [return: MarshalAs(UnmanagedType.U1)] get
 		{
-          bool flag;
+          bool isValid;
 
           if (m_pOwnedObject != (ExternalDataManagerUtils*) 0)
           {
-            flag = true;
+            isValid = true;
           }
           else
           {
-            flag = m_wpRefObject.isValid();
+            isValid = m_wpRefObject.isValid();
           }
 
           GC.KeepAlive(this);
-          return flag;
+          return isValid;
 		}
 		}
 
@@ -154,10 +154,10 @@ namespace Autodesk.Revit.Proxy.UI
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // The handle is released in finally so it is freed even if the owned release throws.
-          if (A_0)
+          if (disposing)
           {
               try
               {

@@ -56,10 +56,10 @@ namespace Autodesk.Revit.Proxy.UI.Events
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // The base runs in finally in both the dispose and finalize paths.
-          if (A_0)
+          if (disposing)
           {
 				try
 				{
@@ -67,7 +67,7 @@ namespace Autodesk.Revit.Proxy.UI.Events
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
           }
           else
@@ -78,7 +78,7 @@ namespace Autodesk.Revit.Proxy.UI.Events
 				}
 				finally
 				{
-					base.Dispose(A_0);
+					base.Dispose(disposing);
 				}
           }
 		}
