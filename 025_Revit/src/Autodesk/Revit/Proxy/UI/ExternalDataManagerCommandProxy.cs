@@ -124,8 +124,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		internal unsafe ExternalDataManagerCommand* getNativeObjectAsExternalDataManagerCommand()
 		{
-			ExternalDataManagerCommand* nativeInstance = this.getValidObject();
-			return nativeInstance;
+			return this.getValidObject();
 		}
 		#endregion
 

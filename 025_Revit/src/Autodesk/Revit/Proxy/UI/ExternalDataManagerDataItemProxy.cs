@@ -122,8 +122,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		internal unsafe ExternalDataManagerDataItem* getNativeObjectAsExternalDataManagerDataItem()
 		{
-			ExternalDataManagerDataItem* nativeInstance = this.getValidObject();
-			return nativeInstance;
+			return this.getValidObject();
 		}
 		#endregion
 

@@ -121,8 +121,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		internal unsafe ExternalDataManagerTool* getNativeObjectAsExternalDataManagerTool()
 		{
-			ExternalDataManagerTool* nativeInstance = this.getValidObject();
-			return nativeInstance;
+			return this.getValidObject();
 		}
 		#endregion
 

@@ -143,8 +143,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		internal unsafe ExternalDataManagerUtils* getNativeObjectAsExternalDataManagerUtils()
 		{
-			ExternalDataManagerUtils* nativeInstance = this.getValidObject();
-			return nativeInstance;
+			return this.getValidObject();
 		}
 		#endregion
 
