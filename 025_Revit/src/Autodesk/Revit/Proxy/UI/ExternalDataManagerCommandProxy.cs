@@ -74,7 +74,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		virtual internal unsafe void ReleaseUnmanagedResources([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-          ExternalDataManagerCommand* nativeInstance5;
+          ExternalDataManagerCommand* ownedInstance;
 
           ExternalDataManagerCommand* externalDataManagerCommand = m_pOwnedObject;
           if (externalDataManagerCommand != null)
@@ -96,11 +96,11 @@ namespace Autodesk.Revit.Proxy.UI
             else if (Module1.uoi())
             {
               externalDataManagerCommand = m_pOwnedObject;
-              nativeInstance5 = externalDataManagerCommand;
-              if (nativeInstance5 != null)
+              ownedInstance = externalDataManagerCommand;
+              if (ownedInstance != null)
               {
-                Module1.sno(nativeInstance5);
-                Module1.delete((void*) nativeInstance5, (ulong) 40);
+                Module1.sno(ownedInstance);
+                Module1.delete((void*) ownedInstance, (ulong) 40);
               }
             }
             // Cleared on every path so later calls see a disposed object.

@@ -73,7 +73,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		virtual internal unsafe void ReleaseUnmanagedResources([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-          ExternalDataManagerDataItem* nativeInstance5;
+          ExternalDataManagerDataItem* ownedInstance;
 
           ExternalDataManagerDataItem* externalDataManagerDataItem = m_pOwnedObject;
           if (externalDataManagerDataItem != null)
@@ -94,11 +94,11 @@ namespace Autodesk.Revit.Proxy.UI
             else if (Module1.uoi())
             {
               externalDataManagerDataItem = m_pOwnedObject;
-              nativeInstance5 = externalDataManagerDataItem;
-              if (nativeInstance5 != null)
+              ownedInstance = externalDataManagerDataItem;
+              if (ownedInstance != null)
               {
-                Module1.snp(nativeInstance5);
-                Module1.delete((void*) nativeInstance5, (ulong) 96);
+                Module1.snp(ownedInstance);
+                Module1.delete((void*) ownedInstance, (ulong) 96);
               }
             }
             // Reset so repeated disposal does nothing.

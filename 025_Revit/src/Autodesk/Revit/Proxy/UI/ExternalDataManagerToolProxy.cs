@@ -72,7 +72,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		virtual internal unsafe void ReleaseUnmanagedResources([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-          ExternalDataManagerTool* nativeInstance5;
+          ExternalDataManagerTool* ownedInstance;
 
           ExternalDataManagerTool* externalDataManagerTool = m_pOwnedObject;
           if (externalDataManagerTool != null)
@@ -93,11 +93,11 @@ namespace Autodesk.Revit.Proxy.UI
             else if (Module1.uoi())
             {
               externalDataManagerTool = m_pOwnedObject;
-              nativeInstance5 = externalDataManagerTool;
-              if (nativeInstance5 != null)
+              ownedInstance = externalDataManagerTool;
+              if (ownedInstance != null)
               {
-                Module1.snq(nativeInstance5);
-                Module1.delete((void*) nativeInstance5, (ulong) 24);
+                Module1.snq(ownedInstance);
+                Module1.delete((void*) ownedInstance, (ulong) 24);
               }
             }
             // Cleared on every path to mark the proxy as disposed.

@@ -60,7 +60,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		virtual internal unsafe void ReleaseUnmanagedResources([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-          ExternalDataManagerUtils* nativeInstance5;
+          ExternalDataManagerUtils* ownedInstance;
 
           ExternalDataManagerUtils* externalDataManagerUtils = m_pOwnedObject;
           if (externalDataManagerUtils != null)
@@ -81,11 +81,11 @@ namespace Autodesk.Revit.Proxy.UI
             else if (Module1.uoi())
             {
               externalDataManagerUtils = m_pOwnedObject;
-              nativeInstance5 = externalDataManagerUtils;
-              if (nativeInstance5 != null)
+              ownedInstance = externalDataManagerUtils;
+              if (ownedInstance != null)
               {
-                Module1.sns(nativeInstance5);
-                Module1.delete((void*) nativeInstance5, (ulong) 16);
+                Module1.sns(ownedInstance);
+                Module1.delete((void*) ownedInstance, (ulong) 16);
               }
             }
             // Reset so a repeated release is harmless.
