@@ -295,9 +295,9 @@ namespace Gardenia.AlignmentCLR
         /// <summary>
         /// Releases through cso only when called from Dispose(); no finalizer is declared here.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 cso();
             }

@@ -216,9 +216,9 @@ namespace Gardenia.AlignmentCLR
             return (StatusCode)__ret;
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 csq();
             }

@@ -185,9 +185,9 @@ namespace Gardenia.AlignmentCLR
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0 && __ownsNativeInstance)
+            if (disposing && __ownsNativeInstance)
             {
                 returnInstance();
             }

@@ -242,9 +242,9 @@ namespace Gardenia.AlignmentCLR
             return Module1.cqv(__native_hAlignmentSource, __native_vAlignmentSource, __native_hAlignmentTarget, __native_vAlignmentTarget);
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 csu();
             }

@@ -52,16 +52,16 @@ namespace Gardenia.AlignmentCLR.ChangeInfo
 
         /// <summary>
         /// Copy constructor: allocates an 80-byte native block and copy-constructs the native
-        /// object from the one wrapped by _0, so the copy is owned independently.
+        /// object from the one wrapped by other, so the copy is owned independently.
         /// </summary>
-        public unsafe GeomLoc(global::Gardenia.AlignmentCLR.ChangeInfo.GeomLoc _0)
+        public unsafe GeomLoc(global::Gardenia.AlignmentCLR.ChangeInfo.GeomLoc other)
         {
             __ownsNativeInstance = true;
             // The native copy constructor takes a C++ reference, so a null wrapper cannot be
             // passed through.
-            if (ReferenceEquals(_0, null))
-                throw new global::System.ArgumentNullException("_0", "Cannot be null because it is a C++ reference (&).");
-            var native__0 = _0.__nativeInstance;
+            if (ReferenceEquals(other, null))
+                throw new global::System.ArgumentNullException("other", "Cannot be null because it is a C++ reference (&).");
+            var nativeOther = other.__nativeInstance;
             var ret = global::Gardenia.AlignmentCLR.ChangeInfo.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.new_(80);
             Gardenia.Alignment.ChangeInfo.GeomLoc* __result0;
             try
@@ -69,7 +69,7 @@ namespace Gardenia.AlignmentCLR.ChangeInfo
                 // When the allocation returns null, the wrapper ends up holding a null pointer
                 // instead of throwing here.
                 if (ret != null)
-                    __result0 = global::Gardenia.AlignmentCLR.ChangeInfo.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.GeomLoc0(ret, native__0);
+                    __result0 = global::Gardenia.AlignmentCLR.ChangeInfo.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.GeomLoc0(ret, nativeOther);
                 
                 else
                     __result0 = null;
@@ -177,20 +177,20 @@ namespace Gardenia.AlignmentCLR.ChangeInfo
 
         /// <summary>
         /// Copy constructor: allocates 104 bytes and copy-constructs the native region info from
-        /// _0's native object.
+        /// other's native object.
         /// </summary>
-        public unsafe SourceChangeRegionInfo(global::Gardenia.AlignmentCLR.ChangeInfo.SourceChangeRegionInfo _0)
+        public unsafe SourceChangeRegionInfo(global::Gardenia.AlignmentCLR.ChangeInfo.SourceChangeRegionInfo other)
         {
             __ownsNativeInstance = true;
-            if (ReferenceEquals(_0, null))
-                throw new global::System.ArgumentNullException("_0", "Cannot be null because it is a C++ reference (&).");
-            var native__0 = _0.__nativeInstance;
+            if (ReferenceEquals(other, null))
+                throw new global::System.ArgumentNullException("other", "Cannot be null because it is a C++ reference (&).");
+            var nativeOther = other.__nativeInstance;
             var ret = global::Gardenia.AlignmentCLR.ChangeInfo.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.new_(104);
             Gardenia.Alignment.ChangeInfo.SourceChangeRegionInfo* __result0;
             try
             {
                 if (ret != null)
-                    __result0 = global::Gardenia.AlignmentCLR.ChangeInfo.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.SourceChangeRegionInfo0(ret, native__0);
+                    __result0 = global::Gardenia.AlignmentCLR.ChangeInfo.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.SourceChangeRegionInfo0(ret, nativeOther);
                 
                 else
                     __result0 = null;
@@ -470,8 +470,8 @@ namespace Gardenia.AlignmentCLR
         {
             if (ReferenceEquals(other, null))
                 throw new global::System.ArgumentNullException("other", "Cannot be null because it is a C++ reference (&).");
-            var native__0 = other.__nativeInstance;
-            global::Gardenia.AlignmentCLR.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.Swap0(__nativeInstance, native__0);
+            var nativeOther = other.__nativeInstance;
+            global::Gardenia.AlignmentCLR.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.Swap0(__nativeInstance, nativeOther);
             global::System.GC.KeepAlive(this);
         }
 
@@ -483,9 +483,9 @@ namespace Gardenia.AlignmentCLR
         {
             if (ReferenceEquals(other, null))
                 throw new global::System.ArgumentNullException("other", "Cannot be null because it is a C++ reference (&).");
-            var native__0 = other.__nativeInstance;
+            var nativeOther = other.__nativeInstance;
             global::Gardenia.AlignmentCLR.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.SetHCurveGeometry0(__nativeInstance,
-                native__0);
+                nativeOther);
             global::System.GC.KeepAlive(this);
         }
 
@@ -591,10 +591,10 @@ namespace Gardenia.AlignmentCLR.PrivateCurve
         }
 
         /// <summary>
-        /// Copy constructor that copies nothing from _0; the new wrapper's native pointer is left
+        /// Copy constructor that copies nothing from other; the new wrapper's native pointer is left
         /// null.
         /// </summary>
-        public HCurveConcept(global::Gardenia.AlignmentCLR.PrivateCurve.HCurveConcept _0)
+        public HCurveConcept(global::Gardenia.AlignmentCLR.PrivateCurve.HCurveConcept other)
         {
             __ownsNativeInstance = true;
         }
@@ -862,8 +862,8 @@ namespace Gardenia.AlignmentCLR
         {
             if (ReferenceEquals(other, null))
                 throw new global::System.ArgumentNullException("other", "Cannot be null because it is a C++ reference (&).");
-            var native__0 = other.__nativeInstance;
-            global::Gardenia.AlignmentCLR.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.Swap1(__nativeInstance, native__0);
+            var nativeOther = other.__nativeInstance;
+            global::Gardenia.AlignmentCLR.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.Swap1(__nativeInstance, nativeOther);
             global::System.GC.KeepAlive(this);
         }
 
@@ -897,9 +897,9 @@ namespace Gardenia.AlignmentCLR
         {
             if (ReferenceEquals(other, null))
                 throw new global::System.ArgumentNullException("other", "Cannot be null because it is a C++ reference (&).");
-            var native__0 = other.__nativeInstance;
+            var nativeOther = other.__nativeInstance;
             global::Gardenia.AlignmentCLR.__GardeniaAlignmentCLR.__GardeniaAlignmentCLRModuleIncomplete.SetVCurveGeometry0(__nativeInstance,
-                native__0);
+                nativeOther);
             global::System.GC.KeepAlive(this);
         }
 
@@ -969,9 +969,9 @@ namespace Gardenia.AlignmentCLR.PrivateCurve
         }
 
         /// <summary>
-        /// Copy constructor that ignores _0 and leaves the native pointer null.
+        /// Copy constructor that ignores other and leaves the native pointer null.
         /// </summary>
-        public VCurveConcept(global::Gardenia.AlignmentCLR.PrivateCurve.VCurveConcept _0)
+        public VCurveConcept(global::Gardenia.AlignmentCLR.PrivateCurve.VCurveConcept other)
         {
             __ownsNativeInstance = true;
         }
