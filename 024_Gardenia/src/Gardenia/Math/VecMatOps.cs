@@ -31,8 +31,7 @@ namespace Gardenia.Math
 
         public static float LinearStep(float edge0, float edge1, float x)
         {
-            var __ret = global::Gardenia.Math.__Gardenia_Math.__Gardenia_MathModuleIncomplete.LinearStep0(edge0, edge1, x);
-            return __ret;
+            return global::Gardenia.Math.__Gardenia_Math.__Gardenia_MathModuleIncomplete.LinearStep0(edge0, edge1, x);
         }
 
         /// <summary>
@@ -57,8 +56,7 @@ namespace Gardenia.Math
         [return: global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool FuzzyZero(float x, float eps)
         {
-            var __ret = global::Gardenia.Math.__Gardenia_Math.__Gardenia_MathModuleIncomplete.FuzzyZero0(x, eps);
-            return __ret;
+            return global::Gardenia.Math.__Gardenia_Math.__Gardenia_MathModuleIncomplete.FuzzyZero0(x, eps);
         }
 
         /// <summary>
@@ -82,15 +80,13 @@ namespace Gardenia.Math
         [return: global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool FuzzyGE(double d1, double d2, double eps)
         {
-            var __ret = global::Gardenia.Math.__Gardenia_Math.__Gardenia_MathModuleIncomplete.FuzzyGE0(d1, d2, eps);
-            return __ret;
+            return global::Gardenia.Math.__Gardenia_Math.__Gardenia_MathModuleIncomplete.FuzzyGE0(d1, d2, eps);
         }
 
         [return: global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.U1)]
         public static bool FuzzyLE(double d1, double d2, double eps)
         {
-            var __ret = global::Gardenia.Math.__Gardenia_Math.__Gardenia_MathModuleIncomplete.FuzzyLE0(d1, d2, eps);
-            return __ret;
+            return global::Gardenia.Math.__Gardenia_Math.__Gardenia_MathModuleIncomplete.FuzzyLE0(d1, d2, eps);
         }
     }
 }
@@ -107,14 +103,12 @@ namespace Gardenia.Std
         /// </summary>
         public static int Isnan(double v)
         {
-            var __ret = global::Gardenia.Std.__Gardenia_Std.__Gardenia_StdModuleIncomplete._isnan(v);
-            return __ret;
+            return global::Gardenia.Std.__Gardenia_Std.__Gardenia_StdModuleIncomplete._isnan(v);
         }
 
         public static int Isnan(float v)
         {
-            var __ret = global::Gardenia.Std.__Gardenia_Std.__Gardenia_StdModuleIncomplete._isnan(v);
-            return __ret;
+            return global::Gardenia.Std.__Gardenia_Std.__Gardenia_StdModuleIncomplete._isnan(v);
         }
 
         /// <summary>
@@ -122,14 +116,12 @@ namespace Gardenia.Std
         /// </summary>
         public static int Isfinite(double v)
         {
-            var __ret = global::Gardenia.Std.__Gardenia_Std.__Gardenia_StdModuleIncomplete._finite(v);
-            return __ret;
+            return global::Gardenia.Std.__Gardenia_Std.__Gardenia_StdModuleIncomplete._finite(v);
         }
 
         public static int Isfinite(float v)
         {
-            var __ret = global::Gardenia.Std.__Gardenia_Std.__Gardenia_StdModuleIncomplete._finite(v);
-            return __ret;
+            return global::Gardenia.Std.__Gardenia_Std.__Gardenia_StdModuleIncomplete._finite(v);
         }
     }
 }
@@ -144,26 +136,22 @@ namespace Gardenia.Alx
     {
         public static double Min(double a, double b)
         {
-            var __ret = global::Gardenia.Alx.__Gardenia_Alx.__Gardenia_AlxModuleIncomplete.Min0(a, b);
-            return __ret;
+            return global::Gardenia.Alx.__Gardenia_Alx.__Gardenia_AlxModuleIncomplete.Min0(a, b);
         }
 
         public static float Min(float a, float b)
         {
-            var __ret = global::Gardenia.Alx.__Gardenia_Alx.__Gardenia_AlxModuleIncomplete.Min0(a, b);
-            return __ret;
+            return global::Gardenia.Alx.__Gardenia_Alx.__Gardenia_AlxModuleIncomplete.Min0(a, b);
         }
 
         public static double Max(double a, double b)
         {
-            var __ret = global::Gardenia.Alx.__Gardenia_Alx.__Gardenia_AlxModuleIncomplete.Max0(a, b);
-            return __ret;
+            return global::Gardenia.Alx.__Gardenia_Alx.__Gardenia_AlxModuleIncomplete.Max0(a, b);
         }
 
         public static float Max(float a, float b)
         {
-            var __ret = global::Gardenia.Alx.__Gardenia_Alx.__Gardenia_AlxModuleIncomplete.Max0(a, b);
-            return __ret;
+            return global::Gardenia.Alx.__Gardenia_Alx.__Gardenia_AlxModuleIncomplete.Max0(a, b);
         }
     }
 }
