@@ -17,12 +17,12 @@ namespace std
         private long _data;
 
         [SpecialName]
-        public static void CopyFrom(NativeValueBuffer* A_0, NativeValueBuffer* A_1)
+        public static void CopyFrom(NativeValueBuffer* destination, NativeValueBuffer* source)
         {
             // A null destination is skipped silently; a null source is passed on as-is.
-            if (A_0 != null)
+            if (destination != null)
             {
-                Module1.die(A_0, A_1);
+                Module1.die(destination, source);
             }
         }
     }

@@ -35,12 +35,12 @@ namespace msclr.interop
         }
 
         /// <summary>
-        /// A_0 is true when called from Dispose() and false otherwise. Both branches pass the same
+        /// disposing is true when called from Dispose() and false otherwise. Both branches pass the same
         /// pointer to Module1.cnn.
         /// </summary>
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 Module1.cnn((void*)_ptr);
                 GC.KeepAlive(this);
@@ -80,9 +80,9 @@ namespace msclr.interop
 
         private void ReleaseOnDispose() => cse();
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 cse();
             }
@@ -118,9 +118,9 @@ namespace msclr.interop
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 CleanUp();
             }
@@ -142,9 +142,9 @@ namespace msclr.interop
 
         private void ReleaseOnDispose() => csh();
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 csh();
             }

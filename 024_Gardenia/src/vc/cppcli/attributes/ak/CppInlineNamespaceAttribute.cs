@@ -6,7 +6,7 @@ namespace vc.cppcli.attributes.ak
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string inlineNamespace)
         {
         }
     }
