@@ -33,7 +33,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement.Link
                 return (_server == null) ? null : _server.CurrentDocument;
             }
         }
-        // Helper to navigate a20360 folder structure
+        // Helper to navigate A360 folder structure
         private readonly CloudResourceNavigationHelper _resourceNavigationHelper;
         private readonly CloudResourceManager _cloudResourceManager;
         private readonly ISynchronousManagementClientAccess _synchronousManagementClientAccess;
@@ -433,9 +433,9 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement.Link
                 return false;
             }
             
-            FilePath localCopyToUp3date = new FilePath(localCopy);
+            FilePath localCopyToUpdate = new FilePath(localCopy);
             // Recreates the local copy from central and overwrites the existing file.
-            bool areModelsSynced = Autodesk.Revit.RelatedFileUtils.CreateRelatedFile(centralPath, localCopyToUp3date, true, RelatedFileType.RevitFile) == RelatedFileResult.Success;
+            bool areModelsSynced = Autodesk.Revit.RelatedFileUtils.CreateRelatedFile(centralPath, localCopyToUpdate, true, RelatedFileType.RevitFile) == RelatedFileResult.Success;
 
             if (areModelsSynced)
             {
