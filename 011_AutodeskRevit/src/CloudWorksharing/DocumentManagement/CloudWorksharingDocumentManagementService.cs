@@ -25,8 +25,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement
                 return null;
             }
 
-            var resourceServer = externalResourceService.GetServer(Link.A360ResourceServer.ServerId) as IA360ResourceServer;
-            return resourceServer;
+            return externalResourceService.GetServer(Link.A360ResourceServer.ServerId) as IA360ResourceServer;
         }
 
         public bool ManageA360ResourceServerRegistration(Autodesk.Revit.ApplicationServices.Application app, Autodesk.Revit.DB.Document doc)

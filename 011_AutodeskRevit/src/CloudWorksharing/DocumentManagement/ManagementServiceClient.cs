@@ -127,8 +127,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement
             if (!CollaborateUtils.CheckRequestSuccess("ManagementServiceClient.getProjectData", $"get project '{guid}' data", task))
                 return null;
 
-            var project = task.Result.Project;
-            return project;
+            return task.Result.Project;
         }
 
         public virtual async Task<Model> getModelAsync(string region, Guid projectGuid, Guid modelGuid)

@@ -148,8 +148,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement.ManagementClientWra
                                         {
                                             CheckTaskResult("ManagementClientInterface.AddProjectAsync", t);
 
-                                            IProject project = Mapper.Map<IProject>(t.Result.Project);
-                                            return project;
+                                            return Mapper.Map<IProject>(t.Result.Project);
                                         }).ConfigureAwait(false);
         }
 

@@ -50,8 +50,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement.ManagementClientWra
             Task<IModel> modelTask = _managementClientWrapper.GetModelAsync(region, projectId, modelId);
             IModel serviceModel = modelTask.Result;
 
-            bool retVal = (null != serviceModel);
-            return retVal;
+            return (null != serviceModel);
         }
 
         public IProject AddProject( string region, IProject project)
@@ -63,15 +62,13 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement.ManagementClientWra
         public IEnumerable<IProject> GetProjects(string region)
         {
             Task<IEnumerable<IProject>> accountTask = _managementClientWrapper.GetProjectsAsync(region);
-            IEnumerable<IProject> serviceProjects = accountTask.Result;
-            return serviceProjects;
+            return accountTask.Result;
         }
 
         public IProject GetProject(string region, Guid projectId)
         {
             Task<IProject> projectTask = _managementClientWrapper.GetProjectAsync(region, projectId);
-            IProject serviceProject = projectTask.Result;
-            return serviceProject;
+            return projectTask.Result;
         }
 
         public int GetProjectVersion(string region, Guid projectId)
@@ -126,8 +123,7 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentManagement.ManagementClientWra
         public IEnumerable<IModel> GetModels(string region, Guid projectId)
         {
             Task<IEnumerable<IModel>> accountTask = _managementClientWrapper.GetModelsAsync(region, projectId);
-            IEnumerable<IModel> serviceModels = accountTask.Result;
-            return serviceModels;
+            return accountTask.Result;
         }
 
         public string GetProjectName(string region, Guid projectId)
