@@ -81,8 +81,7 @@ namespace ATFRevitBroker
 
       // Common.Address only supplies the HTTP/2 request URI. ConnectCallback decides where the
       // connection really goes.
-      var channel = GrpcChannel.ForAddress(Common.Address, options);
-      return channel;
+      return GrpcChannel.ForAddress(Common.Address, options);
     }
 
     private GrpcRceConnector.GrpcRceConnectorClient Channel { get; }
@@ -95,8 +94,7 @@ namespace ATFRevitBroker
     {
       // The deadline is 2000 seconds from now, so a host that hangs blocks the ping thread for
       // that long.
-      var reply = Channel.Ping(new VoidArg(), null, DateTime.UtcNow.AddSeconds(2000));
-      return reply;
+      return Channel.Ping(new VoidArg(), null, DateTime.UtcNow.AddSeconds(2000));
     }
 
     public void SetBrokerProcessId(int pid)
