@@ -36,8 +36,7 @@ namespace Autodesk.Http.Caching
             }
 
             // The marshallers get a null context. The bytes marshaller shown here never reads it.
-            var cachedEntry = await _bytesToEntry.MarshalAsync(null, cachedEntryBytes, CancellationToken.None).ConfigureAwait(false);
-            return cachedEntry;
+            return await _bytesToEntry.MarshalAsync(null, cachedEntryBytes, CancellationToken.None).ConfigureAwait(false);
         }
 
         public async Task SetCacheEntry(string key, HttpResponseCacheEntry entry,
