@@ -440,8 +440,7 @@ namespace Autodesk.Revit.CloudWorksharing.UI.ExportViewSelector
         private string ProduceIconUri(string iconName)
         {
             string assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
-            string fullUriString = "pack://application:,,,/" + assemblyName + ";component/Resources/Icons/" + iconName;
-            return fullUriString;
+            return "pack://application:,,,/" + assemblyName + ";component/Resources/Icons/" + iconName;
         }
 
         /// <summary>
