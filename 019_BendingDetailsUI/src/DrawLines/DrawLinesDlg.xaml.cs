@@ -255,8 +255,7 @@ namespace DrawLines
                 return null;
             }
 
-            XYZ pnt = new XYZ(x, y, z);
-            return pnt;
+            return new XYZ(x, y, z);
         }
 
         /// <summary>
