@@ -198,8 +198,7 @@ namespace Autodesk.AnalyticalAutomationTools
                 DB.BuiltInCategory.OST_AnalyticalPanel
             };
 
-            bool allow = elem.Category != null && validCategories.Contains(elem.Category.BuiltInCategory);
-            return allow;
+            return elem.Category != null && validCategories.Contains(elem.Category.BuiltInCategory);
         }
 
         public bool AllowReference(DB.Reference reference, DB.XYZ position)
