@@ -130,8 +130,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
         {
             try
             {
-                var result = Retry.FuncWith1Params(_dataStorageDataClientImplementation.ModelExists, sessionToken);
-                return result;
+                return Retry.FuncWith1Params(_dataStorageDataClientImplementation.ModelExists, sessionToken);
             }
             catch (Exception e)
             {
@@ -213,8 +212,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
             DataStorageClientUtils.LogServiceSessionToken("DataStorageDataClient.IdentifyModel", sessionToken);
             try
             {
-                var result = Retry.FuncWith4Params(_dataStorageDataClientImplementation.IdentifyModel, region, sessionToken, modelPath, bUsedForAccess);
-                return result;
+                return Retry.FuncWith4Params(_dataStorageDataClientImplementation.IdentifyModel, region, sessionToken, modelPath, bUsedForAccess);
             }
             catch (Exception e)
             {
@@ -227,8 +225,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
         {
             try
             {
-                var result = Retry.FuncWith1Params(_dataStorageDataClientImplementation.LocateModel, sessionToken);
-                return result;
+                return Retry.FuncWith1Params(_dataStorageDataClientImplementation.LocateModel, sessionToken);
             }
             catch (Exception e)
             {
@@ -269,8 +266,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
         {
             try
             {
-                var result = Retry.FuncWith6Params(_dataStorageDataClientImplementation.CreateModel, modelSessionToken, modelPath, productReleaseVersion, dataFormatVersion, permissionsFormatVersion, modelProp);
-                return result;
+                return Retry.FuncWith6Params(_dataStorageDataClientImplementation.CreateModel, modelSessionToken, modelPath, productReleaseVersion, dataFormatVersion, permissionsFormatVersion, modelProp);
             }
             catch (Exception e)
             {
@@ -285,8 +281,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
         {
             try
             {
-                var result = Retry.FuncWith3Params(_dataStorageDataClientImplementation.BeginSave, sessionToken, targetVersion, bFirstPassForCreateNewCentral);
-                return result;
+                return Retry.FuncWith3Params(_dataStorageDataClientImplementation.BeginSave, sessionToken, targetVersion, bFirstPassForCreateNewCentral);
             }
             catch (Exception e)
             {

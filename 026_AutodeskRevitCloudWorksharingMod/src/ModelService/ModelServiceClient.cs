@@ -98,8 +98,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
 #pragma warning restore VSTHRD002
 
 
-            var storageConfiguration = new RevitServerStorageConfiguration(attributes, provider);
-            return storageConfiguration;
+            return new RevitServerStorageConfiguration(attributes, provider);
         }
 
 

@@ -16,8 +16,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.Retries
 
             using (PatientOperationRetry poRetry = new PatientOperationRetry(retry, retryAlgo))
             {
-                List<object> retVal = retry.WorkerMethodForRetrying(methodToRetry, methodArgs);
-                return retVal;
+                return retry.WorkerMethodForRetrying(methodToRetry, methodArgs);
             }
         }
     }

@@ -177,8 +177,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService.SignedUriHelper
 
             string dataStorageProviderName = _cloudConfigurationProvider.GetCloudSettings().GetDataStorageProviderNameAsync(sessionToken.ModelLocation.Region).Result;
 
-            RevitServerStorageConfiguration rsStoragateSettings = new RevitServerStorageConfiguration(attributes, dataStorageProviderName);
-            return rsStoragateSettings;
+            return new RevitServerStorageConfiguration(attributes, dataStorageProviderName);
         }
 
     }
