@@ -565,20 +565,20 @@ namespace Autodesk.AnalyticalAutomationTools
 
                 foreach (var n in workspace.Nodes)
                 {
-                    object[] param1 = { n };
+                    object[] getNodeRoleArgs = { n };
                     // The role is returned as a boxed int and unboxed directly, so the handler
                     // must return an int-compatible value.
-                    object object1 = methodInfoGetNodeRole.Invoke(null, param1);
-                    int iObject1 = (int)object1;
-                    if (iObject1 == 1) // really "if (nodeRole == NodeRoleType.Output)"
+                    object boxedNodeRole = methodInfoGetNodeRole.Invoke(null, getNodeRoleArgs);
+                    int nodeRole = (int)boxedNodeRole;
+                    if (nodeRole == 1) // really "if (nodeRole == NodeRoleType.Output)"
                     {
                         if (options.Outputs == true)
                         {
                           // Argument order must match the handler method signature: node, model,
                           // logger, then the node-values flag.
-                          object[] param2 = { n, DynamoRevit.RevitDynamoModel,
+                          object[] toPlayerNodeArgs = { n, DynamoRevit.RevitDynamoModel,
                               DynamoPlayerLogger.Default, getNodeValues };
-                          Node graphNode = methodInfoDynamoToPlayerNode.Invoke(null, param2) as Node;
+                          Node graphNode = methodInfoDynamoToPlayerNode.Invoke(null, toPlayerNodeArgs) as Node;
                           response.Outputs.Add(graphNode);
                         }
                     }
