@@ -18,8 +18,8 @@ namespace Autodesk.Http.Caching
     {
         public Task<HttpResponseCacheEntry> MarshalAsync(IRestClientContext context, byte[] input, CancellationToken ct)
         {
-            using (var input1 = new MemoryStream(input))
-            using (var reader = new BinaryReader(input1, Encoding.UTF8))
+            using (var inputStream = new MemoryStream(input))
+            using (var reader = new BinaryReader(inputStream, Encoding.UTF8))
             {
                 // An unknown version throws instead of misreading the layout.
                 int version = reader.ReadInt32();
