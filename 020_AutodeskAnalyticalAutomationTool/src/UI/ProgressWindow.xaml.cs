@@ -64,19 +64,19 @@ namespace Autodesk.AnalyticalAutomationTools.UI
         /// </summary>
         private void UpdateState(string message)
         {
-            if (textBlocks.TryGetValue($"cell_{Counter}_{columnsIndex[0]}", out var textBlock))
+            if (textBlocks.TryGetValue($"cell_{Counter}_{columnsIndex[0]}", out var statusTextBlock))
             {
-                textBlock.Text = Properties.Resources.R151;
+                statusTextBlock.Text = Properties.Resources.R151;
             }
 
-            if (textBlocks.TryGetValue($"cell_{Counter}_{columnsIndex[1]}", out var textBlock1))
+            if (textBlocks.TryGetValue($"cell_{Counter}_{columnsIndex[1]}", out var stepTextBlock))
             {
-                textBlock1.Text = $"{Counter + 1}/{MaxValue}";
+                stepTextBlock.Text = $"{Counter + 1}/{MaxValue}";
             }
 
-            if (textBlocks.TryGetValue($"cell_{Counter}_{columnsIndex[2]}", out var textBlock2))
+            if (textBlocks.TryGetValue($"cell_{Counter}_{columnsIndex[2]}", out var messageTextBlock))
             {
-                textBlock2.Text = message;
+                messageTextBlock.Text = message;
             }
             if (Counter > 0)
             {
