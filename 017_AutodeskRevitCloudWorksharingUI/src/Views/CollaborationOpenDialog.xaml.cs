@@ -222,26 +222,26 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Views
         /// example, 1536 gives "1.5KB", while 1024 stays "1024.0Byte". GB is the largest unit, so
         /// 5e12 gives about "4656.6GB".
         /// </summary>
-        private string FormatUnit(double num)
+        private string FormatUnit(double size)
         {
             string unit = "Byte";
-            if (num > 1024)
+            if (size > 1024)
             {
-                num /= 1024;
+                size /= 1024;
                 unit = "KB";
             }
-            if (num > 1024)
+            if (size > 1024)
             {
-                num /= 1024;
+                size /= 1024;
                 unit = "MB";
             }
-            if (num > 1024)
+            if (size > 1024)
             {
-                num /= 1024;
+                size /= 1024;
                 unit = "GB";
             }
 
-            return string.Format("{0:0.0}{1}", num, unit);
+            return string.Format("{0:0.0}{1}", size, unit);
         }
 
         public void CloseWindow(bool delayed = true)

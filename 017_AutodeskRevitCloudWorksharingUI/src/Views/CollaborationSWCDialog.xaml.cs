@@ -467,27 +467,27 @@ namespace Autodesk.Revit.CloudWorksharing.UI.Views
         /// Divides by 1024 at most three times, only when strictly above 1024. For example 1536
         /// gives "1.5KB", and exactly 1024 stays "1024.0Byte".
         /// </summary>
-        private string FormatUnit(double num)
+        private string FormatUnit(double size)
         {
             string unit = "Byte";
-            if (num > 1.0 * 1024)
+            if (size > 1.0 * 1024)
             {
-                num = num / 1024.0;
+                size = size / 1024.0;
                 unit = "KB";
             }
 
-            if (num > 1.0 * 1024)
+            if (size > 1.0 * 1024)
             {
-                num = num / 1024.0;
+                size = size / 1024.0;
                 unit = "MB";
             }
 
-            if (num > 1.0 * 1024)
+            if (size > 1.0 * 1024)
             {
-                num = num / 1024.0;
+                size = size / 1024.0;
                 unit = "GB";
             }
-            return string.Format("{0:0.0}{1}", num, unit);
+            return string.Format("{0:0.0}{1}", size, unit);
         }
 
         protected override bool OnContextHelp()
