@@ -73,7 +73,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		virtual internal unsafe void ReleaseUnmanagedResources([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-          ExternalDataManagerDataItem* nativeInstance5;
+          ExternalDataManagerDataItem* ownedInstance;
 
           ExternalDataManagerDataItem* externalDataManagerDataItem = m_pOwnedObject;
           if (externalDataManagerDataItem != null)
@@ -94,11 +94,11 @@ namespace Autodesk.Revit.Proxy.UI
             else if (Module1.uoi())
             {
               externalDataManagerDataItem = m_pOwnedObject;
-              nativeInstance5 = externalDataManagerDataItem;
-              if (nativeInstance5 != null)
+              ownedInstance = externalDataManagerDataItem;
+              if (ownedInstance != null)
               {
-                Module1.snp(nativeInstance5);
-                Module1.delete((void*) nativeInstance5, (ulong) 96);
+                Module1.snp(ownedInstance);
+                Module1.delete((void*) ownedInstance, (ulong) 96);
               }
             }
             // Reset so repeated disposal does nothing.
@@ -122,8 +122,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		internal unsafe ExternalDataManagerDataItem* getNativeObjectAsExternalDataManagerDataItem()
 		{
-			ExternalDataManagerDataItem* nativeInstance = this.getValidObject();
-			return nativeInstance;
+			return this.getValidObject();
 		}
 		#endregion
 
@@ -133,10 +132,10 @@ namespace Autodesk.Revit.Proxy.UI
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // There is only native state, so both paths release it.
-          if (A_0)
+          if (disposing)
           {
 			this.ReleaseUnmanagedResources(true);
           }

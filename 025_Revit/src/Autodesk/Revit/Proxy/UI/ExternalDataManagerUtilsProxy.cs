@@ -60,7 +60,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		virtual internal unsafe void ReleaseUnmanagedResources([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-          ExternalDataManagerUtils* nativeInstance5;
+          ExternalDataManagerUtils* ownedInstance;
 
           ExternalDataManagerUtils* externalDataManagerUtils = m_pOwnedObject;
           if (externalDataManagerUtils != null)
@@ -81,11 +81,11 @@ namespace Autodesk.Revit.Proxy.UI
             else if (Module1.uoi())
             {
               externalDataManagerUtils = m_pOwnedObject;
-              nativeInstance5 = externalDataManagerUtils;
-              if (nativeInstance5 != null)
+              ownedInstance = externalDataManagerUtils;
+              if (ownedInstance != null)
               {
-                Module1.sns(nativeInstance5);
-                Module1.delete((void*) nativeInstance5, (ulong) 16);
+                Module1.sns(ownedInstance);
+                Module1.delete((void*) ownedInstance, (ulong) 16);
               }
             }
             // Reset so a repeated release is harmless.
@@ -98,19 +98,19 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		public unsafe bool IsValidObject  { [return: MarshalAs(UnmanagedType.U1)] get
 		{
-          bool flag;
+          bool isValid;
 
           if (m_pOwnedObject != (ExternalDataManagerUtils*) 0)
           {
-            flag = true;
+            isValid = true;
           }
           else
           {
-            flag = m_wpRefObject.isValid();
+            isValid = m_wpRefObject.isValid();
           }
 
           GC.KeepAlive(this);
-          return flag;
+          return isValid;
 		}
 		}
 
@@ -143,8 +143,7 @@ namespace Autodesk.Revit.Proxy.UI
 		/// </summary>
 		internal unsafe ExternalDataManagerUtils* getNativeObjectAsExternalDataManagerUtils()
 		{
-			ExternalDataManagerUtils* nativeInstance = this.getValidObject();
-			return nativeInstance;
+			return this.getValidObject();
 		}
 		#endregion
 
@@ -154,10 +153,10 @@ namespace Autodesk.Revit.Proxy.UI
 		/// <summary>
 		/// <see cref="Autodesk.Revit.DB.APIObject.Dispose(Boolean)" />
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
           // The handle is released in finally so it is freed even if the owned release throws.
-          if (A_0)
+          if (disposing)
           {
               try
               {
