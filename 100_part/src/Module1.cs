@@ -8,15 +8,15 @@ using Autodesk.Revit.Proxy.Exceptions;
 internal partial class Module1
 {
     /// <summary>
-    /// The destructor always runs. The 56-byte block is freed only when bit 1 of A_0 is set, so a
+    /// The destructor always runs. The 56-byte block is freed only when bit 1 of flags is set, so a
     /// caller that owns the storage itself can pass 0 and keep the memory. The size given to delete
     /// must match this type's allocation size. The returned pointer is h even after it has been
     /// freed, so callers must not dereference it then.
     /// </summary>
-    internal static unsafe void* DestroyFramingProfileServiceData(FramingProfileServiceData* h, uint A_0)
+    internal static unsafe void* DestroyFramingProfileServiceData(FramingProfileServiceData* h, uint flags)
     {
         FramingProfileServiceDataDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 56L);
         }
@@ -79,12 +79,12 @@ internal partial class Module1
 
     /// <summary>
     /// Same pattern as the other destroy helpers: destruct always, free 48 bytes only when bit 1 of
-    /// A_0 is set, and return h either way.
+    /// flags is set, and return h either way.
     /// </summary>
-    internal static unsafe void* DestroyHoleDefinitionServiceData(HoleDefinitionServiceData* h, uint A_0)
+    internal static unsafe void* DestroyHoleDefinitionServiceData(HoleDefinitionServiceData* h, uint flags)
     {
         HoleDefinitionServiceDataDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 48L);
         }
@@ -577,9 +577,9 @@ internal partial class Module1
     /// Assigns through the base link so that the link handling in AssignProxyLinkBase applies. It
     /// returns h for chained assignment.
     /// </summary>
-    internal static unsafe ProxyLinkHolder* CopyProxyLink(ProxyLinkHolder* h, ProxyLinkHolder* A_0)
+    internal static unsafe ProxyLinkHolder* CopyProxyLink(ProxyLinkHolder* h, ProxyLinkHolder* rhs)
     {
-        AssignProxyLinkBase((ProxyLinkBase*)h, (ProxyLinkBase*)A_0);
+        AssignProxyLinkBase((ProxyLinkBase*)h, (ProxyLinkBase*)rhs);
         return h;
     }
 
@@ -642,13 +642,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Destructs always and frees a 64-byte block only when bit 1 of A_0 is set. The size must stay
+    /// Destructs always and frees a 64-byte block only when bit 1 of flags is set. The size must stay
     /// in step with the native type's size.
     /// </summary>
-    internal static unsafe void* DestroyModifyConnectionParametersServiceData(ModifyConnectionParametersServiceData* h, uint A_0)
+    internal static unsafe void* DestroyModifyConnectionParametersServiceData(ModifyConnectionParametersServiceData* h, uint flags)
     {
         ModifyConnectionParametersServiceDataDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 64L);
         }
@@ -656,12 +656,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Destructs always and frees a 56-byte block only when bit 1 of A_0 is set.
+    /// Destructs always and frees a 56-byte block only when bit 1 of flags is set.
     /// </summary>
-    internal static unsafe void* DestroyModifyConnectionRangesServiceData(ModifyConnectionRangesServiceData* h, uint A_0)
+    internal static unsafe void* DestroyModifyConnectionRangesServiceData(ModifyConnectionRangesServiceData* h, uint flags)
     {
         ModifyConnectionRangesServiceDataDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 56L);
         }
@@ -669,10 +669,10 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Assignment leaves h unchanged. Nothing is copied from A_0.
+    /// Assignment leaves h unchanged. Nothing is copied from rhs.
     /// </summary>
     [System.Runtime.CompilerServices.SpecialName]
-    internal static unsafe FriendOfDimInfoCollection* AssignFriendOfDimInfoCollection(FriendOfDimInfoCollection* h, FriendOfDimInfoCollection* A_0)
+    internal static unsafe FriendOfDimInfoCollection* AssignFriendOfDimInfoCollection(FriendOfDimInfoCollection* h, FriendOfDimInfoCollection* rhs)
     {
         return h;
     }
@@ -787,17 +787,17 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Destroys the cell's contents first, then frees its storage only when bit 1 of A_0 is set.
+    /// Destroys the cell's contents first, then frees its storage only when bit 1 of flags is set.
     /// Bit 4 then picks the release path: with bit 4 clear the block goes to FreeSteelElementCell;
     /// with it set, a 56-byte sized delete is used. With bit 1 clear the memory stays allocated and
     /// only the destructor runs. Either way the same pointer is returned.
     /// </summary>
-    internal static unsafe void* DestroySteelElementCell(SteelElementCell* h, uint A_0)
+    internal static unsafe void* DestroySteelElementCell(SteelElementCell* h, uint flags)
     {
         SteelElementCellDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
-            if (((A_0 & 4)) == 0)
+            if (((flags & 4)) == 0)
             {
                 FreeSteelElementCell(h);
             }
@@ -838,13 +838,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Destructs always and frees a 104-byte block only when bit 1 of A_0 is set. This is the
+    /// Destructs always and frees a 104-byte block only when bit 1 of flags is set. This is the
     /// largest of the sized deletes here.
     /// </summary>
-    internal static unsafe void* DestroyStructuralConnectionTypeInfoData(StructuralConnectionTypeInfoData* h, uint A_0)
+    internal static unsafe void* DestroyStructuralConnectionTypeInfoData(StructuralConnectionTypeInfoData* h, uint flags)
     {
         StructuralConnectionTypeInfoDataDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 104L);
         }
@@ -887,12 +887,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Destructs always and frees a 24-byte block only when bit 1 of A_0 is set.
+    /// Destructs always and frees a 24-byte block only when bit 1 of flags is set.
     /// </summary>
-    internal static unsafe void* DestroyStructuralConnectionMatchType(StructuralConnectionMatchType* h, uint A_0)
+    internal static unsafe void* DestroyStructuralConnectionMatchType(StructuralConnectionMatchType* h, uint flags)
     {
         StructuralConnectionMatchTypeDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 24L);
         }
@@ -906,12 +906,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Destructs always and frees a 40-byte block only when bit 1 of A_0 is set.
+    /// Destructs always and frees a 40-byte block only when bit 1 of flags is set.
     /// </summary>
-    internal static unsafe void* DestroyStructuralConnectionsProviderData(StructuralConnectionsProviderData* h, uint A_0)
+    internal static unsafe void* DestroyStructuralConnectionsProviderData(StructuralConnectionsProviderData* h, uint flags)
     {
         StructuralConnectionsProviderDataDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 40L);
         }
@@ -919,12 +919,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Destructs always and frees a 32-byte block only when bit 1 of A_0 is set.
+    /// Destructs always and frees a 32-byte block only when bit 1 of flags is set.
     /// </summary>
-    internal static unsafe void* DestroyStructuralConnectionsProviderRegistry(StructuralConnectionsProviderRegistry* h, uint A_0)
+    internal static unsafe void* DestroyStructuralConnectionsProviderRegistry(StructuralConnectionsProviderRegistry* h, uint flags)
     {
         StructuralConnectionsProviderRegistryDestructor(h);
-        if ((A_0 & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h, 32L);
         }
