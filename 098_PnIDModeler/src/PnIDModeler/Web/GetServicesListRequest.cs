@@ -76,7 +76,7 @@ namespace PnIDModeler.Web
           {
             return P360SimpleODataClient.CreateClient(Region)
               .For<ProjectInfo>("Projects").Key(ProjectId)
-              .NavigateTo<DataSetInfo>(prj => (prj as ProjectInfo).DataSets).Key("PnID")
+              .NavigateTo<DataSetInfo>(prj => prj.DataSets).Key("PnID")
               .NavigateTo<Table>(ds => ds.Tables).Key("PnPPicklistValues")
               .NavigateTo<Row>(dsr => dsr.Rows).Filter(row2 => (int)row2.Properties["PicklistId"] == sericeId)
               .WithProperties(p => p.Properties)
@@ -91,7 +91,7 @@ namespace PnIDModeler.Web
             {
               return P360SimpleODataClient.CreateClient(Region)
                 .For<ProjectInfo>("Projects").Key(ProjectId)
-                .NavigateTo<DataSetInfo>(prj => (prj as ProjectInfo).DataSets).Key("PnID")
+                .NavigateTo<DataSetInfo>(prj => prj.DataSets).Key("PnID")
                 .NavigateTo<Table>(ds => ds.Tables).Key("PnPPicklistValues")
                 .NavigateTo<Row>(dsr => dsr.Rows).Filter(row2 => (int)row2.Properties["PicklistId"] == sericeId)
                 .WithProperties(p => p.Properties)
@@ -121,7 +121,7 @@ namespace PnIDModeler.Web
       {
         return P360SimpleODataClient.CreateClient(Region)
           .For<ProjectInfo>("Projects").Key(ProjectId)
-          .NavigateTo<DataSetInfo>(prj => (prj as ProjectInfo).DataSets).Key("PnID")
+          .NavigateTo<DataSetInfo>(prj => prj.DataSets).Key("PnID")
           .NavigateTo<Table>(ds => ds.Tables).Key("PipeLineGroup")
           .NavigateTo<Row>(dsr => dsr.Rows)
           .WithProperties(p => p.Properties)
@@ -136,7 +136,7 @@ namespace PnIDModeler.Web
         {
           return P360SimpleODataClient.CreateClient(Region)
             .For<ProjectInfo>("Projects").Key(ProjectId)
-            .NavigateTo<DataSetInfo>(prj => (prj as ProjectInfo).DataSets).Key("PnID")
+            .NavigateTo<DataSetInfo>(prj => prj.DataSets).Key("PnID")
             .NavigateTo<Table>(ds => ds.Tables).Key("PipeLineGroup")
             .NavigateTo<Row>(dsr => dsr.Rows)
             .WithProperties(p => p.Properties)
