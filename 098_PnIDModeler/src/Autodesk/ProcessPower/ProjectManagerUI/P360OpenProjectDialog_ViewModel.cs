@@ -409,14 +409,14 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 
         var a360ProjList2 = new List<PnIDModeler.DocA360Project>();
         var allRegions = new HashSet<string>();
-        foreach (var y2 in a360Projects)
+        foreach (var a360Project in a360Projects)
         {
           // A region is collected from any entry with a region, even one without a project id, and
           // duplicates collapse in the set. One plant project request goes out per region.
-          if (y2.Region != null)
-            allRegions.Add(y2.Region);
-          if (y2.A360ProjectId != null)
-            a360ProjList2.Add(y2);
+          if (a360Project.Region != null)
+            allRegions.Add(a360Project.Region);
+          if (a360Project.A360ProjectId != null)
+            a360ProjList2.Add(a360Project);
         }
 
         // Entries without a hub project id are dropped, so hubs that only gave a region still have
