@@ -318,8 +318,8 @@ namespace MemberForcesUI
                     // With no stored forces, the totals are converted directly into new start and
                     // end entries.
                     case 0:
-                        memberForces.Add((Autodesk.Revit.DB.Structure.MemberForces)_mfStart);
-                        memberForces.Add((Autodesk.Revit.DB.Structure.MemberForces)_mfEnd);
+                        memberForces.Add(_mfStart);
+                        memberForces.Add(_mfEnd);
                         break;
                     case 1:
                         if (mfs[0].Start)
@@ -328,11 +328,11 @@ namespace MemberForcesUI
                             // and updateModifiedMoment decide so. These helpers receive the
                             // member's original vectors.
                             memberForces.Add(new Autodesk.Revit.DB.Structure.MemberForces(_mfStart.Start, _mfStart.updateModifiedForce(mfs[0].Force), _mfStart.updateModifiedMoment(mfs[0].Moment)));
-                            memberForces.Add((Autodesk.Revit.DB.Structure.MemberForces)_mfEnd);
+                            memberForces.Add(_mfEnd);
                         }
                         else
                         {
-                            memberForces.Add((Autodesk.Revit.DB.Structure.MemberForces)_mfStart);
+                            memberForces.Add(_mfStart);
                             memberForces.Add(new Autodesk.Revit.DB.Structure.MemberForces(_mfEnd.Start, _mfEnd.updateModifiedForce(mfs[0].Force), _mfEnd.updateModifiedMoment(mfs[0].Moment)));
                         }
                         break;
