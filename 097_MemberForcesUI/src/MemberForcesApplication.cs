@@ -79,8 +79,8 @@ namespace MemberForcesUI
 
       // The dialog is created before any element is read, so all selected members feed the same
       // dialog and their values merge into one set of rows.
-      MemberForcesDialog dialog1 = new MemberForcesDialog(string.Format("H{0}", REVIT_COMMAND_ID));
-      dialog1.SetParent(uiAppl.MainWindowHandle);
+      MemberForcesDialog dialog = new MemberForcesDialog(string.Format("H{0}", REVIT_COMMAND_ID));
+      dialog.SetParent(uiAppl.MainWindowHandle);
 
       foreach (ElementId elementId in data.GetCurrentElements())
       {
@@ -106,21 +106,21 @@ namespace MemberForcesUI
             return false;
           }
 
-          dialog1.UpdateData(mfs, rcs, element.Category);
+          dialog.UpdateData(mfs, rcs, element.Category);
         }
       }
 
       // Update the dialog
-      dialog1.UpdateDialog(data.Document.GetUnits());
+      dialog.UpdateDialog(data.Document.GetUnits());
 
       // Run the dialog
-      dialog1.ShowDialog();
+      dialog.ShowDialog();
 
       // DialogResult is null when the window closes without a result; only an explicit true writes
       // forces back to the members.
-      if (dialog1.DialogResult.HasValue)
+      if (dialog.DialogResult.HasValue)
       {
-        if (dialog1.DialogResult.Value)
+        if (dialog.DialogResult.Value)
         {
           foreach (ElementId elementId in data.GetCurrentElements())
           {
@@ -131,7 +131,7 @@ namespace MemberForcesUI
               mfs = analyticalMember.GetMemberForces();
               // The member's current forces are re-read here, so the dialog merges its edits onto
               // the values the member holds at save time.
-              foreach (Autodesk.Revit.DB.Structure.MemberForces mf in dialog1.getModifiedMemberForces(mfs))
+              foreach (Autodesk.Revit.DB.Structure.MemberForces mf in dialog.getModifiedMemberForces(mfs))
               {
                 analyticalMember.SetMemberForces(mf);
               }
