@@ -20,7 +20,7 @@ namespace PnIDModeler
                 return Visibility.Hidden;
 
             // don't show the start and end for pinned line in line report
-            if (partInfo.RowType == PartRowType.PipeLines || partInfo.RowType == 0)
+            if (partInfo.RowType == PartRowType.PipeLines || partInfo.RowType == PartRowType.Unknown)
                 return Visibility.Hidden;
 
             return Visibility.Visible;
