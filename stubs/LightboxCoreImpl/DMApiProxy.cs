@@ -23,18 +23,18 @@ namespace LightboxCoreImpl
 
         private Task<T> Get<T>(string path) where T : class => ServiceEndpoint.GetAsync<T>(path, m_token());
 
-        private static string E(string value) => Uri.EscapeDataString(value);
+        private static string Escape(string value) => Uri.EscapeDataString(value);
 
-        public Task<Account> GetAccountAsync(string accountId) => Get<Account>($"project/v1/hubs/{E(accountId)}");
+        public Task<Account> GetAccountAsync(string accountId) => Get<Account>($"project/v1/hubs/{Escape(accountId)}");
 
-        public Task<Projects> GetProjectsAsync(string hubId) => Get<Projects>($"project/v1/hubs/{E(hubId)}/projects");
+        public Task<Projects> GetProjectsAsync(string hubId) => Get<Projects>($"project/v1/hubs/{Escape(hubId)}/projects");
 
-        public Task<Project> GetProjectAsync(string hubId, string projectId) => Get<Project>($"project/v1/hubs/{E(hubId)}/projects/{E(projectId)}");
+        public Task<Project> GetProjectAsync(string hubId, string projectId) => Get<Project>($"project/v1/hubs/{Escape(hubId)}/projects/{Escape(projectId)}");
 
-        public Task<Item> GetItemAsync(string projectId, string itemId, bool includePathInProject) => Get<Item>($"data/v1/projects/{E(projectId)}/items/{E(itemId)}");
+        public Task<Item> GetItemAsync(string projectId, string itemId, bool includePathInProject) => Get<Item>($"data/v1/projects/{Escape(projectId)}/items/{Escape(itemId)}");
 
-        public Task<Versions> GetItemVersionsAsync(string projectId, string itemId) => Get<Versions>($"data/v1/projects/{E(projectId)}/items/{E(itemId)}/versions");
+        public Task<Versions> GetItemVersionsAsync(string projectId, string itemId) => Get<Versions>($"data/v1/projects/{Escape(projectId)}/items/{Escape(itemId)}/versions");
 
-        public Task<Version> GetVersionAsync(string projectId, string versionId) => Get<Version>($"data/v1/projects/{E(projectId)}/versions/{E(versionId)}");
+        public Task<Version> GetVersionAsync(string projectId, string versionId) => Get<Version>($"data/v1/projects/{Escape(projectId)}/versions/{Escape(versionId)}");
     }
 }
