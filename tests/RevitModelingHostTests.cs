@@ -68,7 +68,7 @@ namespace Tests
             }
         }
 
-        private static JObject E(long id, string cls, string category, string name, object parameters = null)
+        private static JObject Element(long id, string cls, string category, string name, object parameters = null)
         {
             var element = JObject.FromObject(new { id, @class = cls, category, name, parameters = parameters ?? new { } });
             if (category == null)
@@ -78,12 +78,12 @@ namespace Tests
 
         /// <summary>A gate valve family with a type, a pipe type and a piping system type, a level and a placed valve.</summary>
         private static JObject Plant() => TestHost.Model(
-            E(10, "Family", "OST_PipeAccessory", "Gate Valve"),
-            E(11, "FamilySymbol", "OST_PipeAccessory", "GV 50", new { Family = "10", Mark = "" }),
-            E(30, "ElementType", "OST_PipeCurves", "Standard", new { Mark = "" }),
-            E(31, "ElementType", "OST_PipingSystem", "Hot Water"),
-            E(40, "Level", null, "Level 1"),
-            E(20, "FamilyInstance", "OST_PipeAccessory", "GV 50", new { TypeId = 11, Mark = "V-1" }));
+            Element(10, "Family", "OST_PipeAccessory", "Gate Valve"),
+            Element(11, "FamilySymbol", "OST_PipeAccessory", "GV 50", new { Family = "10", Mark = "" }),
+            Element(30, "ElementType", "OST_PipeCurves", "Standard", new { Mark = "" }),
+            Element(31, "ElementType", "OST_PipingSystem", "Hot Water"),
+            Element(40, "Level", null, "Level 1"),
+            Element(20, "FamilyInstance", "OST_PipeAccessory", "GV 50", new { TypeId = 11, Mark = "V-1" }));
 
         private static PartInfoViewModel Part(string id, string line, string pnidClass, PartRowType type, params (string, object)[] properties)
         {
@@ -236,9 +236,9 @@ namespace Tests
                 MapSettings(source);
                 // The target has the valve type and the pipe type under other ids, and no piping system type.
                 var target = ModelFile.Open(TestHost.Model(
-                    E(50, "Family", "OST_PipeAccessory", "Gate Valve"),
-                    E(51, "FamilySymbol", "OST_PipeAccessory", "GV 50", new { Family = "50" }),
-                    E(52, "ElementType", "OST_PipeCurves", "Standard")), session.Application).Document;
+                    Element(50, "Family", "OST_PipeAccessory", "Gate Valve"),
+                    Element(51, "FamilySymbol", "OST_PipeAccessory", "GV 50", new { Family = "50" }),
+                    Element(52, "ElementType", "OST_PipeCurves", "Standard")), session.Application).Document;
                 var transferred = session.UIApplication.TransferProjectStandards(source, target);
                 Assert.Equal("P&ID Modeler Settings", transferred.Values.Single());
                 session.Idle();
