@@ -809,7 +809,7 @@ namespace PnIDModeler.Models
                     if (isReducer(startPart))
                     {
                         PnIdLine startReducerConnectedLine = null;
-                        if (findConnectedLine((PnIdPart)connectedLineInBranch.StartParts.ElementAt(0), expandedLineGroup, out startReducerConnectedLine, false) && startReducerConnectedLine != null)
+                        if (findConnectedLine(connectedLineInBranch.StartParts.ElementAt(0), expandedLineGroup, out startReducerConnectedLine, false) && startReducerConnectedLine != null)
                         {
                             return findBranchStartPart(expandedLineGroup, startReducerConnectedLine, out startPart, out startLine);
                         }
