@@ -898,7 +898,7 @@ public class ExternalDataManagerUtils : System.IDisposable
     var commands = new System.Collections.Generic.List<Autodesk.Revit.UI.ExternalDataManagerCommand>();
     foreach (Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy command in Autodesk.Revit.Proxy.UI.ExternalDataManagerCommandProxy.GetAllCommands())
     {
-      commands.Add(new Autodesk.Revit.UI.ExternalDataManagerCommand((object)command));
+      commands.Add(new Autodesk.Revit.UI.ExternalDataManagerCommand(command));
     }
     return commands;
   }
