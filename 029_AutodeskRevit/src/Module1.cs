@@ -1493,8 +1493,8 @@ internal partial class Module1
 	{
 		// Reason values 0 and 1 are the process-detach and process-attach notifications of a
 		// native DLL entry point. While either is in progress, running managed code is refused.
-		uint num = __scrt_native_dllmain_reason;
-		if (num == 0 || num == 1)
+		uint reason = __scrt_native_dllmain_reason;
+		if (reason == 0 || reason == 1)
 		{
 			return false;
 		}
@@ -1618,7 +1618,7 @@ internal partial class Module1
 	[PrePrepareMethod]
 	[SecurityCritical]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal static void OnProcessUnloadEvent(object A_0, EventArgs A_1)
+	internal static void OnProcessUnloadEvent(object sender, EventArgs e)
 	{
 		// InitCount of zero means nothing was started, so there is nothing to unload. The
 		// Interlocked.Exchange lets only the first unload event through; later or concurrent
@@ -1628,9 +1628,9 @@ internal partial class Module1
 			// The result of the decrement is taken before the exit callbacks run, so the test
 			// below uses the count as it stood at this module's release. Only the caller that
 			// brings eq to zero calls kw.
-			bool num = Interlocked.Decrement(ref eq) == 0;
+			bool reachedZero = Interlocked.Decrement(ref eq) == 0;
 			RunAppExitCallback();
-			if (num)
+			if (reachedZero)
 			{
 				kw();
 			}
@@ -1646,9 +1646,9 @@ internal partial class Module1
 		{
 			// This mirrors the unload path: eq is decremented first, the exit callbacks run, and
 			// kw is called only when the count reached zero.
-			bool num = Interlocked.Decrement(ref eq) == 0;
+			bool reachedZero = Interlocked.Decrement(ref eq) == 0;
 			RunAppExitCallback();
-			if (num)
+			if (reachedZero)
 			{
 				kw();
 			}
@@ -1682,7 +1682,7 @@ internal partial class Module1
 	internal unsafe static void InitializeLanguageSupport(LanguageSupport* t)
 	{
 		Exception ex = null;
-		bool flag = false;
+		bool incremented = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
@@ -1695,10 +1695,10 @@ internal partial class Module1
 			{
 				// The increment and the flag are set inside the finally of an empty try in a
 				// constrained region. This way an asynchronous abort cannot land between them, and
-				// the catch blocks can rely on flag to know whether the increment has to be
+				// the catch blocks can rely on incremented to know whether the increment has to be
 				// undone.
 				Interlocked.Increment(ref eq);
-				flag = true;
+				incremented = true;
 			}
 			// A failure in kt is reported with whatever message was last stored in the handle.
 			// Stages that set their own message, such as the unload-event registration, therefore
@@ -1708,7 +1708,7 @@ internal partial class Module1
 		catch (Exception ex2)
 		{
 			ex = ex2;
-			if (flag)
+			if (incremented)
 			{
 				// The undo runs only if the increment happened. If the undo itself throws,
 				// RunUnloadOnFailure raises a nested load failure that carries this exception, and
@@ -1719,7 +1719,7 @@ internal partial class Module1
 		}
 		catch
 		{
-			if (flag)
+			if (incremented)
 			{
 				RunUnloadOnFailure(t, null);
 			}
@@ -1739,14 +1739,14 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static NativeHandleSlot* SetLoadFailureMessage(NativeHandleSlot* A_0, string t)
+	internal unsafe static NativeHandleSlot* SetLoadFailureMessage(NativeHandleSlot* slot, string message)
 	{
 		// This replaces the target of the existing handle instead of allocating a new one. The
 		// slot value does not change, so earlier copies of it stay valid.
-		IntPtr intPtr = new((void*)(*(long*)A_0));
+		IntPtr intPtr = new((void*)(*(long*)slot));
 		GCHandle handle = (GCHandle)intPtr;
-		handle.Target = t;
-		return A_0;
+		handle.Target = message;
+		return slot;
 	}
 
 	[DebuggerStepThrough]
@@ -1860,15 +1860,15 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool TryEnterManagedLock()
 	{
-		bool flag = false;
+		bool entered = false;
 		// If there is no managed state, no lock is taken and false is returned. Callers should
 		// call the exit only when this returned true.
 		if (HasManagedState())
 		{
 			EnterManagedLock();
-			flag = true;
+			entered = true;
 		}
-		return flag;
+		return entered;
 	}
 
 	[SecurityCritical]
@@ -1876,15 +1876,15 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static bool TryExitManagedLock()
 	{
-		bool flag = false;
+		bool exited = false;
 		// This mirrors TryEnterManagedLock. It returns false without touching the monitor when no
 		// managed state exists.
 		if (HasManagedState())
 		{
 			ExitManagedLock();
-			flag = true;
+			exited = true;
 		}
-		return flag;
+		return exited;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
