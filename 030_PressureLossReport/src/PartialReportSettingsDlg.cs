@@ -41,7 +41,7 @@ namespace PressureLossReport
             m_fields = type == PartialReportSettingsDlgType.Segment ? data.StraightSegFields : data.FittingFields;
             m_available.Items.Clear();
             m_report.Items.Clear();
-            m_available.Items.AddRange(m_fields.Where(f => f.Display && !f.Selected).Select(f => (object)f.Name).ToArray());
+            m_available.Items.AddRange(m_fields.Where(f => f.Display && !f.Selected).Select(f => f.Name).ToArray());
             m_report.Items.AddRange(PressureLossReportData.SelectedFields(m_fields).Cast<object>().ToArray());
         }
 
