@@ -135,13 +135,13 @@ namespace Autodesk.SteelConnectionsDB
             nIdx += 4;
             var loadCaseAsString = System.Text.Encoding.Unicode.GetString(buff, nIdx, loadCaseNameLen);
             nIdx += loadCaseNameLen;
-            result.Add((object)loadCaseAsString);
+            result.Add(loadCaseAsString);
 
             for (int k = 0; k < CodeCheckUtils.StructuralMemberForces.Count; k++)
             {
               double effortValue = BitConverter.ToDouble(buff, nIdx);
               nIdx += 8;
-              result.Add((object)effortValue);
+              result.Add(effortValue);
             }
             forceResults.Add(result.ToArray());
           }
