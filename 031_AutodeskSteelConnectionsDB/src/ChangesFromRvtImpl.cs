@@ -293,18 +293,18 @@ namespace Autodesk.SteelConnectionsDB
                                     break;
                                 }
                                 Plate plate2 = asObj as Plate;
-                                double num = ((DoubleParameterValue)value).Value;
+                                double portioning = ((DoubleParameterValue)value).Value;
                                 // Portioning is clamped to the range 0 to 1. For example, 1.3
                                 // becomes 1.0 and -0.2 becomes 0.0.
-                                if (num < 0.0)
+                                if (portioning < 0.0)
                                 {
-                                    num = 0.0;
+                                    portioning = 0.0;
                                 }
-                                else if (num > 1.0)
+                                else if (portioning > 1.0)
                                 {
-                                    num = 1.0;
+                                    portioning = 1.0;
                                 }
-                                plate2.Portioning = num;
+                                plate2.Portioning = portioning;
                                 break;
                             case SteelModel.BuIiltInParameterIds.ElemCoatingId:
                                 if (!(asObj is AtomicElement))
@@ -1095,12 +1095,12 @@ namespace Autodesk.SteelConnectionsDB
                                     break;
                                 }
                                 ConnectionHoleFeature connectionHoleFeature18 = asObj as ConnectionHoleFeature;
-                                int holeAngleValueFromKey = ((IntegerParameterValue)value).Value;
-                                double num2 = 0.0;
+                                int holeAngleKey = ((IntegerParameterValue)value).Value;
+                                double holeAngle = 0.0;
                                 // The integer is a key into the library's hole-angle table. If the
                                 // lookup leaves it untouched, the angle written is 0.
-                                SteelModelLibrary.Instance.GetHoleAngleValueFromKey(holeAngleValueFromKey, ref num2);
-                                (connectionHoleFeature18.Hole as ExtendedHole).Alpha_e = num2;
+                                SteelModelLibrary.Instance.GetHoleAngleValueFromKey(holeAngleKey, ref holeAngle);
+                                (connectionHoleFeature18.Hole as ExtendedHole).Alpha_e = holeAngle;
                                 break;
                             case SteelModel.BuIiltInParameterIds.HoleHeadDiameterId:
                                 if (!(asObj is ConnectionHoleFeature))
@@ -1305,7 +1305,7 @@ namespace Autodesk.SteelConnectionsDB
                                 break;
                             case SteelModel.BuIiltInParameterIds.CutTrimClipsId:
                                 {
-                                    int num6 = ((IntegerParameterValue)value).Value;
+                                    int trimClips = ((IntegerParameterValue)value).Value;
                                     if (asObj is PlateContourNotch)
                                     {
                                         PlateContourNotch plateContourNotch6 = asObj as Autodesk.AdvanceSteel.Modelling.PlateContourNotch;
@@ -1313,7 +1313,7 @@ namespace Autodesk.SteelConnectionsDB
                                         // keeps only the lower one. 3 removes both and adds them
                                         // back from the values read after deletion. Other values
                                         // change nothing.
-                                        switch (num6)
+                                        switch (trimClips)
                                         {
                                             case 0:
                                                 plateContourNotch6.DelUpperClip();
@@ -1340,7 +1340,7 @@ namespace Autodesk.SteelConnectionsDB
                                     BeamMultiContourNotch beamMultiContourNotch6 = asObj as Autodesk.AdvanceSteel.Modelling.BeamMultiContourNotch;
                                     // Same clip rules as for plate notches: 0 none, 1 upper, 2
                                     // lower, 3 both.
-                                    switch (num6)
+                                    switch (trimClips)
                                     {
                                         case 0:
                                             beamMultiContourNotch6.DelUpperClip();
