@@ -1669,10 +1669,10 @@ namespace Autodesk.SteelConnectionsDB
 
                     string report;
                     string resume;
-                    // Only node status 2 counts as passed, for both check and presize.
+                    // Only SuccessCheck counts as passed, for both check and presize.
                     bool bPassed = (bCheck)
-                        ? asUserAutoConObj.CheckJoint(spSMJoint, out report, out resume) == (UserAutoConstructionObject.NodeStatus)2
-                        : asUserAutoConObj.PresizeJoint(spSMJoint, out report, out resume) == (UserAutoConstructionObject.NodeStatus)2;
+                        ? asUserAutoConObj.CheckJoint(spSMJoint, out report, out resume) == UserAutoConstructionObject.NodeStatus.SuccessCheck
+                        : asUserAutoConObj.PresizeJoint(spSMJoint, out report, out resume) == UserAutoConstructionObject.NodeStatus.SuccessCheck;
 
                     // Update corresponding UI
                     if (ChangesFromRvt.CodeCheckUI != null)
