@@ -55,21 +55,21 @@ namespace Autodesk.SteelConnectionsDB
           var item = FilerObject.GetFilerObjectByHandle(rel.GetExtHandle(connectionId));
           if (null != item)
           {
-            var obj = item as PassiveConstructionObject;
+            var joint = item as PassiveConstructionObject;
 
-            if (obj != null)
+            if (joint != null)
             {
               // Stop the joint from deleting its driven objects, so that the parts it created stay
               // in the model when the joint itself is deleted.
-              obj.ShouldDeleteDrivenWhenDeleteJoint = false;
+              joint.ShouldDeleteDrivenWhenDeleteJoint = false;
             }
 
             item.DelFromDb();
 
-            if (obj != null && FilerObject.GetFilerObjectByHandle(rel.GetExtHandle(connectionId)) != null)
+            if (joint != null && FilerObject.GetFilerObjectByHandle(rel.GetExtHandle(connectionId)) != null)
             {
               // Restore the default only if the joint is still in the database after the deletion.
-              obj.ShouldDeleteDrivenWhenDeleteJoint = true;
+              joint.ShouldDeleteDrivenWhenDeleteJoint = true;
             }
 
             // Remove from map
@@ -146,11 +146,11 @@ namespace Autodesk.SteelConnectionsDB
         var item = FilerObject.GetFilerObjectByHandle(rel.GetExtHandle(connectionId));
         if (null != item)
         {
-          var obj2 = item as UserAutoConstructionObject;
+          var autoJoint = item as UserAutoConstructionObject;
 
-          if (null != obj2)
+          if (null != autoJoint)
           {
-            foreach(FilerObject fo in obj2.CreatedObjects)
+            foreach(FilerObject fo in autoJoint.CreatedObjects)
             {
               if (fo != null)
               {
@@ -160,7 +160,7 @@ namespace Autodesk.SteelConnectionsDB
               }
             }
 
-            foreach (var objid in ((PassiveConstructionObject)obj2).Drivers)
+            foreach (var objid in ((PassiveConstructionObject)autoJoint).Drivers)
             {
               UserDefinedPoint entity = SteelModelManager.Instance.GetASObject(doc, objid) as UserDefinedPoint;
               if (entity != null)
@@ -177,10 +177,10 @@ namespace Autodesk.SteelConnectionsDB
           }
           else
           {
-            var obj3 = item as UserDefinedConnectionInstance;
-            if (obj3 != null)
+            var userConnection = item as UserDefinedConnectionInstance;
+            if (userConnection != null)
             {
-              var libObj = obj3.Drivens;
+              var libObj = userConnection.Drivens;
               foreach (var objid in libObj)
               {
                 var handle = objid.Handle;
