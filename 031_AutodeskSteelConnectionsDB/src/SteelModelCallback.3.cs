@@ -160,7 +160,7 @@ namespace Autodesk.SteelConnectionsDB
               }
             }
 
-            foreach (var objid in ((PassiveConstructionObject)autoJoint).Drivers)
+            foreach (var objid in autoJoint.Drivers)
             {
               UserDefinedPoint entity = SteelModelManager.Instance.GetASObject(doc, objid) as UserDefinedPoint;
               if (entity != null)
