@@ -14,8 +14,7 @@ namespace Autodesk.SteelConnectionsDB
 		/// </summary>
 		internal static XYZ ToXYZ(this Point3d pt)
 		{
-			var retVal = new XYZ(pt.X, pt.Y, pt.Z);
-			return retVal;
+			return new XYZ(pt.X, pt.Y, pt.Z);
 		}
 
 		/// <summary>
@@ -23,8 +22,7 @@ namespace Autodesk.SteelConnectionsDB
 		/// </summary>
 		internal static XYZ ToXYZ(this Vector3d vec)
 		{
-			var retVal = new XYZ(vec.X, vec.Y, vec.Z);
-			return retVal;
+			return new XYZ(vec.X, vec.Y, vec.Z);
 		}
 	}
 }

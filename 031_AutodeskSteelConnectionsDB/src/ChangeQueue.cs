@@ -162,8 +162,7 @@ namespace Autodesk.SteelConnectionsDB
             if (connectionsWithType.Count() != 1)
                 return null;
 
-            PaletteItem connectionData = connectionsWithType.ElementAt(0);
-            return connectionData;
+            return connectionsWithType.ElementAt(0);
         }
 
         internal PaletteItem GetStructuralConnectionData(string connectionRunName)

@@ -148,8 +148,7 @@ namespace Autodesk.SteelConnectionsDB
         }
         public System.Guid GetExtUniqueId(Autodesk.Revit.DB.ElementId rvtId)
         {
-            System.Guid uidUnique = Autodesk.Revit.DB.Steel.SteelElementProperties.GetExternalId(RvtDoc, rvtId);
-            return uidUnique;
+            return Autodesk.Revit.DB.Steel.SteelElementProperties.GetExternalId(RvtDoc, rvtId);
         }
         public IEnumerable<System.Guid> GetAllExternalIds()
         {

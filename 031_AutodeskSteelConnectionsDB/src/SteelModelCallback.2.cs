@@ -333,9 +333,7 @@ namespace Autodesk.SteelConnectionsDB
             SteelModelSyncState.Instance(doc).DuringSCHUpgrade = true;
 
             var idList = FabricationDataHelper.AddFabricationData(doc, rvtObjs, true, true);
-            bool bSuccess = !((idList == null) || (idList.Count == 0));
-
-            return bSuccess;
+            return !((idList == null) || (idList.Count == 0));
         }
 
         public IList<ElementId> AddFabricationData(Document doc, IList<ElementId> arrIds, bool forceExecutionOfDelayedTasks)

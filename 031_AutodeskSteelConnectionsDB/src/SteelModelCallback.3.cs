@@ -180,8 +180,7 @@ namespace Autodesk.SteelConnectionsDB
             var userConnection = item as UserDefinedConnectionInstance;
             if (userConnection != null)
             {
-              var libObj = userConnection.Drivens;
-              foreach (var objid in libObj)
+              foreach (var objid in userConnection.Drivens)
               {
                 var handle = objid.Handle;
                 // Driven objects with an empty handle are skipped.
@@ -449,8 +448,7 @@ namespace Autodesk.SteelConnectionsDB
 
     public bool ReloadLatest(Document doc, string strCentralExtModelId, int nAlreadySyncdChanges)
     {
-      var bFroceReload = SteelModelManager.Instance.ReloadLatest(doc, strCentralExtModelId, nAlreadySyncdChanges);
-      return bFroceReload;
+      return SteelModelManager.Instance.ReloadLatest(doc, strCentralExtModelId, nAlreadySyncdChanges);
     }
 
     public bool PrepareForCheckin(Document doc)

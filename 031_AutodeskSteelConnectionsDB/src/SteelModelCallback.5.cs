@@ -684,8 +684,7 @@ namespace Autodesk.SteelConnectionsDB
       Autodesk.AutoCAD.DatabaseServices.Handle h =
           new Autodesk.AutoCAD.DatabaseServices.Handle(high);
 
-      Autodesk.AutoCAD.DatabaseServices.ObjectId acrrid = db.GetObjectId(false, h, 0);
-      return acrrid;
+      return db.GetObjectId(false, h, 0);
     }
 
     public static List<ElementId> GetTemporarySections(Document document)

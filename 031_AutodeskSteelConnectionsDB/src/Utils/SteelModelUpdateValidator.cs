@@ -12,9 +12,7 @@ namespace Autodesk.SteelConnectionsDB.Utils
   {
     public bool isConstructionUpdateAllowed(OpenDatabase asdb, PassiveConstructionObject passConObj)
     {
-      bool ret = true;
-
-      return ret;
+      return true;
     }
 
     /// <summary>

@@ -451,8 +451,7 @@ namespace Autodesk.SteelConnectionsDB.Utils
             double z = BitConverter.ToDouble(buff, nIdx);
             nIdx += 8;
 
-            Point3d retVal = new Point3d(x, y, z);
-            return retVal;
+            return new Point3d(x, y, z);
         }
         internal static Vector3d DeserializeVector3d(byte[] buff, ref int nIdx)
         {
@@ -463,8 +462,7 @@ namespace Autodesk.SteelConnectionsDB.Utils
             double z = BitConverter.ToDouble(buff, nIdx);
             nIdx += 8;
 
-            Vector3d retVal = new Vector3d(x, y, z);
-            return retVal;
+            return new Vector3d(x, y, z);
         }
 
         /// <summary>
@@ -504,8 +502,7 @@ namespace Autodesk.SteelConnectionsDB.Utils
             nIdx += 8;
             var ptCenter = SteelModelUtilities.DeserializePoint3d(buff, ref nIdx);
             var vNormal = SteelModelUtilities.DeserializeVector3d(buff, ref nIdx);
-            VertexInfo vRetVal = new VertexInfo(r, ptCenter, vNormal);
-            return vRetVal;
+            return new VertexInfo(r, ptCenter, vNormal);
         }
 
         internal static Transform DeserializeTrf(byte[] buff, ref int nIdx)
