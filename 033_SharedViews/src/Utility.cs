@@ -27,8 +27,7 @@ namespace SharedViews
             {
                 try
                 {
-                    T result = await taskFunc(arg1, arg2, arg3);
-                    return result;
+                    return await taskFunc(arg1, arg2, arg3);
                 }
                 catch (AggregateException ae)
                 {
