@@ -56,9 +56,7 @@ namespace Autodesk.LCASUIClient
 
         public List<string> ExtractSchemaNamesFromData(object inputData)
         {
-            var extractedSchemaNames = new List<string>();
-
-            return extractedSchemaNames;
+            return new List<string>();
         }
 
         public static void CheckLCASServiceParameters(Settings1 settings)

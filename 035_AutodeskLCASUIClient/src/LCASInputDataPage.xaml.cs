@@ -280,8 +280,7 @@ namespace Autodesk.LCASUIClient
             var loadCaseData = new { id = "myGridLoadCases", data = loadCaseInit.GetLoadCaseData(), filters = new List<string>() };
             var loadCombData = new { id = "loadCombinations", data = loadCombInit.GetLoadCombinationData(), filters = new List<string>() };
             var controlData = new object[] { loadCaseData, loadCombData };
-            var json = JsonConvert.SerializeObject(controlData);
-            return json;
+            return JsonConvert.SerializeObject(controlData);
         }
 
         public void ShowAlert(string message)

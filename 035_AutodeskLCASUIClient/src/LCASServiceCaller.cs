@@ -405,9 +405,7 @@ namespace Autodesk.LCASUIClient
     new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
 
                         var result = client.GetStringAsync(uri).Result;
-                        var job = JsonConvert.DeserializeObject<JobResponse>(result);
-
-                        return job;
+                        return JsonConvert.DeserializeObject<JobResponse>(result);
                     }
                 }
                 catch (Exception)

@@ -105,9 +105,7 @@ namespace Autodesk.LCASUIClient
 
                 // The data object already holds JTokens, so it is nested here as JSON objects
                 // rather than as escaped strings.
-                string result = JsonConvert.SerializeObject(new { data = _inputStaticData, schemas = _inputSchemas, filters = filterClass, html = inputHtml });
-
-                return result;
+                return JsonConvert.SerializeObject(new { data = _inputStaticData, schemas = _inputSchemas, filters = filterClass, html = inputHtml });
             }
             catch (Exception)
             {

@@ -25,8 +25,7 @@ namespace Autodesk.LCASUIClient
         {
             if (ex.InnerException != null)
             {
-                var innerExceptionMessage = ComposeMessageFromException(ex.InnerException, $"{inputMessage}, inner Exception: \'{ex.InnerException.Message}\'");
-                return innerExceptionMessage;
+                return ComposeMessageFromException(ex.InnerException, $"{inputMessage}, inner Exception: \'{ex.InnerException.Message}\'");
             }
             else
                 return inputMessage;

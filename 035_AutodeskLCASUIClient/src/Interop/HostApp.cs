@@ -89,16 +89,12 @@ namespace Autodesk.LCASUIClient.Interop
 				};
 
 				var output = new ApiResponse<RevitData>() { Status = ApiResponseStatus.Success, Data = revitData };
-				string returnStr = JsonConvert.SerializeObject(output);
-
-				return returnStr;
+				return JsonConvert.SerializeObject(output);
 			}
 			catch (Exception ex)
 			{
 				var output = new ApiResponse<RevitData>() { Status  = ApiResponseStatus.Error, Error = new ErrorWithData() { ErrorMessage = ex.Message} };
-				string returnStr = JsonConvert.SerializeObject(output);
-
-				return returnStr;
+				return JsonConvert.SerializeObject(output);
 			}
 		}
 
@@ -243,8 +239,7 @@ namespace Autodesk.LCASUIClient.Interop
 				}
 			}));
 
-			string returnStr = JsonConvert.SerializeObject(apiResponse);
-			return returnStr;
+			return JsonConvert.SerializeObject(apiResponse);
 		}
 
 
