@@ -98,9 +98,7 @@ namespace UnifiedParameters.Interop
                         }
                     }
 
-                    var result = new ParameterSelectionResult(closuresList);
-
-                    return result;
+                    return new ParameterSelectionResult(closuresList);
 
                 }
                 catch (Autodesk.Revit.Exceptions.ArgumentException exc)
