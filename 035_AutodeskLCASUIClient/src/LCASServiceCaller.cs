@@ -330,8 +330,7 @@ namespace Autodesk.LCASUIClient
     new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
 
                         rq.RequestUri = uri;
-                        var content2 = JsonConvert.SerializeObject(jobRequest);
-                        rq.Content = new StringContent(content2);
+                        rq.Content = new StringContent(JsonConvert.SerializeObject(jobRequest));
                         rq.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                         var taskwithMessage = client.SendAsync(rq);
                         var response = taskwithMessage.Result;
