@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 using System.Globalization;
 using System.Threading;
 
-namespace b
+namespace CrtImplementationDetails
 {
     #region class ModuleLoadException
 
