@@ -458,7 +458,7 @@ namespace Autodesk.NumberingUI.GUI
             }
         }
 
-        private void DigitsComboBox_SelectionChanged(object _1, SelectionChangedEventArgs _2)
+        private void DigitsComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (AsCharacters)
                 return;
@@ -494,7 +494,7 @@ namespace Autodesk.NumberingUI.GUI
             }
         }
 
-        private void NumberValuesAsComboBox_SelectionChanged(object _1, SelectionChangedEventArgs _2)
+        private void NumberValuesAsComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (NumberValuesAsComboBox.SelectedIndex == 0)
             {
