@@ -371,16 +371,16 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 		{
 			return;
 		}
-		int num = availableParameterList.SelectedIndex;
+		int index = availableParameterList.SelectedIndex;
 		AvailableParameters.Remove(parameterInfo);
 		// Keeps the selection on the same row, or the new last row. Example: 5 filtered items, row
 		// 4 removed, count becomes 4, so the selection moves to row 3. An emptied list gets -1,
 		// which clears the selection.
-		if (num == GetFilteredAvailableParametersCount())
+		if (index == GetFilteredAvailableParametersCount())
 		{
-			num = GetFilteredAvailableParametersCount() - 1;
+			index = GetFilteredAvailableParametersCount() - 1;
 		}
-		availableParameterList.SelectedIndex = num;
+		availableParameterList.SelectedIndex = index;
 		SelectedParameters.Add(parameterInfo);
 		SelectedParameters.OrderBy(parameter => parameter);
 		selectedParameterList.SelectedItem = parameterInfo;
@@ -403,13 +403,13 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 	{
 		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
-			int num = selectedParameterList.SelectedIndex;
+			int index = selectedParameterList.SelectedIndex;
 			SelectedParameters.Remove(parameterInfo);
-			if (num == SelectedParameters.Count)
+			if (index == SelectedParameters.Count)
 			{
-				num = SelectedParameters.Count - 1;
+				index = SelectedParameters.Count - 1;
 			}
-			selectedParameterList.SelectedIndex = num;
+			selectedParameterList.SelectedIndex = index;
 			AvailableParameters.Add(parameterInfo);
 			availableParameterList.SelectedItem = parameterInfo;
 			UpdateAvailableParamsCount();
@@ -421,11 +421,11 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 	{
 		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
-			int num = SelectedParameters.IndexOf(parameterInfo);
+			int index = SelectedParameters.IndexOf(parameterInfo);
 			// The first item cannot move up.
-			if (num > 0)
+			if (index > 0)
 			{
-				SelectedParameters.Move(num, num - 1);
+				SelectedParameters.Move(index, index - 1);
 			}
 		}
 	}
@@ -434,11 +434,11 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 	{
 		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
-			int num = SelectedParameters.IndexOf(parameterInfo);
+			int index = SelectedParameters.IndexOf(parameterInfo);
 			// The last item cannot move down.
-			if (num < SelectedParameters.Count - 1)
+			if (index < SelectedParameters.Count - 1)
 			{
-				SelectedParameters.Move(num, num + 1);
+				SelectedParameters.Move(index, index + 1);
 			}
 		}
 	}
