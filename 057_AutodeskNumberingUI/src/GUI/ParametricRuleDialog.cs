@@ -342,21 +342,21 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 	private void FillDataFromDocument(Autodesk.Revit.DB.Document document, IEnumerable<Autodesk.Revit.DB.NumberingParameter> parameters, bool matchByGeometry, Dictionary<BuiltInCategory, bool> useBuiltInMatchingForCategories, IEnumerable<BuiltInCategory> categoryIds)
 	{
 		IEnumerable<ParameterInfo> allFromCategories = ParameterInfo.GetAllFromCategories(document, categoryIds, ElementId.InvalidElementId, true);
-		List<ParameterInfo> source = new List<ParameterInfo>();
-		List<ParameterInfo> source2 = new List<ParameterInfo>();
+		List<ParameterInfo> selected = new List<ParameterInfo>();
+		List<ParameterInfo> available = new List<ParameterInfo>();
 		if (parameters != null)
 		{
-			source = allFromCategories.Where((ParameterInfo param) => parameters.Contains(param.Parameter, new NumberingParameterEqualityComparer())).ToList();
-			source2 = allFromCategories.Where((ParameterInfo param) => !parameters.Contains(param.Parameter, new NumberingParameterEqualityComparer())).ToList();
+			selected = allFromCategories.Where((ParameterInfo param) => parameters.Contains(param.Parameter, new NumberingParameterEqualityComparer())).ToList();
+			available = allFromCategories.Where((ParameterInfo param) => !parameters.Contains(param.Parameter, new NumberingParameterEqualityComparer())).ToList();
 		}
 		else
 		{
-			source2 = allFromCategories.ToList();
+			available = allFromCategories.ToList();
 		}
 		// Sources are built from the available list only.
-		AvailableParameterSources = new ObservableCollection<ParametersSource>(ParametersSource.GetParametersSourcesFromCategories(document, categoryIds, source2));
-		AvailableParameters = new ObservableCollection<ParameterInfo>(source2);
-		SelectedParameters = new ObservableCollection<ParameterInfo>(source);
+		AvailableParameterSources = new ObservableCollection<ParametersSource>(ParametersSource.GetParametersSourcesFromCategories(document, categoryIds, available));
+		AvailableParameters = new ObservableCollection<ParameterInfo>(available);
+		SelectedParameters = new ObservableCollection<ParameterInfo>(selected);
 		MatchGeometry = matchByGeometry;
 		// Keeps the caller's dictionary instance, so UpdateBuiltInMatches writes straight back to
 		// it.
