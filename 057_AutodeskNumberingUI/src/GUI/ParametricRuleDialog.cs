@@ -401,7 +401,7 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 
 	private void ExcludeSelButton_Click(object sender, RoutedEventArgs e)
 	{
-		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
+		if (selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
 			int index = selectedParameterList.SelectedIndex;
 			SelectedParameters.Remove(parameterInfo);
@@ -419,7 +419,7 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 
 	private void MoveUpButton_Click(object sender, RoutedEventArgs e)
 	{
-		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
+		if (selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
 			int index = SelectedParameters.IndexOf(parameterInfo);
 			// The first item cannot move up.
@@ -432,7 +432,7 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 
 	private void MoveDownButton_Click(object sender, RoutedEventArgs e)
 	{
-		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
+		if (selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
 			int index = SelectedParameters.IndexOf(parameterInfo);
 			// The last item cannot move down.
