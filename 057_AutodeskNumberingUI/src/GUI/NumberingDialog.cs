@@ -315,7 +315,7 @@ namespace  Autodesk.NumberingUI.GUI {
         if (nameWindowRes.Value)
         {
           template.MatchingParameters = paramDialog.SelectedParameters.Select(
-            paramInfo => ((object)((ParameterInfo)paramInfo).Parameter)).ToList();
+            paramInfo => (object)paramInfo.Parameter).ToList();
           template.MatchGeometry = paramDialog.MatchGeometry;
           template.UseBuiltInMatchingForCategories = paramDialog.UseBuiltInMatchingForCategories;
         }
@@ -403,7 +403,7 @@ tg.Assimilate();
         if (nameWindowRes.Value)
         {
           template.PartitioningParameters = paramDialog.SelectedParameters.Select(
-            paramInfo => ((object)((ParameterInfo)paramInfo).Parameter)).ToList();
+            paramInfo => (object)paramInfo.Parameter).ToList();
         }
       this.CheckIfChangedAndEnableApply();
     }
