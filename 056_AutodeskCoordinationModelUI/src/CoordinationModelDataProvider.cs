@@ -97,27 +97,27 @@ namespace Autodesk.CoordinationModelUI
         /// </summary>
         public static void RegisterCommands()
         {
-            var cmd1 = new ExternalDataManagerCommand(new ExternalDataManagerCommandId(PlaceInstanceMain))
+            var placeInstanceCommand = new ExternalDataManagerCommand(new ExternalDataManagerCommandId(PlaceInstanceMain))
             {
                 Executable = false,
                 Name = Properties.Resources.String_PlaceInstanceCommand
             };
-            ExternalDataManagerCommand.RegisterCommand(cmd1);
+            ExternalDataManagerCommand.RegisterCommand(placeInstanceCommand);
 
             // The same command object is reused for each registration: only Id, Name and
             // Executable change, so any property set earlier carries over to the later commands.
-            cmd1.Id = new ExternalDataManagerCommandId(PlaceInstanceO2O);
-            cmd1.Name = Properties.Resources.String_OriginToOriginPositioningText;
+            placeInstanceCommand.Id = new ExternalDataManagerCommandId(PlaceInstanceO2O);
+            placeInstanceCommand.Name = Properties.Resources.String_OriginToOriginPositioningText;
             // The main place-instance entry is registered with Executable false because it only
             // opens the flyout; the two origin choices below are the ones that run.
-            cmd1.Executable = true;
-            ExternalDataManagerCommand.RegisterCommand(cmd1);
+            placeInstanceCommand.Executable = true;
+            ExternalDataManagerCommand.RegisterCommand(placeInstanceCommand);
 
             // Executable stays true from the origin-to-origin registration above, so the
             // shared-origin command is executable as well.
-            cmd1.Id = new ExternalDataManagerCommandId(PlaceInstanceSO);
-            cmd1.Name = Properties.Resources.String_SharedPositioningText;
-            ExternalDataManagerCommand.RegisterCommand(cmd1);
+            placeInstanceCommand.Id = new ExternalDataManagerCommandId(PlaceInstanceSO);
+            placeInstanceCommand.Name = Properties.Resources.String_SharedPositioningText;
+            ExternalDataManagerCommand.RegisterCommand(placeInstanceCommand);
 
             var addLocalCommand = new ExternalDataManagerCommand(new ExternalDataManagerCommandId(AddLocal))
             {
