@@ -45,7 +45,7 @@ namespace ExtractorToolkitInterop
             Parameters.Add(param2);
             // Keeps the object reachable until construction finishes while native code may observe
             // it.
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public GeometryNodeMessage(GeometryNodeMessageType type, ErrorCodes code, string param1)
@@ -54,7 +54,7 @@ namespace ExtractorToolkitInterop
             Code = code;
             Parameters = new List<string>();
             Parameters.Add(param1);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public GeometryNodeMessage(GeometryNodeMessageType type, ErrorCodes code)
