@@ -213,7 +213,7 @@ namespace RevitModelingHost.Views
 
         public object Data
         {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
     }
