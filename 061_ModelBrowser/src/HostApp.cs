@@ -303,8 +303,7 @@ namespace ModelBrowser
             var rcmModelGuid = new Guid(modelId);
 
             // Always use WithLinks for now
-            var versionDescription = await ModelBrowserApplication.RcmVersioningServiceClient.publishModelLatestVersionWithLinks(region, rcmProjectGuid, rcmModelGuid).ConfigureAwait(false);
-            return versionDescription;
+            return await ModelBrowserApplication.RcmVersioningServiceClient.publishModelLatestVersionWithLinks(region, rcmProjectGuid, rcmModelGuid).ConfigureAwait(false);
         });
 
             // collect analytics data
@@ -321,8 +320,7 @@ namespace ModelBrowser
                 var rcmProjectGuid = new Guid(projectId);
                 var rcmModelGuid = new Guid(modelId);
 
-                var versionDescription = await ModelBrowserApplication.RcmVersioningServiceClient.publishModelLatestVersionWithoutLinks(region, rcmProjectGuid, rcmModelGuid).ConfigureAwait(false);
-                return versionDescription;
+                return await ModelBrowserApplication.RcmVersioningServiceClient.publishModelLatestVersionWithoutLinks(region, rcmProjectGuid, rcmModelGuid).ConfigureAwait(false);
             });
 
             // collect analytics data
@@ -341,8 +339,7 @@ namespace ModelBrowser
 
                 // -1 is passed as the version number and is kept the same as in
                 // getModelsPublishInfo.
-                var versionDescription = await ModelBrowserApplication.RcmVersioningServiceClient.getModelVersionPublishInfo(region, rcmProjectGuid, rcmModelGuid, -1).ConfigureAwait(false);
-                return versionDescription;
+                return await ModelBrowserApplication.RcmVersioningServiceClient.getModelVersionPublishInfo(region, rcmProjectGuid, rcmModelGuid, -1).ConfigureAwait(false);
             });
         }
 
@@ -357,8 +354,7 @@ namespace ModelBrowser
                 var rcmModelGuid = new Guid(modelId);
 
                 // WithGuidRegion
-                var swcStatus = await ModelBrowserApplication.RcmManagementServiceClient.getModelSWCStatusAsync(region, rcmProjectGuid, rcmModelGuid);
-                return swcStatus;
+                return await ModelBrowserApplication.RcmManagementServiceClient.getModelSWCStatusAsync(region, rcmProjectGuid, rcmModelGuid);
             });
         }
 
