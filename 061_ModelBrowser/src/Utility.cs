@@ -645,8 +645,7 @@ namespace ModelBrowser
             // For example, "A.rvt", version 3 and a time of 5 March 2021 14:07 give
             // "A_version_3_5Mar2021_1407.rvt". The "yyy" format prints at least three year digits,
             // which is the full year for four-digit years.
-            var name = String.Format("{0}_version_{1}_{2}{3}", withoutExt, rvtFileInfo.DisplayVersion, cretime.ToString("dMMMyyy_HHmm"), sRvtExtension);
-            return name;
+            return String.Format("{0}_version_{1}_{2}{3}", withoutExt, rvtFileInfo.DisplayVersion, cretime.ToString("dMMMyyy_HHmm"), sRvtExtension);
         }
 
         public IDictionary<string, string> getC4RVersioningUrlPerRegionMap()
