@@ -135,8 +135,7 @@ namespace Autodesk.Revit.DocumentExtensions.Eventing
           }
 
           var modelType = document.GetModelType();
-          var dispatcher = _documentEventingProvidersFactory[modelType].CreateSyncQueueUpdatedEventDispatcher(document);
-          return dispatcher;
+          return _documentEventingProvidersFactory[modelType].CreateSyncQueueUpdatedEventDispatcher(document);
         }));
       return providers;
     }
