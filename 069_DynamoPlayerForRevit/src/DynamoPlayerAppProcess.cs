@@ -34,8 +34,7 @@ namespace DynamoPlayerForRevit
             var progFilePath = Environment.ExpandEnvironmentVariables("%ProgramW6432%");
             // The executable path depends only on the Revit version, for example version "2025"
             // gives "...\GARDENIAGenerativeDesign 2025\GenerativeDesignClient\GenerativeDesign.exe".
-            var strPlayerApp = Path.Combine(progFilePath, "Autodesk", "GARDENIAGenerativeDesign " + version, "GenerativeDesignClient", "GenerativeDesign.exe");
-            return strPlayerApp;
+            return Path.Combine(progFilePath, "Autodesk", "GARDENIAGenerativeDesign " + version, "GenerativeDesignClient", "GenerativeDesign.exe");
         }
 
         public void StartPlaylistApp(StartParams startParams)
