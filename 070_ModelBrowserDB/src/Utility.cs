@@ -173,8 +173,7 @@ namespace ModelBrowserDB
             {
                 // The account check is run on a worker thread so the caller's thread is not held
                 // while it works.
-                bool hasBIM360Accounts = await Task.Run(() => cloudExternalServer.HasBIM360Accounts()).ConfigureAwait(false);
-                return hasBIM360Accounts;
+                return await Task.Run(() => cloudExternalServer.HasBIM360Accounts()).ConfigureAwait(false);
             }
 
             return false;
