@@ -95,8 +95,7 @@ namespace ModelBrowserDB.C4R
             // Publishing complete
             if (publishResponse.Body.Status == ModelVersionPublishStatus.Completed)
             {
-                string strJSON = Utility.convertJSON(typeof(ModelVersionPublishResult), task.Result.Body);
-                return strJSON;
+                return Utility.convertJSON(typeof(ModelVersionPublishResult), task.Result.Body);
             }
 
             // Publishing still in progress, poll for status update
@@ -221,8 +220,7 @@ namespace ModelBrowserDB.C4R
                 throw new Exception("Failed to get model version publish info.");
             }
 
-            string strJSON = Utility.convertJSON(typeof(ModelVersionPublishResult), task.Result.Body);
-            return strJSON;
+            return Utility.convertJSON(typeof(ModelVersionPublishResult), task.Result.Body);
         }
     }
 }
