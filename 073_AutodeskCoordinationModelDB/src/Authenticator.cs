@@ -22,14 +22,12 @@ namespace Autodesk.CoordinationModelDB
 
         public static string GetToken ()
         {
-            var token = Instance.GetOAuth2AccessToken();
-            return token;
+            return Instance.GetOAuth2AccessToken();
         }
 
         public static string GetUserId ()
         {
-            var userId = (Instance.GetLoginUserName());
-            return userId;
+            return Instance.GetLoginUserName();
         }
 
         public static bool IsLoginValid ()
