@@ -279,8 +279,7 @@ namespace Autodesk.CoordinationModelDB.ForgeUtils
             {
                 manifest = Task.Run(async () =>
                 {
-                    var result = await ForgeGateway.GetVersionManifest(base64VersionId, projectRegion);
-                    return result;
+                    return await ForgeGateway.GetVersionManifest(base64VersionId, projectRegion);
                 }).Result;
             }
             catch (ApiRequestException)
@@ -333,8 +332,7 @@ namespace Autodesk.CoordinationModelDB.ForgeUtils
                 // id, and the project must exist before the item is fetched.
                 BIMHub foundHub = Task.Run(async () =>
                 {
-                    var result = await BIMHub.GetHub(accountId);
-                    return result;
+                    return await BIMHub.GetHub(accountId);
                 }).Result;
 
                 if (foundHub != null)
@@ -343,16 +341,14 @@ namespace Autodesk.CoordinationModelDB.ForgeUtils
 
                     foundBIMProject = Task.Run(async () =>
                     {
-                        var result = await BIMProject.GetProject(foundHub.Id, viewData.ProjectId);
-                        return result;
+                        return await BIMProject.GetProject(foundHub.Id, viewData.ProjectId);
                     }).Result;
 
                     if (foundBIMProject != null)
                     {
                         BIMItem foundBIMItem = Task.Run(async () =>
                         {
-                            var result = await BIMItem.GetItem(viewData.ProjectId, viewData.ItemId);
-                            return result;
+                            return await BIMItem.GetItem(viewData.ProjectId, viewData.ItemId);
                         }).Result;
 
                         if (foundBIMItem != null)
@@ -365,8 +361,7 @@ namespace Autodesk.CoordinationModelDB.ForgeUtils
                             string versionURN = null;
                             VersionData latestVersion = Task.Run(async () =>
                             {
-                                var result = await GetItemLatestVersion(viewData.ProjectId, viewData.ItemId);
-                                return result;
+                                return await GetItemLatestVersion(viewData.ProjectId, viewData.ItemId);
                             }).Result;
 
                             if (latestVersion != null)
