@@ -25,16 +25,12 @@ namespace ModelBrowserDB.C4R
 
         public async System.Threading.Tasks.Task<string> publishModelLatestVersionWithoutLinks(string region, Guid projectId, Guid modelId)
         {
-            string response; 
-            response = await publishModelLatestVersion(region, projectId, modelId, PublishType.WithoutLinks);
-            return response;
+            return await publishModelLatestVersion(region, projectId, modelId, PublishType.WithoutLinks);
         }
 
         public async System.Threading.Tasks.Task<string> publishModelLatestVersionWithLinks(string region, Guid projectId, Guid modelId)
         {
-            string response;
-            response = await publishModelLatestVersion(region, projectId, modelId, PublishType.WithLinks);
-            return response;
+            return await publishModelLatestVersion(region, projectId, modelId, PublishType.WithLinks);
         }
 
         /// <summary>
