@@ -652,8 +652,8 @@ namespace Autodesk.NumberingUI.GUI
             var allAvailableParameters = Categories.SelectMany(catId => NumberingSchema.GetAvailableParameters(catId.ToElementId(), _document)).Distinct().ToList();
 
             // Add two built-in parameters which are not provided by the API
-            allAvailableParameters.Add(new NumberingParameter(((BuiltInParameter)(-1002050L)).ToElementId(), NumberingParameterType.Builtin));
-            allAvailableParameters.Add(new NumberingParameter(((BuiltInParameter)(-1002051L)).ToElementId(), NumberingParameterType.Builtin));
+            allAvailableParameters.Add(new NumberingParameter(BuiltInParameter.NumberingTemplateName.ToElementId(), NumberingParameterType.Builtin));
+            allAvailableParameters.Add(new NumberingParameter(BuiltInParameter.NumberingTemplateId.ToElementId(), NumberingParameterType.Builtin));
 
             FormattingParameters?.RemoveAll(formatParam => !allAvailableParameters.Contains(formatParam.Parameter.Parameter, new NumberingParameterEqualityComparer()));
             OnPropertyChanged(nameof(FormattingLabel));
