@@ -728,9 +728,9 @@ namespace Autodesk.NumberingUI.GUI
                     // empty category set.
                     if (paramInfo.Parameter.ParameterId == _NumberingOutputParameter.ParameterId && paramInfo.Parameter.NumberingParameterType == NumberingParameterType.Builtin)
                     {
-                        var param0 = new NumberingParameter(_NumberingOutputParameter.ParameterId, NumberingParameterType.Builtin);
-                        var param1 = new ParameterInfo(param0, new HashSet<ElementId>(), Resource1.NumberParameter);
-                        formattingParameterInfo = new FormattingParameterInfo(param1) { IsRemovable = false };
+                        var outputParameter = new NumberingParameter(_NumberingOutputParameter.ParameterId, NumberingParameterType.Builtin);
+                        var outputParameterInfo = new ParameterInfo(outputParameter, new HashSet<ElementId>(), Resource1.NumberParameter);
+                        formattingParameterInfo = new FormattingParameterInfo(outputParameterInfo) { IsRemovable = false };
                     }
                     else
                     {
