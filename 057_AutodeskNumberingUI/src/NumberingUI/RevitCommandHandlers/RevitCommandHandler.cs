@@ -52,7 +52,7 @@ public abstract class RevitCommandHandler
 			addInCommandBinding.CanExecute += delegate(object s, CanExecuteEventArgs e)
 			{
 				// Disabled with no active document, before the subclass check runs.
-				e.CanExecute = s is UIApplication { ActiveUIDocument: not null } uIApplication && CanExecuteCommand(uIApplication);
+				e.CanExecute = s is UIApplication { ActiveUIDocument: not null } uiApp && CanExecuteCommand(uiApp);
 			};
 		}
 		else
