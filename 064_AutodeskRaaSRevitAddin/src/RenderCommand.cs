@@ -322,7 +322,7 @@ namespace Autodesk.RaaS.RevitAddin
             {
                 // An exception becomes -1 so that it reaches the same failure path and message as
                 // a nonzero exporter code.
-                ret = (int)-1;
+                ret = -1;
             }
 
             // The output file is checked as well, because a return of 0 alone is not taken as
