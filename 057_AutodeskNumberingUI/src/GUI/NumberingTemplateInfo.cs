@@ -657,9 +657,9 @@ namespace Autodesk.NumberingUI.GUI
 
             FormattingParameters?.RemoveAll(formatParam => !allAvailableParameters.Contains(formatParam.Parameter.Parameter, new NumberingParameterEqualityComparer()));
             OnPropertyChanged(nameof(FormattingLabel));
-            _matchingParameters?.RemoveAll(matchingParam => !allAvailableParameters.Contains(matchingParam as NumberingParameter, new NumberingParameterEqualityComparer()));
+            _matchingParameters?.RemoveAll(matchingParam => !allAvailableParameters.Contains(matchingParam, new NumberingParameterEqualityComparer()));
             OnPropertyChanged(nameof(Matching));
-            _partitioningParameters?.RemoveAll(partitioningParam => !allAvailableParameters.Contains(partitioningParam as NumberingParameter, new NumberingParameterEqualityComparer()));
+            _partitioningParameters?.RemoveAll(partitioningParam => !allAvailableParameters.Contains(partitioningParam, new NumberingParameterEqualityComparer()));
             OnPropertyChanged(nameof(PartitionsLabel));
         }
 
