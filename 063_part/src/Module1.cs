@@ -241,8 +241,7 @@ internal partial class Module1
     {
         // Two values are equal when neither is less than the other, so this stays consistent with
         // the ordering in gmy.
-        var flag = !gmy(left, right) && !gmy(right, left);
-        return flag;
+        return !gmy(left, right) && !gmy(right, left);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -250,8 +249,7 @@ internal partial class Module1
     {
         // Same equivalence rule as the RbsASHRAEValue overload: neither side orders before the
         // other.
-        var flag = !gmy(left, right) && !gmy(right, left);
-        return flag;
+        return !gmy(left, right) && !gmy(right, left);
     }
 
     internal unsafe static double gna(ConnectorData* self)
@@ -377,15 +375,13 @@ internal partial class Module1
     internal unsafe static bool goy(std.lj* self, std.lj* _Right)
     {
         // True when the two positions differ, as an inequality check for the loop end.
-        var flag = ((*(long*)self == *(long*)_Right) ? 1 : 0) == 0;
-        return flag;
+        return ((*(long*)self == *(long*)_Right) ? 1 : 0) == 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool goz(std.lh* self, std.lh* _Right)
     {
-        var flag = ((*(long*)self == *(long*)_Right) ? 1 : 0) == 0;
-        return flag;
+        return ((*(long*)self == *(long*)_Right) ? 1 : 0) == 0;
     }
 
     internal unsafe static std.lh* gpa(std.lh* self)
@@ -1004,8 +1000,7 @@ internal partial class Module1
     /// </summary>
     internal static ulong gvs(ulong _Count)
     {
-        bool flag = _Count > 768614336404564650UL;
-        if (flag)
+        if (_Count > 768614336404564650UL)
         {
             fvf();
         }
@@ -1018,8 +1013,7 @@ internal partial class Module1
     /// </summary>
     internal static ulong gvt(ulong _Count)
     {
-        bool flag = _Count > 164703072086692425UL;
-        if (flag)
+        if (_Count > 164703072086692425UL)
         {
             fvf();
         }
