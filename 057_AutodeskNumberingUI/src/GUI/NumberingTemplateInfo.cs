@@ -652,14 +652,14 @@ namespace Autodesk.NumberingUI.GUI
             var allAvailableParameters = Categories.SelectMany(catId => NumberingSchema.GetAvailableParameters(catId.ToElementId(), _document)).Distinct().ToList();
 
             // Add two built-in parameters which are not provided by the API
-            allAvailableParameters.Add(new NumberingParameter(((BuiltInParameter)(-1002050L)).ToElementId(), NumberingParameterType.Builtin));
-            allAvailableParameters.Add(new NumberingParameter(((BuiltInParameter)(-1002051L)).ToElementId(), NumberingParameterType.Builtin));
+            allAvailableParameters.Add(new NumberingParameter(BuiltInParameter.NumberingTemplateName.ToElementId(), NumberingParameterType.Builtin));
+            allAvailableParameters.Add(new NumberingParameter(BuiltInParameter.NumberingTemplateId.ToElementId(), NumberingParameterType.Builtin));
 
             FormattingParameters?.RemoveAll(formatParam => !allAvailableParameters.Contains(formatParam.Parameter.Parameter, new NumberingParameterEqualityComparer()));
             OnPropertyChanged(nameof(FormattingLabel));
-            _matchingParameters?.RemoveAll(matchingParam => !allAvailableParameters.Contains(matchingParam as NumberingParameter, new NumberingParameterEqualityComparer()));
+            _matchingParameters?.RemoveAll(matchingParam => !allAvailableParameters.Contains(matchingParam, new NumberingParameterEqualityComparer()));
             OnPropertyChanged(nameof(Matching));
-            _partitioningParameters?.RemoveAll(partitioningParam => !allAvailableParameters.Contains(partitioningParam as NumberingParameter, new NumberingParameterEqualityComparer()));
+            _partitioningParameters?.RemoveAll(partitioningParam => !allAvailableParameters.Contains(partitioningParam, new NumberingParameterEqualityComparer()));
             OnPropertyChanged(nameof(PartitionsLabel));
         }
 
@@ -728,9 +728,9 @@ namespace Autodesk.NumberingUI.GUI
                     // empty category set.
                     if (paramInfo.Parameter.ParameterId == _NumberingOutputParameter.ParameterId && paramInfo.Parameter.NumberingParameterType == NumberingParameterType.Builtin)
                     {
-                        var param0 = new NumberingParameter(_NumberingOutputParameter.ParameterId, NumberingParameterType.Builtin);
-                        var param1 = new ParameterInfo(param0, new HashSet<ElementId>(), Resource1.NumberParameter);
-                        formattingParameterInfo = new FormattingParameterInfo(param1) { IsRemovable = false };
+                        var outputParameter = new NumberingParameter(_NumberingOutputParameter.ParameterId, NumberingParameterType.Builtin);
+                        var outputParameterInfo = new ParameterInfo(outputParameter, new HashSet<ElementId>(), Resource1.NumberParameter);
+                        formattingParameterInfo = new FormattingParameterInfo(outputParameterInfo) { IsRemovable = false };
                     }
                     else
                     {

@@ -342,21 +342,21 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 	private void FillDataFromDocument(Autodesk.Revit.DB.Document document, IEnumerable<Autodesk.Revit.DB.NumberingParameter> parameters, bool matchByGeometry, Dictionary<BuiltInCategory, bool> useBuiltInMatchingForCategories, IEnumerable<BuiltInCategory> categoryIds)
 	{
 		IEnumerable<ParameterInfo> allFromCategories = ParameterInfo.GetAllFromCategories(document, categoryIds, ElementId.InvalidElementId, true);
-		List<ParameterInfo> source = new List<ParameterInfo>();
-		List<ParameterInfo> source2 = new List<ParameterInfo>();
+		List<ParameterInfo> selected = new List<ParameterInfo>();
+		List<ParameterInfo> available = new List<ParameterInfo>();
 		if (parameters != null)
 		{
-			source = allFromCategories.Where((ParameterInfo param) => parameters.Contains(param.Parameter, new NumberingParameterEqualityComparer())).ToList();
-			source2 = allFromCategories.Where((ParameterInfo param) => !parameters.Contains(param.Parameter, new NumberingParameterEqualityComparer())).ToList();
+			selected = allFromCategories.Where((ParameterInfo param) => parameters.Contains(param.Parameter, new NumberingParameterEqualityComparer())).ToList();
+			available = allFromCategories.Where((ParameterInfo param) => !parameters.Contains(param.Parameter, new NumberingParameterEqualityComparer())).ToList();
 		}
 		else
 		{
-			source2 = allFromCategories.ToList();
+			available = allFromCategories.ToList();
 		}
 		// Sources are built from the available list only.
-		AvailableParameterSources = new ObservableCollection<ParametersSource>(ParametersSource.GetParametersSourcesFromCategories(document, categoryIds, source2));
-		AvailableParameters = new ObservableCollection<ParameterInfo>(source2);
-		SelectedParameters = new ObservableCollection<ParameterInfo>(source);
+		AvailableParameterSources = new ObservableCollection<ParametersSource>(ParametersSource.GetParametersSourcesFromCategories(document, categoryIds, available));
+		AvailableParameters = new ObservableCollection<ParameterInfo>(available);
+		SelectedParameters = new ObservableCollection<ParameterInfo>(selected);
 		MatchGeometry = matchByGeometry;
 		// Keeps the caller's dictionary instance, so UpdateBuiltInMatches writes straight back to
 		// it.
@@ -371,16 +371,16 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 		{
 			return;
 		}
-		int num = availableParameterList.SelectedIndex;
+		int index = availableParameterList.SelectedIndex;
 		AvailableParameters.Remove(parameterInfo);
 		// Keeps the selection on the same row, or the new last row. Example: 5 filtered items, row
 		// 4 removed, count becomes 4, so the selection moves to row 3. An emptied list gets -1,
 		// which clears the selection.
-		if (num == GetFilteredAvailableParametersCount())
+		if (index == GetFilteredAvailableParametersCount())
 		{
-			num = GetFilteredAvailableParametersCount() - 1;
+			index = GetFilteredAvailableParametersCount() - 1;
 		}
-		availableParameterList.SelectedIndex = num;
+		availableParameterList.SelectedIndex = index;
 		SelectedParameters.Add(parameterInfo);
 		SelectedParameters.OrderBy(parameter => parameter);
 		selectedParameterList.SelectedItem = parameterInfo;
@@ -401,15 +401,15 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 
 	private void ExcludeSelButton_Click(object sender, RoutedEventArgs e)
 	{
-		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
+		if (selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
-			int num = selectedParameterList.SelectedIndex;
+			int index = selectedParameterList.SelectedIndex;
 			SelectedParameters.Remove(parameterInfo);
-			if (num == SelectedParameters.Count)
+			if (index == SelectedParameters.Count)
 			{
-				num = SelectedParameters.Count - 1;
+				index = SelectedParameters.Count - 1;
 			}
-			selectedParameterList.SelectedIndex = num;
+			selectedParameterList.SelectedIndex = index;
 			AvailableParameters.Add(parameterInfo);
 			availableParameterList.SelectedItem = parameterInfo;
 			UpdateAvailableParamsCount();
@@ -419,26 +419,26 @@ public partial class ParametricRuleDialog : ChildWindow, INotifyPropertyChanged
 
 	private void MoveUpButton_Click(object sender, RoutedEventArgs e)
 	{
-		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
+		if (selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
-			int num = SelectedParameters.IndexOf(parameterInfo);
+			int index = SelectedParameters.IndexOf(parameterInfo);
 			// The first item cannot move up.
-			if (num > 0)
+			if (index > 0)
 			{
-				SelectedParameters.Move(num, num - 1);
+				SelectedParameters.Move(index, index - 1);
 			}
 		}
 	}
 
 	private void MoveDownButton_Click(object sender, RoutedEventArgs e)
 	{
-		if ((ParameterInfo)selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
+		if (selectedParameterList.SelectedItem is ParameterInfo parameterInfo)
 		{
-			int num = SelectedParameters.IndexOf(parameterInfo);
+			int index = SelectedParameters.IndexOf(parameterInfo);
 			// The last item cannot move down.
-			if (num < SelectedParameters.Count - 1)
+			if (index < SelectedParameters.Count - 1)
 			{
-				SelectedParameters.Move(num, num + 1);
+				SelectedParameters.Move(index, index + 1);
 			}
 		}
 	}

@@ -25,16 +25,12 @@ namespace ModelBrowserDB.C4R
 
         public async System.Threading.Tasks.Task<string> publishModelLatestVersionWithoutLinks(string region, Guid projectId, Guid modelId)
         {
-            string response; 
-            response = await publishModelLatestVersion(region, projectId, modelId, PublishType.WithoutLinks);
-            return response;
+            return await publishModelLatestVersion(region, projectId, modelId, PublishType.WithoutLinks);
         }
 
         public async System.Threading.Tasks.Task<string> publishModelLatestVersionWithLinks(string region, Guid projectId, Guid modelId)
         {
-            string response;
-            response = await publishModelLatestVersion(region, projectId, modelId, PublishType.WithLinks);
-            return response;
+            return await publishModelLatestVersion(region, projectId, modelId, PublishType.WithLinks);
         }
 
         /// <summary>
@@ -95,8 +91,7 @@ namespace ModelBrowserDB.C4R
             // Publishing complete
             if (publishResponse.Body.Status == ModelVersionPublishStatus.Completed)
             {
-                string strJSON = Utility.convertJSON(typeof(ModelVersionPublishResult), task.Result.Body);
-                return strJSON;
+                return Utility.convertJSON(typeof(ModelVersionPublishResult), task.Result.Body);
             }
 
             // Publishing still in progress, poll for status update
@@ -221,8 +216,7 @@ namespace ModelBrowserDB.C4R
                 throw new Exception("Failed to get model version publish info.");
             }
 
-            string strJSON = Utility.convertJSON(typeof(ModelVersionPublishResult), task.Result.Body);
-            return strJSON;
+            return Utility.convertJSON(typeof(ModelVersionPublishResult), task.Result.Body);
         }
     }
 }
