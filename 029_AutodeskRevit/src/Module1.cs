@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
 using ATL;
-using b;
+using CrtImplementationDetails;
 
 internal partial class Module1
 {
