@@ -99,9 +99,9 @@ namespace Autodesk.Revit
 		/// <summary>
 		/// Both paths free the native weak pointer; it has no other owner.
 		/// </summary>
-		protected virtual void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				deleteWeakPointer();
 				return;
@@ -111,7 +111,7 @@ namespace Autodesk.Revit
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			global::System.GC.SuppressFinalize(this);
 			global::System.GC.KeepAlive(this);
 		}

@@ -50,9 +50,9 @@ namespace Autodesk.Revit
 		/// Both branches do the same work, because the weak pointer is native memory that must be
 		/// freed whether or not disposal is explicit.
 		/// </summary>
-		protected virtual void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				deleteWeakPointer();
 				return;
@@ -62,7 +62,7 @@ namespace Autodesk.Revit
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			global::System.GC.SuppressFinalize(this);
 			global::System.GC.KeepAlive(this);
 		}

@@ -41,9 +41,9 @@ namespace Autodesk.Revit
 		/// Identical on both paths, because the weak pointer is native memory that the finalizer
 		/// must also free.
 		/// </summary>
-		protected virtual void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				deleteWeakPointer();
 				return;
@@ -53,7 +53,7 @@ namespace Autodesk.Revit
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			global::System.GC.SuppressFinalize(this);
 			global::System.GC.KeepAlive(this);
 		}

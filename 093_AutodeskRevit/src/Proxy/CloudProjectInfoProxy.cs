@@ -99,9 +99,9 @@ namespace Autodesk.Revit.Proxy
 		/// The weak reference is managed, so it is disposed only on the explicit path; the finally
 		/// makes sure it is released even if native cleanup throws.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
@@ -120,7 +120,7 @@ namespace Autodesk.Revit.Proxy
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			// Everything is released already, so the finalizer would have nothing left to do.
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);

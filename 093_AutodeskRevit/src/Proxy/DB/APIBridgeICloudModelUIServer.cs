@@ -40,9 +40,9 @@ namespace Autodesk.Revit.Proxy.DB
 		/// The base class is disposed in finally on both paths, so its resources are released even
 		/// if the override throws.
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

@@ -41,9 +41,9 @@ namespace Autodesk.Revit.Proxy.DB
 		/// Base disposal runs in finally on both the explicit and the finalizer path, even if the
 		/// override throws.
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

@@ -95,9 +95,9 @@ namespace Autodesk.Revit.Proxy.DB
 		/// <summary>
 		/// Only the native pointer needs release, so both paths do the same work.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				ReleaseUnmanagedResources(disposing: true);
 				return;
@@ -107,7 +107,7 @@ namespace Autodesk.Revit.Proxy.DB
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);
 		}
@@ -196,9 +196,9 @@ namespace Autodesk.Revit.Proxy.DB
 		/// <summary>
 		/// There is no managed member, so both paths only release the native pointer.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				ReleaseUnmanagedResources(disposing: true);
 				return;
@@ -209,7 +209,7 @@ namespace Autodesk.Revit.Proxy.DB
 		public void Dispose()
 		{
 			// Release is finished, so the finalizer is suppressed and cannot repeat it.
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);
 		}

@@ -95,9 +95,9 @@ namespace Autodesk.Revit.Proxy.DB
 		/// The weak reference is released only on explicit disposal, and inside finally so a
 		/// throwing native release cannot skip it.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
@@ -116,7 +116,7 @@ namespace Autodesk.Revit.Proxy.DB
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);
 		}

@@ -101,9 +101,9 @@ namespace Autodesk.Revit.Proxy.DB
 		/// The weak reference is disposed in finally, on the explicit path only, so a throwing
 		/// native release cannot leak it.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
@@ -122,7 +122,7 @@ namespace Autodesk.Revit.Proxy.DB
 
 		public void Dispose()
 		{
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);
 		}

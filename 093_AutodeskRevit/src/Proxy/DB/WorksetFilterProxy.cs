@@ -58,9 +58,9 @@ namespace Autodesk.Revit.Proxy.DB
 		/// Native release runs first; the weak reference is disposed in finally so it is freed even
 		/// if that release throws. Only the explicit path touches it.
 		/// </summary>
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{
@@ -80,7 +80,7 @@ namespace Autodesk.Revit.Proxy.DB
 		public void Dispose()
 		{
 			// Full release runs here, so the finalizer is suppressed to stop a second pass.
-			Dispose(A_0: true);
+			Dispose(disposing: true);
 			GC.SuppressFinalize(this);
 			GC.KeepAlive(this);
 		}
