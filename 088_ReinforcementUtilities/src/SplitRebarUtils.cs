@@ -335,11 +335,11 @@ namespace ReinforcementUtilities
 
 
                 // The bar count on the left. Splitting at index 2 leaves 3 bars.
-                int num1 = barIndex + 1;
+                int leftBarCount = barIndex + 1;
 
-                // enviroment might not support SetLayoutRule(RebarLayoutRule.Single, num2, 0.0);
+                // enviroment might not support SetLayoutRule(RebarLayoutRule.Single, rightBarCount, 0.0);
                 // so we will manualy change it with methods we know that should work in wider range of environments
-                if (num1 == 1)
+                if (leftBarCount == 1)
                 {
                     currentRebar.GetShapeDrivenAccessor().SetLayoutAsSingle();
                 }
@@ -347,19 +347,19 @@ namespace ReinforcementUtilities
                 {
                     // The bar count is only set for layouts that are driven by a number, and a
                     // one-bar part has already been made single.
-                    currentRebar.NumberOfBarPositions = num1;
+                    currentRebar.NumberOfBarPositions = leftBarCount;
                 }
 
                 // The bar count on the right. With 10 positions and index 2, that is 10 - 2 - 1 =
                 // 7.
-                int num2 = rebarToSplit.NumberOfBarPositions - barIndex - 1;
-                if (num2 == 1)
+                int rightBarCount = rebarToSplit.NumberOfBarPositions - barIndex - 1;
+                if (rightBarCount == 1)
                 {
                     newRebar.GetShapeDrivenAccessor().SetLayoutAsSingle();
                 }
                 if (newRebar.LayoutRule == RebarLayoutRule.NumberWithSpacing || newRebar.LayoutRule == RebarLayoutRule.FixedNumber)
                 {
-                    newRebar.NumberOfBarPositions = num2;
+                    newRebar.NumberOfBarPositions = rightBarCount;
                 }
 
                 for (int i = 0; i < currentRebar.NumberOfBarPositions; i++)
