@@ -67,8 +67,7 @@ namespace UserInterfaceUtility.Framework.Converters
 
         protected virtual ValueParsingOptions GetValueParsingOptions()
         {
-            ValueParsingOptions parsingOptions = new ValueParsingOptions();
-            return parsingOptions;
+            return new ValueParsingOptions();
         }
 
         private bool ParseValue(string valueString, out double dVal, out string parseError)
