@@ -124,8 +124,7 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI.Controller
             // OfType skips plain RadioButtons that share the group name, so their state never
             // causes the prompt.
             var children = LogicalTreeHelper.GetChildren(Parent).OfType<RadioButtonWithCancel>();
-            var radioButtons = children.Where(rb => rb.GroupName == GroupName);
-            return radioButtons;
+            return children.Where(rb => rb.GroupName == GroupName);
         }
     }
 }
