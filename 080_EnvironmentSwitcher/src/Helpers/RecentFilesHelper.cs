@@ -139,8 +139,7 @@ namespace EnvironmentSwitcher.Helpers
 
         private List<string> ReadRecentFilesFromRevitIniToBeSavedToTemp(string pathToRevitInit)
         {
-            var recentFiles = ReadLinesBetweenTags(RecentFilesTag, pathToRevitInit);
-            return recentFiles;
+            return ReadLinesBetweenTags(RecentFilesTag, pathToRevitInit);
         }
 
         private bool TempEnvironmentFileExists(AutodeskEnvironments environment)
