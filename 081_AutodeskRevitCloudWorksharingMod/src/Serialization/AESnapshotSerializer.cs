@@ -59,8 +59,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelEditingPermissions.Serialization
                 {
                     // Returns null when the file holds no JSON value, for example an empty
                     // download; the service treats that as a failed snapshot.
-                    var res = _serializer.Deserialize<AESnapshot>(jsonReader);
-                    return res;
+                    return _serializer.Deserialize<AESnapshot>(jsonReader);
                 }
             }
         }
