@@ -9,14 +9,12 @@ namespace ReinforcementUtilities
     {
         public static IList<Curve> AddHooksToCurves(Document document, IList<Curve> curveChain, RebarBendData rebarBendData, RebarShapeMultiplanarDefinition pMultiplanarDefinition)
         {
-          IList<Curve> hooksToCurves = ReinforcementUtils.AddHooksToCurves(document, curveChain, rebarBendData, pMultiplanarDefinition);
-          return hooksToCurves;
+          return ReinforcementUtils.AddHooksToCurves(document, curveChain, rebarBendData, pMultiplanarDefinition);
         }
 
         public static Curve ComputeFilletBetweenCurves(Curve firstCurve, Curve secondCurve, double filletRadius)
         {
-          Curve curve = ReinforcementUtils.ComputeFilletBetweenCurves(firstCurve, secondCurve, filletRadius);
-          return curve;
+          return ReinforcementUtils.ComputeFilletBetweenCurves(firstCurve, secondCurve, filletRadius);
         }
 
         /// <summary>
