@@ -144,8 +144,7 @@ namespace RevisionsOnSheetUI.Settings
                 return null;
             }
 
-            CheckBox cb = FindControl<CheckBox>(item, "CheckControl");
-            return cb;
+            return FindControl<CheckBox>(item, "CheckControl");
         }
 
         /// <summary>
