@@ -192,8 +192,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                 hasDuplicateTool = false,
                 disableDeleteTool = false
             };
-            string contentTools = createContentToolsConfig(rowsJson, options);
-            return contentTools;
+            return createContentToolsConfig(rowsJson, options);
         }
     }
 }
