@@ -24,8 +24,8 @@ namespace ReinforcementUtilities
         public static (bool success, XYZ normal) GetBarBendingPlaneNormalAtIndex(Element reinforcementElement, int barPositionIndex)
         {
           XYZ normal;
-          bool BendingPlaneNormalAtIndex = ReinforcementUtils.GetBarBendingPlaneNormalAtIndex(reinforcementElement, barPositionIndex, out normal);
-          return (BendingPlaneNormalAtIndex, normal);
+          bool success = ReinforcementUtils.GetBarBendingPlaneNormalAtIndex(reinforcementElement, barPositionIndex, out normal);
+          return (success, normal);
         }
         public static RebarBendData GetBendDataAtIndex(Element reinforcementElement, int barPositionIndex)
         {
@@ -42,13 +42,13 @@ namespace ReinforcementUtilities
         /// </summary>
         public static void AddGeometryObjectToExternallyTaggedNonBReps(ExternallyTaggedNonBReps container, ExternalGeometryId geometryId, GeometryObject geometryObject, bool referencable)
         {
-          AugmentationGeometryObject obj = new AugmentationGeometryObject(geometryId, geometryObject);
-          obj.SetUsage(Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Visible);
+          AugmentationGeometryObject augmentationObject = new AugmentationGeometryObject(geometryId, geometryObject);
+          augmentationObject.SetUsage(Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Visible);
           // The second SetUsage call passes the combined flags, because it replaces the usage set
           // just above rather than adding to it.
           if (referencable)
-            obj.SetUsage(Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Visible | Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Selectable);
-          container.Add(obj);
+            augmentationObject.SetUsage(Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Visible | Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Selectable);
+          container.Add(augmentationObject);
         }
 
         /// <summary>
@@ -56,11 +56,11 @@ namespace ReinforcementUtilities
         /// </summary>
         public static void AddGeometryObjectsToExternallyTaggedNonBReps(ExternallyTaggedNonBReps container, ExternalGeometryId geometryId, IList<GeometryObject> geometryObject, bool referencable)
         {
-          AugmentationGeometryObject obj = new AugmentationGeometryObject(geometryId, geometryObject);
-          obj.SetUsage(Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Visible);
+          AugmentationGeometryObject augmentationObject = new AugmentationGeometryObject(geometryId, geometryObject);
+          augmentationObject.SetUsage(Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Visible);
           if (referencable)
-            obj.SetUsage(Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Visible | Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Selectable);
-          container.Add(obj);
+            augmentationObject.SetUsage(Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Visible | Autodesk.Revit.DB.ExternallyTaggedNonBRepUsage.Selectable);
+          container.Add(augmentationObject);
         }
 
         /// <summary>
