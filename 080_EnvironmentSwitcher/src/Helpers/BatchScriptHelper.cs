@@ -46,7 +46,7 @@ namespace EnvironmentSwitcher.Helpers
                 case (int)SwitcherExitCodes.ScriptSuccess:
                     switcherExitCode = SwitcherExitCodes.ScriptSuccess;
                     break;
-                case 1:
+                case (int)SwitcherExitCodes.ScriptError:
                     switcherExitCode = SwitcherExitCodes.ScriptError;
                     break;
                 default:
