@@ -69,7 +69,7 @@ namespace SectionProperties
         /// </summary>
         public static readonly DependencyProperty ActiveProperty = DependencyProperty.Register("Active", typeof(bool),
                     typeof(BrowserNode),
-                    new FrameworkPropertyMetadata((bool)false, FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+                    new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
         public bool Active
         {
             get { return (bool)GetValue(ActiveProperty); }
@@ -82,7 +82,7 @@ namespace SectionProperties
         /// </summary>
         public static readonly DependencyProperty SelectedProperty = DependencyProperty.Register("Selected", typeof(bool),
             typeof(BrowserNode),
-            new FrameworkPropertyMetadata((bool)false, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
         public bool Selected
         {
             get { return (bool)GetValue(SelectedProperty); }
