@@ -233,10 +233,10 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI
                     }
                 }
                 // Update the default, save normally
-                else if (viewSheetSetViewModel.CurrentViewSheetSetEntity is ViewSheetSetEntity viewSheetSetEntity2)
+                else if (viewSheetSetViewModel.CurrentViewSheetSetEntity is ViewSheetSetEntity currentViewSheetSetEntity)
                 {
                     // After an OK save with a saved set shown, that set becomes the default.
-                    data.SetDefaultViewSheetSetId(viewSheetSetEntity2.ViewSheetSet.Id);
+                    data.SetDefaultViewSheetSetId(currentViewSheetSetEntity.ViewSheetSet.Id);
                 }
                 else
                 {
