@@ -185,11 +185,11 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI
                     // moved.
                     data = data.OrderBy(o => itemsSource.IndexOf(o)).ToList();
 
-                    var item2 = DragDropUtilities.FindAncestor<ListBoxItem>(e.OriginalSource as DependencyObject);
-                    var obj = _listBox.ItemContainerGenerator.ItemFromContainer(item2);
+                    var pressedContainer = DragDropUtilities.FindAncestor<ListBoxItem>(e.OriginalSource as DependencyObject);
+                    var pressedItem = _listBox.ItemContainerGenerator.ItemFromContainer(pressedContainer);
                     // A drag only starts when the press was on one of the selected items; moving
                     // over empty space or an unselected item does nothing.
-                    if (!data.Contains(obj)) return;
+                    if (!data.Contains(pressedItem)) return;
 
                     //Initialize the drag & drop operation
                     if (AdornerManagers != null)
