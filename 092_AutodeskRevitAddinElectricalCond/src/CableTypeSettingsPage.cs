@@ -376,14 +376,14 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                 return;
             }
 
-            ElementId cableTypeId2 = CableType.GetCableTypeId(ServerApp.Instance.ActiveDocument, m_rowIdElemNameMap[id]);
-            if (ElementId.InvalidElementId == cableTypeId2)
+            ElementId rowCableTypeId = CableType.GetCableTypeId(ServerApp.Instance.ActiveDocument, m_rowIdElemNameMap[id]);
+            if (ElementId.InvalidElementId == rowCableTypeId)
             {
                 return;
             }
 
-            var cableType2 = ServerApp.Instance.ActiveDocument.GetElement(cableTypeId2) as CableType;
-            if (cableType2 == null)
+            var rowCableType = ServerApp.Instance.ActiveDocument.GetElement(rowCableTypeId) as CableType;
+            if (rowCableType == null)
                 return;
 
             if (CableTypeData.ConductorMaterialColumnId == columnId)
@@ -391,40 +391,40 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                 ElementId materialId = Utils.getConductorPropertyIdByName(ConductorPropertyType.Material, value);
                 // Setting an unchanged value returns early, so no row is refocused and the page is
                 // not marked dirty.
-                if (cableType2.ConductorMaterial == materialId) return;
-                cableType2.ConductorMaterial = materialId;
+                if (rowCableType.ConductorMaterial == materialId) return;
+                rowCableType.ConductorMaterial = materialId;
             }
             else if (CableTypeData.InsulationMaterialColumnId == columnId)
             {
                 ElementId insulationMatId = Utils.getConductorPropertyIdByName(ConductorPropertyType.InsulationMaterial, value);
-                if (cableType2.InsulationMaterial == insulationMatId) return;
-                cableType2.InsulationMaterial = insulationMatId;
+                if (rowCableType.InsulationMaterial == insulationMatId) return;
+                rowCableType.InsulationMaterial = insulationMatId;
             }
             else if (CableTypeData.TemperatureRatingColumnId == columnId)
             {
                 ElementId temporatureRatingId = Utils.getConductorPropertyIdByName(ConductorPropertyType.TemperatureRating, value);
-                if (cableType2.TemperatureRating == temporatureRatingId) return;
-                cableType2.TemperatureRating = temporatureRatingId;
+                if (rowCableType.TemperatureRating == temporatureRatingId) return;
+                rowCableType.TemperatureRating = temporatureRatingId;
             }
             else if (CableTypeData.CableCoreTypeColumnId == columnId)
             {
                 // The core type is compared as its resource string, the same text the option
                 // column offers, so Utils.ToResourceString and Utils.ToCoreType have to
                 // round-trip.
-                if (value == Utils.ToResourceString(cableType2.CoreType)) return;
-                cableType2.CoreType = Utils.ToCoreType(value);
+                if (value == Utils.ToResourceString(rowCableType.CoreType)) return;
+                rowCableType.CoreType = Utils.ToCoreType(value);
             }
             else if ("name" == columnId)
             {
-                if (cableType2.Name == value) return;
-                cableType2.Name = value;
+                if (rowCableType.Name == value) return;
+                rowCableType.Name = value;
                 // The cached name is updated after the rename so later lookups by name still find
                 // this element.
                 m_rowIdElemNameMap[id] = value;
             }
             else if (CableTypeData.CommentsColumnId == columnId)
             {
-                Parameter para = cableType2.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_COMMENTS);
+                Parameter para = rowCableType.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_COMMENTS);
                 // A type with no comments parameter is skipped silently, but the row is still
                 // refocused and marked dirty below.
                 if (para != null && para.AsString() != value)
@@ -467,10 +467,10 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                     return String.Empty;
                 }
 
-                ElementId cableTypeId2 = CableType.GetCableTypeId(ServerApp.Instance.ActiveDocument, value);
+                ElementId rowCableTypeId = CableType.GetCableTypeId(ServerApp.Instance.ActiveDocument, value);
                 // A match on the type's own id is allowed, so keeping the current name or changing
                 // only its case does not count as a duplicate.
-                if (cableTypeId2 != ElementId.InvalidElementId && cableTypeId2 != cableTypeId)
+                if (rowCableTypeId != ElementId.InvalidElementId && rowCableTypeId != cableTypeId)
                 {
                     return Autodesk.Revit.Addin.ElectricalConductorCableUI.Properties.Resources.String_ErrorNameDuplicate;
                 }
