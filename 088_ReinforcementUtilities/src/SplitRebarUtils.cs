@@ -286,44 +286,44 @@ namespace ReinforcementUtilities
                     }
                 }
 
-                RebarConstrainedHandle handle3 =
+                RebarConstrainedHandle planeHandle =
                     newRebar.GetRebarConstraintsManager().GetAllHandles()
                         .Where(h => h.GetHandleType() == RebarHandleType.RebarPlane)
                         .FirstOrDefault();
 
-                if (handle3 != null)
+                if (planeHandle != null)
                 {
                     // The right copy's plane handle moves from bar 0 to bar barIndex + 1, where
                     // its first bar goes.
-                    XYZ vec3 = GetPointOnBar(rebarToSplit, barIndex + 1, 0) - GetPointOnBar(rebarToSplit, 0, 0);
+                    XYZ planeOffset = GetPointOnBar(rebarToSplit, barIndex + 1, 0) - GetPointOnBar(rebarToSplit, 0, 0);
 
-                    handle3.Move(vec3);
+                    planeHandle.Move(planeOffset);
                 }
 
-                RebarConstrainedHandle handle4 =
+                RebarConstrainedHandle barStartHandle =
                     newRebar.GetRebarConstraintsManager().GetAllHandles()
                         .Where(h => h.GetHandleType() == RebarHandleType.StartOfBar)
                         .FirstOrDefault();
 
-                if (handle4 != null)
+                if (barStartHandle != null)
                 {
                     // The start and end handles of the right copy are moved so its first bar's
                     // ends line up with bar barIndex + 1 of the original.
-                    XYZ vec4 = GetPointOnBar(rebarToSplit, barIndex + 1, 0) -
+                    XYZ barStartOffset = GetPointOnBar(rebarToSplit, barIndex + 1, 0) -
                                GetPointOnBar(newRebar, 0, 0);
-                    handle4.Move(vec4);
+                    barStartHandle.Move(barStartOffset);
                 }
 
-                RebarConstrainedHandle handle6 =
+                RebarConstrainedHandle barEndHandle =
                     newRebar.GetRebarConstraintsManager().GetAllHandles()
                         .Where(h => h.GetHandleType() == RebarHandleType.EndOfBar)
                         .FirstOrDefault();
 
-                if (handle6 != null)
+                if (barEndHandle != null)
                 {
-                    XYZ vec6 = GetPointOnBar(rebarToSplit, barIndex + 1, 1) -
+                    XYZ barEndOffset = GetPointOnBar(rebarToSplit, barIndex + 1, 1) -
                                GetPointOnBar(newRebar, 0, 1);
-                    handle6.Move(vec6);
+                    barEndHandle.Move(barEndOffset);
                 }
 
 
