@@ -252,7 +252,7 @@ namespace AlignMultipleAnnotations
                     // note lines up.
                     IList<Autodesk.Revit.DB.XYZ> outline = AnnotationMultipleAlignmentUtils.GetAnnotationOutlineWithoutLeaders(it);
                     List<Autodesk.Revit.DB.XYZ> viewCorners = outline.Select(corner => transform.Inverse.OfPoint(corner)).ToList();
-                    corners.Add((IList<Autodesk.Revit.DB.XYZ>)viewCorners);
+                    corners.Add(viewCorners);
                 }
                 catch (Autodesk.Revit.Exceptions.ArgumentException)
                 {
