@@ -84,7 +84,7 @@ namespace UserInterfaceUtility.Framework.Converters
                 modLocString = RemoveDigitalGrouping(units.DigitGroupingSymbol, valueString);
             }
 
-            return Autodesk.Revit.DB.UnitFormatUtils.TryParse(GetUnits(), GetSpecTypeId(), (String)modLocString, GetValueParsingOptions(), out dVal, out parseError);
+            return Autodesk.Revit.DB.UnitFormatUtils.TryParse(GetUnits(), GetSpecTypeId(), modLocString, GetValueParsingOptions(), out dVal, out parseError);
         }
 
         private string RemoveDigitalGrouping(DigitGroupingSymbol symbol, string groupedString)
