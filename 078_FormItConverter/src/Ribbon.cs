@@ -99,7 +99,7 @@ namespace FormItConverter
         {
             if (args != null && args.Status == RevitAPIEventStatus.Succeeded)
             {
-                LaunchFormIt.LaunchFormItCommand.OnDocumentNameChanged((args as Autodesk.Revit.DB.Events.RevitAPIPostDocEventArgs).Document);
+                LaunchFormIt.LaunchFormItCommand.OnDocumentNameChanged(args.Document);
             }
         }
 
