@@ -11,11 +11,11 @@ namespace Autodesk.Revit.Addin.ViewSheetSetUI.Extensions
     {
         // using a DependencyProperty as the backing store for SortBy.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty SortByProperty =
-            DependencyProperty.RegisterAttached("SortBy", typeof(string), typeof(ListViewColumn));
+            DependencyProperty.RegisterAttached(SortByPropertyName, typeof(string), typeof(ListViewColumn));
             
         // sorting order
         public static readonly DependencyProperty SortByOrderProperty =
-            DependencyProperty.RegisterAttached("SortByOrder", typeof(ListSortDirection), typeof(ListViewColumn));
+            DependencyProperty.RegisterAttached(SortByOrderPropertyName, typeof(ListSortDirection), typeof(ListViewColumn));
 
         /// <summary>
         /// These names must equal the strings passed to RegisterAttached above.
