@@ -34,7 +34,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
             m_tableSchema.columnsDefinition.Clear();
 
             // 0 -- Name
-            ColumnDefinition columnName = Utils.createColumnSchema(settingsPageSchemaId, "name", res.String_Name, BrowserDataType.String);
+            ColumnDefinition columnName = Utils.createColumnSchema(settingsPageSchemaId, Model.Constants.NameColumnId, res.String_Name, BrowserDataType.String);
             m_tableSchema.columnsDefinition.Add(columnName);
 
             // 1 -- Comments
@@ -410,7 +410,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                 }
                 cableSize.OtherConductorSize = conductorSizeId;
             }
-            else if (columnId == "name")
+            else if (columnId == Model.Constants.NameColumnId)
             {
                 // Name
                 if (cableSize.Name == value)
@@ -461,7 +461,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                     return res.String_ErrorInvalidNumber;
                 }
             }
-            else if (columnId == "name")
+            else if (columnId == Model.Constants.NameColumnId)
             {
                 // Name should not be empty and not duplicate
                 value = value?.Trim();

@@ -21,7 +21,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
             m_tableSchema.schemaId = schemaId;
             m_tableSchema.columnsDefinition.Clear();
 
-            ColumnDefinition nameDef = Utils.createColumnSchema(schemaId, "name", Autodesk.Revit.Addin.ElectricalConductorCableUI.Properties.Resources.String_Name, BrowserDataType.String);
+            ColumnDefinition nameDef = Utils.createColumnSchema(schemaId, Model.Constants.NameColumnId, Autodesk.Revit.Addin.ElectricalConductorCableUI.Properties.Resources.String_Name, BrowserDataType.String);
             m_tableSchema.columnsDefinition.Add(nameDef);
 
             ColumnDefinition commentsDef = Utils.createColumnSchema(schemaId, CableTypeData.CommentsColumnId, Autodesk.Revit.Addin.ElectricalConductorCableUI.Properties.Resources.String_Comments, BrowserDataType.String);
@@ -127,7 +127,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
             m_detailsSchema.detailsSchemaId = detailsSchemaId;
             m_detailsSchema.itemsDefinition = new List<ColumnDefinition>();
 
-            ColumnDefinition nameDef = Utils.createColumnSchema(detailsSchemaId, "name", Autodesk.Revit.Addin.ElectricalConductorCableUI.Properties.Resources.String_CableSize, BrowserDataType.String);
+            ColumnDefinition nameDef = Utils.createColumnSchema(detailsSchemaId, Model.Constants.NameColumnId, Autodesk.Revit.Addin.ElectricalConductorCableUI.Properties.Resources.String_CableSize, BrowserDataType.String);
             nameDef.isEditor = false;
             m_detailsSchema.itemsDefinition.Add(nameDef);
 
@@ -414,7 +414,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                 if (value == Utils.ToResourceString(rowCableType.CoreType)) return;
                 rowCableType.CoreType = Utils.ToCoreType(value);
             }
-            else if ("name" == columnId)
+            else if (Model.Constants.NameColumnId == columnId)
             {
                 if (rowCableType.Name == value) return;
                 rowCableType.Name = value;
@@ -444,7 +444,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                 return string.Empty;
             }
 
-            if ("name" == columnId)
+            if (Model.Constants.NameColumnId == columnId)
             {
                 // The value is trimmed before checks, so whitespace-only names are rejected as
                 // empty. Only this trimmed copy is checked; onValueChange receives its own value.

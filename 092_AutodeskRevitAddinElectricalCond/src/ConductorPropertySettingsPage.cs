@@ -27,7 +27,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
             m_tableSchema.schemaId = schemaId;
             m_tableSchema.columnsDefinition.Clear();
 
-            ColumnDefinition nameColumn = Utils.createColumnSchema(schemaId, "name", Resources.String_Name, BrowserDataType.TEXTMULTI);
+            ColumnDefinition nameColumn = Utils.createColumnSchema(schemaId, Model.Constants.NameColumnId, Resources.String_Name, BrowserDataType.TEXTMULTI);
             m_tableSchema.columnsDefinition.Add(nameColumn);
         }
 
@@ -132,7 +132,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
             if (!m_rowIdElemNameMap.ContainsKey(uniqueId))
             { return; }
 
-            if (columnId == "name")
+            if (columnId == Model.Constants.NameColumnId)
             {
                 // The element is found by its current name, so the map must be updated together
                 // with every rename.
@@ -163,7 +163,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
             if (!m_rowIdElemNameMap.ContainsKey(uniqueId))
             { return string.Empty; }
 
-            if (columnId == "name")
+            if (columnId == Model.Constants.NameColumnId)
             {
                 // Leading and trailing spaces are ignored, so a name of only spaces counts as
                 // empty.

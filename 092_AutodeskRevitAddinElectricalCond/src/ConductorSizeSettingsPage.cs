@@ -37,7 +37,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
             m_tableSchema.schemaId = schemaId;
             m_tableSchema.columnsDefinition.Clear();
 
-            ColumnDefinition nameColumn = Utils.createColumnSchema(schemaId, "name", Resources.String_Name, BrowserDataType.TEXTMULTI);
+            ColumnDefinition nameColumn = Utils.createColumnSchema(schemaId, Model.Constants.NameColumnId, Resources.String_Name, BrowserDataType.TEXTMULTI);
             m_tableSchema.columnsDefinition.Add(nameColumn);
             ColumnDefinition diameterColumn = Utils.createColumnSchema(schemaId, ConductorSizeData.DiameterColumnId, Resources.String_Diameter, BrowserDataType.TEXTSINGLE);
             m_tableSchema.columnsDefinition.Add(diameterColumn);
@@ -153,7 +153,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
 
                 selectedConductorSize.Diameter = actualValue;
             }
-            else if(columnId == "name")
+            else if(columnId == Model.Constants.NameColumnId)
             {
                 if (selectedConductorSize.Name == value)
                 { return; }
@@ -190,7 +190,7 @@ namespace Autodesk.Revit.Addin.ElectricalConductorCableUI
                 if (!valid)
                 { return Resources.String_ErrorInvalidNumber; }
             }
-            else if (columnId == "name")
+            else if (columnId == Model.Constants.NameColumnId)
             {
                 // Trimmed before checking, so a name of only spaces counts as empty.
                 value = value?.Trim() ?? null;
