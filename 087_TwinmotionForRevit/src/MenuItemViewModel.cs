@@ -71,7 +71,7 @@ namespace TwinmotionForRevit
 				{
 					return TwinmotionResource.LibraryPathPrefix + " /";
 				}
-				return TwinmotionResource.LibraryPathPrefix + Path.Replace("TXT_", "").Replace("/", " / ");
+				return TwinmotionResource.LibraryPathPrefix + Path.Replace(SubstitutionViewModel.TMLibraryPrefix, "").Replace("/", " / ");
 			}
 		}
 
