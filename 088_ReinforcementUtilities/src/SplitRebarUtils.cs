@@ -286,44 +286,44 @@ namespace ReinforcementUtilities
                     }
                 }
 
-                RebarConstrainedHandle handle3 =
+                RebarConstrainedHandle planeHandle =
                     newRebar.GetRebarConstraintsManager().GetAllHandles()
                         .Where(h => h.GetHandleType() == RebarHandleType.RebarPlane)
                         .FirstOrDefault();
 
-                if (handle3 != null)
+                if (planeHandle != null)
                 {
                     // The right copy's plane handle moves from bar 0 to bar barIndex + 1, where
                     // its first bar goes.
-                    XYZ vec3 = GetPointOnBar(rebarToSplit, barIndex + 1, 0) - GetPointOnBar(rebarToSplit, 0, 0);
+                    XYZ planeOffset = GetPointOnBar(rebarToSplit, barIndex + 1, 0) - GetPointOnBar(rebarToSplit, 0, 0);
 
-                    handle3.Move(vec3);
+                    planeHandle.Move(planeOffset);
                 }
 
-                RebarConstrainedHandle handle4 =
+                RebarConstrainedHandle barStartHandle =
                     newRebar.GetRebarConstraintsManager().GetAllHandles()
                         .Where(h => h.GetHandleType() == RebarHandleType.StartOfBar)
                         .FirstOrDefault();
 
-                if (handle4 != null)
+                if (barStartHandle != null)
                 {
                     // The start and end handles of the right copy are moved so its first bar's
                     // ends line up with bar barIndex + 1 of the original.
-                    XYZ vec4 = GetPointOnBar(rebarToSplit, barIndex + 1, 0) -
+                    XYZ barStartOffset = GetPointOnBar(rebarToSplit, barIndex + 1, 0) -
                                GetPointOnBar(newRebar, 0, 0);
-                    handle4.Move(vec4);
+                    barStartHandle.Move(barStartOffset);
                 }
 
-                RebarConstrainedHandle handle6 =
+                RebarConstrainedHandle barEndHandle =
                     newRebar.GetRebarConstraintsManager().GetAllHandles()
                         .Where(h => h.GetHandleType() == RebarHandleType.EndOfBar)
                         .FirstOrDefault();
 
-                if (handle6 != null)
+                if (barEndHandle != null)
                 {
-                    XYZ vec6 = GetPointOnBar(rebarToSplit, barIndex + 1, 1) -
+                    XYZ barEndOffset = GetPointOnBar(rebarToSplit, barIndex + 1, 1) -
                                GetPointOnBar(newRebar, 0, 1);
-                    handle6.Move(vec6);
+                    barEndHandle.Move(barEndOffset);
                 }
 
 
@@ -335,11 +335,11 @@ namespace ReinforcementUtilities
 
 
                 // The bar count on the left. Splitting at index 2 leaves 3 bars.
-                int num1 = barIndex + 1;
+                int leftBarCount = barIndex + 1;
 
-                // enviroment might not support SetLayoutRule(RebarLayoutRule.Single, num2, 0.0);
+                // enviroment might not support SetLayoutRule(RebarLayoutRule.Single, rightBarCount, 0.0);
                 // so we will manualy change it with methods we know that should work in wider range of environments
-                if (num1 == 1)
+                if (leftBarCount == 1)
                 {
                     currentRebar.GetShapeDrivenAccessor().SetLayoutAsSingle();
                 }
@@ -347,19 +347,19 @@ namespace ReinforcementUtilities
                 {
                     // The bar count is only set for layouts that are driven by a number, and a
                     // one-bar part has already been made single.
-                    currentRebar.NumberOfBarPositions = num1;
+                    currentRebar.NumberOfBarPositions = leftBarCount;
                 }
 
                 // The bar count on the right. With 10 positions and index 2, that is 10 - 2 - 1 =
                 // 7.
-                int num2 = rebarToSplit.NumberOfBarPositions - barIndex - 1;
-                if (num2 == 1)
+                int rightBarCount = rebarToSplit.NumberOfBarPositions - barIndex - 1;
+                if (rightBarCount == 1)
                 {
                     newRebar.GetShapeDrivenAccessor().SetLayoutAsSingle();
                 }
                 if (newRebar.LayoutRule == RebarLayoutRule.NumberWithSpacing || newRebar.LayoutRule == RebarLayoutRule.FixedNumber)
                 {
-                    newRebar.NumberOfBarPositions = num2;
+                    newRebar.NumberOfBarPositions = rightBarCount;
                 }
 
                 for (int i = 0; i < currentRebar.NumberOfBarPositions; i++)
