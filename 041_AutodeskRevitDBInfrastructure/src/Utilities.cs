@@ -7,10 +7,10 @@ namespace Autodesk.Revit.DB.Infrastructure;
 internal class Utilities
 {
     /// <summary>
-    /// The category is given by its raw numeric value and cast, so it must match the category the
-    /// alignment DirectShapes are created with or AlignmentFilter finds nothing.
+    /// The category must match the category the alignment DirectShapes are created with or
+    /// AlignmentFilter finds nothing.
     /// </summary>
-    private const BuiltInCategory AlignmentCategory = (BuiltInCategory)(-2001012);
+    private const BuiltInCategory AlignmentCategory = BuiltInCategory.OST_Alignments;
 
     #region Units
 
