@@ -51,9 +51,7 @@ namespace FreeFormRebar
         private static Octree BuildOctree(List<int> m1Triangles, List<int> m2Triangles, int currentDepth, Axis parentSplitAxis)
         {
             Octree octree = new Octree();
-            // The literal 18 matches MaxDepth, so changing one without the other makes them
-            // disagree.
-            if (currentDepth >= 18 || (m1Triangles.Count < 10 && m2Triangles.Count < 10))
+            if (currentDepth >= MaxDepth || (m1Triangles.Count < 10 && m2Triangles.Count < 10))
             {
                 octree.M1Indices = m1Triangles;
                 octree.M2Indices = m2Triangles;
