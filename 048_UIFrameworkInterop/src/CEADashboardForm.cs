@@ -74,8 +74,7 @@ namespace UIFrameworkInterop
         [return: MarshalAs(UnmanagedType.U1)]
         internal static bool isCEADashboardCreated()
         {
-            byte isCreated = null != m_pInstance ? (byte)1 : (byte)0;
-            return 0 != isCreated;
+            return null != m_pInstance;
         }
         //--------------------------------------------------------------------------------------------------
         public ICEAResultsCtrl GetCEACtrl() { return m_pCEActrl; }
@@ -113,7 +112,7 @@ namespace UIFrameworkInterop
             System.ComponentModel.Container container = components;
             if (container != null)
             {
-                ((IDisposable)container).Dispose();
+                container.Dispose();
             }
             // The unmanaged step runs after the components are disposed, and it is the same step
             // the finalizer path runs by itself.
