@@ -257,9 +257,7 @@ namespace FreeFormRebar {
 
             // The commont part is just part of the curves, so it cannot return the entire curve.
             // This is a really unlikely case.
-            Line unboundLine = Line.CreateBound(correctEndPoints.First(), correctEndPoints.Last());
-            Curve result = unboundLine as Curve;
-            return result;
+            return Line.CreateBound(correctEndPoints.First(), correctEndPoints.Last());
         }
 
         public static void InitSolidIntersectionCache() {
