@@ -283,8 +283,7 @@ namespace FreeFormRebar
             }
 
             //build new curve list
-            var curveList = bentBar.Select(xx => xx.OriginalCurve).ToList();
-            return curveList;
+            return bentBar.Select(xx => xx.OriginalCurve).ToList();
         }
 
         /// <summary>
@@ -695,9 +694,7 @@ namespace FreeFormRebar
         public static List<XYZ> ExtractSamplePoints(this Curve curve)
         {
             var tol = DebugModes.GetSamplePointsTolerance();
-            var points = CurveUtils.OptimizedTessellate(curve, tol);
-
-            return points;
+            return CurveUtils.OptimizedTessellate(curve, tol);
         }
 
         /// <summary>
