@@ -170,8 +170,7 @@ namespace FreeFormRebar {
             // Map the face-space hit back with the inverse of the override, since the override
             // maps document points into face space; without an override the face's own Transform
             // does the same job.
-            var projPoint = null == overrideTrf ? null != this.Transform ? this.Transform.OfPoint(irOrig.XYZPoint) : irOrig.XYZPoint : overrideTrf.Inverse.OfPoint(irOrig.XYZPoint);
-            return projPoint;
+            return null == overrideTrf ? null != this.Transform ? this.Transform.OfPoint(irOrig.XYZPoint) : irOrig.XYZPoint : overrideTrf.Inverse.OfPoint(irOrig.XYZPoint);
         }
         public XYZ ProjectPointOnFace(XYZ pointTrf, Transform overrideTrf = null) {
             IntersectionResult irOrig;
