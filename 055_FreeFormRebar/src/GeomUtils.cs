@@ -216,9 +216,8 @@ namespace FreeFormRebar
             // Each line gets its own closest point; averaging them gives the midpoint of the
             // shortest segment between skew lines, or the exact crossing when the lines meet.
             double paramL = line2FirstPoint.TripleProduct(normDirectionFirstLine, mod) / MLength;
-            XYZ res = 0.5 * (firstLinePoint + paramK * normDirectionFirstLine) +
+            return 0.5 * (firstLinePoint + paramK * normDirectionFirstLine) +
                 0.5 * (secondLinePoint + paramL * normDirectionSecondLine);
-            return res;
         }
         /// <summary>
         /// This function is responsible for calculating the transformation matrix in the middle of reinforcement
