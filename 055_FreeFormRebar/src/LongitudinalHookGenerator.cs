@@ -256,8 +256,7 @@ namespace FreeFormRebar
                 // The negated face normal points from the face toward the bar side; the cross
                 // product with the tangent gives the hook direction before normalizing.
                 faceNorm = faceOrig.ComputeNormal(intRes.UVPoint, null).Negate();
-                var reinfHook = faceNorm.CrossProduct(tangentTrf);
-                return reinfHook;
+                return faceNorm.CrossProduct(tangentTrf);
             }
             catch
             {
