@@ -39,9 +39,7 @@ namespace FreeFormRebar
             // cycling with depth.
             Octree octree = BuildOctree(Enumerable.Range(0, mesh1.NumTriangles).ToList(), Enumerable.Range(0, mesh2.NumTriangles).ToList(), 0, Axis.Z);
             List<FreeFormCurve> list = GetCurves(octree);
-            List<Curve> result = CurveCalculations.ConnectCurves(list);
-            
-            return result;
+            return CurveCalculations.ConnectCurves(list);
         }
 
         /// <summary>
