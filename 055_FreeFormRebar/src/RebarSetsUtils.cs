@@ -196,8 +196,7 @@ namespace FreeFormRebar
           curve.TransformControlPointsToSamplePoints(barNumber, paramsStep);
         }
       }
-      bool isSucess = this.addRebars(morphedBarsComputationThreadedBehavior);
-      return isSucess;
+      return this.addRebars(morphedBarsComputationThreadedBehavior);
     }
 
     /// <summary>
