@@ -1413,8 +1413,7 @@ namespace FreeFormRebar
                 boxBound.AddPoint(crv.Evaluate(1, true));
             }
 
-            XYZ boxCenter = boxBound.Min + (boxBound.Max - boxBound.Min) / 2;
-            return boxCenter;
+            return boxBound.Min + (boxBound.Max - boxBound.Min) / 2;
         }
 
         /// <summary>
@@ -1716,8 +1715,7 @@ namespace FreeFormRebar
 
                 // Any failure to rebuild the loop, including a gap left by two non-line curves,
                 // falls back to a copy of the original loop.
-                CurveLoop newOffsetCurveLoop = CurveLoop.Create(FixedCurveLoop);
-                return newOffsetCurveLoop;
+                return CurveLoop.Create(FixedCurveLoop);
             }
             catch { }
             return CurveLoop.CreateViaCopy(OriginalLoop);
