@@ -207,8 +207,7 @@ namespace FreeFormRebar
                             // The cover plane lies between the bar end and the face, so the end
                             // must stop before the face by that gap. For example, offset 0 and a
                             // gap of 0.1 give -0.1.
-                            double constraintOffsetMinusNegativeZeroCoverPoint = ConstraintOffset - distanceFromIntersectionToZeroCoverPoint;
-                            return constraintOffsetMinusNegativeZeroCoverPoint;
+                            return ConstraintOffset - distanceFromIntersectionToZeroCoverPoint;
                         }
                         else
                         {
@@ -221,8 +220,7 @@ namespace FreeFormRebar
 
                             if (inBarWCS != null)
                             {
-                                double finalOffset = ConstraintOffset + barIntWCSPoint.DistanceTo(inBarWCS);
-                                return finalOffset;
+                                return ConstraintOffset + barIntWCSPoint.DistanceTo(inBarWCS);
                             }
                             else
                             {
