@@ -126,8 +126,7 @@ namespace Autodesk.ExtractorUtility
 
             try
             {
-                var item = m_collection.Find(IsTimeout);
-                return item;
+                return m_collection.Find(IsTimeout);
             }
             finally
             {
@@ -210,8 +209,7 @@ namespace Autodesk.ExtractorUtility
         /// </summary>
         public TimeBomb NewBomb(string type, int timeout, string desc)
         {
-            var timeBomb = AddBomb(type, Guid.NewGuid().ToString(), timeout, desc);
-            return timeBomb;
+            return AddBomb(type, Guid.NewGuid().ToString(), timeout, desc);
         }
 
         /// <summary>
