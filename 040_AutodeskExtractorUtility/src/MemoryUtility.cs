@@ -12,9 +12,7 @@ namespace Autodesk.ExtractorUtility
         public static string PeakMemoryUsageString(Process process)
         {
             var peakMemoryUsageInBytes = process.PeakWorkingSet64;
-            var peakMemoryUsageString = FileUtility.ByteConvertMB(peakMemoryUsageInBytes, false);
-
-            return peakMemoryUsageString;
+            return FileUtility.ByteConvertMB(peakMemoryUsageInBytes, false);
         }
     }
 }
