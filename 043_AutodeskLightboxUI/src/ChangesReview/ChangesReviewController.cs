@@ -932,8 +932,7 @@ namespace Autodesk.LightboxUI.ChangesReview
         static string ReplaceGUIDs(string inputText, string replaceGuidText)
         {
             // Matches GUIDs with or without dashes, braces or parentheses, such as {0a1b2c3d-...}.
-            string ret = Regex.Replace(inputText, @"[({]?[a-fA-F0-9]{8}[-]?([a-fA-F0-9]{4}[-]?){3}[a-fA-F0-9]{12}[})]?", replaceGuidText, RegexOptions.IgnoreCase);
-            return ret;
+            return Regex.Replace(inputText, @"[({]?[a-fA-F0-9]{8}[-]?([a-fA-F0-9]{4}[-]?){3}[a-fA-F0-9]{12}[})]?", replaceGuidText, RegexOptions.IgnoreCase);
         }
 
         static string ReplaceHashes(string inputText, string replaceHashText)
@@ -953,9 +952,7 @@ namespace Autodesk.LightboxUI.ChangesReview
         {
             // split text by elements for comparison to be easier (get rid of differences in scripts css src and href attributes)
 
-            string ret = inputText.Replace(">", ">" + Environment.NewLine);
-
-            return ret;
+            return inputText.Replace(">", ">" + Environment.NewLine);
         }
 
         string RemoveStyles(string inputText)
