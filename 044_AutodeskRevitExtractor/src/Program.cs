@@ -974,8 +974,7 @@ namespace Autodesk.RevitExtractor
             var filesSize = new DirectoryInfo(rootTranslationfPath);
             // Only *.rvt files under the translation root are counted, in every subfolder,
             // including process copies left from earlier runs.
-            var totalFilesSize = filesSize.GetFiles("*.rvt", SearchOption.AllDirectories).Sum(f => f.Length);
-            return totalFilesSize;
+            return filesSize.GetFiles("*.rvt", SearchOption.AllDirectories).Sum(f => f.Length);
         }
 
         /// <summary>
