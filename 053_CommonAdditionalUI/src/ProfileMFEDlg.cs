@@ -204,8 +204,7 @@ namespace CommonAdditionalUI
         private string GetHomePageUrl()
         {
             var webService = AdWebServicesBase.GetInstance();
-            string url = webService is not null && webService.IsUsingStagingServer() ? stgUrl : prdUrl;
-            return url;
+            return webService is not null && webService.IsUsingStagingServer() ? stgUrl : prdUrl;
         }
     }
 }
