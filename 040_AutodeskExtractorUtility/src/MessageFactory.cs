@@ -191,7 +191,7 @@ namespace Autodesk.ExtractorUtility
             // work on error reports.
             var fileProps = new Dictionary<string, string>();
 
-            var error = new StatusReportMsg
+            return new StatusReportMsg
             {
                 ErrorCode = errorCodes,
                 Code = ConvertorStatus.ERROR,
@@ -199,8 +199,6 @@ namespace Autodesk.ExtractorUtility
                 Progress = Progress,
                 FileProps = fileProps
             };
-
-            return error;
         }
 
         /// <summary>
@@ -212,7 +210,7 @@ namespace Autodesk.ExtractorUtility
             const int Progress = -1;
             var fileProps = new Dictionary<string, string>();
 
-            var error = new StatusReportMsg
+            return new StatusReportMsg
             {
                 ErrorCode = errorCodes,
                 Code = ConvertorStatus.ERROR,
@@ -221,8 +219,6 @@ namespace Autodesk.ExtractorUtility
                 FileProps = fileProps,
                 StackTrace = exception.StackTrace
             };
-
-            return error;
         }
 
         /// <summary>
@@ -234,7 +230,7 @@ namespace Autodesk.ExtractorUtility
             const int Progress = -1;
             var fileProps = new Dictionary<string, string>();
 
-            var error = new StackTraceHashCodeStatusReportMsg
+            return new StackTraceHashCodeStatusReportMsg
             {
                 ErrorCode = errorCodes,
                 Code = ConvertorStatus.ERROR,
@@ -244,8 +240,6 @@ namespace Autodesk.ExtractorUtility
                 StackTrace = exception.StackTrace,
                 StackTraceHashCode = ExceptionExtensions.GetStackTraceHashCode(exception)
             };
-
-            return error;
         }
 
 
@@ -260,7 +254,7 @@ namespace Autodesk.ExtractorUtility
             const int Progress = -1;
             // fileProperties is stored by reference. Later changes by the caller show up when the
             // message is serialized.
-            StatusReportMsg cmd = new StatusReportMsg
+            return new StatusReportMsg
             {
                 Code = ConvertorStatus.PART_COMPLETE,
                 Message = ConvertorStatus.PART_COMPLETE,
@@ -268,7 +262,6 @@ namespace Autodesk.ExtractorUtility
                 FilePath = fileName,
                 FileProps = fileProperties
             };
-            return cmd;
         }
 
         /// <summary>
@@ -280,13 +273,12 @@ namespace Autodesk.ExtractorUtility
             const int Progress = -1;
             // FileProps stays null here and in ClosingModel. The string indexer must not be used
             // on these messages, and GetFieldsMessage returns an empty string.
-            StatusReportMsg completed = new StatusReportMsg
+            return new StatusReportMsg
             {
                 Code = ConvertorStatus.COMPLETED,
                 Message = ConvertorStatus.COMPLETED,
                 Progress = Progress
             };
-            return completed;
         }
 
         /// <summary>
@@ -296,13 +288,12 @@ namespace Autodesk.ExtractorUtility
         public static StatusReportMsg ClosingModel()
         {
             const int Progress = -1;
-            StatusReportMsg closing = new StatusReportMsg
+            return new StatusReportMsg
             {
                 Code = ConvertorStatus.CLOSING_RVT,
                 Message = ConvertorStatus.CLOSING_RVT,
                 Progress = Progress
             };
-            return closing;
         }
     }
 }
