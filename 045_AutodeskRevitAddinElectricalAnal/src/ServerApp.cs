@@ -139,15 +139,13 @@ namespace Autodesk.Revit.Addin.ElectricalAnalyticalPowerDistributableNodeUI
         {
             // This filter also lets circuits through, although CanExecute rejects them before the
             // command can run.
-            List<ElementId> selectedElementIds = m_revitUIAPP.getUIApplication().ActiveUIDocument.Selection.GetElementIds()
+            return m_revitUIAPP.getUIApplication().ActiveUIDocument.Selection.GetElementIds()
                 .Where(id => {
                     var e = document.GetElement(id);
                     return e is ElectricalAnalyticalNode || e.Category.BuiltInCategory == BuiltInCategory.OST_ElectricalCircuits;
                 })
                 .Select(id => id)
                 .ToList();
-
-            return selectedElementIds;
         }
 
         #endregion
