@@ -631,8 +631,8 @@ namespace Autodesk.RevitExtractor
             foreach (IGrouping<ErrorCodes, GeometryNodeMessage> group in messages)
             {
                 var msg = group.First();
-                if ((int)group.Key == (int)ErrorCodes.E_IMPLICIT_GEOM_SKIP ||
-                    (int)group.Key == (int)ErrorCodes.E_IMPLICIT_SHAPE_SKIP)
+                if (group.Key == ErrorCodes.E_IMPLICIT_GEOM_SKIP ||
+                    group.Key == ErrorCodes.E_IMPLICIT_SHAPE_SKIP)
                 {
                     // Every message with these codes must have at least one parameter. Otherwise
                     // Parameters[0] throws.
