@@ -1688,7 +1688,7 @@ namespace FreeFormRebar
                         var SecondCurve = CurveList[i] as Line;
                         if (SecondCurve != null)
                         {
-                            var extendSecondCurve = Line.CreateBound(PostPivot, ((Curve)SecondCurve).GetEndPoint(1));
+                            var extendSecondCurve = Line.CreateBound(PostPivot, SecondCurve.GetEndPoint(1));
                             FixedCurveLoop.Add(extendSecondCurve);
                         }
                         else
