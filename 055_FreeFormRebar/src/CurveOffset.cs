@@ -373,14 +373,14 @@ namespace FreeFormRebar
         /// <summary>
         /// First-order estimate of the offset point. It offsets pointTrf along each face normal,
         /// flipped for negative offsets, and intersects the two lines lying in the faces' offset
-        /// planes perpendicular to the intersection direction. num divides both offset distances;
-        /// num = 2 halves them, so 10 and 6 become 5 and 3.
+        /// planes perpendicular to the intersection direction. divider divides both offset distances;
+        /// divider = 2 halves them, so 10 and 6 become 5 and 3.
         /// </summary>
         private XYZ BasicManifoldPointOffset(XYZ pointTrf, IntersectionInfo intersection,
                                              out XYZ firstOffsetPointTrf, out XYZ secondOffsetPointTrf,
                                              out bool invalidOffset,
                                              out bool onBothFacesExtents,
-                                             double num = 1.0)
+                                             double divider = 1.0)
         {
             firstOffsetPointTrf = null;
             secondOffsetPointTrf = null;
@@ -397,13 +397,13 @@ namespace FreeFormRebar
             if (firstFacesNormal == null)
                 return null;
             firstOffsetPointTrf = FreeFormCurveUtils.OffsetPoint(pointTrf, firstFacesNormal.switchDirIfNegativeValue(FirstOffset),
-                                                                 Math.Abs(FirstOffset / num));
+                                                                 Math.Abs(FirstOffset / divider));
 
             XYZ secondFacesNormal = intersection.SecondFace.GetNormalForPoint(pointTrf);
             if (secondFacesNormal == null)
                 return null;
             secondOffsetPointTrf = FreeFormCurveUtils.OffsetPoint(pointTrf, secondFacesNormal.switchDirIfNegativeValue(SecondOffset),
-                                                                  Math.Abs(SecondOffset / num));
+                                                                  Math.Abs(SecondOffset / divider));
 
             // The two signed normals decide validity. Parallel normals (dot ≈ 1) can be satisfied
             // only when both offsets are equal. Opposite normals (dot ≈ -1) never can. The
