@@ -31,8 +31,8 @@ namespace FreeFormRebar
             if (arrCurves.Count == 1)
                 return FreeFormCurveUtils.GetCurveList(arrCurves);
 
-            bool flag = true;
-            while (flag)
+            bool merging = true;
+            while (merging)
             {
                 var connection = new Connection
                 {
@@ -61,7 +61,7 @@ namespace FreeFormRebar
                 if (connection.Distance < DoubleUtils.SplitTreshold() && connection.Points != ShortestDistance.FailedToCalculate)
                     arrCurves = MergeCurves(arrCurves, connection);
                 else
-                    flag = false;
+                    merging = false;
             }
             return FreeFormCurveUtils.GetCurveList(arrCurves);
         }
