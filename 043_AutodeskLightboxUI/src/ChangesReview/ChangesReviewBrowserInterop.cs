@@ -460,8 +460,7 @@ namespace Autodesk.LightboxUI.ChangesReview
         public void AllCoordinationModelsUpdatedCallback(List<JSCoordinationModel> cms, JSModelVersions? ctx)
         {
             var jscmc = new { CoordinationModels = cms, Context = ctx };
-            string json5 = JsonConvert.SerializeObject(jscmc);
-            JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsUpdateAllCallback, new object[] { json5 });
+            JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsUpdateAllCallback, new object[] { JsonConvert.SerializeObject(jscmc) });
         }
 
         /// <summary>
@@ -473,8 +472,7 @@ namespace Autodesk.LightboxUI.ChangesReview
             {
                 JSChangesReviewInteropData coord = new JSChangesReviewInteropData();
                 coord.CoordinationModels = new List<JSCoordinationModel>(addedOrUpdated.Values);
-                string json2 = JsonConvert.SerializeObject(coord);
-                JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsAddedOrModifiedCallback, new object[] { json2 });
+                JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsAddedOrModifiedCallback, new object[] { JsonConvert.SerializeObject(coord) });
             }
         }
 
@@ -482,8 +480,7 @@ namespace Autodesk.LightboxUI.ChangesReview
         {
             if (deleted != null && deleted.Count > 0)
             {
-                string json3 = JsonConvert.SerializeObject(deleted);
-                JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsDeletedCallback, new object[] { json3 });
+                JavaScriptHelper.InvokeJavaScriptCallback(_rvtCoordinationModelsDeletedCallback, new object[] { JsonConvert.SerializeObject(deleted) });
             }
         }
 
