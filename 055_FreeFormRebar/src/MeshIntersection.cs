@@ -398,8 +398,8 @@ namespace FreeFormRebar
             triangle1Lines[0] = Line.CreateBound(triangle1.get_Vertex(0), triangle1.get_Vertex(1));
             triangle1Lines[1] = Line.CreateBound(triangle1.get_Vertex(2), triangle1.get_Vertex(1));
             triangle1Lines[2] = Line.CreateBound(triangle1.get_Vertex(2), triangle1.get_Vertex(0));
-            IntersectionResultArray[] array = new IntersectionResultArray[3];
-            SetComparisonResult setComparisonResult = triangle1Lines[0].Intersect(planeIntersection, out array[0]);
+            IntersectionResultArray[] triangle1Intersections = new IntersectionResultArray[3];
+            SetComparisonResult setComparisonResult = triangle1Lines[0].Intersect(planeIntersection, out triangle1Intersections[0]);
             bool bothIntersectionFound = false;
             if (setComparisonResult == SetComparisonResult.Subset)
             {
@@ -408,7 +408,7 @@ namespace FreeFormRebar
             }
             else
             {
-                setComparisonResult = triangle1Lines[1].Intersect(planeIntersection, out array[1]);
+                setComparisonResult = triangle1Lines[1].Intersect(planeIntersection, out triangle1Intersections[1]);
                 if (setComparisonResult == SetComparisonResult.Subset)
                 {
                     firstTriangleCurve = MeshTriangleUtils.GetFreeFormLine(triangle1Lines[1]);
@@ -416,7 +416,7 @@ namespace FreeFormRebar
                 }
                 else
                 {
-                    setComparisonResult = triangle1Lines[2].Intersect(planeIntersection, out array[2]);
+                    setComparisonResult = triangle1Lines[2].Intersect(planeIntersection, out triangle1Intersections[2]);
                     if (setComparisonResult == SetComparisonResult.Subset)
                     {
                         firstTriangleCurve = MeshTriangleUtils.GetFreeFormLine(triangle1Lines[2]);
@@ -429,27 +429,27 @@ namespace FreeFormRebar
             // two gave one point, or the same point, as at a shared vertex.
             if (!bothIntersectionFound)
             {
-                if (array[0] != null && array[0].Size > 0)
+                if (triangle1Intersections[0] != null && triangle1Intersections[0].Size > 0)
                 {
-                    results[0] = array[0][0].XYZPoint;
+                    results[0] = triangle1Intersections[0][0].XYZPoint;
                 }
-                if (array[1] != null && array[1].Size > 0)
+                if (triangle1Intersections[1] != null && triangle1Intersections[1].Size > 0)
                 {
                     if (results[0] == null)
                     {
-                        results[0] = array[1][0].XYZPoint;
+                        results[0] = triangle1Intersections[1][0].XYZPoint;
                     }
                     else
                     {
-                        results[1] = array[1][0].XYZPoint;
+                        results[1] = triangle1Intersections[1][0].XYZPoint;
                     }
                 }
                 if (results[1] == null || results[1].IsAlmostEqualTo(results[0]))
                 {
-                    if (array[2] != null && array[2].Size > 0)
+                    if (triangle1Intersections[2] != null && triangle1Intersections[2].Size > 0)
                     {
-                        results[1] = array[2][0].XYZPoint;
-                        array[2] = null;
+                        results[1] = triangle1Intersections[2][0].XYZPoint;
+                        triangle1Intersections[2] = null;
                     }
                 }
 
@@ -481,8 +481,8 @@ namespace FreeFormRebar
             triangle2Lines[0] = Line.CreateBound(triangle2.get_Vertex(0), triangle2.get_Vertex(1));
             triangle2Lines[1] = Line.CreateBound(triangle2.get_Vertex(2), triangle2.get_Vertex(1));
             triangle2Lines[2] = Line.CreateBound(triangle2.get_Vertex(2), triangle2.get_Vertex(0));
-            IntersectionResultArray[] secondArray2 = new IntersectionResultArray[3];
-            setComparisonResult = triangle2Lines[0].Intersect(planeIntersection, out secondArray2[0]);
+            IntersectionResultArray[] triangle2Intersections = new IntersectionResultArray[3];
+            setComparisonResult = triangle2Lines[0].Intersect(planeIntersection, out triangle2Intersections[0]);
             bothIntersectionFound = false;
             if (setComparisonResult == SetComparisonResult.Subset)
             {
@@ -491,7 +491,7 @@ namespace FreeFormRebar
             }
             else
             {
-                setComparisonResult = triangle2Lines[1].Intersect(planeIntersection, out secondArray2[1]);
+                setComparisonResult = triangle2Lines[1].Intersect(planeIntersection, out triangle2Intersections[1]);
                 if (setComparisonResult == SetComparisonResult.Subset)
                 {
                     secondTriangleCurve = MeshTriangleUtils.GetFreeFormLine(triangle2Lines[1]);
@@ -499,7 +499,7 @@ namespace FreeFormRebar
                 }
                 else
                 {
-                    setComparisonResult = triangle2Lines[2].Intersect(planeIntersection, out secondArray2[2]);
+                    setComparisonResult = triangle2Lines[2].Intersect(planeIntersection, out triangle2Intersections[2]);
                     if (setComparisonResult == SetComparisonResult.Subset)
                     {
                         secondTriangleCurve = MeshTriangleUtils.GetFreeFormLine(triangle2Lines[2]);
@@ -510,27 +510,27 @@ namespace FreeFormRebar
 
             if (!bothIntersectionFound)
             {
-                if (secondArray2[0] != null && secondArray2[0].Size > 0)
+                if (triangle2Intersections[0] != null && triangle2Intersections[0].Size > 0)
                 {
-                    results[2] = secondArray2[0][0].XYZPoint;
+                    results[2] = triangle2Intersections[0][0].XYZPoint;
                 }
-                if (secondArray2[1] != null && secondArray2[1].Size > 0)
+                if (triangle2Intersections[1] != null && triangle2Intersections[1].Size > 0)
                 {
                     if (results[2] == null)
                     {
-                        results[2] = secondArray2[1][0].XYZPoint;
+                        results[2] = triangle2Intersections[1][0].XYZPoint;
                     }
                     else
                     {
-                        results[3] = secondArray2[1][0].XYZPoint;
+                        results[3] = triangle2Intersections[1][0].XYZPoint;
                     }
                 }
                 if (results[3] == null || results[3].IsAlmostEqualTo(results[2]))
                 {
-                    if (secondArray2[2] != null && secondArray2[2].Size > 0)
+                    if (triangle2Intersections[2] != null && triangle2Intersections[2].Size > 0)
                     {
-                        results[3] = secondArray2[2][0].XYZPoint;
-                        secondArray2[2] = null;
+                        results[3] = triangle2Intersections[2][0].XYZPoint;
+                        triangle2Intersections[2] = null;
                     }
                 }
 
