@@ -14,10 +14,10 @@ namespace FreeFormRebar
         /// <summary>
         /// Both curve properties start out as the same curve object.
         /// </summary>
-        public IntersectionInfo(FreeFormFace r, FreeFormFace a, Curve curve = null)
+        public IntersectionInfo(FreeFormFace firstFace, FreeFormFace secondFace, Curve curve = null)
         {
-            FirstFace = r;
-            SecondFace = a;
+            FirstFace = firstFace;
+            SecondFace = secondFace;
             CurveTrf = curve;
             OriginalIntersectionTrf = curve;
             AlternateFace = null;
