@@ -215,21 +215,21 @@ namespace Autodesk.RevitExtractor
 
             switch (messageStatus.Code)
             {
-                case "PART_COMPLETE":
+                case ConvertorStatus.PART_COMPLETE:
                     OnPartComplete?.Invoke(messageStatus.FilePath, 
                                                messageStatus.FileProps);
                     break;
-                case "ERROR":
+                case ConvertorStatus.ERROR:
                     // Only the first ERROR or TIMEOUT per client is kept, so a later message
                     // cannot overwrite the status that HandleExitCode turns into the exception.
                     m_error[clientType] = m_error[clientType] ?? messageStatus;
                     OnPartStatusChanged?.Invoke(messageStatus);
                     break;
-                case "TIMEOUT":
+                case ConvertorStatus.TIMEOUT:
                     m_error[clientType] = m_error[clientType] ?? messageStatus;
                     OnTimeOut(clientType, message, mainClientPipe);
                     break;
-                case "CLOSING_RVT":
+                case ConvertorStatus.CLOSING_RVT:
                     ProcessClosingModelMessage(clientType);
                     break;
                 default:
@@ -286,7 +286,7 @@ namespace Autodesk.RevitExtractor
             {
                 return;
             }
-            if (statusReportMsg.Message == "DSM_ErrorMessage")
+            if (statusReportMsg.Message == DocumentStructureMsg.ERRORINFO)
             {
                 // The "value" property holds a geometry node message. Only a View2D_Export_Timeout
                 // with at least two parameters makes the main client receive a timeout notice.
@@ -295,7 +295,7 @@ namespace Autodesk.RevitExtractor
                     var geoNodeMessage = GeometryNodeMessage.JSONParse(gnm);
                     if (geoNodeMessage != null
                         && geoNodeMessage.Parameters.Count >= 2
-                        && geoNodeMessage.Parameters[0] == "View2D_Export_Timeout")
+                        && geoNodeMessage.Parameters[0] == TimeBomb.View2DExport)
                     {
                         var timeoutMsg = new Export2DTimeoutNotification();
                         // Sent asynchronously, unlike the relays, so that handling a timeout does
@@ -419,7 +419,7 @@ namespace Autodesk.RevitExtractor
             // just send report to BDP
             var exitCodeMsgForBDP = new StatusReportMsg
             {
-                IsCollecToBDP = true, BDPMessageType = "[[extractor-metrics]]:", Message = "DSM_GenericInformation",
+                IsCollecToBDP = true, BDPMessageType = MessageType.EXTRACTORMETRIC, Message = DocumentStructureMsg.GENERICINFO,
                 FileProps = new Dictionary<string, string> { ["rvt-ClientExitCode"] = string.Join(", ", exitCodeList) }
             };
             // Exit codes are reported in client order, for example "0, -1073741819", even when the
