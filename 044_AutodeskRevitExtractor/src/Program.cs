@@ -123,9 +123,8 @@ namespace Autodesk.RevitExtractor
             var elapsedTime = endTime - startTime;
 
             log.InfoFormat("Total Time: {0}", elapsedTime.ToString());
-            string metricsPrefix = "[[extractor-metrics]]:";
             // Elapsed time is truncated to whole milliseconds, e.g. 1234.9 ms is logged as "1234".
-            string metricsKey = $"{metricsPrefix}{{\"rvt-ElapsedTime\":\"{(Int64)elapsedTime.TotalMilliseconds}\"}}";
+            string metricsKey = $"{MessageType.EXTRACTORMETRIC}{{\"rvt-ElapsedTime\":\"{(Int64)elapsedTime.TotalMilliseconds}\"}}";
             TranslationWorkerLogger.WriteLog(metricsKey);
 
             if (exitCode != ErrorCodes.OK)
@@ -303,7 +302,7 @@ namespace Autodesk.RevitExtractor
                     {
                         documentStructure.Receive(new StatusReportMsg()
                         {
-                            Message = "DSM_DocumentInformation",
+                            Message = DocumentStructureMsg.DOCINFO,
                             FileProps = new Dictionary<string, string> { { "RVTVersion", fileversion.ToString() } }
                         });
                     }
@@ -879,7 +878,7 @@ namespace Autodesk.RevitExtractor
         /// </summary>
         private static void KillClients()
         {
-            Process[] runningClients = Process.GetProcessesByName("RevitExtractor_Client");
+            Process[] runningClients = Process.GetProcessesByName(ExtractorConstants.ExtractorClientName);
             foreach (Process client in runningClients)
             {
                 client.Kill();
@@ -889,7 +888,7 @@ namespace Autodesk.RevitExtractor
                 log.DebugFormat(@"{0} is killed", client.ProcessName);
             }
             //check once again if there are still clients running.
-            runningClients = Process.GetProcessesByName("RevitExtractor_Client");
+            runningClients = Process.GetProcessesByName(ExtractorConstants.ExtractorClientName);
             if (runningClients.Length != 0)
                 log.Debug(@"Clients not killed, " + @"count: " + runningClients.Length);
         }
