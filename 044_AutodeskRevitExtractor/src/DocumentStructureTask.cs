@@ -113,7 +113,7 @@ namespace Autodesk.RevitExtractor
 
         private void ProcessDocInfoMsg(StatusReportMsg msg)
         {
-            if (msg.Message == "DSM_DocumentInformation")
+            if (msg.Message == DocumentStructureMsg.DOCINFO)
             {
                 foreach (var key in msg.FileProps.Keys)
                 {
@@ -126,7 +126,7 @@ namespace Autodesk.RevitExtractor
 
         private void ProcessDocResInfoMsg(StatusReportMsg msg)
         {
-            if (msg.Message == "DSM_DocumentResource" && msg.FileProps.TryGetValue("value", out var documentResourceStr))
+            if (msg.Message == DocumentStructureMsg.DOCRESINFO && msg.FileProps.TryGetValue("value", out var documentResourceStr))
             {
                 ResourceNodeInfomation documentResource = ResourceNodeInfomation.JSONParse(documentResourceStr);
                 CacheResource(documentResource);
@@ -141,7 +141,7 @@ namespace Autodesk.RevitExtractor
 
         private void ProcessDocResInfoGroupMsg(StatusReportMsg msg)
         {
-            if (msg.Message == "DSM_DocumentResource_GROUP" && msg.FileProps.TryGetValue("value", out var resourceInfoGroupStr))
+            if (msg.Message == DocumentStructureMsg.DOCRESINFOGROUP && msg.FileProps.TryGetValue("value", out var resourceInfoGroupStr))
             {
                 ResourceNodeInformationGroup resourceNodeInfoGroup = JsonSerializer.Parse<ResourceNodeInformationGroup>(resourceInfoGroupStr);
                 if (null == resourceNodeInfoGroup)
@@ -161,7 +161,7 @@ namespace Autodesk.RevitExtractor
 
         private void ProcessBubbleInfoMsg(StatusReportMsg msg)
         {
-            if (msg.Message != "DSM__AECDMBubbleInformation")
+            if (msg.Message != DocumentStructureMsg.AECDMBUBBLEINFO)
             {
                 return;
             }
@@ -176,7 +176,7 @@ namespace Autodesk.RevitExtractor
 
         private void ProcessInitialBubbleInfoMsg(StatusReportMsg msg)
         {
-            if (msg.Message != "DSM_InitialBubbleInformation")
+            if (msg.Message != DocumentStructureMsg.INITIALBUBBLEINFO)
             {
                 return;
             }
@@ -218,7 +218,7 @@ namespace Autodesk.RevitExtractor
             }
             // Capture the SelfDocumentIdentity so it can be written as root-level
             // FileProperties in the output bubble.json.
-            if (msg.FileProps.TryGetValue("selfDocumentIdentity", out var selfDocumentIdentityStr)
+            if (msg.FileProps.TryGetValue(SelfDocumentIdentity.SectionName, out var selfDocumentIdentityStr)
                 && !string.IsNullOrEmpty(selfDocumentIdentityStr))
             {
                 // A malformed identity clears any identity captured earlier, so the bubble is then
@@ -248,7 +248,7 @@ namespace Autodesk.RevitExtractor
 
         private void ProcessViewInfoMsg(StatusReportMsg msg)
         {
-            if (msg.Message == "DSM_ViewInformation" && msg.FileProps.TryGetValue("value", out var viewInfoStr))
+            if (msg.Message == DocumentStructureMsg.VIEWINFO && msg.FileProps.TryGetValue("value", out var viewInfoStr))
             {
                 var viewInfo = GeometryNodeInformation.JSONParse(viewInfoStr);
 
@@ -277,7 +277,7 @@ namespace Autodesk.RevitExtractor
 
         private void ProcessErrorInfoMsg(StatusReportMsg msg)
         {
-            if (msg.Message == "DSM_ErrorMessage" && msg.FileProps.TryGetValue("value", out var errorInfoStr))
+            if (msg.Message == DocumentStructureMsg.ERRORINFO && msg.FileProps.TryGetValue("value", out var errorInfoStr))
             {
                 var errorInfo = GeometryNodeMessage.JSONParse(errorInfoStr);
                 AddMessage(errorInfo);
@@ -286,7 +286,7 @@ namespace Autodesk.RevitExtractor
 
         private void ProcessThumbnailInfoMsg(StatusReportMsg msg)
         {
-            if (msg.Message == "DSM_ThumbnailInformation" && msg.FileProps.TryGetValue("id", out var idStr))
+            if (msg.Message == DocumentStructureMsg.THUMBNAILINFO && msg.FileProps.TryGetValue("id", out var idStr))
             {
                 // long.Parse throws on an id that is not numeric. Every view with a matching Id
                 // gets the thumbnail.
@@ -482,7 +482,7 @@ namespace Autodesk.RevitExtractor
                 return;
             }
 
-            const string category = "selfDocumentIdentity";
+            const string category = SelfDocumentIdentity.SectionName;
             if (!string.IsNullOrEmpty(_selfDocumentIdentity.DocumentId))
             {
                 writer.addFileProperty("documentId", _selfDocumentIdentity.DocumentId, category);
