@@ -683,7 +683,7 @@ namespace FreeFormRebar
                 double totalLengthOfTrimmedExtrusion = 0.0;
                 for (int i = 0; i < tempCurve.Count; i++)
                 {
-                    backupBarForward.Add(tempCurve[i].Clone() as Curve);
+                    backupBarForward.Add(tempCurve[i].Clone());
                     // The backward copy reverses both the list order and each curve, so it
                     // describes the same path walked from the other end.
                     Curve reversed = tempCurve[tempCurve.Count - i - 1].CreateReversed();
