@@ -338,7 +338,7 @@ namespace Autodesk.RevitExtractor
                     {
                         // Emit the RVT file format
                         var rvtFormatMetrics =
-                            $"[[extractor-metrics]]:{{\"rvt-VersionNumber\":\"{fileversion}\"}}";
+                            $"{MessageType.EXTRACTORMETRIC}{{\"rvt-VersionNumber\":\"{fileversion}\"}}";
                         TranslationWorkerLogger.WriteLog(rvtFormatMetrics);
 
                         if (fileversion < revitEarliestVersion)
@@ -409,7 +409,7 @@ namespace Autodesk.RevitExtractor
                             }
 
                             var filePathTypeMetrics =
-                                $"[[extractor-metrics]]:{{\"rvt-FilePathType\":\"{modelSubscriptionType}\"}}";
+                                $"{MessageType.EXTRACTORMETRIC}{{\"rvt-FilePathType\":\"{modelSubscriptionType}\"}}";
                             TranslationWorkerLogger.WriteLog(filePathTypeMetrics);
 
                             // A360 / BIM360 / ACC
@@ -460,7 +460,7 @@ namespace Autodesk.RevitExtractor
                             var processNum = 1;
                             var totalFilesSize = CalculateRvtModelSize(rvtFilePath, indexJson?.FilePath ?? string.Empty);
                             var modelSize = FileUtility.ByteConvertMB(totalFilesSize);
-                            var modelSizeMetrics = $"[[extractor-metrics]]:{{\"rvt-ComposedDesignSize\":\"{modelSize}\"}}";
+                            var modelSizeMetrics = $"{MessageType.EXTRACTORMETRIC}{{\"rvt-ComposedDesignSize\":\"{modelSize}\"}}";
                             TranslationWorkerLogger.WriteLog(modelSizeMetrics);
                             // indexJson is dereferenced here without a null check, unlike the
                             // lines above. Run never passes null, so this holds only while that
@@ -600,7 +600,7 @@ namespace Autodesk.RevitExtractor
                 return ret;
             }
 
-            TranslationWorkerLogger.WriteLog("[[extractor-metrics]]:{\"rvt-BuildCommit\":\"" + commitHash +"\"}");
+            TranslationWorkerLogger.WriteLog(MessageType.EXTRACTORMETRIC + "{\"rvt-BuildCommit\":\"" + commitHash +"\"}");
             log.Info(@"Revit file path: " + arguments.RVTFilePath + ".");
 
             var indexJson = LoadIndexJson(arguments.IndexjsonPath);
@@ -663,7 +663,7 @@ namespace Autodesk.RevitExtractor
                 // A zero time is treated as "nothing measured" and emits no metric.
                 if (endTime != 0)
                 {
-                    TranslationWorkerLogger.WriteLog($"[[extractor-metrics]]:{{\"rvt-NonXrefLinksDownloadTime\":\"{endTime}\"}}");
+                    TranslationWorkerLogger.WriteLog($"{MessageType.EXTRACTORMETRIC}{{\"rvt-NonXrefLinksDownloadTime\":\"{endTime}\"}}");
                 }
                 return (ErrorCodes)returnErrorCode;
             }
