@@ -460,8 +460,7 @@ namespace Autodesk.Revit.DB.Infrastructure
             // Duplicate names are not allowed, so the type name from resources must not already
             // belong to another type in the document.
             DirectShapeTypeOptions dsTypeOpt = new DirectShapeTypeOptions {AllowDuplicateNames = false};
-            string dsTypeName = elementTypeName;
-            var dsType = DirectShapeType.Create(doc, dsTypeName,
+            var dsType = DirectShapeType.Create(doc, elementTypeName,
                 new ElementId(BuiltInCategory.OST_Alignments), dsTypeOpt);
 
             // Set geometry for DS type.
