@@ -474,14 +474,14 @@ namespace Autodesk.RevitExtractor
 
                     // Journal lines are logged only for these two exit codes; other non-zero codes
                     // are recorded without journal output.
-                    const int exitCode1 = (int)ErrorCodes.EXIT_FAILURE_COM_ERR_0xC0000005;
-                    const int exitCode2 = (int)ErrorCodes.EXIT_FAILURE_STOP_ALL_PROCESSS_BY_USR_0xC000013A;
-                    if (exitCode == exitCode1)
+                    const int comErrorExitCode = (int)ErrorCodes.EXIT_FAILURE_COM_ERR_0xC0000005;
+                    const int stoppedByUserExitCode = (int)ErrorCodes.EXIT_FAILURE_STOP_ALL_PROCESSS_BY_USR_0xC000013A;
+                    if (exitCode == comErrorExitCode)
                     {
                         LogRevitJournal(logRevitJournalProcessNum, logRevitJournalFolderPath,
                                         ErrorCodes.EXIT_FAILURE_COM_ERR_0xC0000005.ToString());
                     }
-                    else if (exitCode == exitCode2)
+                    else if (exitCode == stoppedByUserExitCode)
                     {
                         LogRevitJournal(logRevitJournalProcessNum, logRevitJournalFolderPath,
                                         ErrorCodes.EXIT_FAILURE_STOP_ALL_PROCESSS_BY_USR_0xC000013A.ToString());
