@@ -123,9 +123,8 @@ namespace Autodesk.RevitExtractor
             var elapsedTime = endTime - startTime;
 
             log.InfoFormat("Total Time: {0}", elapsedTime.ToString());
-            string metricsPrefix = "[[extractor-metrics]]:";
             // Elapsed time is truncated to whole milliseconds, e.g. 1234.9 ms is logged as "1234".
-            string metricsKey = $"{metricsPrefix}{{\"rvt-ElapsedTime\":\"{(Int64)elapsedTime.TotalMilliseconds}\"}}";
+            string metricsKey = $"{MessageType.EXTRACTORMETRIC}{{\"rvt-ElapsedTime\":\"{(Int64)elapsedTime.TotalMilliseconds}\"}}";
             TranslationWorkerLogger.WriteLog(metricsKey);
 
             if (exitCode != ErrorCodes.OK)
@@ -303,7 +302,7 @@ namespace Autodesk.RevitExtractor
                     {
                         documentStructure.Receive(new StatusReportMsg()
                         {
-                            Message = "DSM_DocumentInformation",
+                            Message = DocumentStructureMsg.DOCINFO,
                             FileProps = new Dictionary<string, string> { { "RVTVersion", fileversion.ToString() } }
                         });
                     }
@@ -339,7 +338,7 @@ namespace Autodesk.RevitExtractor
                     {
                         // Emit the RVT file format
                         var rvtFormatMetrics =
-                            $"[[extractor-metrics]]:{{\"rvt-VersionNumber\":\"{fileversion}\"}}";
+                            $"{MessageType.EXTRACTORMETRIC}{{\"rvt-VersionNumber\":\"{fileversion}\"}}";
                         TranslationWorkerLogger.WriteLog(rvtFormatMetrics);
 
                         if (fileversion < revitEarliestVersion)
@@ -410,7 +409,7 @@ namespace Autodesk.RevitExtractor
                             }
 
                             var filePathTypeMetrics =
-                                $"[[extractor-metrics]]:{{\"rvt-FilePathType\":\"{modelSubscriptionType}\"}}";
+                                $"{MessageType.EXTRACTORMETRIC}{{\"rvt-FilePathType\":\"{modelSubscriptionType}\"}}";
                             TranslationWorkerLogger.WriteLog(filePathTypeMetrics);
 
                             // A360 / BIM360 / ACC
@@ -461,7 +460,7 @@ namespace Autodesk.RevitExtractor
                             var processNum = 1;
                             var totalFilesSize = CalculateRvtModelSize(rvtFilePath, indexJson?.FilePath ?? string.Empty);
                             var modelSize = FileUtility.ByteConvertMB(totalFilesSize);
-                            var modelSizeMetrics = $"[[extractor-metrics]]:{{\"rvt-ComposedDesignSize\":\"{modelSize}\"}}";
+                            var modelSizeMetrics = $"{MessageType.EXTRACTORMETRIC}{{\"rvt-ComposedDesignSize\":\"{modelSize}\"}}";
                             TranslationWorkerLogger.WriteLog(modelSizeMetrics);
                             // indexJson is dereferenced here without a null check, unlike the
                             // lines above. Run never passes null, so this holds only while that
@@ -601,7 +600,7 @@ namespace Autodesk.RevitExtractor
                 return ret;
             }
 
-            TranslationWorkerLogger.WriteLog("[[extractor-metrics]]:{\"rvt-BuildCommit\":\"" + commitHash +"\"}");
+            TranslationWorkerLogger.WriteLog(MessageType.EXTRACTORMETRIC + "{\"rvt-BuildCommit\":\"" + commitHash +"\"}");
             log.Info(@"Revit file path: " + arguments.RVTFilePath + ".");
 
             var indexJson = LoadIndexJson(arguments.IndexjsonPath);
@@ -664,7 +663,7 @@ namespace Autodesk.RevitExtractor
                 // A zero time is treated as "nothing measured" and emits no metric.
                 if (endTime != 0)
                 {
-                    TranslationWorkerLogger.WriteLog($"[[extractor-metrics]]:{{\"rvt-NonXrefLinksDownloadTime\":\"{endTime}\"}}");
+                    TranslationWorkerLogger.WriteLog($"{MessageType.EXTRACTORMETRIC}{{\"rvt-NonXrefLinksDownloadTime\":\"{endTime}\"}}");
                 }
                 return (ErrorCodes)returnErrorCode;
             }
@@ -879,7 +878,7 @@ namespace Autodesk.RevitExtractor
         /// </summary>
         private static void KillClients()
         {
-            Process[] runningClients = Process.GetProcessesByName("RevitExtractor_Client");
+            Process[] runningClients = Process.GetProcessesByName(ExtractorConstants.ExtractorClientName);
             foreach (Process client in runningClients)
             {
                 client.Kill();
@@ -889,7 +888,7 @@ namespace Autodesk.RevitExtractor
                 log.DebugFormat(@"{0} is killed", client.ProcessName);
             }
             //check once again if there are still clients running.
-            runningClients = Process.GetProcessesByName("RevitExtractor_Client");
+            runningClients = Process.GetProcessesByName(ExtractorConstants.ExtractorClientName);
             if (runningClients.Length != 0)
                 log.Debug(@"Clients not killed, " + @"count: " + runningClients.Length);
         }
@@ -974,8 +973,7 @@ namespace Autodesk.RevitExtractor
             var filesSize = new DirectoryInfo(rootTranslationfPath);
             // Only *.rvt files under the translation root are counted, in every subfolder,
             // including process copies left from earlier runs.
-            var totalFilesSize = filesSize.GetFiles("*.rvt", SearchOption.AllDirectories).Sum(f => f.Length);
-            return totalFilesSize;
+            return filesSize.GetFiles("*.rvt", SearchOption.AllDirectories).Sum(f => f.Length);
         }
 
         /// <summary>

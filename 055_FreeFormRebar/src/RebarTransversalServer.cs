@@ -683,7 +683,7 @@ namespace FreeFormRebar
                 double totalLengthOfTrimmedExtrusion = 0.0;
                 for (int i = 0; i < tempCurve.Count; i++)
                 {
-                    backupBarForward.Add(tempCurve[i].Clone() as Curve);
+                    backupBarForward.Add(tempCurve[i].Clone());
                     // The backward copy reverses both the list order and each curve, so it
                     // describes the same path walked from the other end.
                     Curve reversed = tempCurve[tempCurve.Count - i - 1].CreateReversed();
@@ -1413,8 +1413,7 @@ namespace FreeFormRebar
                 boxBound.AddPoint(crv.Evaluate(1, true));
             }
 
-            XYZ boxCenter = boxBound.Min + (boxBound.Max - boxBound.Min) / 2;
-            return boxCenter;
+            return boxBound.Min + (boxBound.Max - boxBound.Min) / 2;
         }
 
         /// <summary>
@@ -1689,7 +1688,7 @@ namespace FreeFormRebar
                         var SecondCurve = CurveList[i] as Line;
                         if (SecondCurve != null)
                         {
-                            var extendSecondCurve = Line.CreateBound(PostPivot, ((Curve)SecondCurve).GetEndPoint(1));
+                            var extendSecondCurve = Line.CreateBound(PostPivot, SecondCurve.GetEndPoint(1));
                             FixedCurveLoop.Add(extendSecondCurve);
                         }
                         else
@@ -1716,8 +1715,7 @@ namespace FreeFormRebar
 
                 // Any failure to rebuild the loop, including a gap left by two non-line curves,
                 // falls back to a copy of the original loop.
-                CurveLoop newOffsetCurveLoop = CurveLoop.Create(FixedCurveLoop);
-                return newOffsetCurveLoop;
+                return CurveLoop.Create(FixedCurveLoop);
             }
             catch { }
             return CurveLoop.CreateViaCopy(OriginalLoop);
