@@ -169,7 +169,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
                   while (bytesRead > 0);
                 }
                 else
-                  downloadMessageStream.Stream.CopyTo((Stream) fileStream);
+                  downloadMessageStream.Stream.CopyTo(fileStream);
               }
               this.IsSuccess = true;
             }

@@ -141,7 +141,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
       {
         using (FileStream fileStream = this.SharedUtils.openOrCreateFileWithRetry(this.ListFilePathOfFilesToRemove, false))
         {
-          using (StreamWriter streamWriter = new StreamWriter((Stream) fileStream))
+          using (StreamWriter streamWriter = new StreamWriter(fileStream))
           {
             foreach (string filePath in (IEnumerable<string>) toBeRemovedFileList)
             {
@@ -230,12 +230,12 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
         if (transEnlistables != null)
         {
           foreach (ITransactionEnlistable transEnlistable in transEnlistables)
-            transEnlistable.enlistTransaction((Transaction) this.SynchronousTransaction.InnerTransaction);
+            transEnlistable.enlistTransaction(this.SynchronousTransaction.InnerTransaction);
         }
         // Enlisted after the caller's enlistables; each operation is added only after Execute
         // succeeds, so rollback never undoes a move that did not happen.
         this.mTransactionFileManager = new ModelDataTransactionFileManager();
-        this.mTransactionFileManager.enlistTransaction((Transaction) this.SynchronousTransaction.InnerTransaction);
+        this.mTransactionFileManager.enlistTransaction(this.SynchronousTransaction.InnerTransaction);
       }
       catch (Exception ex)
       {
@@ -250,7 +250,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
           string directoryName = Path.GetDirectoryName(targetFilePath);
           if (!Directory.Exists(directoryName))
             Directory.CreateDirectory(directoryName);
-          IModelDataTransactionRollbackableOperation rollbackableOperation = (IModelDataTransactionRollbackableOperation) new ModelDataTransactionFileMoveOperation(key, targetFilePath);
+          IModelDataTransactionRollbackableOperation rollbackableOperation = new ModelDataTransactionFileMoveOperation(key, targetFilePath);
           rollbackableOperation.Execute();
           this.mTransactionFileManager.Add(rollbackableOperation);
         }
@@ -263,7 +263,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
               while (!streamReader.EndOfStream)
               {
                 string fileName = streamReader.ReadLine();
-                IModelDataTransactionRollbackableOperation rollbackableOperation = (IModelDataTransactionRollbackableOperation) new ModelDataTransactionFileRemoveOperation(fileName, this.TransactionBackupFolderPath);
+                IModelDataTransactionRollbackableOperation rollbackableOperation = new ModelDataTransactionFileRemoveOperation(fileName, this.TransactionBackupFolderPath);
                 rollbackableOperation.Execute();
                 this.mTransactionFileManager.Add(rollbackableOperation);
               }
@@ -345,7 +345,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
     {
       if (this.mAllTempPathMapping == null)
       {
-        this.mAllTempPathMapping = (IDictionary<string, string>) new Dictionary<string, string>();
+        this.mAllTempPathMapping = new Dictionary<string, string>();
         DirectoryInfo directoryInfo = new DirectoryInfo(this.TransactionTempFolderPath);
         if (directoryInfo.Exists)
         {

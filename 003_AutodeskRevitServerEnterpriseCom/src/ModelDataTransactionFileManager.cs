@@ -94,7 +94,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
         return;
       // Volatile enlistment: state lives only in memory, so the undo information is lost if the
       // process exits before completion.
-      transaction.EnlistVolatile((IEnlistmentNotification) this, EnlistmentOptions.None);
+      transaction.EnlistVolatile(this, EnlistmentOptions.None);
     }
   }
 }

@@ -66,7 +66,7 @@ namespace Autodesk.RevitServer.Enterprise.Common.Server.Helper
     {
       if (!disposing)
         return;
-      if (this.InnerTransaction != (CommittableTransaction) null)
+      if (this.InnerTransaction != null)
         this.InnerTransaction.Dispose();
       if (this.mTransactionCompletedEvent == null)
         return;
