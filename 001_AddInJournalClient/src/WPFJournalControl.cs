@@ -67,10 +67,10 @@ namespace AddInJournalClient
                 }
                 else 
                 {
-                    var rootWindow = ((PresentationSource)hwndSource).RootVisual as Window;
+                    var rootWindow = hwndSource.RootVisual as Window;
                     bool skipMainWindowCheck = control.Tag != null && control.Tag.ToString() == "skipMainWindowCheck";
                     bool isMainWindow = rootWindow != null && rootWindow.GetType().Name.Equals("MainWindow");
-                    bool isPopup = "System.Windows.Controls.Primitives.PopupRoot" == ((PresentationSource)hwndSource).RootVisual.ToString();
+                    bool isPopup = "System.Windows.Controls.Primitives.PopupRoot" == hwndSource.RootVisual.ToString();
 
                     isRmaWindow = isPopup ||
                                   WPFNamingHelper.IsWindowValid(rootWindow) ||

@@ -202,7 +202,7 @@ namespace AddInJournalClient
             try
             {
                 journalControl.WaitForPlaybackReady();
-                ((UIElement)journalControl.WPFControl).Focus();
+                journalControl.WPFControl.Focus();
                 // A single empty parameter means the call had no arguments, as in "Click()".
                 if (1 == parameters.Count && string.IsNullOrEmpty(parameters[0]))
                     ReflectionUtil.Invoke(journalControl, methodName);

@@ -26,7 +26,7 @@ namespace AddInJournalClient
             {
                 // Only SC_CLOSE through WM_SYSCOMMAND is recorded; closing the window from code
                 // sends no such message.
-                if (msg == (long)WindowsAPI.WM_SYSCOMMAND && wParam == WindowsAPI.SC_CLOSE)
+                if (msg == WindowsAPI.WM_SYSCOMMAND && wParam == WindowsAPI.SC_CLOSE)
                 {
                     Record("Close");
                 }
