@@ -316,7 +316,7 @@ namespace Autodesk.SteelConnectionsUI {
                         // Only the first entry of the analysis results is used; any further keys
                         // in the returned dictionary are ignored.
                         if (validFirst.Key != null && validFirst.Value != null && validFirst.Value.Count > 0)
-                            nodeData.Results.Add((ElementId)driverId, validFirst.Value);
+                            nodeData.Results.Add(driverId, validFirst.Value);
 
                         if (analyticalMember!=null && Autodesk.SteelConnectionsDB.ExtensionMethods.HasStructuralMemberForces(analyticalMember, fw))
                         {
@@ -327,7 +327,7 @@ namespace Autodesk.SteelConnectionsUI {
                             // forces the row has eight entries, and the forces fill indexes 1 to
                             // 6.
                             valuesl.AddRange(System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<object>(System.Collections.ArrayList.Repeat(0.0, Autodesk.SteelConnectionsDB.CodeCheckUtils.StructuralMemberForces.Count))));
-                            valuesl.Add((ElementId)ElementId.InvalidElementId);
+                            valuesl.Add(ElementId.InvalidElementId);
                             int j = 1;
                             Parameter par = null;
                             foreach (KeyValuePair<BuiltInParameter, ForgeTypeId> param in Autodesk.SteelConnectionsDB.CodeCheckUtils.StructuralMemberForces)
@@ -344,10 +344,10 @@ namespace Autodesk.SteelConnectionsUI {
                             }
                             // A driver can already hold analysis rows from above, so the
                             // member-force row is appended to them instead of replacing the list.
-                            if (nodeData.Results.ContainsKey((ElementId)driverId))
+                            if (nodeData.Results.ContainsKey(driverId))
                                 nodeData.Results[driverId].Add(valuesl.ToArray());
                             else
-                                nodeData.Results.Add((ElementId)driverId, new List<object[]>() { valuesl.ToArray() });
+                                nodeData.Results.Add(driverId, new List<object[]>() { valuesl.ToArray() });
                         }
                     }
                 }

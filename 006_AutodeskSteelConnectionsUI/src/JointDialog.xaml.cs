@@ -343,7 +343,7 @@ namespace Autodesk.SteelConnectionsUI
             {
               // rect.X and rect.Y are 0, so the subtractions below reduce to the page width and
               // height.
-              System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, (int)(lpRect.Right - lpRect.Left), (int)(lpRect.Bottom - lpRect.Top));
+              System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, lpRect.Right - lpRect.Left, lpRect.Bottom - lpRect.Top);
               height = Math.Max(height, rect.Height - rect.Y);
               width = Math.Max(width, rect.Width - rect.X);
             }
