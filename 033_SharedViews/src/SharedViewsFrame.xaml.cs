@@ -279,7 +279,7 @@ namespace SharedViews
 
         public void SetupDockablePane(DockablePaneProviderData data)
         {
-            data.FrameworkElement = this as System.Windows.FrameworkElement;
+            data.FrameworkElement = this;
 
             data.InitialState = new DockablePaneState();
             //The dockPosition need to be set, otherwise lead to a crash.

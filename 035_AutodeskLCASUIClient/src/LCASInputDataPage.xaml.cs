@@ -365,7 +365,7 @@ namespace Autodesk.LCASUIClient
         {
             // The window is given as the pane content; it starts hidden, docked left, at least 300
             // wide.
-            data.FrameworkElement = this as FrameworkElement;
+            data.FrameworkElement = this;
             data.InitialState = new DockablePaneState();
             data.InitialState.DockPosition = DockPosition.Left;
             data.InitialState.MinimumWidth = 300;

@@ -111,7 +111,7 @@ namespace Autodesk.AnalyticalAutomationTools.UI
         /// <param name="data"></param>
         public void SetupDockablePane(DockablePaneProviderData data)
         {
-            data.FrameworkElement = this as FrameworkElement;
+            data.FrameworkElement = this;
             data.InitialState.DockPosition = DockPosition.Right;
             data.InitialState.MinimumWidth = 300;
             data.VisibleByDefault = false;
