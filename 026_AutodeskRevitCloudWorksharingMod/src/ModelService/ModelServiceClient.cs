@@ -854,7 +854,7 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
             // S3 exception on the way adds one line to the message.
             while (innerException != null)
             {
-                e = innerException as Exception;
+                e = innerException;
                 innerException = e.InnerException;
                 if (e is Amazon.S3.AmazonS3Exception)
                 {

@@ -38,10 +38,10 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
         {
             // Starts as WaitTimeout; the unsliced WaitAny has no timeout, so it always returns a
             // signalled index.
-            int idx = (int)WaitHandle.WaitTimeout;
+            int idx = WaitHandle.WaitTimeout;
             if (ToSliceWait())
             {
-                while ((idx = WaitHandle.WaitAny(handles, WaitSliceInMS)) == (int)WaitHandle.WaitTimeout)
+                while ((idx = WaitHandle.WaitAny(handles, WaitSliceInMS)) == WaitHandle.WaitTimeout)
                 {
                     System.Windows.Forms.Application.DoEvents();
                 }
