@@ -504,7 +504,7 @@ namespace PressureLossReport
 			if (theList.SelectedIndex == -1)
 				return false;
 			//one of the selected items is in first position and moving up, so can't move
-			if (bUp && theList.SelectedIndex == (int)0)
+			if (bUp && theList.SelectedIndex == 0)
 				return false;
 			//one of the selected items is in last position and moving down, so can't move
 			if (!bUp && theList.SelectedIndex == theList.Items.Count - 1)
