@@ -1433,54 +1433,54 @@ namespace Autodesk.SteelConnectionsDB
             // user relevant types and base classes:
 
             // ClassArchComp = 3,
-            ctf.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassArchComp);
+            ctf.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassArchComp);
 
             // ClassPart = 19, (DB: not to be confused with ClassMemberPart = 31!)
-            ctf.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassPart);
+            ctf.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassPart);
 
             // ClassJointPart = 199,
-            ctf.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassJointPart);
+            ctf.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassJointPart);
 
             // ignore other classes (by base-type/class):
             // ClassGraphicsBase = 255,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassGraphicsBase);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassGraphicsBase);
 
             // ClassAcDbSortentsTable = 225,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassAcDbSortentsTable);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassAcDbSortentsTable);
 
             // ClassAsDwgModel = 90,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassAsDwgModel);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassAsDwgModel);
 
             // ClassAnalyticalWithAttachments = 220,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassAnalyticalWithAttachments);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassAnalyticalWithAttachments);
 
             // ClassAnalyticalLine = 223,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassAnalyticalLine);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassAnalyticalLine);
 
             // ClassCameraDefinition = 337,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassCameraDefinition);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassCameraDefinition);
 
             // ClassBitmapCache = 315,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassBitmapCache);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassBitmapCache);
 
             // ClassPrintxyzDisplayVariable = 1050,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassPrintxyzDisplayVariable);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassPrintxyzDisplayVariable);
             // ClassPrintxypoDisplayVariable = 1051,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassPrintxypoDisplayVariable);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassPrintxypoDisplayVariable);
             // ClassDisplayprintDisplayVariable = 1054,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassDisplayprintDisplayVariable);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassDisplayprintDisplayVariable);
             // ClassPrintprintDisplayVariable = 1053,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassPrintprintDisplayVariable);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassPrintprintDisplayVariable);
 
             // ClassLayout = 218,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassLayout);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassLayout);
             // ClassViewport = 336,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassViewport);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassViewport);
             // ClassAcDbVisualStyle = 221,
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassAcDbVisualStyle);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassAcDbVisualStyle);
 
             // ClassRasterImage = 335
-            ctf.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassRasterImage);
+            ctf.AppendRejectedBaseClass(FilerObject.eObjectType.kClassRasterImage);
 
             return ctf;
         }
@@ -1502,13 +1502,13 @@ namespace Autodesk.SteelConnectionsDB
                 _sFilter = GetBaseFilterForUserRelevantObjects();
 
                 // ClassComputingFilter = 15,
-                _sFilter.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassComputingFilter);
+                _sFilter.AppendRejectedBaseClass(FilerObject.eObjectType.kClassComputingFilter);
 
                 // ClassRevitSketch = 376,
-                _sFilter.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassRevitSketch);
+                _sFilter.AppendRejectedBaseClass(FilerObject.eObjectType.kClassRevitSketch);
 
                 // ClassConName = 1205,
-                _sFilter.AppendRejectedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassConName);
+                _sFilter.AppendRejectedBaseClass(FilerObject.eObjectType.kClassConName);
             }
 
             return _sFilter;
@@ -1525,22 +1525,22 @@ namespace Autodesk.SteelConnectionsDB
             if (null != filter)
             {
                 // ClassEntity = 7,
-                filter.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassEntity);
+                filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassEntity);
 
                 // ClassComputingFilter = 15,
-                filter.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassComputingFilter);
+                filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassComputingFilter);
 
                 // ClassSketch = 17,
-                filter.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassSketch);
+                filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassSketch);
 
                 // ClassPlaneSketch = 14,
-                filter.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassPlaneSketch);
+                filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassPlaneSketch);
 
                 // ClassMarkPart = 313
-                filter.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassMarkPart);
+                filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassMarkPart);
 
                 // ClassConName = 1205,
-                filter.AppendAcceptedBaseClass((FilerObject.eObjectType)FilerObject.eObjectType.kClassConName);
+                filter.AppendAcceptedBaseClass(FilerObject.eObjectType.kClassConName);
             }
         }
 
