@@ -31,10 +31,10 @@ namespace AddInJournalClient
                 object plantext = typeof(DataGridCell).GetMethod("GetPlainText",
                     System.Reflection.BindingFlags.Instance |
                     System.Reflection.BindingFlags.NonPublic).Invoke(cell, null);
-                // An empty or null cell text is journaled as "0", so replaying an empty cell
-                // writes "0" rather than an empty string.
+                // A null cell text is journaled as an empty string, so replaying an empty cell
+                // writes an empty string.
                 if (string.IsNullOrEmpty((string)plantext))
-                    plantext = Convert.ToString(0);
+                    plantext = string.Empty;
                 Record("SetCellValue", plantext);
             }
             catch (Exception e1)
