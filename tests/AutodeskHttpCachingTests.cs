@@ -146,10 +146,10 @@ namespace Tests
             var expired = DateTimeOffset.UtcNow.AddHours(-1);
             await cache.Put("/items/1", "cached item 1", "\"v1\"", expired);
             var server = new RestTestServer();
-            // The bytes layout keeps no ETag: the stale entry is asked for in full, and the answer counts as a miss.
-            var refetched = await Pipeline(server, cache.Reader(ItemKeys)).SendAsync(RestTestServer.Call("/items/1"));
-            Assert.Empty(server.Requests[0].Headers.IfNoneMatch);
-            Assert.Equal("item 1", await Body(refetched));
+            // The bytes layout keeps the ETag: the stale entry is asked for with it, and the server's 304 serves the cached body.
+            var revalidated = await Pipeline(server, cache.Reader(ItemKeys)).SendAsync(RestTestServer.Call("/items/1"));
+            Assert.Equal("\"v1\"", server.Requests[0].Headers.IfNoneMatch.Single().Tag);
+            Assert.Equal("cached item 1", await Body(revalidated));
 
             var kept = new KeptEntries();
             foreach (var (item, etag) in new[] { ("1", "\"v1\""), ("2", "\"v0\"") })
@@ -171,7 +171,7 @@ namespace Tests
             // Not cacheable at all.
             await pipeline.SendAsync(RestTestServer.Call("/other"));
 
-            Assert.Equal(new[] { "miss", "not modified", "modified" }, cache.Events);
+            Assert.Equal(new[] { "not modified", "not modified", "modified" }, cache.Events);
             Assert.Equal(4, server.Calls);
         }
 
@@ -181,9 +181,9 @@ namespace Tests
             var cache = new Cache();
             // The serializer keeps entries under the version-prefixed key; an entry of another layout version can't be read.
             var bytes = await new HttpResponseCacheEntryBytesMarshaller().MarshalAsync(null, new HttpResponseCacheEntry { StatusCode = 200 }, CancellationToken.None);
-            Assert.Equal(29, bytes.Length);
-            bytes[0] = 2;
-            await cache.Store.SetAsync("1:GET http://localhost/items/5", bytes, new DistributedCacheEntryOptions());
+            Assert.Equal(30, bytes.Length);
+            bytes[0] = 1;
+            await cache.Store.SetAsync("2:GET http://localhost/items/5", bytes, new DistributedCacheEntryOptions());
             await Assert.ThrowsAsync<InvalidOperationException>(() => new HttpResponseCacheEntryBytesMarshaller().MarshalAsync(null, bytes, CancellationToken.None));
 
             var context = await Pipeline(new RestTestServer(), cache.Reader(ItemKeys)).SendAsync(RestTestServer.Call("/items/5"));

@@ -10,7 +10,7 @@ namespace Autodesk.Http.Caching
     /// </summary>
     public class HttpResponseCacheEntry
     {
-        public const int Version = 1;
+        public const int Version = 2;
 
         public Stream Body { get; set; }
         public IDictionary<string, string> ContentHeaders { get; set; }

@@ -10,8 +10,8 @@ namespace Autodesk.Http.Caching
     /// <summary>
     /// Byte layout: version (int32), ValidateWithServer (bool), status (int32), header count,
     /// content-header count and body length (all int32). Then the expiry in Unix seconds (int64, -1
-    /// for none), then key/value string pairs for headers, then for content headers, then the raw
-    /// body. Both directions must keep this order.
+    /// for none), the entity tag (string, empty for none), then key/value string pairs for headers,
+    /// then for content headers, then the raw body. Both directions must keep this order.
     /// </summary>
     public class HttpResponseCacheEntryBytesMarshaller : IMarshaller<byte[], HttpResponseCacheEntry>,
         IMarshaller<HttpResponseCacheEntry, byte[]>
@@ -51,6 +51,12 @@ namespace Autodesk.Http.Caching
                     entry.Expires = DateTimeOffset.FromUnixTimeSeconds(expirySeconds);
                 }
 
+                string eTag = reader.ReadString();
+                if (eTag.Length > 0)
+                {
+                    entry.ETag = eTag;
+                }
+
                 for (int i = 0; i < headerCount; i++)
                 {
                     string key = reader.ReadString();
@@ -81,7 +87,8 @@ namespace Autodesk.Http.Caching
         }
 
         /// <summary>
-        /// Example: an entry with no headers and no body takes 4+1+4+4+4+4+8 = 29 bytes.
+        /// Example: an entry with no headers, no entity tag and no body takes 4+1+4+4+4+4+8+1 = 30
+        /// bytes.
         /// </summary>
         public async Task<byte[]> MarshalAsync(IRestClientContext context, HttpResponseCacheEntry input, CancellationToken ct)
         {
@@ -114,6 +121,8 @@ namespace Autodesk.Http.Caching
                 writer.Write(bodyLength);
                 // -1 stands for no expiry; the reader maps it back to null.
                 writer.Write(input.Expires?.ToUnixTimeSeconds() ?? -1);
+                // An empty string stands for no entity tag; the reader maps it back to null.
+                writer.Write(input.ETag ?? string.Empty);
 
                 if (headerCount > 0)
                 {
