@@ -36,8 +36,8 @@ namespace SharedViews
             this.InitializeComponent();
             // The page binds to its own DisplayText. The property raises no change notification,
             // so it must be set before the binding is read.
-            DataContext = this;
             DisplayText = displayText;
+            DataContext = this;
             onClick += e;
         }
         private void OnHyperlinkClick(object sender, RoutedEventArgs e)
