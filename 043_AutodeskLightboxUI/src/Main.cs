@@ -387,11 +387,13 @@ namespace Autodesk.LightboxUI
         private void AppDockableFrameVisibilityChanged(object sender, Autodesk.Revit.UI.Events.DockableFrameVisibilityChangedEventArgs e)
         {
             var uiApp = sender as UIApplication;
-            // Only visibility changes of the association pane are forwarded; the changes review
-            // pane's own frame events are filtered out here.
+            // Each pane's visibility change goes to its own helper or controller.
             if (uiApp != null && e != null && e.PaneId == DockablePaneHelper.GetInstance().LBDockablePaneId)
             {
                 DockablePaneHelper.GetInstance().OnAppDockableFrameVisibilityChanged(uiApp, e.DockableFrameShown);
+            }
+            else if (uiApp != null && e != null && e.PaneId == ChangesReviewDockablePaneHelper.GetInstance().ChangesReviewDockablePaneId)
+            {
                 _changesReviewController?.OnAppDockableFrameVisibilityChanged(uiApp, e.DockableFrameShown);
             }
         }

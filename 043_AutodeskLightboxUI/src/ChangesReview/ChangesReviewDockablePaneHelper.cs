@@ -16,7 +16,7 @@ namespace Autodesk.LightboxUI.ChangesReview
         /// same pane.
         /// </summary>
         DockablePaneId m_ChangesReviewDockablePaneId = new Autodesk.Revit.UI.DockablePaneId(new System.Guid("C3136E66-B884-402C-88E4-3B3E51123C66"));
-        DockablePaneId ChangesReviewDockablePaneId { get { return m_ChangesReviewDockablePaneId; } }
+        internal DockablePaneId ChangesReviewDockablePaneId { get { return m_ChangesReviewDockablePaneId; } }
 
         UIControlledApplication _uiControlledApp = null;
         ChangesReviewController _changesReviewController = null;
