@@ -115,6 +115,9 @@ namespace Autodesk.LightboxUI
             {
                 foreach (Association assoc in assocsForId)
                 {
+                    // Only an association with the local project names host elements on its external side.
+                    if (assoc.ReferenceId != localProjectRefId)
+                        continue;
                     if (assoc.IsExternalGroup)
                         associatedIdsToGroup.Add(assoc.ExternalId);
                     else
