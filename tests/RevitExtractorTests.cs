@@ -157,6 +157,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ARunWhileAnotherInstanceRunsEndsWithoutExtracting()
+        {
+            var folder = Folder();
+            // A process of the extractor's name stands for the instance already running.
+            var other = Path.Combine(folder, "RevitExtractor");
+            File.Copy("/bin/sleep", other);
+            using (var running = Process.Start(new ProcessStartInfo(other, "60") { UseShellExecute = false }))
+            {
+                var exitCode = Run(Path.Combine(folder, "index.json"), Model(folder)).ExitCode;
+                running.Kill();
+                running.WaitForExit();
+                Assert.Equal(ExitCodeOf(ErrorCodes.ResourceNotAvailable), exitCode);
+                Assert.False(Directory.Exists(Path.Combine(folder, "output")));
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void ImplicitGeometryMessagesAreMergedIntoOneAndAFailedRunMarksTheRoot()
         {
             var folder = Folder();

@@ -220,14 +220,14 @@ namespace Autodesk.RevitExtractor
         private static ErrorCodes CleanUpRuntimeEnv()
         {
             // Any other process with this executable's name counts as a prior instance. This run
-            // then returns Successed without extracting, and Main exits with success.
+            // then returns ResourceNotAvailable without extracting, and Main exits with that code.
             var currentProcess = PriorProcess();
             if (currentProcess != null)
             {
                 // Show current instance, if hidden. If we wanted something more user friendly here we could do some IPC or reinvoke the command.
                 Win32.ShowWindowAsync(currentProcess.MainWindowHandle, Win32.SW_SHOWNORMAL);
                 log.InfoFormat(@"RevitExtractor instance is already running");
-                return ErrorCodes.OK;
+                return ErrorCodes.ResourceNotAvailable;
             }
 
             // kill client processes which may reuse memory filling memory map
