@@ -175,6 +175,29 @@ namespace Tests
         }
 
         [Fact]
+        public void ATempRootThatCannotBeMadeLeavesTheTemporaryFolderAlone()
+        {
+            var folder = Folder();
+            var model = Model(folder);
+            var temp = Directory.CreateDirectory(Path.Combine(folder, "temp")).FullName;
+            // A file where the extractor's temp root would go, so the temp root can't be made.
+            File.WriteAllText(Path.Combine(temp, "RevitExtractor"), "");
+            File.WriteAllText(Path.Combine(temp, "notes.txt"), "kept");
+            var before = Environment.GetEnvironmentVariable("TMPDIR");
+            try
+            {
+                Environment.SetEnvironmentVariable("TMPDIR", temp);
+                Run(Path.Combine(folder, "index.json"), model);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TMPDIR", before);
+            }
+            Assert.True(File.Exists(Path.Combine(temp, "notes.txt")));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void ImplicitGeometryMessagesAreMergedIntoOneAndAFailedRunMarksTheRoot()
         {
             var folder = Folder();

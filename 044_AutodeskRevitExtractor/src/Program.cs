@@ -533,9 +533,8 @@ namespace Autodesk.RevitExtractor
                     }
                 }
 
-                // tempRoot is never null here, since ResetTempRoot falls back to the system temp
-                // path. Clearing that fallback would try to delete the system temp folder;
-                // ClearTempRoot swallows most failures.
+                // tempRoot is null when ResetTempRoot could not set it up, so the system temp
+                // folder is never cleared here; ClearTempRoot swallows most failures.
                 if (tempRoot != null)
                 {
                     // Try to clean up as much as possible but not insist because the process may still own some files in the temp folder
@@ -911,7 +910,7 @@ namespace Autodesk.RevitExtractor
         /// <summary>
         /// Clear temp root folder and reset it
         /// </summary>
-        /// <returns>new temp root, if failed to acknowledge default System temp root</returns>
+        /// <returns>new temp root, if failed null (the default System temp root stays in use)</returns>
         private static string  ResetTempRoot() {
             // The temp root is wiped and recreated on every run. TMP and TEMP are redirected for
             // this process, so children started afterwards inherit them.
@@ -930,9 +929,9 @@ namespace Autodesk.RevitExtractor
             }
             catch(Exception ex) {
                 log.Warn($"Cannot reset temp root folder for {Config.ExecutorAssembly.GetName().Name} to {tempRoot.FullName}.", ex);
-                // On failure the system temp path is returned, and TMP/TEMP may still be
-                // unchanged.
-                return Path.GetTempPath();
+                // On failure null is returned, so the system temp path stays in use and is not
+                // cleared, and TMP/TEMP may still be unchanged.
+                return null;
             }
         }
 
