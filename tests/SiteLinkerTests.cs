@@ -95,6 +95,23 @@ namespace Tests
         }
 
         [Fact]
+        public void SurfacesOfOneGuidDescriptionAreJoinedOnTheirOwnPoints()
+        {
+            using (var session = TestHost.Start(new StringWriter(), "SiteLinker"))
+            {
+                session.Open(Model());
+                string Described(string surface) => surface.Replace("<Surface ", "<Surface desc=\"5b2f6c1e-1111-4222-8333-944455556666\" ");
+                var hill = Surface("Hill", "<P id=\"1\">100 0 5</P><P id=\"2\">100 9 6</P><P id=\"3\">109 9 7</P>", "<Faces><F>1 2 3</F></Faces>");
+                session.Run("LINK_TOPOGRAPHY:" + LandXml("joined.xml", Meters, Described(Ground), Described(hill)));
+                var type = session.ActiveUIDocument.Document.AllElements.OfType<Autodesk.Revit.DB.Architecture.TopographyLinkType>().Single();
+                var surface = type.GetSurfacesData().Single();
+                Assert.Equal(7, surface.Points.Count);
+                // The hill's face stands on the hill's points (northing 100 m and more).
+                Assert.All(surface.Faces[2], index => Assert.True(surface.Points[index].Y >= 100 / 0.3048 - 1e-6));
+            }
+        }
+
+        [Fact]
         public void AnAcceptedAccuracyUpgradeReloadsTheLink()
         {
             using (var session = TestHost.Start(new StringWriter(), "SiteLinker"))

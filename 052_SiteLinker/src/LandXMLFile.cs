@@ -379,8 +379,8 @@ namespace SiteLinker
                     }
                     else
                     {
-                        // Surfaces whose description parses as a GUID are merged: faces of a later
-                        // one are appended to the first surface with the same description.
+                        // Surfaces whose description parses as a GUID are merged: points and faces
+                        // of a later one are appended to the first surface with the same description.
                         Guid guid = Guid.Empty;
                         bool isParseSuccess = Guid.TryParse(curSurface.Description, out guid);
                         if (!isParseSuccess)
@@ -394,10 +394,13 @@ namespace SiteLinker
                             if (null != surfaces && surfaces.Count() != 0)
                             {
                                 SiteSurface existingSameSurface = surfaces.ElementAt(0);
+                                // The later surface's points are appended, and its face indices
+                                // are shifted past the points already there.
+                                int pointOffset = existingSameSurface.Points.Count;
+                                existingSameSurface.Points.AddRange(curSurface.Points);
                                 foreach (var face in curSurface.Faces)
                                 {
-                                    // Only faces are copied, so the appended face indices still
-                                    // point into the later surface's own point list.
+                                    face.Indices = face.Indices.Select(index => index + pointOffset).ToList();
                                     existingSameSurface.Faces.Add(face);
                                 }
                             }
