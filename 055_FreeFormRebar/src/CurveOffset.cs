@@ -153,10 +153,9 @@ namespace FreeFormRebar
                 {
                     for (int j = 0; j < offsetablePortions.Count; j++)
                     {
-                        // IntersectionInfo is a reference type, since its CurveTrf is assigned
-                        // through a list indexer below. Setting CurveTrf here therefore overwrites
-                        // the curve on the input object too.
-                        IntersectionInfo offsetedCurveTrf = Intersections[i];
+                        // Each portion gets its own copy, so setting CurveTrf leaves the input
+                        // curve, which the next portion is offset against, unchanged.
+                        IntersectionInfo offsetedCurveTrf = new IntersectionInfo(Intersections[i]);
                         
                         bool bInvalidOffset = false;
                         offsetedCurveTrf.CurveTrf = GetOffsetCurve(Intersections[i], offsetablePortions[j], j == 0, j == offsetablePortions.Count - 1, out bInvalidOffset);
