@@ -220,14 +220,14 @@ namespace Autodesk.RevitExtractor
         private static ErrorCodes CleanUpRuntimeEnv()
         {
             // Any other process with this executable's name counts as a prior instance. This run
-            // then returns Successed without extracting, and Main exits with success.
+            // then returns ResourceNotAvailable without extracting, and Main exits with that code.
             var currentProcess = PriorProcess();
             if (currentProcess != null)
             {
                 // Show current instance, if hidden. If we wanted something more user friendly here we could do some IPC or reinvoke the command.
                 Win32.ShowWindowAsync(currentProcess.MainWindowHandle, Win32.SW_SHOWNORMAL);
                 log.InfoFormat(@"RevitExtractor instance is already running");
-                return ErrorCodes.OK;
+                return ErrorCodes.ResourceNotAvailable;
             }
 
             // kill client processes which may reuse memory filling memory map
@@ -533,9 +533,8 @@ namespace Autodesk.RevitExtractor
                     }
                 }
 
-                // tempRoot is never null here, since ResetTempRoot falls back to the system temp
-                // path. Clearing that fallback would try to delete the system temp folder;
-                // ClearTempRoot swallows most failures.
+                // tempRoot is null when ResetTempRoot could not set it up, so the system temp
+                // folder is never cleared here; ClearTempRoot swallows most failures.
                 if (tempRoot != null)
                 {
                     // Try to clean up as much as possible but not insist because the process may still own some files in the temp folder
@@ -911,7 +910,7 @@ namespace Autodesk.RevitExtractor
         /// <summary>
         /// Clear temp root folder and reset it
         /// </summary>
-        /// <returns>new temp root, if failed to acknowledge default System temp root</returns>
+        /// <returns>new temp root, if failed null (the default System temp root stays in use)</returns>
         private static string  ResetTempRoot() {
             // The temp root is wiped and recreated on every run. TMP and TEMP are redirected for
             // this process, so children started afterwards inherit them.
@@ -930,9 +929,9 @@ namespace Autodesk.RevitExtractor
             }
             catch(Exception ex) {
                 log.Warn($"Cannot reset temp root folder for {Config.ExecutorAssembly.GetName().Name} to {tempRoot.FullName}.", ex);
-                // On failure the system temp path is returned, and TMP/TEMP may still be
-                // unchanged.
-                return Path.GetTempPath();
+                // On failure null is returned, so the system temp path stays in use and is not
+                // cleared, and TMP/TEMP may still be unchanged.
+                return null;
             }
         }
 
