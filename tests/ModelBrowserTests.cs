@@ -223,6 +223,7 @@ namespace Tests
             Assert.Equal("https://gateway.eu.example", gateways["EMEA"]);
             Assert.Equal(new[] { "GLOBAL", "US", "EMEA", "FEDRAMP" }, gateways.Keys.ToArray());
             Assert.Equal("http://localhost:48086", utility.getC4RModelUrlPerRegionMap()["US"]);
+            Assert.Equal("http://localhost:48086", utility.getC4RVersioningUrl());
             // No region names a docs service: the first region's failure leaves the map empty and is journaled.
             Assert.Empty(utility.getDocsUrlPerRegionMap());
             Assert.Contains("Failed to getDocsUrlPerRegionMap", Journal);

@@ -560,10 +560,9 @@ namespace ModelBrowser
             var returnUrl = string.Empty;
             try
             {
-                // This reads the gateway service of the default region, the same lookup as
-                // getC4RGatewayUrl, so both methods return the same address.
+                // This reads the versioning service of the default region.
                 var endpt = _cloudConfigurationProvider
-                    .GetServiceEndpointAsync(_cloudConfigurationProvider.DefaultRegion, _cloudConfigurationProvider.GatewayServiceName)
+                    .GetServiceEndpointAsync(_cloudConfigurationProvider.DefaultRegion, _cloudConfigurationProvider.VersioningServiceName)
                     .Result;
                 if (endpt != null)
                 {
