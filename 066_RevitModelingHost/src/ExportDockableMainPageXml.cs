@@ -65,11 +65,15 @@ namespace RevitModelingHost
                             }
                             else
                             {
-                                // Two Serialize calls on one stream put two root elements in the
-                                // same file, one after the other. A reader must expect that layout
-                                // and not a single XML document.
-                                XMSFormatter1.Serialize(fStream, drawingSelectionViewModel.DrawingCollectionExporter);
-                                XMSFormatter2.Serialize(fStream, drawingSelectionViewModel.LineCollectionExporter);
+                                // Both lists go under one root element through one writer, so the
+                                // file stays a single XML document with one declaration.
+                                using (var writer = System.Xml.XmlWriter.Create(fStream, new System.Xml.XmlWriterSettings { Indent = true }))
+                                {
+                                    writer.WriteStartElement("SearchResult");
+                                    XMSFormatter1.Serialize(writer, drawingSelectionViewModel.DrawingCollectionExporter);
+                                    XMSFormatter2.Serialize(writer, drawingSelectionViewModel.LineCollectionExporter);
+                                    writer.WriteEndElement();
+                                }
                             }
 
                             // The stream is closed only on this path. If Serialize throws, the
