@@ -342,6 +342,12 @@ namespace Tests
                 Assert.Null(PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode()));
                 Assert.Equal("PRJ-1", PnIDDataStorageUtils.GetAssociatedProjectIdData(doc));
                 Assert.Equal("US", PnIDDataStorageUtils.GetAssociatedProjectRegion(doc));
+                // For an entitled user it opens its project while the host opens it (up to the pane's page, which Mono can't load).
+                Autodesk.Revit.DB.EntitlementExternalServiceUtils.RegisterEntitlementExternalServer(new Entitlement(true));
+                ClientApp.HostApp.ResetEntitlement();
+                Assert.Contains("PresentationFramework", Assert.ThrowsAny<Exception>(() => session.Open(session.Save())).Message);
+                doc = session.ActiveUIDocument.Document;
+                Assert.NotNull(PnIdModelerContext.getPnIDModelerContext(doc.GetHashCode()));
                 // Linking another project drops the link and the instance mapping; the settings stay when kept.
                 InTransaction(doc, () => PnIDDataStorageUtils.ClearDataStoragesOnPnIdProjectChanged(doc, true));
                 Assert.Null(PnIDDataStorageUtils.GetAssociatedProjectIdData(doc));

@@ -121,7 +121,7 @@ namespace RevitModelingHost
             UpgradeDataStorageAndOpenAssociatedPnIdProject(doc);
         }
 
-        static async void UpgradeDataStorageAndOpenAssociatedPnIdProject(Document doc)
+        static void UpgradeDataStorageAndOpenAssociatedPnIdProject(Document doc)
         {
             // Always upgrade P&ID Data storage first
             PnIDDataStorageUtils.UpgradeDataStorage(doc);
@@ -134,12 +134,12 @@ namespace RevitModelingHost
             if (string.IsNullOrEmpty(strPnIdProjectId) && !DockableWindowUtils.IsDockableWindowVisible(s_UIApplication))
                 return;
 
-            // The entitlement check runs off the UI thread; the code after await continues on the
-            // calling context, which Revit API calls require.
-            var result = await Task.Run(() =>
+            // The entitlement check runs off the UI thread, and the handler waits for it, so the
+            // Revit API calls below still run inside the host's event, which they require.
+            var result = Task.Run(() =>
             {
                 return ClientApp.HostApp.HasEntitlement();
-            });
+            }).Result;
 
             if (!result)
                 return;
