@@ -350,6 +350,9 @@ namespace Tests
             Assert.Equal(created.CentralModelGuid, write.CommitSave(created, save, 1, Guid.NewGuid(), string.Empty, "Central", "first save", true));
             Assert.Equal(1, (int)model["version"]);
             Assert.Equal("{\"model\":\"central\"}", (string)model["savedFiles"]["central.rvt"]);
+            // A permissions file that meets a busy model fails as the model being busy.
+            model["busy"] = 100;
+            Assert.Throws<ServerModelLockBusyException>(() => write.UploadFile(created, save, local, "ElementPermissions.dat"));
         }
 
         /// <summary>What the host hands in about the open local copy of the cloud model.</summary>

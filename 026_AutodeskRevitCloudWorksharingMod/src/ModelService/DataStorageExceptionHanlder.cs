@@ -60,10 +60,18 @@ namespace Autodesk.Revit.CloudWorksharing.ModelData.ModelService
                             {
                                 if (!DataStorageExceptionHandlerUtility.HandleAuthorizationException(e))
                                 {    
-                                    // Anything left unmatched becomes
-                                    // ServerServiceInsideException, so this method always throws
-                                    // and never returns normally.
-                                    DataStorageExceptionHandlerUtility.HandleServiceInsideException(e);
+                                    // Contention is checked before the broader data-fault mapping,
+                                    // so a busy model keeps its lock-busy exception.
+                                    if (!DataStorageExceptionHandlerUtility.HandleModelAccessContentionException(e))
+                                    {
+                                        if (!DataStorageExceptionHandlerUtility.HandleServiceDataException(e))
+                                        {
+                                            // Anything left unmatched becomes
+                                            // ServerServiceInsideException, so this method always
+                                            // throws and never returns normally.
+                                            DataStorageExceptionHandlerUtility.HandleServiceInsideException(e);
+                                        }
+                                    }
                                 }
                             }
                         }
