@@ -2,8 +2,16 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Autodesk.C4R.Model.Client;
+using Autodesk.C4R.Model.Client.DataContracts.SyncQueue;
+using Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing;
 using Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing.Message;
 using Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing.PubNub;
+using Autodesk.Revit.CloudWorksharing.Shared;
+using Autodesk.Revit.DocumentExtensions.Eventing;
 using Autodesk.Revit.DocumentExtensions.Eventing.Events;
 using PubnubApi;
 using Xunit;
@@ -88,6 +96,38 @@ namespace Tests
 
             Assert.False(NotificationMessageWrapper.Deserialize("{\"ChannelStatus\":[\"Available\"]}").ChannelExpired);
             Assert.False(new PubNubConfig { mNotificationSubscribeKey = "sub" }.IsValid());
+        }
+
+        /// <summary>A sync queue service whose queue has just changed.</summary>
+        private class SyncQueues : ICloudWorksharingClientProvider<ISyncQueueClient>, ISyncQueueClient
+        {
+            public ISyncQueueClient GetClient(string region) => this;
+            public Task<GetSyncQueueResponse> GetSyncQueueAsync(GetSyncQueueRequest request, CancellationToken cancellationToken) =>
+                Task.FromResult(new GetSyncQueueResponse { SyncQueue = new SyncQueue { LastUpdated = DateTime.UtcNow } });
+        }
+
+        private class QueueObserver : ISyncQueueUpdatedEventObserver
+        {
+            public Guid ObserverId { get; } = Guid.NewGuid();
+            public Action Told = () => { };
+            public int Events;
+            public void OnEventAsync(SyncQueueUpdatedEvent evt) { Events++; Told(); }
+        }
+
+        [Fact]
+        public void AnObserverLeavingWhileTheQueueIsAnnouncedLeavesTheOthersTold()
+        {
+            var provider = new CloudSyncQueueUpdatedEventingProvider(null, new SyncQueues(), "US", "project", "model");
+            var leaving = new QueueObserver();
+            var staying = new QueueObserver();
+            // The first one told unregisters from another thread, as a closing view would.
+            leaving.Told = () => Task.Run(() => provider.RemoveObserverAsync(leaving.ObserverId)).Wait();
+            provider.AddObserverAsync(leaving);
+            provider.AddObserverAsync(staying);
+            typeof(CloudSyncQueueUpdatedEventingProvider).GetMethod("Poll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(provider, new object[] { null });
+            provider.RemoveObserverAsync(staying.ObserverId);
+            Assert.Equal(1, leaving.Events);
+            Assert.Equal(1, staying.Events);
         }
     }
 }

@@ -64,14 +64,20 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
             }
             // Add throws on a duplicate ObserverId, and in that case the timer has already been
             // started.
-            _observers.Add(observer.ObserverId, observer);
+            lock (_observers)
+            {
+                _observers.Add(observer.ObserverId, observer);
+            }
             return Task.FromResult(true);
         }
 
         public Task RemoveObserverAsync(Guid observerId)
         {
             // Removing an unknown id is a no-op, but still stops the timer if nothing is left.
-            _observers.Remove(observerId);
+            lock (_observers)
+            {
+                _observers.Remove(observerId);
+            }
             if (_observers.Count == 0)
             {
                 _backgroundPolling.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
@@ -80,8 +86,9 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread; the observer dictionary and the interval are not
-        /// synchronized with AddObserverAsync and RemoveObserverAsync.
+        /// Runs on a thread-pool thread; the observers are told from a copy taken under the
+        /// dictionary's lock, while the interval is not synchronized with AddObserverAsync and
+        /// RemoveObserverAsync.
         /// </summary>
         private void Poll(object? state)
         {
@@ -121,7 +128,12 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
             }
 
             _queueLastUpdateTime = response.SyncQueue.LastUpdated;
-            foreach (var observer in _observers.Values)
+            List<ISyncQueueUpdatedEventObserver> observers;
+            lock (_observers)
+            {
+                observers = new List<ISyncQueueUpdatedEventObserver>(_observers.Values);
+            }
+            foreach (var observer in observers)
             {
                 var event_ = new SyncQueueUpdatedEvent { SyncQueue = response.SyncQueue };
                 // The returned task is not awaited, so observer failures are not seen here.
