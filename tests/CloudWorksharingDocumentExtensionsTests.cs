@@ -7,6 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Autodesk.C4R.Model.Client;
 using Autodesk.C4R.Model.Client.DataContracts.SyncQueue;
+using Autodesk.Gateway.Client.Notification;
+using Autodesk.Gateway.Client.Notification.Requests;
 using Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing;
 using Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing.Message;
 using Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing.PubNub;
@@ -106,26 +108,57 @@ namespace Tests
                 Task.FromResult(new GetSyncQueueResponse { SyncQueue = new SyncQueue { LastUpdated = DateTime.UtcNow } });
         }
 
-        private class QueueObserver : ISyncQueueUpdatedEventObserver
+        /// <summary>A model's notification channel, whose messages the test hands in.</summary>
+        private class Channel : IPubNubProxy, ICloudWorksharingClientProvider<INotificationClient>, INotificationClient
+        {
+            public Action<NotificationMessage> Deliver;
+            public INotificationClient GetClient(string region) => this;
+            public Task<GetChannelResponseV2> GetChannelV2Async(GetChannelRequestV2 request) => Task.FromResult(new GetChannelResponseV2 { ChannelId = "model-channel" });
+            public Task<GetChannelConfigurationResponse> GetChannelConfigurationAsync(GetChannelConfigurationRequest request) => throw new NotSupportedException();
+            public void Initialize(PubNubConfig config, string userId, string username) { }
+            public void Cleanup() { }
+            public void SubscribeWithPresence(string channelId, Action<NotificationMessage> handleMessageFunc) => Deliver = handleMessageFunc;
+            public void Unsubscribe(string channelId) { }
+            public void SetState(string channelId, Dictionary<string, object> state) { }
+        }
+
+        private class Observer : ISyncQueueUpdatedEventObserver, ISyncWithCentralEventObserver
         {
             public Guid ObserverId { get; } = Guid.NewGuid();
             public Action Told = () => { };
             public int Events;
             public void OnEventAsync(SyncQueueUpdatedEvent evt) { Events++; Told(); }
+            public void OnEventAsync(SyncWithCentralEvent evt) { Events++; Told(); }
+            public void OnErrorAsync(EventingError err) { }
         }
 
         [Fact]
         public void AnObserverLeavingWhileTheQueueIsAnnouncedLeavesTheOthersTold()
         {
             var provider = new CloudSyncQueueUpdatedEventingProvider(null, new SyncQueues(), "US", "project", "model");
-            var leaving = new QueueObserver();
-            var staying = new QueueObserver();
+            var leaving = new Observer();
+            var staying = new Observer();
             // The first one told unregisters from another thread, as a closing view would.
             leaving.Told = () => Task.Run(() => provider.RemoveObserverAsync(leaving.ObserverId)).Wait();
             provider.AddObserverAsync(leaving);
             provider.AddObserverAsync(staying);
             typeof(CloudSyncQueueUpdatedEventingProvider).GetMethod("Poll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(provider, new object[] { null });
             provider.RemoveObserverAsync(staying.ObserverId);
+            Assert.Equal(1, leaving.Events);
+            Assert.Equal(1, staying.Events);
+        }
+
+        [Fact]
+        public void AnObserverLeavingWhileASyncIsAnnouncedLeavesTheOthersTold()
+        {
+            var channel = new Channel();
+            var provider = new CloudSyncWithCentralEventingProvider(null, null, channel, channel, Guid.NewGuid(), Guid.NewGuid(), "US");
+            var leaving = new Observer();
+            var staying = new Observer();
+            leaving.Told = () => Task.Run(() => provider.RemoveObserverAsync(leaving.ObserverId)).Wait();
+            provider.AddObserverAsync(leaving).Wait();
+            provider.AddObserverAsync(staying).Wait();
+            channel.Deliver(new NotificationMessage { Message = "{\"uuid\":\"u2\"}" });
             Assert.Equal(1, leaving.Events);
             Assert.Equal(1, staying.Events);
         }

@@ -67,7 +67,10 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
             }
             // Throws on a duplicate ObserverId. The observer is added before subscribing, so the
             // first messages (who is syncing now) reach it.
-            _observers.Add(observer.ObserverId, observer);
+            lock (_observers)
+            {
+                _observers.Add(observer.ObserverId, observer);
+            }
             if (needSubscribe)
             {
                 _pubNubProxy.SubscribeWithPresence(_channelId, processMessage);
@@ -77,7 +80,10 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
 
         public Task RemoveObserverAsync(Guid observerId)
         {
-            _observers.Remove(observerId);
+            lock (_observers)
+            {
+                _observers.Remove(observerId);
+            }
             // Unsubscribing with an empty channel id is possible if no subscription ever
             // succeeded.
             if (_observers.Count == 0)
@@ -119,8 +125,14 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
         {
             var event_ = new SyncWithCentralEvent { Message = message.Parse() };
             // Each observer is isolated by try/catch, but only synchronous throws are caught
-            // because the task is not awaited.
-            foreach(var observer in _observers.Values)
+            // because the task is not awaited. The observers are told from a copy, since messages
+            // arrive on the messaging client's thread while observers come and go.
+            List<ISyncWithCentralEventObserver> observers;
+            lock (_observers)
+            {
+                observers = new List<ISyncWithCentralEventObserver>(_observers.Values);
+            }
+            foreach(var observer in observers)
             {
                 try
                 {
@@ -151,7 +163,12 @@ namespace Autodesk.Revit.CloudWorksharing.DocumentExtensions.Eventing
                 _controlledApplication.WriteJournalComment($"Unsupported Eventing Error {message.Error}", true);
                 return;
             }
-            foreach (var observer in _observers.Values)
+            List<ISyncWithCentralEventObserver> observers;
+            lock (_observers)
+            {
+                observers = new List<ISyncWithCentralEventObserver>(_observers.Values);
+            }
+            foreach (var observer in observers)
             {
                 try
                 {
